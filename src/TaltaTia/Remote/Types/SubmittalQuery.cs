@@ -1,0 +1,20 @@
+using System;
+using TaltaTia.Service;
+
+namespace TaltaTia.Remote.Types
+{
+    /// <summary>
+    /// With price set, this serializes as {"data":{"price":true}}.
+    /// </summary>
+    [Serializable]
+    public class SubmittalQuery
+    {
+        public SubmittalQueryData data;
+
+        [Serializable]
+        public class SubmittalQueryData
+        {
+            public bool price;
+        }
+    }
+}
