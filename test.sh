@@ -2,6 +2,9 @@
 # Builds everything and runs all tests; installs and starts what the tests need when it is missing.
 set -u
 cd "$(dirname "$0")"
+# Catalogue database (stubs/db/setup.sh) for SqlRequest
+export CATALOGUE_DB="Server=127.0.0.1;Port=3306;User ID=catalogue;Password=catalogue;Database=catalogue"
+bash stubs/db/setup.sh || { echo "0 passed, 1 failed"; exit 1; }
 out=$(mktemp)
 dotnet test Program.sln 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}
