@@ -2,7 +2,6 @@ using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TaltaTia.Remote.Paths;
 using TaltaTia.Remote.Types;
 using static AssetPipelineConfig;
 using System.Threading.Tasks;
@@ -17,30 +16,7 @@ namespace TaltaTia.Remote
 
         private static string connStr(ENVIRONMENT env)
         {
-            string dataBase = "";
-            string serverName = "";
-
-            if (env == ENVIRONMENT.uat)
-            {
-                serverName = "system.uat.catalog.example";
-                dataBase = "uat_catalog_system";
-            }
-            else if (env == ENVIRONMENT.DataQA)
-            {
-                serverName = "system.dataqa.catalog.example";
-                dataBase = "dataqa_catalog_system";
-            }
-            else
-            {
-                serverName = "system.staging.catalog.example";
-                dataBase = "staging_catalog_system";
-            }
-
-            return "Server=" + serverName + ";" +
-                   "Port=3306;" +
-                   "Database=" + dataBase + ";" +
-                   "Uid=<db-user>;" +
-                   "Pwd=<db-password>;";
+            return Environment.GetEnvironmentVariable("CATALOGUE_DB");
         }
 
         public static string DebugSeriesStatus(ENVIRONMENT env, string seriesName)
@@ -49,7 +25,7 @@ namespace TaltaTia.Remote
             ConnectToMySQL(env);
 
             //check if it's exist under the whole series
-            string seriesQuery = RequestQueries.CheckSeriesByName(env, seriesName);
+            var seriesQuery = RequestQueries.CheckSeriesByName(env, seriesName);
             var seriesResult = SqlCheck(seriesQuery);
             int rows = 0;
             if (seriesResult.ContainsKey("id")) rows = seriesResult["id"].Count;
@@ -130,7 +106,7 @@ namespace TaltaTia.Remote
             ConnectToMySQL(env);
 
             var query = RequestQueries.UpdateSeriesSmartAssetBool(env, seriesId);
-            cmd.CommandText = query;
+            query.Bind(cmd);
             cmd.CommandType = System.Data.CommandType.Text;
             Debug.Log("sql " + query);
             var reader = cmd.ExecuteReader();
@@ -145,7 +121,7 @@ namespace TaltaTia.Remote
             ConnectToMySQL(env);
 
             var query = RequestQueries.UpdateSeriesStatusToDORRATECReady(env, seriesId);
-            cmd.CommandText = query;
+            query.Bind(cmd);
             cmd.CommandType = System.Data.CommandType.Text;
             Debug.Log("sql " + query);
             var reader = cmd.ExecuteReader();
@@ -160,7 +136,7 @@ namespace TaltaTia.Remote
             ConnectToMySQL(env);
 
             var query = RequestQueries.UpdateProductStatusToDORRATECReady(env, productId);
-            cmd.CommandText = query;
+            query.Bind(cmd);
             cmd.CommandType = System.Data.CommandType.Text;
             Debug.Log("sql " + query);
             var reader = cmd.ExecuteReader();
@@ -396,7 +372,7 @@ namespace TaltaTia.Remote
         //Checking for dorratec media base id's linked to this product (id is the product id)
         private static List<string> CheckForExistingDorratecMediaInProducts(ENVIRONMENT env, string productId)
         {
-            string getDorratecIdFromProducts = RequestQueries.CheckProductDorratecMediaByProductId(env, productId);
+            var getDorratecIdFromProducts = RequestQueries.CheckProductDorratecMediaByProductId(env, productId);
             List<string> resultList = new List<string>();
             var result = SqlCheck(getDorratecIdFromProducts);
             if (result.ContainsKey("dorratecMediaId"))
@@ -414,7 +390,7 @@ namespace TaltaTia.Remote
 
         private static bool CheckForExistingDorratecMediaBasesByIdAndPlatform(ENVIRONMENT env, string id, string type)
         {
-            string checkForBase = RequestQueries.CheckDorratecMediaBaseById(env, id);
+            var checkForBase = RequestQueries.CheckDorratecMediaBaseById(env, id);
             List<string> resultList = new List<string>();
 
             var result = SqlCheck(checkForBase);
@@ -428,7 +404,7 @@ namespace TaltaTia.Remote
 
         private static List<string> CheckForExistingDorratecMediaBasesByBundleInfo(ENVIRONMENT env, string assetBundle, string assetBundleVersion)
         {
-            string checkForBase = RequestQueries.CheckDorratecMediaBaseByBundleInfo(env, assetBundle, assetBundleVersion);
+            var checkForBase = RequestQueries.CheckDorratecMediaBaseByBundleInfo(env, assetBundle, assetBundleVersion);
             List<string> resultList = new List<string>();
 
             var result = SqlCheck(checkForBase);
@@ -606,24 +582,24 @@ namespace TaltaTia.Remote
             Debug.Log("Connection closed");
         }
 
-        private static void SqlAction(string command)
+        private static void SqlAction(SqlQuery command)
         {
-            string sqlCommand = command;
+            var sqlCommand = command;
             Debug.Log("<color=#22CC00>Calling action:</color> <color=#15EEFF> " + sqlCommand + " </color>");
-            cmd.CommandText = sqlCommand;
+            sqlCommand.Bind(cmd);
             cmd.CommandType = System.Data.CommandType.Text;
             var reader = cmd.ExecuteReader();
             Debug.Log("<color=#22CC00>Executed action:</color> <color=#15EEFF> " + sqlCommand + " </color>");
             reader.Close();
         }
 
-        private static Dictionary<string, List<string>> SqlCheck(string command)
+        private static Dictionary<string, List<string>> SqlCheck(SqlQuery command)
         {
             Dictionary<string, List<string>> res = new Dictionary<string, List<string>> { };
 
-            string sqlCommand = command;
+            var sqlCommand = command;
             Debug.Log("<color=#22CC00>Making call:</color> <color=#15CCEE> " + sqlCommand + " </color>");
-            cmd.CommandText = sqlCommand;
+            sqlCommand.Bind(cmd);
             cmd.CommandType = System.Data.CommandType.Text;
             var reader = cmd.ExecuteReader();
 
