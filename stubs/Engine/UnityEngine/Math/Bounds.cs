@@ -7,8 +7,8 @@ namespace UnityEngine
     [Serializable]
     public struct Bounds : IEquatable<Bounds>, IFormattable
     {
-        Vector3 m_Center;
-        Vector3 m_Extents;
+        [SerializeField] Vector3 m_Center;
+        [SerializeField] Vector3 m_Extents;
 
         public Bounds(Vector3 center, Vector3 size)
         {

@@ -7,10 +7,10 @@ namespace UnityEngine
     [Serializable]
     public struct Rect : IEquatable<Rect>, IFormattable
     {
-        float m_XMin;
-        float m_YMin;
-        float m_Width;
-        float m_Height;
+        [SerializeField] float m_XMin;
+        [SerializeField] float m_YMin;
+        [SerializeField] float m_Width;
+        [SerializeField] float m_Height;
 
         public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
         public Rect(Vector2 position, Vector2 size) { m_XMin = position.x; m_YMin = position.y; m_Width = size.x; m_Height = size.y; }
