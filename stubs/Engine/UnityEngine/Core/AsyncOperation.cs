@@ -1,0 +1,67 @@
+// Stand-in for UnityEngine (core): AsyncOperation, an operation that other stand-ins complete; its completed event runs on the main thread.
+using System;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        volatile bool m_IsDone;
+        float m_Progress;
+        Action<AsyncOperation> m_Completed;
+        bool m_CompletedRaised;
+        readonly object m_Lock = new object();
+
+        public AsyncOperation() { }
+
+        public bool isDone => m_IsDone;
+
+        public float progress => m_IsDone ? 1f : m_Progress;
+
+        public int priority { get; set; }
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                bool now;
+                lock (m_Lock)
+                {
+                    now = m_CompletedRaised;
+                    if (!now) m_Completed += value;
+                }
+                if (now) value?.Invoke(this);
+            }
+            remove { lock (m_Lock) m_Completed -= value; }
+        }
+
+        // For other stand-ins: progress while running.
+        internal void SetProgress(float value) => m_Progress = value;
+
+        // For other stand-ins: marks the operation done; the completed event is raised on the main thread.
+        internal void Complete()
+        {
+            if (m_IsDone) return;
+            m_Progress = 1f;
+            m_IsDone = true;
+            if (MainThread.IsCurrent) RaiseCompleted();
+            else MainThread.Post(RaiseCompleted);
+        }
+
+        void RaiseCompleted()
+        {
+            Action<AsyncOperation> handlers;
+            lock (m_Lock)
+            {
+                if (m_CompletedRaised) return;
+                m_CompletedRaised = true;
+                handlers = m_Completed;
+                m_Completed = null;
+            }
+            if (handlers == null) return;
+            try { handlers(this); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+    }
+}

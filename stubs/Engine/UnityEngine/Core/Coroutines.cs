@@ -1,0 +1,229 @@
+// Stand-in for UnityEngine (core): the coroutine scheduler (yield null, waits on time, conditions, the frame's end, other coroutines and AsyncOperations).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    internal static class Coroutines
+    {
+        internal enum Wait { None, NextFrame, GameTime, EndOfFrame, Routine, Operation }
+
+        internal sealed class Routine
+        {
+            internal MonoBehaviour Owner;
+            internal IEnumerator Root;
+            internal string MethodName;
+            internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
+            internal Coroutine Handle;
+            internal bool Done;
+            internal Wait Kind;
+            internal int MinFrame;
+            internal double Until;
+            internal Routine Target;
+            internal AsyncOperation Operation;
+        }
+
+        static readonly object s_Lock = new object();
+        static readonly List<Routine> s_Routines = new List<Routine>();
+
+        internal static int Count
+        {
+            get { lock (s_Lock) return s_Routines.Count; }
+        }
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            var r = new Routine { Owner = owner, Root = routine, MethodName = methodName };
+            r.Handle = new Coroutine { m_Routine = r };
+            r.Stack.Push(routine);
+            lock (s_Lock) s_Routines.Add(r);
+            Step(r);
+            return r.Handle;
+        }
+
+        static void Finish(Routine r)
+        {
+            r.Done = true;
+            r.Stack.Clear();
+            lock (s_Lock) s_Routines.Remove(r);
+        }
+
+        static void Step(Routine r)
+        {
+            while (!r.Done)
+            {
+                if (r.Stack.Count == 0) { Finish(r); return; }
+                if ((object)r.Owner != null && !r.Owner.IsAlive) { Finish(r); return; }
+                var top = r.Stack.Peek();
+                bool moved;
+                try { moved = top.MoveNext(); }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Finish(r);
+                    return;
+                }
+                if (r.Done) return;
+                if (!moved)
+                {
+                    r.Stack.Pop();
+                    continue;
+                }
+                var y = top.Current;
+                int next = Time.s_FrameCount + 1;
+                switch (y)
+                {
+                    case WaitForSeconds ws:
+                        r.Kind = Wait.GameTime;
+                        r.Until = Time.s_Time + ws.m_Seconds;
+                        r.MinFrame = next;
+                        return;
+                    case WaitForEndOfFrame _:
+                        r.Kind = Wait.EndOfFrame;
+                        r.MinFrame = EngineHost.s_InFrame && !EngineHost.s_AtEndOfFrame ? Time.s_FrameCount : next;
+                        return;
+                    case Coroutine c:
+                        r.Kind = c.m_Routine == null || c.m_Routine.Done ? Wait.NextFrame : Wait.Routine;
+                        r.Target = c.m_Routine;
+                        r.MinFrame = next;
+                        return;
+                    case AsyncOperation op:
+                        r.Kind = Wait.Operation;
+                        r.Operation = op;
+                        r.MinFrame = next;
+                        return;
+                    case IEnumerator nested:
+                        r.Stack.Push(nested);
+                        continue;
+                    default:
+                        r.Kind = Wait.NextFrame;
+                        r.MinFrame = next;
+                        return;
+                }
+            }
+        }
+
+        static List<Routine> Snapshot()
+        {
+            lock (s_Lock) return new List<Routine>(s_Routines);
+        }
+
+        // After Update: every coroutine whose wait is over (all but the frame's end).
+        internal static void RunUpdatePhase()
+        {
+            foreach (var r in Snapshot())
+            {
+                if (r.Done || r.Kind == Wait.EndOfFrame || Time.s_FrameCount < r.MinFrame) continue;
+                bool ready = r.Kind switch
+                {
+                    Wait.GameTime => Time.s_Time >= r.Until,
+                    Wait.Routine => r.Target == null || r.Target.Done,
+                    Wait.Operation => r.Operation == null || r.Operation.isDone,
+                    _ => true
+                };
+                if (ready) Step(r);
+            }
+        }
+
+        internal static void RunEndOfFramePhase()
+        {
+            foreach (var r in Snapshot())
+                if (!r.Done && r.Kind == Wait.EndOfFrame && Time.s_FrameCount >= r.MinFrame) Step(r);
+        }
+
+        internal static void Stop(MonoBehaviour owner, Coroutine handle)
+        {
+            if (handle?.m_Routine != null && ReferenceEquals(handle.m_Routine.Owner, owner)) Finish(handle.m_Routine);
+        }
+
+        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
+        {
+            foreach (var r in Snapshot())
+                if (ReferenceEquals(r.Owner, owner) && ReferenceEquals(r.Root, routine)) Finish(r);
+        }
+
+        internal static void Stop(MonoBehaviour owner, string methodName)
+        {
+            foreach (var r in Snapshot())
+                if (ReferenceEquals(r.Owner, owner) && r.MethodName == methodName) Finish(r);
+        }
+
+        internal static void StopAll(MonoBehaviour owner)
+        {
+            foreach (var r in Snapshot())
+                if (ReferenceEquals(r.Owner, owner)) Finish(r);
+        }
+
+        internal static void Reset()
+        {
+            foreach (var r in Snapshot()) r.Done = true;
+            lock (s_Lock) s_Routines.Clear();
+        }
+    }
+
+    // MonoBehaviour.Invoke and InvokeRepeating, on game time.
+    internal static class Invokes
+    {
+        sealed class Entry
+        {
+            internal MonoBehaviour Owner;
+            internal string Name;
+            internal double Due;
+            internal float Repeat;
+        }
+
+        static readonly object s_Lock = new object();
+        static readonly List<Entry> s_Entries = new List<Entry>();
+
+        internal static int Count
+        {
+            get { lock (s_Lock) return s_Entries.Count; }
+        }
+
+        internal static void Add(MonoBehaviour owner, string name, float time, float repeat)
+        {
+            lock (s_Lock) s_Entries.Add(new Entry { Owner = owner, Name = name, Due = Time.s_Time + Math.Max(0f, time), Repeat = repeat });
+        }
+
+        internal static void Cancel(MonoBehaviour owner, string name)
+        {
+            lock (s_Lock) s_Entries.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string name)
+        {
+            lock (s_Lock) return s_Entries.Exists(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
+        }
+
+        internal static void Run()
+        {
+            List<Entry> due = new List<Entry>();
+            lock (s_Lock)
+            {
+                foreach (var e in s_Entries)
+                    if (e.Due <= Time.s_Time) due.Add(e);
+                foreach (var e in due)
+                {
+                    if (e.Repeat > 0f) e.Due += e.Repeat;
+                    else s_Entries.Remove(e);
+                }
+            }
+            foreach (var e in due)
+            {
+                if (!e.Owner.IsAlive)
+                {
+                    Cancel(e.Owner, null);
+                    continue;
+                }
+                if (!Messages.Invoke(e.Owner, e.Name, null))
+                    Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Name + " couldn't be called.");
+            }
+        }
+
+        internal static void Reset()
+        {
+            lock (s_Lock) s_Entries.Clear();
+        }
+    }
+}

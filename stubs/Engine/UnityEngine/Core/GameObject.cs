@@ -1,0 +1,310 @@
+// Stand-in for UnityEngine (core): GameObject with active state, tag, layer, components and its Transform.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_Components = new List<Component>();
+        internal Transform m_Transform;
+        internal bool m_ActiveSelf = true;
+        internal bool m_InScene;
+        internal bool m_DontDestroyOnLoad;
+        string m_Tag = "Untagged";
+        int m_Layer;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, null) { }
+
+        public GameObject(string name, params Type[] components)
+        {
+            m_InScene = !Lifecycle.BuildingPrefab;
+            this.name = name;
+            bool rect = false;
+            if (components != null)
+                foreach (var t in components)
+                    if (t != null && typeof(RectTransform).IsAssignableFrom(t)) rect = true;
+            m_Transform = (Transform)Lifecycle.CreateComponent(rect ? typeof(RectTransform) : typeof(Transform), this);
+            lock (m_Components) m_Components.Add(m_Transform);
+            Lifecycle.OnGameObjectCreated(this);
+            if (components != null)
+                foreach (var t in components)
+                    if (t != null && !typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+
+        public GameObject gameObject => this;
+
+        public Transform transform => m_Transform;
+
+        public bool activeSelf => m_ActiveSelf;
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (!m_ActiveSelf) return false;
+                var p = m_Transform?.m_Parent;
+                return (object)p == null || p.m_GameObject.activeInHierarchy;
+            }
+        }
+
+        public bool isStatic { get; set; }
+
+        public void SetActive(bool value)
+        {
+            if (m_ActiveSelf == value) return;
+            Lifecycle.SetActive(this, value);
+        }
+
+        public string tag
+        {
+            get => m_Tag;
+            set => m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value;
+        }
+
+        public bool CompareTag(string tag) => m_Tag == tag;
+
+        public int layer
+        {
+            get => m_Layer;
+            set => m_Layer = value;
+        }
+
+        // ---- components ----
+        internal List<Component> ComponentsSnapshot()
+        {
+            lock (m_Components) return new List<Component>(m_Components);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type componentType) => Lifecycle.AddComponent(this, componentType);
+
+        public T GetComponent<T>()
+        {
+            foreach (var c in ComponentsSnapshot())
+                if (c is T t) return t;
+            return default;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in ComponentsSnapshot())
+                if (type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (var c in ComponentsSnapshot())
+                if (c.GetType().Name == type || c.GetType().FullName == type) return c;
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null && !(component is Object o && !o);
+        }
+
+        public bool TryGetComponent(Type type, out Component component)
+        {
+            component = GetComponent(type);
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            GetComponents(list);
+            return list.ToArray();
+        }
+
+        public void GetComponents<T>(List<T> results)
+        {
+            results.Clear();
+            foreach (var c in ComponentsSnapshot())
+                if (c is T t) results.Add(t);
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            var list = new List<Component>();
+            foreach (var c in ComponentsSnapshot())
+                if (type.IsInstanceOfType(c)) list.Add(c);
+            return list.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var c = GetComponentInChildren(typeof(T), includeInactive);
+            return c == null ? default : (T)(object)c;
+        }
+
+        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            if (!includeInactive && !activeInHierarchy) return null;
+            var own = GetComponent(type);
+            if (own != null) return own;
+            foreach (var child in m_Transform.ChildrenSnapshot())
+            {
+                var found = child.m_GameObject.GetComponentInChildren(type, includeInactive);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            GetComponentsInChildren(includeInactive, list);
+            return list.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        {
+            results.Clear();
+            CollectInChildren(includeInactive, results);
+        }
+
+        void CollectInChildren<T>(bool includeInactive, List<T> results)
+        {
+            if (!includeInactive && !activeInHierarchy) return;
+            foreach (var c in ComponentsSnapshot())
+                if (c is T t) results.Add(t);
+            foreach (var child in m_Transform.ChildrenSnapshot())
+                child.m_GameObject.CollectInChildren(includeInactive, results);
+        }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        {
+            var list = new List<Component>();
+            CollectInChildren(includeInactive, list);
+            list.RemoveAll(c => !type.IsInstanceOfType(c));
+            return list.ToArray();
+        }
+
+        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
+
+        public T GetComponentInParent<T>(bool includeInactive)
+        {
+            var c = GetComponentInParent(typeof(T), includeInactive);
+            return c == null ? default : (T)(object)c;
+        }
+
+        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
+
+        public Component GetComponentInParent(Type type, bool includeInactive)
+        {
+            for (var t = m_Transform; (object)t != null; t = t.m_Parent)
+            {
+                var go = t.m_GameObject;
+                if (!includeInactive && !go.activeInHierarchy) continue;
+                var c = go.GetComponent(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            var list = new List<T>();
+            for (var t = m_Transform; (object)t != null; t = t.m_Parent)
+            {
+                var go = t.m_GameObject;
+                if (!includeInactive && !go.activeInHierarchy) continue;
+                foreach (var c in go.ComponentsSnapshot())
+                    if (c is T x) list.Add(x);
+            }
+            return list.ToArray();
+        }
+
+        // ---- messages ----
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool any = false;
+            foreach (var c in ComponentsSnapshot())
+                if (c is MonoBehaviour mb && Messages.Invoke(mb, methodName, value)) any = true;
+            if (!any && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+            foreach (var child in m_Transform.ChildrenSnapshot())
+                child.m_GameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+        }
+
+        // ---- find ----
+        public static GameObject Find(string name)
+        {
+            if (name == null) return null;
+            if (name.Contains("/"))
+            {
+                string path = name.TrimStart('/');
+                bool rooted = name.StartsWith("/");
+                int slash = path.IndexOf('/');
+                string first = slash < 0 ? path : path.Substring(0, slash);
+                string rest = slash < 0 ? null : path.Substring(slash + 1);
+                foreach (var go in ObjectRegistry.GameObjects(false))
+                {
+                    if (go.name != first) continue;
+                    if (rooted && (object)go.m_Transform.m_Parent != null) continue;
+                    if (rest == null) return go;
+                    var t = go.m_Transform.Find(rest);
+                    if ((object)t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
+                }
+                return null;
+            }
+            foreach (var go in ObjectRegistry.GameObjects(false))
+                if (go.name == name) return go;
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (var go in ObjectRegistry.GameObjects(false))
+                if (go.m_Tag == tag) return go;
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            var list = new List<GameObject>();
+            foreach (var go in ObjectRegistry.GameObjects(false))
+                if (go.m_Tag == tag) list.Add(go);
+            return list.ToArray();
+        }
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            Lifecycle.OnPrimitiveCreated?.Invoke(go, type);
+            return go;
+        }
+    }
+
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+
+    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+}

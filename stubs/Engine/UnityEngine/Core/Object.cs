@@ -1,0 +1,111 @@
+// Stand-in for UnityEngine (core): the base of all engine objects, with Unity's null rule, Instantiate, Destroy and the Find functions.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
+        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+    }
+
+    public class Object
+    {
+        static int s_NextId;
+        [ThreadStatic] internal static int s_CreatingComponent;
+
+        readonly int m_InstanceId;
+        internal volatile bool m_Destroyed;
+        internal bool m_Alive;
+        internal bool m_DestroyQueued;
+        string m_Name = "";
+
+        public Object()
+        {
+            m_InstanceId = -Interlocked.Increment(ref s_NextId);
+            m_Alive = !(this is Component) || s_CreatingComponent > 0;
+            if (m_Alive) ObjectRegistry.Add(this);
+        }
+
+        public string name
+        {
+            get => GetName();
+            set => SetName(value);
+        }
+
+        internal virtual string GetName() => m_Name;
+        internal virtual void SetName(string value) => m_Name = value ?? "";
+
+        public HideFlags hideFlags { get; set; }
+
+        public int GetInstanceID() => m_InstanceId;
+
+        internal bool IsAlive => m_Alive && !m_Destroyed;
+
+        static bool CompareBaseObjects(Object a, Object b)
+        {
+            bool aNull = (object)a == null || !a.IsAlive;
+            bool bNull = (object)b == null || !b.IsAlive;
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator ==(Object x, Object y) => CompareBaseObjects(x, y);
+        public static bool operator !=(Object x, Object y) => !CompareBaseObjects(x, y);
+        public static implicit operator bool(Object exists) => (object)exists != null && exists.IsAlive;
+
+        public override bool Equals(object other)
+        {
+            if (other == null) return !IsAlive;
+            if (other is Object o) return CompareBaseObjects(this, o);
+            return false;
+        }
+
+        public override int GetHashCode() => m_InstanceId;
+
+        public override string ToString() => (IsAlive ? name : "null") + " (" + GetType().FullName + ")";
+
+        // ---- Instantiate ----
+        public static Object Instantiate(Object original) => ObjectCopier.Instantiate(original, null, false, null, null);
+        public static Object Instantiate(Object original, Transform parent) => ObjectCopier.Instantiate(original, parent, false, null, null);
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => ObjectCopier.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => ObjectCopier.Instantiate(original, null, true, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => ObjectCopier.Instantiate(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+
+        // ---- Destroy ----
+        public static void Destroy(Object obj) => Lifecycle.Destroy(obj, 0f);
+        public static void Destroy(Object obj, float t) => Lifecycle.Destroy(obj, t);
+        public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Lifecycle.DestroyNow(obj);
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if ((object)go != null) go.transform.root.gameObject.m_DontDestroyOnLoad = true;
+        }
+
+        // ---- Find ----
+        public static T FindObjectOfType<T>() where T : Object => (T)ObjectRegistry.FindFirst(typeof(T), false);
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)ObjectRegistry.FindFirst(typeof(T), includeInactive);
+        public static Object FindObjectOfType(Type type) => ObjectRegistry.FindFirst(type, false);
+        public static Object FindObjectOfType(Type type, bool includeInactive) => ObjectRegistry.FindFirst(type, includeInactive);
+        public static T[] FindObjectsOfType<T>() where T : Object => ToArray<T>(ObjectRegistry.FindAll(typeof(T), false));
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => ToArray<T>(ObjectRegistry.FindAll(typeof(T), includeInactive));
+        public static Object[] FindObjectsOfType(Type type) => ObjectRegistry.FindAll(type, false).ToArray();
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => ObjectRegistry.FindAll(type, includeInactive).ToArray();
+
+        static T[] ToArray<T>(List<Object> list)
+        {
+            var result = new T[list.Count];
+            for (int i = 0; i < list.Count; i++) result[i] = (T)(object)list[i];
+            return result;
+        }
+    }
+}

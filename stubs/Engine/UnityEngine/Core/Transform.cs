@@ -1,0 +1,336 @@
+// Stand-in for UnityEngine (core): Transform, the hierarchy with local and world position, rotation and scale, and child order.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space { World = 0, Self = 1 }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform m_Parent;
+        internal readonly List<Transform> m_Children = new List<Transform>();
+        internal Vector3 m_LocalPosition = Vector3.zero;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Vector3 m_LocalScale = Vector3.one;
+
+        protected Transform() { }
+
+        internal List<Transform> ChildrenSnapshot()
+        {
+            lock (m_Children) return new List<Transform>(m_Children);
+        }
+
+        public bool hasChanged { get; set; } = true;
+
+        void Changed()
+        {
+            hasChanged = true;
+            OnTransformChanged();
+        }
+
+        internal virtual void OnTransformChanged() { }
+
+        // ---- hierarchy ----
+        public Transform parent
+        {
+            get => m_Parent;
+            set => SetParent(value, true);
+        }
+
+        public void SetParent(Transform parent) => SetParent(parent, true);
+
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if ((object)parent != null && !parent) parent = null;
+            if (ReferenceEquals(parent, m_Parent)) return;
+            for (var p = parent; (object)p != null; p = p.m_Parent)
+                if (ReferenceEquals(p, this)) return;
+            Vector3 wp = position;
+            Quaternion wr = rotation;
+            Vector3 ws = lossyScale;
+            bool wasActive = m_GameObject.activeInHierarchy;
+            if ((object)m_Parent != null) lock (m_Parent.m_Children) m_Parent.m_Children.Remove(this);
+            m_Parent = parent;
+            if ((object)parent != null) lock (parent.m_Children) parent.m_Children.Add(this);
+            if ((object)parent != null && !parent.m_GameObject.m_InScene) SetInScene(false);
+            else if ((object)parent != null && parent.m_GameObject.m_InScene && !m_GameObject.m_InScene) SetInScene(true);
+            if (worldPositionStays)
+            {
+                m_LocalRotation = (object)parent == null ? wr : Quaternion.Inverse(parent.rotation) * wr;
+                m_LocalPosition = (object)parent == null ? wp : parent.InverseTransformPoint(wp);
+                Vector3 ps = (object)parent == null ? Vector3.one : parent.lossyScale;
+                m_LocalScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+            }
+            Changed();
+            Lifecycle.OnHierarchyActiveMaybeChanged(m_GameObject, wasActive);
+        }
+
+        void SetInScene(bool inScene)
+        {
+            m_GameObject.m_InScene = inScene;
+            foreach (var c in ChildrenSnapshot()) c.SetInScene(inScene);
+        }
+
+        static float Div(float a, float b) => b == 0f ? a : a / b;
+
+        public Transform root
+        {
+            get
+            {
+                var t = this;
+                while ((object)t.m_Parent != null) t = t.m_Parent;
+                return t;
+            }
+        }
+
+        public int childCount
+        {
+            get { lock (m_Children) return m_Children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            lock (m_Children)
+            {
+                if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
+                return m_Children[index];
+            }
+        }
+
+        public int GetSiblingIndex()
+        {
+            if ((object)m_Parent == null) return 0;
+            lock (m_Parent.m_Children) return m_Parent.m_Children.IndexOf(this);
+        }
+
+        public void SetSiblingIndex(int index)
+        {
+            if ((object)m_Parent == null) return;
+            var list = m_Parent.m_Children;
+            lock (list)
+            {
+                list.Remove(this);
+                if (index < 0) index = 0;
+                if (index > list.Count) index = list.Count;
+                list.Insert(index, this);
+            }
+        }
+
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+        public Transform Find(string n)
+        {
+            if (n == null) return null;
+            Transform current = this;
+            foreach (var part in n.Split('/'))
+            {
+                if (part.Length == 0) continue;
+                Transform next = null;
+                foreach (var c in current.ChildrenSnapshot())
+                    if (c.m_GameObject.name == part) { next = c; break; }
+                if ((object)next == null) return null;
+                current = next;
+            }
+            return current;
+        }
+
+        public void DetachChildren()
+        {
+            foreach (var c in ChildrenSnapshot()) c.SetParent(null, true);
+        }
+
+        public bool IsChildOf(Transform parent)
+        {
+            for (var t = this; (object)t != null; t = t.m_Parent)
+                if (ReferenceEquals(t, parent)) return true;
+            return false;
+        }
+
+        public IEnumerator GetEnumerator() => ChildrenSnapshot().GetEnumerator();
+
+        // ---- local values ----
+        public Vector3 localPosition
+        {
+            get => m_LocalPosition;
+            set { m_LocalPosition = value; Changed(); }
+        }
+
+        public Quaternion localRotation
+        {
+            get => m_LocalRotation;
+            set { m_LocalRotation = value; Changed(); }
+        }
+
+        public Vector3 localScale
+        {
+            get => m_LocalScale;
+            set { m_LocalScale = value; Changed(); }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get => m_LocalRotation.eulerAngles;
+            set { m_LocalRotation = Quaternion.Euler(value); Changed(); }
+        }
+
+        // ---- world values ----
+        public Vector3 position
+        {
+            get => (object)m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
+            set { m_LocalPosition = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); Changed(); }
+        }
+
+        public Quaternion rotation
+        {
+            get => (object)m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
+            set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; Changed(); }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get => rotation.eulerAngles;
+            set => rotation = Quaternion.Euler(value);
+        }
+
+        public Vector3 lossyScale
+        {
+            get
+            {
+                if ((object)m_Parent == null) return m_LocalScale;
+                var p = m_Parent.lossyScale;
+                return new Vector3(p.x * m_LocalScale.x, p.y * m_LocalScale.y, p.z * m_LocalScale.z);
+            }
+        }
+
+        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
+        {
+            this.rotation = rotation;
+            this.position = position;
+        }
+
+        public Vector3 forward
+        {
+            get => rotation * Vector3.forward;
+            set => rotation = Quaternion.LookRotation(value);
+        }
+
+        public Vector3 right
+        {
+            get => rotation * Vector3.right;
+            set => rotation = Quaternion.FromToRotation(Vector3.right, value);
+        }
+
+        public Vector3 up
+        {
+            get => rotation * Vector3.up;
+            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
+        }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                var local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+                return (object)m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
+            }
+        }
+
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
+        // ---- conversions ----
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            var local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
+            return (object)m_Parent == null ? local : m_Parent.TransformPoint(local);
+        }
+
+        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            var inParent = (object)m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
+            var v = Quaternion.Inverse(m_LocalRotation) * (inParent - m_LocalPosition);
+            return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
+        }
+
+        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
+
+        public Vector3 TransformVector(Vector3 v)
+        {
+            var local = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
+            return (object)m_Parent == null ? local : m_Parent.TransformVector(local);
+        }
+
+        public Vector3 InverseTransformVector(Vector3 v)
+        {
+            var inParent = (object)m_Parent == null ? v : m_Parent.InverseTransformVector(v);
+            var r = Quaternion.Inverse(m_LocalRotation) * inParent;
+            return new Vector3(Div(r.x, m_LocalScale.x), Div(r.y, m_LocalScale.y), Div(r.z, m_LocalScale.z));
+        }
+
+        // ---- movement ----
+        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
+
+        public void Translate(Vector3 translation, Space relativeTo)
+        {
+            if (relativeTo == Space.World) position += translation;
+            else position += TransformDirection(translation);
+        }
+
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
+        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
+
+        public void Translate(Vector3 translation, Transform relativeTo)
+        {
+            if ((object)relativeTo != null) position += relativeTo.TransformDirection(translation);
+            else position += translation;
+        }
+
+        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
+
+        public void Rotate(Vector3 eulers, Space relativeTo)
+        {
+            var q = Quaternion.Euler(eulers.x, eulers.y, eulers.z);
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
+            else rotation = q * rotation;
+        }
+
+        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
+
+        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            var q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            var dir = worldPosition - position;
+            if (dir == Vector3.zero) return;
+            rotation = Quaternion.LookRotation(dir, worldUp);
+        }
+    }
+}
