@@ -1,0 +1,136 @@
+// Stand-in for UnityEngine (materials and shaders): a material holds its name, shader, colours, textures and other properties; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
+        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
+        static readonly List<string> idNames = new List<string>();
+
+        // A blank asset placeholder.
+        internal Shader() { }
+
+        /// <summary>A shader of that name (the same one for each name).</summary>
+        public static Shader Find(string name)
+        {
+            lock (found)
+            {
+                if (!found.TryGetValue(name, out var shader) || shader == null)
+                    found[name] = shader = new Shader { name = name };
+                return shader;
+            }
+        }
+
+        public static int PropertyToID(string name)
+        {
+            lock (ids)
+            {
+                if (!ids.TryGetValue(name, out int id))
+                {
+                    id = idNames.Count + 1;
+                    ids[name] = id;
+                    idNames.Add(name);
+                }
+                return id;
+            }
+        }
+
+        internal static string PropertyName(int id)
+        {
+            lock (ids) return id >= 1 && id <= idNames.Count ? idNames[id - 1] : "#" + id;
+        }
+    }
+
+    /// <summary>
+    /// Properties by name: colours, floats (ints too), textures with their scale.
+    /// color is "_Color", mainTexture "_MainTex".
+    /// </summary>
+    public class Material : Object
+    {
+        internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        internal readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        internal readonly Dictionary<string, Vector2> textureScales = new Dictionary<string, Vector2>();
+
+        // A blank asset placeholder.
+        internal Material() : this(Shader.Find("Standard")) { }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            shader = source.shader;
+            CopyProperties(source);
+        }
+
+        public Shader shader { get; set; }
+
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
+        public Texture mainTexture
+        {
+            get { return GetTexture("_MainTex"); }
+            set { SetTexture("_MainTex", value); }
+        }
+
+        public Vector2 mainTextureScale
+        {
+            get { return GetTextureScale("_MainTex"); }
+            set { SetTextureScale("_MainTex", value); }
+        }
+
+        public void SetColor(string name, Color value) { colors[name] = value; }
+        public void SetColor(int nameID, Color value) { SetColor(Shader.PropertyName(nameID), value); }
+
+        public Color GetColor(string name)
+        {
+            return colors.TryGetValue(name, out var value) ? value : new Color(1f, 1f, 1f, 1f);
+        }
+        public Color GetColor(int nameID) { return GetColor(Shader.PropertyName(nameID)); }
+
+        public void SetFloat(string name, float value) { floats[name] = value; }
+        public void SetFloat(int nameID, float value) { SetFloat(Shader.PropertyName(nameID), value); }
+
+        public float GetFloat(string name)
+        {
+            return floats.TryGetValue(name, out var value) ? value : 0f;
+        }
+
+        public void SetInt(string name, int value) { floats[name] = value; }
+
+        public int GetInt(string name) { return (int)GetFloat(name); }
+
+        public void SetTexture(string name, Texture value) { textures[name] = value; }
+        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.PropertyName(nameID), value); }
+
+        public Texture GetTexture(string name)
+        {
+            return textures.TryGetValue(name, out var value) ? value : null;
+        }
+
+        public void SetTextureScale(string name, Vector2 value) { textureScales[name] = value; }
+
+        public Vector2 GetTextureScale(string name)
+        {
+            return textureScales.TryGetValue(name, out var value) ? value : new Vector2(1f, 1f);
+        }
+
+        internal void CopyProperties(Material mat)
+        {
+            foreach (var p in mat.colors) colors[p.Key] = p.Value;
+            foreach (var p in mat.floats) floats[p.Key] = p.Value;
+            foreach (var p in mat.textures) textures[p.Key] = p.Value;
+            foreach (var p in mat.textureScales) textureScales[p.Key] = p.Value;
+        }
+    }
+}
