@@ -1,0 +1,73 @@
+// Stand-in for I2 Localization: the language manager; a term that no loaded source translates reads as the term, and a language change re-localizes every enabled Localize.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace I2.Loc
+{
+    public static class LocalizationManager
+    {
+        static string s_CurrentLanguage = "English";
+
+        // Sources loaded so far (each LanguageSourceData adds itself when made).
+        internal static readonly List<LanguageSourceData> Sources = new List<LanguageSourceData>();
+
+        public delegate void OnLanguageChangeHandler();
+
+        public static event OnLanguageChangeHandler OnLanguageChange;
+
+        public static string CurrentLanguage
+        {
+            get { return s_CurrentLanguage; }
+            set
+            {
+                if (string.IsNullOrEmpty(value) || value == s_CurrentLanguage)
+                    return;
+                s_CurrentLanguage = value;
+                LocalizeAll();
+            }
+        }
+
+        static void LocalizeAll()
+        {
+            foreach (var localize in Localize.Enabled.ToArray())
+                if (localize != null)
+                    localize.OnLocalize(true);
+            OnLanguageChange?.Invoke();
+        }
+
+        public static List<string> GetTermsList()
+        {
+            var terms = new List<string>();
+            foreach (var source in Sources)
+                foreach (var term in source.GetTermsList())
+                    if (!terms.Contains(term))
+                        terms.Add(term);
+            return terms;
+        }
+
+        public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null, bool allowLocalizedParameters = true)
+        {
+            TryGetTranslation(Term, out string translation, overrideLanguage);
+            return translation;
+        }
+
+        internal static bool TryGetTranslation(string term, out string translation, string overrideLanguage = null)
+        {
+            translation = null;
+            if (string.IsNullOrEmpty(term))
+                return false;
+            string language = overrideLanguage ?? s_CurrentLanguage;
+            foreach (var source in Sources)
+                if (source.TryGetTranslation(term, language, out translation))
+                    return true;
+            return false;
+        }
+
+        // The text shown for a term: its translation, else the term itself.
+        internal static string TextFor(string term)
+        {
+            return TryGetTranslation(term, out string translation) ? translation : term;
+        }
+    }
+}
