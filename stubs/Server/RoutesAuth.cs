@@ -146,7 +146,7 @@ public static partial class Routes
                 ["tollfree"] = "",
                 ["postalZip"] = J.Str(J.Find(body, "postalZip")) ?? "",
                 ["imageId"] = "",
-                ["firmId"] = J.Long(J.Find(body, "firmTypeId")),
+                ["firmId"] = s.NextId(),
                 ["headOffice"] = 1,
                 ["deleted"] = 0,
                 ["status"] = "active",
