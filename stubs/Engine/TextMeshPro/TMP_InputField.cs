@@ -28,8 +28,8 @@ namespace TMPro
         [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
         [SerializeField] private SelectionEvent m_OnDeselect = new SelectionEvent();
 
-        private bool m_Focused;
-        private int m_Caret;
+        [NonSerialized] private bool m_Focused;
+        [NonSerialized] private int m_Caret;
 
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }

@@ -9,7 +9,9 @@ namespace UnityEngine.UI
         private static Material s_DefaultMaterial;
 
         [SerializeField] protected Color m_Color = Color.white;
-        [SerializeField] protected Material m_Material;
+        // References to other objects are left as the scene builder sets them (the scene-load rule
+        // is for the project's fields), so they are not marked as serialised.
+        protected Material m_Material;
 
         public virtual Color color
         {
@@ -39,7 +41,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        [SerializeField] private Sprite m_Sprite;
+        private Sprite m_Sprite;
 
         public Sprite sprite
         {
@@ -58,7 +60,7 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        [SerializeField] private Texture m_Texture;
+        private Texture m_Texture;
 
         public Texture texture
         {

@@ -12,7 +12,8 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
-        [SerializeField] private ToggleGroup m_Group;
+        // Left as the scene builder sets it (the scene-load rule is for the project's fields).
+        private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -72,7 +73,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_AllowSwitchOff;
 
-        private readonly List<Toggle> m_Toggles = new List<Toggle>();
+        [NonSerialized] private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
         public bool allowSwitchOff
         {

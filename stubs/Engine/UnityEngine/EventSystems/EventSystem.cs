@@ -12,8 +12,8 @@ namespace UnityEngine.EventSystems
         // the stand-in cannot tell by itself.
         public static bool hostPointerOverUI;
 
-        private GameObject m_CurrentSelected;
-        private bool m_Selecting;
+        [NonSerialized] private GameObject m_CurrentSelected;
+        [NonSerialized] private bool m_Selecting;
 
         // The first enabled EventSystem.
         public static EventSystem current
