@@ -51,7 +51,7 @@ public class ATLogin : ATModule
         if (ATApplication.TryGetInstance(out RemoteDataService remoteDataService))
         {
             // Any other status from Login leaves the message text unchanged.
-            switch (await remoteDataService.Login(UserName.text, Password.text))
+            switch ((LoginRequestStatus)await remoteDataService.Login(UserName.text, Password.text))
             {
                 case LoginRequestStatus.Success:
                     // The username comes from the input field, not from the response of the

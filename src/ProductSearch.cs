@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using DORRATEC;
 using DORRATEC.NetworkService;
-using DORRATEC.Utils;
 using TaltaTia.Remote.Types;
 using Newtonsoft.Json;
 using System.Threading;
-using UISearchFilter;
+using static UISearchFilter;
 
 /// <summary>
 /// Runs queued searches one at a time and reports results through the public callbacks; only the

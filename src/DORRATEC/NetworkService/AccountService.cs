@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 using TaltaTia.Remote.Types;
-using TaltaTia.Tools.Security;
 
 namespace DORRATEC.NetworkService
 {

@@ -3,11 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using AT.WhiteLabel;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
-using TaltaTia.CommonUtil;
 using TaltaTia.Remote.Types;
 
 namespace DORRATEC.NetworkService

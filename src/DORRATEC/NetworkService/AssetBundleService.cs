@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
-using TaltaTia.Common.Constant;
 using TaltaTia.Remote.Types;
 
 namespace DORRATEC.NetworkService

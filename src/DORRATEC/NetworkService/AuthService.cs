@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
-using TaltaTia.Remote.Types.Requests;
 using static UILoginManager;
 using TaltaTia.Remote.Types;
 

@@ -4,11 +4,11 @@ using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TaltaTia.Remote.Types;
-using TaltaTia.Remote.Types.SpecResult;
 using System.Threading.Tasks;
 
 namespace DORRATEC.NetworkService
 {
+    using SpecDrawing = TaltaTia.Remote.Types.SpecResult.SpecDrawing;
     /// <summary>
     /// Thin wrappers over the base WebService calls; each method sets its own headers before
     /// issuing the request, so every call carries the token and app ID.

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Networking;
-using TaltaTia.Remote.Utilities;
 using TaltaTia.Remote.Types;
 
 namespace DORRATEC.NetworkService

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using UnityEngine;
-using DORRATEC.FileManagement;
 using System;
 using TaltaTia.Remote.Types;
 using System.Collections.Generic;
@@ -481,12 +480,12 @@ namespace DORRATEC.NetworkService
 		#endregion
 
 		#region [ FILE / IMAGES ] (Endpoints /file & /image )
-		public async Task<Texture2D> GetProductImageOutsideOfSpecAsync(ProductResult product, CancellationToken ct)
+		public async Task<Texture2D> GetProductImageOutsideOfSpecAsync(ProductResult product, CancellationToken ct = default)
 		{
 			return await imageService.GetProductImageOutsideOfSpec(await GetAccessTokenAsync(false), product, ct);
 		}
 
-		public async Task<Texture2D> GetSeriesImageOutsideOfSpecAsync(SeriesResult series, CancellationToken ct)
+		public async Task<Texture2D> GetSeriesImageOutsideOfSpecAsync(SeriesResult series, CancellationToken ct = default)
 		{
 			return await imageService.GetSeriesImageOutsideOfSpec(await GetAccessTokenAsync(false), series, ct);
 		}
@@ -538,7 +537,7 @@ namespace DORRATEC.NetworkService
 
 		#region [ DRAWINGS ] (Endpoints /drawing & /spec/<spec_id>/drawing)
 
-		public async Task<DrawingSpecValidateResponse> ValidateDrawing(SpecResult.SpecDrawing drawing, string categoryId, bool useAda, bool self , bool includeSelf)
+		public async Task<DrawingSpecValidateResponse> ValidateDrawing(SpecResult.SpecDrawing drawing, string categoryId, bool useAda, bool self , bool includeSelf = false)
 		{
 			// The spec id comes from the current scene's SpecSceneManager, not from a parameter,
 			// so a spec must be loaded before validating.
@@ -746,7 +745,7 @@ namespace DORRATEC.NetworkService
 		#endregion
 
 		#region[Print Service] - Print API
-		public void GetBrochureCoverImages(string coverType)
+		public void GetBrochureCoverImages(string coverType = "productBrochure")
 		{
 			//Fire and Forget method to acquire the brochures 
 			Task.Run(() => GetBrochureCoverImagesAsync(coverType)); 

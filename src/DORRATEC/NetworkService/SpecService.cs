@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using TaltaTia.Remote.Types;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using DORRATEC.OnlineServices.RemoteServices;
 using System.Collections.Generic;
 using UnityEngine.Networking;
 using System.IO;

@@ -418,8 +418,8 @@ namespace TaltaTia.Remote {
         /// </summary>
         public MaterialAssetBundle[] SetMaterialAssetBundle(ENVIRONMENT env, string platform, string fileID) {
             try {
-                // UNKNOWN has no endpoint, so it is rejected before building the uri.
-                if(env == ENVIRONMENT.UNKNOWN) {
+                // NONE has no endpoint, so it is rejected before building the uri.
+                if(env == ENVIRONMENT.NONE) {
                     Debug.LogError(string.Format("Fail to set material bundle for env {0}", env));
                     return null;
                 }

@@ -5,7 +5,6 @@ using TaltaTia.Remote.Types;
 using TaltaTia;
 using DORRATEC.NetworkService;
 using UnityEngine.Networking;
-using UnityEngine.Assertions;
 
 namespace TaltaTia.Remote.Types {
   /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TaltaTia.Service;
 
 namespace TaltaTia.Remote.Types
 {
