@@ -219,7 +219,7 @@ namespace UnityEngine.Networking
 
         public string text
         {
-            get { return received == null ? null : Encoding.UTF8.GetString(received); }
+            get { return received == null ? "" : Encoding.UTF8.GetString(received); }
         }
 
         internal void Receive(byte[] body)
