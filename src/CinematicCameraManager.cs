@@ -4,7 +4,6 @@ using Cinemachine;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;
-using UnityEngine.XR.Interaction.Toolkit;
 using DORRATEC;
 using Random = UnityEngine.Random;
 

@@ -1,8 +1,6 @@
-using Cinemachine;
 using UnityEngine;
 using UnityEngine.UI;
 using DORRATEC;
-using VoxelSystem;
 
 /// <summary>
 /// Orbit-and-zoom camera for the drawing editor. It eases the position and rotation towards targets

@@ -1,4 +1,3 @@
-using Cinemachine;
 using UnityEngine;
 
 public class Rotate : MonoBehaviour

@@ -6,7 +6,6 @@ using DORRATEC;
 using TaltaTia.Remote.Types;
 using UnityEngine.UI;
 using TaltaTia.Remote;
-using Interactive_Wheel;
 using System.Threading.Tasks;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using EventManagement;
 using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;

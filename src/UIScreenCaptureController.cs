@@ -1,10 +1,7 @@
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using DG.Tweening;
 using DORRATEC;
-using RTLTMPro;
 using TMPro;
 
 /// <summary>

@@ -1,15 +1,12 @@
 using UnityEngine;
 using TMPro;
  using System;
-using I2.Loc;
-using EmeraldAI;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ProductResult = TaltaTia.Remote.Types.ProductResult;
 using SeriesResult = TaltaTia.Remote.Types.SeriesResult;
 using DORRATEC;
 using RS = DORRATEC.NetworkService.RequestQueries;
-using RTLTMPro;
 
 /// <summary>
 /// One active search filter chip, shown as "type › value", with a button to remove it.

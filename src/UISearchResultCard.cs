@@ -4,7 +4,6 @@ using TaltaTia.Remote.Types;
 using UnityEngine;
 using UnityEngine.UI;
 using RS = DORRATEC.NetworkService.RequestQueries;
-using I2.Loc;
 using DORRATEC;
 using ProductResult = TaltaTia.Remote.Types.ProductResult;
 using SeriesResult = TaltaTia.Remote.Types.SeriesResult;

@@ -1,4 +1,3 @@
-using RenderHeads.Media.AVProVideo;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

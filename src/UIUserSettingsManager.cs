@@ -1,6 +1,5 @@
 using System.Linq;
 using I2.Loc;
-using SimpleFileBrowser;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

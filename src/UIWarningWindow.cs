@@ -2,7 +2,6 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using I2.Loc;
 
 /// <summary>
 /// General-purpose pop-up: the layout depends on whether a warning icon and an image are given, and

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Cinemachine;
 using UnityEngine.XR.Interaction.Toolkit;
 using UnityEngine.EventSystems;
 using UnityEngine.XR.Interaction.Toolkit.UI;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using DORRATEC.Drawings;
-using VSP;
 
 namespace DORRATEC
 {

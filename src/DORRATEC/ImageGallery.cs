@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using I2.Loc;
-using SFB;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

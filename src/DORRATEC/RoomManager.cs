@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using DORRATEC;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.Rendering.HighDefinition;
-using UnityEngine.UIElements;
 using UnityEngine.Serialization;
 using UnityEngine.XR.Interaction.Toolkit;
 

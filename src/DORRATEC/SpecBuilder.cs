@@ -1,10 +1,7 @@
-using DG.Tweening;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
-using UI;
-using UnityEngine.XR;
 using DORRATEC.NetworkService;
 
 namespace DORRATEC

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using I2.Loc;
 using System;
 using System.Collections.Generic;

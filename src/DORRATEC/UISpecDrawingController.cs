@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
-using SVJSON;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
