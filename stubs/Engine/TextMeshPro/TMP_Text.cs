@@ -21,7 +21,9 @@ namespace TMPro
         Highlight = 512
     }
 
-    public abstract class TMP_Text : MaskableGraphic
+    // Not abstract here, so that the scene-load rule can give a field of this type the text
+    // component the scene held.
+    public class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
         [SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
