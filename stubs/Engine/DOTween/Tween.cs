@@ -69,6 +69,9 @@ namespace DG.Tweening
         // A new loop starts: incremental loops carry on from where the last one ended.
         protected virtual void NextLoop() { }
 
+        // Frame times summed in floats fall a little short of a whole duration.
+        const float Slack = 1e-4f;
+
         // Advances by dt; returns true when the tween has completed.
         internal bool Advance(float dt)
         {
@@ -77,9 +80,10 @@ namespace DG.Tweening
             if (m_DelayElapsed < delay)
             {
                 m_DelayElapsed += dt;
-                if (m_DelayElapsed < delay)
+                if (m_DelayElapsed < delay - Slack)
                     return false;
-                dt = m_DelayElapsed - delay;
+                dt = Mathf.Max(m_DelayElapsed - delay, 0f);
+                m_DelayElapsed = delay;
             }
             if (!m_Started)
             {
@@ -90,7 +94,7 @@ namespace DG.Tweening
             m_Elapsed += dt;
             while (true)
             {
-                if (duration > 0f && m_Elapsed < duration)
+                if (duration > 0f && m_Elapsed < duration - Slack)
                 {
                     Apply(Evaluate(m_Elapsed / duration));
                     return false;
@@ -101,7 +105,7 @@ namespace DG.Tweening
                     return true;
                 if (duration <= 0f)
                     return loops >= 0;
-                m_Elapsed -= duration;
+                m_Elapsed = Mathf.Max(m_Elapsed - duration, 0f);
                 NextLoop();
             }
         }
