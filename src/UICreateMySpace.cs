@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using DORRATEC;
-using DORRATEC.SpecSceneModel;
+using static DORRATEC.SpecSceneModel;
 using TaltaTia.Remote.Types;
 
 /// <summary>

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TaltaTia.Remote.Types;
-using TaltaTia.Remote.Types.Clientside;
 using TMPro;
-using static DORRATEC.ProductResultExtensions;
 using DORRATEC;
 using I2.Loc;
 

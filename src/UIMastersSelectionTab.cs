@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TaltaTia.Remote.Types;
-using TaltaTia.Remote.Types.Clientside;
 using TMPro;
-using static DORRATEC.ProductResultExtensions;
 using DORRATEC;
 
 public class UIMastersSelectionTab : UISpecSelectionTab

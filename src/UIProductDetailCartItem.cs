@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SpecDrawing;
+using static SpecDrawing;
 using DORRATEC.NetworkService;
 using I2.Loc;
 

@@ -104,7 +104,7 @@ public class UIProductEditorControllerManager : MonoBehaviour
         }
         return 0;
     }
-    public NetworkService.SearchFilters GetCategoryFilters(long categoryId) 
+    public DORRATEC.NetworkService.SearchFilters GetCategoryFilters(long categoryId) 
     {
         // With several slots for one category id, the first match supplies the filters. Null means
         // no slot for that id.

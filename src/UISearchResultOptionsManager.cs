@@ -10,7 +10,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using TaltaTia.Remote.Types;
-using TaltaTia.Remote.RemoteDataUtilities;
 using DORRATEC;
 
 public class UISearchResultOptionsManager: MonoBehaviour

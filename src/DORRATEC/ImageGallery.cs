@@ -8,7 +8,6 @@ using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DORRATEC.UI;
 using Debug = UnityEngine.Debug;
 
 namespace DORRATEC

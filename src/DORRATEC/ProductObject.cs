@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
-using TaltaTia;
+using Remote = TaltaTia.Remote;
 
 namespace DORRATEC
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using TaltaTia;
+using Remote = TaltaTia.Remote;
 
 namespace DORRATEC
 {

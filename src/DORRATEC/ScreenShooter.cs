@@ -4,7 +4,6 @@ using UnityEngine;
 using TMPro;
 using I2.Loc;
 using System;
-using UnityEngine.Assertions;
 using UnityEngine.Rendering;
 
 namespace DORRATEC

@@ -5,14 +5,10 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using TaltaTia.Remote.Types;
-using DORRATEC.CartManager.Types;
 using DORRATEC.NetworkService;
-using TaltaTia.Enums;
 using SpecResult = TaltaTia.Remote.Types.SpecResult;
 using System.Threading;
 using TaltaTia.Remote;
-using DORRATEC.ECommerceService.Types;
-using DORRATEC.ECommerceService;
 
 namespace DORRATEC
 {

@@ -10,7 +10,6 @@ using UnityEngine.UI;
 using DORRATEC;
 using TaltaTia.Remote.Types;
 using FailedLog = TaltaTia.Remote.Types.FailedLog;
-using SpecDrawing = TaltaTia.Remote.Types.SpecResult.SpecDrawing;
 
 namespace DORRATEC
 {
@@ -232,7 +231,7 @@ public class UISpecDrawingController : MonoBehaviour, IPointerEnterHandler
 
     public void EditDrawingButton()
     {
-        SpecDrawing[] sDrawings = SpecBuilder.Instance.currentSpec.drawings;
+        SpecResult.SpecDrawing[] sDrawings = SpecBuilder.Instance.currentSpec.drawings;
         for (int i = 0; i < sDrawings.Length; i++)
         {
             if (sDrawings[i].id == Drawing.DrawingID)
@@ -366,7 +365,7 @@ public class UISpecDrawingController : MonoBehaviour, IPointerEnterHandler
     {
         // Works on a copy, because the spec array cannot shrink in place; it is written back
         // below.
-        List<SpecDrawing> sDrawings = new List<SpecDrawing>(SpecBuilder.Instance.currentSpec.drawings);
+        List<SpecResult.SpecDrawing> sDrawings = new List<SpecResult.SpecDrawing>(SpecBuilder.Instance.currentSpec.drawings);
 
         for (int i = 0; i < sDrawings.Count; i++)
         {
@@ -487,7 +486,7 @@ public class UISpecDrawingController : MonoBehaviour, IPointerEnterHandler
     private bool ProductMissingUnityData()
     {
         bool missingUnityData = false;
-        SpecDrawing[] specDrawings = SpecBuilder.Instance.currentSpec.drawings;
+        SpecResult.SpecDrawing[] specDrawings = SpecBuilder.Instance.currentSpec.drawings;
         Debug.Log("Drawings length: " + specDrawings.Length);
         for (int i = 0; i < specDrawings.Length; i++)
         {

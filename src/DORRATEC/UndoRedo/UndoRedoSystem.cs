@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using static RoomDefinition;
-using static RoomSurface;
 
 namespace DORRATEC.UndoRedo
 {
