@@ -34,10 +34,10 @@ namespace UnityEngine
             { "magenta", new Color32(255, 0, 255, 255) },
         };
 
-        // On failure color is opaque black.
+        // On failure color is the default colour (clear black).
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
-            color = new Color(0f, 0f, 0f, 1f);
+            color = new Color();
             if (string.IsNullOrEmpty(htmlString)) return false;
             if (htmlString[0] != '#')
             {
