@@ -105,6 +105,12 @@ namespace UnityEngine.Networking
             requestHeaders[name] = value;
         }
 
+        public string GetRequestHeader(string name)
+        {
+            string value;
+            return requestHeaders.TryGetValue(name, out value) ? value : null;
+        }
+
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (sent)
