@@ -24,8 +24,8 @@ namespace Cinemachine
             HardIn,
         }
 
-        public Style m_Style;
-        public float m_Time;
+        internal Style m_Style;
+        internal float m_Time;
 
         public CinemachineBlendDefinition(Style style, float time)
         {

@@ -57,7 +57,7 @@ namespace Cinemachine
         public CinemachineSmoothPath m_Path;
         public float m_Speed;
         // Distance along the path.
-        public float m_Position;
+        internal float m_Position;
 
         void Update()
         {

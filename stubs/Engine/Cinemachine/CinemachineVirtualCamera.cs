@@ -12,15 +12,10 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : MonoBehaviour
     {
-        public Transform m_LookAt;
         public Transform m_Follow;
         public LensSettings m_Lens = new LensSettings { FieldOfView = 40f };
 
-        public Transform LookAt
-        {
-            get { return m_LookAt; }
-            set { m_LookAt = value; }
-        }
+        public Transform LookAt { get; set; }
 
         public T AddCinemachineComponent<T>() where T : CinemachineComponentBase
         {

@@ -11,17 +11,17 @@ namespace I2.Loc
     }
 
     [Serializable]
-    public class LanguageData
+    internal class LanguageData
     {
-        public string Name;
-        public string Code;
+        internal string Name;
+        internal string Code;
     }
 
     [Serializable]
     public class TermData
     {
-        public string Term;
-        public string[] Languages = new string[0];
+        internal string Term;
+        internal string[] Languages = new string[0];
 
         public void SetTranslation(int idx, string translation)
         {
@@ -36,8 +36,8 @@ namespace I2.Loc
     [Serializable]
     public class LanguageSourceData
     {
-        public List<LanguageData> mLanguages = new List<LanguageData>();
-        public List<TermData> mTerms = new List<TermData>();
+        internal List<LanguageData> mLanguages = new List<LanguageData>();
+        internal List<TermData> mTerms = new List<TermData>();
 
         readonly Dictionary<string, TermData> m_Dictionary = new Dictionary<string, TermData>();
 

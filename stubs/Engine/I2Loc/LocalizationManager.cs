@@ -48,8 +48,7 @@ namespace I2.Loc
 
         public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null, bool allowLocalizedParameters = true)
         {
-            TryGetTranslation(Term, out string translation, overrideLanguage);
-            return translation;
+            return TryGetTranslation(Term, out string translation, overrideLanguage) ? translation : Term;
         }
 
         internal static bool TryGetTranslation(string term, out string translation, string overrideLanguage = null)

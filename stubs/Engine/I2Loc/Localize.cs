@@ -14,13 +14,11 @@ namespace I2.Loc
         public string Term
         {
             get { return mTerm; }
-            set { SetTerm(value); }
-        }
-
-        public void SetTerm(string primary)
-        {
-            mTerm = primary;
-            OnLocalize(true);
+            set
+            {
+                mTerm = value;
+                OnLocalize(true);
+            }
         }
 
         void OnEnable()
@@ -41,7 +39,7 @@ namespace I2.Loc
             Enabled.Remove(this);
         }
 
-        public void OnLocalize(bool Force = false)
+        internal void OnLocalize(bool Force = false)
         {
             string text = LocalizationManager.TextFor(mTerm) ?? string.Empty;
             var parameters = GetComponent<LocalizationParamsManager>();

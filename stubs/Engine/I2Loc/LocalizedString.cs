@@ -8,7 +8,7 @@ namespace I2.Loc
     {
         public string mTerm;
 
-        public LocalizedString(string term)
+        internal LocalizedString(string term)
         {
             mTerm = term;
         }

@@ -39,7 +39,7 @@ namespace SRDebugger
     [AttributeUsage(AttributeTargets.Property)]
     public class IncrementAttribute : Attribute
     {
-        public readonly double Increment;
+        internal readonly double Increment;
 
         public IncrementAttribute(double increment)
         {
@@ -50,8 +50,8 @@ namespace SRDebugger
     [AttributeUsage(AttributeTargets.Property)]
     public class NumberRangeAttribute : Attribute
     {
-        public readonly double Min;
-        public readonly double Max;
+        internal readonly double Min;
+        internal readonly double Max;
 
         public NumberRangeAttribute(double min, double max)
         {
@@ -63,7 +63,7 @@ namespace SRDebugger
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Method)]
     public class SortAttribute : Attribute
     {
-        public readonly int SortPriority;
+        internal readonly int SortPriority;
 
         public SortAttribute(int priority)
         {
