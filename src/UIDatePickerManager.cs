@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class UIDatePickerManager : MonoBehaviour
+{
+    public void OnYearEdit(string year)
+    {
+    }
+
+    public void SetSelectedMonth(int month, bool select)
+    {
+    }
+}
