@@ -52,23 +52,6 @@ namespace DORRATEC.NetworkService
         const int SEARCH_LIMIT = 500;
         const int CATEGORY_PAGE_LIMIT = 100;
 
-        /// <summary>
-        /// The draft setting of the debug options: only drafts, drafts too, or none.
-        /// </summary>
-        public static ShowDraftOptions GetDraftOption()
-        {
-            SROptions options = SROptions.Current;
-            if (options == null)
-            {
-                return ShowDraftOptions.hide;
-            }
-            if (options.ShowOnlyDrafts)
-            {
-                return ShowDraftOptions.showOnly;
-            }
-            return options.ShowDrafts ? ShowDraftOptions.show : ShowDraftOptions.hide;
-        }
-
         #region Bodies
 
         public static string AuthConfigURLRequestBody(string domain)
@@ -120,11 +103,6 @@ namespace DORRATEC.NetworkService
                 spec = new { id = spec.id, name = spec.name },
                 drawings = drawings
             });
-        }
-
-        public static string SpecBookletInfo(string coverImageId, ContactInfo contactInfo)
-        {
-            return Serialize(new { coverImageId = coverImageId, contactInfo = contactInfo });
         }
 
         public static string SubmittalInfo(bool includePricing)
