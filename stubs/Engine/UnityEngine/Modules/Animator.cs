@@ -41,12 +41,12 @@ namespace UnityEngine
             transitions.Add((parameter, fromState, toState));
         }
 
-        public bool HasState(string stateName)
+        internal bool HasState(string stateName)
         {
             return behaviours.ContainsKey(stateName);
         }
 
-        public StateMachineBehaviour[] GetBehaviours(string stateName)
+        internal StateMachineBehaviour[] GetBehaviours(string stateName)
         {
             return behaviours.TryGetValue(stateName, out var list) ? list.ToArray() : new StateMachineBehaviour[0];
         }
@@ -138,12 +138,6 @@ namespace UnityEngine
             AnimatorUpdater.Ensure();
         }
 
-        public void ResetTrigger(string name)
-        {
-            triggers.Remove(name);
-            requests.RemoveAll(r => r.isTrigger && r.parameter == name);
-        }
-
         public void SetBool(string name, bool value)
         {
             bools.TryGetValue(name, out bool old);
@@ -154,12 +148,6 @@ namespace UnityEngine
             if (pending >= 0) requests.RemoveAt(pending);
             else requests.Add((name, false, value));
             AnimatorUpdater.Ensure();
-        }
-
-        public bool GetBool(string name)
-        {
-            bools.TryGetValue(name, out bool value);
-            return value;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

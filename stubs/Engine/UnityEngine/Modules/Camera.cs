@@ -9,8 +9,6 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
         public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; }
@@ -53,15 +51,14 @@ namespace UnityEngine
         /// <summary>Nothing is drawn.</summary>
         public void Render() { }
 
-        // The viewport rectangle in pixels of the target texture, else of the screen.
+        // The viewport in pixels: the whole target texture, else the whole screen.
         Rect PixelRect
         {
             get
             {
                 float w = targetTexture != null ? targetTexture.width : Screen.width;
                 float h = targetTexture != null ? targetTexture.height : Screen.height;
-                Rect r = rect;
-                return new Rect(r.x * w, r.y * h, r.width * w, r.height * h);
+                return new Rect(0f, 0f, w, h);
             }
         }
 

@@ -4,21 +4,14 @@ namespace UnityEngine
     public struct GradientColorKey
     {
         public Color color;
-        public float time;
-
-        public GradientColorKey(Color col, float time)
-        {
-            color = col;
-            this.time = time;
-        }
     }
 
     public class Gradient
     {
         public GradientColorKey[] colorKeys { get; set; } =
         {
-            new GradientColorKey(new Color(1f, 1f, 1f, 1f), 0f),
-            new GradientColorKey(new Color(1f, 1f, 1f, 1f), 1f),
+            new GradientColorKey { color = new Color(1f, 1f, 1f, 1f) },
+            new GradientColorKey { color = new Color(1f, 1f, 1f, 1f) },
         };
     }
 }

@@ -6,16 +6,24 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Tab = 9,
         Return = 13,
         Escape = 27,
         Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
+        A = 97,
+        C = 99,
+        D = 100,
+        E = 101,
+        H = 104,
+        M = 109,
+        S = 115,
+        V = 118,
+        W = 119,
+        Y = 121,
+        Z = 122,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+        RightShift = 303, LeftShift, RightControl, LeftControl,
+        // Mouse buttons 0, 1, 2 (GetMouseButton's numbers).
         Mouse0 = 323, Mouse1, Mouse2,
     }
 
@@ -35,7 +43,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);

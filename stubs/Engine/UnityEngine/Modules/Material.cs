@@ -6,8 +6,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, Shader> found = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-        static readonly List<string> idNames = new List<string>();
 
         // A blank asset placeholder.
         internal Shader() { }
@@ -22,29 +20,10 @@ namespace UnityEngine
                 return shader;
             }
         }
-
-        public static int PropertyToID(string name)
-        {
-            lock (ids)
-            {
-                if (!ids.TryGetValue(name, out int id))
-                {
-                    id = idNames.Count + 1;
-                    ids[name] = id;
-                    idNames.Add(name);
-                }
-                return id;
-            }
-        }
-
-        internal static string PropertyName(int id)
-        {
-            lock (ids) return id >= 1 && id <= idNames.Count ? idNames[id - 1] : "#" + id;
-        }
     }
 
     /// <summary>
-    /// Properties by name: colours, floats (ints too), textures with their scale.
+    /// Properties by name: colours, floats, textures with their scale.
     /// color is "_Color", mainTexture "_MainTex".
     /// </summary>
     public class Material : Object
@@ -69,7 +48,7 @@ namespace UnityEngine
             CopyProperties(source);
         }
 
-        public Shader shader { get; set; }
+        internal Shader shader;
 
         public Color color
         {
@@ -90,37 +69,24 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.PropertyName(nameID), value); }
 
         public Color GetColor(string name)
         {
             return colors.TryGetValue(name, out var value) ? value : new Color(1f, 1f, 1f, 1f);
         }
-        public Color GetColor(int nameID) { return GetColor(Shader.PropertyName(nameID)); }
 
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.PropertyName(nameID), value); }
-
-        public float GetFloat(string name)
-        {
-            return floats.TryGetValue(name, out var value) ? value : 0f;
-        }
-
-        public void SetInt(string name, int value) { floats[name] = value; }
-
-        public int GetInt(string name) { return (int)GetFloat(name); }
 
         public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.PropertyName(nameID), value); }
 
-        public Texture GetTexture(string name)
+        Texture GetTexture(string name)
         {
             return textures.TryGetValue(name, out var value) ? value : null;
         }
 
         public void SetTextureScale(string name, Vector2 value) { textureScales[name] = value; }
 
-        public Vector2 GetTextureScale(string name)
+        Vector2 GetTextureScale(string name)
         {
             return textureScales.TryGetValue(name, out var value) ? value : new Vector2(1f, 1f);
         }

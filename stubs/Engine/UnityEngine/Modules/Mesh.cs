@@ -1,22 +1,13 @@
-// Stand-in for UnityEngine (meshes): a mesh holds its vertex arrays and sub-meshes, with real bounds, normals and combining.
+// Stand-in for UnityEngine (meshes): a mesh holds its vertices, uvs and triangles, with real bounds, normals, tangents and combining.
 using System;
 using System.Collections.Generic;
-
-namespace UnityEngine.Rendering
-{
-    public enum IndexFormat
-    {
-        UInt16,
-        UInt32,
-    }
-}
 
 namespace UnityEngine
 {
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        public int subMeshIndex { get; set; }
+        internal int subMeshIndex;
         public Matrix4x4 transform { get; set; }
     }
 
@@ -26,17 +17,11 @@ namespace UnityEngine
         Vector3[] m_Normals = new Vector3[0];
         Vector4[] m_Tangents = new Vector4[0];
         Vector2[] m_Uv = new Vector2[0];
-        Vector2[] m_Uv2 = new Vector2[0];
-        Color[] m_Colors = new Color[0];
         readonly List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
 
         public Mesh() { }
 
-        public Rendering.IndexFormat indexFormat { get; set; }
-
-        public Bounds bounds { get; set; }
-
-        public int vertexCount => m_Vertices.Length;
+        internal Bounds bounds;
 
         public Vector3[] vertices
         {
@@ -44,34 +29,10 @@ namespace UnityEngine
             set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); RecalculateBounds(); }
         }
 
-        public Vector3[] normals
-        {
-            get { return (Vector3[])m_Normals.Clone(); }
-            set { m_Normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-        }
-
-        public Vector4[] tangents
-        {
-            get { return (Vector4[])m_Tangents.Clone(); }
-            set { m_Tangents = value == null ? new Vector4[0] : (Vector4[])value.Clone(); }
-        }
-
         public Vector2[] uv
         {
             get { return (Vector2[])m_Uv.Clone(); }
             set { m_Uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        }
-
-        public Vector2[] uv2
-        {
-            get { return (Vector2[])m_Uv2.Clone(); }
-            set { m_Uv2 = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-        }
-
-        public Color[] colors
-        {
-            get { return (Color[])m_Colors.Clone(); }
-            set { m_Colors = value == null ? new Color[0] : (Color[])value.Clone(); }
         }
 
         /// <summary>All sub-meshes' triangles in one list; setting it leaves one sub-mesh.</summary>
@@ -91,49 +52,12 @@ namespace UnityEngine
             }
         }
 
-        public int subMeshCount
-        {
-            get { return m_SubMeshes.Count; }
-            set
-            {
-                while (m_SubMeshes.Count < value) m_SubMeshes.Add(new int[0]);
-                if (value >= 0 && m_SubMeshes.Count > value) m_SubMeshes.RemoveRange(value, m_SubMeshes.Count - value);
-            }
-        }
+        internal int subMeshCount => m_SubMeshes.Count;
 
-        public void SetTriangles(int[] triangles, int submesh)
+        internal int[] GetTriangles(int submesh)
         {
-            SetTriangles(triangles, submesh, true);
-        }
-
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds)
-        {
-            if (submesh < 0 || submesh >= m_SubMeshes.Count)
-                throw new IndexOutOfRangeException("Failed setting triangles. Submesh index is out of bounds.");
-            m_SubMeshes[submesh] = CheckIndices(triangles);
-            if (calculateBounds) RecalculateBounds();
-        }
-
-        public void SetTriangles(List<int> triangles, int submesh)
-        {
-            SetTriangles(triangles.ToArray(), submesh, true);
-        }
-
-        public int[] GetTriangles(int submesh)
-        {
-            if (submesh < 0 || submesh >= m_SubMeshes.Count)
-                throw new IndexOutOfRangeException("Failed getting triangles. Submesh index is out of bounds.");
             return (int[])m_SubMeshes[submesh].Clone();
         }
-
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) uv = uvs.ToArray();
-            else if (channel == 1) uv2 = uvs.ToArray();
-        }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
 
         int[] CheckIndices(int[] indices)
         {
@@ -146,23 +70,14 @@ namespace UnityEngine
 
         public void Clear()
         {
-            Clear(true);
-        }
-
-        public void Clear(bool keepVertexLayout)
-        {
             m_Vertices = new Vector3[0];
             m_Normals = new Vector3[0];
             m_Tangents = new Vector4[0];
             m_Uv = new Vector2[0];
-            m_Uv2 = new Vector2[0];
-            m_Colors = new Color[0];
             m_SubMeshes.Clear();
             m_SubMeshes.Add(new int[0]);
             bounds = new Bounds();
         }
-
-        public void MarkDynamic() { }
 
         public void RecalculateBounds()
         {
@@ -235,10 +150,9 @@ namespace UnityEngine
             var verts = new List<Vector3>();
             var norms = new List<Vector3>();
             var uvs = new List<Vector2>();
-            var cols = new List<Color>();
             var subs = new List<int[]>();
             var merged = new List<int>();
-            bool allNormals = true, allUv = true, allColors = true;
+            bool allNormals = true, allUv = true;
             foreach (var ci in combine)
             {
                 if (ci.mesh == null) continue;
@@ -249,7 +163,6 @@ namespace UnityEngine
                     foreach (var n in m.m_Normals) norms.Add(useMatrices ? ci.transform.MultiplyVector(n).normalized : n);
                 else allNormals = false;
                 if (m.m_Uv.Length == m.m_Vertices.Length) uvs.AddRange(m.m_Uv); else allUv = false;
-                if (m.m_Colors.Length == m.m_Vertices.Length) cols.AddRange(m.m_Colors); else allColors = false;
                 var tris = m.GetTriangles(Math.Clamp(ci.subMeshIndex, 0, m.subMeshCount - 1));
                 for (int i = 0; i < tris.Length; i++) tris[i] += offset;
                 if (mergeSubMeshes) merged.AddRange(tris);
@@ -259,7 +172,6 @@ namespace UnityEngine
             m_Vertices = verts.ToArray();
             if (allNormals) m_Normals = norms.ToArray();
             if (allUv) m_Uv = uvs.ToArray();
-            if (allColors) m_Colors = cols.ToArray();
             m_SubMeshes.Clear();
             if (mergeSubMeshes) m_SubMeshes.Add(merged.ToArray());
             else m_SubMeshes.AddRange(subs);
@@ -271,13 +183,10 @@ namespace UnityEngine
         {
             var copy = new Mesh();
             copy.name = name;
-            copy.indexFormat = indexFormat;
             copy.m_Vertices = (Vector3[])m_Vertices.Clone();
             copy.m_Normals = (Vector3[])m_Normals.Clone();
             copy.m_Tangents = (Vector4[])m_Tangents.Clone();
             copy.m_Uv = (Vector2[])m_Uv.Clone();
-            copy.m_Uv2 = (Vector2[])m_Uv2.Clone();
-            copy.m_Colors = (Color[])m_Colors.Clone();
             copy.m_SubMeshes.Clear();
             foreach (var s in m_SubMeshes) copy.m_SubMeshes.Add((int[])s.Clone());
             copy.bounds = bounds;

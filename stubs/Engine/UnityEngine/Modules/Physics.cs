@@ -33,12 +33,6 @@ namespace UnityEngine
 
         int m_Mask;
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
 
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
@@ -51,27 +45,21 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
+        public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
+        internal float distance;
         public Collider collider { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
+        // Every layer but "Ignore Raycast".
+        const int DefaultRaycastLayers = ~(1 << 2);
 
-        static readonly HashSet<(int, int)> ignoredLayerPairs = new HashSet<(int, int)>();
-
-        public static bool queriesHitTriggers { get; set; } = true;
-
-        /// <summary>Held only; nothing collides here.</summary>
+        /// <summary>Nothing collides here, so there is nothing to ignore.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
-            var pair = layer1 < layer2 ? (layer1, layer2) : (layer2, layer1);
-            if (ignore) ignoredLayerPairs.Add(pair);
-            else ignoredLayerPairs.Remove(pair);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
@@ -120,7 +108,6 @@ namespace UnityEngine
             foreach (var collider in Object.FindObjectsOfType<Collider>())
             {
                 if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0) continue;
-                if (collider.isTrigger && !queriesHitTriggers) continue;
                 Bounds b = collider.bounds;
                 if (Enter(b, o, d, out float t, out Vector3 normal) && t <= maxDistance)
                     hits.Add(new RaycastHit { point = o + d * t, normal = normal, distance = t, collider = collider });
@@ -254,12 +241,12 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        internal Vector3 center;
+        internal float radius = 0.5f;
         public float height { get; set; } = 2f;
 
-        /// <summary>0, 1, 2: the axis along x, y, z.</summary>
-        public int direction { get; set; } = 1;
+        // 0, 1, 2: the axis along x, y, z.
+        internal int direction = 1;
 
         internal override Bounds LocalBounds
         {

@@ -3,15 +3,12 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
         Additive,
     }
 
     public struct Scene
     {
         internal string sceneName;
-
-        public string name => sceneName;
 
         /// <summary>True for the scene the host loaded.</summary>
         public bool isLoaded => sceneName != null;

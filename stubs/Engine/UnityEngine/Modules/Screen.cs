@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         ExclusiveFullScreen,
         FullScreenWindow,
-        MaximizedWindow,
         Windowed,
     }
 
@@ -31,13 +30,11 @@ namespace UnityEngine
     {
         None,
         Locked,
-        Confined,
     }
 
     public enum CursorMode
     {
         Auto,
-        ForceSoftware,
     }
 
     public static class Cursor

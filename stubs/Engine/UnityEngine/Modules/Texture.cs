@@ -6,36 +6,29 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
-        RGBAHalf = 17,
-        RGBAFloat = 20,
+        RGB24,
+        RGBA32,
+        RGBAHalf,
     }
 
     public enum RenderTextureFormat
     {
-        ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        DefaultHDR = 9,
-        Default = 7,
+        ARGB32,
+        ARGBHalf,
+        Default,
+        DefaultHDR,
     }
 
     public enum TextureWrapMode
     {
         Repeat,
         Clamp,
-        Mirror,
-        MirrorOnce,
     }
 
     public enum FilterMode
     {
         Point,
         Bilinear,
-        Trilinear,
     }
 
     public class Texture : Object
@@ -98,39 +91,10 @@ namespace UnityEngine
             return c;
         }
 
-        int Index(int x, int y)
-        {
-            // Out-of-range coordinates follow the wrap mode.
-            if (wrapMode == TextureWrapMode.Repeat)
-            {
-                x = ((x % w) + w) % w;
-                y = ((y % h) + h) % h;
-            }
-            else
-            {
-                x = Math.Clamp(x, 0, w - 1);
-                y = Math.Clamp(y, 0, h - 1);
-            }
-            return x + y * w;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (w == 0 || h == 0) return new Color(0f, 0f, 0f, 0f);
-            return Read(Index(x, y));
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= w || y >= h) return;
             pixels[x + y * w] = color;
-        }
-
-        public Color[] GetPixels()
-        {
-            var result = new Color[pixels.Length];
-            for (int i = 0; i < result.Length; i++) result[i] = Read(i);
-            return result;
         }
 
         public Color32[] GetPixels32()
@@ -140,34 +104,9 @@ namespace UnityEngine
             return result;
         }
 
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length < pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-            for (int i = 0; i < pixels.Length; i++) pixels[i] = colors[i];
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length < pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-            Array.Copy(colors, pixels, pixels.Length);
-        }
-
         public void Apply() { }
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-
-        public bool Reinitialize(int width, int height)
-        {
-            Allocate(width, height);
-            return true;
-        }
-
-        public bool Reinitialize(int width, int height, TextureFormat textureFormat, bool hasMipMap)
-        {
-            format = textureFormat;
-            Allocate(width, height);
-            return true;
-        }
 
         /// <summary>Nothing is rendered: the region read becomes opaque black.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
@@ -183,18 +122,11 @@ namespace UnityEngine
     {
         static RenderTexture activeTexture;
 
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+        public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
 
         public static RenderTexture active
         {
@@ -202,27 +134,14 @@ namespace UnityEngine
             set { activeTexture = value; }
         }
 
-        bool created;
-
-        public bool Create()
-        {
-            created = true;
-            return true;
-        }
-
-        public void Release()
-        {
-            created = false;
-        }
-
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
-            return new RenderTexture(width, height, depthBuffer, format);
+            return new RenderTexture(width, height, depthBuffer);
         }
 
+        /// <summary>Nothing to free.</summary>
         public static void ReleaseTemporary(RenderTexture temp)
         {
-            temp?.Release();
         }
     }
 
