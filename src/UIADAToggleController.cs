@@ -15,7 +15,7 @@ public class UIADAToggleController : MonoBehaviour {
     /// </summary>
     public async void OnADAToggle(bool enable) {
         loadingScreen.SetActive(true);
-        await DrawingEditorManager.Instance.ToggleDrawingADA(enable);
+        await DrawingEditorManager.Instance.ToggleDrawingADA(enable, false);
         loadingScreen.SetActive(false);
         productSearch.RefreshCategorySearch();
     }

@@ -121,7 +121,7 @@ public class UIFilterOption : MonoBehaviour
         }
     }
 
-    public void DeselectAllFilters(bool triggerNewSearch)
+    public void DeselectAllFilters(bool triggerNewSearch = false)
     {
         for (int i = 0; i < optionsToggle.Count; i++)
         {

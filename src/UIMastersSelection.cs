@@ -117,7 +117,7 @@ public class UIMastersSelection : MonoBehaviour
     {
         Debug.Log("Masters Tab selected: " + this.mastersId);
 
-        uiSpecSelectionManager.SelectProject(mastersId, mastersTitle.text, specs, isMasters: true, isTab: false);
+        uiSpecSelectionManager.SelectProject(mastersId, mastersTitle.text, specs, isMaster: true, fromTab: false);
     }
 
     /// <summary>

@@ -728,7 +728,7 @@ public class UIProductSearch : MonoBehaviour
 		SetSearchExceptionReporter(sorry, networkErrorString, "nonet", "searchValue", searchValue, null, null);
 	}
 
-	public void SearchExceptionDrawingComplete(string drawingID, bool isComplete)
+	public void SearchExceptionDrawingComplete(string drawingID, bool isComplete = true)
 	{
         if (isComplete)
 		{

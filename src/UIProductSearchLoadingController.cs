@@ -19,12 +19,14 @@ public class UIProductSearchLoadingController : MonoBehaviour
             paramsManagerLog.SetParameterValue(param, paramValue);
     }
 
-    public void SetLog(string log, float value, float max, string param = null, string paramValue = null)
+    public void SetLog(string log, float value, float max, string param = null, string paramValue = null, string param2 = null, string paramValue2 = null)
     {
         localizeLog.Term = log;
 
         if (!string.IsNullOrEmpty(param))
             paramsManagerLog.SetParameterValue(param, paramValue);
+        if (!string.IsNullOrEmpty(param2))
+            paramsManagerLog.SetParameterValue(param2, paramValue2);
 
         // The slider gets value / max, so 3 of 12 shows 0.25; a max of zero gives a float infinity
         // or NaN rather than an exception.

@@ -137,7 +137,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
         }
         else
         {
-            productSeriesOptions.DisplayProductOptions(AttributeOptionsList.ToArray(), series, viableProductsInSeries);
+            productSeriesOptions.DisplayProductOptions(AttributeOptionsList.ToArray(), series, viableProductsInSeries, null);
         }
 
 
@@ -244,7 +244,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
             else
             {
                 ProductResult[] productArray =
-                    await productSeriesOptions.GetProductsBasedOnOptionsSelected();
+                    await productSeriesOptions.GetProductsBasedOnOptionsSelected(false);
                 if (productArray.Length > 0)
                 {
                     product = ProductUtils.GetBestDefaultProductInArray(productArray);
@@ -378,7 +378,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
             // once.
             UIManager.Instance.warningPopUp.OnWarningWindowContinue += CompleteAddProductToDrawing;
             UIManager.Instance.warningPopUp.OnWarningWindowClosed += UnsubscribeAddProductToDrawing;
-            UIManager.Instance.warningPopUp.Init(caution, reportToSupport, continueText);
+            UIManager.Instance.warningPopUp.Init(caution, reportToSupport, continueText, true);
         }
     }
 
@@ -496,7 +496,7 @@ public class UIRightProductResultDisplay : MonoBehaviour
                 UIManager.Instance.warningPopUp.OnWarningWindowClosed += UnsubscribeCompleteNewDrawing;
                 // This path shows the info address message; the current-drawing path shows the
                 // support address.
-                UIManager.Instance.warningPopUp.Init(caution, reportToInfo, continueText);
+                UIManager.Instance.warningPopUp.Init(caution, reportToInfo, continueText, true);
             }
         }
     }
@@ -512,14 +512,14 @@ public class UIRightProductResultDisplay : MonoBehaviour
     {
         // The editor state is entered before the temporary drawing is created. If creation fails,
         // the state is set to RoomEdit3D instead.
-        DORRATEC.StateManager.Instance.EnterStateTrigger(DORRATECState.InitializeDrawingEditor);
+        StateManager.Instance.EnterStateTrigger(DORRATECState.InitializeDrawingEditor);
         if (DORRATEC.DrawingEditorManager.Instance.CreateTempDrawing())
         {
             CompleteAddProductToDrawing();
         }
         else
         {
-            DORRATEC.StateManager.Instance.EnterStateTrigger(DORRATECState.RoomEdit3D);
+            StateManager.Instance.EnterStateTrigger(DORRATECState.RoomEdit3D);
         }
     }
 

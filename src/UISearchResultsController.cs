@@ -253,7 +253,7 @@ public class UISearchResultsController : MonoBehaviour
                         SearchResultsCards[index].gameObject.SetActive(true);
                         SearchResultsCards[index].PopulateCard(series);
                         str +=
-                            $"Displaying series {series.id}:{series.name} | dorratec data : {series.hasUnityData()}";
+                            $"Displaying series {series.id}:{series.name} | dorratec data : {ProductUtils.hasUnityData(series)}";
                     }
                 }
 

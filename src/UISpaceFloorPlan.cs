@@ -72,7 +72,7 @@ public class UISpaceFloorPlan : MonoBehaviour
         roomTemplate.roomDefinition[0] = new RoomDefinitionJson(roomDef);
 
         
-        RoomDefinition currentRoomTemplate = RoomManager.Instance.currentRoomTemplate;
+        RoomTemplate currentRoomTemplate = RoomManager.Instance.currentRoomTemplate;
         // Waiting one end of frame lets rendering finish before the thumbnail camera is used.
         await new WaitForEndOfFrame();
         // The camera's target texture is saved first and put back afterwards, so this thumbnail

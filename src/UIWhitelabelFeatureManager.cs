@@ -43,7 +43,7 @@ public class UIWhitelabelFeatureManager : MonoBehaviour
     {
         foreach (var i in whitelabelFeatures)
         {
-            if (string.Equals(i.appId, NetworkService.ApiConfig.APP_ID))
+            if (string.Equals(i.appId, DORRATEC.NetworkService.ApiConfig.APP_ID))
             {
                 foreach (var x in i.features)
                 {

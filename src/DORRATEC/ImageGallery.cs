@@ -109,7 +109,7 @@ namespace DORRATEC
         {
             foreach (KeyValuePair<string, UIGalleryImage> img in imagesInGallery)
             {
-                if (img.Value.imageTag == DORRATECImageType.standard)
+                if (img.Value.imageTag == DORRATECImageType.Standard)
                 {
                     img.Value.gameObject.SetActive(true);
                 }

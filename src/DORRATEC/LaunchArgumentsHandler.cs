@@ -108,7 +108,7 @@ namespace DORRATEC
 
         // -- id --
 
-        public static string GetSpecIdArg(string defaultSpecId)
+        public static string GetSpecIdArg(string defaultSpecId = null)
         {
             // An empty value counts as absent, so a link with specId= falls back to the caller's
             // default.

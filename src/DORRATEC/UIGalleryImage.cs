@@ -54,7 +54,7 @@ namespace DORRATEC
         public void EnableCorrectImageTag()
         {
             // Only SD, UHD and pano set a label; any other type leaves the previous text.
-            if (imageTag == DORRATECImageType.SD)
+            if (imageTag == DORRATECImageType.Standard)
             { imgeTypeText.text = "SD"; }
             if (imageTag ==DORRATECImageType.UHD)
             { imgeTypeText.text = "4K"; }

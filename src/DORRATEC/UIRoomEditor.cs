@@ -206,7 +206,7 @@ namespace DORRATEC
             roomNameField.text = roomName;
             roomNamePanel.SetActive(true);
             meshCreator.CreateRoom(false, true, false);
-            meshCreator.BackWallColliders(enable:true);
+            meshCreator.BackWallColliders(true);
             RemoveMarkers();
             CreateMarkers();
             RemoveWallScales();
@@ -233,7 +233,7 @@ namespace DORRATEC
         {
             MeshCreator.instance.CreateRoom(true, false, false);
             ROOMEDIT = false;
-            meshCreator.BackWallColliders(enable: false);
+            meshCreator.BackWallColliders(false);
             RemoveWallScales();
             RemoveMarkers();
             DestroyWallDragPoint();
@@ -807,8 +807,8 @@ namespace DORRATEC
 
             // The room is rebuilt, and colliders are re-enabled afterwards, since rebuilding is
             // what applies the new thickness.
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable:true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
 
         public void SetWallThickness_Feet(string value)
@@ -840,8 +840,8 @@ namespace DORRATEC
             wallThicknessField_Feet.text = feet.ToString();
             wallThicknessField_Inches.text = inches.ToString();
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable:true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
 
         public void SetWallThickness_Inches(string value)
@@ -869,8 +869,8 @@ namespace DORRATEC
             wallThicknessField_Feet.text = feet.ToString();
             wallThicknessField_Inches.text = inches.ToString();
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable:true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
         #endregion
 
@@ -883,8 +883,8 @@ namespace DORRATEC
             meshCreator.ceilingHeight = newValue;
             ceilingHeightField_Meters.text = newValue.ToString("F2");
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable:true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
 
         public void SetCeilingHeight_Feet(string value)
@@ -912,8 +912,8 @@ namespace DORRATEC
             ceilingHeightField_Feet.text = feet.ToString();
             ceilingHeightField_Inches.text = inches.ToString();
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable:true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
         public void SetCeilingHeight_Inches(string value)
         {
@@ -940,8 +940,8 @@ namespace DORRATEC
             ceilingHeightField_Feet.text = feet.ToString();
             ceilingHeightField_Inches.text = inches.ToString();
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable: true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
         #endregion
 
@@ -983,8 +983,8 @@ namespace DORRATEC
             snappingValueField_Feet.text = feet.ToString();
             snappingValueField_Inches.text = inches.ToString();
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable: true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
         public void SetSnappingValue_Inches(string value)
         {
@@ -1011,8 +1011,8 @@ namespace DORRATEC
             snappingValueField_Feet.text = feet.ToString();
             snappingValueField_Inches.text = inches.ToString();
 
-            meshCreator.CreateRoom(backWallPush: false);
-            meshCreator.BackWallColliders(enable: true);
+            meshCreator.CreateRoom(editMode: false);
+            meshCreator.BackWallColliders(true);
         }
         #endregion
         #endregion

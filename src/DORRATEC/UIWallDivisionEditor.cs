@@ -59,7 +59,7 @@ namespace DORRATEC
         {
             wallTransform = wall;
             originalWallDivisions = MeshCreator.instance.GetWallDivisions(wall);
-            var trims = MeshCreator.instance.GetTrims(wall);
+            (bool topTrim, bool bottomTrim) trims = MeshCreator.instance.GetTrims(wall);
 
 
             // Must run before trimTop and trimBottom are updated, because AddDivision reads
