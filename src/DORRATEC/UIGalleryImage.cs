@@ -53,7 +53,7 @@ namespace DORRATEC
 
         public void EnableCorrectImageTag()
         {
-            // Only SD, UHD and pano set a label; any other type leaves the previous text.
+            // Only Standard, UHD and pano set a label; any other type leaves the previous text.
             if (imageTag == DORRATECImageType.Standard)
             { imgeTypeText.text = "SD"; }
             if (imageTag ==DORRATECImageType.UHD)
