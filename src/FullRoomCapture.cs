@@ -48,14 +48,14 @@ public class FullRoomCapture : MonoBehaviour
             // The temporary render texture is never released here.
             RenderTexture tempTexture = RenderTexture.GetTemporary(4096, 2048, 0, RenderTextureFormat.ARGBHalf);
 
-            panoTexture = tempTexture.ToTexture2D();
+            panoTexture = Utils.ToTexture2D(tempTexture);
            
             Rect rec = new Rect(0, 0, panoTexture.width, panoTexture.height);
         
             spr = Sprite.Create(panoTexture, rec, new Vector2(0.5f, 0.5f), 100);
 
             //SAVE THE IMAGE SO WE CAN LOOP AND USE THIS TEXTURE FOR THE BACKDROP
-            panoTexture.SaveTextureToFile(path, DORRATEC.Utils.DorratecSupportedImageFormat.PNG);
+            Utils.SaveTextureToFile(panoTexture, path, DORRATEC.Utils.DorratecSupportedImageFormat.PNG);
 
             //save the actual file
             File.WriteAllBytes(path, bytes);

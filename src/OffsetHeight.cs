@@ -10,6 +10,7 @@ public class OffsetHeight
     public enum HeightName
     {
         Undefined, // use Initial Placement instead
+        NotApplicable = Undefined,
         Standard,
         Handicap,
         Child,

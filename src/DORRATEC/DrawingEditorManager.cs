@@ -95,7 +95,7 @@ namespace DORRATEC
             productEditorsUI.RemoveAllAddIcons();
 
             // hover out all interactors
-            EventManager.ClickEvent(UIDisplayManager.CloseAllWindows);
+            EventManager.ClickEvent(UIDisplayManager.CloseAllWindows, null, false);
             
             drawingEditorUI.Init(currentDrawing.drawing);
 

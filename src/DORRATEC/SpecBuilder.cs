@@ -388,7 +388,7 @@ namespace DORRATEC
         /// </summary>
         private void UpdateProductCategoryProperties(ProductObject po)
         {
-            foreach (DORRATEC.ProductCategory pc in productCategoriesDB.productCategories)
+            foreach (ProductCategory pc in productCategoriesDB.productCategories)
             {
                 if (pc.Category.Equals(po.assetMetadata.productCategory.Category))
                 {

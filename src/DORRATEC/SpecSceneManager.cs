@@ -103,19 +103,19 @@ namespace DORRATEC {
             }
         }
 
-        public void Add(DrawingObject drawingObject, bool placeInWorldOrigin = true, bool addToDrawingInstances = true) {
+        public void Add(DrawingObject drawingObject, bool useDefaultOffset = true, bool processPlacement = true) {
             if (drawingObject == null) {
                 Debug.LogWarning("Can't add null drawing");
                 return;
             }
 
             if (!DrawingExistsInScene(drawingObject)) {
-                if (placeInWorldOrigin && drawingObject.mainProduct != null) {
+                if (useDefaultOffset && drawingObject.mainProduct != null) {
                     worldPlacementRulesEngine.PlaceDrawingInWorld(drawingObject, Vector3.zero);
                 }
 
                 drawingsInScene.Add(drawingObject);
-                if (addToDrawingInstances) {
+                if (processPlacement) {
                     AddDrawingInstanceModel(drawingObject);
                 }
             }

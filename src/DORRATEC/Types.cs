@@ -34,8 +34,9 @@ namespace DORRATEC{
         GIZMO = 16,
         OVER_UI = 17,
         SEE_THROUGH = 18,
-        MASK = 19,
-        CUTOUTOBJECT = 20
+        Mask = 19,
+        RoomWithCutout = 20,
+        RoomWithNoCutout = 21
     }
     /// <summary>
     /// Members take implicit ordinals in declaration order, so insert new ones at the end or stored
