@@ -106,7 +106,6 @@ namespace UnityEngine
         string enteredByBool;
         string pendingPlay;
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly List<string> triggers = new List<string>();
         // Parameter changes in order: a trigger (kept until a transition takes it) or a bool change.
         readonly List<(string parameter, bool isTrigger, bool value)> requests = new List<(string, bool, bool)>();
 
@@ -122,7 +121,7 @@ namespace UnityEngine
             }
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName, int layer)
         {
             pendingPlay = stateName;
             AnimatorUpdater.Ensure();
@@ -130,11 +129,8 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            if (!triggers.Contains(name))
-            {
-                triggers.Add(name);
+            if (!requests.Exists(r => r.isTrigger && r.parameter == name))
                 requests.Add((name, true, true));
-            }
             AnimatorUpdater.Ensure();
         }
 
@@ -204,7 +200,6 @@ namespace UnityEngine
                     string to = ac.Target(r.parameter, current);
                     if (to == null) continue;
                     requests.RemoveAt(i);
-                    triggers.Remove(r.parameter);
                     Go(to, null);
                     return;
                 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine (textures): Texture2D holds its pixels; RenderTexture, ReadPixels and screen captures give blank pixels of the right size.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
