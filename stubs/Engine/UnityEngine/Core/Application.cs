@@ -120,7 +120,6 @@ namespace UnityEngine
 
         public static void Quit(int exitCode)
         {
-            Debug.Log("Application.Quit");
             EngineHost.RequestQuit();
         }
 

@@ -53,7 +53,12 @@ namespace UnityEngine
         {
             while (!r.Done)
             {
-                if (r.Stack.Count == 0) { Finish(r); return; }
+                if (r.Stack.Count == 0)
+                {
+                    Finish(r);
+                    ResumeWaitingOn(r);
+                    return;
+                }
                 if ((object)r.Owner != null && !r.Owner.IsAlive) { Finish(r); return; }
                 var top = r.Stack.Peek();
                 bool moved;
@@ -101,6 +106,30 @@ namespace UnityEngine
                         r.MinFrame = next;
                         return;
                 }
+            }
+        }
+
+        // A coroutine that yielded this one goes on at once, in the same frame.
+        static void ResumeWaitingOn(Routine done)
+        {
+            foreach (var w in Snapshot())
+                if (!w.Done && w.Kind == Wait.Routine && ReferenceEquals(w.Target, done))
+                {
+                    w.Kind = Wait.None;
+                    Step(w);
+                }
+        }
+
+        // Coroutines waiting on an AsyncOperation (work done off the main thread).
+        internal static int OperationWaitCount
+        {
+            get
+            {
+                int n = 0;
+                lock (s_Lock)
+                    foreach (var r in s_Routines)
+                        if (r.Kind == Wait.Operation && r.Operation != null && !r.Operation.isDone) n++;
+                return n;
             }
         }
 

@@ -143,10 +143,10 @@ namespace UnityEngine
         }
 
         static int MainThreadPending =>
-            Coroutines.Count + Invokes.Count + MainThread.QueuedCount + Waits.MainThreadCount
+            Coroutines.Count - Coroutines.OperationWaitCount + Invokes.Count + MainThread.QueuedCount + Waits.MainThreadCount
             + Lifecycle.PendingDestroyCount + Lifecycle.PendingStartCount;
 
-        static int OffThreadPending => (Waits.Count - Waits.MainThreadCount) + MainThread.Operations + SourcesPending();
+        static int OffThreadPending => Coroutines.OperationWaitCount + (Waits.Count - Waits.MainThreadCount) + MainThread.Operations + SourcesPending();
 
         // The engine's own pending work plus the registered sources.
         public static int PendingWork => MainThreadPending + OffThreadPending;

@@ -16,6 +16,8 @@ namespace UnityEngine
             var byBuilder = new HashSet<Object>(built, ReferenceEqualityComparer.Instance);
             var queue = new Queue<Component>();
             var seen = new HashSet<Component>(ReferenceEqualityComparer.Instance);
+            var rulePrefabs = new Dictionary<Type, Object>();
+            int made = 0;
             foreach (var o in built)
                 if (o is GameObject go)
                     foreach (var c in go.ComponentsSnapshot())
@@ -30,7 +32,9 @@ namespace UnityEngine
                     if (typeof(Object).IsAssignableFrom(ft))
                     {
                         if (f.GetValue(c) != null) continue;
-                        var value = ObjectFor(c, f, byBuilder);
+                        var value = ObjectFor(c, f, byBuilder, rulePrefabs);
+                        if (prefabFieldName(f) && !rulePrefabs.ContainsKey(ft) && (object)value != null) rulePrefabs[ft] = value;
+                        if (++made > 20000) return;
                         if ((object)value == null) continue;
                         f.SetValue(c, value);
                         var newGo = (value as GameObject) ?? (value as Component)?.m_GameObject;
@@ -43,6 +47,10 @@ namespace UnityEngine
             }
         }
 
+        static bool prefabFieldName(FieldInfo f) => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+
+        static bool SameRoot(GameObject a, GameObject b) => ReferenceEquals(a.m_Transform.root, b.m_Transform.root);
+
         static IEnumerable<Component> AllComponents(GameObject go)
         {
             foreach (var c in go.ComponentsSnapshot()) yield return c;
@@ -50,7 +58,7 @@ namespace UnityEngine
                 foreach (var c in AllComponents(child.m_GameObject)) yield return c;
         }
 
-        static Object ObjectFor(Component owner, FieldInfo f, HashSet<Object> byBuilder)
+        static Object ObjectFor(Component owner, FieldInfo f, HashSet<Object> byBuilder, Dictionary<Type, Object> rulePrefabs)
         {
             var ft = f.FieldType;
             bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -60,10 +68,17 @@ namespace UnityEngine
                 foreach (var o in ObjectRegistry.Snapshot())
                 {
                     if (!o.IsAlive || !ft.IsInstanceOfType(o)) continue;
-                    if (o is Component oc && ((object)oc.m_GameObject == null || !oc.m_GameObject.m_InScene)) continue;
-                    if (SerialFields.IsProjectType(o.GetType()) || byBuilder.Contains(o)) return o;
+                    bool project = SerialFields.IsProjectType(o.GetType());
+                    if (o is Component oc)
+                    {
+                        var go = oc.m_GameObject;
+                        if ((object)go == null) continue;
+                        if (go.m_InScene ? (project || byBuilder.Contains(o)) : project && SameRoot(go, owner.m_GameObject)) return o;
+                    }
+                    else if (project || byBuilder.Contains(o)) return o;
                 }
             }
+            if (prefab && sceneKind && !owner.m_GameObject.m_InScene && rulePrefabs.TryGetValue(ft, out var made) && made.IsAlive) return made;
             if (ft.IsAbstract || ft.IsInterface) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(ft))
             {
