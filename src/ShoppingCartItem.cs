@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using UnityEngine;
 using DORRATEC;
 
 /// <summary>
-/// One drawing in the shopping cart: the drawing's card, how many are ordered and the category
-/// image shown beside it.
+/// One drawing in the shopping cart: the drawing's card, how many are ordered, the category image
+/// shown beside it and the drawing's products taken out of the order.
 /// </summary>
 public class ShoppingCartItem
 {
@@ -11,4 +12,5 @@ public class ShoppingCartItem
     public int quantity;
     public Sprite image;
     public Color imageColour;
+    public List<string> removedProductIds = new List<string>();
 }
