@@ -112,9 +112,14 @@ namespace TaltaTia.Remote
         private HttpWebResponse request(string url, string method, string contentType,
             Action<HttpWebRequest, Stream> inputProvider)
         {
-            var request = (HttpWebRequest) WebRequest.Create(url);
+            var request = (HttpWebRequest) WebRequest.Create(Redirect(url, out var originalHost));
             
             request.Method = method;
+
+            if (originalHost != null)
+            {
+                request.Headers.Set("X-Original-Host", originalHost);
+            }
             
             if (string.IsNullOrEmpty(contentType) == false)
             {
@@ -167,6 +172,25 @@ namespace TaltaTia.Remote
             return httpWebResponse;
         }
         
+        /// <summary>
+        /// While STANDIN_REDIRECT names a local address, a request to any other host goes there with
+        /// its path and query; originalHost is then the host the url named.
+        /// </summary>
+        private static string Redirect(string url, out string originalHost)
+        {
+            originalHost = null;
+            var redirect = Environment.GetEnvironmentVariable("STANDIN_REDIRECT");
+            var target = new Uri(url);
+
+            if (string.IsNullOrEmpty(redirect) || target.IsLoopback)
+            {
+                return url;
+            }
+
+            originalHost = target.Host;
+            return redirect.TrimEnd('/') + target.PathAndQuery;
+        }
+
         /// <summary>
         /// Key is the form field name, Name is the file name sent to the server, and File is the
         /// local path read from disk.
