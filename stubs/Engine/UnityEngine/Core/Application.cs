@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (core): Application, with the data folders of this machine, Quit telling the host, OpenURL logged and the log events.
+// Stand-in for UnityEngine (core): Application, with the data folders of this machine, Quit telling the host and OpenURL logged.
 using System;
 using System.Globalization;
 using System.IO;
@@ -11,53 +11,34 @@ namespace UnityEngine
 
     public enum SystemLanguage { English = 10, French = 14, Unknown = 42 }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        static string s_DefaultDataPath;
 
-        public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
-
-        static string s_PersistentDataPath;
-
+        // STANDIN_PERSISTENT_DATA, else a folder named after the program under the user's local data folder.
         public static string persistentDataPath
         {
             get
             {
-                var env = Environment.GetEnvironmentVariable("STANDIN_PERSISTENT_DATA");
-                string path;
-                if (!string.IsNullOrEmpty(env)) path = env;
-                else
+                var path = Environment.GetEnvironmentVariable("STANDIN_PERSISTENT_DATA");
+                if (string.IsNullOrEmpty(path))
                 {
-                    if (s_PersistentDataPath == null)
+                    if (s_DefaultDataPath == null)
                     {
                         var root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                        if (string.IsNullOrEmpty(root)) root = Path.Combine(Path.GetTempPath(), "standin-data");
-                        s_PersistentDataPath = Path.Combine(root, companyName, productName);
+                        if (string.IsNullOrEmpty(root)) root = Path.GetTempPath();
+                        var program = Assembly.GetEntryAssembly()?.GetName().Name ?? "Program";
+                        s_DefaultDataPath = Path.Combine(root, program);
                     }
-                    path = s_PersistentDataPath;
+                    path = s_DefaultDataPath;
                 }
-                try { Directory.CreateDirectory(path); } catch { }
+                try { Directory.CreateDirectory(path); } catch (Exception) { }
                 return path;
             }
         }
 
+        // StreamingAssets beside the program.
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-
-        public static string temporaryCachePath
-        {
-            get
-            {
-                var path = Path.Combine(Path.GetTempPath(), companyName, productName);
-                try { Directory.CreateDirectory(path); } catch { }
-                return path;
-            }
-        }
 
         public static RuntimePlatform platform
         {
@@ -69,41 +50,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
-        public static bool isFocused => true;
-
-        public static string version
-        {
-            get
-            {
-                var asm = Assembly.GetEntryAssembly();
-                var v = asm?.GetName().Version;
-                return v == null ? "1.0" : v.ToString();
-            }
-        }
-
-        public static string productName
-        {
-            get
-            {
-                var asm = Assembly.GetEntryAssembly();
-                return asm?.GetName().Name ?? "Program";
-            }
-        }
-
-        public static string companyName => "DefaultCompany";
-
-        public static string identifier => "com." + companyName + "." + productName;
-
-        public static string unityVersion => "2021.3.0f1";
-
         public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; } = true;
-
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static SystemLanguage systemLanguage
         {
@@ -116,33 +63,8 @@ namespace UnityEngine
             }
         }
 
-        public static void Quit() => Quit(0);
-
-        public static void Quit(int exitCode)
-        {
-            EngineHost.RequestQuit();
-        }
+        public static void Quit() => EngineHost.RequestQuit();
 
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-
-        internal static void RaiseQuitting()
-        {
-            try { quitting?.Invoke(); }
-            catch (Exception e) { Debug.LogException(e); }
-        }
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
-        {
-            var threaded = logMessageReceivedThreaded;
-            if (threaded != null)
-                try { threaded(condition, stackTrace, type); } catch { }
-            var handler = logMessageReceived;
-            if (handler == null) return;
-            if (MainThread.IsCurrent)
-            {
-                try { handler(condition, stackTrace, type); } catch { }
-            }
-            else MainThread.Post(() => { try { handler(condition, stackTrace, type); } catch { } });
-        }
     }
 }

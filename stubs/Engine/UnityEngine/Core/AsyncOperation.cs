@@ -6,20 +6,13 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         volatile bool m_IsDone;
-        float m_Progress;
         Action<AsyncOperation> m_Completed;
         bool m_CompletedRaised;
         readonly object m_Lock = new object();
 
-        public AsyncOperation() { }
+        internal AsyncOperation() { }
 
         public bool isDone => m_IsDone;
-
-        public float progress => m_IsDone ? 1f : m_Progress;
-
-        public int priority { get; set; }
-
-        public bool allowSceneActivation { get; set; } = true;
 
         public event Action<AsyncOperation> completed
         {
@@ -36,14 +29,10 @@ namespace UnityEngine
             remove { lock (m_Lock) m_Completed -= value; }
         }
 
-        // For other stand-ins: progress while running.
-        internal void SetProgress(float value) => m_Progress = value;
-
         // For other stand-ins: marks the operation done; the completed event is raised on the main thread.
         internal void Complete()
         {
             if (m_IsDone) return;
-            m_Progress = 1f;
             m_IsDone = true;
             if (MainThread.IsCurrent) RaiseCompleted();
             else MainThread.Post(RaiseCompleted);

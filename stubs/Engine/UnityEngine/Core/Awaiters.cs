@@ -1,4 +1,4 @@
-// Stand-in for the AsyncAwaitUtil package: awaiting WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil, WaitWhile,
+// Stand-in for the AsyncAwaitUtil package: awaiting WaitForSeconds, WaitForEndOfFrame, WaitUntil,
 // AsyncOperation and Process; the continuation runs on the main thread in a later frame.
 using System;
 using System.Collections.Generic;
@@ -57,17 +57,9 @@ namespace UnityEngine
             return new EngineAwaiter(() => Time.s_Time >= until, false, false);
         }
 
-        public static EngineAwaiter GetAwaiter(this WaitForSecondsRealtime instruction)
-        {
-            double until = Time.s_UnscaledTime + instruction.waitTime;
-            return new EngineAwaiter(() => Time.s_UnscaledTime >= until, false, false);
-        }
-
         public static EngineAwaiter GetAwaiter(this WaitForEndOfFrame instruction) => new EngineAwaiter(() => true, true, false);
 
         public static EngineAwaiter GetAwaiter(this WaitUntil instruction) => new EngineAwaiter(() => !instruction.keepWaiting, false, false);
-
-        public static EngineAwaiter GetAwaiter(this WaitWhile instruction) => new EngineAwaiter(() => !instruction.keepWaiting, false, false);
 
         public static EngineAwaiter<AsyncOperation> GetAwaiter(this AsyncOperation operation) => new EngineAwaiter<AsyncOperation>(() => operation.isDone, () => operation, true);
 

@@ -13,7 +13,6 @@ namespace UnityEngine
         {
             internal MonoBehaviour Owner;
             internal IEnumerator Root;
-            internal string MethodName;
             internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
             internal Coroutine Handle;
             internal bool Done;
@@ -32,9 +31,9 @@ namespace UnityEngine
             get { lock (s_Lock) return s_Routines.Count; }
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var r = new Routine { Owner = owner, Root = routine, MethodName = methodName };
+            var r = new Routine { Owner = owner, Root = routine };
             r.Handle = new Coroutine { m_Routine = r };
             r.Stack.Push(routine);
             lock (s_Lock) s_Routines.Add(r);
@@ -172,12 +171,6 @@ namespace UnityEngine
                 if (ReferenceEquals(r.Owner, owner) && ReferenceEquals(r.Root, routine)) Finish(r);
         }
 
-        internal static void Stop(MonoBehaviour owner, string methodName)
-        {
-            foreach (var r in Snapshot())
-                if (ReferenceEquals(r.Owner, owner) && r.MethodName == methodName) Finish(r);
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var r in Snapshot())
@@ -188,71 +181,6 @@ namespace UnityEngine
         {
             foreach (var r in Snapshot()) r.Done = true;
             lock (s_Lock) s_Routines.Clear();
-        }
-    }
-
-    // MonoBehaviour.Invoke and InvokeRepeating, on game time.
-    internal static class Invokes
-    {
-        sealed class Entry
-        {
-            internal MonoBehaviour Owner;
-            internal string Name;
-            internal double Due;
-            internal float Repeat;
-        }
-
-        static readonly object s_Lock = new object();
-        static readonly List<Entry> s_Entries = new List<Entry>();
-
-        internal static int Count
-        {
-            get { lock (s_Lock) return s_Entries.Count; }
-        }
-
-        internal static void Add(MonoBehaviour owner, string name, float time, float repeat)
-        {
-            lock (s_Lock) s_Entries.Add(new Entry { Owner = owner, Name = name, Due = Time.s_Time + Math.Max(0f, time), Repeat = repeat });
-        }
-
-        internal static void Cancel(MonoBehaviour owner, string name)
-        {
-            lock (s_Lock) s_Entries.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            lock (s_Lock) return s_Entries.Exists(e => ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name));
-        }
-
-        internal static void Run()
-        {
-            List<Entry> due = new List<Entry>();
-            lock (s_Lock)
-            {
-                foreach (var e in s_Entries)
-                    if (e.Due <= Time.s_Time) due.Add(e);
-                foreach (var e in due)
-                {
-                    if (e.Repeat > 0f) e.Due += e.Repeat;
-                    else s_Entries.Remove(e);
-                }
-            }
-            foreach (var e in due)
-            {
-                if (!e.Owner.IsAlive)
-                {
-                    Cancel(e.Owner, null);
-                    continue;
-                }
-                if (!Messages.Invoke(e.Owner, e.Name, null))
-                    Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Name + " couldn't be called.");
-            }
-        }
-
-        internal static void Reset()
-        {
-            lock (s_Lock) s_Entries.Clear();
         }
     }
 }

@@ -52,7 +52,6 @@ namespace UnityEngine
                 foreach (var c in go.ComponentsSnapshot())
                     if (go.activeInHierarchy) Lifecycle.Sync(c);
             }
-            Time.s_LevelLoadTime = Time.s_Time;
             if (build != null) RunInitializeMethods(build.Method.DeclaringType?.Assembly);
         }
 
@@ -89,15 +88,14 @@ namespace UnityEngine
             {
                 Time.Advance();
                 Lifecycle.RunStarts();
-                while (Time.s_FixedTime + Time.fixedDeltaTime <= Time.s_Time)
+                while (Time.s_FixedTime + Time.s_FixedDeltaTime <= Time.s_Time)
                 {
-                    Time.s_FixedTime += Time.fixedDeltaTime;
+                    Time.s_FixedTime += Time.s_FixedDeltaTime;
                     Time.s_InFixedUpdate = true;
                     try { Lifecycle.RunMessage("FixedUpdate"); }
                     finally { Time.s_InFixedUpdate = false; }
                 }
                 Lifecycle.RunMessage("Update");
-                Invokes.Run();
                 Coroutines.RunUpdatePhase();
                 Waits.Run(false);
                 MainThread.Drain();
@@ -143,7 +141,7 @@ namespace UnityEngine
         }
 
         static int MainThreadPending =>
-            Coroutines.Count - Coroutines.OperationWaitCount + Invokes.Count + MainThread.QueuedCount + Waits.MainThreadCount
+            Coroutines.Count - Coroutines.OperationWaitCount + MainThread.QueuedCount + Waits.MainThreadCount
             + Lifecycle.PendingDestroyCount + Lifecycle.PendingStartCount;
 
         static int OffThreadPending => Coroutines.OperationWaitCount + (Waits.Count - Waits.MainThreadCount) + MainThread.Operations + SourcesPending();
@@ -191,7 +189,6 @@ namespace UnityEngine
             if (s_QuitHandled) return;
             s_QuitHandled = true;
             Lifecycle.RunApplicationQuit();
-            Application.RaiseQuitting();
         }
 
         // Destroys everything and clears the queues and time (for tests).
@@ -206,7 +203,6 @@ namespace UnityEngine
             foreach (var o in ObjectRegistry.Snapshot()) o.m_Destroyed = true;
             ObjectRegistry.Clear();
             Coroutines.Reset();
-            Invokes.Reset();
             Waits.Reset();
             Lifecycle.Reset();
             MainThread.Reset();

@@ -50,8 +50,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStatic { get; set; }
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
@@ -96,23 +94,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in ComponentsSnapshot())
-                if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
             return component != null && !(component is Object o && !o);
-        }
-
-        public bool TryGetComponent(Type type, out Component component)
-        {
-            component = GetComponent(type);
-            return component != null;
         }
 
         public T[] GetComponents<T>()
@@ -127,14 +112,6 @@ namespace UnityEngine
             results.Clear();
             foreach (var c in ComponentsSnapshot())
                 if (c is T t) results.Add(t);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in ComponentsSnapshot())
-                if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
         }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -186,14 +163,6 @@ namespace UnityEngine
                 child.m_GameObject.CollectInChildren(includeInactive, results);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            CollectInChildren(includeInactive, list);
-            list.RemoveAll(c => !type.IsInstanceOfType(c));
-            return list.ToArray();
-        }
-
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
         public T GetComponentInParent<T>(bool includeInactive)
@@ -214,43 +183,6 @@ namespace UnityEngine
                 if (c != null) return c;
             }
             return null;
-        }
-
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            for (var t = m_Transform; (object)t != null; t = t.m_Parent)
-            {
-                var go = t.m_GameObject;
-                if (!includeInactive && !go.activeInHierarchy) continue;
-                foreach (var c in go.ComponentsSnapshot())
-                    if (c is T x) list.Add(x);
-            }
-            return list.ToArray();
-        }
-
-        // ---- messages ----
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var c in ComponentsSnapshot())
-                if (c is MonoBehaviour mb && Messages.Invoke(mb, methodName, value)) any = true;
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (var child in m_Transform.ChildrenSnapshot())
-                child.m_GameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         // ---- find ----
@@ -279,8 +211,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (var go in ObjectRegistry.GameObjects(false))
@@ -298,13 +228,9 @@ namespace UnityEngine
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
-            var go = new GameObject(type.ToString());
-            Lifecycle.OnPrimitiveCreated?.Invoke(go, type);
-            return go;
+            return new GameObject(type.ToString());
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum PrimitiveType { Cube = 3 }
 }

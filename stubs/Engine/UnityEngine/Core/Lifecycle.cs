@@ -13,8 +13,6 @@ namespace UnityEngine
         static int s_DeferDepth;
         [ThreadStatic] static int s_PrefabDepth;
 
-        internal static Action<GameObject, PrimitiveType> OnPrimitiveCreated;
-
         internal static bool Deferred => s_DeferDepth > 0;
         internal static bool BuildingPrefab => s_PrefabDepth > 0;
 
@@ -96,7 +94,7 @@ namespace UnityEngine
                 return go.m_Transform;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (var t in new[] { req.m_Type0, req.m_Type1 })
                     if (t != null && !t.IsAbstract && go.GetComponent(t) == null) AddComponent(go, t);
             var c = CreateComponent(type, go);
             lock (go.m_Components) go.m_Components.Add(c);
@@ -329,11 +327,7 @@ namespace UnityEngine
             if (o is Behaviour b)
             {
                 lock (s_Lock) s_Behaviours.Remove(b);
-                if (b is MonoBehaviour mb)
-                {
-                    Coroutines.StopAll(mb);
-                    Invokes.Cancel(mb, null);
-                }
+                if (b is MonoBehaviour mb) Coroutines.StopAll(mb);
             }
         }
 

@@ -28,17 +28,6 @@ namespace UnityEngine
             });
         }
 
-        // The method for a message with an optional argument: one parameter when a value is given and such a method exists, else none.
-        internal static MethodInfo FindMethod(Type type, string name, object value)
-        {
-            if (value != null)
-            {
-                var one = Find(type, name, 1);
-                if (one != null) return one;
-            }
-            return Find(type, name, 0) ?? Find(type, name, 1);
-        }
-
         // Calls a message; exceptions are logged as Unity does. Returns whether the method exists.
         internal static bool Call(Component target, string name)
         {
@@ -57,29 +46,6 @@ namespace UnityEngine
             return true;
         }
 
-        internal static bool Call(Component target, string name, object arg)
-        {
-            var m = Find(target.GetType(), name, 1);
-            if (m == null) return false;
-            try { m.Invoke(target, new[] { arg }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            return true;
-        }
-
         internal static bool Has(Component target, string name) => Find(target.GetType(), name) != null;
-
-        // SendMessage / Invoke: a method taking the value or none.
-        internal static bool Invoke(Component target, string name, object value)
-        {
-            var m = FindMethod(target.GetType(), name, value);
-            if (m == null) return false;
-            try
-            {
-                var result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { value });
-                if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
-            }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            return true;
-        }
     }
 }

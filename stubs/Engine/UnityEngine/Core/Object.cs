@@ -5,13 +5,6 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
-
     public class Object
     {
         static int s_NextId;
@@ -38,8 +31,6 @@ namespace UnityEngine
 
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) => m_Name = value ?? "";
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID() => m_InstanceId;
 
@@ -84,22 +75,18 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Lifecycle.Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Lifecycle.Destroy(obj, t);
         public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Lifecycle.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if ((object)go != null) go.transform.root.gameObject.m_DontDestroyOnLoad = true;
+            if ((object)go != null) go.transform.Root.gameObject.m_DontDestroyOnLoad = true;
         }
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object => (T)ObjectRegistry.FindFirst(typeof(T), false);
         public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)ObjectRegistry.FindFirst(typeof(T), includeInactive);
         public static Object FindObjectOfType(Type type) => ObjectRegistry.FindFirst(type, false);
-        public static Object FindObjectOfType(Type type, bool includeInactive) => ObjectRegistry.FindFirst(type, includeInactive);
         public static T[] FindObjectsOfType<T>() where T : Object => ToArray<T>(ObjectRegistry.FindAll(typeof(T), false));
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => ToArray<T>(ObjectRegistry.FindAll(typeof(T), includeInactive));
-        public static Object[] FindObjectsOfType(Type type) => ObjectRegistry.FindAll(type, false).ToArray();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => ObjectRegistry.FindAll(type, includeInactive).ToArray();
 
         static T[] ToArray<T>(List<Object> list)
         {

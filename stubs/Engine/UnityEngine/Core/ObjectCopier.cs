@@ -85,8 +85,6 @@ namespace UnityEngine
             dst.m_ActiveSelf = src.m_ActiveSelf;
             dst.tag = src.tag;
             dst.layer = src.layer;
-            dst.isStatic = src.isStatic;
-            dst.hideFlags = src.hideFlags;
             map[src] = dst;
             var st = src.m_Transform;
             var dt = dst.m_Transform;

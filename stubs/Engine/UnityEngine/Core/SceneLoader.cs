@@ -49,7 +49,7 @@ namespace UnityEngine
 
         static bool prefabFieldName(FieldInfo f) => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 
-        static bool SameRoot(GameObject a, GameObject b) => ReferenceEquals(a.m_Transform.root, b.m_Transform.root);
+        static bool SameRoot(GameObject a, GameObject b) => ReferenceEquals(a.m_Transform.Root, b.m_Transform.Root);
 
         static IEnumerable<Component> AllComponents(GameObject go)
         {
@@ -116,7 +116,7 @@ namespace UnityEngine
         static bool RequiresRect(Type t)
         {
             foreach (RequireComponent req in t.GetCustomAttributes(typeof(RequireComponent), true))
-                if (req.m_Type0 == typeof(RectTransform) || req.m_Type1 == typeof(RectTransform) || req.m_Type2 == typeof(RectTransform)) return true;
+                if (req.m_Type0 == typeof(RectTransform) || req.m_Type1 == typeof(RectTransform)) return true;
             return false;
         }
 

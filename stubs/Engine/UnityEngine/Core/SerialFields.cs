@@ -40,10 +40,9 @@ namespace UnityEngine
         static bool IsSerializedField(FieldInfo f)
         {
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
-            bool marked = f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(SerializeReference), false);
+            bool marked = f.IsDefined(typeof(SerializeField), false);
             if (!f.IsPublic && !marked) return false;
             if (f.IsDefined(typeof(CompilerGeneratedAttribute), false) && !marked) return false;
-            if (f.IsDefined(typeof(SerializeReference), false)) return !f.FieldType.IsValueType;
             return IsSerializableType(f.FieldType, 0);
         }
 

@@ -13,25 +13,13 @@ namespace UnityEngine
         internal static double s_FixedTime;
         internal static int s_FrameCount;
         internal static bool s_InFixedUpdate;
+        internal static float s_FixedDeltaTime = 0.02f;
 
-        public static float deltaTime => s_InFixedUpdate ? fixedDeltaTime : FrameStep * s_TimeScale;
-        public static float unscaledDeltaTime => FrameStep;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
+        public static float deltaTime => s_InFixedUpdate ? s_FixedDeltaTime : FrameStep * s_TimeScale;
         public static float time => s_InFixedUpdate ? (float)s_FixedTime : (float)s_Time;
-        public static double timeAsDouble => s_Time;
-        public static float fixedTime => (float)s_FixedTime;
         public static float unscaledTime => (float)s_UnscaledTime;
-        public static double unscaledTimeAsDouble => s_UnscaledTime;
         public static float realtimeSinceStartup => (float)s_UnscaledTime;
-        public static double realtimeSinceStartupAsDouble => s_UnscaledTime;
-        public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
-        internal static double s_LevelLoadTime;
         public static int frameCount => s_FrameCount;
-        public static int captureFramerate { get; set; }
-        public static bool inFixedTimeStep => s_InFixedUpdate;
 
         public static float timeScale
         {
@@ -53,8 +41,6 @@ namespace UnityEngine
             s_UnscaledTime = 0;
             s_FixedTime = 0;
             s_FrameCount = 0;
-            s_LevelLoadTime = 0;
-            fixedDeltaTime = 0.02f;
             s_InFixedUpdate = false;
         }
     }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform m_Parent;
@@ -21,16 +19,6 @@ namespace UnityEngine
         {
             lock (m_Children) return new List<Transform>(m_Children);
         }
-
-        public bool hasChanged { get; set; } = true;
-
-        void Changed()
-        {
-            hasChanged = true;
-            OnTransformChanged();
-        }
-
-        internal virtual void OnTransformChanged() { }
 
         // ---- hierarchy ----
         public Transform parent
@@ -63,8 +51,7 @@ namespace UnityEngine
                 Vector3 ps = (object)parent == null ? Vector3.one : parent.lossyScale;
                 m_LocalScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             }
-            Changed();
-            Lifecycle.OnHierarchyActiveMaybeChanged(m_GameObject, wasActive);
+                        Lifecycle.OnHierarchyActiveMaybeChanged(m_GameObject, wasActive);
         }
 
         void SetInScene(bool inScene)
@@ -75,7 +62,7 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0f ? a : a / b;
 
-        public Transform root
+        internal Transform Root
         {
             get
             {
@@ -94,7 +81,7 @@ namespace UnityEngine
         {
             lock (m_Children)
             {
-                if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
+                if (index < 0 || index >= m_Children.Count) throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
                 return m_Children[index];
             }
         }
@@ -105,7 +92,7 @@ namespace UnityEngine
             lock (m_Parent.m_Children) return m_Parent.m_Children.IndexOf(this);
         }
 
-        public void SetSiblingIndex(int index)
+        internal void SetSiblingIndex(int index)
         {
             if ((object)m_Parent == null) return;
             var list = m_Parent.m_Children;
@@ -138,56 +125,44 @@ namespace UnityEngine
             return current;
         }
 
-        public void DetachChildren()
-        {
-            foreach (var c in ChildrenSnapshot()) c.SetParent(null, true);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; (object)t != null; t = t.m_Parent)
-                if (ReferenceEquals(t, parent)) return true;
-            return false;
-        }
-
         public IEnumerator GetEnumerator() => ChildrenSnapshot().GetEnumerator();
 
         // ---- local values ----
         public Vector3 localPosition
         {
             get => m_LocalPosition;
-            set { m_LocalPosition = value; Changed(); }
+            set { m_LocalPosition = value; }
         }
 
         public Quaternion localRotation
         {
             get => m_LocalRotation;
-            set { m_LocalRotation = value; Changed(); }
+            set { m_LocalRotation = value; }
         }
 
         public Vector3 localScale
         {
             get => m_LocalScale;
-            set { m_LocalScale = value; Changed(); }
+            set { m_LocalScale = value; }
         }
 
         public Vector3 localEulerAngles
         {
             get => m_LocalRotation.eulerAngles;
-            set { m_LocalRotation = Quaternion.Euler(value); Changed(); }
+            set { m_LocalRotation = Quaternion.Euler(value); }
         }
 
         // ---- world values ----
         public Vector3 position
         {
             get => (object)m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
-            set { m_LocalPosition = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); Changed(); }
+            set { m_LocalPosition = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
             get => (object)m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
-            set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; Changed(); }
+            set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
         public Vector3 eulerAngles
@@ -224,11 +199,7 @@ namespace UnityEngine
             set => rotation = Quaternion.FromToRotation(Vector3.right, value);
         }
 
-        public Vector3 up
-        {
-            get => rotation * Vector3.up;
-            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
-        }
+        public Vector3 up => rotation * Vector3.up;
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -248,8 +219,6 @@ namespace UnityEngine
             return (object)m_Parent == null ? local : m_Parent.TransformPoint(local);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var inParent = (object)m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
@@ -257,63 +226,14 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
-
-        public Vector3 TransformVector(Vector3 v)
-        {
-            var local = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
-            return (object)m_Parent == null ? local : m_Parent.TransformVector(local);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            var inParent = (object)m_Parent == null ? v : m_Parent.InverseTransformVector(v);
-            var r = Quaternion.Inverse(m_LocalRotation) * inParent;
-            return new Vector3(Div(r.x, m_LocalScale.x), Div(r.y, m_LocalScale.y), Div(r.z, m_LocalScale.z));
-        }
-
         // ---- movement ----
-        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
+        // Moves along the transform's own axes.
+        public void Translate(Vector3 translation) => position += rotation * translation;
 
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            if (relativeTo == Space.World) position += translation;
-            else position += TransformDirection(translation);
-        }
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
-
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            if ((object)relativeTo != null) position += relativeTo.TransformDirection(translation);
-            else position += translation;
-        }
-
-        public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            var q = Quaternion.Euler(eulers.x, eulers.y, eulers.z);
-            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
+        // Turns about the transform's own axes.
+        public void Rotate(Vector3 eulers) => localRotation = m_LocalRotation * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -322,15 +242,11 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Transform target)
         {
-            var dir = worldPosition - position;
+            var dir = target.position - position;
             if (dir == Vector3.zero) return;
-            rotation = Quaternion.LookRotation(dir, worldUp);
+            rotation = Quaternion.LookRotation(dir, Vector3.up);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (core): the values a coroutine yields (Coroutine, waits on game and real time, on conditions, on the frame's end).
+// Stand-in for UnityEngine (core): the values a coroutine yields (Coroutine, a wait on game time, on a condition, on the frame's end).
 using System;
 using System.Collections;
 
@@ -20,36 +20,13 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
+    // A wait the coroutine runs as a nested enumerator: it goes on while keepWaiting is true.
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
         public object Current => null;
         public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_WaitUntil = -1f;
-
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0f) m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < m_WaitUntil;
-                if (!wait) m_WaitUntil = -1f;
-                return wait;
-            }
-        }
-
-        public override void Reset() { m_WaitUntil = -1f; }
+        public void Reset() { }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -57,12 +34,5 @@ namespace UnityEngine
         readonly Func<bool> m_Predicate;
         public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
         public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
     }
 }
