@@ -1,7 +1,21 @@
+using System.Diagnostics;
 using Xunit;
 
-public class BuildTests
+public class LaunchArgumentsTests
 {
+    /// <summary>The start program as its own process, since only a real command line reaches GetCommandLineArgs.</summary>
     [Fact]
-    public void Placeholder() { }
+    public void LaunchLinkGivesTheSpecIdAndToken()
+    {
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.ArgumentList.Add(typeof(Host).Assembly.Location);
+        start.ArgumentList.Add("visualspecbuilder://load?specId=4242&token=eyJ.abc");
+        using var process = Process.Start(start);
+        process.StandardInput.Write("call DORRATEC.LaunchArgumentsHandler.ReadAppLaunchArgs\ncall DORRATEC.LaunchArgumentsHandler.GetSpecIdArg\ncall DORRATEC.LaunchArgumentsHandler.GetTokenArg\nquit\n");
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+
+        Assert.Contains("\n4242\neyJ.abc\n", output);
+    }
 }
