@@ -94,12 +94,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null && !(component is Object o && !o);
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -107,12 +101,13 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponents<T>(List<T> results)
+        void GetComponents<T>(List<T> results)
         {
             results.Clear();
             foreach (var c in ComponentsSnapshot())
                 if (c is T t) results.Add(t);
         }
+
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
@@ -122,9 +117,8 @@ namespace UnityEngine
             return c == null ? default : (T)(object)c;
         }
 
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return null;
             var own = GetComponent(type);
@@ -146,9 +140,8 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
+        void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
             CollectInChildren(includeInactive, results);
@@ -163,6 +156,7 @@ namespace UnityEngine
                 child.m_GameObject.CollectInChildren(includeInactive, results);
         }
 
+
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
         public T GetComponentInParent<T>(bool includeInactive)
@@ -171,9 +165,8 @@ namespace UnityEngine
             return c == null ? default : (T)(object)c;
         }
 
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
 
-        public Component GetComponentInParent(Type type, bool includeInactive)
+        Component GetComponentInParent(Type type, bool includeInactive)
         {
             for (var t = m_Transform; (object)t != null; t = t.m_Parent)
             {
@@ -188,24 +181,6 @@ namespace UnityEngine
         // ---- find ----
         public static GameObject Find(string name)
         {
-            if (name == null) return null;
-            if (name.Contains("/"))
-            {
-                string path = name.TrimStart('/');
-                bool rooted = name.StartsWith("/");
-                int slash = path.IndexOf('/');
-                string first = slash < 0 ? path : path.Substring(0, slash);
-                string rest = slash < 0 ? null : path.Substring(slash + 1);
-                foreach (var go in ObjectRegistry.GameObjects(false))
-                {
-                    if (go.name != first) continue;
-                    if (rooted && (object)go.m_Transform.m_Parent != null) continue;
-                    if (rest == null) return go;
-                    var t = go.m_Transform.Find(rest);
-                    if ((object)t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
-                }
-                return null;
-            }
             foreach (var go in ObjectRegistry.GameObjects(false))
                 if (go.name == name) return go;
             return null;

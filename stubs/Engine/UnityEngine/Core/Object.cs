@@ -60,20 +60,12 @@ namespace UnityEngine
         public override string ToString() => (IsAlive ? name : "null") + " (" + GetType().FullName + ")";
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) => ObjectCopier.Instantiate(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => ObjectCopier.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => ObjectCopier.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => ObjectCopier.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => ObjectCopier.Instantiate(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+        public static T Instantiate<T>(T original) where T : Object => (T)ObjectCopier.Instantiate(original, null, false, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)ObjectCopier.Instantiate(original, parent, false, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)ObjectCopier.Instantiate(original, parent, true, position, rotation);
 
         // ---- Destroy ----
         public static void Destroy(Object obj) => Lifecycle.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Lifecycle.Destroy(obj, t);
         public static void DestroyImmediate(Object obj) => Lifecycle.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
@@ -83,10 +75,8 @@ namespace UnityEngine
 
         // ---- Find ----
         public static T FindObjectOfType<T>() where T : Object => (T)ObjectRegistry.FindFirst(typeof(T), false);
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)ObjectRegistry.FindFirst(typeof(T), includeInactive);
         public static Object FindObjectOfType(Type type) => ObjectRegistry.FindFirst(type, false);
         public static T[] FindObjectsOfType<T>() where T : Object => ToArray<T>(ObjectRegistry.FindAll(typeof(T), false));
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => ToArray<T>(ObjectRegistry.FindAll(typeof(T), includeInactive));
 
         static T[] ToArray<T>(List<Object> list)
         {

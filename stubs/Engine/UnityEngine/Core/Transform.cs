@@ -109,22 +109,6 @@ namespace UnityEngine
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public Transform Find(string n)
-        {
-            if (n == null) return null;
-            Transform current = this;
-            foreach (var part in n.Split('/'))
-            {
-                if (part.Length == 0) continue;
-                Transform next = null;
-                foreach (var c in current.ChildrenSnapshot())
-                    if (c.m_GameObject.name == part) { next = c; break; }
-                if ((object)next == null) return null;
-                current = next;
-            }
-            return current;
-        }
-
         public IEnumerator GetEnumerator() => ChildrenSnapshot().GetEnumerator();
 
         // ---- local values ----
