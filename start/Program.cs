@@ -257,8 +257,10 @@ public static class Host
         throw new ArgumentException(type.Name + " has no " + name);
     }
 
+    // An active one first, else any live one (an inactive panel).
     static Object SceneObject(Type type) =>
-        Object.FindObjectOfType(type) ?? Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + type.Name + " in the scene");
+        Object.FindObjectOfType(type) ?? Resources.FindObjectsOfTypeAll<Object>().FirstOrDefault(type.IsInstanceOfType)
+        ?? throw new ArgumentException("no " + type.Name + " in the scene");
 
     // A widget's value, a label's text, an object's name, a list's items one a line.
     static string Describe(object value)
