@@ -22,10 +22,10 @@ namespace DORRATEC.NetworkService
         {
             // The trailing separator matters because file paths are later built by plain string
             // concatenation with the file name.
-            revitFilesPath = Path.Combine(Application.persistentDataPath, @"Revit\");
+            revitFilesPath = Path.Combine(Application.persistentDataPath, "Revit") + Path.DirectorySeparatorChar;
             Utils.EnsureDirectoryExists(this.revitFilesPath);
 
-            specSheetsPath = Path.Combine(Application.persistentDataPath, @"Spec Sheets\");
+            specSheetsPath = Path.Combine(Application.persistentDataPath, "Spec Sheets") + Path.DirectorySeparatorChar;
             Utils.EnsureDirectoryExists(specSheetsPath);
         }
 

@@ -21,7 +21,7 @@ namespace DORRATEC.NetworkService
 
         private void Start()
         {
-            downloadsPath = Path.Combine(Application.persistentDataPath, "Downloads\\");
+            downloadsPath = Path.Combine(Application.persistentDataPath, "Downloads") + Path.DirectorySeparatorChar;
 
             Utils.EnsureDirectoryExists(downloadsPath);
         }

@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using DORRATEC;
+using DORRATEC.NetworkService;
+using UnityEngine;
+using Xunit;
+using static UILoginManager;
+
+/// <summary>The start's config and the account jobs of RemoteDataService against the server stand-in.</summary>
+public class AccountJobTests
+{
+    static string NewEmail() => "user-" + Guid.NewGuid().ToString("N")[..8] + "@example.test";
+
+    static string MailedKey(string email) => Net.Server.Outbox.Last(m => m.To == email).Body.Split("key=")[1].Trim();
+
+    [Fact]
+    public void ConfigPicksTheVersionsEnvironmentThenSetsAppTokenMaterialsLogoAndPalette()
+    {
+        var rds = Net.Scene(login: false);
+        string saved = Path.Combine(Application.persistentDataPath, "LastEnvConfig.json");
+        File.Delete(saved);
+        WhiteLabelConfig.logo = null;
+
+        Net.Run(ApiConfig.GetLocalConfig());
+
+        Assert.Contains("\"prod\"", File.ReadAllText(saved));
+        Assert.Equal("https://auth-service.prod.service-api.example/login", ApiConfig.API_AUTH_LOGIN);
+        Assert.Equal(("standin-desktop-app", "prod"), (ApiConfig.APP_ID, ApiConfig.GetCurrentEnvironment()));
+        Assert.False(Net.Server.Sessions[Net.Run(rds.GetAccessTokenAsync(true))].IsUser);
+        var materials = rds.GetComponent<AssetCache>().materialMemoryCache;
+        Assert.Equal(Net.Materials.OrderBy(n => n), materials.Keys.OrderBy(n => n));
+        Assert.All(materials, m => Assert.Equal(m.Key, m.Value.name));
+        Assert.Equal((256, 64), (WhiteLabelConfig.logo.width, WhiteLabelConfig.logo.height));
+        Assert.NotNull(WhiteLabelConfig.logoWhite);
+        Assert.True(ColorUtility.TryParseHtmlString("#1F6FB2", out var primary));
+        Assert.Equal(primary, WhiteLabelConfig.GetColor(("primary", "main")));
+    }
+
+    [Fact]
+    public void LoginGetsAUserTokenWhoseCheckFillsTheProfile()
+    {
+        var rds = Net.Scene(login: false);
+        Assert.Equal(1, Net.Run(rds.Login(TestHost.User, "not-the-password")));
+        Assert.Equal(0, Net.Run(rds.Login(TestHost.User, TestHost.Password)));
+        string token = Net.Run(rds.GetAccessTokenAsync());
+        Assert.Equal(1001, Net.Server.Sessions[token].UserId);
+
+        // A token from the command line: the check alone fills the profile.
+        rds = Net.Scene(login: false);
+        rds.SetAccessToken(token);
+        Assert.Equal(101, Net.Run(rds.GetOfficeIdAsync()));
+        Assert.Equal((1001L, TestHost.User), (rds.GetUserId(), rds.GetEmail()));
+        Assert.Equal(((string)Net.Server.Users[1001]["firstName"], (string)Net.Server.Users[1001]["lastName"]), (rds.GetGivenName(), rds.GetFamilyName()));
+    }
+
+    [Fact]
+    public void SignUpMakesAnInactiveAccountThatTheMailedKeyActivates()
+    {
+        var rds = Net.Scene(login: false);
+        string email = NewEmail();
+        Assert.Equal(EmailStatus.unique, Net.Run(rds.DoesEmailExist(email)));
+
+        Assert.True(Net.Run(rds.TrySignUp(new SignUp { email = email, password = "Pass-1234", confirmPassword = "Pass-1234",
+            firstName = "Ada", lastName = "Byron", companyName = "Engine Works", firmTypeId = 2, countryId = "6251999", countryName = "Canada" })));
+        Assert.Equal(EmailStatus.inactive, Net.Run(rds.DoesEmailExist(email)));
+        Assert.Equal(1, Net.Run(rds.Login(email, "Pass-1234")));
+
+        Assert.True(Net.Run(rds.CompleteRegistration(MailedKey(email), email)));
+        Assert.Equal(EmailStatus.active, Net.Run(rds.DoesEmailExist(email)));
+        Assert.Equal(0, Net.Run(rds.Login(email, "Pass-1234")));
+        Assert.Equal("Ada", rds.GetGivenName());
+        Assert.Equal("Engine Works", Net.Run(rds.GetOfficeInfo()).officeName);
+    }
+
+    [Fact]
+    public void ForgottenPasswordIsResetByTheMailedKeyThenChangedInTheSettings()
+    {
+        var rds = Net.Scene(login: false);
+        string email = NewEmail();
+        long user = Net.Server.NextId();
+        Net.Server.Users[user] = Net.Server.Users[1001].DeepClone().AsObject();
+        Net.Server.UserOffice[user] = 101;
+        Net.Server.Accounts[email] = new StandinServer.Account { Email = email, Password = "Old-Pass-1", Verified = true, UserId = user };
+
+        Assert.True(Net.Run(rds.TryForgotPassword(email)));
+        Assert.True(Net.Run(rds.ResetPassword(MailedKey(email), "Reset-Pass-2")));
+        Assert.Equal(0, Net.Run(rds.Login(email, "Reset-Pass-2")));
+
+        Assert.False(Net.Run(rds.VerifyPassword("Old-Pass-1")));
+        Assert.True(Net.Run(rds.VerifyPassword("Reset-Pass-2")));
+        Assert.True(Net.Run(rds.ChangePassword("Reset-Pass-2", "Changed-Pass-3")));
+        Assert.Equal("Changed-Pass-3", Net.Server.Accounts[email].Password);
+    }
+
+    [Fact]
+    public void OfficeAndUserInfoAreTheAccountsAndAUserPatchIsKept()
+    {
+        var rds = Net.Scene();
+        var office = Net.Run(rds.GetOfficeInfo());
+        Assert.Equal((101L, "Northwind Interiors"), (office.id, office.officeName));
+        var user = Net.Run(rds.GetUserInfo());
+        Assert.Equal((1001L, TestHost.User), (user.id, user.email));
+
+        string title = user.jobTitle;
+        user.jobTitle = "Lead designer";
+        try
+        {
+            Assert.Equal("Lead designer", Net.Run(rds.PatchUserInfo(user)).jobTitle);
+            Assert.Equal("Lead designer", (string)Net.Server.Users[1001]["jobTitle"]);
+        }
+        finally
+        {
+            Net.Server.Users[1001]["jobTitle"] = title;
+        }
+    }
+}

@@ -1,0 +1,181 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using DORRATEC;
+using DORRATEC.NetworkService;
+using TaltaTia.Remote.Types;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The product catalogue, files, images, print, lists and asset bundles through RemoteDataService.</summary>
+public class CatalogueJobTests
+{
+    static string[] Numbers(IEnumerable<ProductResult> products) => products.Select(p => p.productNumber).OrderBy(n => n).ToArray();
+
+    [Fact]
+    public void ProductsAndSeriesAreReadAndSearchedByNumberNameFiltersAndCategoryPages()
+    {
+        var rds = Net.Scene();
+        Assert.Equal(("FL-200-DC", 31002L), (Net.Run(rds.GetProductAsync("41011")) is var p ? (p.productNumber, p.series) : default));
+        Assert.Equal("Flow Faucet", Net.Run(rds.GetSeriesAsync("31002")).name);
+
+        Assert.Equal(new[] { "FL-200-DB", "FL-200-DC" }, Numbers(Net.Run(rds.SearchProductsAsync(RequestQueries.ProductSearchByNumber("FL-200-D", true), CancellationToken.None))));
+        Assert.Equal(31001, Assert.Single(Net.Run(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByName("lav", true)))).id);
+        var black = new CategoryFilterResult { value = "finish", values = new[] { new AttributeFilterResult { value = "black" } } };
+        Assert.Equal(31002, Assert.Single(Net.Run(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByCategoryIDs("2202", new List<CategoryFilterResult> { black })))).id);
+
+        // A category with more series than one page holds.
+        var added = Enumerable.Range(0, 130).Select(i => (JsonObject)new JsonObject { ["id"] = 80000L + i, ["name"] = "Paged " + i, ["category"] = 9901L, ["draft"] = false }).ToList();
+        Net.Server.Series.AddRange(added);
+        try
+        {
+            var all = Net.Run(rds.SearchAllSeriesInCategory("9901"));
+            Assert.Equal(added.Select(s => (long)s["id"]).OrderBy(id => id), all.Select(s => s.id).OrderBy(id => id));
+        }
+        finally
+        {
+            Net.Server.Series.RemoveAll(added.Contains);
+        }
+    }
+
+    [Fact]
+    public void CategoriesFiltersAndMatchingProductsComeFromTheCatalogue()
+    {
+        var rds = Net.Scene();
+        var types = Net.Run(rds.GetCategoriesAsync()).SelectMany(c => c.productTypes).Select(t => t.name).ToList();
+        Assert.Contains("Faucets", types);
+        Assert.Equal(new[] { "mounting", "finish", "brand" }, Net.Run(rds.GetCategoryFiltersAsync("2202")).Select(f => f.value));
+
+        var options = Net.Run(rds.MatchProductAsync("31002", "false", RequestQueries.FormatMatchProductAttributes(new SeriesAttributeData[0]), CancellationToken.None));
+        Assert.Equal(3, options.product.Length);
+        var selection = options.MatchProductAttributes();
+        foreach (var attribute in selection)
+            attribute.values = attribute.values.Where(v => v.value == "deck" || v.value == "black").ToArray();
+        var match = Net.Run(rds.MatchProductAsync("31002", "false", RequestQueries.FormatMatchProductAttributes(selection), CancellationToken.None));
+        Assert.Equal("FL-200-DB", Assert.Single(match.product).productNumber);
+    }
+
+    [Fact]
+    public void ASeriesDraftIsReadThenPublishedOverItsSeries()
+    {
+        var rds = Net.Scene();
+        var series = Net.Server.FindSeries(31006).DeepClone().AsObject();
+        var draft = Net.Server.FindSeries(31006).DeepClone().AsObject();
+        (series["id"], series["name"]) = (81001L, "Grab Bar");
+        (draft["id"], draft["name"], draft["draft"], draft["draftParentId"]) = (89001L, "Grab Bar 2", true, 81001L);
+        Net.Server.Series.AddRange(new[] { series, draft });
+        try
+        {
+            Assert.Equal((81001L, "Grab Bar 2"), Net.Run(rds.GetSeriesDraftAsync("89001", CancellationToken.None)) is var d ? (d.draftParentId ?? 0, d.name) : default);
+            Net.Run(rds.PublishSeriesDraft("89001"));
+            Assert.Equal("Grab Bar 2", (string)Net.Server.FindSeries(81001)["name"]);
+            Assert.Null(Net.Server.FindSeries(89001));
+        }
+        finally
+        {
+            Net.Server.Series.RemoveAll(s => s == series || s == draft);
+        }
+    }
+
+    [Fact]
+    public void AScreenshotIsUploadedAndAStoredFileIsDownloadedToItsFolder()
+    {
+        var rds = Net.Scene();
+        string id = Net.Run(rds.PostScreenshotAsync("room", new Texture2D(32, 16)));
+        var stored = Net.Server.Files[id];
+        var image = new Texture2D(2, 2);
+        Assert.True(image.LoadImage(stored.Bytes));
+        Assert.Equal(("room.png", 32, 16), (stored.FileName, image.width, image.height));
+
+        rds.DownloadRevitFileAsync("rfa-fl-200", "Flow Faucet.rfa");
+        rds.DownloadSpecSheetAsync("pdf-fl-200", "Flow Faucet.pdf");
+        Net.Idle();
+        Assert.Equal(Net.Server.Files["rfa-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "Flow Faucet.rfa")));
+        Assert.Equal(Net.Server.Files["pdf-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Spec Sheets", "Flow Faucet.pdf")));
+    }
+
+    [Fact]
+    public void ImagesComeResizedOrAtTheirOwnSizeAndCategoryImagesFromTheEnvironmentsHost()
+    {
+        var rds = Net.Scene();
+        var icon = Net.Run(rds.GetProductImageOutsideOfSpecAsync(Net.Run(rds.GetProductAsync("41051"))));
+        Assert.Equal((RequestQueries.IMAGE_ICON_SIZE, RequestQueries.IMAGE_ICON_SIZE), (icon.width, icon.height));
+        Assert.Same(icon, rds.GetProductImage("41051"));
+        var logo = Net.Run(rds.GetAnyImageAsync("img-office-logo", true));
+        var seeded = Net.Server.Files["img-office-logo"];
+        var expected = new Texture2D(2, 2);
+        expected.LoadImage(seeded.Bytes);
+        Assert.Equal((expected.width, expected.height), (logo.width, logo.height));
+
+        var plumbing = Net.Run(rds.GetCategoriesAsync()).First(c => c.productTypes.Any(t => t.id == 2201));
+        Net.Run(rds.DownloadCategoryImagesAsync(plumbing));
+        Assert.NotNull(rds.GetCategoryImage("2201"));
+    }
+
+    [Fact]
+    public void PrintJobsGoFromPendingToCompleteWithAFileNamingTheSpecAndItsProducts()
+    {
+        var rds = Net.Scene();
+        var covers = Net.Run(rds.GetBrochureCoverImagesAsync("productBrochure"));
+        Assert.Equal(new[] { "Classic", "Modern" }, covers.Select(c => c.title));
+        Assert.NotNull(covers[0].thumbnailTexture);
+
+        var spec = Net.Run(rds.CreateNewSpecAsync("Print " + System.Guid.NewGuid().ToString("N")[..6]));
+        var drawing = Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        drawing.products = new[] { Net.Run(rds.GetProductAsync("41012")) };
+        Net.Run(rds.PatchDrawingAsync(spec.id.ToString(), drawing.id, drawing.drawingPatchResult()));
+        spec = Net.Run(rds.GetSpecAsync(spec.id.ToString()));
+
+        Assert.True(Net.Run(rds.PrepareBrochureAsync(covers[0].id.ToString(), spec, "2", new List<string>(), CancellationToken.None)));
+        string downloads = Path.Combine(Application.persistentDataPath, "Downloads");
+        var before = Directory.Exists(downloads) ? Directory.GetFiles(downloads) : new string[0];
+        rds.DownloadPrintFileAsync(spec);
+        Net.Idle();
+        string text = File.ReadAllText(Directory.GetFiles(downloads).Except(before).Single());
+        Assert.Contains(spec.name, text);
+        Assert.Contains("FL-200-DB", text);
+
+        Assert.True(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), "submittal", CancellationToken.None, true)));
+        Assert.True(Net.Run(rds.PrepareSpecBookletAsync("201", spec.id.ToString(), new ContactInfo(), CancellationToken.None)));
+        Assert.Equal(3, Net.Server.PrintJobs.Values.Count(j => j.Contents.Contains(spec.name) && (string)j.Data["status"] == "complete"));
+    }
+
+    [Fact]
+    public void ReferenceListsAreTheSeededOnes()
+    {
+        var rds = Net.Scene(login: false);
+        var lists = Net.Server.Lists;
+        string[] Values(JsonNode list) => list.AsArray().Select(i => (string)i["value"]).ToArray();
+        string[] Got(ListItem[] items) => items.Select(i => i.value).ToArray();
+
+        Assert.Equal(Values(lists["countries"]), Got(Net.Run(rds.GetCountriesListAsync())));
+        Assert.Equal(Values(lists["states"]["6251999"]), Got(Net.Run(rds.GetStatesListAsync("6251999"))));
+        Assert.Equal(Values(lists["cities"]["6093943"]), Got(Net.Run(rds.GetCitiesListAsync("6093943"))));
+        Assert.Equal(Values(lists["buildingClasses"]), Got(Net.Run(rds.GetBuildingClassListAsync())));
+        Assert.Equal(Values(lists["buildingTypes"]["1"]), Got(Net.Run(rds.GetBuildingTypeListAsync("1"))));
+        Assert.Equal(Values(lists["firmTypes"]), Got(Net.Run(rds.GetFirmTypeListAsync())));
+    }
+
+    [Fact]
+    public void ProductModelsLoadFromTheirBundlesWithTheRemoteMaterials()
+    {
+        var rds = Net.Scene();
+        Net.Run(SpecBuilder.Instance.SetUpMaterialsAsync());
+        var materials = rds.GetComponent<AssetCache>().materialMemoryCache;
+        var spec = new SpecResult { drawings = new[] { new SpecResult.SpecDrawing { id = "1",
+            products = new[] { Net.Run(rds.GetProductAsync("41012")), Net.Run(rds.GetProductAsync("41002")) } } } };
+
+        Net.Run(rds.DownloadProductsAssetsAsync(spec));
+        var faucet = rds.GetProductPrefab("41012");
+        Assert.Equal("41012", faucet.name);
+        Assert.Same(materials["Polished Chrome"], faucet.GetComponentInChildren<Renderer>().sharedMaterial);
+        Assert.NotNull(rds.GetProductPrefab("41002").GetComponent<AssetMetadata>());
+
+        var dryer = Net.Run(rds.GetProductAsync("41031")).file.unity.windows;
+        var prefab = Net.Run(rds.DownloadProductAssetAsync("41031", "31004", dryer.assetBundle, dryer.assetBundleVersion));
+        Assert.Equal("41031", prefab.name);
+        Assert.True(Caching.IsVersionCached(string.Format(ApiConfig.API_FILE, dryer.assetBundle), Hash128.Parse(dryer.assetBundleVersion)));
+    }
+}
