@@ -79,6 +79,9 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) { textures[name] = value; }
 
+        // A property by id is kept under the id's number.
+        public void SetTexture(int nameID, Texture value) { textures[nameID.ToString()] = value; }
+
         Texture GetTexture(string name)
         {
             return textures.TryGetValue(name, out var value) ? value : null;
