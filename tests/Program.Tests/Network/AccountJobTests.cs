@@ -20,7 +20,7 @@ public class AccountJobTests
         var rds = Net.Scene(login: false);
         string saved = Path.Combine(Application.persistentDataPath, "LastEnvConfig.json");
         File.Delete(saved);
-        WhiteLabelConfig.logo = null;
+        WhiteLabelConfig.logo = WhiteLabelConfig.logoWhite = null;
 
         Net.Run(ApiConfig.GetLocalConfig());
 
