@@ -22,7 +22,7 @@ namespace UnityEngine
         internal static string ActiveSceneName { get; private set; } = "";
 
         // Objects made inside this scope are prefab-like: not in the scene, no lifecycle, not found by Find*; Instantiate copies them into the scene.
-        internal static IDisposable BeginPrefab() => Lifecycle.PrefabScope();
+        public static IDisposable BeginPrefab() => Lifecycle.PrefabScope();
 
         // Runs build() with lifecycle deferred, then applies the scene-load rule to every component, then Awake+OnEnable
         // (active objects, creation order), then [RuntimeInitializeOnLoadMethod] methods of build's assembly.

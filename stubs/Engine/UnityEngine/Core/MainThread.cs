@@ -5,13 +5,20 @@ using System.Threading;
 
 namespace UnityEngine
 {
+    // One per EngineHost.Reset: work of a context retired by Reset is dropped, and its async methods no longer count.
     internal sealed class EngineSynchronizationContext : SynchronizationContext
     {
-        public override void Post(SendOrPostCallback d, object state) => MainThread.Enqueue(d, state);
+        internal int m_Operations;
+        internal volatile bool m_Retired;
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            if (!m_Retired) MainThread.Enqueue(d, state);
+        }
 
         public override void Send(SendOrPostCallback d, object state)
         {
-            if (MainThread.IsCurrent) { d(state); return; }
+            if (MainThread.IsCurrent || m_Retired) { d(state); return; }
             using (var done = new ManualResetEventSlim(false))
             {
                 Exception error = null;
@@ -28,29 +35,28 @@ namespace UnityEngine
 
         public override SynchronizationContext CreateCopy() => this;
 
-        public override void OperationStarted() => Interlocked.Increment(ref MainThread.s_Operations);
+        public override void OperationStarted() => Interlocked.Increment(ref m_Operations);
 
-        public override void OperationCompleted() => Interlocked.Decrement(ref MainThread.s_Operations);
+        public override void OperationCompleted() => Interlocked.Decrement(ref m_Operations);
     }
 
     internal static class MainThread
     {
         static int s_ThreadId;
         static readonly ConcurrentQueue<(SendOrPostCallback d, object state)> s_Queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
-        internal static int s_Operations;
-        internal static readonly EngineSynchronizationContext Context = new EngineSynchronizationContext();
+        static EngineSynchronizationContext s_Context = new EngineSynchronizationContext();
 
         internal static bool IsCurrent => s_ThreadId == 0 || Environment.CurrentManagedThreadId == s_ThreadId;
 
         internal static int QueuedCount => s_Queue.Count;
 
         // async void methods in flight (they started and have not finished)
-        internal static int Operations => Math.Max(0, Volatile.Read(ref s_Operations));
+        internal static int Operations => Math.Max(0, Volatile.Read(ref s_Context.m_Operations));
 
         internal static void Capture()
         {
             s_ThreadId = Environment.CurrentManagedThreadId;
-            if (SynchronizationContext.Current != Context) SynchronizationContext.SetSynchronizationContext(Context);
+            if (SynchronizationContext.Current != s_Context) SynchronizationContext.SetSynchronizationContext(s_Context);
         }
 
         internal static void Enqueue(SendOrPostCallback d, object state) => s_Queue.Enqueue((d, state));
@@ -70,8 +76,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            s_Context.m_Retired = true;
+            s_Context = new EngineSynchronizationContext();
             while (s_Queue.TryDequeue(out _)) { }
-            Interlocked.Exchange(ref s_Operations, 0);
+            if (s_ThreadId == Environment.CurrentManagedThreadId) SynchronizationContext.SetSynchronizationContext(s_Context);
             s_ThreadId = 0;
         }
     }
