@@ -19,9 +19,12 @@ namespace UnityEngine
             var rulePrefabs = new Dictionary<Type, Object>();
             int made = 0;
             foreach (var o in built)
+            {
                 if (o is GameObject go)
                     foreach (var c in go.ComponentsSnapshot())
                         if (seen.Add(c)) queue.Enqueue(c);
+                if (o is ScriptableObject so) FillInside(so, 0);
+            }
             while (queue.Count > 0)
             {
                 var c = queue.Dequeue();
@@ -84,6 +87,7 @@ namespace UnityEngine
             {
                 var so = ScriptableObject.CreateInstance(ft);
                 so.name = f.Name;
+                FillInside(so, 0);
                 return so;
             }
             if (sceneKind)
