@@ -21,19 +21,39 @@ namespace UnityEngine
             internal double Until;
             internal Routine Target;
             internal AsyncOperation Operation;
+            internal double StartTime;
+            internal bool Recurring;
         }
+
+        // A coroutine running longer than this (game seconds), or one a coroutine of the same method on the same
+        // object started for its next round, is a background loop: it runs on but doesn't count as pending work.
+        const double BackgroundAfter = 60.0;
+
+        [ThreadStatic] static Routine s_Current;
 
         static readonly object s_Lock = new object();
         static readonly List<Routine> s_Routines = new List<Routine>();
 
-        internal static int Count
+        static bool Counts(Routine r) => !r.Done && !r.Recurring && Time.s_Time - r.StartTime <= BackgroundAfter;
+
+        // Coroutines waiting on the main thread's own work (time, conditions, frames, other coroutines).
+        internal static int MainThreadCount
         {
-            get { lock (s_Lock) return s_Routines.Count; }
+            get
+            {
+                int n = 0;
+                lock (s_Lock)
+                    foreach (var r in s_Routines)
+                        if (Counts(r) && !(r.Kind == Wait.Operation && r.Operation != null && !r.Operation.isDone)) n++;
+                return n;
+            }
         }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var r = new Routine { Owner = owner, Root = routine };
+            var r = new Routine { Owner = owner, Root = routine, StartTime = Time.s_Time };
+            var current = s_Current;
+            if (current != null && ReferenceEquals(current.Owner, owner) && current.Root.GetType() == routine.GetType()) r.Recurring = true;
             r.Handle = new Coroutine { m_Routine = r };
             r.Stack.Push(routine);
             lock (s_Lock) s_Routines.Add(r);
@@ -49,6 +69,14 @@ namespace UnityEngine
         }
 
         static void Step(Routine r)
+        {
+            var outer = s_Current;
+            s_Current = r;
+            try { StepIn(r); }
+            finally { s_Current = outer; }
+        }
+
+        static void StepIn(Routine r)
         {
             while (!r.Done)
             {
@@ -127,7 +155,7 @@ namespace UnityEngine
                 int n = 0;
                 lock (s_Lock)
                     foreach (var r in s_Routines)
-                        if (r.Kind == Wait.Operation && r.Operation != null && !r.Operation.isDone) n++;
+                        if (Counts(r) && r.Kind == Wait.Operation && r.Operation != null && !r.Operation.isDone) n++;
                 return n;
             }
         }

@@ -141,7 +141,7 @@ namespace UnityEngine
         }
 
         static int MainThreadPending =>
-            Coroutines.Count - Coroutines.OperationWaitCount + MainThread.QueuedCount + Waits.MainThreadCount
+            Coroutines.MainThreadCount + MainThread.QueuedCount + Waits.MainThreadCount
             + Lifecycle.PendingDestroyCount + Lifecycle.PendingStartCount;
 
         static int OffThreadPending => Coroutines.OperationWaitCount + (Waits.Count - Waits.MainThreadCount) + MainThread.Operations + SourcesPending();
