@@ -1041,11 +1041,11 @@ namespace DORRATEC
         /// <para>used for the VR task creator tool</para>
         /// </summary>
         /// <param name="state"></param>
-        public void BackWallColliders(bool state)
+        public void BackWallColliders(bool enable)
         {
             foreach (GameObject wall in backWalls)
             {
-                wall.GetComponent<BoxCollider>().enabled = state;
+                wall.GetComponent<BoxCollider>().enabled = enable;
             }
         }
 

@@ -206,7 +206,7 @@ namespace DORRATEC
             roomNameField.text = roomName;
             roomNamePanel.SetActive(true);
             meshCreator.CreateRoom(false, true, false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable:true);
             RemoveMarkers();
             CreateMarkers();
             RemoveWallScales();
@@ -233,7 +233,7 @@ namespace DORRATEC
         {
             MeshCreator.instance.CreateRoom(true, false, false);
             ROOMEDIT = false;
-            meshCreator.BackWallColliders(false);
+            meshCreator.BackWallColliders(enable: false);
             RemoveWallScales();
             RemoveMarkers();
             DestroyWallDragPoint();
@@ -808,7 +808,7 @@ namespace DORRATEC
             // The room is rebuilt, and colliders are re-enabled afterwards, since rebuilding is
             // what applies the new thickness.
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable:true);
         }
 
         public void SetWallThickness_Feet(string value)
@@ -841,7 +841,7 @@ namespace DORRATEC
             wallThicknessField_Inches.text = inches.ToString();
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable:true);
         }
 
         public void SetWallThickness_Inches(string value)
@@ -870,7 +870,7 @@ namespace DORRATEC
             wallThicknessField_Inches.text = inches.ToString();
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable:true);
         }
         #endregion
 
@@ -884,7 +884,7 @@ namespace DORRATEC
             ceilingHeightField_Meters.text = newValue.ToString("F2");
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable:true);
         }
 
         public void SetCeilingHeight_Feet(string value)
@@ -913,7 +913,7 @@ namespace DORRATEC
             ceilingHeightField_Inches.text = inches.ToString();
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable:true);
         }
         public void SetCeilingHeight_Inches(string value)
         {
@@ -941,7 +941,7 @@ namespace DORRATEC
             ceilingHeightField_Inches.text = inches.ToString();
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable: true);
         }
         #endregion
 
@@ -984,7 +984,7 @@ namespace DORRATEC
             snappingValueField_Inches.text = inches.ToString();
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable: true);
         }
         public void SetSnappingValue_Inches(string value)
         {
@@ -1012,7 +1012,7 @@ namespace DORRATEC
             snappingValueField_Inches.text = inches.ToString();
 
             meshCreator.CreateRoom(editMode: false);
-            meshCreator.BackWallColliders(true);
+            meshCreator.BackWallColliders(enable: true);
         }
         #endregion
         #endregion
