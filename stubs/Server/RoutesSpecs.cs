@@ -110,6 +110,8 @@ public static partial class Routes
         {
             var spec = FindSpec(s, ServerApp.SessionOf(ctx), id, null);
             if (spec == null) return J.Error(ctx, 404, "no such spec");
+            // None until one is saved: the application then starts the spec from its default rooms.
+            if (spec.Config == null) return J.Ok(ctx, J.Wrap("spec", new JsonObject()));
             return J.Ok(ctx, J.Wrap("spec", J.Wrap("dorratecConfig", SpecConfig(spec))));
         });
 
