@@ -10,6 +10,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.HighDefinition;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The application's scene, as the missing scene asset held it: the root objects with the
@@ -25,7 +26,7 @@ public static class MainScene
     public static void Build()
     {
         // Cameras: the orbit rig (CameraManager walks its anchor in first-person view), the headset
-        // rig, the 2D room editor's, the room thumbnails' and the drawing editor's.
+        // rig, the room thumbnails', the 2D room editor's and the drawing editor's.
         var anchor = new GameObject("CameraAnchor");
         anchor.AddComponent<CapsuleCollider>();
         anchor.AddComponent<Rigidbody>();
@@ -62,7 +63,8 @@ public static class MainScene
         cameraManager.xrRig = xrRig;
         cameraManager.vrCameraTransform = vrCamera.transform;
 
-        // The ScriptableObject databases, one of each, shared by every field that names it.
+        // The ScriptableObject databases, one of each; the rule gives the same one to every other
+        // field that names it.
         specBuilder.materialsDB = ScriptableObject.CreateInstance<MaterialManagerSO>();
         specBuilder.materialsDB.materialLists = new List<SharedMaterial>();
         foreach (var name in MaterialNames)
@@ -75,19 +77,17 @@ public static class MainScene
         paletteColor.ColorCategory = "primary";
         paletteColor.ColorName = "main";
 
-        // The singletons code finds with FindObjectOfType or Instance.
-        var analytics = new GameObject("AnalyticsManager");
-        analytics.AddComponent<AmplitudeAnalyticsHandler>();
-        analytics.AddComponent<AnalyticsManager>();
-        new GameObject("ConnectivityChecker").AddComponent<ConnectivityChecker>().checkInterval = 5f;
-        new GameObject("SpecSceneManager").AddComponent<SpecSceneManager>();
+        // The room: the one MeshCreator builds and the room template collects the surfaces of,
+        // the room a spec starts with, its floor material, and the doors, windows and lights.
         var roomManager = new GameObject("RoomManager").AddComponent<RoomManager>();
         roomManager.mainCamera = mainCamera;
         roomManager.thumbnailCamera = thumbnailCamera;
+        var room = new GameObject("Room").AddComponent<RoomTemplate>();
+        roomManager.initialRoomTemplate = roomManager.currentRoomTemplate = room;
+        new GameObject("MeshCreator").AddComponent<MeshCreator>().roomCreationLocation = room.transform;
         var floorTile = FloorTile();
         roomManager.defaultFloorMaterial = floorTile;
         roomManager.defaultRoomDefinitions.Add(DefaultRoom(floorTile));
-        // The doors, windows and ceiling lights rooms are decorated with.
         roomManager.wallDecorPrefabs = new List<GameObject>();
         foreach (WALL_DECOR_TYPE type in Enum.GetValues(typeof(WALL_DECOR_TYPE)))
         {
@@ -97,18 +97,22 @@ public static class MainScene
                 decor.AddComponent<CustomLightData>().lightObject = PrefabChild<HDAdditionalLightData>(decor, "Light");
             roomManager.wallDecorPrefabs.Add(decor);
         }
+
+        // The singletons code finds with FindObjectOfType or Instance.
+        var analytics = new GameObject("AnalyticsManager");
+        analytics.AddComponent<AmplitudeAnalyticsHandler>();
+        analytics.AddComponent<AnalyticsManager>();
+        new GameObject("ConnectivityChecker").AddComponent<ConnectivityChecker>().checkInterval = 5f;
+        var specScene = new GameObject("SpecSceneManager").AddComponent<SpecSceneManager>();
         new GameObject("ProjectConfigManager").AddComponent<ProjectConfigManager>();
-        // The room MeshCreator builds, whose surfaces the room template collects.
-        var room = new GameObject("Room").AddComponent<RoomTemplate>();
-        roomManager.initialRoomTemplate = roomManager.currentRoomTemplate = room;
-        var meshCreator = new GameObject("MeshCreator").AddComponent<MeshCreator>();
-        meshCreator.roomCreationLocation = room.transform;
         new GameObject("ReflectionsRendering").AddComponent<ReflectionsRendering>();
-        new GameObject("UndoRedoSystem").AddComponent<UndoRedoSystem>();
+        var undoRedo = new GameObject("UndoRedoSystem").AddComponent<UndoRedoSystem>();
         new GameObject("UndoRedoSystemRoomEditor").AddComponent<UndoRedoSystemRoomEditor>();
         new GameObject("ColorSchema").AddComponent<ColorSchema>();
         new GameObject("GlowController").AddComponent<GlowController>();
+        new GameObject("TransformGizmo").AddComponent<TransformGizmo>().targetMainProduct = None<ProductObject>();
         new GameObject("ScreenShooter").AddComponent<ScreenShooter>().mainCamera = mainCamera;
+        new GameObject("WhitelabelFeatureManager").AddComponent<UIWhitelabelFeatureManager>();
         var placement = new GameObject("PlacementRules");
         placement.AddComponent<WorldPlacementRulesEngine>();
         placement.AddComponent<ProductConnectionsRulesEngine>().connectionRulesDB = ScriptableObject.CreateInstance<ConnectionRulesDB>();
@@ -118,15 +122,35 @@ public static class MainScene
         var canvas = canvasObject.transform;
         var uiManager = Panel<UIManager>(canvas, "UIManager");
         uiManager.remoteDataService = remoteDataService;
-        new GameObject("WhitelabelFeatureManager").AddComponent<UIWhitelabelFeatureManager>();
+        uiManager.exitButton = Button(uiManager.gameObject, uiManager.QuitApplication).gameObject;
 
-        // The room editor's instance must be set (its Awake) before the editor camera's Awake.
+        // The room editor's instance must be set (its Awake) before its camera's Awake.
         var roomEditor = Panel<UIRoomEditor>(canvas, "RoomEditor");
         roomEditor.mainCanvas = canvasObject.GetComponent<Canvas>();
         var roomEditorCamera = Child(new GameObject("RoomEditorCameraAnchor"), "RoomEditorCamera");
         roomEditor.roomEditorCamera = roomEditorCamera.AddComponent<Camera>();
         roomEditor.roomEditorCamera.orthographic = true;
         roomEditorCamera.AddComponent<RoomEditorCamera>();
+        roomEditor.wallMarkerGuide = Prefab<UIFollowPoint>("WallMarker", typeof(Image));
+        roomEditor.doorMarkerGuide = Prefab<UIFollowTarget>("DoorMarker", typeof(Image));
+        roomEditor.windowMarkerGuide = Prefab<UIFollowTarget>("WindowMarker", typeof(Image));
+        roomEditor.lightMarkerGuide = Prefab<UIFollowTarget>("LightMarker", typeof(Image));
+        roomEditor.wallScalePrefab = Prefab<RectTransform>("WallScale");
+        PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "LeftBorder");
+        PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "RightBorder");
+        PrefabChild<TextMeshProUGUI>(roomEditor.wallScalePrefab, "Length");
+        // Two wall decor delete options of one type (the decor's and the light's), each with no
+        // decor selected yet, and the wall division editor's two trim sliders.
+        roomEditor.deleteWallDecorOption = Panel<UIDeleteWallDecor>(roomEditor.transform, "DeleteWallDecor");
+        roomEditor.deleteWallDecorOption.wallDecor = None<GameObject>();
+        roomEditor.lightOptions = Panel<UILightOptionsFloating>(roomEditor.transform, "LightOptions");
+        roomEditor.lightOptions.lightDelete = Panel<UIDeleteWallDecor>(roomEditor.lightOptions.transform, "DeleteLight");
+        roomEditor.lightOptions.lightDelete.wallDecor = None<GameObject>();
+        roomEditor.lightOptions.lightEdit = Panel<UIEditLight>(roomEditor.lightOptions.transform, "EditLight");
+        roomEditor.lightOptions.lightEdit.wallDecor = None<GameObject>();
+        var divisions = roomEditor.finishTabWallDivisions = Panel<UIWallDivisionEditor>(roomEditor.transform, "WallDivisions");
+        divisions.trimTopSlider = Panel<UIWallDivision>(divisions.transform, "TrimTop");
+        divisions.trimBottomSlider = Panel<UIWallDivision>(divisions.transform, "TrimBottom");
 
         var drawingEditor = new GameObject("DrawingEditorManager").AddComponent<DrawingEditorManager>();
         drawingEditor.cameraManager = cameraManager;
@@ -136,84 +160,26 @@ public static class MainScene
         drawingEditorCamera.SetActive(false);
 
         Login(canvas, uiManager, remoteDataService);
-        uiManager.uiSpecSelectionManager = SpecSelection(canvas, application);
-        // Two cards of one type: the catalogue product's and the generic product's.
-        uiManager.uiSpecProductDetailManager = ProductDetail(canvas, "SpecProductDetail");
-        uiManager.uiOfflineProductDetailManager = ProductDetail(canvas, "OfflineProductDetail");
-        // The settings menu hides its own parent once it is filled.
-        uiManager.settingsMenu = Panel<UISettingsManager>(Panel<RectTransform>(canvas, "SettingsMenu"), "Settings");
-        uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
-        Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading..." });
-        uiManager.loadingScreenController.gameObject.SetActive(false);
+        var selection = uiManager.uiSpecSelectionManager = SpecSelection(canvas, application);
+        var panels = RoomPanels(canvas, uiManager, floorTile);
+        var dialogs = Dialogs(canvas);
 
-        // The room editing interface: toolbar, panels and their lists.
-        // The toolbar is what the loading screen hides; the panels below fill while it shows.
-        var mainUI = canvas;
-        uiManager.mainUIInterface = Panel<MainScreenController>(canvas, "PNL_Main").gameObject;
-        uiManager.uiMySpecManager = MySpec(mainUI);
-        uiManager.uiTabsMaterialManager = TabsMaterial(mainUI, floorTile);
-        var offlineProducts = Panel<UIOfflineProductManager>(mainUI, "OfflineProducts");
-        offlineProducts.prefabProductCard = Prefab<UIProductDataController>("OfflineProductCard");
-        var roomTemplates = Panel<UIRoomTemplatesManager>(mainUI, "RoomTemplates");
-        roomTemplates.roomTemplateUIPrefab = Prefab<UIRoomTemplate>("RoomTemplateCard");
-        roomTemplates.roomEditor = roomEditor;
-        uiManager.uIRoomTemplatesManager = roomTemplates;
-        var categories = Panel<UICategoryBrowseManager>(mainUI, "CategoryBrowse");
-        categories.Category = Prefab<UICategoryController>("Category");
-        categories.ProductType = Prefab<UICategoryProductTypeController>("ProductType");
-        categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
-        Panel<ImageGallery>(mainUI, "Gallery").GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage");
-        var mounting = Panel<UIMountingController>(mainUI, "Mounting");
-        mounting.mountPointUI = MountPoint("MountPoint");
-        mounting.mountPointUiADA = MountPoint("MountPointADA");
-        mounting.mountBarUI = Prefab<RectTransform>("MountBar");
-        mounting.mountPointDraggablePrefab = Prefab<RectTransform>("MountPointDraggable");
-        Panel<UIProductSearch>(mainUI, "ProductSearch").searchFilterPrefab = Prefab<UISearchFilter>("SearchFilter");
-        Panel<UISearchResultOptionsManager>(mainUI, "SearchResultOptions").OptionPrefab = Prefab<UIOptionController>("Option");
-        var productEditors = Panel<UIProductEditorControllerManager>(mainUI, "ProductEditors");
-        productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
-        productEditors.productEditorAddPrefab = Prefab<UIProductEditorAddController>("ProductEditorAdd");
-        var brochure = Panel<UIBrochureDownloadManager>(mainUI, "BrochureDownload");
-        brochure.brochureCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("BrochureCover", typeof(Toggle));
-        brochure.specBookletCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("SpecBookletCover", typeof(Toggle));
-        brochure.drawingScreenshotSelectorPrefab = Prefab<UIBrochureDrawingScreenshotSelector>("DrawingScreenshotSelector");
-        brochure.screenshotButtonPrefab = Prefab<UIBrochureScreenshotButton>("ScreenshotButton");
-        var cart = Panel<UIEcommerceManager>(mainUI, "ShoppingCart");
-        cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
-        cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
-
-        // The spec selection's dialogs.
-        var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
-        explore.LayoutPrefab = Prefab<UILayoutType>("Layout");
-        var location = Panel<UILocationSelection>(canvas, "LocationSelection");
-        location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem");
-        location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem");
-        location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem");
-        // The wizards hide their own parent when done.
-        var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
-        newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType");
-        newProject.collaboratorTabPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorTab");
-        newProject.collaboratorEmailButtonPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorEmail");
-        var newMasters = Panel<UINewMastersValidator>(Panel<RectTransform>(canvas, "NewMastersWindow"), "NewMasters");
-        newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType");
-        newMasters.collaboratorTabPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorTab");
-        newMasters.collaboratorEmailButtonPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorEmail");
-        var datePicker = Panel<UIDatePickerManager>(Panel<RectTransform>(canvas, "DatePickerWindow"), "DatePicker");
-        datePicker.dayButtonPrefab = Prefab<Button>("Day").GetComponent<Button>();
-        PrefabChild<TextMeshProUGUI>(datePicker.dayButtonPrefab.gameObject, "Label");
-        foreach (var dialog in new Component[] { explore, location, newProject.transform.parent, newMasters.transform.parent, datePicker.transform.parent })
-            dialog.gameObject.SetActive(false);
-
-        // The 2D room editor's markers.
-        roomEditor.wallMarkerGuide = Prefab<UIFollowPoint>("WallMarker");
-        roomEditor.doorMarkerGuide = Prefab<UIFollowTarget>("DoorMarker");
-        roomEditor.windowMarkerGuide = Prefab<UIFollowTarget>("WindowMarker");
-        roomEditor.lightMarkerGuide = Prefab<UIFollowTarget>("LightMarker");
-        roomEditor.wallScalePrefab = Prefab<RectTransform>("WallScale");
-        PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "LeftBorder");
-        PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "RightBorder");
-
+        // The scene's state events: what entering and leaving states call beside code's own
+        // subscribers.
         Listen(DORRATECState.InitializeRoomEdit3D, application.LoadSpec);
+        // Back at the spec list the last spec's room is cleared without saving; guests go on to
+        // the demo rooms.
+        Listen(DORRATECState.SpecSelection, specScene.ClearAllDrawings, specScene.ClearRoomData, panels.gallery.ClearGallery,
+            undoRedo.ClearCommandsHistory, selection.Init);
+        Listen(DORRATECState.ExploreDorratecNavigation, dialogs.explore.Init);
+        Listen(DORRATECState.CreateMySpace, dialogs.createMySpace.Init);
+        Listen(DORRATECState.DownloadPanel, panels.brochure.Init);
+        ListenExit(DORRATECState.RoomEdit2D, roomEditor.ExitEditMode, () => uiManager.editViews.UpdateViewBtnUI(false));
+        Listen(DORRATECState.RoomEdit2D, roomEditor.Init, () => uiManager.editViews.UpdateViewBtnUI(true));
+        Listen(DORRATECState.FirstPersonView, panels.toolbar.SetUpFirstPersonViewUI);
+        ListenExit(DORRATECState.FirstPersonView, panels.toolbar.SetUpSceneViewUI);
+        Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor);
+        ListenExit(DORRATECState.DrawingEditor, drawingEditor.ExitDrawingEditor);
     }
 
     // A state per DORRATECState (Init among them), each relaying enter and exit to StateManager.
@@ -242,6 +208,25 @@ public static class MainScene
         window.uiLoginManager = login;
         window.loginPanel = login.loginPanel = Panel<RectTransform>(window.transform, "LoginPanel").gameObject;
         window.signupPanel = login.signUpPanel = Panel<RectTransform>(window.transform, "SignUpPanel").gameObject;
+        window.buttonsPanel = Panel<RectTransform>(window.transform, "ButtonsPanel").gameObject;
+        login.forgotPasswordPanel = Panel<RectTransform>(window.transform, "ForgotPasswordPanel").gameObject;
+        login.inactiveAccountPanel = Panel<RectTransform>(window.transform, "InactiveAccountPanel").gameObject;
+        login.registrationPanel = Panel<RectTransform>(window.transform, "RegistrationPanel").gameObject;
+
+        login.loginButton = Button(login.loginPanel, login.OnLoginButton);
+        Button(window.buttonsPanel, login.OnGuestLoginButton);
+        Button(window.buttonsPanel, window.ShowLogin);
+        Button(window.buttonsPanel, window.ShowSignUp);
+        Button(login.loginPanel, window.ShowForgotPassword);
+        Button(login.forgotPasswordPanel, login.OnSendForgotPasswordButton);
+        Button(login.inactiveAccountPanel, login.OnResendActivationButton);
+        Button(login.signUpPanel, login.OnSignUpContinueButton);
+        Button(login.registrationPanel, login.OnSignUpButton);
+        // The company page: three required fields of one type.
+        var registration = login.registrationManager = Panel<UIRegistrationManager>(login.registrationPanel.transform, "Registration");
+        registration.companyNameRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyNameRequired");
+        registration.companyAddressRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyAddressRequired");
+        registration.copmanyPostcodeRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyPostcodeRequired");
     }
 
     static UISpecSelectionManager SpecSelection(Transform canvas, DorratecApplication application)
@@ -261,30 +246,52 @@ public static class MainScene
         selection.specsToggle.isOn = true;
         foreach (var toggle in new[] { selection.specsToggle, selection.projectsToggle, selection.mastersToggle })
             toggle.group = selection.optionsToggleGroup;
+
+        selection.nextPageButton = Button(selection.gameObject, () => selection.OnNavigationButton(1), "NextPage");
+        selection.previousPageButton = Button(selection.gameObject, () => selection.OnNavigationButton(-1), "PreviousPage");
+        selection.editSpecOptionsPanel = Panel<RectTransform>(selection.transform, "EditSpecOptions").gameObject;
+        selection.editSpecNamePanel = Panel<RectTransform>(selection.transform, "EditSpecName").gameObject;
+        selection.deleteSpecConfirmPanel = Panel<RectTransform>(selection.transform, "DeleteSpecConfirm").gameObject;
+        selection.newSpecConfirmButton = Button(selection.gameObject, selection.OnCreateNewSpecButton);
+        Button(selection.editSpecOptionsPanel, selection.OnEditNameButton);
+        Button(selection.editSpecOptionsPanel, selection.OnDeleteButton);
+        selection.editSpecConfirmButton = Button(selection.editSpecNamePanel, selection.OnEditNameConfirmButton);
+        Button(selection.deleteSpecConfirmPanel, selection.OnDeleteConfirmButton);
         selection.gameObject.SetActive(false);
         return selection;
     }
 
-    static UIMySpecManager MySpec(Transform parent)
+    // The room editing screen: the toolbar the loading screen hides, and the panels that fill
+    // while it shows (their lists need them active).
+    static (MainScreenController toolbar, ImageGallery gallery, UIBrochureDownloadManager brochure) RoomPanels(Transform canvas, UIManager uiManager, MaterialTileObject floorTile)
     {
-        var mySpec = Panel<UIMySpecManager>(parent, "MySpec");
+        var toolbar = Panel<MainScreenController>(canvas, "PNL_Main");
+        uiManager.mainUIInterface = toolbar.gameObject;
+        // Save effects of one type: the spec's save and the lost connection's warning.
+        toolbar.specSaveEffects = Panel<UISaveEffects>(toolbar.transform, "SpecSaveEffects");
+        uiManager.noConnectionWarning = Panel<UISaveEffects>(uiManager.transform, "NoConnectionWarning");
+        foreach (UnityAction onClick in new UnityAction[] { toolbar.OnDashboardButtonPressed, toolbar.OnSaveSpecRemotelyButtonPressed,
+            toolbar.OnSaveAndExitButtonPressed, toolbar.OnSyncSpecDORRATECConfigButtonPressed, toolbar.OnUndoButtonPressed,
+            toolbar.OnRedoButtonPressed, toolbar.OnEraseButtonPressed, toolbar.OnVRModeButtonPressed, toolbar.OnTakeScreenshotButtonPressed,
+            toolbar.OnTakeScreenshotButtonPressedHD, toolbar.FullRoomCapture, toolbar.OnShowHideLeftMenuButtonPressed, toolbar.OnExitButtonPressed })
+            Button(toolbar.gameObject, onClick);
+
+        var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
         mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing");
         mySpec.prefabUIContainerSpecProduct = Prefab<UISpecProductsContainer>("SpecProductsContainer");
         mySpec.prefabUISpecProduct = Prefab<UISpecProductController>("SpecProduct");
         mySpec.prefabUIProductDivider = Prefab<RectTransform>("ProductDivider");
-        return mySpec;
-    }
 
-    static UIProductDetailManager ProductDetail(Transform canvas, string name)
-    {
-        var card = Panel<UIProductDetailManager>(canvas, name);
-        card.ui_prefab_ProductData = Prefab<UIProductDataController>("ProductData");
-        return card;
-    }
+        // Two cards of one type: the catalogue product's and the generic product's.
+        uiManager.uiSpecProductDetailManager = ProductDetail(canvas, "SpecProductDetail");
+        uiManager.uiOfflineProductDetailManager = ProductDetail(canvas, "OfflineProductDetail");
+        // The settings menu hides its own parent once it is filled.
+        uiManager.settingsMenu = Panel<UISettingsManager>(Panel<RectTransform>(canvas, "SettingsMenu"), "Settings");
+        uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
+        Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading..." });
+        uiManager.loadingScreenController.gameObject.SetActive(false);
 
-    static UITabsMaterialManager TabsMaterial(Transform parent, MaterialTileObject floorTile)
-    {
-        var tabs = Panel<UITabsMaterialManager>(parent, "TabsMaterial");
+        var tabs = uiManager.uiTabsMaterialManager = Panel<UITabsMaterialManager>(canvas, "TabsMaterial");
         tabs.materialTiles = new List<MaterialTileObject> { floorTile };
         tabs.prefabPaintsTile = Prefab<UIPaintSelector>("PaintTile", typeof(Image));
         tabs.prefabMaterialTile = Prefab<UITileSelector>("MaterialTile", typeof(Image));
@@ -298,7 +305,106 @@ public static class MainScene
             palette.tabs.Add(Panel<Button>(palette.transform, colour + "Tab"));
             palette.tabsColours.Add(palette.tabs[palette.tabs.Count - 1].gameObject.AddComponent<Image>());
         }
-        return tabs;
+
+        // The wall options' three tabs.
+        var wallOptions = uiManager.uITabWallOptionsManager = Panel<UITabWallOptionsManager>(canvas, "WallOptions");
+        wallOptions.FinishTab = Panel<UITabWallOptionsController>(wallOptions.transform, "FinishTab");
+        wallOptions.DivisionsTab = Panel<UITabWallOptionsController>(wallOptions.transform, "DivisionsTab");
+        wallOptions.TrimTab = Panel<UITabWallOptionsController>(wallOptions.transform, "TrimTab");
+        // The catalogue: its result card's two tabs and nothing to replace yet, the filters' two.
+        var catalogue = uiManager.uiProductCatalogManager = Panel<UIProductCatalogManager>(canvas, "ProductCatalog");
+        var result = catalogue.productSearchResultDisplay = Panel<UIRightProductResultDisplay>(catalogue.transform, "ProductResult");
+        result.featuresTab = Panel<UiTabsSeriesAttributeController>(result.transform, "FeaturesTab");
+        result.optionsTab = Panel<UiTabsSeriesAttributeController>(result.transform, "OptionsTab");
+        result.productToReplace = None<UIProductEditorController>();
+        var filters = catalogue.SearchFilterOptions = Panel<UIFilterOptionManager>(catalogue.transform, "SearchFilters");
+        filters.brandFilter = Panel<UIFilterOption>(filters.transform, "BrandFilter");
+        filters.attributeFilter = Panel<UIFilterOption>(filters.transform, "AttributeFilter");
+        Panel<UIOfflineProductManager>(canvas, "OfflineProducts").prefabProductCard = Prefab<UIProductDataController>("OfflineProductCard");
+        var roomTemplates = uiManager.uIRoomTemplatesManager = Panel<UIRoomTemplatesManager>(canvas, "RoomTemplates");
+        roomTemplates.roomTemplateUIPrefab = Prefab<UIRoomTemplate>("RoomTemplateCard");
+        var categories = Panel<UICategoryBrowseManager>(canvas, "CategoryBrowse");
+        categories.Category = Prefab<UICategoryController>("Category");
+        categories.ProductType = Prefab<UICategoryProductTypeController>("ProductType");
+        categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
+        var gallery = Panel<ImageGallery>(canvas, "Gallery");
+        gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage");
+        var mounting = Panel<UIMountingController>(canvas, "Mounting");
+        mounting.mountPointUI = MountPoint("MountPoint");
+        mounting.mountPointUiADA = MountPoint("MountPointADA");
+        mounting.mountBarUI = Prefab<RectTransform>("MountBar");
+        mounting.mountPointDraggablePrefab = Prefab<RectTransform>("MountPointDraggable");
+        Panel<UIProductSearch>(canvas, "ProductSearch").searchFilterPrefab = Prefab<UISearchFilter>("SearchFilter");
+        Panel<UISearchResultOptionsManager>(canvas, "SearchResultOptions").OptionPrefab = Prefab<UIOptionController>("Option");
+        var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
+        productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
+        productEditors.productEditorAddPrefab = Prefab<UIProductEditorAddController>("ProductEditorAdd");
+        var brochure = Panel<UIBrochureDownloadManager>(canvas, "BrochureDownload");
+        brochure.brochureCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("BrochureCover", typeof(Toggle));
+        brochure.specBookletCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("SpecBookletCover", typeof(Toggle));
+        brochure.drawingScreenshotSelectorPrefab = Prefab<UIBrochureDrawingScreenshotSelector>("DrawingScreenshotSelector");
+        brochure.screenshotButtonPrefab = Prefab<UIBrochureScreenshotButton>("ScreenshotButton");
+        var cart = Panel<UIEcommerceManager>(canvas, "ShoppingCart");
+        cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
+        cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
+
+        // The tooltip (its fade is an animation: shown, then faded out by the bool FadeOut) and the
+        // tutorial overlay with an animator of its own (the steps were the controller asset's).
+        var tooltip = Panel<Animator>(canvas, "Tooltip");
+        var tooltipController = new AnimatorController { defaultState = "Shown" };
+        tooltipController.AddState("Shown");
+        tooltipController.AddState("FadeOut");
+        tooltipController.AddTransition("FadeOut", "FadeOut");
+        tooltip.runtimeAnimatorController = tooltipController;
+        Panel<TextMeshProUGUI>(tooltip.transform, "Text");
+        tooltip.gameObject.AddComponent<UITooltip>();
+        var tutorial = Panel<TutorialManager>(canvas, "Tutorial");
+        tutorial.TutorialCanvas = tutorial.gameObject.AddComponent<CanvasGroup>();
+        tutorial.TutorialAnimator = tutorial.gameObject.AddComponent<Animator>();
+        var tutorialController = new AnimatorController { defaultState = "Init" };
+        tutorialController.AddState("Init");
+        tutorial.TutorialAnimator.runtimeAnimatorController = tutorialController;
+        return (toolbar, gallery, brochure);
+    }
+
+    // The spec selection's and sign-up's dialogs; the windows start closed.
+    static (UIExploreDorratec explore, UICreateMySpace createMySpace) Dialogs(Transform canvas)
+    {
+        var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
+        explore.LayoutPrefab = Prefab<UILayoutType>("Layout");
+        var createMySpace = Panel<UICreateMySpace>(canvas, "CreateMySpace");
+        Panel<UIGuestLogin>(canvas, "GuestLogin");
+        Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
+        var location = Panel<UILocationSelection>(canvas, "LocationSelection");
+        location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem");
+        location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem");
+        location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem");
+        // The wizards and the date picker hide their own parent when done.
+        var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
+        newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");
+        newProject.indexControllerStepTwo = Panel<UINewProjectIndexController>(newProject.transform, "StepTwo");
+        newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType");
+        newProject.collaboratorTabPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorTab");
+        newProject.collaboratorEmailButtonPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorEmail");
+        var newMasters = Panel<UINewMastersValidator>(Panel<RectTransform>(canvas, "NewMastersWindow"), "NewMasters");
+        newMasters.indexControllerStepOne = Panel<UINewProjectIndexController>(newMasters.transform, "StepOne");
+        newMasters.indexControllerStepTwo = Panel<UINewProjectIndexController>(newMasters.transform, "StepTwo");
+        newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType");
+        newMasters.collaboratorTabPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorTab");
+        newMasters.collaboratorEmailButtonPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorEmail");
+        var datePicker = Panel<UIDatePickerManager>(Panel<RectTransform>(canvas, "DatePickerWindow"), "DatePicker");
+        datePicker.dayButtonPrefab = Prefab<Button>("Day").GetComponent<Button>();
+        PrefabChild<TextMeshProUGUI>(datePicker.dayButtonPrefab.gameObject, "Label");
+        foreach (var window in new Component[] { location, newProject.transform.parent, newMasters.transform.parent, datePicker.transform.parent })
+            window.gameObject.SetActive(false);
+        return (explore, createMySpace);
+    }
+
+    static UIProductDetailManager ProductDetail(Transform canvas, string name)
+    {
+        var card = Panel<UIProductDetailManager>(canvas, name);
+        card.ui_prefab_ProductData = Prefab<UIProductDataController>("ProductData");
+        return card;
     }
 
     // The floor material new rooms get (material id 0).
@@ -346,6 +452,14 @@ public static class MainScene
         return panel.GetComponent<T>() ?? panel.AddComponent<T>();
     }
 
+    // A button under parent, named after its handler, that calls it.
+    static Button Button(GameObject parent, UnityAction onClick, string name = null)
+    {
+        var button = Panel<Button>(parent.transform, name ?? onClick.Method.Name);
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
     // An object outside the scene that Instantiate copies in; the scene-load rule fills its fields.
     static GameObject Prefab<T>(string name, params Type[] more) where T : Component
     {
@@ -364,18 +478,32 @@ public static class MainScene
             return Panel<T>(prefab.transform, name);
     }
 
+    // An empty reference, as the scene asset left it: the scene-load rule fills only the fields it
+    // finds null, and a destroyed object reads as null to the code, as Unity's empty field does.
+    static T None<T>() where T : Object
+    {
+        var holder = new GameObject("None");
+        var none = typeof(T) == typeof(GameObject) ? (Object)holder : holder.AddComponent(typeof(T));
+        Object.DestroyImmediate(holder);
+        return (T)none;
+    }
+
     // A private serialised field, as the inspector sets it.
     static void Set(object component, string field, object value) =>
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
 
-    // A StateListener calling the handlers when the state is entered and left.
-    static void Listen(DORRATECState state, UnityAction onEnter, UnityAction onExit = null)
+    // StateListeners calling the handlers when the state is entered, or left.
+    static void Listen(DORRATECState state, params UnityAction[] onEnter) => Listener(state, onEnter, new UnityAction[0]);
+
+    static void ListenExit(DORRATECState state, params UnityAction[] onExit) => Listener(state, new UnityAction[0], onExit);
+
+    static void Listener(DORRATECState state, UnityAction[] onEnter, UnityAction[] onExit)
     {
-        var listener = new GameObject("On" + state).AddComponent<StateListener>();
+        var listener = new GameObject((onEnter.Length > 0 ? "Enter" : "Exit") + state).AddComponent<StateListener>();
         listener.State.Add(state);
         listener.OnStateEnter = new UnityEvent();
         listener.OnStateExit = new UnityEvent();
-        if (onEnter != null) listener.OnStateEnter.AddListener(onEnter);
-        if (onExit != null) listener.OnStateExit.AddListener(onExit);
+        foreach (var action in onEnter) listener.OnStateEnter.AddListener(action);
+        foreach (var action in onExit) listener.OnStateExit.AddListener(action);
     }
 }

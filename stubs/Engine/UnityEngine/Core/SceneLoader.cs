@@ -52,6 +52,9 @@ namespace UnityEngine
 
         static bool prefabFieldName(FieldInfo f) => f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 
+        // A widget belongs to one panel: the builder's widgets are not shared out to other fields.
+        static bool IsWidget(Object o) => o is UI.Selectable || o is UI.Graphic || o is CanvasGroup;
+
         static bool SameRoot(GameObject a, GameObject b) => ReferenceEquals(a.m_Transform.Root, b.m_Transform.Root);
 
         static IEnumerable<Component> AllComponents(GameObject go)
@@ -76,7 +79,7 @@ namespace UnityEngine
                     {
                         var go = oc.m_GameObject;
                         if ((object)go == null) continue;
-                        if (go.m_InScene ? (project || byBuilder.Contains(o)) : project && SameRoot(go, owner.m_GameObject)) return o;
+                        if (go.m_InScene ? (project || (byBuilder.Contains(o) && !IsWidget(o))) : project && SameRoot(go, owner.m_GameObject)) return o;
                     }
                     else if (project || byBuilder.Contains(o)) return o;
                 }
