@@ -4,6 +4,7 @@ using System.Reflection;
 using DORRATEC;
 using DORRATEC.NetworkService;
 using DORRATEC.UndoRedo;
+using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -201,7 +202,11 @@ public static class MainScene
         // UIManager.ToggleLoginPanel hides the screen through its CanvasGroup.
         login.gameObject.AddComponent<CanvasGroup>();
         login.remoteDataService = remoteDataService;
+        login.signUpErrorText = Label(login, "SignUpError");
         uiManager.loginManager = login;
+        var resetPassword = uiManager.resetPassword = Panel<UIResetPassword>(canvas, "ResetPassword");
+        resetPassword.newPasswordErrorText = Label(resetPassword, "NewPasswordError");
+        resetPassword.confirmPasswordErrorText = Label(resetPassword, "ConfirmPasswordError");
         // The window that resizes between the login and sign-up forms shows the same forms.
         var window = Panel<UIQuickStartWindowController>(login.transform, "QuickStartWindow");
         login.uiQuickStartWindowController = window;
@@ -227,6 +232,8 @@ public static class MainScene
         registration.companyNameRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyNameRequired");
         registration.companyAddressRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyAddressRequired");
         registration.copmanyPostcodeRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyPostcodeRequired");
+        foreach (var required in new[] { registration.companyNameRequiredField, registration.companyAddressRequiredField, registration.copmanyPostcodeRequiredField })
+            required.errorText = Label(required, "Error");
     }
 
     static UISpecSelectionManager SpecSelection(Transform canvas, DorratecApplication application)
@@ -289,9 +296,13 @@ public static class MainScene
         uiManager.settingsMenu = Panel<UISettingsManager>(Panel<RectTransform>(canvas, "SettingsMenu"), "Settings");
         uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
         Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading..." });
+        Set(uiManager.loadingScreenController, "loadingScreenText", Label(uiManager.loadingScreenController, "Hint"));
         uiManager.loadingScreenController.gameObject.SetActive(false);
 
         var tabs = uiManager.uiTabsMaterialManager = Panel<UITabsMaterialManager>(canvas, "TabsMaterial");
+        tabs.panelTitle = Label(tabs, "Title");
+        tabs.productTile = Label(tabs, "ProductTile");
+        tabs.productInfo = Label(tabs, "ProductInfo");
         tabs.materialTiles = new List<MaterialTileObject> { floorTile };
         tabs.prefabPaintsTile = Prefab<UIPaintSelector>("PaintTile", typeof(Image));
         tabs.prefabMaterialTile = Prefab<UITileSelector>("MaterialTile", typeof(Image));
@@ -313,6 +324,13 @@ public static class MainScene
         wallOptions.TrimTab = Panel<UITabWallOptionsController>(wallOptions.transform, "TrimTab");
         // The catalogue: its result card's two tabs and nothing to replace yet, the filters' two.
         var catalogue = uiManager.uiProductCatalogManager = Panel<UIProductCatalogManager>(canvas, "ProductCatalog");
+        catalogue.SearchExceptionReporterTitle = Label(catalogue, "SearchExceptionTitle");
+        catalogue.SearchExceptionReporterDetails = Label(catalogue, "SearchExceptionDetails");
+        catalogue.SearchExceptionReporterDetailsParams = catalogue.SearchExceptionReporterDetails.gameObject.AddComponent<LocalizationParamsManager>();
+        var loading = catalogue.ProductSearchLoadingController = Panel<UIProductSearchLoadingController>(catalogue.transform, "SearchLoading");
+        var log = Label(loading, "Log");
+        Set(loading, "localizeLog", log);
+        Set(loading, "paramsManagerLog", log.gameObject.AddComponent<LocalizationParamsManager>());
         var result = catalogue.productSearchResultDisplay = Panel<UIRightProductResultDisplay>(catalogue.transform, "ProductResult");
         result.featuresTab = Panel<UiTabsSeriesAttributeController>(result.transform, "FeaturesTab");
         result.optionsTab = Panel<UiTabsSeriesAttributeController>(result.transform, "OptionsTab");
@@ -329,12 +347,16 @@ public static class MainScene
         categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
         var gallery = Panel<ImageGallery>(canvas, "Gallery");
         gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage");
+        gallery.selectionText = Label(gallery, "Selection");
+        gallery.selectionTextParams = gallery.selectionText.gameObject.AddComponent<LocalizationParamsManager>();
         var mounting = Panel<UIMountingController>(canvas, "Mounting");
         mounting.mountPointUI = MountPoint("MountPoint");
         mounting.mountPointUiADA = MountPoint("MountPointADA");
         mounting.mountBarUI = Prefab<RectTransform>("MountBar");
         mounting.mountPointDraggablePrefab = Prefab<RectTransform>("MountPointDraggable");
-        Panel<UIProductSearch>(canvas, "ProductSearch").searchFilterPrefab = Prefab<UISearchFilter>("SearchFilter");
+        var search = Panel<UIProductSearch>(canvas, "ProductSearch");
+        search.searchFilterPrefab = Prefab<UISearchFilter>("SearchFilter");
+        search.searchBarPlaceholderLocalize = Label(search, "SearchPlaceholder");
         Panel<UISearchResultOptionsManager>(canvas, "SearchResultOptions").OptionPrefab = Prefab<UIOptionController>("Option");
         var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
         productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
@@ -436,6 +458,10 @@ public static class MainScene
         PrefabChild<TextMeshProUGUI>(point, "Label");
         return point;
     }
+
+    // A label under owner with the Localize that writes its term's text into it.
+    static Localize Label(Component owner, string name) =>
+        Panel<TextMeshProUGUI>(owner.transform, name).gameObject.AddComponent<Localize>();
 
     static GameObject Child(GameObject parent, string name)
     {
