@@ -58,6 +58,9 @@ public static class MainScene
         var eventManager = app.AddComponent<EventManager>();
         var cameraManager = app.AddComponent<CameraManager>();
         app.AddComponent<DrawingPlacer>();
+        // SpecBuilder's Awake takes its rule engines from its own object.
+        app.AddComponent<WorldPlacementRulesEngine>();
+        app.AddComponent<ProductConnectionsRulesEngine>().connectionRulesDB = ScriptableObject.CreateInstance<ConnectionRulesDB>();
         application.remoteDataService = remoteDataService;
         specBuilder.remoteDataService = remoteDataService;
         eventManager.mainCamera = mainCamera;
@@ -114,9 +117,6 @@ public static class MainScene
         new GameObject("TransformGizmo").AddComponent<TransformGizmo>().targetMainProduct = None<ProductObject>();
         new GameObject("ScreenShooter").AddComponent<ScreenShooter>().mainCamera = mainCamera;
         new GameObject("WhitelabelFeatureManager").AddComponent<UIWhitelabelFeatureManager>();
-        var placement = new GameObject("PlacementRules");
-        placement.AddComponent<WorldPlacementRulesEngine>();
-        placement.AddComponent<ProductConnectionsRulesEngine>().connectionRulesDB = ScriptableObject.CreateInstance<ConnectionRulesDB>();
 
         var canvasObject = new GameObject("Canvas", typeof(RectTransform));
         canvasObject.AddComponent<Canvas>();
@@ -155,9 +155,11 @@ public static class MainScene
 
         var drawingEditor = new GameObject("DrawingEditorManager").AddComponent<DrawingEditorManager>();
         drawingEditor.cameraManager = cameraManager;
-        var drawingEditorCamera = new GameObject("DrawingEditorCamera");
+        // The drawing editor's camera turns on a pivot about the root the edited drawing is put under.
+        var drawingEditorCamera = Child(new GameObject("DrawingEditorPivot"), "DrawingEditorCamera");
         drawingEditorCamera.AddComponent<Camera>();
         drawingEditor.drawingEditorCamera = drawingEditorCamera.AddComponent<DrawingEditorCamera>();
+        drawingEditor.drawingEditorCamera.DrawingRoot = drawingEditor.DrawingRoot = new GameObject("DrawingRoot").transform;
         drawingEditorCamera.SetActive(false);
 
         Login(canvas, uiManager, remoteDataService);
