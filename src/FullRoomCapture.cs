@@ -41,7 +41,7 @@ public class FullRoomCapture : MonoBehaviour
         {
             // The same path gets the texture save and then the raw bytes, so the byte write is
             // what remains in the file.
-            path = Path.Combine(Application.persistentDataPath + "\\Screenshots", "360render " + count + (saveAsJPEG ? ".jpeg" : ".png"));
+            path = Path.Combine(Application.persistentDataPath, "Screenshots", "360render " + count + (saveAsJPEG ? ".jpeg" : ".png"));
 
            
       

@@ -48,7 +48,7 @@ namespace DORRATEC
         {
             // Paths are built by plain string concatenation later, so this keeps the trailing
             // separator.
-            screenshotsPath = Path.Combine(Application.persistentDataPath, @"Screenshots\");
+            screenshotsPath = Path.Combine(Application.persistentDataPath, "Screenshots" + Path.DirectorySeparatorChar);
             Utils.EnsureDirectoryExists(screenshotsPath);
         }
 
