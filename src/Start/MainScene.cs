@@ -40,6 +40,9 @@ public static class MainScene
         xrRig.SetActive(false);
         var thumbnailCamera = new GameObject("ThumbnailCamera").AddComponent<Camera>();
         thumbnailCamera.enabled = false;
+        // The thumbnails look straight down on the room.
+        thumbnailCamera.orthographic = true;
+        thumbnailCamera.transform.SetPositionAndRotation(new Vector3(0, 10, 0), Quaternion.Euler(90, 0, 0));
 
         var eventSystem = new GameObject("EventSystem");
         eventSystem.AddComponent<EventSystem>();
@@ -66,6 +69,19 @@ public static class MainScene
         eventManager.mainCamera = mainCamera;
         cameraManager.xrRig = xrRig;
         cameraManager.vrCameraTransform = vrCamera.transform;
+        // The orbit rig's inspector values: the camera 6 m behind its anchor looking down 30°,
+        // zoom between 1 m and 10 m, the anchor panned within 4 m of the room's centre.
+        mainCamera.transform.localPosition = new Vector3(0, 0, -6);
+        anchor.transform.eulerAngles = cameraManager.defaultRotation = new Vector3(30, 0, 0);
+        cameraManager.defaultZoom = -6;
+        cameraManager.MinZoom = -1;
+        cameraManager.MaxZoom = -10;
+        cameraManager.MaxPan = 4;
+        cameraManager.anchorHeight = 0.9f;
+        cameraManager.rotFactor = cameraManager.fpvRotFactor = 2;
+        cameraManager.panFactor = cameraManager.fpvMoveFactor = 0.05f;
+        cameraManager.zoomFactor = 0.5f;
+        eventManager.DoubleClickSensitivity = 0.3f;
 
         // The ScriptableObject databases, one of each; the rule gives the same one to every other
         // field that names it.
