@@ -191,7 +191,9 @@ namespace UnityEngine
             float d = Vector3.Dot(a, b);
             if (d < -0.999999f)
             {
-                Vector3 axis = Vector3.AnyPerpendicular(a);
+                // Half a turn about the axis across a nearest the world's up (a direction on the
+                // floor turned round stays upright), or nearest x for an upright a.
+                Vector3 axis = Vector3.ProjectOnPlane(Math.Abs(a.y) < 0.9f ? Vector3.up : Vector3.right, a).normalized;
                 return new Quaternion(axis.x, axis.y, axis.z, 0f);
             }
             Vector3 c = Vector3.Cross(a, b);
