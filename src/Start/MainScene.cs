@@ -140,6 +140,9 @@ public static class MainScene
         var uiManager = Panel<UIManager>(canvas, "UIManager");
         uiManager.remoteDataService = remoteDataService;
         uiManager.exitButton = Button(uiManager.gameObject, uiManager.QuitApplication).gameObject;
+        // The start fades this overlay out.
+        uiManager.InitFade = Panel<UIFade>(canvas, "InitFade");
+        uiManager.InitFade.fadeImg.Add(Panel<Image>(uiManager.InitFade.transform, "Overlay"));
 
         // The room editor's instance must be set (its Awake) before its camera's Awake.
         var roomEditor = Panel<UIRoomEditor>(canvas, "RoomEditor");
@@ -176,6 +179,10 @@ public static class MainScene
         drawingEditorCamera.AddComponent<Camera>();
         drawingEditor.drawingEditorCamera = drawingEditorCamera.AddComponent<DrawingEditorCamera>();
         drawingEditor.drawingEditorCamera.DrawingRoot = drawingEditor.DrawingRoot = new GameObject("DrawingRoot").transform;
+        // Its floating panel follows the drawing on the screen.
+        var drawingEditorUI = drawingEditor.drawingEditorUI = Panel<UIDrawingEditor>(canvas, "DrawingEditorUI");
+        Button(drawingEditorUI.gameObject, drawingEditorUI.SaveDrawingChanges);
+        Button(drawingEditorUI.gameObject, drawingEditorUI.ExitDrawingEditorWithoutSaving);
         drawingEditorCamera.SetActive(false);
 
         Login(canvas, uiManager, remoteDataService);
@@ -198,7 +205,7 @@ public static class MainScene
         Listen(DORRATECState.FirstPersonView, panels.toolbar.SetUpFirstPersonViewUI);
         ListenExit(DORRATECState.FirstPersonView, panels.toolbar.SetUpSceneViewUI);
         Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor);
-        ListenExit(DORRATECState.DrawingEditor, drawingEditor.ExitDrawingEditor);
+        ListenExit(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(false));
     }
 
     // A state per DORRATECState (Init among them), each relaying enter and exit to StateManager.
