@@ -1,0 +1,43 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Captures of the room beside the toolbar's screenshot: the 360° capture and the debug panel's
+/// HD image. Each is written to the Screenshots folder and added to the spec's gallery on the server.
+/// </summary>
+public class CaptureTests
+{
+    static JsonArray Screenshots(string specId) => TestHost.Server.Specs[long.Parse(specId)].Config["config"]["screenShots"].AsArray();
+
+    [Fact]
+    public void The360CaptureIsSavedAndAddedToTheSpecsGallery()
+    {
+        string spec = Misc.OpenRoom();
+        string file = Path.Combine(Application.persistentDataPath, "Screenshots", "360render 0.jpeg");
+        File.Delete(file);
+        int events = TestHost.Server.AnalyticsEvents.Count;
+
+        Misc.Run("call MainScreenController.FullRoomCapture", "wait");
+
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(file).Take(2));
+        Assert.Contains(Screenshots(spec), s => (int)s["imageType"] == (int)DORRATECImageType.pano);
+        Assert.Single(Misc.Events(events, "360_screenshot"));
+    }
+
+    [Fact]
+    public void TheDebugPanelsHdImageIsA4kScreenshot()
+    {
+        string spec = Misc.OpenRoom();
+
+        SROptions.Current.TakeHDImage();
+        Misc.Run("wait");
+
+        var shot = Assert.Single(Screenshots(spec));
+        Assert.Equal((int)DORRATECImageType.UHD, (int)shot["imageType"]);
+        string file = Path.Combine(Application.persistentDataPath, "Screenshots", (string)shot["screenShotName"] + ".png");
+        Assert.True(File.Exists(file), file);
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The connection monitor: a ping every few seconds, its quality on the connection label, and
+/// isConnected, which saves and loads read.
+/// </summary>
+public class ConnectivityTests
+{
+    [Fact]
+    public void TheStartShowsTheConnectionQuality()
+    {
+        Misc.Start();
+
+        Assert.Equal("Excellent connection\n", Misc.Run("get UIManager.connectionLoadingText"));
+        Assert.Equal("True\n", Misc.Run("get ConnectivityChecker.isConnected"));
+    }
+
+    [Fact]
+    public void TheLoopNoticesTheNetworkGoingAndComingBack()
+    {
+        Misc.Start();
+        string network = Environment.GetEnvironmentVariable("STANDIN_REDIRECT");
+        try
+        {
+            // The network goes: the address the pings reach answers no more.
+            Environment.SetEnvironmentVariable("STANDIN_REDIRECT", "http://127.0.0.1:9");
+            Misc.Run("wait 6", "wait");
+            Assert.Equal("No connection\n", Misc.Run("get UIManager.connectionLoadingText"));
+            Assert.Equal("False\n", Misc.Run("get ConnectivityChecker.isConnected"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("STANDIN_REDIRECT", network);
+        }
+        Misc.Run("wait 6", "wait");
+        Assert.Equal("Excellent connection\n", Misc.Run("get UIManager.connectionLoadingText"));
+        Assert.Equal("True\n", Misc.Run("get ConnectivityChecker.isConnected"));
+    }
+}

@@ -1,0 +1,28 @@
+using System.Linq;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The selection outline: a selected object moves to the OverUI layer the glow camera draws, and
+/// back to its own layer when deselected.
+/// </summary>
+public class GlowTests
+{
+    [Fact]
+    public void TheClickedWallGlowsUntilItIsDeselected()
+    {
+        Misc.OpenRoom();
+        // Zoomed in to the room's centre, the back wall straight ahead.
+        for (int i = 0; i < 10; i++) Misc.Run("scroll 5");
+        Misc.Run("wait 2");
+        var layers = GameObject.FindGameObjectsWithTag("Wall").ToDictionary(w => w, w => w.layer);
+
+        Misc.Run("mouse 960 540", "mouse 960 540 0", "wait");
+        var wall = layers.Keys.Single(w => w.layer != layers[w]);
+        Assert.Equal(LayerMask.NameToLayer("OverUI"), wall.layer);
+
+        Misc.Run("mouse 960 540 1", "wait");
+        Assert.Equal(layers[wall], wall.layer);
+    }
+}
