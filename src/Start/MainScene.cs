@@ -96,12 +96,15 @@ public static class MainScene
         var paletteColor = ScriptableObject.CreateInstance<PaletteColor>();
         paletteColor.ColorCategory = "primary";
         paletteColor.ColorName = "main";
+        paletteColor.name = "primaryMain";
 
         // The room: the one MeshCreator builds and the room template collects the surfaces of,
         // the room a spec starts with, its floor material, and the doors, windows and lights.
         var roomManager = new GameObject("RoomManager").AddComponent<RoomManager>();
         roomManager.mainCamera = mainCamera;
         roomManager.thumbnailCamera = thumbnailCamera;
+        // New and cleared walls and ceilings are painted white.
+        roomManager.defaultWallColour = Color.white;
         var room = new GameObject("Room").AddComponent<RoomTemplate>();
         roomManager.initialRoomTemplate = roomManager.currentRoomTemplate = room;
         new GameObject("MeshCreator").AddComponent<MeshCreator>().roomCreationLocation = room.transform;
@@ -128,7 +131,8 @@ public static class MainScene
         new GameObject("ReflectionsRendering").AddComponent<ReflectionsRendering>();
         var undoRedo = new GameObject("UndoRedoSystem").AddComponent<UndoRedoSystem>();
         new GameObject("UndoRedoSystemRoomEditor").AddComponent<UndoRedoSystemRoomEditor>();
-        new GameObject("ColorSchema").AddComponent<ColorSchema>();
+        // The theme's colours by schema name: the one the room editor's markers take.
+        new GameObject("ColorSchema").AddComponent<ColorSchema>().paletteColor.Add(paletteColor);
         new GameObject("GlowController").AddComponent<GlowController>();
         new GameObject("TransformGizmo").AddComponent<TransformGizmo>().targetMainProduct = None<ProductObject>();
         new GameObject("ScreenShooter").AddComponent<ScreenShooter>().mainCamera = mainCamera;
@@ -150,11 +154,20 @@ public static class MainScene
         var roomEditorCamera = Child(new GameObject("RoomEditorCameraAnchor"), "RoomEditorCamera");
         roomEditor.roomEditorCamera = roomEditorCamera.AddComponent<Camera>();
         roomEditor.roomEditorCamera.orthographic = true;
-        roomEditorCamera.AddComponent<RoomEditorCamera>();
+        // It looks straight down on the room, 5 m each way from the middle, zooming between 2 m
+        // and 10 m.
+        roomEditorCamera.transform.parent.SetPositionAndRotation(new Vector3(0, 10, 0), Quaternion.Euler(90, 0, 0));
+        roomEditor.roomEditorCamera.orthographicSize = 5;
+        var editorCamera = roomEditorCamera.AddComponent<RoomEditorCamera>();
+        editorCamera.moveSpeed = 0.05f;
+        editorCamera.zoomSpeed = 0.5f;
+        editorCamera.maxZoom = 2;
+        editorCamera.minZoom = 10;
         roomEditor.wallMarkerGuide = Prefab<UIFollowPoint>("WallMarker", typeof(Image));
         roomEditor.doorMarkerGuide = Prefab<UIFollowTarget>("DoorMarker", typeof(Image));
         roomEditor.windowMarkerGuide = Prefab<UIFollowTarget>("WindowMarker", typeof(Image));
-        roomEditor.lightMarkerGuide = Prefab<UIFollowTarget>("LightMarker", typeof(Image));
+        // A light's marker passes its clicks and drags on to the wall decor placer.
+        roomEditor.lightMarkerGuide = Prefab<UIFollowTarget>("LightMarker", typeof(Image), typeof(UIFollowPointLight));
         roomEditor.wallScalePrefab = Prefab<RectTransform>("WallScale");
         PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "LeftBorder");
         PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "RightBorder");
@@ -188,6 +201,7 @@ public static class MainScene
         Login(canvas, uiManager, remoteDataService);
         var selection = uiManager.uiSpecSelectionManager = SpecSelection(canvas, application);
         var panels = RoomPanels(canvas, uiManager, floorTile);
+        drawingEditor.drawingEditorCamera.leftMenu = panels.toolbar.leftMenu;
         var dialogs = Dialogs(canvas);
 
         // The scene's state events: what entering and leaving states call beside code's own
@@ -254,9 +268,9 @@ public static class MainScene
         Button(login.registrationPanel, login.OnSignUpButton);
         // The company page: three required fields of one type.
         var registration = login.registrationManager = Panel<UIRegistrationManager>(login.registrationPanel.transform, "Registration");
-        registration.companyNameRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyNameRequired");
-        registration.companyAddressRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyAddressRequired");
-        registration.copmanyPostcodeRequiredField = Panel<UILoginRequiredField>(registration.transform, "CompanyPostcodeRequired");
+        registration.companyNameRequiredField = Panel<UILoginRequiredField>(registration.transform, "INPF_CompanyNameField");
+        registration.companyAddressRequiredField = Panel<UILoginRequiredField>(registration.transform, "INPF_CompanyAddressField");
+        registration.copmanyPostcodeRequiredField = Panel<UILoginRequiredField>(registration.transform, "INPF_RegisterPostcodeField");
         foreach (var required in new[] { registration.companyNameRequiredField, registration.companyAddressRequiredField, registration.copmanyPostcodeRequiredField })
             required.errorText = Label(required, "Error");
     }
@@ -289,6 +303,14 @@ public static class MainScene
         Button(selection.editSpecOptionsPanel, selection.OnDeleteButton);
         selection.editSpecConfirmButton = Button(selection.editSpecNamePanel, selection.OnEditNameConfirmButton);
         Button(selection.deleteSpecConfirmPanel, selection.OnDeleteConfirmButton);
+        // The masters' copy-to-project list: a hidden row the projects found are copied from; the
+        // search runs as its field's editing ends.
+        var copy = Panel<UICopyToProjectOptions>(selection.transform, "CopyToProject");
+        copy.CopyToProjectSelectionPrefab = Panel<UICopyToProjectSelection>(Panel<RectTransform>(copy.transform, "Projects"), "ProjectRow");
+        copy.CopyToProjectSelectionPrefab.gameObject.SetActive(false);
+        copy.SearchField = Panel<TMP_InputField>(copy.transform, "Search");
+        copy.SearchField.onEndEdit.AddListener(_ => copy.SearchProjects());
+        copy.gameObject.SetActive(false);
         selection.gameObject.SetActive(false);
         return selection;
     }
@@ -305,8 +327,11 @@ public static class MainScene
         foreach (UnityAction onClick in new UnityAction[] { toolbar.OnDashboardButtonPressed, toolbar.OnSaveSpecRemotelyButtonPressed,
             toolbar.OnSaveAndExitButtonPressed, toolbar.OnSyncSpecDORRATECConfigButtonPressed, toolbar.OnUndoButtonPressed,
             toolbar.OnRedoButtonPressed, toolbar.OnEraseButtonPressed, toolbar.OnVRModeButtonPressed, toolbar.OnTakeScreenshotButtonPressed,
-            toolbar.OnTakeScreenshotButtonPressedHD, toolbar.FullRoomCapture, toolbar.OnShowHideLeftMenuButtonPressed, toolbar.OnExitButtonPressed })
+            toolbar.OnTakeScreenshotButtonPressedHD, toolbar.FullRoomCapture, toolbar.OnExitButtonPressed })
             Button(toolbar.gameObject, onClick);
+        // The left menu and the button that slides it, which takes its Button from its own object.
+        toolbar.leftMenu = Panel<RectTransform>(canvas, "LeftMenu");
+        toolbar.buttonShowHideMenu = Button(toolbar.gameObject, toolbar.OnShowHideLeftMenuButtonPressed).gameObject.AddComponent<UIButtonShowHideMenu>();
 
         var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
         mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing");
@@ -363,6 +388,14 @@ public static class MainScene
         var filters = catalogue.SearchFilterOptions = Panel<UIFilterOptionManager>(catalogue.transform, "SearchFilters");
         filters.brandFilter = Panel<UIFilterOption>(filters.transform, "BrandFilter");
         filters.attributeFilter = Panel<UIFilterOption>(filters.transform, "AttributeFilter");
+        // Each group's first option: a toggle with its label on it (the options cloned from it
+        // take their label from their children); the attribute group is a hidden template.
+        foreach (var filter in new[] { filters.brandFilter, filters.attributeFilter })
+        {
+            filter.firstFilter = Panel<Toggle>(filter.transform, "FirstFilter");
+            filter.firstFilterLabel = Panel<TextMeshProUGUI>(filter.firstFilter.transform, "Label");
+        }
+        filters.attributeFilter.gameObject.SetActive(false);
         Panel<UIOfflineProductManager>(canvas, "OfflineProducts").prefabProductCard = Prefab<UIProductDataController>("OfflineProductCard");
         var roomTemplates = uiManager.uIRoomTemplatesManager = Panel<UIRoomTemplatesManager>(canvas, "RoomTemplates");
         roomTemplates.roomTemplateUIPrefab = Prefab<UIRoomTemplate>("RoomTemplateCard");
@@ -391,6 +424,18 @@ public static class MainScene
         brochure.specBookletCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("SpecBookletCover", typeof(Toggle));
         brochure.drawingScreenshotSelectorPrefab = Prefab<UIBrochureDrawingScreenshotSelector>("DrawingScreenshotSelector");
         brochure.screenshotButtonPrefab = Prefab<UIBrochureScreenshotButton>("ScreenshotButton");
+        // A cover's toggle (one on in each list) reports the picked cover; the screenshot list
+        // opens from a drawing's row.
+        brochure.brochureCoverImagesHolder = Panel<ToggleGroup>(brochure.transform, "BrochureCovers").transform;
+        brochure.specBookletCoverImagesHolder = Panel<ToggleGroup>(brochure.transform, "SpecBookletCovers").transform;
+        foreach (var prefab in new[] { brochure.brochureCoverImageButtonPrefab, brochure.specBookletCoverImageButtonPrefab })
+        {
+            var cover = prefab.GetComponent<UIBrochureCoverImageButton>();
+            cover.tgl = prefab.GetComponent<Toggle>();
+            cover.tgl.onValueChanged.AddListener(cover.OnButtonPressed);
+        }
+        brochure.screenshotDropdownPanel = Panel<RectTransform>(brochure.transform, "ScreenshotDropdown").gameObject;
+        brochure.screenshotDropdownPanel.SetActive(false);
         var cart = Panel<UIEcommerceManager>(canvas, "ShoppingCart");
         cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
         cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
@@ -419,13 +464,37 @@ public static class MainScene
     {
         var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
         explore.LayoutPrefab = Prefab<UILayoutType>("Layout");
+        // The demo facilities: a fixed slot per building class.
+        explore.FacilityContentContainer = Panel<RectTransform>(explore.transform, "Facilities");
+        foreach (var type in new[] { "Commercial", "Institutional", "Residential" })
+        {
+            var slot = Panel<UIFacilityType>(explore.FacilityContentContainer, type);
+            slot.projectType = type;
+            slot.FacilityButton = Button(slot.gameObject, slot.OnFacilityTypeClicked);
+        }
         var createMySpace = Panel<UICreateMySpace>(canvas, "CreateMySpace");
-        Panel<UIGuestLogin>(canvas, "GuestLogin");
+        // The guest's sign-in popup starts hidden.
+        var guestLogin = Panel<UIGuestLogin>(canvas, "GuestLogin");
+        guestLogin.canvas = guestLogin.gameObject.AddComponent<CanvasGroup>();
+        guestLogin.canvas.alpha = 0;
+        guestLogin.canvas.interactable = guestLogin.canvas.blocksRaycasts = false;
         Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
         var location = Panel<UILocationSelection>(canvas, "LocationSelection");
         location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem");
         location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem");
         location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem");
+        location.cityCap = 200;
+        // The location fields: typing filters a list, ending the edit picks the name matched; the
+        // wizards' checks mark them.
+        location.countriesField = Required(location, "Country");
+        location.countriesField.onValueChanged.AddListener(location.SearchCountries);
+        location.countriesField.onEndEdit.AddListener(location.OnEndEditCountry);
+        location.statesField = Required(location, "State");
+        location.statesField.onValueChanged.AddListener(location.SearchStates);
+        location.statesField.onEndEdit.AddListener(location.OnEndEditState);
+        location.citiesField = Required(location, "City");
+        location.citiesField.onValueChanged.AddListener(location.SearchCities);
+        location.citiesField.onEndEdit.AddListener(location.OnEndEditCity);
         // The wizards and the date picker hide their own parent when done.
         var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
         newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");
@@ -433,15 +502,43 @@ public static class MainScene
         newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType");
         newProject.collaboratorTabPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorTab");
         newProject.collaboratorEmailButtonPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorEmail");
+        // Step one's required fields (the bid date takes its dashes as it is typed), a button per
+        // building class, and the layout groups the steps and collaborator lists rebuild.
+        newProject.gameObject.AddComponent<VerticalLayoutGroup>();
+        newProject.newProjectNameField = Required(newProject, "ProjectName");
+        newProject.newProjectBidDateField = Required(newProject, "BidDate");
+        newProject.newProjectBidDateField.onValueChanged.AddListener(newProject.CheckDateFormat);
+        newProject.newProjectAreaField = Required(newProject, "Area");
+        newProject.buildingClassList = new List<UIBuildingClassButton>();
+        newProject.collaboratorTabHolder = Panel<VerticalLayoutGroup>(Panel<RectTransform>(newProject.transform, "Collaborators"), "Tabs").transform;
+        newProject.collaboratorEmailButtonHolder = Panel<GridLayoutGroup>(newProject.transform, "CollaboratorEmails").transform;
         var newMasters = Panel<UINewMastersValidator>(Panel<RectTransform>(canvas, "NewMastersWindow"), "NewMasters");
         newMasters.indexControllerStepOne = Panel<UINewProjectIndexController>(newMasters.transform, "StepOne");
         newMasters.indexControllerStepTwo = Panel<UINewProjectIndexController>(newMasters.transform, "StepTwo");
         newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType");
         newMasters.collaboratorTabPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorTab");
         newMasters.collaboratorEmailButtonPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorEmail");
+        newMasters.gameObject.AddComponent<VerticalLayoutGroup>();
+        newMasters.newProjectNameField = Panel<TMP_InputField>(newMasters.transform, "MastersName");
+        var mastersName = newMasters.newProjectNameField.gameObject.AddComponent<UINewMastersRequiredField>();
+        newMasters.newProjectNameField.onEndEdit.AddListener(mastersName.CheckIfEmpty);
+        newMasters.newProjectNameField.onSelect.AddListener(_ => mastersName.OnSelectField());
+        newMasters.buildingClassList = new List<UIMastersBuildingClassButton>();
+        newMasters.collaboratorTabHolder = Panel<VerticalLayoutGroup>(Panel<RectTransform>(newMasters.transform, "Collaborators"), "Tabs").transform;
+        newMasters.collaboratorEmailButtonHolder = Panel<GridLayoutGroup>(newMasters.transform, "CollaboratorEmails").transform;
+        for (int i = 1; i <= 3; i++)
+        {
+            var projectClass = Panel<UIBuildingClassButton>(newProject.transform, "BuildingClass" + i);
+            Button(projectClass.gameObject, projectClass.OnButtonPressed);
+            newProject.buildingClassList.Add(projectClass);
+            var mastersClass = Panel<UIMastersBuildingClassButton>(newMasters.transform, "BuildingClass" + i);
+            Button(mastersClass.gameObject, mastersClass.OnButtonPressed);
+            newMasters.buildingClassList.Add(mastersClass);
+        }
         var datePicker = Panel<UIDatePickerManager>(Panel<RectTransform>(canvas, "DatePickerWindow"), "DatePicker");
         datePicker.dayButtonPrefab = Prefab<Button>("Day").GetComponent<Button>();
         PrefabChild<TextMeshProUGUI>(datePicker.dayButtonPrefab.gameObject, "Label");
+        datePicker.onDateSelected.AddListener(newProject.SetNewProjectBidDate);
         foreach (var window in new Component[] { location, newProject.transform.parent, newMasters.transform.parent, datePicker.transform.parent })
             window.gameObject.SetActive(false);
         return (explore, createMySpace);
@@ -462,6 +559,7 @@ public static class MainScene
         tile.materialId = 0;
         tile.materialTypes = MaterialTypes.Tiles;
         tile.tileMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Floor Tiles" };
+        tile.cutoutMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Floor Tiles Cutout" };
         return tile;
     }
 
@@ -482,6 +580,16 @@ public static class MainScene
         var point = Prefab<OffsetHeightButton>(name);
         PrefabChild<TextMeshProUGUI>(point, "Label");
         return point;
+    }
+
+    // A form's input field with the marker that checks it as editing ends and shows it selected.
+    static TMP_InputField Required(Component owner, string name)
+    {
+        var field = Panel<TMP_InputField>(owner.transform, name);
+        var required = field.gameObject.AddComponent<UINewProjectRequiredField>();
+        field.onEndEdit.AddListener(required.CheckIfEmpty);
+        field.onSelect.AddListener(_ => required.OnSelectField());
+        return field;
     }
 
     // A label under owner with the Localize that writes its term's text into it.
