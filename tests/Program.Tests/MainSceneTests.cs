@@ -97,7 +97,7 @@ public class MainSceneTests
     }
 
     /// <summary>Specs of the seeded account, made through the server's API as the web portal would.</summary>
-    static class Seed
+    internal static class Seed
     {
         public record Made(string Id, string Name, string DrawingId, string Token);
 
