@@ -111,10 +111,13 @@ public static class MainScene
         var floorTile = FloorTile();
         roomManager.defaultFloorMaterial = floorTile;
         roomManager.defaultRoomDefinitions.Add(DefaultRoom(floorTile));
+        // A new room starts as that room too.
+        roomManager.initialRoomDefiniton = DefaultRoom(floorTile);
         roomManager.wallDecorPrefabs = new List<GameObject>();
         foreach (WALL_DECOR_TYPE type in Enum.GetValues(typeof(WALL_DECOR_TYPE)))
         {
-            var decor = Prefab<WallDecorType>(type.ToString(), typeof(BoxCollider));
+            // Each with its model's renderer (the room editor highlights a selected door or window).
+            var decor = Prefab<WallDecorType>(type.ToString(), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
             decor.GetComponent<WallDecorType>().type = type;
             if (type == WALL_DECOR_TYPE.Light)
                 decor.AddComponent<CustomLightData>().lightObject = PrefabChild<HDAdditionalLightData>(decor, "Light");
