@@ -4,6 +4,7 @@ using System.Reflection;
 using DORRATEC;
 using DORRATEC.NetworkService;
 using DORRATEC.UndoRedo;
+using Cinemachine;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
@@ -206,6 +207,7 @@ public static class MainScene
         var panels = RoomPanels(canvas, uiManager, floorTile);
         drawingEditor.drawingEditorCamera.leftMenu = panels.toolbar.leftMenu;
         var dialogs = Dialogs(canvas);
+        TourQualityAndBranding(mainCamera, canvas, uiManager, panels.toolbar);
 
         // The scene's state events: what entering and leaving states call beside code's own
         // subscribers.
@@ -327,14 +329,24 @@ public static class MainScene
         // Save effects of one type: the spec's save and the lost connection's warning.
         toolbar.specSaveEffects = Panel<UISaveEffects>(toolbar.transform, "SpecSaveEffects");
         uiManager.noConnectionWarning = Panel<UISaveEffects>(uiManager.transform, "NoConnectionWarning");
+        // Each tints its own button's image, which is not pressable while it plays.
+        foreach (var effects in new[] { toolbar.specSaveEffects, uiManager.noConnectionWarning })
+            effects.saveImage = Panel<Button>(effects.transform, "SaveButton").gameObject.AddComponent<Image>();
         foreach (UnityAction onClick in new UnityAction[] { toolbar.OnDashboardButtonPressed, toolbar.OnSaveSpecRemotelyButtonPressed,
             toolbar.OnSaveAndExitButtonPressed, toolbar.OnSyncSpecDORRATECConfigButtonPressed, toolbar.OnUndoButtonPressed,
-            toolbar.OnRedoButtonPressed, toolbar.OnEraseButtonPressed, toolbar.OnVRModeButtonPressed, toolbar.OnTakeScreenshotButtonPressed,
+            toolbar.OnRedoButtonPressed, toolbar.OnEraseButtonPressed, toolbar.OnTakeScreenshotButtonPressed,
             toolbar.OnTakeScreenshotButtonPressedHD, toolbar.FullRoomCapture, toolbar.OnExitButtonPressed })
             Button(toolbar.gameObject, onClick);
         // The left menu and the button that slides it, which takes its Button from its own object.
         toolbar.leftMenu = Panel<RectTransform>(canvas, "LeftMenu");
         toolbar.buttonShowHideMenu = Button(toolbar.gameObject, toolbar.OnShowHideLeftMenuButtonPressed).gameObject.AddComponent<UIButtonShowHideMenu>();
+        // The first-person button shows the headset's picture and tooltip when one is connected.
+        var vrButton = Button(toolbar.gameObject, toolbar.OnVRModeButtonPressed).gameObject;
+        vrButton.AddComponent<Image>();
+        var vrImage = vrButton.AddComponent<UIVRButtonImageController>();
+        vrImage.tooltipController = vrButton.AddComponent<UITooltipController>();
+        vrImage.vrTooltipText = "VR Mode";
+        vrImage.fpvTooltipText = "First Person View";
 
         var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
         mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing");
@@ -346,7 +358,22 @@ public static class MainScene
         uiManager.uiSpecProductDetailManager = ProductDetail(canvas, "SpecProductDetail");
         uiManager.uiOfflineProductDetailManager = ProductDetail(canvas, "OfflineProductDetail");
         // The settings menu hides its own parent once it is filled.
-        uiManager.settingsMenu = Panel<UISettingsManager>(Panel<RectTransform>(canvas, "SettingsMenu"), "Settings");
+        var settings = uiManager.settingsMenu = Panel<UISettingsManager>(Panel<RectTransform>(canvas, "SettingsMenu"), "Settings");
+        // Its choices come in pairs of toggles, one on in each pair (the first at first); each
+        // pair's first toggle, the tutorial toggle and the resolution list save the choice as it
+        // changes. The resolutions are the inspector's list.
+        settings.resolutionList = new List<Vector2Int> { new Vector2Int(1280, 720), new Vector2Int(1600, 900), new Vector2Int(1920, 1080), new Vector2Int(2560, 1440) };
+        settings.recommendedResolutionIndex = 2;
+        settings.remoteControlPanel = Panel<CanvasGroup>(canvas, "RemoteControl").gameObject;
+        settings.remoteShowToggle = TogglePair(settings, "RemoteShow", "RemoteHide", out settings.remoteHideToggle, settings.OnToggleRemoteControl);
+        settings.metricToggle = TogglePair(settings, "Metric", "Imperial", out settings.imperialToggle, settings.OnToggleMetricSystem);
+        settings.englishToggle = TogglePair(settings, "English", "French", out settings.frenchToggle, settings.OnToggleEnglishLanguage);
+        settings.fullscreenToggle = TogglePair(settings, "Fullscreen", "Windowed", out settings.windowedToggle, settings.OnToggleFullscreen);
+        settings.tutorialShowToggle = Panel<Toggle>(settings.transform, "TutorialShow");
+        settings.tutorialShowToggle.isOn = true;
+        settings.tutorialShowToggle.onValueChanged.AddListener(settings.OnToggleTutorialOnStartup);
+        settings.resolutionDropdown = Panel<TMP_Dropdown>(settings.transform, "Resolution");
+        settings.resolutionDropdown.onValueChanged.AddListener(settings.OnSelectScreenResolution);
         uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
         Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading..." });
         Set(uiManager.loadingScreenController, "loadingScreenText", Label(uiManager.loadingScreenController, "Hint"));
@@ -356,7 +383,20 @@ public static class MainScene
         tabs.panelTitle = Label(tabs, "Title");
         tabs.productTile = Label(tabs, "ProductTile");
         tabs.productInfo = Label(tabs, "ProductInfo");
-        tabs.materialTiles = new List<MaterialTileObject> { floorTile };
+        tabs.materialTiles = new List<MaterialTileObject> { floorTile, WallTile() };
+        // Its two tabs, tiles and paints, each with its title, underline and panel.
+        tabs.matTabs = new List<UITabMaterialsController>();
+        foreach (var type in new[] { UITabMaterialsController.TabMatType.Tile, UITabMaterialsController.TabMatType.Paint })
+        {
+            var tab = Panel<UITabMaterialsController>(tabs.transform, type + "Tab");
+            tab.tabButton = Button(tab.gameObject, tab.TabClicked);
+            tab.tabMatInfo = new UITabMaterialsController.TabMatInfo
+            {
+                panelTitle = type.ToString().ToUpper(), tabMatType = type, tabTitle = Panel<TextMeshProUGUI>(tab.transform, "Title"),
+                bottomBar = Panel<RectTransform>(tab.transform, "Underline").gameObject, tabPanel = Panel<RectTransform>(tabs.transform, type + "Panel").gameObject,
+            };
+            tabs.matTabs.Add(tab);
+        }
         tabs.prefabPaintsTile = Prefab<UIPaintSelector>("PaintTile", typeof(Image));
         tabs.prefabMaterialTile = Prefab<UITileSelector>("MaterialTile", typeof(Image));
         // The palette's tabs: white, gray, red, yellow, green, blue.
@@ -377,6 +417,20 @@ public static class MainScene
         wallOptions.TrimTab = Panel<UITabWallOptionsController>(wallOptions.transform, "TrimTab");
         // The catalogue: its result card's two tabs and nothing to replace yet, the filters' two.
         var catalogue = uiManager.uiProductCatalogManager = Panel<UIProductCatalogManager>(canvas, "ProductCatalog");
+        // The results: a fixed pool of cards (each its own tooltip, clicked to show its series)
+        // and the page buttons.
+        var results = catalogue.SearchResultsController = Panel<UISearchResultsController>(catalogue.transform, "SearchResults");
+        catalogue.SearchResultsCardContainer = Panel<RectTransform>(results.transform, "Cards").gameObject;
+        for (int i = 0; i < 4; i++)
+        {
+            var card = Panel<UISearchResultCard>(catalogue.SearchResultsCardContainer.transform, "Card" + i);
+            card.gameObject.AddComponent<UITooltipController>();
+            Button(card.gameObject, card.OnCardClicked);
+        }
+        results.BtnFirstPage = Button(results.gameObject, results.FirstPage);
+        results.BtnPreviousPage = Button(results.gameObject, results.PreviousPage);
+        results.BtnNextPage = Button(results.gameObject, results.NextPage);
+        results.BtnFinalPage = Button(results.gameObject, results.FinalPage);
         catalogue.SearchExceptionReporterTitle = Label(catalogue, "SearchExceptionTitle");
         catalogue.SearchExceptionReporterDetails = Label(catalogue, "SearchExceptionDetails");
         catalogue.SearchExceptionReporterDetailsParams = catalogue.SearchExceptionReporterDetails.gameObject.AddComponent<LocalizationParamsManager>();
@@ -418,6 +472,31 @@ public static class MainScene
         var search = Panel<UIProductSearch>(canvas, "ProductSearch");
         search.searchFilterPrefab = Prefab<UISearchFilter>("SearchFilter");
         search.searchBarPlaceholderLocalize = Label(search, "SearchPlaceholder");
+        // Its Awake takes the header's layout element from its own object. The bar searches as its
+        // text changes; the type list (product number, series name, category) sets the search's
+        // type. The icons of the screens that say why nothing was found.
+        search.gameObject.AddComponent<LayoutElement>();
+        search.inpfSearchBarContents = Panel<TMP_InputField>(search.transform, "SearchBar");
+        search.inpfSearchBarContents.onValueChanged.AddListener(search.SearchBarInputChanged);
+        var searchType = Panel<UISearchTypeDropdown>(search.transform, "SearchType");
+        search.tmpSearchTypeDropdown = searchType.gameObject;
+        searchType.productSearch = search;
+        searchType.dropdownLabel = Label(searchType, "Label");
+        searchType.dropdownPanel = Panel<RectTransform>(searchType.transform, "Items").gameObject;
+        searchType.itemLabels = new List<Localize>();
+        searchType.itemCheckmarks = new List<GameObject>();
+        foreach (var type in new[] { "Product Number", "Series Name", "Product Category" })
+        {
+            int index = searchType.itemLabels.Count;
+            var item = Button(searchType.dropdownPanel, () => searchType.SetSearchType(index), type);
+            searchType.itemLabels.Add(Label(item, "Label"));
+            searchType.itemLabels[index].Term = type;
+            searchType.itemCheckmarks.Add(Panel<Image>(item.transform, "Checkmark").gameObject);
+        }
+        Button(searchType.gameObject, searchType.ToggleDropdown);
+        search.statusSprites = new List<UIProductSearch.SpriteStatus>();
+        foreach (var status in new[] { "nocategory", "missingcategory", "nonet", "complete" })
+            search.statusSprites.Add(new UIProductSearch.SpriteStatus { status = status });
         Panel<UISearchResultOptionsManager>(canvas, "SearchResultOptions").OptionPrefab = Prefab<UIOptionController>("Option");
         var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
         productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
@@ -439,6 +518,9 @@ public static class MainScene
         }
         brochure.screenshotDropdownPanel = Panel<RectTransform>(brochure.transform, "ScreenshotDropdown").gameObject;
         brochure.screenshotDropdownPanel.SetActive(false);
+        // Nothing to download until a file is prepared.
+        brochure.downloadButton = Panel<Button>(brochure.transform, "Download");
+        brochure.downloadButton.interactable = false;
         var cart = Panel<UIEcommerceManager>(canvas, "ShoppingCart");
         cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
         cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
@@ -448,18 +530,67 @@ public static class MainScene
         var tooltip = Panel<Animator>(canvas, "Tooltip");
         var tooltipController = new AnimatorController { defaultState = "Shown" };
         tooltipController.AddState("Shown");
-        tooltipController.AddState("FadeOut");
+        tooltipController.AddState("FadeOut", ScriptableObject.CreateInstance<FadeOutEnd>());
         tooltipController.AddTransition("FadeOut", "FadeOut");
         tooltip.runtimeAnimatorController = tooltipController;
         Panel<TextMeshProUGUI>(tooltip.transform, "Text");
         tooltip.gameObject.AddComponent<UITooltip>();
+        tooltip.gameObject.AddComponent<HorizontalLayoutGroup>();
         var tutorial = Panel<TutorialManager>(canvas, "Tutorial");
         tutorial.TutorialCanvas = tutorial.gameObject.AddComponent<CanvasGroup>();
         tutorial.TutorialAnimator = tutorial.gameObject.AddComponent<Animator>();
         var tutorialController = new AnimatorController { defaultState = "Init" };
         tutorialController.AddState("Init");
+        // Its steps: each moves the pointer and card onto the toolbar; NextStep goes on, BackStep
+        // back; the last step opens the drawing editor with the starting product.
+        for (int step = 1; step <= TutorialSteps; step++)
+        {
+            var state = ScriptableObject.CreateInstance<TutorialAnimatorStep>();
+            state.step = step;
+            state.CardTextString = "Tutorial step " + step;
+            state.isFurtherExplanation = step == 2;
+            tutorialController.AddState("Step" + step, state);
+            tutorialController.AddTransition("NextStep", "Step" + step, step == 1 ? "Init" : "Step" + (step - 1));
+            if (step > 1) tutorialController.AddTransition("BackStep", "Step" + (step - 1), "Step" + step);
+        }
         tutorial.TutorialAnimator.runtimeAnimatorController = tutorialController;
+        tutorial.startingProductNumber = "AR-100-W";
+        tutorial.gameObject.AddComponent<AnalyticsTutorialController>();
+        var allSteps = new List<int> { 1, 2, 3 };
+        toolbar.gameObject.AddComponent<TutorialPointerAnchor>().Steps = allSteps;
+        toolbar.gameObject.AddComponent<TutorialCardAnchor>().Steps = allSteps;
+        toolbar.gameObject.AddComponent<TutorialFurtherInfoAnchor>().Steps = new List<int> { 2 };
+        Panel<Image>(toolbar.transform, "TutorialShadow").gameObject.AddComponent<TutorialShadow>().Steps = new List<int> { 1 };
+        Panel<TutorialEnterDrawingEditor>(tutorial.transform, "EnterDrawingEditor").Steps = new List<int> { 3 };
         return (toolbar, gallery, brochure);
+    }
+
+    const int TutorialSteps = 3;
+
+    // The presentation tour (its manager beside the brain on the main camera, hiding the toolbar;
+    // started from the toolbar, next and exit on its own panel), the settings' quality switch, and
+    // the login screen's white-label logo, button colours and copyright.
+    static void TourQualityAndBranding(Camera mainCamera, Transform canvas, UIManager uiManager, MainScreenController toolbar)
+    {
+        mainCamera.gameObject.AddComponent<CinemachineBrain>();
+        var tour = mainCamera.gameObject.AddComponent<CinematicCameraManager>();
+        tour.mainUI = toolbar.gameObject;
+        Button(toolbar.gameObject, tour.EnterPresentationView);
+        var presentation = Panel<RectTransform>(canvas, "Presentation").gameObject;
+        Button(presentation, tour.NextProductShot);
+        Button(presentation, tour.ExitPresentationView);
+
+        var quality = Panel<QualityManager>(uiManager.settingsMenu.transform, "Quality");
+        quality.qualityText = Label(quality, "Level");
+        foreach (UnityAction onClick in new UnityAction[] { quality.Previous, quality.Next, quality.SwitchSetting })
+            Button(quality.gameObject, onClick);
+
+        var login = uiManager.loginManager;
+        Panel<Image>(login.transform, "Logo").gameObject.AddComponent<LogoOverride>();
+        login.loginButton.gameObject.AddComponent<ButtonColorsOverride>();
+        var copyright = Panel<TextMeshProUGUI>(login.transform, "Copyright");
+        copyright.text = "© Visual Spec Builder";
+        copyright.gameObject.AddComponent<LinkOverride>().LinkType = LinkOverride.linkType.copyright;
     }
 
     // The spec selection's and sign-up's dialogs; the windows start closed.
@@ -563,6 +694,37 @@ public static class MainScene
         tile.materialTypes = MaterialTypes.Tiles;
         tile.tileMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Floor Tiles" };
         tile.cutoutMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Floor Tiles Cutout" };
+        return tile;
+    }
+
+    // The tooltip's fade-out clip and the event at its end: the tooltip hides itself.
+    class FadeOutEnd : StateMachineBehaviour
+    {
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
+            animator.GetComponent<UITooltip>().OnFadeOut();
+    }
+
+    // Two toggles of one group under owner, the first on; its changes go to onChange.
+    static Toggle TogglePair(Component owner, string first, string second, out Toggle other, UnityAction<bool> onChange)
+    {
+        var group = Panel<ToggleGroup>(owner.transform, first + second);
+        var on = Panel<Toggle>(group.transform, first);
+        other = Panel<Toggle>(group.transform, second);
+        on.isOn = true;
+        on.group = other.group = group;
+        on.onValueChanged.AddListener(onChange);
+        return on;
+    }
+
+    // A wall tile (material id 1); walls take its cut-out variant.
+    static MaterialTileObject WallTile()
+    {
+        var tile = ScriptableObject.CreateInstance<MaterialTileObject>();
+        tile.name = tile.productTitle = "Wall Tiles";
+        tile.materialId = 1;
+        tile.materialTypes = MaterialTypes.Marble;
+        tile.tileMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Wall Tiles" };
+        tile.cutoutMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Wall Tiles Cutout" };
         return tile;
     }
 
