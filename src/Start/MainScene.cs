@@ -138,7 +138,15 @@ public static class MainScene
         // The theme's colours by schema name: the one the room editor's markers take.
         new GameObject("ColorSchema").AddComponent<ColorSchema>().paletteColor.Add(paletteColor);
         new GameObject("GlowController").AddComponent<GlowController>();
-        new GameObject("TransformGizmo").AddComponent<TransformGizmo>().targetMainProduct = None<ProductObject>();
+        // The rotate gizmo: the pointer grabs its arrow (tag Gizmo, a collider) in front of the
+        // selected drawing; it keeps a fifth of its distance from the camera in size.
+        var gizmo = new GameObject("TransformGizmo").AddComponent<TransformGizmo>();
+        gizmo.targetMainProduct = None<ProductObject>();
+        gizmo.objectScale = 0.2f;
+        gizmo.horizontalArrow = Child(gizmo.gameObject, "HorizontalArrow");
+        gizmo.horizontalArrow.tag = "Gizmo";
+        gizmo.horizontalArrow.transform.localPosition = new Vector3(0, 0, 0.5f);
+        gizmo.horizontalArrow.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.05f, 0.2f);
         new GameObject("ScreenShooter").AddComponent<ScreenShooter>().mainCamera = mainCamera;
         new GameObject("WhitelabelFeatureManager").AddComponent<UIWhitelabelFeatureManager>();
 
@@ -201,6 +209,15 @@ public static class MainScene
         Button(drawingEditorUI.gameObject, drawingEditorUI.SaveDrawingChanges);
         Button(drawingEditorUI.gameObject, drawingEditorUI.ExitDrawingEditorWithoutSaving);
         drawingEditorCamera.SetActive(false);
+
+        // The selected drawing's floating options (edit, return, clone), following the drawing.
+        var drawingOptions = Panel<UIDrawingFloatingOptions>(canvas, "DrawingFloatingOptions");
+        drawingOptions.gameObject.AddComponent<UIFollowTransform>().mainCamera = mainCamera;
+        drawingOptions.editBtn = Button(drawingOptions.gameObject, drawingOptions.ObButtonEditPressed);
+        Button(drawingOptions.gameObject, drawingOptions.OnButtonReturnItemPressed);
+        Button(drawingOptions.gameObject, drawingOptions.OnButtonCloneItemPressed);
+        drawingOptions.gameObject.SetActive(false);
+        app.GetComponent<DrawingPlacer>().selectedDrawingOptionsUI = drawingOptions;
 
         Login(canvas, uiManager, remoteDataService);
         var selection = uiManager.uiSpecSelectionManager = SpecSelection(canvas, application);
@@ -739,10 +756,10 @@ public static class MainScene
             0.15f, 2.75f, 0.1f, new List<RoomDefinition.CustomLight>());
     }
 
-    // A mounting height's button: its label and the height it stands for.
+    // A mounting height's button: its label, the height it stands for and its highlight.
     static GameObject MountPoint(string name)
     {
-        var point = Prefab<OffsetHeightButton>(name);
+        var point = Prefab<OffsetHeightButton>(name, typeof(Button), typeof(UISwitchImage));
         PrefabChild<TextMeshProUGUI>(point, "Label");
         return point;
     }
