@@ -595,7 +595,8 @@ public static class MainScene
         Button(toolbar.gameObject, tour.EnterPresentationView);
         var presentation = Panel<RectTransform>(canvas, "Presentation").gameObject;
         Button(presentation, tour.NextProductShot);
-        Button(presentation, tour.ExitPresentationView);
+        // Leaving the tour shows the toolbar again.
+        Button(presentation, tour.ExitPresentationView).onClick.AddListener(() => toolbar.gameObject.SetActive(true));
 
         var quality = Panel<QualityManager>(uiManager.settingsMenu.transform, "Quality");
         quality.qualityText = Label(quality, "Level");
@@ -607,7 +608,10 @@ public static class MainScene
         login.loginButton.gameObject.AddComponent<ButtonColorsOverride>();
         var copyright = Panel<TextMeshProUGUI>(login.transform, "Copyright");
         copyright.text = "© Visual Spec Builder";
-        copyright.gameObject.AddComponent<LinkOverride>().LinkType = LinkOverride.linkType.copyright;
+        var link = copyright.gameObject.AddComponent<LinkOverride>();
+        link.LinkType = LinkOverride.linkType.copyright;
+        link.tmpro = copyright;
+        link.tmpInput = None<TMP_InputField>();
     }
 
     // The spec selection's and sign-up's dialogs; the windows start closed.
