@@ -50,6 +50,13 @@ static class Misc
 
     public static string Run(params string[] lines) => TestHost.Run(lines);
 
+    /// <summary>Clicks the scene's button of that name (the scene names a button after its handler), then a frame.</summary>
+    public static void Click(string button)
+    {
+        Array.Find(Resources.FindObjectsOfTypeAll<UnityEngine.UI.Button>(), b => b.name == button).onClick.Invoke();
+        EngineHost.Frame();
+    }
+
     public static T Find<T>() where T : Object =>
         Object.FindObjectOfType<T>() ?? (T)Array.Find(Resources.FindObjectsOfTypeAll<Object>(), o => o is T);
 

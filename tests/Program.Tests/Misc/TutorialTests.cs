@@ -1,0 +1,58 @@
+using System.Linq;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The tutorial overlay: the settings' start button shows it; each step (a state of its animator)
+/// moves the shared pointer, card and further-info panel under the anchors listing it, lights the
+/// shadows listing it, tells its hooks and records it in analytics; stop hides it and returns to the room.
+/// </summary>
+public class TutorialTests
+{
+    [Fact]
+    public void StepsMoveTheOverlaysOntoTheirAnchorsAndStopReturnsToTheRoom()
+    {
+        Misc.OpenRoom();
+        var tutorial = Misc.Find<TutorialManager>();
+        var toolbar = GameObject.Find("PNL_Main").transform;
+        var shadow = Misc.Find<TutorialShadow>().GetComponent<UnityEngine.UI.Image>();
+        int events = TestHost.Server.AnalyticsEvents.Count;
+
+        Misc.Run("call UISettingsManager.OnStartTutorialButton", "wait");
+        Assert.Equal((1f, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf));
+
+        Misc.Run("call TutorialManager.NextStep", "wait");
+        Assert.False(tutorial.StartWindow.activeSelf);
+        Assert.Equal((toolbar, toolbar), (tutorial.pointer.parent, tutorial.card.parent));
+        Assert.Equal(("Step Number1", "Tutorial step 1"), (tutorial.cardStep.text, tutorial.cardText.text));
+        Assert.True(shadow.enabled);
+
+        Misc.Run("call TutorialManager.NextStep", "wait");
+        Assert.Equal("Tutorial step 2", tutorial.cardText.text);
+        Assert.Equal((toolbar, true), (tutorial.furtherInfo.parent, tutorial.furtherInfo.gameObject.activeSelf));
+        Assert.False(shadow.enabled);
+
+        Misc.Run("call TutorialManager.BackStep", "wait");
+        Assert.Equal("Tutorial step 1", tutorial.cardText.text);
+
+        Misc.Run("call TutorialManager.StopTutorial", "wait");
+        Assert.Equal(0f, tutorial.TutorialCanvas.alpha);
+        Assert.Equal((tutorial.transform, tutorial.transform), (tutorial.pointer.parent, tutorial.card.parent));
+        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState RoomEdit3D"));
+        Assert.Equal(new long[] { 1, 2, 1, -1 }, Misc.Events(events, "Tutorial_Step").Select(e => (long)e["event_properties"]["Step"]));
+    }
+
+    [Fact]
+    public void TheDrawingEditorStepOpensTheEditorWithTheStartingProduct()
+    {
+        Misc.OpenRoom();
+        Misc.Run("call UISettingsManager.OnStartTutorialButton", "wait");
+
+        Misc.Run("call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait");
+
+        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState DrawingEditor"));
+        var product = Assert.Single(DrawingEditorManager.Instance.CurrentDrawing.drawing.products);
+        Assert.Equal("AR-100-W", product.productNumber);
+    }
+}
