@@ -458,7 +458,22 @@ public static class MainScene
         var result = catalogue.productSearchResultDisplay = Panel<UIRightProductResultDisplay>(catalogue.transform, "ProductResult");
         result.featuresTab = Panel<UiTabsSeriesAttributeController>(result.transform, "FeaturesTab");
         result.optionsTab = Panel<UiTabsSeriesAttributeController>(result.transform, "OptionsTab");
+        // Each tab's panel, bar, name and button; the tabs' manager brings the clicked one forward.
+        var seriesTabs = Panel<UITabsSeriesAttributeControllerManager>(result.transform, "SeriesTabs");
+        foreach (var tab in new[] { result.featuresTab, result.optionsTab })
+        {
+            tab.uiTabsSearchResultManager = seriesTabs;
+            tab.tabInfo = new UiTabsSeriesAttributeController.TabInfo
+            {
+                tabPannel = Panel<RectTransform>(result.transform, tab.name + "Panel"), activeBar = Panel<RectTransform>(tab.transform, "ActiveBar").gameObject,
+                tabName = Panel<TextMeshProUGUI>(tab.transform, "Name"), btn = Button(tab.gameObject, tab.TabClicked), ActiveColor = Palette("primary", "main"),
+            };
+        }
+        seriesTabs.activeBars = new[] { result.featuresTab.tabInfo.activeBar, result.optionsTab.tabInfo.activeBar };
+        seriesTabs.TabNames = new[] { result.featuresTab.tabInfo.tabName, result.optionsTab.tabInfo.tabName };
+        seriesTabs.buttons = new[] { result.featuresTab.tabInfo.btn, result.optionsTab.tabInfo.btn };
         result.productToReplace = None<UIProductEditorController>();
+        result.productDetailManager = ProductDetail(result.transform, "ProductDetail");
         var filters = catalogue.SearchFilterOptions = Panel<UIFilterOptionManager>(catalogue.transform, "SearchFilters");
         filters.brandFilter = Panel<UIFilterOption>(filters.transform, "BrandFilter");
         filters.attributeFilter = Panel<UIFilterOption>(filters.transform, "AttributeFilter");
@@ -514,7 +529,19 @@ public static class MainScene
         search.statusSprites = new List<UIProductSearch.SpriteStatus>();
         foreach (var status in new[] { "nocategory", "missingcategory", "nonet", "complete" })
             search.statusSprites.Add(new UIProductSearch.SpriteStatus { status = status });
-        Panel<UISearchResultOptionsManager>(canvas, "SearchResultOptions").OptionPrefab = Prefab<UIOptionController>("Option");
+        // The series' options: a row of two columns of attributes; the manager's own button, and
+        // the one that clears the choices.
+        var options = Panel<UISearchResultOptionsManager>(canvas, "SearchResultOptions");
+        options.OptionPrefab = Prefab<UIOptionController>("Option");
+        // An attribute's first answer, not chosen: its chosen mark is hidden.
+        var answer = options.OptionPrefab.GetComponent<UIOptionController>().defaultAnswer = PrefabChild<UIAttributeToggle>(options.OptionPrefab, "Answer");
+        answer.selectionImage = PrefabChild<Image>(answer.gameObject, "Selection");
+        answer.selectionImage.gameObject.SetActive(false);
+        options.gameObject.AddComponent<Button>();
+        options.content = Panel<HorizontalLayoutGroup>(options.transform, "Columns");
+        options.containerColumn1 = Panel<VerticalLayoutGroup>(options.content.transform, "Column1").transform;
+        options.containerColumn2 = Panel<VerticalLayoutGroup>(options.content.transform, "Column2").transform;
+        options.ResetOptionsBtn = Button(options.gameObject, options.ResetSelection);
         var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
         productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
         productEditors.productEditorAddPrefab = Prefab<UIProductEditorAddController>("ProductEditorAdd");
@@ -703,6 +730,9 @@ public static class MainScene
     {
         var card = Panel<UIProductDetailManager>(canvas, name);
         card.ui_prefab_ProductData = Prefab<UIProductDataController>("ProductData");
+        // The product's attributes go in two columns.
+        card.containerColumn1 = Panel<VerticalLayoutGroup>(card.transform, "Column1").transform;
+        card.containerColumn2 = Panel<VerticalLayoutGroup>(card.transform, "Column2").transform;
         return card;
     }
 
@@ -716,6 +746,15 @@ public static class MainScene
         tile.tileMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Floor Tiles" };
         tile.cutoutMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Floor Tiles Cutout" };
         return tile;
+    }
+
+    // A colour of the white label's palette.
+    static PaletteColor Palette(string category, string name)
+    {
+        var colour = ScriptableObject.CreateInstance<PaletteColor>();
+        colour.ColorCategory = category;
+        colour.ColorName = name;
+        return colour;
     }
 
     // The tooltip's fade-out clip and the event at its end: the tooltip hides itself.
