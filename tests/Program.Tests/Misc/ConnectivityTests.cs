@@ -8,12 +8,15 @@ using Xunit;
 /// </summary>
 public class ConnectivityTests
 {
+    // The grades of a ping that came back (its time is the machine's).
+    static readonly string[] Connected = { "Excellent connection\n", "Average connection\n", "Below average connection\n", "Slow connection\n", "Very slow connection\n" };
+
     [Fact]
     public void TheStartShowsTheConnectionQuality()
     {
         Misc.Start();
 
-        Assert.Equal("Excellent connection\n", Misc.Run("get UIManager.connectionLoadingText"));
+        Assert.Contains(Misc.Run("get UIManager.connectionLoadingText"), Connected);
         Assert.Equal("True\n", Misc.Run("get ConnectivityChecker.isConnected"));
     }
 
@@ -35,7 +38,7 @@ public class ConnectivityTests
             Environment.SetEnvironmentVariable("STANDIN_REDIRECT", network);
         }
         Misc.Run("wait 6", "wait");
-        Assert.Equal("Excellent connection\n", Misc.Run("get UIManager.connectionLoadingText"));
+        Assert.Contains(Misc.Run("get UIManager.connectionLoadingText"), Connected);
         Assert.Equal("True\n", Misc.Run("get ConnectivityChecker.isConnected"));
     }
 }
