@@ -117,9 +117,14 @@ public static class MainScene
         roomManager.wallDecorPrefabs = new List<GameObject>();
         foreach (WALL_DECOR_TYPE type in Enum.GetValues(typeof(WALL_DECOR_TYPE)))
         {
-            // Each with its model's renderer (the room editor highlights a selected door or window).
-            var decor = Prefab<WallDecorType>(type.ToString(), typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
+            // Each with its model (the room editor highlights a selected door or window through its
+            // renderer), whose collider tagged WallDecor the 2D editor's clicks pick.
+            var decor = Prefab<WallDecorType>(type.ToString());
             decor.GetComponent<WallDecorType>().type = type;
+            var model = PrefabChild<BoxCollider>(decor, "Model").gameObject;
+            model.AddComponent<MeshFilter>();
+            model.AddComponent<MeshRenderer>();
+            model.tag = "WallDecor";
             if (type == WALL_DECOR_TYPE.Light)
                 decor.AddComponent<CustomLightData>().lightObject = PrefabChild<HDAdditionalLightData>(decor, "Light");
             roomManager.wallDecorPrefabs.Add(decor);
@@ -268,6 +273,11 @@ public static class MainScene
         var resetPassword = uiManager.resetPassword = Panel<UIResetPassword>(canvas, "ResetPassword");
         resetPassword.newPasswordErrorText = Label(resetPassword, "NewPasswordError");
         resetPassword.confirmPasswordErrorText = Label(resetPassword, "ConfirmPasswordError");
+        // Its outcomes show once the new password is sent.
+        resetPassword.resetPasswordSuccessfulPanel = Panel<RectTransform>(resetPassword.transform, "Success").gameObject;
+        resetPassword.resetPasswordFailurePanel = Panel<RectTransform>(resetPassword.transform, "Failure").gameObject;
+        resetPassword.resetPasswordSuccessfulPanel.SetActive(false);
+        resetPassword.resetPasswordFailurePanel.SetActive(false);
         // The window that resizes between the login and sign-up forms shows the same forms.
         var window = Panel<UIQuickStartWindowController>(login.transform, "QuickStartWindow");
         login.uiQuickStartWindowController = window;
@@ -295,6 +305,13 @@ public static class MainScene
         registration.copmanyPostcodeRequiredField = Panel<UILoginRequiredField>(registration.transform, "INPF_RegisterPostcodeField");
         foreach (var required in new[] { registration.companyNameRequiredField, registration.companyAddressRequiredField, registration.copmanyPostcodeRequiredField })
             required.errorText = Label(required, "Error");
+        registration.locationInfo = Location(registration.transform);
+        // The language list under its button, closed.
+        var language = Panel<UILoginLanguageSwitch>(login.transform, "LanguageSwitch");
+        language.languageDropdown = Panel<RectTransform>(language.transform, "Languages").gameObject;
+        language.dropdownArrowUp = Panel<RectTransform>(language.transform, "ArrowUp").gameObject;
+        language.languageDropdown.SetActive(false);
+        language.dropdownArrowUp.SetActive(false);
     }
 
     static UISpecSelectionManager SpecSelection(Transform canvas, DorratecApplication application)
@@ -325,6 +342,12 @@ public static class MainScene
         Button(selection.editSpecOptionsPanel, selection.OnDeleteButton);
         selection.editSpecConfirmButton = Button(selection.editSpecNamePanel, selection.OnEditNameConfirmButton);
         Button(selection.deleteSpecConfirmPanel, selection.OnDeleteConfirmButton);
+        // The one masters tab: hidden until a masters opens, its toggle one of the list's options.
+        selection.mastersTab = Panel<UIMastersSelectionTab>(selection.transform, "MastersTab");
+        selection.mastersTab.toggle = selection.mastersTab.gameObject.AddComponent<Toggle>();
+        selection.mastersTab.toggle.group = selection.optionsToggleGroup;
+        selection.mastersTab.toggle.onValueChanged.AddListener(selection.mastersTab.OnSelected);
+        selection.mastersTab.gameObject.SetActive(false);
         // The masters' copy-to-project list: a hidden row the projects found are copied from; the
         // search runs as its field's editing ends.
         var copy = Panel<UICopyToProjectOptions>(selection.transform, "CopyToProject");
@@ -391,6 +414,18 @@ public static class MainScene
         settings.tutorialShowToggle.onValueChanged.AddListener(settings.OnToggleTutorialOnStartup);
         settings.resolutionDropdown = Panel<TMP_Dropdown>(settings.transform, "Resolution");
         settings.resolutionDropdown.onValueChanged.AddListener(settings.OnSelectScreenResolution);
+        // The profile: the photo on the menu's button and in the panel; the change of password,
+        // whose fields are checked as their editing ends.
+        var user = uiManager.userSettingsManager = Panel<UIUserSettingsManager>(canvas, "UserSettings");
+        user.userImages = new[] { Panel<RawImage>(toolbar.transform, "UserButtonPhoto"), Panel<RawImage>(user.transform, "UserPhoto") };
+        var changePassword = user.closeChangePasswordPanel = Panel<RectTransform>(user.transform, "ChangePassword").gameObject;
+        user.currentPasswordField = Panel<TMP_InputField>(changePassword.transform, "CurrentPassword");
+        user.currentPasswordField.onEndEdit.AddListener(user.OnCurrentPasswordEdit);
+        user.newPasswordField = Panel<TMP_InputField>(changePassword.transform, "NewPassword");
+        user.newPasswordField.onEndEdit.AddListener(user.OnNewPasswordEdit);
+        user.confirmPasswordField = Panel<TMP_InputField>(changePassword.transform, "ConfirmPassword");
+        user.confirmPasswordField.onEndEdit.AddListener(user.OnConfirmPasswordEdit);
+        Button(changePassword, user.OnSaveNewPasswordButton);
         uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
         Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading..." });
         Set(uiManager.loadingScreenController, "loadingScreenText", Label(uiManager.loadingScreenController, "Hint"));
@@ -660,28 +695,20 @@ public static class MainScene
         guestLogin.canvas = guestLogin.gameObject.AddComponent<CanvasGroup>();
         guestLogin.canvas.alpha = 0;
         guestLogin.canvas.interactable = guestLogin.canvas.blocksRaycasts = false;
-        Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
-        var location = Panel<UILocationSelection>(canvas, "LocationSelection");
-        location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem");
-        location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem");
-        location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem");
-        location.cityCap = 200;
-        // The location fields: typing filters a list, ending the edit picks the name matched; the
-        // wizards' checks mark them.
-        location.countriesField = Required(location, "Country");
-        location.countriesField.onValueChanged.AddListener(location.SearchCountries);
-        location.countriesField.onEndEdit.AddListener(location.OnEndEditCountry);
-        location.statesField = Required(location, "State");
-        location.statesField.onValueChanged.AddListener(location.SearchStates);
-        location.statesField.onEndEdit.AddListener(location.OnEndEditState);
-        location.citiesField = Required(location, "City");
-        location.citiesField.onValueChanged.AddListener(location.SearchCities);
-        location.citiesField.onEndEdit.AddListener(location.OnEndEditCity);
+        // The update dialogue fades in while the start waits in its state.
+        var update = Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
+        update.canvas = update.gameObject.AddComponent<CanvasGroup>();
+        update.canvas.alpha = 0;
+        update.canvas.interactable = update.canvas.blocksRaycasts = false;
+        var updateFade = update.gameObject.AddComponent<UiTransition>();
+        Set(updateFade, "State", new List<DORRATECState> { DORRATECState.UpdateDialogue });
+        Set(updateFade, "IncludeFade", update.canvas);
         // The wizards and the date picker hide their own parent when done.
         var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
         newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");
         newProject.indexControllerStepTwo = Panel<UINewProjectIndexController>(newProject.transform, "StepTwo");
         newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType");
+        newProject.locationSelector = Location(newProject.transform);
         newProject.collaboratorTabPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorTab");
         newProject.collaboratorEmailButtonPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorEmail");
         // Step one's required fields (the bid date takes its dashes as it is typed), a button per
@@ -698,6 +725,7 @@ public static class MainScene
         newMasters.indexControllerStepOne = Panel<UINewProjectIndexController>(newMasters.transform, "StepOne");
         newMasters.indexControllerStepTwo = Panel<UINewProjectIndexController>(newMasters.transform, "StepTwo");
         newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType");
+        newMasters.locationSelector = Location(newMasters.transform);
         newMasters.collaboratorTabPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorTab");
         newMasters.collaboratorEmailButtonPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorEmail");
         newMasters.gameObject.AddComponent<VerticalLayoutGroup>();
@@ -721,7 +749,7 @@ public static class MainScene
         datePicker.dayButtonPrefab = Prefab<Button>("Day").GetComponent<Button>();
         PrefabChild<TextMeshProUGUI>(datePicker.dayButtonPrefab.gameObject, "Label");
         datePicker.onDateSelected.AddListener(newProject.SetNewProjectBidDate);
-        foreach (var window in new Component[] { location, newProject.transform.parent, newMasters.transform.parent, datePicker.transform.parent })
+        foreach (var window in new Component[] { newProject.transform.parent, newMasters.transform.parent, datePicker.transform.parent })
             window.gameObject.SetActive(false);
         return (explore, createMySpace);
     }
@@ -805,6 +833,27 @@ public static class MainScene
         var point = Prefab<OffsetHeightButton>(name, typeof(Button), typeof(UISwitchImage));
         PrefabChild<TextMeshProUGUI>(point, "Label");
         return point;
+    }
+
+    // A form's country, state and city fields: typing filters a list, ending the edit picks the
+    // name matched; the form's checks mark them.
+    static UILocationSelection Location(Transform form)
+    {
+        var location = Panel<UILocationSelection>(form, "Location");
+        location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem");
+        location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem");
+        location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem");
+        location.cityCap = 200;
+        location.countriesField = Required(location, "Country");
+        location.countriesField.onValueChanged.AddListener(location.SearchCountries);
+        location.countriesField.onEndEdit.AddListener(location.OnEndEditCountry);
+        location.statesField = Required(location, "State");
+        location.statesField.onValueChanged.AddListener(location.SearchStates);
+        location.statesField.onEndEdit.AddListener(location.OnEndEditState);
+        location.citiesField = Required(location, "City");
+        location.citiesField.onValueChanged.AddListener(location.SearchCities);
+        location.citiesField.onEndEdit.AddListener(location.OnEndEditCity);
+        return location;
     }
 
     // A form's input field with the marker that checks it as editing ends and shows it selected.
