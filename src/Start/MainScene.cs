@@ -200,7 +200,36 @@ public static class MainScene
         roomEditor.lightOptions.lightEdit.wallDecor = None<GameObject>();
         var divisions = roomEditor.finishTabWallDivisions = Panel<UIWallDivisionEditor>(roomEditor.transform, "WallDivisions");
         divisions.trimTopSlider = Panel<UIWallDivision>(divisions.transform, "TrimTop");
+        divisions.trimTopSlider.isTopTrim = true;
         divisions.trimBottomSlider = Panel<UIWallDivision>(divisions.transform, "TrimBottom");
+        divisions.trimHeight = 0.05f;
+        // The hidden band row the editor copies for each division, with its remove button.
+        divisions.SlidersContainer = Panel<ContentSizeFitter>(divisions.transform, "Sliders");
+        divisions.WallDivisionSlider = Panel<Slider>(divisions.SlidersContainer.transform, "DivisionSlider");
+        var division = divisions.WallDivisionSlider.gameObject.AddComponent<UIWallDivision>();
+        division.slider = divisions.WallDivisionSlider;
+        division.removeSliderbutton = Button(division.gameObject, division.RemoveDivision);
+        division.gameObject.SetActive(false);
+        // The selected wall's and decor's highlight materials; the input fields apply the wall
+        // thickness, ceiling height and snapping step as their editing ends, within their ranges.
+        roomEditor.wallOptions = Panel<UIWallEditorFloating>(roomEditor.transform, "WallOptions");
+        roomEditor.wallOptions.selectedWallMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Selected Wall" };
+        roomEditor.deleteWallDecorOption.selectedMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Selected Decor" };
+        roomEditor.wallThicknessRange = new Vector2(0.05f, 0.5f);
+        roomEditor.ceilingHeightRange = new Vector2(2f, 6f);
+        roomEditor.snappingValueRange = new Vector2(0.01f, 1f);
+        roomEditor.wallScaleOffset = 0.3f;
+        roomEditor.inputOptionsPanel_Metric = Panel<RectTransform>(roomEditor.transform, "MetricOptions").gameObject;
+        roomEditor.wallThicknessField_Meters = Field(roomEditor.inputOptionsPanel_Metric, "WallThickness", roomEditor.SetWallThickness_Meters);
+        roomEditor.ceilingHeightField_Meters = Field(roomEditor.inputOptionsPanel_Metric, "CeilingHeight", roomEditor.SetCeilingHeight_Meters);
+        roomEditor.snappingValueField_Meters = Field(roomEditor.inputOptionsPanel_Metric, "SnappingValue", roomEditor.SetSnappingValue_Meters);
+        roomEditor.inputOptionsPanel_Imperial = Panel<RectTransform>(roomEditor.transform, "ImperialOptions").gameObject;
+        roomEditor.wallThicknessField_Feet = Field(roomEditor.inputOptionsPanel_Imperial, "WallThicknessFeet", roomEditor.SetWallThickness_Feet);
+        roomEditor.wallThicknessField_Inches = Field(roomEditor.inputOptionsPanel_Imperial, "WallThicknessInches", roomEditor.SetWallThickness_Inches);
+        roomEditor.ceilingHeightField_Feet = Field(roomEditor.inputOptionsPanel_Imperial, "CeilingHeightFeet", roomEditor.SetCeilingHeight_Feet);
+        roomEditor.ceilingHeightField_Inches = Field(roomEditor.inputOptionsPanel_Imperial, "CeilingHeightInches", roomEditor.SetCeilingHeight_Inches);
+        roomEditor.snappingValueField_Feet = Field(roomEditor.inputOptionsPanel_Imperial, "SnappingValueFeet", roomEditor.SetSnappingValue_Feet);
+        roomEditor.snappingValueField_Inches = Field(roomEditor.inputOptionsPanel_Imperial, "SnappingValueInches", roomEditor.SetSnappingValue_Inches);
 
         var drawingEditor = new GameObject("DrawingEditorManager").AddComponent<DrawingEditorManager>();
         drawingEditor.cameraManager = cameraManager;
@@ -891,6 +920,14 @@ public static class MainScene
         var button = Panel<Button>(parent.transform, name ?? onClick.Method.Name);
         button.onClick.AddListener(onClick);
         return button;
+    }
+
+    // An input field under parent that hands its text to onEndEdit as its editing ends.
+    static TMP_InputField Field(GameObject parent, string name, UnityAction<string> onEndEdit)
+    {
+        var field = Panel<TMP_InputField>(parent.transform, name);
+        field.onEndEdit.AddListener(onEndEdit);
+        return field;
     }
 
     // An object outside the scene that Instantiate copies in; the scene-load rule fills its fields.
