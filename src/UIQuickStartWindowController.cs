@@ -55,8 +55,9 @@ public class UIQuickStartWindowController : MonoBehaviour
     private IEnumerator I_ShowSignUp()
     {
         // Step time is the total duration split over the number of 30-unit steps, so 920 down to
-        // 720 is 200 / 30 ≈ 6.67 steps of about 0.03 s each.
-        float stepDuration = animationDuration / ((rectTransform.sizeDelta.y - signupHeight) / animationStep);
+        // 720 is 200 / 30 ≈ 6.67 steps of about 0.03 s each; a shorter window grows the same way.
+        float stepDuration = animationDuration / (Mathf.Abs(rectTransform.sizeDelta.y - signupHeight) / animationStep);
+        float step = rectTransform.sizeDelta.y > signupHeight ? -animationStep : animationStep;
 
         loginExpandButton.SetActive(false);
         loginPanel.SetActive(false);
@@ -66,7 +67,7 @@ public class UIQuickStartWindowController : MonoBehaviour
         // target before it ends.
         for (float i = 0; i < animationDuration; i += stepDuration)
         {
-            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y - animationStep);
+            rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, rectTransform.sizeDelta.y + step);
 
             yield return new WaitForSeconds(stepDuration);
         }
