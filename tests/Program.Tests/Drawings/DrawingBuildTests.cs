@@ -107,6 +107,36 @@ public class DrawingBuildTests
         Assert.Equal(new Color(0.05f, 0.05f, 0.05f, 1), cache["Matte Black"].color);
     }
 
+    [Fact]
+    public void TheAssetPipelinesSeriesLookupFindsTheModelsSeriesByIdOrName()
+    {
+        _ = TestHost.Server;
+        EngineHost.Reset();
+        Host.Load("MainScene");
+        Assert.True(Room.WaitFor("Login"), "no Login state");
+        // The pipeline's account, as the developer sets it in the editor.
+        AssetPipelineConfig.username = TestHost.User;
+        AssetPipelineConfig.password = TestHost.Password;
+        try
+        {
+            Assert.Equal(("Aria Lavatory", "31001"), Lookup("Aria Lavatory=31001"));
+            Assert.Equal(("Grid Drain", "31003"), Lookup("Grid Drain"));
+            Assert.Equal((null, null), Lookup("Marble Basin"));
+        }
+        finally
+        {
+            AssetPipelineConfig.username = AssetPipelineConfig.password = "";
+        }
+    }
+
+    // The model in the editor, named as the pipeline names it, looks its series up on the test environment.
+    static (string name, string id) Lookup(string modelName)
+    {
+        var model = new GameObject(modelName).AddComponent<ProductObject>();
+        Net.Run(model.UpdateSeriesData(ENVIRONMENT.uat));
+        return (model.series?.name, model.series?.id.ToString());
+    }
+
     static bool Shown(ProductObject product, string model) =>
         product.GetComponentsInChildren<Transform>(true).Single(t => t.name == model).gameObject.activeSelf;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using DORRATEC;
 using DORRATEC.UndoRedo;
 using UnityEngine;
@@ -163,5 +164,33 @@ public class DrawingSceneTests
         Assert.Equal(new[] { typeof(MoveDrawingCommand), typeof(AddDrawingCommand) }, UndoRedoSystem.Instance.commandsHistory.Select(c => c.GetType()));
         Room.Control("Y");
         Assert.Equal(2, Room.Scene.drawingsInScene.Count);
+    }
+
+    [Fact]
+    public void ScreenshotsOfTheSpecAreMergedWithTheServersListAndRemovedFromBoth()
+    {
+        var (spec, _) = Lavatory();
+        string[] Stored() => Room.StoredConfig(spec.Id)["screenShots"].AsArray().Select(s => (string)s["screenShotId"]).ToArray();
+        string[] Saved() => Room.SavedScene(spec.Id).screenShots.Select(s => s.screenShotId).ToArray();
+
+        // The toolbar's screenshot: uploaded and listed in the spec's config.
+        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        var first = Assert.Single(Room.StoredConfig(spec.Id)["screenShots"].AsArray());
+        Assert.EndsWith("_SD", (string)first["screenShotName"]);
+        Assert.Equal((int)DORRATECImageType.Standard, (int)first["imageType"]);
+
+        // Another session lists one of its own; the next screenshot keeps both lists, this session's first.
+        Room.StoredConfig(spec.Id)["screenShots"].AsArray().Add(new JsonObject { ["screenShotId"] = "elsewhere", ["screenShotName"] = "Elsewhere_SD", ["imageType"] = 0 });
+        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        var ids = Stored();
+        Assert.Equal(3, ids.Length);
+        Assert.Equal(((string)first["screenShotId"], "elsewhere"), (ids[0], ids[2]));
+        Assert.Equal(ids, Saved());
+
+        // The gallery's delete takes it off the server's list and the file.
+        Room.Scene.RemoveScreenShotsFromSpec(new List<string> { ids[0] });
+        TestHost.Run("wait");
+        Assert.Equal(ids.Skip(1), Stored());
+        Assert.Equal(ids.Skip(1), Saved());
     }
 }
