@@ -549,7 +549,31 @@ public static class MainScene
             filter.firstFilterLabel = Panel<TextMeshProUGUI>(filter.firstFilter.transform, "Label");
         }
         filters.attributeFilter.gameObject.SetActive(false);
-        Panel<UIOfflineProductManager>(canvas, "OfflineProducts").prefabProductCard = Prefab<UIProductDataController>("OfflineProductCard");
+        // The generic products: a card per placeholder model (a click places it, its info button
+        // opens its card), a tab per type.
+        var offline = Panel<UIOfflineProductManager>(canvas, "OfflineProducts");
+        offline.prefabProductCard = Prefab<UIProductDataController>("OfflineProductCard", typeof(UIOfflineProductsContainer));
+        var offlineCard = offline.prefabProductCard.GetComponent<UIProductDataController>();
+        offline.prefabProductCard.AddComponent<Button>().onClick.AddListener(offlineCard.GetComponent<UIOfflineProductsContainer>().SelectedDrawingProductsContainer);
+        using (EngineHost.BeginPrefab())
+            Button(offlineCard.gameObject, offlineCard.OfflineProductSelected);
+        offline.offlineProducts = new List<GameObject>();
+        foreach (var (name, type) in new[] { ("Generic Counter", GenericType.COUNTERS), ("Generic Corner Counter", GenericType.COUNTERS),
+            ("Generic Mirror", GenericType.DECOR), ("Generic Bench", GenericType.MISC), ("Generic Fume Hood", GenericType.LAB), ("Generic Fridge", GenericType.KITCHEN) })
+        {
+            var model = Prefab<ProductObject>(name, typeof(BoxCollider), typeof(UIOfflineProductImage), typeof(GenericProductType));
+            model.GetComponent<ProductObject>().product = new TaltaTia.Remote.Types.ProductResult { name = name };
+            model.GetComponent<GenericProductType>().type = type;
+            offline.offlineProducts.Add(model);
+        }
+        offline.typeTabs = new List<UIGenericProductTypeTab>();
+        foreach (GenericType type in Enum.GetValues(typeof(GenericType)))
+        {
+            var tab = Panel<UIGenericProductTypeTab>(offline.transform, type + "Tab");
+            tab.type = type;
+            Button(tab.gameObject, tab.OnTabSelected);
+            offline.typeTabs.Add(tab);
+        }
         var roomTemplates = uiManager.uIRoomTemplatesManager = Panel<UIRoomTemplatesManager>(canvas, "RoomTemplates");
         roomTemplates.roomTemplateUIPrefab = Prefab<UIRoomTemplate>("RoomTemplateCard");
         var categories = Panel<UICategoryBrowseManager>(canvas, "CategoryBrowse");
