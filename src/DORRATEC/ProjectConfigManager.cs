@@ -486,7 +486,7 @@ namespace DORRATEC
                 }
 
 
-                var rd = new RoomDefinitionJson();
+                var rd = new RoomDefinitionJson(roomDefinition[i]);
                 rd.roomName = roomDefinition[i].roomName;
 
                 var wallProps = new List<WallPropertiesJson>();
