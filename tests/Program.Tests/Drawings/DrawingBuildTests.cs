@@ -30,6 +30,22 @@ public class DrawingBuildTests
     }
 
     [Fact]
+    public void WhatTheRoomCannotResolveIsLeftOut()
+    {
+        // A product without a model in the first drawing; the second drawing deleted since it was placed.
+        var noModel = Room.Product(41011);
+        noModel["file"]["unity"] = null;
+        var spec = Room.Seed(new[] { new[] { Room.Product(41001), noModel }, new[] { Room.Product(41031) } },
+            (0, new Vector3(-1, 0.02f, 1.3f)), (1, new Vector3(1, 1, 1.3f)));
+        Room.Delete(spec, spec.DrawingIds[1]);
+        Room.Open(spec);
+
+        var drawing = Assert.Single(Room.Scene.drawingsInScene);
+        Assert.Equal(new[] { "Lavatories_[Aria Wall-Hung Lavatory]_41001" }, drawing.products.Select(p => p.name));
+        Assert.Equal(new[] { "1" }, Room.SavedScene(spec.Id).drawingsInstances.Select(i => i.drawingInstanceId));
+    }
+
+    [Fact]
     public void ChildProductsTakeTheHostsFreeConnectionPointOrARuleOfTheirCategories()
     {
         var spec = Room.Seed(new[] { new long[] { 41001, 41011, 41013, 41051 } }, (0, new Vector3(0, 0.02f, 1.3f)));

@@ -106,6 +106,13 @@ public class DrawingSceneTests
         Assert.Equal(Utils.InchToMetre(0.81f), drawing.transform.position.y, 5);
         Assert.Equal(OffsetHeight.HeightName.ADAHeight, ruler.currentHeightButton.offsetHeight.heightName);
         Assert.Equal(OffsetHeight.HeightName.ADAHeight, Room.SavedScene(spec.Id).drawingsInstances[0].mainProductOffsetHeight.heightName);
+
+        // Ctrl+Z puts the height back, then the turn.
+        Room.Control("Z");
+        Assert.Equal(Standard, drawing.transform.position.y, 5);
+        Assert.Equal(OffsetHeight.HeightName.Standard, Room.SavedScene(spec.Id).drawingsInstances[0].mainProductOffsetHeight.heightName);
+        Room.Control("Z");
+        Assert.Equal(180f, drawing.transform.eulerAngles.y, 1);
     }
 
     [Fact]

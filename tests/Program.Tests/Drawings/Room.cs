@@ -58,6 +58,9 @@ static class Room
         return new Spec(id, ids.ToArray());
     }
 
+    /// <summary>The drawing deleted from the spec on the server, as from another session.</summary>
+    public static void Delete(Spec spec, string drawingId) => Send(HttpMethod.Delete, "/spec/" + spec.Id + "/drawing/" + drawingId, null);
+
     /// <summary>A product model bundle of the test's own on the server; the product JSON pointing at it.</summary>
     public static JsonNode WithBundle(JsonNode product, string bundleJson)
     {
