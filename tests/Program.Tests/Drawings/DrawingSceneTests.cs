@@ -116,7 +116,7 @@ public class DrawingSceneTests
     }
 
     [Fact]
-    public void ReturningAndErasingDrawingsTakesThemOutOfTheRoomAndItsFile()
+    public void ReturningOrDeletingDrawingsTakesThemOutOfTheRoomAndItsFile()
     {
         var (spec, drawing) = Lavatory((0, new Vector3(-1, Standard, 1.5f)), (0, new Vector3(1, Standard, 1.5f)), (1, new Vector3(0, 1, 1.5f)));
         var card = Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[0]);
@@ -129,11 +129,12 @@ public class DrawingSceneTests
         Assert.Equal(new[] { "2", "3" }, Room.SavedScene(spec.Id).drawingsInstances.Select(i => i.drawingInstanceId));
         Assert.Equal("x 1", card.drawingInstanceQuantity.text);
 
-        // The toolbar's erase button.
-        TestHost.Run("call MainScreenController.OnEraseButtonPressed", "wait");
-        Assert.Empty(Room.Scene.drawingsInScene);
-        Assert.Empty(Room.SavedScene(spec.Id).drawingsInstances);
-        Assert.Empty(Object.FindObjectsOfType<ProductObject>());
+        // Deleting the other drawing from the spec (its card, confirmed) takes its instance too.
+        Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]).DeleteDrawingButton();
+        TestHost.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+        Assert.Equal(new[] { spec.DrawingIds[0] }, Room.Scene.drawingsInScene.Select(d => d.drawing.id));
+        Assert.Equal(new[] { "2" }, Room.SavedScene(spec.Id).drawingsInstances.Select(i => i.drawingInstanceId));
+        Assert.Single(Object.FindObjectsOfType<ProductObject>());
     }
 
     [Fact]
