@@ -219,6 +219,16 @@ public static class MainScene
         roomEditor.ceilingHeightRange = new Vector2(2f, 6f);
         roomEditor.snappingValueRange = new Vector2(0.01f, 1f);
         roomEditor.wallScaleOffset = 0.3f;
+        // The room's name, and the save choices (override or new; spec or project), closed until
+        // the editor or a save opens them.
+        roomEditor.roomNamePanel = Panel<RectTransform>(roomEditor.transform, "RoomName").gameObject;
+        roomEditor.roomNameField = Panel<TMP_InputField>(roomEditor.roomNamePanel.transform, "Name");
+        roomEditor.saveWarningPanel = Panel<RectTransform>(roomEditor.transform, "SaveWarning").gameObject;
+        roomEditor.saveWarningTitleText = Panel<TextMeshProUGUI>(roomEditor.saveWarningPanel.transform, "Title");
+        roomEditor.saveLocationPanel = Panel<RectTransform>(roomEditor.transform, "SaveLocation").gameObject;
+        roomEditor.saveLocationTitleText = Panel<TextMeshProUGUI>(roomEditor.saveLocationPanel.transform, "Title");
+        foreach (var panel in new[] { roomEditor.roomNamePanel, roomEditor.saveWarningPanel, roomEditor.saveLocationPanel })
+            panel.SetActive(false);
         roomEditor.inputOptionsPanel_Metric = Panel<RectTransform>(roomEditor.transform, "MetricOptions").gameObject;
         roomEditor.wallThicknessField_Meters = Field(roomEditor.inputOptionsPanel_Metric, "WallThickness", roomEditor.SetWallThickness_Meters);
         roomEditor.ceilingHeightField_Meters = Field(roomEditor.inputOptionsPanel_Metric, "CeilingHeight", roomEditor.SetCeilingHeight_Meters);
