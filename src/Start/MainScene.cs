@@ -345,6 +345,22 @@ public static class MainScene
         foreach (var required in new[] { registration.companyNameRequiredField, registration.companyAddressRequiredField, registration.copmanyPostcodeRequiredField })
             required.errorText = Label(required, "Error");
         registration.locationInfo = Location(registration.transform);
+        // Each field is the input under its required marker and keeps its text as editing ends;
+        // the company types' list (blank first) has its own marker; opening the country list
+        // fetches the countries. The two pages: the company's, then the role's (one of a group).
+        registration.companyNameField = RequiredInput(registration.companyNameRequiredField, registration.OnEndEditCompanyName);
+        registration.companyAddressField = RequiredInput(registration.companyAddressRequiredField, registration.OnEndEditCompanyAddress);
+        registration.companyPostcodeField = RequiredInput(registration.copmanyPostcodeRequiredField, registration.OnEndEditCompanyPostcode);
+        registration.companyTypesDropdown = Panel<TMP_Dropdown>(registration.transform, "DRPDWN_CompanyType");
+        registration.companyTypesDropdown.gameObject.AddComponent<UILoginRequiredField>().errorText = Label(registration.companyTypesDropdown, "Error");
+        registration.companyTypesDropdown.onValueChanged.AddListener(registration.SetCompanyType);
+        var countries = registration.locationInfo.countriesDropdownListToggle = Panel<Toggle>(registration.locationInfo.transform, "CountryList");
+        countries.onValueChanged.AddListener(open => { if (open) registration.locationInfo.GetAllCountries(); });
+        var pages = registration.indexController = Panel<UIRegistrationIndexController>(registration.transform, "Pages");
+        pages.companyInfoPanel = Panel<RectTransform>(pages.transform, "CompanyInfo").gameObject;
+        pages.rolePanel = Panel<RectTransform>(pages.transform, "Role").gameObject;
+        registration.roleToggleGroup = Panel<ToggleGroup>(pages.rolePanel.transform, "Roles");
+        pages.rolePanel.SetActive(false);
         // The language list under its button, closed.
         var language = Panel<UILoginLanguageSwitch>(login.transform, "LanguageSwitch");
         language.languageDropdown = Panel<RectTransform>(language.transform, "Languages").gameObject;
@@ -766,6 +782,7 @@ public static class MainScene
         var updateFade = update.gameObject.AddComponent<UiTransition>();
         Set(updateFade, "State", new List<DORRATECState> { DORRATECState.UpdateDialogue });
         Set(updateFade, "IncludeFade", update.canvas);
+        Set(updateFade, "ExcludeFade", None<CanvasGroup>());
         // The wizards and the date picker hide their own parent when done.
         var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
         newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");
@@ -954,6 +971,16 @@ public static class MainScene
         var button = Panel<Button>(parent.transform, name ?? onClick.Method.Name);
         button.onClick.AddListener(onClick);
         return button;
+    }
+
+    // The input on a required marker's object: its text goes to onEndEdit and is checked as its
+    // editing ends.
+    static TMP_InputField RequiredInput(UILoginRequiredField required, UnityAction<string> onEndEdit)
+    {
+        var field = required.gameObject.AddComponent<TMP_InputField>();
+        field.onEndEdit.AddListener(onEndEdit);
+        field.onEndEdit.AddListener(required.CheckIfEmpty);
+        return field;
     }
 
     // An input field under parent that hands its text to onEndEdit as its editing ends.

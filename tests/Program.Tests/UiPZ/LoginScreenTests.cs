@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using DORRATEC;
@@ -39,6 +40,64 @@ public class UiPZLoginScreenTests
     }
 
     [Fact]
+    public void CompanyPageHandsTheCompanyToTheSignedUpAccount()
+    {
+        Pz.Start();
+        string email = "pz-" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@harbour.example";
+        int events = TestHost.Server.AnalyticsEvents.Count;
+        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField " + email,
+            "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
+            "set UILoginManager.confirmPasswordField " + Pz.Password, "call UILoginManager.OnSignUpContinueButton", "wait");
+        var registration = Pz.Find<UIRegistrationManager>();
+        Assert.Equal(new[] { "", "Architect", "Interior Designer", "Contractor", "Facility Manager" }, registration.companyTypesDropdown.options.Select(o => o.text));
+
+        Pz.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyAddressField \"12 Quay Street\"",
+            "set UIRegistrationManager.companyPostcodeField \"M5J 2N8\"", "set UIRegistrationManager.companyTypesDropdown \"Interior Designer\"",
+            "set UIRegistrationManager.locationInfo.countriesDropdownListToggle true", "wait");
+        Row(registration.locationInfo.countryItemListTransform, "Canada").SetSelectedCountry();
+        Pz.Run("wait");
+        Row(registration.locationInfo.stateItemListTransform, "Ontario").SetSelectedState();
+        Pz.Run("wait");
+        Row(registration.locationInfo.cityItemListTransform, "Toronto").SetSelectedCity();
+        Pz.Run("call UIRegistrationManager.ConfirmInformation", "wait");
+        Assert.True(registration.indexController.rolePanel.activeSelf);
+        Assert.False(registration.indexController.companyInfoPanel.activeSelf);
+        Assert.Equal(420f, registration.indexController.GetComponent<RectTransform>().offsetMin.y);
+
+        Pz.Run("call UILoginManager.OnSignUpButton", "wait");
+        var account = TestHost.Server.Accounts[email];
+        var office = TestHost.Server.Offices[TestHost.Server.UserOffice[account.UserId]];
+        Assert.Equal(("Harbour Works", "12 Quay Street", "M5J 2N8"), ((string)office["officeName"], (string)office["address1"], (string)office["postalZip"]));
+        Assert.Equal(("Canada", "Ontario", "Toronto"), ((string)office["location"]["country"]["value"], (string)office["location"]["province"]["value"], (string)office["location"]["city"]["value"]));
+        var recorded = TestHost.Server.AnalyticsEvents.Skip(events).Select(e => (string)e["event_type"]).ToList();
+        Assert.Contains("Step 2 - Organization type", recorded);
+        Assert.Contains("Sign Up - Step 3", recorded);
+    }
+
+    [Fact]
+    public void CompanyPageMarksWhatIsMissingAndStays()
+    {
+        Pz.Start();
+        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField pz-missing@harbour.example",
+            "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
+            "set UILoginManager.confirmPasswordField " + Pz.Password, "call UILoginManager.OnSignUpContinueButton", "wait");
+        var registration = Pz.Find<UIRegistrationManager>();
+
+        Pz.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyTypesDropdown 2",
+            "set UIRegistrationManager.companyTypesDropdown 0", "call UIRegistrationManager.ConfirmInformation", "wait");
+
+        Assert.Equal("", registration.companyNameRequiredField.errorText.Term);
+        Assert.Equal("Required", registration.companyAddressRequiredField.errorText.Term);
+        Assert.Equal("Required", registration.copmanyPostcodeRequiredField.errorText.Term);
+        Assert.Equal("Required", registration.companyTypesDropdown.GetComponent<UILoginRequiredField>().errorText.Term);
+        Assert.True(registration.indexController.companyInfoPanel.activeSelf);
+        Assert.False(registration.indexController.rolePanel.activeSelf);
+    }
+
+    static UIRegistrationListItem Row(Transform list, string name) =>
+        list.GetComponentsInChildren<UIRegistrationListItem>().First(row => row.listItemName.text == name);
+
+    [Fact]
     public void ResetLinkSavesAStrongConfirmedPassword()
     {
         string email = Pz.NewAccount();
@@ -78,6 +137,37 @@ public class UiPZLoginScreenTests
             // Nothing was sent: a request with this key would have shown the failure.
             Assert.False(reset.resetPasswordFailurePanel.activeSelf);
             Assert.True(reset.resetPasswordPanel.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void VersionWithoutAnEnvironmentFadesInTheUpdateDialogueWithItsLink()
+    {
+        var prod = TestHost.Server.Environments["prod"].AsObject();
+        var version = prod["Version"].DeepClone();
+        prod["Version"] = "0.9.9";
+        try
+        {
+            Pz.Load(untilIdle: false);
+            Assert.True(Pz.WaitFor("UpdateDialogue"), "no UpdateDialogue state");
+            var dialogue = Pz.Find<UIUpdateDialogue>();
+            Assert.Equal("https://dorratec-installer.example/prod/setup-1.0.0.exe", dialogue.LinkBox.text);
+            Assert.Equal(1f, dialogue.canvas.alpha);
+            Assert.True(dialogue.canvas.interactable);
+            Assert.Contains("Application.OpenURL: https://dorratec-installer.example/prod/setup-1.0.0.exe", Pz.Run("call UIUpdateDialogue.LinkClicked"));
+            Pz.Run("call UIUpdateDialogue.OnHoverLink");
+            Assert.Equal(FontStyles.Underline, dialogue.LinkBox.fontStyle);
+            Pz.Run("call UIUpdateDialogue.onExitHoverLink");
+            Assert.Equal(FontStyles.Normal, dialogue.LinkBox.fontStyle);
+
+            // Leaving the state fades it out again.
+            Pz.Run("call StateManager.EnterStateTrigger Login", "wait");
+            Assert.Equal(0f, dialogue.canvas.alpha);
+            Assert.False(dialogue.canvas.blocksRaycasts);
+        }
+        finally
+        {
+            prod["Version"] = version;
         }
     }
 

@@ -23,6 +23,16 @@ static class Pz
     /// <summary>Starts the application; the login screen shows.</summary>
     public static void Start()
     {
+        Load();
+        Assert.True(WaitFor("Login"), "no Login state");
+    }
+
+    /// <summary>
+    /// Starts the application as a new process would: the scene built, then run until idle (else
+    /// the caller runs the frames, for a start that waits on the user).
+    /// </summary>
+    public static void Load(bool untilIdle = true)
+    {
         _ = TestHost.Server;
         EngineHost.Reset();
         InputSimulation.Reset();
@@ -33,8 +43,8 @@ static class Pz
         EventManager.ClickEvent = null;
         EventManager.DoubleClickEvent = null;
         EventManager.DraggingEvent = null;
-        Host.Load("MainScene");
-        Assert.True(WaitFor("Login"), "no Login state");
+        if (untilIdle) Host.Load("MainScene");
+        else EngineHost.LoadScene("MainScene", MainScene.Build);
     }
 
     /// <summary>Starts the application and logs in: the spec list shows.</summary>
