@@ -411,6 +411,13 @@ public static class MainScene
         copy.SearchField = Panel<TMP_InputField>(copy.transform, "Search");
         copy.SearchField.onEndEdit.AddListener(_ => copy.SearchProjects());
         copy.gameObject.SetActive(false);
+        // The project and masters rows' option boxes, put at the row's button; the masters' one
+        // opens the copy-to-project list.
+        selection.editProjectOptionsPanel = Panel<RectTransform>(selection.transform, "EditProjectOptions").gameObject;
+        Button(selection.editProjectOptionsPanel, selection.OnDeleteButton);
+        selection.editMastersOptionsPannel = Panel<RectTransform>(selection.transform, "EditMastersOptions").gameObject;
+        Button(selection.editMastersOptionsPannel, () => copy.gameObject.SetActive(true), "CopyToProject");
+        Button(selection.editMastersOptionsPannel, selection.OnDeleteButton);
         selection.gameObject.SetActive(false);
         return selection;
     }
