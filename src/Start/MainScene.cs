@@ -252,6 +252,10 @@ public static class MainScene
         var drawingEditorUI = drawingEditor.drawingEditorUI = Panel<UIDrawingEditor>(canvas, "DrawingEditorUI");
         Button(drawingEditorUI.gameObject, drawingEditorUI.SaveDrawingChanges);
         Button(drawingEditorUI.gameObject, drawingEditorUI.ExitDrawingEditorWithoutSaving);
+        // Its accessibility toggle.
+        var ada = Panel<UIADAToggleController>(drawingEditorUI.transform, "ADAToggle");
+        ada.toggle = Panel<Toggle>(ada.transform, "Toggle");
+        ada.toggle.onValueChanged.AddListener(ada.OnADAToggle);
         drawingEditorCamera.SetActive(false);
 
         // The selected drawing's floating options (edit, return, clone), following the drawing.
