@@ -445,6 +445,8 @@ public static class MainScene
             Button(toolbar.gameObject, onClick);
         // The left menu and the button that slides it, which takes its Button from its own object.
         toolbar.leftMenu = Panel<RectTransform>(canvas, "LeftMenu");
+        // It starts shown, its edge in from the screen's left (a positive x is the shown menu).
+        toolbar.leftMenu.anchoredPosition = new Vector2(200, 0);
         toolbar.buttonShowHideMenu = Button(toolbar.gameObject, toolbar.OnShowHideLeftMenuButtonPressed).gameObject.AddComponent<UIButtonShowHideMenu>();
         // The first-person button shows the headset's picture and tooltip when one is connected.
         var vrButton = Button(toolbar.gameObject, toolbar.OnVRModeButtonPressed).gameObject;
@@ -619,6 +621,10 @@ public static class MainScene
         categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
         var gallery = Panel<ImageGallery>(canvas, "Gallery");
         gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage");
+        // A tile's toggle selects it for download or delete.
+        var tile = gallery.GalleryImagePrefab.GetComponent<UIGalleryImage>();
+        tile.toggle = PrefabChild<Toggle>(tile.gameObject, "Select");
+        tile.toggle.onValueChanged.AddListener(tile.OnSelect);
         gallery.selectionText = Label(gallery, "Selection");
         gallery.selectionTextParams = gallery.selectionText.gameObject.AddComponent<LocalizationParamsManager>();
         var mounting = Panel<UIMountingController>(canvas, "Mounting");
@@ -849,6 +855,8 @@ public static class MainScene
     {
         var card = Panel<UIProductDetailManager>(canvas, name);
         card.ui_prefab_ProductData = Prefab<UIProductDataController>("ProductData");
+        // The picture that fades out as the card opens.
+        card.fadeImg.Add(Panel<Image>(card.transform, "Fade"));
         // The product's attributes go in two columns.
         card.containerColumn1 = Panel<VerticalLayoutGroup>(card.transform, "Column1").transform;
         card.containerColumn2 = Panel<VerticalLayoutGroup>(card.transform, "Column2").transform;
