@@ -3,99 +3,102 @@ using DORRATEC;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The room's editor camera (CameraManager on the orbit rig): mouse drags and the scroll wheel
-/// through the console, the re-centre, and first-person view without a headset.
-/// </summary>
-public class CameraJobTests
+namespace RoomJobs
 {
-    static Transform Anchor => Camera.main.transform.parent;
-
-    // Holds the mouse button down from (x0, y0) while the mouse moves to (x1, y1), then lets go.
-    static void Drag(int button, int x0, int y0, int x1, int y1)
+    /// <summary>
+    /// The room's editor camera (CameraManager on the orbit rig): mouse drags and the scroll wheel
+    /// through the console, the re-centre, and first-person view without a headset.
+    /// </summary>
+    public class CameraJobTests
     {
-        InputSimulation.MouseButton(button, true);
-        TestHost.Run($"mouse {x0} {y0}", $"mouse {x1} {y1}");
-        InputSimulation.MouseButton(button, false);
-        TestHost.Run("wait 0.05");
-    }
+        static Transform Anchor => Camera.main.transform.parent;
 
-    [Fact]
-    public void MouseDragsAndScrollOrbitPanAndZoomTheRoomCamera()
-    {
-        Rooms.Open(Rooms.NewSpec("Orbit"));
-        Assert.Equal(new Vector3(0, 0.9f, 0), Anchor.position);
+        // Holds the mouse button down from (x0, y0) while the mouse moves to (x1, y1), then lets go.
+        static void Drag(int button, int x0, int y0, int x1, int y1)
+        {
+            InputSimulation.MouseButton(button, true);
+            TestHost.Run($"mouse {x0} {y0}", $"mouse {x1} {y1}");
+            InputSimulation.MouseButton(button, false);
+            TestHost.Run("wait 0.05");
+        }
 
-        TestHost.Run("scroll -2");
-        Assert.Equal(-7f, Camera.main.transform.localPosition.z, 3);
+        [Fact]
+        public void MouseDragsAndScrollOrbitPanAndZoomTheRoomCamera()
+        {
+            Rooms.Open(Rooms.NewSpec("Orbit"));
+            Assert.Equal(new Vector3(0, 0.9f, 0), Anchor.position);
 
-        Drag(1, 400, 300, 450, 300);   // right drag: 50 px is 5 on "Mouse X", twice that in degrees
-        Rooms.Near(new Vector3(30, 10, 0), Anchor.eulerAngles);
-        Rooms.Near(Anchor.position - Camera.main.transform.position, 7f * Camera.main.transform.forward);
+            TestHost.Run("scroll -2");
+            Assert.Equal(-7f, Camera.main.transform.localPosition.z, 3);
 
-        Drag(0, 400, 300, 400, 340);   // left drag pans the anchor at its height
-        Assert.NotEqual(0f, Anchor.position.z);
-        Assert.Equal(0.9f, Anchor.position.y, 4);
-    }
+            Drag(1, 400, 300, 450, 300);   // right drag: 50 px is 5 on "Mouse X", twice that in degrees
+            Rooms.Near(new Vector3(30, 10, 0), Anchor.eulerAngles);
+            Rooms.Near(Anchor.position - Camera.main.transform.position, 7f * Camera.main.transform.forward);
 
-    [Fact]
-    public void ZoomAndPanStopAtTheirLimits()
-    {
-        Rooms.Open(Rooms.NewSpec("Limits"));
+            Drag(0, 400, 300, 400, 340);   // left drag pans the anchor at its height
+            Assert.NotEqual(0f, Anchor.position.z);
+            Assert.Equal(0.9f, Anchor.position.y, 4);
+        }
 
-        for (int i = 0; i < 12; i++) TestHost.Run("scroll -1");
-        Assert.Equal(-10f, Camera.main.transform.localPosition.z, 3);
-        for (int i = 0; i < 30; i++) TestHost.Run("scroll 1");
-        Assert.Equal(-1f, Camera.main.transform.localPosition.z, 3);
+        [Fact]
+        public void ZoomAndPanStopAtTheirLimits()
+        {
+            Rooms.Open(Rooms.NewSpec("Limits"));
 
-        Drag(0, 400, 300, 400, 1300);   // 100 on "Mouse Y": 5 m, pulled back onto the 4 m circle
-        Assert.Equal(4f, Vector3.Distance(Anchor.position, new Vector3(0, 0.9f, 0)), 3);
+            for (int i = 0; i < 12; i++) TestHost.Run("scroll -1");
+            Assert.Equal(-10f, Camera.main.transform.localPosition.z, 3);
+            for (int i = 0; i < 30; i++) TestHost.Run("scroll 1");
+            Assert.Equal(-1f, Camera.main.transform.localPosition.z, 3);
 
-        // Outside the 3D room (here the 2D room editor) the wheel does nothing.
-        TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait 0.1", "scroll -1");
-        Assert.Equal(-1f, Camera.main.transform.localPosition.z, 3);
-    }
+            Drag(0, 400, 300, 400, 1300);   // 100 on "Mouse Y": 5 m, pulled back onto the 4 m circle
+            Assert.Equal(4f, Vector3.Distance(Anchor.position, new Vector3(0, 0.9f, 0)), 3);
 
-    [Fact]
-    public void RightDoubleClickRecentresOnTheFloorAndRecenterGoesBackToTheDefaultView()
-    {
-        Rooms.Open(Rooms.NewSpec("Recentre"));
-        var ray = Camera.main.ScreenPointToRay(new Vector3(500, 200, 0));
-        Assert.True(new Plane(Vector3.up, Vector3.zero).Raycast(ray, out float enter));
-        var floorPoint = ray.GetPoint(enter);
+            // Outside the 3D room (here the 2D room editor) the wheel does nothing.
+            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait 0.1", "scroll -1");
+            Assert.Equal(-1f, Camera.main.transform.localPosition.z, 3);
+        }
 
-        TestHost.Run("mouse 500 200 1", "wait 0.05", "mouse 500 200 1", "wait 1");
-        Rooms.Near(new Vector3(floorPoint.x, 0.9f, floorPoint.z), Anchor.position);
+        [Fact]
+        public void RightDoubleClickRecentresOnTheFloorAndRecenterGoesBackToTheDefaultView()
+        {
+            Rooms.Open(Rooms.NewSpec("Recentre"));
+            var ray = Camera.main.ScreenPointToRay(new Vector3(500, 200, 0));
+            Assert.True(new Plane(Vector3.up, Vector3.zero).Raycast(ray, out float enter));
+            var floorPoint = ray.GetPoint(enter);
 
-        Drag(1, 400, 300, 500, 300);
-        TestHost.Run("scroll -3", "call CameraManager.RecenterCamera", "wait");
-        Rooms.Near(new Vector3(0, 0.9f, 0), Anchor.position);
-        Rooms.Near(new Vector3(30, 0, 0), Anchor.eulerAngles);
-        Assert.Equal(-6f, Camera.main.transform.localPosition.z, 3);
-    }
+            TestHost.Run("mouse 500 200 1", "wait 0.05", "mouse 500 200 1", "wait 1");
+            Rooms.Near(new Vector3(floorPoint.x, 0.9f, floorPoint.z), Anchor.position);
 
-    [Fact]
-    public void FirstPersonViewWalksWithTheKeysAndEscapeReturnsToTheOrbitView()
-    {
-        Rooms.Open(Rooms.NewSpec("Walk"));
-        var orbit = (Camera.main.transform.position, Anchor.position);
+            Drag(1, 400, 300, 500, 300);
+            TestHost.Run("scroll -3", "call CameraManager.RecenterCamera", "wait");
+            Rooms.Near(new Vector3(0, 0.9f, 0), Anchor.position);
+            Rooms.Near(new Vector3(30, 0, 0), Anchor.eulerAngles);
+            Assert.Equal(-6f, Camera.main.transform.localPosition.z, 3);
+        }
 
-        TestHost.Run("call MainScreenController.OnVRModeButtonPressed", "wait");
-        Assert.True(Rooms.WaitFor("FirstPersonView"));
-        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        Rooms.Near(Anchor.position, Camera.main.transform.position);
-        var start = Anchor.position;
+        [Fact]
+        public void FirstPersonViewWalksWithTheKeysAndEscapeReturnsToTheOrbitView()
+        {
+            Rooms.Open(Rooms.NewSpec("Walk"));
+            var orbit = (Camera.main.transform.position, Anchor.position);
 
-        InputSimulation.SetKey(KeyCode.W, true);
-        TestHost.Run("wait 0.5");
-        InputSimulation.SetKey(KeyCode.W, false);
-        Assert.True(Anchor.position.z > start.z + 1, "no walk forward: " + Anchor.position);
-        Assert.Equal(start.y, Anchor.position.y, 4);
+            TestHost.Run("call MainScreenController.OnVRModeButtonPressed", "wait");
+            Assert.True(Rooms.WaitFor("FirstPersonView"));
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            Rooms.Near(Anchor.position, Camera.main.transform.position);
+            var start = Anchor.position;
 
-        TestHost.Run("key Escape", "wait");
-        Assert.True(Rooms.WaitFor("RoomEdit3D"));
-        Assert.Equal(CursorLockMode.None, Cursor.lockState);
-        Rooms.Near(orbit.Item1, Camera.main.transform.position);
-        Rooms.Near(orbit.Item2, Anchor.position);
+            InputSimulation.SetKey(KeyCode.W, true);
+            TestHost.Run("wait 0.5");
+            InputSimulation.SetKey(KeyCode.W, false);
+            Assert.True(Anchor.position.z > start.z + 1, "no walk forward: " + Anchor.position);
+            Assert.Equal(start.y, Anchor.position.y, 4);
+
+            TestHost.Run("key Escape", "wait");
+            Assert.True(Rooms.WaitFor("RoomEdit3D"));
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Rooms.Near(orbit.Item1, Camera.main.transform.position);
+            Rooms.Near(orbit.Item2, Anchor.position);
+        }
     }
 }

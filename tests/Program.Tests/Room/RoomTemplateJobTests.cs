@@ -5,76 +5,79 @@ using DORRATEC;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// The spec's and the project's room templates (RoomManager with SpecSceneManager and
-/// ProjectConfigManager): saving, switching, deleting, their thumbnails, their upload.
-/// </summary>
-public class RoomTemplateJobTests
+namespace RoomJobs
 {
-    static RoomManager Rooms_ => RoomManager.Instance;
-
-    // A new room drawn in the room editor (a fifth point on the far wall, a light), named and saved as new.
-    static void SaveNewRoom(string name, bool toProject = false)
+    /// <summary>
+    /// The spec's and the project's room templates (RoomManager with SpecSceneManager and
+    /// ProjectConfigManager): saving, switching, deleting, their thumbnails, their upload.
+    /// </summary>
+    public class RoomTemplateJobTests
     {
-        TestHost.Run("call UIRoomTemplatesManager.OnCreateNewRoomButton", "wait");
-        Assert.True(Rooms.WaitFor("RoomEdit2D"));
-        UIRoomEditor.instance.CreateWallPoint(new Vector3(0, 0, 2.5f), MeshCreator.instance.backWalls[1].transform);
-        Rooms.Place(WALL_DECOR_TYPE.Light, new Vector3(1, 0, -0.5f));
-        TestHost.Run($"set UIRoomEditor.roomNameField \"{name}\"", toProject ? "call UIRoomEditor.OnSaveToProjectButton" : "call UIRoomEditor.OnSaveAsNewButton", "wait");
-        Assert.True(Rooms.WaitFor("RoomEdit3D"));
-    }
+        static RoomManager Rooms_ => RoomManager.Instance;
 
-    [Fact]
-    public void ARoomSavedAsNewJoinsTheSpecsTemplatesAndTemplatesAreSwitchedAndDeleted()
-    {
-        string specId = Rooms.NewSpec("Templates");
-        Rooms.Open(specId);
-        SaveNewRoom("Staff Room");
+        // A new room drawn in the room editor (a fifth point on the far wall, a light), named and saved as new.
+        static void SaveNewRoom(string name, bool toProject = false)
+        {
+            TestHost.Run("call UIRoomTemplatesManager.OnCreateNewRoomButton", "wait");
+            Assert.True(Rooms.WaitFor("RoomEdit2D"));
+            UIRoomEditor.instance.CreateWallPoint(new Vector3(0, 0, 2.5f), MeshCreator.instance.backWalls[1].transform);
+            Rooms.Place(WALL_DECOR_TYPE.Light, new Vector3(1, 0, -0.5f));
+            TestHost.Run($"set UIRoomEditor.roomNameField \"{name}\"", toProject ? "call UIRoomEditor.OnSaveToProjectButton" : "call UIRoomEditor.OnSaveAsNewButton", "wait");
+            Assert.True(Rooms.WaitFor("RoomEdit3D"));
+        }
 
-        // Saved with the spec's next room id, as a copy the room on show doesn't share.
-        var saved = Rooms_.specRoomDefinitions.Last();
-        Assert.Equal((specId + "0001", "Staff Room", 5), (saved.roomId, saved.roomName, saved.wallProperties.Count));
-        Rooms.Near(new Vector3(1, 2.75f, -0.5f), Assert.Single(saved.lights).lightPosition);
-        Assert.Equal(specId + "0001", Rooms_.currentRoomDefinition.roomId);
-        MeshCreator.instance.UpdateWallPointLocation(2, new Vector3(0, 0, 3));
-        Assert.Equal(new Vector3(0, 0, 2.5f), saved.wallProperties[2].wallPoints);
-        var cards = UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects;
-        Assert.Equal(new[] { "Rectangular Room", "Staff Room" }, cards.Select(c => c.roomTemplateTitle.text));
-        Assert.Contains("\"Staff Room\"", File.ReadAllText(Path.Combine(AssetPathCommon.GetSpecCachePath(), specId + "_scene.json")));
-        Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
+        [Fact]
+        public void ARoomSavedAsNewJoinsTheSpecsTemplatesAndTemplatesAreSwitchedAndDeleted()
+        {
+            string specId = Rooms.NewSpec("Templates");
+            Rooms.Open(specId);
+            SaveNewRoom("Staff Room");
 
-        // The first card chosen (and confirmed) puts its room up; Ctrl+Z brings the saved one back.
-        cards[0].RoomTemplateSelected();
-        TestHost.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
-        Assert.Equal(4, MeshCreator.instance.backWalls.Count);
-        InputSimulation.SetKey(KeyCode.LeftControl, true);
-        TestHost.Run("key Z", "wait");
-        Assert.Equal((specId + "0001", 5), (Rooms_.currentRoomDefinition.roomId, MeshCreator.instance.backWalls.Count));
+            // Saved with the spec's next room id, as a copy the room on show doesn't share.
+            var saved = Rooms_.specRoomDefinitions.Last();
+            Assert.Equal((specId + "0001", "Staff Room", 5), (saved.roomId, saved.roomName, saved.wallProperties.Count));
+            Rooms.Near(new Vector3(1, 2.75f, -0.5f), Assert.Single(saved.lights).lightPosition);
+            Assert.Equal(specId + "0001", Rooms_.currentRoomDefinition.roomId);
+            MeshCreator.instance.UpdateWallPointLocation(2, new Vector3(0, 0, 3));
+            Assert.Equal(new Vector3(0, 0, 2.5f), saved.wallProperties[2].wallPoints);
+            var cards = UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects;
+            Assert.Equal(new[] { "Rectangular Room", "Staff Room" }, cards.Select(c => c.roomTemplateTitle.text));
+            Assert.Contains("\"Staff Room\"", File.ReadAllText(Path.Combine(AssetPathCommon.GetSpecCachePath(), specId + "_scene.json")));
+            Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
 
-        UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1].OnDeleteButton();
-        Assert.Equal(new[] { "1" }, Rooms_.specRoomDefinitions.Select(r => r.roomId));
-    }
+            // The first card chosen (and confirmed) puts its room up; Ctrl+Z brings the saved one back.
+            cards[0].RoomTemplateSelected();
+            TestHost.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+            Assert.Equal(4, MeshCreator.instance.backWalls.Count);
+            InputSimulation.SetKey(KeyCode.LeftControl, true);
+            TestHost.Run("key Z", "wait");
+            Assert.Equal((specId + "0001", 5), (Rooms_.currentRoomDefinition.roomId, MeshCreator.instance.backWalls.Count));
 
-    [Fact]
-    public void ARoomSavedToTheProjectKeepsItsLightAndOnlyTheProjectsPeopleDeleteIt()
-    {
-        long projectId = Rooms.NewProject("Tower " + Guid.NewGuid().ToString("N")[..6]);
-        string specId = Rooms.NewSpec("Tower lobby", projectId);
-        Rooms.SaveScene(specId, "Lobby", new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f));
-        Rooms.Open(specId);
-        SaveNewRoom("Tower Room", toProject: true);
+            UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1].OnDeleteButton();
+            Assert.Equal(new[] { "1" }, Rooms_.specRoomDefinitions.Select(r => r.roomId));
+        }
 
-        var saved = Rooms_.projectRoomDefinitions.Last();
-        Assert.Equal((projectId + "0002", "Tower Room", 5), (saved.roomId, saved.roomName, saved.wallProperties.Count));
-        Rooms.Near(new Vector3(1, 2.75f, -0.5f), Assert.Single(saved.lights).lightPosition);
-        Assert.Equal(new[] { "Rectangular Room", "Tower Room" }, UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects.Select(c => c.roomTemplateTitle.text));
+        [Fact]
+        public void ARoomSavedToTheProjectKeepsItsLightAndOnlyTheProjectsPeopleDeleteIt()
+        {
+            long projectId = Rooms.NewProject("Tower " + Guid.NewGuid().ToString("N")[..6]);
+            string specId = Rooms.NewSpec("Tower lobby", projectId);
+            Rooms.SaveScene(specId, "Lobby", new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f));
+            Rooms.Open(specId);
+            SaveNewRoom("Tower Room", toProject: true);
 
-        // Someone else's project: its templates stay.
-        ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1;
-        UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
-        Assert.Equal(2, Rooms_.projectRoomDefinitions.Count);
-        ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1001;
-        UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
-        Assert.Equal(new[] { projectId + "0001" }, Rooms_.projectRoomDefinitions.Select(r => r.roomId));
+            var saved = Rooms_.projectRoomDefinitions.Last();
+            Assert.Equal((projectId + "0002", "Tower Room", 5), (saved.roomId, saved.roomName, saved.wallProperties.Count));
+            Rooms.Near(new Vector3(1, 2.75f, -0.5f), Assert.Single(saved.lights).lightPosition);
+            Assert.Equal(new[] { "Rectangular Room", "Tower Room" }, UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects.Select(c => c.roomTemplateTitle.text));
+
+            // Someone else's project: its templates stay.
+            ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1;
+            UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
+            Assert.Equal(2, Rooms_.projectRoomDefinitions.Count);
+            ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1001;
+            UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
+            Assert.Equal(new[] { projectId + "0001" }, Rooms_.projectRoomDefinitions.Select(r => r.roomId));
+        }
     }
 }
