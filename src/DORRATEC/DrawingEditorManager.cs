@@ -60,9 +60,9 @@ namespace DORRATEC
 
         public async Task SetDrawing(DrawingObject drawing)
         {
-            // Snapshot of the spec taken on entry. ExitWithoutSaving restores it, so edits made in
-            // the editor can be discarded.
-            originalSpec = SpecBuilder.Instance.currentSpec;
+            // A copy of the spec taken on entry. ExitWithoutSaving restores it, so edits made in
+            // the editor, which change the spec's own drawing, can be discarded.
+            originalSpec = Newtonsoft.Json.JsonConvert.DeserializeObject<SpecResult>(Newtonsoft.Json.JsonConvert.SerializeObject(SpecBuilder.Instance.currentSpec));
             
             // remove existing model in editor
             if (currentDrawing != null)

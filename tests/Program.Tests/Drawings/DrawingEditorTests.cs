@@ -1,0 +1,131 @@
+using System.Linq;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The drawing editor: a drawing opened from its My Spec card or started new, products added as
+/// the catalogue adds them and removed from the editor's list, the accessibility toggle, the
+/// search for what the drawing still needs, leaving without saving, and saving to the server.
+/// </summary>
+public class DrawingEditorTests
+{
+    static readonly float Standard = Utils.InchToMetre(0.86f);
+
+    static UISpecDrawingController Card(string drawingId) =>
+        Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == drawingId);
+
+    static DrawingEditorManager Editor => DrawingEditorManager.Instance;
+
+    // The drawing's card's edit button.
+    static void Edit(string drawingId)
+    {
+        Card(drawingId).EditDrawingButton();
+        Assert.True(Room.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        TestHost.Run("wait");
+    }
+
+    // As the catalogue adds a product: its data and its model from the product's bundle.
+    static void Add(long productId)
+    {
+        var rds = UIManager.Instance.remoteDataService;
+        var product = Net.Run(rds.GetProductAsync(productId.ToString()));
+        var model = Net.Run(rds.DownloadProductAssetAsync(product.id.ToString(), product.series.ToString(),
+            product.file.unity.windows.assetBundle, product.file.unity.windows.assetBundleVersion));
+        Editor.AddProductToCurrentDrawing(product, model);
+        TestHost.Run("wait");
+    }
+
+    static long[] Products(TaltaTia.Remote.Types.SpecResult.SpecDrawing drawing) => drawing.products.Select(p => p.id).ToArray();
+
+    [Fact]
+    public void ADrawingOpenedFromItsCardIsEditedApartAndLeavingWithoutSavingDropsTheChanges()
+    {
+        var spec = Room.Seed(new[] { new long[] { 41002 } }, (0, new Vector3(0, Standard, 1.5f)));
+        Room.Open(spec);
+        var placed = Room.Placed(spec.DrawingIds[0], "1");
+
+        Edit(spec.DrawingIds[0]);
+        var edited = Editor.CurrentDrawing;
+        // A copy of its own under the editor's root, centred on the lavatory's box.
+        Assert.Equal(("Drawing_[Drawing 1]_" + spec.DrawingIds[0] + "_2", Editor.DrawingRoot), (edited.name, edited.transform.parent));
+        Assert.True(new Vector3(0, -0.1f, 0) == edited.transform.localPosition, edited.transform.localPosition.ToString());
+        Assert.Equal("Drawing 1\n", TestHost.Run("get UIDrawingEditor.drawingNameField"));
+
+        Add(41011);
+        TestHost.Run("call UIDrawingEditor.ExitDrawingEditorWithoutSaving");
+        Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        // The spec, the server and the room keep the drawing as it was.
+        Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
+        Assert.Single(Room.StoredDrawing(spec.Id, spec.DrawingIds[0])["products"].AsArray());
+        Assert.Single(placed.products);
+    }
+
+    [Fact]
+    public void ProductsAddedAndRemovedRebuildTheDrawingAndTheCatalogueSearchesWhatItStillNeeds()
+    {
+        var spec = Room.Seed(new[] { new long[] { 41002 } });
+        Room.Open(spec);
+        Edit(spec.DrawingIds[0]);
+        var search = UIManager.Instance.uiProductCatalogManager;
+
+        Add(41011);
+        Assert.Equal(new[] { "Lavatories_[Aria Undercounter Lavatory]_41002", "Faucets_[Flow Deck Faucet Chrome]_41011" }, Editor.CurrentDrawing.products.Select(p => p.name));
+        Assert.Equal("FaucetDeck", Editor.CurrentDrawing.products[1].transform.parent.name);
+        Assert.Equal(new[] { 41002L, 41011L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
+        // The undercounter lavatory with its faucet still needs a drain: the catalogue shows drains.
+        Assert.Equal("Drains", search.ProductSearch.LastSearchedCategory);
+        Assert.Equal(new[] { 31003L }, search.SearchResultsController.LastSeriesSearchResult.Select(s => s.id));
+
+        // The faucet's entry in the editor's list removes it.
+        Object.FindObjectsOfType<UIProductEditorController>().Single(c => c.Product.id == 41011).RemoveProduct();
+        TestHost.Run("wait");
+        Assert.Equal(new[] { "Lavatories_[Aria Undercounter Lavatory]_41002" }, Editor.CurrentDrawing.products.Select(p => p.name));
+        Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
+        Assert.Equal("Faucets", search.ProductSearch.LastSearchedCategory);
+    }
+
+    [Fact]
+    public void SavingAnEditedDrawingStoresItAndRebuildsItsPlacedInstances()
+    {
+        var spec = Room.Seed(new[] { new long[] { 41002 } }, (0, new Vector3(-1, Standard, 1.5f)), (0, new Vector3(1, Standard, 1.5f)));
+        Room.Open(spec);
+        Edit(spec.DrawingIds[0]);
+
+        Add(41011);
+        TestHost.Run("set UIADAToggleController.toggle.isOn true", "wait");
+        TestHost.Run("set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
+
+        Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        var stored = Room.StoredDrawing(spec.Id, spec.DrawingIds[0]);
+        Assert.Equal(("Vanity", true), ((string)stored["name"], (bool)stored["useAccessibilityStandard"]));
+        Assert.Equal(new[] { 41002L, 41011L }, stored["products"].AsArray().Select(p => (long)p["id"]));
+        // Both placed instances are rebuilt with the faucet, where they were.
+        Assert.Equal(new[] { ("1", -1f, 2), ("2", 1f, 2) },
+            Room.Scene.drawingsInScene.Select(d => (d.drawingObjectInstanceId, d.transform.position.x, d.products.Count)).OrderBy(d => d.drawingObjectInstanceId));
+        Assert.Equal("Vanity", Card(spec.DrawingIds[0]).drawingTitle.text);
+    }
+
+    [Fact]
+    public void ANewDrawingIsCreatedOnTheServerWhenSaved()
+    {
+        var spec = Room.Seed(new long[0][]);
+        Room.Open(spec);
+
+        // My Spec's "add drawing": an empty drawing "0" in the spec, open in the editor.
+        TestHost.Run("call UISpecDrawingAdd.NewDrawing", "wait");
+        Assert.True(Room.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.Equal("0", Editor.CurrentDrawing.drawing.id);
+        Assert.Equal(new[] { "0" }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
+
+        Add(41001);
+        TestHost.Run("set UIDrawingEditor.drawingNameField \"Staff Sink\"", "call UIDrawingEditor.SaveDrawingChanges", "wait");
+
+        Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        var stored = Assert.Single(TestHost.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
+        Assert.Equal("Staff Sink", (string)stored["name"]);
+        Assert.Equal(new[] { 41001L }, stored["products"].AsArray().Select(p => (long)p["id"]));
+        Assert.Equal(new[] { (string)stored["id"] }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
+    }
+}
