@@ -123,7 +123,7 @@ public static class MainScene
             decor.GetComponent<WallDecorType>().type = type;
             var model = PrefabChild<BoxCollider>(decor, "Model").gameObject;
             model.AddComponent<MeshFilter>();
-            model.AddComponent<MeshRenderer>();
+            model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("HDRP/Lit")) { name = type.ToString() };
             model.tag = "WallDecor";
             if (type == WALL_DECOR_TYPE.Light)
                 decor.AddComponent<CustomLightData>().lightObject = PrefabChild<HDAdditionalLightData>(decor, "Light");
