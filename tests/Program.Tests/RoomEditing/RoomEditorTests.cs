@@ -1,0 +1,147 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+
+namespace RoomEditing
+{
+    /// <summary>
+    /// The 2D room editor (UIRoomEditor): entered from the 3D room with the view button, its
+    /// corner markers and wall lengths, its fields, saving the room into the spec or the project,
+    /// and back to the 3D room.
+    /// </summary>
+    public class RoomEditorTests
+    {
+        [Fact]
+        public void TheEditorShowsCornersAndWallLengthsInMetresOrFeetAndLeavesToThe3DRoom()
+        {
+            Editing.Open2D(Editing.Seed());
+            var editor = UIRoomEditor.instance;
+
+            var corners = new[] { new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f) };
+            Assert.Equal(corners, editor.followPoints.Select(p => p.target));
+            Assert.Equal(corners.Select(c => (Vector2)editor.roomEditorCamera.WorldToScreenPoint(c)), editor.followPoints.Select(p => (Vector2)p.transform.position));
+            Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
+            Assert.Equal("Rectangular Room\n0.15\n2.75\n0.10\n", Editing.Run("get UIRoomEditor.roomNameField", "get UIRoomEditor.wallThicknessField_Meters",
+                "get UIRoomEditor.ceilingHeightField_Meters", "get UIRoomEditor.snappingValueField_Meters"));
+            Assert.DoesNotContain(MeshCreator.instance.meshSurfaces, s => s.CompareTag("Ceiling"));
+
+            try
+            {
+                Editing.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
+                Assert.Equal(new[] { "9'10\"", "13'1\"", "9'10\"", "13'1\"" }, Editing.WallLabels());
+                Assert.Equal("False\nTrue\n0\n6\n9\n", Editing.Run("get UIRoomEditor.inputOptionsPanel_Metric.activeSelf", "get UIRoomEditor.inputOptionsPanel_Imperial.activeSelf",
+                    "get UIRoomEditor.wallThicknessField_Feet", "get UIRoomEditor.wallThicknessField_Inches", "get UIRoomEditor.ceilingHeightField_Feet"));
+            }
+            finally
+            {
+                Editing.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
+            }
+
+            Editing.Run("call UIViews.SetPerspView");
+            Assert.True(Editing.WaitFor("RoomEdit3D"));
+            Editing.Run("wait");
+            Assert.Empty(editor.followPoints);
+            Assert.Empty(editor.wallScales);
+            Assert.Contains(MeshCreator.instance.meshSurfaces, s => s.CompareTag("Ceiling"));
+            Assert.All(MeshCreator.instance.backWalls, w => Assert.False(w.GetComponent<BoxCollider>().enabled));
+        }
+
+        [Fact]
+        public void FieldsKeepTheirRangesAndRebuildTheRoom()
+        {
+            Editing.Open2D(Editing.Seed());
+
+            Editing.Run("set UIRoomEditor.wallThicknessField_Meters 0.9");
+            Assert.Equal("0.50\n", Editing.Run("get UIRoomEditor.wallThicknessField_Meters"));
+            Assert.Equal(0.5f, MeshCreator.instance.backWallDistance);
+            // The back wall behind the first wall (x = -2) now reaches 0.5 m out.
+            Assert.Equal(-2.5f, MeshCreator.instance.backWalls[0].GetComponent<Renderer>().bounds.min.x, 3);
+
+            try
+            {
+                Editing.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
+                // 7 ft 15 in carries into 8 ft 3 in (2.51 m).
+                Editing.Run("set UIRoomEditor.ceilingHeightField_Feet 7", "set UIRoomEditor.ceilingHeightField_Inches 15");
+                Assert.Equal("8\n3\n", Editing.Run("get UIRoomEditor.ceilingHeightField_Feet", "get UIRoomEditor.ceilingHeightField_Inches"));
+                Assert.Equal(2.5146f, MeshCreator.instance.ceilingHeight, 3);
+                Assert.Equal(2.5146f, MeshCreator.instance.backWalls[0].GetComponent<Renderer>().bounds.max.y, 3);
+            }
+            finally
+            {
+                Editing.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
+            }
+        }
+
+        [Fact]
+        public void SavingAsNewAddsTheRoomToTheSpecAndTheServerAndReturnsTo3D()
+        {
+            var spec = Editing.Seed();
+            Editing.Open2D(spec);
+
+            // The room is already one of the spec's, so saving asks: override or save as new.
+            Editing.Run("set UIRoomEditor.roomNameField \"Wide Room\"", "call UIRoomEditor.OnConfirmButton");
+            Assert.Equal("True\nFalse\nSaving Wide Room\n", Editing.Run("get UIRoomEditor.saveWarningPanel.activeSelf",
+                "get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningTitleText"));
+            Editing.Run("call UIRoomEditor.OnSaveAsNewButton");
+            Assert.True(Editing.WaitFor("RoomEdit3D"));
+            Editing.Run("wait");
+
+            var rooms = RoomManager.Instance.specRoomDefinitions;
+            Assert.Equal(new[] { "Rectangular Room", "Square Room", "Wide Room" }, rooms.Select(r => r.roomName));
+            Assert.Equal(rooms[2].roomId, RoomManager.Instance.currentRoomDefinition.roomId);
+            var cards = UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects;
+            Assert.Equal(new[] { false, false, true }, cards.Select(c => c.selectionOverlay.activeSelf));
+            Assert.Equal("False\nTrue\n", Editing.Run("get UIRoomEditor.saveWarningPanel.activeSelf", "get UIManager.roomTemplateSyncPanel.activeSelf"));
+
+            Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
+            var stored = TestHost.Server.Specs[long.Parse(spec.Id)].Config["config"]["roomTemplate"];
+            Assert.Equal(rooms[2].roomId, (string)stored["currentRoomId"]);
+            Assert.Equal(new[] { "Rectangular Room", "Square Room", "Wide Room" }, stored["roomDefinition"].AsArray().Select(r => (string)r["roomName"]));
+        }
+
+        [Fact]
+        public void OverridingStoresTheEditedRoomUnderItsId()
+        {
+            var spec = Editing.Seed();
+            Editing.Open2D(spec);
+            Editing.DragCorner(2, new Vector3(3.04f, 0, 1.54f));
+
+            Editing.Run("call UIRoomEditor.OnConfirmButton", "call UIRoomEditor.OnOverrideButton");
+            Assert.True(Editing.WaitFor("RoomEdit3D"));
+            Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
+
+            Assert.Equal(new[] { "1", "2" }, RoomManager.Instance.specRoomDefinitions.Select(r => r.roomId));
+            Assert.Equal(3f, RoomManager.Instance.specRoomDefinitions[0].wallProperties[2].wallPoints.x, 3);
+            var stored = TestHost.Server.Specs[long.Parse(spec.Id)].Config["config"]["roomTemplate"]["roomDefinition"].AsArray();
+            Assert.Equal(2, stored.Count);
+            Assert.Equal(3.0, (double)stored[0]["wallProperties"][2]["wallPoints"]["x"], 3);
+        }
+
+        /// <summary>
+        /// In a project's spec, the project's creator and its collaborators (email as written) choose
+        /// where the room goes; anyone else saves it in the spec.
+        /// </summary>
+        [Fact]
+        public void OnlyTheProjectsCreatorOrCollaboratorsMaySaveIntoTheProject()
+        {
+            foreach (var (mine, collaborator, rights) in new[] { (false, TestHost.User, true), (false, "Designer@Northwind.example", false), (true, "other@northwind.example", true) })
+            {
+                var spec = Editing.Seed(Editing.Project(mine, collaborator));
+                Editing.Open2D(spec);
+                Editing.Run("call UIRoomEditor.OnConfirmButton");
+                Assert.Equal(rights + "\n" + !rights + "\n", Editing.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
+            }
+
+            // The creator saves the room into the project, as a new project room.
+            Editing.Run("set UIRoomEditor.roomNameField \"Project Room\"", "call UIRoomEditor.OnSaveToProjectButton");
+            Assert.True(Editing.WaitFor("RoomEdit3D"));
+            Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
+            Assert.Equal("Project Room", RoomManager.Instance.projectRoomDefinitions.Last().roomName);
+            Assert.Equal(2, RoomManager.Instance.specRoomDefinitions.Count);
+            var stored = TestHost.Server.Projects[SpecBuilder.Instance.currentSpec.projectId].Config;
+            Assert.Contains("Project Room", stored["config"][0]["roomDefinition"].AsArray().Select(r => (string)r["roomName"]));
+        }
+    }
+}

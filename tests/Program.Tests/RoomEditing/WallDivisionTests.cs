@@ -1,0 +1,70 @@
+using System.Linq;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+
+namespace RoomEditing
+{
+    /// <summary>
+    /// A wall's horizontal bands and trims (UIWallDivisionEditor), opened from the clicked wall's
+    /// options in the 2D editor.
+    /// </summary>
+    public class WallDivisionTests
+    {
+        // The editor's rows shown: the bands and the trims.
+        static UIWallDivision[] Rows() => UIRoomEditor.instance.finishTabWallDivisions.GetComponentsInChildren<UIWallDivision>();
+
+        static void OpenOnWall1()
+        {
+            Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
+            Editing.Run("call UIWallEditorFloating.OpenWallDivisionEditor true");
+        }
+
+        [Fact]
+        public void BandsAndTrimsAreSavedSortedToTheWall()
+        {
+            Editing.Open2D(Editing.Seed());
+            OpenOnWall1();
+            Editing.Run("call UIWallDivisionEditor.AddDivision 0.5", "call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
+            Assert.Equal("2.75m\n", Editing.Run("get UIWallDivisionEditor.TotalHeightDisplay"));
+            // The top trim shows its thickness from the ceiling, a band its height from the floor.
+            var editor = UIRoomEditor.instance.finishTabWallDivisions;
+            Assert.Equal(0.1375f, float.Parse(editor.trimTopSlider.metersInput.text, System.Globalization.CultureInfo.InvariantCulture), 3);
+            Assert.Equal("1.375", Rows().Single(r => r != editor.trimTopSlider && r != editor.trimBottomSlider).metersInput.text);
+
+            Editing.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
+            var wall = MeshCreator.instance.wallProperties[1];
+            Assert.Equal(new[] { 0.05f, 0.5f, 0.95f }, wall.division);
+            Assert.True(wall.trimTop && wall.trimBottom);
+            Assert.Equal(4, MeshCreator.instance.backWalls[1].GetComponentsInChildren<RoomSurface>().Length);
+            Assert.Equal(1, MeshCreator.instance.backWalls[0].GetComponentsInChildren<RoomSurface>().Length);
+            Assert.Equal("False\nnull\n", Editing.Run("get UIWallDivisionEditor.gameObject.activeSelf", "get UIWallEditorFloating.wall"));
+
+            // Opened again, the wall's bands come back with the trims at the ends.
+            OpenOnWall1();
+            var values = Rows().Select(r => r.slider.value).OrderBy(v => v).ToArray();
+            Assert.Equal(new[] { 0.05f, 0.5f, 0.95f }, values);
+            Assert.True(editor.trimTopSlider.gameObject.activeSelf && editor.trimBottomSlider.gameObject.activeSelf);
+        }
+
+        /// <summary>Up to ten bands besides the trims: the add button hides at the limit and comes back when one goes.</summary>
+        [Fact]
+        public void TheAddButtonHidesAtTenBandsBesidesTheTrims()
+        {
+            Editing.Open2D(Editing.Seed());
+            OpenOnWall1();
+            Editing.Run("call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
+            for (int i = 1; i < 10; i++) Editing.Run("call UIWallDivisionEditor.AddDivision " + (i / 10f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("True\n", Editing.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
+            Editing.Run("call UIWallDivisionEditor.AddDivision 0.55");
+            Assert.Equal("False\n", Editing.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
+
+            var band = Rows().First(r => !r.isTopTrim && r != UIRoomEditor.instance.finishTabWallDivisions.trimBottomSlider);
+            band.removeSliderbutton.onClick.Invoke();
+            Editing.Run("wait");
+            Assert.Equal("True\n", Editing.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
+            Editing.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
+            Assert.Equal(11, MeshCreator.instance.wallProperties[1].division.Count);
+        }
+    }
+}
