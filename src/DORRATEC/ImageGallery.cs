@@ -406,7 +406,7 @@ namespace DORRATEC
             {
                 // Each spec gets its own folder, so files saved from different specs with the same
                 // name do not overwrite each other.
-                var downloadsPath = Path.Combine(Application.persistentDataPath, $"Screenshots\\{specID}\\");
+                var downloadsPath = Path.Combine(Application.persistentDataPath, "Screenshots", specID) + Path.DirectorySeparatorChar;
                 
                 Utils.EnsureDirectoryExists(downloadsPath);
 
