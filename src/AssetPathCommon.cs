@@ -22,7 +22,7 @@ public class AssetPathCommon : MonoBehaviour
     const string PRODUCT_ASSETBUNDLES_CACHE_FOLDER = "ProductAssetbundlesCache";
     const string SPEC_CACHE_PATH = "Assets\\CachedSpecs";
     const string MASTERS_SPEC_CACHE_PATH = "Assets\\CachedMastersSpecs";
-    const string PROJECT_CACHE_PATH = "Assets\\CachedProjects";
+    const string PROJECT_CACHE_PATH = "Assets/CachedProjects";
     const string BUNDLE_CACHE_PATH = "Assets\\CachedBundles";
 
     public const string MATERIAL_ASSET_BUNDLES_NAME_WINDOWS = "materials_standalone";

@@ -237,6 +237,17 @@ namespace RoomJobs
             Rooms.Near(new Vector3(2.5f, 0, 2), Mesh.wallProperties[2].wallPoints);
         }
 
+        [Fact]
+        public void AClickedCornerMarkerTakesTheThemesPrimaryColour()
+        {
+            Rooms.Open(Rooms.NewSpec("Theme"));
+            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+            var marker = UIRoomEditor.instance.followPoints[0];
+            marker.OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.True(ColorUtility.TryParseHtmlString("#1F6FB2", out var primaryMain));   // the account's app config
+            Assert.Equal(primaryMain, marker.img.color);
+        }
+
         static Vector3 Round(Vector3 v) => new Vector3((float)Math.Round(v.x, 2), (float)Math.Round(v.y, 2), (float)Math.Round(v.z, 2));
     }
 }

@@ -16,7 +16,7 @@ namespace RoomJobs
         static RoomManager Rooms_ => RoomManager.Instance;
 
         // A new room drawn in the room editor (a fifth point on the far wall, a light), named and saved as new.
-        static void SaveNewRoom(string name, bool toProject = false)
+        internal static void SaveNewRoom(string name, bool toProject = false)
         {
             TestHost.Run("call UIRoomTemplatesManager.OnCreateNewRoomButton", "wait");
             Assert.True(Rooms.WaitFor("RoomEdit2D"));
@@ -78,6 +78,25 @@ namespace RoomJobs
             ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1001;
             UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
             Assert.Equal(new[] { projectId + "0001" }, Rooms_.projectRoomDefinitions.Select(r => r.roomId));
+        }
+
+        [Fact]
+        public void EveryTemplateGetsA512PixelThumbnailFramingItsRoomFromAbove()
+        {
+            string specId = Rooms.NewSpec("Thumbnails");
+            Rooms.SaveScene(specId, "Wide Room", new Vector3(0, 0, 0), new Vector3(0, 0, 4), new Vector3(6, 0, 4), new Vector3(6, 0, 0));
+            Rooms.Open(specId);
+
+            var icons = Rooms_.projectRoomDefinitions.Concat(Rooms_.specRoomDefinitions).Select(r => r.icon).ToArray();
+            Assert.Equal(2, icons.Length);
+            Assert.All(icons, icon => Assert.Equal((512, 512), (icon.texture.width, icon.texture.height)));
+            Assert.Same(Rooms_.specRoomDefinitions[0].icon, UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[0].roomTemplateIcon.sprite);
+            // The last one done, the spec's 6 m by 4 m room: the camera over its middle, framing
+            // half its floor's diagonal and a tenth more; its texture given back.
+            var camera = Rooms_.thumbnailCamera;
+            Rooms.Near(new Vector3(3, 10, 2), camera.transform.position);
+            Assert.Equal(Mathf.Sqrt(13) * 1.1f, camera.orthographicSize, 2);
+            Assert.Null(camera.targetTexture);
         }
     }
 }

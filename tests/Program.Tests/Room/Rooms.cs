@@ -32,7 +32,9 @@ namespace RoomJobs
         /// can't be opened before that (SpecSceneManager.SaveSpecRoomsRemotely throws on a spec
         /// with no scene, as its comment says).
         /// </summary>
-        public static void SaveScene(string specId, string roomName, params Vector3[] corners)
+        public static void SaveScene(string specId, string roomName, params Vector3[] corners) => SaveScene(specId, DateTime.Now, roomName, corners);
+
+        public static void SaveScene(string specId, DateTime when, string roomName, params Vector3[] corners)
         {
             var walls = new List<WallProperties>();
             foreach (var corner in corners)
@@ -40,7 +42,7 @@ namespace RoomJobs
                     new List<GameObject>(), new List<string>(), new List<Vector3>()));
             var room = new RoomDefinitionJson(new RoomDefinition(roomName, walls, specId + "0001", Color.white, null, -1, null, 0,
                 0.15f, 2.75f, 0.1f, new List<RoomDefinition.CustomLight> { new RoomDefinition.CustomLight() }));
-            var scene = new SpecSceneModel(specId) { modifiedBy = 1001, modifiedDate = DateTime.Now.ToString(), currentRoomDefinition = room };
+            var scene = new SpecSceneModel(specId) { modifiedBy = 1001, modifiedDate = when.ToString(), currentRoomDefinition = room };
             scene.roomTemplate.currentRoomId = room.roomId;
             scene.roomTemplate.lastRoomId = 1;
             scene.roomTemplate.roomDefinition = new[] { room };
