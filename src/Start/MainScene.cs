@@ -657,6 +657,7 @@ public static class MainScene
             searchType.itemCheckmarks.Add(Panel<Image>(item.transform, "Checkmark").gameObject);
         }
         Button(searchType.gameObject, searchType.ToggleDropdown);
+        searchType.dropdownPanel.SetActive(false);
         search.statusSprites = new List<UIProductSearch.SpriteStatus>();
         foreach (var status in new[] { "nocategory", "missingcategory", "nonet", "complete" })
             search.statusSprites.Add(new UIProductSearch.SpriteStatus { status = status });

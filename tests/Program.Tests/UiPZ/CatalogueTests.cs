@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// The room's catalogue: searches by product number, series name and category with the result
+/// cards and their pages, the filters and their chips, a series' panel and options, adding the
+/// product to a new drawing and the drawing editor's strip of products and missing categories.
+/// </summary>
+public class UiPZCatalogueTests
+{
+    static UISearchResultsController Results => Pz.Find<UISearchResultsController>();
+
+    // The shown cards' names, in the pool's order.
+    static IEnumerable<string> Cards() =>
+        Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Select(c => c.txtName.text);
+
+    static UISearchResultCard Card(string name) =>
+        Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Single(c => c.txtName.text.StartsWith(name));
+
+    static UIOptionController Option(string attribute) => Pz.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == attribute);
+
+    // The breadcrumb chips under the search bar.
+    static IEnumerable<string> Chips() =>
+        Pz.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Select(f => f.filter.text);
+
+    // The room of a new spec, the series of the product number searched shown, one clicked.
+    static void ShowSeries(string productNumber, string series)
+    {
+        Pz.OpenNewSpec("Catalogue " + productNumber);
+        Pz.Run("set UIProductSearch.inpfSearchBarContents " + productNumber, "wait");
+        Card(series).OnCardClicked();
+        Pz.Run("wait");
+    }
+
+    // The product of the option picked added to a new drawing from the room: the drawing editor.
+    static void NewDrawingWith(string productNumber, string series, string attribute, string value)
+    {
+        ShowSeries(productNumber, series);
+        Option(attribute).Answers.Single(a => a.attributeLabel.text == value).Toggle();
+        Pz.Run("wait", "call UIRightProductResultDisplay.CreateNewDrawing", "wait");
+        Assert.True(Pz.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Pz.Run("wait");
+    }
+
+    [Fact]
+    public void ProductNumberSearchShowsItsSeriesOnPagedCards()
+    {
+        Pz.OpenNewSpec("Catalogue search");
+        var loading = Pz.Find<UIProductSearchLoadingController>();
+        Assert.False(loading.gameObject.activeSelf);
+
+        Pz.Run("set UIProductSearch.inpfSearchBarContents -");
+        Assert.True(loading.gameObject.activeSelf);
+        Assert.Equal("Searching for products that contain - We thank you for your patience", loading.GetComponentInChildren<TMPro.TMP_Text>().text);
+        Pz.Run("wait");
+
+        Assert.False(loading.gameObject.activeSelf);
+        Assert.Equal("Product Number \uF054 -", Pz.Get("UIProductSearch.primarySearchFilter.filter"));
+        Assert.StartsWith("6", Pz.Get("UIProductSearch.tmpSearchCount"));
+        Assert.Equal(new[] { "Aria Wall-Hung Lavatory, Northshore", "Flow Deck Faucet Chrome, Northshore", "Grid Drain Chrome, Northshore", "Breeze Hand Dryer Stainless, Aerolite" }, Cards());
+        Assert.All(Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>(),
+            c => Assert.Equal((256, 256), (c.ProductImage.sprite.texture.width, c.ProductImage.sprite.texture.height)));
+        Assert.Equal((false, true), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable));
+
+        Pz.Run("call UISearchResultsController.NextPage");
+        Assert.Equal(new[] { "Pump Soap Dispenser Counter, Aerolite", "Steady Grab Bar 36 in, Aerolite" }, Cards());
+        Assert.Equal((true, false, false), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable, Results.BtnFinalPage.interactable));
+        Pz.Run("call UISearchResultsController.FirstPage", "call UISearchResultsController.FinalPage");
+        Assert.Equal(2, Cards().Count());
+        Pz.Run("call UISearchResultsController.PreviousPage");
+        Assert.Equal(4, Cards().Count());
+    }
+
+    [Fact]
+    public void SearchTypeListSwitchesToSeriesAndCategorySearches()
+    {
+        Pz.OpenNewSpec("Catalogue types");
+        var type = Pz.Find<UISearchTypeDropdown>();
+        // The list opens from its button and a click outside it closes it.
+        Pz.Run("call UISearchTypeDropdown.ToggleDropdown");
+        Assert.True(type.dropdownPanel.activeSelf);
+        Pz.Run("mouse 10 10 0");
+        Assert.False(type.dropdownPanel.activeSelf);
+        Pz.Run("call UISearchTypeDropdown.ToggleDropdown");
+        type.SetSearchType(1);
+        Assert.False(type.dropdownPanel.activeSelf);
+        Assert.Equal(("Series Name", "Search by product series or brand"), (type.dropdownLabel.Term, Pz.Get("UIProductSearch.searchBarPlaceholderLocalize.Term")));
+        Assert.Equal(new[] { false, true, false }, type.itemCheckmarks.Select(c => c.activeSelf));
+
+        Pz.Run("set UIProductSearch.inpfSearchBarContents Flow", "wait");
+        Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
+        Assert.Equal("Series Name \uF054 Flow", Pz.Get("UIProductSearch.primarySearchFilter.filter"));
+
+        // A category's name finds its series (what the room's drawing would still need of it); an
+        // unknown name says so without asking the server.
+        type.SetSearchType(2);
+        Assert.Equal("", Pz.Get("UIProductSearch.inpfSearchBarContents"));
+        Pz.Run("set UIProductSearch.inpfSearchBarContents faucets", "wait");
+        Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
+        Assert.Equal("Product Category \uF054 faucets", Pz.Get("UIProductSearch.primarySearchFilter.filter"));
+        Assert.Equal("2202", Pz.Get("UIProductSearch.primarySearchFilter.filterData.selectedFilterValue"));
+        Pz.Run("set UIProductSearch.inpfSearchBarContents Bathtubs", "wait");
+        Assert.Equal("We can't seem to find any categories that match your search for Bathtubs", Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
+
+    }
+}
