@@ -93,6 +93,11 @@ namespace RoomJobs
             RoomTemplateJobTests.SaveNewRoom("Annex Standard", toProject: true);
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
 
+            // With the last connection check failed nothing goes, and the panel stays for a retry.
+            TestHost.Run("set ConnectivityChecker.isConnected false", "call UIManager.SaveRoomTemplatesRemotely", "wait");
+            Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
+            Assert.Single(SpecScene(specId)["roomTemplate"]["roomDefinition"].AsArray());
+
             TestHost.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
             Assert.False(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
             Assert.Equal(new[] { "Lobby", "Annex Room" }, SpecScene(specId)["roomTemplate"]["roomDefinition"].AsArray().Select(r => (string)r["roomName"]));
