@@ -163,6 +163,10 @@ namespace RoomEditing
             return Run(at, at + " 0", at, "wait");
         }
 
+        /// <summary>The spec's scene as the application keeps it on disk ({specId}_scene.json among the cached specs).</summary>
+        public static SpecSceneModel SavedScene(Spec spec) =>
+            JsonUtility.FromJson<SpecSceneModel>(System.IO.File.ReadAllText(System.IO.Path.Combine(AssetPathCommon.GetSpecCachePath(), spec.Id + "_scene.json")));
+
         /// <summary>The wall lengths the 2D editor shows, in wall order.</summary>
         public static string[] WallLabels() =>
             UIRoomEditor.instance.wallScales.Select(s => s.GetComponentInChildren<TMPro.TMP_Text>().text).ToArray();
