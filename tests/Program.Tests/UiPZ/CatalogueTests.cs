@@ -107,4 +107,94 @@ public class UiPZCatalogueTests
         Assert.Equal("We can't seem to find any categories that match your search for Bathtubs", Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
 
     }
+
+    [Fact]
+    public void ManufacturerFilterNarrowsTheCardsAndItsChipTakesItOff()
+    {
+        Pz.OpenNewSpec("Catalogue filters");
+        Pz.Run("set UIProductSearch.inpfSearchBarContents -", "wait");
+        var brands = Pz.Find<UIFilterOptionManager>().brandFilter;
+        var aerolite = brands.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.GetComponentInChildren<TMPro.TMP_Text>().text == "Aerolite");
+
+        aerolite.isOn = true;
+        brands.SetFilter(aerolite);
+        Pz.Run("wait");
+        Assert.Equal(new[] { "Breeze Hand Dryer Stainless, Aerolite", "Pump Soap Dispenser Counter, Aerolite", "Steady Grab Bar 36 in, Aerolite" }, Cards());
+        Assert.Contains("Manufacturer \uF054 Aerolite", Chips());
+
+        Pz.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Single(f => f.filter.text == "Manufacturer \uF054 Aerolite").RemoveFilter();
+        Pz.Run("wait");
+        Assert.Equal(4, Cards().Count());
+        Assert.DoesNotContain("Manufacturer \uF054 Aerolite", Chips());
+    }
+
+    [Fact]
+    public void CardShowsItsSeriesCategoryAvailabilityAndOptionsTab()
+    {
+        ShowSeries("FL-200", "Flow Deck Faucet Chrome");
+        var panel = Pz.Find<UIRightProductResultDisplay>();
+        Assert.Equal("Faucets", panel.CategoryName.text);
+        Assert.True(panel.canadaFlagPanel.activeSelf);
+        Assert.True(panel.unitedStatesFlagPanel.activeSelf);
+        Assert.False(panel.discontinuedTag.activeSelf);
+        Assert.False(panel.productSeriesOptions.loadingPanel.activeSelf);
+        Assert.Equal(1f, panel.canvasGroup.alpha);
+        // The series has options to choose: their tab is in front, its bar on and its button spent.
+        Assert.True(panel.optionsTab.tabInfo.activeBar.activeSelf);
+        Assert.False(panel.featuresTab.tabInfo.activeBar.activeSelf);
+        Assert.False(panel.optionsTab.tabInfo.btn.enabled);
+        Assert.Equal(panel.transform.childCount - 1, panel.optionsTab.tabInfo.tabPannel.GetSiblingIndex());
+        Assert.Equal(new[] { "Mounting", "Finish" }, Pz.Find<UISearchResultOptionsManager>().Options.Select(o => o.attributeName.text));
+        Assert.Equal(new[] { "Mounting" }, panel.productSeriesOptions.containerColumn1.GetComponentsInChildren<UIOptionController>().Select(o => o.attributeName.text));
+    }
+
+    [Fact]
+    public void OptionsGreyWhatNoProductOffersAndResetClearsTheChoice()
+    {
+        ShowSeries("FL-200", "Flow Deck Faucet Chrome");
+        var options = Pz.Find<UISearchResultOptionsManager>();
+
+        Option("Mounting").Answers.Single(a => a.attributeLabel.text == "Wall-mounted").Toggle();
+        Pz.Run("wait");
+        Assert.Equal(new[] { true, false }, Option("Finish").Answers.Select(a => a.toggle.interactable));
+        Assert.True(options.ResetOptionsBtn.interactable);
+        var detail = Pz.Find<UIRightProductResultDisplay>().productDetailManager;
+        Assert.Equal("FL-200-WC", detail.productNumber.text);
+        Assert.Equal("Flow Wall Faucet Chrome, Northshore", detail.productTitle.text);
+
+        Pz.Run("call UISearchResultOptionsManager.ResetSelection", "wait");
+        Assert.All(options.Options.SelectMany(o => o.Answers), a => Assert.True(a.toggle.interactable));
+        Assert.False(Option("Mounting").Answers.Any(a => a.isOn));
+    }
+
+    [Fact]
+    public void ProductAddedToANewDrawingOpensTheEditorWithWhatTheDrawingStillNeeds()
+    {
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+
+        var drawing = DrawingEditorManager.Instance.CurrentDrawing;
+        Assert.Equal(new[] { "AR-100-W" }, drawing.drawing.products.Select(p => p.productNumber));
+        Assert.NotNull(drawing.mainProduct);
+        Assert.Equal(new[] { "AR-100-W" }, Object.FindObjectsOfType<UIProductEditorController>().Select(c => c.tmpLabel.text));
+        Assert.Equal(new[] { "Add\nFaucets", "Add\nDrains" }, Object.FindObjectsOfType<UIProductEditorAddController>().Select(c => c.AddText.text));
+        Assert.False(Object.FindObjectOfType<UIProductEditorController>().noAssetWarning.activeSelf);
+        // The first missing category is searched at once, with the filters the lavatory asks of it.
+        Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
+        Assert.Equal("Drawing", Pz.Find<UIProductSearch>().primarySearchFilter.filterData.filterTypeValue);
+    }
+
+    [Fact]
+    public void AddIconSearchesItsMissingCategoryForTheDrawing()
+    {
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+
+        Object.FindObjectsOfType<UIProductEditorAddController>().Single(c => c.AddText.text == "Add\nDrains").OnClicked();
+        Pz.Run("wait");
+
+        var search = Pz.Find<UIProductSearch>();
+        Assert.Equal(UIProductSearch.SearchType.Drawing, search.LastSearchType);
+        Assert.Equal((2203L, "Drains"), (search.LastSearchedCategoryId, search.LastSearchedCategory));
+        Assert.Equal("Matching Products \uF054 Drawing ", search.primarySearchFilter.filter.text);
+        Assert.Equal(new[] { "Grid Drain by Northshore" }, Cards());
+    }
 }
