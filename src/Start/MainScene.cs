@@ -676,6 +676,9 @@ public static class MainScene
         options.ResetOptionsBtn = Button(options.gameObject, options.ResetSelection);
         var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
         productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
+        // A product's options under its entry open when it is clicked.
+        var editorOptions = productEditors.productEditorPrefab.GetComponent<UIProductEditorController>().productOptions = PrefabChild<RectTransform>(productEditors.productEditorPrefab, "Options").gameObject;
+        editorOptions.SetActive(false);
         productEditors.productEditorAddPrefab = Prefab<UIProductEditorAddController>("ProductEditorAdd");
         var brochure = Panel<UIBrochureDownloadManager>(canvas, "BrochureDownload");
         brochure.brochureCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("BrochureCover", typeof(Toggle));

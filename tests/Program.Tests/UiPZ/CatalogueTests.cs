@@ -197,4 +197,47 @@ public class UiPZCatalogueTests
         Assert.Equal("Matching Products \uF054 Drawing ", search.primarySearchFilter.filter.text);
         Assert.Equal(new[] { "Grid Drain by Northshore" }, Cards());
     }
+
+    [Fact]
+    public void StripProductReopensItsSeriesToReplaceItAndIsRemoved()
+    {
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+        var entry = Object.FindObjectOfType<UIProductEditorController>();
+
+        entry.ClickedThisProduct();
+        Assert.True(entry.productOptions.activeSelf);
+        entry.EditProduct();
+        Pz.Run("wait");
+        var panel = Pz.Find<UIRightProductResultDisplay>();
+        Assert.Same(entry, panel.productToReplace);
+        Assert.Equal("Lavatories", panel.CategoryName.text);
+        Assert.Equal(new[] { true, false }, Option("Mounting").Answers.Select(a => a.isOn));
+
+        entry.RemoveProduct();
+        Pz.Run("wait");
+        Assert.Empty(DrawingEditorManager.Instance.CurrentDrawing.drawing.products);
+        Assert.Empty(Object.FindObjectsOfType<UIProductEditorController>());
+        Assert.Empty(DrawingEditorManager.Instance.CurrentDrawing.GetComponentsInChildren<ProductObject>());
+    }
+
+    [Fact]
+    public void CategoryRefreshUnderTheAccessibilityStandardFindsOnlyWhatItAsks()
+    {
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+
+        // The drawing has its lavatory: browsing lavatories shows them all...
+        Pz.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
+        Assert.Equal(new[] { "Aria Lavatory by Northshore" }, Cards());
+
+        // ...but under the standard nothing more of the category is asked for.
+        Pz.Await(DrawingEditorManager.Instance.ToggleDrawingADA(true, false));
+        Pz.Run("call UIProductSearch.RefreshCategorySearch", "wait");
+        Assert.Null(Results.LastSeriesSearchResult);
+        Assert.Equal("We can't seem to find any Categories that match your search for Lavatories",
+            Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
+
+        // The standard's grab bar is.
+        Pz.Run("call UIProductSearch.SearchCategory 1003 false", "wait");
+        Assert.Equal(new[] { "Steady Grab Bar by Aerolite" }, Cards());
+    }
 }
