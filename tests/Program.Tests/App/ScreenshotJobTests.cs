@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using DORRATEC;
+using StandinServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The room screen's screenshots (standard and 4K) and the spec's screenshot gallery.</summary>
+public class ScreenshotJobTests
+{
+    static UIGalleryImage[] Tiles() => Shell.Find<ImageGallery>().GalleryImagesContainer.GetComponentsInChildren<UIGalleryImage>(true);
+
+    static JsonArray StoredShots(MainSceneTests.Seed.Made spec) => Shell.Server.Specs[long.Parse(spec.Id)].Config["config"]["screenShots"].AsArray();
+
+    // A PNG's width and height, from its header.
+    static (int, int) Size(byte[] png) => ((png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19], (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
+
+    static MainSceneTests.Seed.Made Room() => MainSceneTests.Seed.Spec("Shot Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+
+    [Fact]
+    public void AStandardScreenshotIsSavedUploadedKeptWithTheSpecAndShownInTheGallery()
+    {
+        var spec = Room();
+        Shell.Open(spec);
+        Shell.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+
+        var shot = Assert.Single(StoredShots(spec));
+        string name = (string)shot["screenShotName"];
+        Assert.EndsWith("_SD", name);
+        Assert.Equal(0, (int)shot["imageType"]);
+        string file = Path.Combine(Application.persistentDataPath, "Screenshots", name + ".png");
+        Assert.Equal((1920, 1080), Size(File.ReadAllBytes(file)));
+        Assert.Equal((1920, 1080), Size(Shell.Server.Files[(string)shot["screenShotId"]].Bytes));
+        Assert.Equal("Saved at " + Path.Combine(Application.persistentDataPath, "Screenshots", name), Shell.Find<ScreenshotEffectController>().path.text);
+        var tile = Assert.Single(Tiles());
+        Assert.Equal((name, "SD", (string)shot["screenShotId"]), (tile.ssName, tile.imgeTypeText.text, tile.ssFileID));
+    }
+
+    [Fact]
+    public void A4KScreenshotIs3840By2160WhateverTheScreen()
+    {
+        var spec = Room();
+        Shell.Open(spec);
+        Shell.Run("call MainScreenController.OnTakeScreenshotButtonPressedHD", "wait");
+
+        var shot = Assert.Single(StoredShots(spec));
+        Assert.EndsWith("_4K", (string)shot["screenShotName"]);
+        Assert.Equal(1, (int)shot["imageType"]);
+        Assert.Equal((3840, 2160), Size(Shell.Server.Files[(string)shot["screenShotId"]].Bytes));
+        Assert.Equal("4K", Assert.Single(Tiles()).imgeTypeText.text);
+    }
+
+    // A spec whose config lists screenshots already uploaded: a standard one, a 4K one and a 360.
+    static MainSceneTests.Seed.Made RoomWithShots()
+    {
+        var spec = Room();
+        var shots = new JsonArray();
+        foreach (var (name, type) in new[] { ("Lobby_SD", 0), ("Lobby_4K", 1), ("Lobby_360", 2) })
+        {
+            string id = Guid.NewGuid().ToString("N");
+            Shell.Server.Files[id] = new StoredFile { Id = id, MediaType = "image/png", FileName = name + ".png", Bytes = Png.Blank(64, 36), UserId = 1001 };
+            shots.Add(new JsonObject { ["screenShotId"] = id, ["screenShotName"] = name, ["imageType"] = type });
+        }
+        Shell.Server.Specs[long.Parse(spec.Id)].Config["config"]["screenShots"] = shots;
+        return spec;
+    }
+
+    [Fact]
+    public void TheGalleryLoadsTheSpecsScreenshotsAndShowsOneTypeAtATime()
+    {
+        Shell.Open(RoomWithShots());
+        string[] Shown() => Tiles().Where(t => t.gameObject.activeSelf).Select(t => t.ssName).OrderBy(n => n).ToArray();
+
+        Assert.Equal(new[] { "Lobby_360", "Lobby_4K", "Lobby_SD" }, Shown());
+        Shell.Run("call ImageGallery.ShowHDImages");
+        Assert.Equal(new[] { "Lobby_4K" }, Shown());
+        Shell.Run("call ImageGallery.ShowStandardImages");
+        Assert.Equal(new[] { "Lobby_SD" }, Shown());
+        Shell.Run("call ImageGallery.Show360Images");
+        Assert.Equal(new[] { "Lobby_360" }, Shown());
+        Shell.Run("call ImageGallery.ShowAllImages");
+        Assert.Equal(3, Shown().Length);
+    }
+
+    [Fact]
+    public void SelectedScreenshotsAreSavedToTheSpecsFolderOrDeletedFromTheSpec()
+    {
+        var spec = RoomWithShots();
+        Shell.Open(spec);
+        var gallery = Shell.Find<ImageGallery>();
+        Shell.Run("call ImageGallery.OnSelectAll");
+        Assert.Equal((true, "3 images selected"), (gallery.selectionPanel.activeSelf, gallery.selectionText.GetComponent<TMPro.TMP_Text>().text));
+
+        Shell.Run("call ImageGallery.OnDownload", "wait");
+        string folder = Path.Combine(Application.persistentDataPath, "Screenshots", spec.Id);
+        Assert.Equal(new[] { "Lobby_360.png", "Lobby_4K.png", "Lobby_SD.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
+
+        Tiles().Single(t => t.ssName == "Lobby_SD").toggle.isOn = false;
+        Shell.Run("call ImageGallery.OnDelete", "call ImageGallery.OnDeleteConfirm", "wait");
+        Assert.Equal(new[] { "Lobby_SD" }, Tiles().Select(t => t.ssName));
+        Assert.Equal(new[] { "Lobby_SD" }, StoredShots(spec).Select(s => (string)s["screenShotName"]));
+        Assert.False(gallery.selectionPanel.activeSelf);
+    }
+}

@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The My Spec panel of an opened spec: its drawing cards and their buttons, and the product
+/// detail card a product row opens.
+/// </summary>
+public class SpecPanelJobTests
+{
+    static UISpecDrawingController[] Cards() => Shell.Find<UIMySpecManager>().uiSpecDrawingControllers.ToArray();
+
+    static string[] Rows(UISpecDrawingController card, bool shownOnly) =>
+        card.panelContainerProduct.GetComponentsInChildren<UISpecProductController>(true).Where(r => !shownOnly || r.gameObject.activeSelf).Select(r => r.productNumber.text).ToArray();
+
+    [Fact]
+    public void OpeningASpecShowsACardPerDrawingWithItsProductsPlacedCountAndWhatItStillNeeds()
+    {
+        var spec = MainSceneTests.Seed.Spec("Card Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+
+        var card = Assert.Single(Cards());
+        Assert.Equal(("Sink wall", "x 1"), (card.drawingTitle.text, card.drawingInstanceQuantity.text));
+        var row = Assert.Single(card.panelContainerProduct.GetComponentsInChildren<UISpecProductController>(true));
+        Assert.Equal(("Aria Wall-Hung L...", "AR-100-W", "Lavatories", "41001"), (row.productName.text, row.productNumber.text, row.productCategory.text, row.productId));
+        Assert.Equal("Drawing is incomplete:\nA wall-hung lavatory needs a wall-mounted faucet\nA lavatory needs a drain", card.incompleteDrawingTooltip.tooltipText);
+        Assert.Equal((true, false, false), (card.incompleteDrawingImage.activeSelf, card.missingMainProductImage.activeSelf, card.noProductsImage.activeSelf));
+        Assert.Equal(spec.Name, Shell.Find<UIMySpecManager>().specTitle.text);
+    }
+
+    [Fact]
+    public void ADrawingNameLosesItsZeroWidthSpacesOnTheServerTooAndLongListsArePaged()
+    {
+        string name = "Vanity\u200B wall\u200B";
+        var (spec, drawing) = Shell.Spec("Paged Room", name, 41001, 41011, 41021, 41031, 41041, 41051);
+        Shell.Open(spec, "Paged Room");
+
+        var card = Assert.Single(Cards());
+        Assert.Equal("Vanity wall", card.drawingTitle.text);
+        Assert.Equal("Vanity wall", (string)Shell.Server.Specs[long.Parse(spec)].Data["drawings"][0]["name"]);
+        Assert.Equal(new[] { "AR-100-W", "FL-200-DC", "GD-300-C", "BZ-400-S" }, Rows(card, true));
+        Assert.Equal(("1 - 4 of 6 Products", true, false), (card.productQuantity.text, card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
+        card.NextPage();
+        Assert.Equal(new[] { "PS-500-C", "SG-600-36" }, Rows(card, true));
+        Assert.Equal((false, true), (card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
+    }
+
+    [Fact]
+    public void DeletingADrawingAsksThenTakesItOffTheRoomThePanelAndTheServer()
+    {
+        var spec = MainSceneTests.Seed.Spec("Delete Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+
+        Shell.Run("call UISpecDrawingController.DeleteDrawingButton");
+        Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
+        Shell.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+
+        Assert.Empty(Cards());
+        Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
+        Assert.Empty(SpecBuilder.Instance.currentSpec.drawings);
+        Assert.Empty(Shell.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
+    }
+
+    [Fact]
+    public void ClickingACardBuildsTheDrawingAndPicksItUpToPlace()
+    {
+        var spec = MainSceneTests.Seed.Spec("Place Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+
+        Shell.Run("call UISpecDrawingController.OnClicked", "wait");
+
+        Assert.NotEqual(DrawingPlacer.PlacementMode.None, DrawingPlacer.Instance.placementMode);
+        var held = DrawingPlacer.Instance.GetSelectedDrawing();
+        Assert.Equal(spec.DrawingId, held.drawing.id);
+        Assert.Equal("Lavatories_[Aria Wall-Hung Lavatory]_41001", held.mainProduct.name);
+        // A right click lets go of it.
+        Shell.Run("mouse 10 10 1", "wait");
+        Assert.False(DrawingPlacer.movingObject);
+    }
+
+    [Fact]
+    public void EditOpensTheDrawingEditorOnTheCardsDrawing()
+    {
+        var spec = MainSceneTests.Seed.Spec("Edit Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+
+        Shell.Run("call UISpecDrawingController.EditDrawingButton", "wait");
+
+        Assert.True(Shell.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.Equal(spec.DrawingId, DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
+    }
+
+    [Fact]
+    public void AddToCartPutsTheDrawingInTheShoppingCartAndRemoveTakesItOut()
+    {
+        var spec = MainSceneTests.Seed.Spec("Cart Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+        var card = Assert.Single(Cards());
+
+        Shell.Run("call UISpecDrawingController.OnAddToCartButton true", "wait");
+        Assert.True(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
+        Assert.Equal((true, false, true), (card.isOnCart, card.addToCartButton.gameObject.activeSelf, card.removeFromCartButton.gameObject.activeSelf));
+
+        Shell.Run("call UISpecDrawingController.OnAddToCartButton false", "wait");
+        Assert.False(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
+        Assert.False(card.isOnCart);
+    }
+
+    [Fact]
+    public void AProductRowOpensItsDetailCardWithThePriceOfTheOfficesCountry()
+    {
+        var spec = MainSceneTests.Seed.Spec("Detail Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+
+        Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
+
+        var card = UIManager.Instance.uiSpecProductDetailManager;
+        Assert.Equal(1, card.canvasGroup.alpha);
+        Assert.Equal(("Aria Wall-Hung Lavatory, Northshore", "AR-100-W", "Northshore", "List Price:525.15 CAD"),
+            (card.productTitle.text, card.productNumber.text, card.manufacturerName.text, card.priceForProduct.text));
+        string Column(Transform column) => string.Join(",", column.GetComponentsInChildren<UIProductDataController>(true).Select(d => d.headerText.text + ":" + d.dataText.text));
+        Assert.Equal(("Mounting:Wall-hung", "Material:Vitreous china"), (Column(card.containerColumn1), Column(card.containerColumn2)));
+        Assert.Equal((true, true, false), (card.downloadRevitFileButton.activeSelf, card.downloadSpecSheetButton.activeSelf, card.draftTag.activeSelf));
+    }
+
+    [Fact]
+    public void TheDetailCardCopiesItsTextAndDownloadsTheRevitFileAndSpecSheet()
+    {
+        var spec = MainSceneTests.Seed.Spec("Copy Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+        Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
+
+        Shell.Run("call UIProductDetailManager.OnCopyButtonPressed", "call UIProductDetailManager.OnDownloadRevitFileButtonPressed",
+            "call UIProductDetailManager.OnDownloadSpecSheetButtonPressed", "wait");
+
+        Assert.Equal("Aria Wall-Hung Lavatory, Northshore\nAR-100-W\nNorthshore\nList Price:525.15 CAD\n\nFeatures\n\nMounting\nWall-hung\n\nMaterial\nVitreous china\n\n",
+            GUIUtility.systemCopyBuffer);
+        Assert.Equal(Shell.Server.Files["rfa-ar-100"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "AR-100-W.rfa")));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Spec Sheets", "AR-100-W.pdf")));
+    }
+}

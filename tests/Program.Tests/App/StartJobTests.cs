@@ -1,0 +1,164 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using DORRATEC;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The application's start and its launch links, the login screen's jobs, the load after login and
+/// the state machine, through the main scene and the host loop against the server stand-in.
+/// </summary>
+public class StartJobTests
+{
+    static string Link(string query) => "visualspecbuilder://load?" + query;
+
+    static string Encoded(string email) => email.Replace("@", "%40");
+
+    [Fact]
+    public void ATokenLinkWithoutASpecSignsInToTheSpecList()
+    {
+        var spec = MainSceneTests.Seed.Spec("Token Room " + Guid.NewGuid().ToString("N").Substring(0, 6));
+        var user = Shell.Server.Users[1001];
+
+        string output = Shell.Launch(Link("token=" + spec.Token + "&specId="), "wait",
+            "call StateManager.isCurrentState SpecSelection", "get UIUserSettingsManager.nameText", "get UIUserSettingsManager.emailText",
+            "get DorratecApplication.userLocation.country.value");
+
+        Assert.Contains("STATE ENTER: <color=#1874cd>SpecSelection</color>", output);
+        Assert.Contains($"\nTrue\n{user["firstName"]} {user["lastName"]}\n{TestHost.User}\nCanada\n", output);
+    }
+
+    [Fact]
+    public void KeyLinksOpenThePasswordResetOrCompleteTheRegistration()
+    {
+        var forgetful = Shell.Account(true, resetKey: Guid.NewGuid().ToString("N"));
+        string reset = Shell.Launch(Link("resetpassword%2F" + Encoded(forgetful.Email) + "%2F" + forgetful.ResetKey), "wait",
+            "set UIResetPassword.newPasswordField New-Pass-77", "set UIResetPassword.confirmPasswordField New-Pass-77",
+            "call UIResetPassword.OnSaveButton", "wait",
+            "get UIResetPassword.gameObject.activeSelf", "get UIResetPassword.resetPasswordSuccessfulPanel.activeSelf");
+        Assert.Contains("\nTrue\nTrue\n", reset);
+        Assert.Equal("New-Pass-77", forgetful.Password);
+
+        var registered = Shell.Account(false, activationKey: Guid.NewGuid().ToString("N"));
+        string complete = Shell.Launch(Link("login%2F" + registered.ActivationKey + "%2F" + Encoded(registered.Email)), "wait",
+            "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf", "call StateManager.isCurrentState Login");
+        Assert.Contains("\nTrue\nTrue\n", complete);
+        Assert.True(registered.Verified);
+    }
+
+    [Fact]
+    public void CollaborationLinksFillInTheLoginOrTheSignUpPage()
+    {
+        string project = Shell.Api(HttpMethod.Post, "/project/blank-spec", new JsonObject { ["name"] = "Shared Tower" })["project"]["project"][0]["id"].ToString();
+        string login = Shell.Launch(Link("login%2Fcollab=" + Encoded(TestHost.User) + "&projectDetail%2Fproject%2F" + project), "wait",
+            "get UILoginManager.usernameField",
+            "set UILoginManager.passwordField " + TestHost.Password, "call UILoginManager.OnLoginButton", "wait",
+            "get UISpecSelectionManager.projectTabList.0.tabSearchId");
+        Assert.Contains("\n" + TestHost.User + "\n", login);
+        Assert.Contains("\n" + project + "\n", login);
+
+        string signUp = Shell.Launch(Link("signup%2Fcollab=" + Encoded("new.partner@example.test")), "wait",
+            "get UILoginManager.signUpPanel.activeSelf", "get UILoginManager.emailField");
+        Assert.Contains("\nTrue\nnew.partner@example.test\n", signUp);
+    }
+
+    [Fact]
+    public void AGuestEntersWithTheAppsTokenAndGoesOnToTheDemoRooms()
+    {
+        Shell.Start();
+        Shell.Run("call UILoginManager.OnGuestLoginButton", "wait");
+
+        Assert.True(Shell.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
+        Assert.True(DorratecApplication.IsGuest);
+        Assert.Equal("Guest User", Shell.Find<UIUserSettingsManager>().nameText.text);
+        Assert.Equal(0, Shell.Find<DorratecApplication>().userLocation.country.id);
+    }
+
+    [Fact]
+    public void SignUpNamesWhatIsMissingOrWrongBeforeTheCompanyPage()
+    {
+        var inactive = Shell.Account(false, activationKey: "k");
+        Shell.Start();
+        var login = Shell.Find<UILoginManager>();
+        Shell.Run("call UIQuickStartWindowController.ShowLogin", "wait", "call UIQuickStartWindowController.ShowSignUp", "wait");
+        string Continue(string email, string first, string password, string confirm)
+        {
+            Shell.Run("set UILoginManager.emailField " + email, "set UILoginManager.firstNameField " + first, "set UILoginManager.lastNameField Byron",
+                "set UILoginManager.signUpPasswordField " + password, "set UILoginManager.confirmPasswordField " + confirm,
+                "call UILoginManager.OnSignUpContinueButton", "wait");
+            return Shell.Find<UILoginManager>().signUpErrorText.Term;
+        }
+
+        Assert.Equal("Required", Continue("ada@example.test", "\"\"", "Pass-12345", "Pass-12345"));
+        Assert.Equal("Please input minimum of 9 characters with at least 1 letter and number.", Continue("ada@example.test", "Ada", "Pass-123", "Pass-123"));
+        Assert.Equal("Please input minimum of 9 characters with at least 1 letter and number.", Continue("ada@example.test", "Ada", "Pass-word", "Pass-word"));
+        Assert.Equal("The password and confirmation password do not match.", Continue("ada@example.test", "Ada", "Pass-12345", "Pass-12346"));
+        Assert.Equal("An account with this email already exists.", Continue(TestHost.User, "Ada", "Pass-12345", "Pass-12345"));
+        Assert.Equal("", Continue(inactive.Email, "Ada", "Pass-12345", "Pass-12345"));
+        Assert.True(login.inactiveAccountPanel.activeSelf);
+        Assert.False(login.registrationPanel.activeSelf);
+    }
+
+    [Fact]
+    public void AForgottenPasswordMailsAResetKeyToTheAddressTyped()
+    {
+        var account = Shell.Account(true);
+        Shell.Start();
+        var login = Shell.Find<UILoginManager>();
+        Shell.Run("set UILoginManager.usernameField " + account.Email, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
+        Assert.Equal((true, account.Email), (login.forgotPasswordPanel.activeSelf, login.forgotPasswordEmailField.text));
+
+        Shell.Run("call UILoginManager.OnSendForgotPasswordButton", "wait");
+
+        Assert.True(login.forgotPasswordSentPanel.activeSelf);
+        Assert.Contains(Shell.Server.Outbox, m => m.To == account.Email && m.Body == "key=" + account.ResetKey);
+    }
+
+    [Fact]
+    public void ARefusedLoginShowsTheErrorOrOffersToResendTheActivation()
+    {
+        var inactive = Shell.Account(false, activationKey: Guid.NewGuid().ToString("N"));
+        Shell.Start();
+        var login = Shell.Find<UILoginManager>();
+
+        Shell.LogIn(TestHost.User, "not-the-password");
+        Assert.Equal((true, false), (login.loginErrorPanel.activeSelf, login.inactiveAccountPanel.activeSelf));
+        Assert.True(Shell.WaitFor("Login"));
+
+        Shell.LogIn(inactive.Email, inactive.Password);
+        Assert.Equal((false, true), (login.loginErrorPanel.activeSelf, login.inactiveAccountPanel.activeSelf));
+        Shell.Run("call UILoginManager.OnResendActivationButton", "wait");
+
+        Assert.Equal((false, true), (login.inactiveAccountPanel.activeSelf, login.activationSentPanel.activeSelf));
+        Assert.Contains(Shell.Server.Outbox, m => m.To == inactive.Email && m.Body == "key=" + inactive.ActivationKey);
+        Assert.True(login.loginButton.interactable);
+    }
+
+    [Fact]
+    public void StatesAreEnteredByNameAndBoolAndTheirListenersHearEnterAndExit()
+    {
+        Shell.Start();
+        // A button's StateChanger, as the scene's state buttons carry it.
+        new GameObject("StateButton").AddComponent<StateChanger>();
+        var events = Shell.Find<EventManager>();
+        string Current() => Enum.GetNames(typeof(DORRATECState)).Single(s => StateManager.Instance.isCurrentState(Enum.Parse<DORRATECState>(s)));
+
+        // Asking for the state it is in leaves no trigger behind to pull it back later.
+        Shell.Run("call StateChanger.EnterStateTrigger Login", "call StateChanger.EnterStateTrigger LoginTab", "wait 0.5");
+        Assert.Equal("LoginTab", Current());
+
+        string output = Shell.Run("call StateChanger.EnterStateTrigger FirstPersonView", "wait 0.5");
+        Assert.Equal(("FirstPersonView", false), (Current(), events.PlayerInteractionEnabled));
+        Assert.Contains("Calling 11 exit state!", output);
+        Shell.Run("call StateChanger.EnableStateBool UserSettingsMenu", "wait 0.5");
+        Assert.Equal(("UserSettingsMenu", true), (Current(), events.PlayerInteractionEnabled));
+        Shell.Run("call StateChanger.DisableStateBool UserSettingsMenu", "wait 0.5");
+        Assert.Equal("FirstPersonView", Current());
+
+        // A name that is no state takes the machine back to Init.
+        Shell.Run("call StateChanger.EnterStateTrigger Nowhere", "wait 0.5");
+        Assert.Equal("Init", Current());
+    }
+}
