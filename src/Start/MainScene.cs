@@ -504,6 +504,8 @@ public static class MainScene
         tabs.productTile = Label(tabs, "ProductTile");
         tabs.productInfo = Label(tabs, "ProductInfo");
         tabs.materialTiles = new List<MaterialTileObject> { floorTile, WallTile() };
+        // No surface picked yet.
+        tabs.currentSurface = None<RoomSurface>();
         // Its two tabs, tiles and paints, each with its title, underline and panel.
         tabs.matTabs = new List<UITabMaterialsController>();
         foreach (var type in new[] { UITabMaterialsController.TabMatType.Tile, UITabMaterialsController.TabMatType.Paint })
@@ -535,6 +537,9 @@ public static class MainScene
         wallOptions.FinishTab = Panel<UITabWallOptionsController>(wallOptions.transform, "FinishTab");
         wallOptions.DivisionsTab = Panel<UITabWallOptionsController>(wallOptions.transform, "DivisionsTab");
         wallOptions.TrimTab = Panel<UITabWallOptionsController>(wallOptions.transform, "TrimTab");
+        wallOptions.tabsList = new List<UIUnderlineTabController> { wallOptions.FinishTab, wallOptions.DivisionsTab, wallOptions.TrimTab };
+        foreach (var tab in wallOptions.tabsList)
+            tab.tabManager = wallOptions;
         // The catalogue: its result card's two tabs and nothing to replace yet, the filters' two.
         var catalogue = uiManager.uiProductCatalogManager = Panel<UIProductCatalogManager>(canvas, "ProductCatalog");
         // The results: a fixed pool of cards (each its own tooltip, clicked to show its series)
