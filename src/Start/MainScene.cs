@@ -407,6 +407,20 @@ public static class MainScene
         selection.mastersTab.toggle.group = selection.optionsToggleGroup;
         selection.mastersTab.toggle.onValueChanged.AddListener(selection.mastersTab.OnSelected);
         selection.mastersTab.gameObject.SetActive(false);
+        // The search runs as its field's editing ends and its cancel button clears it; the new and
+        // edited names enable their confirm buttons; an option toggle turned on shows its list, a
+        // project's tab turned on the project's specs.
+        selection.searchField = Panel<TMP_InputField>(selection.transform, "Search");
+        selection.searchField.onEndEdit.AddListener(selection.StartSearch);
+        selection.cancelSearchButton = Button(selection.gameObject, selection.ClearSearch).gameObject;
+        selection.newSpecNameField = Panel<TMP_InputField>(selection.transform, "NewSpecName");
+        selection.newSpecNameField.onValueChanged.AddListener(selection.OnNewSpecNameEdit);
+        selection.editSpecNameField = Panel<TMP_InputField>(selection.editSpecNamePanel.transform, "SpecName");
+        selection.editSpecNameField.onValueChanged.AddListener(selection.OnSpecNameEdit);
+        foreach (var toggle in new[] { selection.specsToggle, selection.projectsToggle, selection.mastersToggle })
+            toggle.onValueChanged.AddListener(on => { if (on) selection.ClearSearch(); });
+        var projectTab = selection.projectTabPrefab.GetComponent<UIProjectSelectionTab>();
+        projectTab.GetComponent<Toggle>().onValueChanged.AddListener(projectTab.OnSelected);
         // The masters' copy-to-project list: a hidden row the projects found are copied from; the
         // search runs as its field's editing ends.
         var copy = Panel<UICopyToProjectOptions>(selection.transform, "CopyToProject");

@@ -113,6 +113,26 @@ static class Pz
         return body.Substring(body.IndexOf("key=") + 4);
     }
 
+    /// <summary>A new spec of the seeded account, made in the web portal; its id.</summary>
+    public static long NewSpec(string name) => (long)Send(HttpMethod.Post, "/spec", new JsonObject { ["name"] = name })["spec"]["spec"][0]["id"];
+
+    /// <summary>A new project (or masters) of the seeded account, in Toronto, with the specs of the ids given; as stored.</summary>
+    public static JsonObject NewProject(string name, bool masters, params long[] specs)
+    {
+        var body = new JsonObject
+        {
+            ["name"] = name, ["area"] = 120,
+            ["location"] = new JsonObject { ["city"] = Item(6167865, "Toronto"), ["province"] = Item(6093943, "Ontario"), ["country"] = Item(6251999, "Canada") },
+            ["building"] = new JsonObject { ["buildingClasses"] = new JsonArray(new JsonObject { ["id"] = 1, ["value"] = "Commercial", ["buildingTypes"] = new JsonArray(Item(11, "Office")) }) },
+            ["collaborators"] = new JsonArray(),
+        };
+        var project = Send(HttpMethod.Post, masters ? "/master-project/blank-spec" : "/project/blank-spec", body)["project"]["project"][0].AsObject();
+        foreach (long spec in specs) Send(HttpMethod.Post, $"/project/{project["id"]}/spec/{spec}", null);
+        return project;
+    }
+
+    static JsonObject Item(long id, string value) => new JsonObject { ["id"] = id, ["value"] = value };
+
     /// <summary>A call to the server as the web portal makes it, logged in as the user (none: no token); its payload.</summary>
     public static JsonNode Send(HttpMethod method, string path, JsonNode body, string user = TestHost.User, string password = TestHost.Password)
     {
