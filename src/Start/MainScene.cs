@@ -760,6 +760,60 @@ public static class MainScene
         toolbar.gameObject.AddComponent<TutorialFurtherInfoAnchor>().Steps = new List<int> { 2 };
         Panel<Image>(toolbar.transform, "TutorialShadow").gameObject.AddComponent<TutorialShadow>().Steps = new List<int> { 1 };
         Panel<TutorialEnterDrawingEditor>(tutorial.transform, "EnterDrawingEditor").Steps = new List<int> { 3 };
+        // The tab bars: the left menu's, the download panel's, the room panel's and the settings
+        // menu's. A tab's button raises its panel; its manager paints the chosen tab in the
+        // palette's primary colour and the others in its disabled text colour.
+        PaletteColor active = Palette("primary", "main"), inactive = Palette("text", "disabled");
+        var left = Panel<UITabsManager>(toolbar.leftMenu, "Tabs");
+        (left.TabActive, left.IconActive, left.TabInactive, left.IconInactive) = (active, active, inactive, inactive);
+        left.tabs = new List<UITabController>();
+        foreach (var (id, panel) in new (UITabController.TabInfo.TabId, Component)[] { (UITabController.TabInfo.TabId.RoomTemplates, roomTemplates),
+            (UITabController.TabInfo.TabId.ProductCatalog, catalogue), (UITabController.TabInfo.TabId.MySpec, mySpec), (UITabController.TabInfo.TabId.OfflineProducts, offline) })
+        {
+            var tab = Panel<UITabController>(left.transform, id + "Tab");
+            tab.uiTabsManager = left;
+            tab.tabInfo = new UITabController.TabInfo { tabId = id, tabImage = tab.gameObject.AddComponent<Image>(), iconImage = Panel<Image>(tab.transform, "Icon"), tabPanel = panel.transform };
+            tab.gameObject.AddComponent<Button>().onClick.AddListener(tab.TabClicked);
+            left.tabs.Add(tab);
+        }
+        var downloads = Panel<UIDownloadTabsManager>(canvas, "DownloadTabs");
+        (downloads.TabActive, downloads.TabInactive) = (active, inactive);
+        downloads.galleryFilterButtons = Panel<RectTransform>(downloads.transform, "GalleryFilters").gameObject;
+        downloads.tabs = new List<UIDownloadTabController>();
+        foreach (var (id, panel) in new (UIDownloadTabController.TabInfo.TabId, Component)[] { (UIDownloadTabController.TabInfo.TabId.Gallery, gallery),
+            (UIDownloadTabController.TabInfo.TabId.Brochure, brochure) })
+        {
+            var tab = Panel<UIDownloadTabController>(downloads.transform, id + "Tab");
+            tab.uiDownloadTabsManager = downloads;
+            tab.tabInfo = new UIDownloadTabController.TabInfo { tabId = id, barImage = Panel<Image>(tab.transform, "Bar"), title = Panel<TextMeshProUGUI>(tab.transform, "Title"), tabPanel = panel.transform };
+            Button(tab.gameObject, tab.TabClicked);
+            downloads.tabs.Add(tab);
+        }
+        var rooms = Panel<UIRoomTabsManager>(roomTemplates.transform, "RoomTabs");
+        (rooms.TabActive, rooms.IconActive, rooms.TabInactive, rooms.IconInactive) = (active, active, inactive, inactive);
+        rooms.initialTab = UIRoomTabController.TabInfo.TabId.RoomTemplate;
+        rooms.tabs = new List<UIRoomTabController>();
+        foreach (UIRoomTabController.TabInfo.TabId id in Enum.GetValues(typeof(UIRoomTabController.TabInfo.TabId)))
+        {
+            var tab = Panel<UIRoomTabController>(rooms.transform, id + "Tab");
+            tab.uiRoomTabsManager = rooms;
+            tab.tabInfo = new UIRoomTabController.TabInfo { tabId = id, tabIcon = Panel<Image>(tab.transform, "Icon"), barImage = Panel<Image>(tab.transform, "Bar"),
+                title = Panel<TextMeshProUGUI>(tab.transform, "Title"), tabPanel = Panel<RectTransform>(roomTemplates.transform, id + "Panel") };
+            Button(tab.gameObject, tab.TabClicked);
+            rooms.tabs.Add(tab);
+        }
+        var settingsTabs = Panel<UISettingsTabManager>(settings.transform, "Tabs");
+        (settingsTabs.TabActive, settingsTabs.TabInactive) = (active, inactive);
+        settingsTabs.tabs = new List<UISettingsTabController>();
+        foreach (var (id, panel) in new[] { (0, Panel<RectTransform>(settings.transform, "General").gameObject), (1, settings.graphicsTab = Panel<RectTransform>(settings.transform, "Graphics").gameObject) })
+        {
+            var tab = Panel<UISettingsTabController>(settingsTabs.transform, "Tab" + id);
+            tab.uiSettingsTabManager = settingsTabs;
+            tab.tabInfo = new UISettingsTabController.TabInfo { tabId = id, barImage = Panel<Image>(tab.transform, "Bar"), iconImage = Panel<Image>(tab.transform, "Icon"),
+                title = Panel<TextMeshProUGUI>(tab.transform, "Title"), tabPanel = panel.transform };
+            Button(tab.gameObject, tab.TabClicked);
+            settingsTabs.tabs.Add(tab);
+        }
         return (toolbar, gallery, brochure);
     }
 
