@@ -240,4 +240,22 @@ public class UiPZCatalogueTests
         Pz.Run("call UIProductSearch.SearchCategory 1003 false", "wait");
         Assert.Equal(new[] { "Steady Grab Bar by Aerolite" }, Cards());
     }
+
+    [Fact]
+    public void NextProductPickedInTheEditorJoinsTheDrawingAndTheSearchMovesOn()
+    {
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+        // A wall-mounted faucet of the series found for the wall-hung lavatory.
+        Card("Flow Faucet").OnCardClicked();
+        Pz.Run("wait");
+        Option("Mounting").Answers.Single(a => a.attributeLabel.text == "Wall-mounted").Toggle();
+        Pz.Run("wait");
+        Option("Finish").Answers.Single(a => a.attributeLabel.text == "Polished chrome").Toggle();
+        Pz.Run("wait", "call UIRightProductResultDisplay.AddProductToDrawing", "wait");
+
+        Assert.Equal(new[] { "AR-100-W", "FL-200-WC" }, DrawingEditorManager.Instance.CurrentDrawing.drawing.products.Select(p => p.productNumber));
+        Assert.Equal(new[] { "AR-100-W", "FL-200-WC" }, Object.FindObjectsOfType<UIProductEditorController>().Select(c => c.tmpLabel.text).OrderBy(t => t));
+        Assert.Equal(new[] { "Add\nDrains" }, Object.FindObjectsOfType<UIProductEditorAddController>().Select(c => c.AddText.text));
+        Assert.Equal(new[] { "Grid Drain by Northshore" }, Cards());
+    }
 }

@@ -131,6 +131,16 @@ static class Pz
         return project;
     }
 
+    /// <summary>A new spec of the seeded account with one drawing of the catalogue's products of the ids given; its id.</summary>
+    public static long NewSpecWithDrawing(string name, string drawing, params long[] products)
+    {
+        long id = NewSpec(name);
+        string drawingId = (string)Send(HttpMethod.Post, $"/spec/{id}/drawing", null)["spec"]["drawing"][0]["id"];
+        var list = new JsonArray(products.Select(p => TestHost.Server.Products.First(x => (long)x["id"] == p).DeepClone()).ToArray());
+        Send(HttpMethod.Patch, $"/spec/{id}/drawing/{drawingId}", new JsonObject { ["name"] = drawing, ["products"] = list });
+        return id;
+    }
+
     static JsonObject Item(long id, string value) => new JsonObject { ["id"] = id, ["value"] = value };
 
     /// <summary>A call to the server as the web portal makes it, logged in as the user (none: no token); its payload.</summary>

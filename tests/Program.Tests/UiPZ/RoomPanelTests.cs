@@ -212,4 +212,24 @@ public class UiPZRoomPanelTests
         plan.OnClick();
         Assert.True(plan.Selection.activeSelf);
     }
+
+    [Fact]
+    public void CartRowsListTheDrawingsProductsAndADeleteTakesOneOut()
+    {
+        long id = Pz.NewSpecWithDrawing("Pz Cart", "Vanity wall", 41001, 41051);
+        Pz.LogIn();
+        Pz.Run($"call UISpecSelectionManager.SelectSpec {id} \"Pz Cart\"");
+        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Pz.Run("wait", "call UISpecDrawingController.OnAddToCartButton true", "wait");
+
+        var rows = Object.FindObjectsOfType<UIProductDetailCartItem>();
+        Assert.Equal(new[] { ("41001", "Aria Wall-Hung Lavatory, Northshore", "AR-100-W\nNorthshore\nPrice with options:"), ("41051", "Steady Grab Bar 36 in, Aerolite", "SG-600-36\nAerolite\nPrice with options:") },
+            rows.Select(r => (r.productId, r.productNameText.text, r.productDetailsText.text)));
+        Assert.All(rows, r => Assert.Equal(256, r.productImage.sprite.texture.width));
+
+        rows[0].OnDeleteButton();
+        Pz.Run("wait");
+        Assert.Equal(new[] { "41051" }, Object.FindObjectsOfType<UIProductDetailCartItem>().Select(r => r.productId));
+        Assert.Equal(1, Object.FindObjectOfType<UIEcommerceShoppingCartItem>().productCount);
+    }
 }
