@@ -87,6 +87,8 @@ public class DrawingSceneTests
         var gizmo = TransformGizmo.Instance;
         var options = Object.FindObjectOfType<UIDrawingFloatingOptions>();
         Assert.Equal((true, drawing.transform.position), (gizmo.gameObject.activeSelf, gizmo.transform.position));
+        // Never smaller than the lavatory's wider side (0.55 m) times 2.134.
+        Assert.True(gizmo.transform.localScale.x >= 0.55f * 2.134f - 1e-4f, gizmo.transform.localScale.ToString());
         Assert.Equal((true, "Drawing 1", "1"), (options.gameObject.activeSelf, options.drawingName.text, options.drawingInstanceId));
         // The ruler: a button a height of the lavatory, the standard one lit.
         var ruler = Object.FindObjectOfType<UIMountingController>();
