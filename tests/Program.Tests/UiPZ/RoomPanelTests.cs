@@ -232,4 +232,21 @@ public class UiPZRoomPanelTests
         Assert.Equal(new[] { "41051" }, Object.FindObjectsOfType<UIProductDetailCartItem>().Select(r => r.productId));
         Assert.Equal(1, Object.FindObjectOfType<UIEcommerceShoppingCartItem>().productCount);
     }
+
+    [Fact]
+    public void AddDrawingButtonWaitsUntilTheNewDrawingsEditorCloses()
+    {
+        Pz.OpenNewSpec("Add drawing");
+        var add = Pz.Find<UISpecDrawingAdd>();
+
+        Pz.Run("call UISpecDrawingAdd.NewDrawing");
+        Assert.False(add.AddDrawingButton.interactable);
+        Assert.True(Pz.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.Equal("0", DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
+        Assert.False(add.AddDrawingButton.interactable);
+
+        Pz.Run("call DrawingEditorManager.ExitWithoutSaving");
+        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.True(add.AddDrawingButton.interactable);
+    }
 }

@@ -160,4 +160,26 @@ public class UiPZSpecSelectionTests
         Assert.Equal(project.Data["id"].ToString(), List.projectIdToSearch);
         Assert.Equal(name, List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>().Single().tabName.text);
     }
+
+    [Fact]
+    public void DeletedProjectLeavesTheListAndItsTabCloses()
+    {
+        string name = Unique("Pz Annex");
+        long project = (long)Pz.NewProject(name, false)["id"];
+        Pz.LogIn();
+        Pz.Run("set UISpecSelectionManager.projectsToggle true", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnSelected();
+        Pz.Run("wait", "set UISpecSelectionManager.projectsToggle true", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+
+        List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnEditOptionsButton();
+        Assert.Equal(project.ToString(), List.projectToEdit);
+        Pz.Run("call UISpecSelectionManager.OnDeleteButton");
+        Assert.True(List.deleteSpecConfirmPanel.activeSelf);
+        Pz.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
+
+        Assert.False(TestHost.Server.Projects.ContainsKey(project));
+        Assert.Empty(List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>());
+        Assert.True(List.projectsToggle.isOn);
+        Assert.Empty(List.projectListTransform.GetComponentsInChildren<UIProjectSelection>());
+    }
 }
