@@ -740,7 +740,8 @@ public static class MainScene
         var tutorialController = new AnimatorController { defaultState = "Init" };
         tutorialController.AddState("Init");
         // Its steps: each moves the pointer and card onto the toolbar; NextStep goes on, BackStep
-        // back; the last step opens the drawing editor with the starting product.
+        // back; step 3 opens the drawing editor with the starting product, step 4 adds the
+        // finishing product and step 5 saves the drawing and leaves the editor.
         for (int step = 1; step <= TutorialSteps; step++)
         {
             var state = ScriptableObject.CreateInstance<TutorialAnimatorStep>();
@@ -753,13 +754,16 @@ public static class MainScene
         }
         tutorial.TutorialAnimator.runtimeAnimatorController = tutorialController;
         tutorial.startingProductNumber = "AR-100-W";
+        tutorial.finishingProductNumber = "FL-200-DC";
         tutorial.gameObject.AddComponent<AnalyticsTutorialController>();
-        var allSteps = new List<int> { 1, 2, 3 };
+        var allSteps = new List<int> { 1, 2, 3, 4, 5 };
         toolbar.gameObject.AddComponent<TutorialPointerAnchor>().Steps = allSteps;
         toolbar.gameObject.AddComponent<TutorialCardAnchor>().Steps = allSteps;
         toolbar.gameObject.AddComponent<TutorialFurtherInfoAnchor>().Steps = new List<int> { 2 };
         Panel<Image>(toolbar.transform, "TutorialShadow").gameObject.AddComponent<TutorialShadow>().Steps = new List<int> { 1 };
         Panel<TutorialEnterDrawingEditor>(tutorial.transform, "EnterDrawingEditor").Steps = new List<int> { 3 };
+        Panel<TutorialAutoCompleteDrawing>(tutorial.transform, "AutoCompleteDrawing").Steps = new List<int> { 4 };
+        Panel<TutorialExitDrawingEditor>(tutorial.transform, "ExitDrawingEditor").Steps = new List<int> { 5 };
         // The tab bars: the left menu's, the download panel's, the room panel's and the settings
         // menu's. A tab's button raises its panel; its manager paints the chosen tab in the
         // palette's primary colour and the others in its disabled text colour.
@@ -817,7 +821,7 @@ public static class MainScene
         return (toolbar, gallery, brochure);
     }
 
-    const int TutorialSteps = 3;
+    const int TutorialSteps = 5;
 
     // The presentation tour (its manager beside the brain on the main camera, hiding the toolbar;
     // started from the toolbar, next and exit on its own panel), the settings' quality switch, and
