@@ -4,10 +4,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The selection outline: a selected object moves to the OverUI layer the glow camera draws, and
-/// back to its own layer when deselected.
+/// The room's rendering helpers: the selection outline (a selected object moves to the OverUI
+/// layer the glow camera draws, and back to its own layer when deselected) and the room's
+/// reflection probe, put at the floor's centre when a spec loads.
 /// </summary>
-public class GlowTests
+public class RenderingTests
 {
     [Fact]
     public void TheClickedWallGlowsUntilItIsDeselected()
@@ -24,5 +25,14 @@ public class GlowTests
 
         Misc.Run("mouse 960 540 1", "wait");
         Assert.Equal(layers[wall], wall.layer);
+    }
+
+    [Fact]
+    public void TheRoomsReflectionProbeStandsAtTheFloorsCentre()
+    {
+        Misc.OpenRoom();
+
+        var centre = MeshCreator.instance.GetCenterOfFloor();
+        Assert.Equal(new Vector3(centre.x, 0.9f, centre.z), ReflectionsRendering.Instance.roomCenterReflectionProbe.transform.position);
     }
 }

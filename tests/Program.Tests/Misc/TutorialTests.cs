@@ -44,15 +44,21 @@ public class TutorialTests
     }
 
     [Fact]
-    public void TheDrawingEditorStepOpensTheEditorWithTheStartingProduct()
+    public void ItsScriptedStepsBuildAndSaveADrawingOfTheStartingAndFinishingProducts()
     {
-        Misc.OpenRoom();
+        string spec = Misc.OpenRoom();
         Misc.Run("call UISettingsManager.OnStartTutorialButton", "wait");
 
         Misc.Run("call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait");
-
         Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState DrawingEditor"));
-        var product = Assert.Single(DrawingEditorManager.Instance.CurrentDrawing.drawing.products);
-        Assert.Equal("AR-100-W", product.productNumber);
+        Assert.Equal("AR-100-W", Assert.Single(DrawingEditorManager.Instance.CurrentDrawing.drawing.products).productNumber);
+
+        Misc.Run("call TutorialManager.NextStep", "wait");
+        Assert.Equal(new[] { "AR-100-W", "FL-200-DC" }, DrawingEditorManager.Instance.CurrentDrawing.drawing.products.Select(p => p.productNumber));
+
+        Misc.Run("call TutorialManager.NextStep", "wait");
+        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState RoomEdit3D"));
+        var drawings = TestHost.Server.Specs[long.Parse(spec)].Data["drawings"].AsArray();
+        Assert.Contains(drawings, d => string.Join(",", d["products"].AsArray().Select(p => (string)p["productNumber"])) == "AR-100-W,FL-200-DC");
     }
 }
