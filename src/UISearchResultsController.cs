@@ -392,7 +392,7 @@ public class UISearchResultsController : MonoBehaviour
 
                 // When validation returns filters, only entries whose category id matches the last
                 // searched category replace the query. If several match, the last one wins.
-                if (validateResult?.missing[0]?.filters != null)
+                if (validateResult?.missing?.ElementAtOrDefault(0)?.filters != null)
                 {
                     for (var i = 0; i < validateResult.missing.Length; i++)
                     {

@@ -258,4 +258,21 @@ public class UiPZCatalogueTests
         Assert.Equal(new[] { "Add\nDrains" }, Object.FindObjectsOfType<UIProductEditorAddController>().Select(c => c.AddText.text));
         Assert.Equal(new[] { "Grid Drain by Northshore" }, Cards());
     }
+
+    [Fact]
+    public void FilterOnACategoryTheDrawingAlreadyHasRunsItsSearchAgain()
+    {
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+        Pz.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
+        Assert.Equal(new[] { "Aria Lavatory by Northshore" }, Cards());
+
+        // The drawing needs no more lavatories, so the filtered search finds none to add.
+        Pz.Find<UISearchResultsController>().AddFilter(new UISearchFilter.FilterData
+            { filterTypeValue = "mounting", filterTypeLabel = "Mounting", selectedFilterValue = "wall", selectedFilterLabel = "Wall-hung" });
+        Pz.Run("wait");
+        Assert.Null(Results.LastSeriesSearchResult);
+        Assert.Equal("We can't seem to find any Categories that match your search for Lavatories",
+            Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
+        Assert.Contains("Mounting \uF054 Wall-hung", Chips());
+    }
 }
