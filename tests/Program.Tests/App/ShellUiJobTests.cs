@@ -36,4 +36,184 @@ public class ShellUiJobTests
         Assert.True(UIManager.Instance.mainUIInterface.activeSelf);
         Assert.True(Shell.Find<EventManager>().enabled);
     }
+
+    // The room opened with the camera turned to the sink wall from inside, as the user orbits in;
+    // the screen point of a world point, for the console's mouse command.
+    static EventManager LookAtTheSinkWall()
+    {
+        Shell.Open(MainSceneTests.Seed.Spec("Pointer Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true));
+        var camera = Camera.main.transform;
+        camera.parent.SetPositionAndRotation(new Vector3(0, 1.2f, -0.5f), Quaternion.identity);
+        camera.localPosition = Vector3.zero;
+        camera.localRotation = Quaternion.Euler(20, 0, 0);
+        return Shell.Find<EventManager>();
+    }
+
+    static string At(Vector3 world)
+    {
+        var p = Camera.main.WorldToScreenPoint(world);
+        return FormattableString.Invariant($"{p.x} {p.y}");
+    }
+
+    [Fact]
+    public void ThePointerOverTheRoomNamesTheDrawingOrSurfaceUnderIt()
+    {
+        var events = LookAtTheSinkWall();
+        var drawing = SpecSceneManager.Instance.drawingsInScene[0];
+
+        Shell.Run("mouse " + At(drawing.mainProduct.GetComponentInChildren<Collider>().bounds.center));
+        Assert.Same(drawing.gameObject, events.hoveredObject);
+        Shell.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)));
+        Assert.Equal(("Wall", new Vector3(0, 1.375f, 1.5f)), (events.hoveredObject.tag, events.hoveredObject.GetComponent<Collider>().bounds.center));
+        Shell.Run("mouse " + At(new Vector3(-1, 0, 0.5f)));
+        Assert.Equal("Floor", events.hoveredObject.tag);
+    }
+
+    [Fact]
+    public void ClicksDragsAndDoubleClicksAreToldApartAndTheBusStopsOutsideTheRoomView()
+    {
+        var events = LookAtTheSinkWall();
+        var heard = new System.Collections.Generic.List<string>();
+        EventManager.ClickEvent += (button, _, _) => heard.Add("click " + button);
+        EventManager.DoubleClickEvent += (button, _, _) => heard.Add("double " + button);
+        EventManager.DraggingEvent += (button, _, _, _, _) => heard.Add("drag " + button);
+        EventManager.MouseMoveEvent += (_, _, _) => heard.Add("move");
+        string floor = At(new Vector3(-1, 0, 0.5f)), wall = At(new Vector3(1.5f, 1.8f, 1.5f));
+        void Click(string at, int button) => Shell.Run("mouse " + at + " " + button, "wait 0.1");
+
+        // Released where pressed: a click; twice within the window with one button: a double click
+        // (heard before the second click's other listeners); another button's click is no double.
+        heard.Clear();
+        Click(floor, 0);
+        Click(floor, 0);
+        Click(floor, 1);
+        Assert.Equal(new[] { "click 0", "double 0", "click 0", "click 1" }, heard.Where(h => h != "move"));
+
+        // Moved with the button down: drags and no click.
+        heard.Clear();
+        Shell.Run("mouse " + floor);
+        InputSimulation.MouseButton(0, true);
+        Shell.Run("mouse " + floor, "mouse " + wall);
+        InputSimulation.MouseButton(0, false);
+        Shell.Run("mouse " + wall, "wait 0.5");
+        Assert.Equal(new[] { "drag 0" }, heard.Where(h => h != "move").Distinct());
+
+        // The first-person view keeps the pointer's events to itself; the room editor raycasts nothing.
+        Shell.Run("call StateManager.EnterStateTrigger FirstPersonView", "wait 1");
+        heard.Clear();
+        Shell.Run("mouse " + floor);
+        Assert.Empty(heard);
+        Shell.Run("call StateManager.EnterStateTrigger RoomEdit3D", "wait 1", "call UIViews.SetOrthoView", "wait 1");
+        Assert.True(Shell.WaitFor("RoomEdit2D"));
+        var hovered = events.hoveredObject;
+        heard.Clear();
+        Shell.Run("mouse " + wall, "mouse " + floor + " 0");
+        Assert.Empty(heard);
+        Assert.Same(hovered, events.hoveredObject);
+    }
+
+    static Color Html(string hex) => ColorUtility.TryParseHtmlString(hex, out var colour) ? colour : default;
+
+    [Fact]
+    public void EachTabBarRaisesTheChosenPanelAndPaintsItsTab()
+    {
+        var spec = MainSceneTests.Seed.Spec("Tab Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        Shell.Open(spec);
+        Color primary = Html("#1F6FB2"), disabled = Html("#9E9E9E");
+        bool Raised(Transform panel) => panel.GetSiblingIndex() == panel.parent.childCount - 1;
+
+        // At the palette's arrival each bar showed its first tab.
+        var left = Shell.Find<UITabsManager>();
+        Assert.Equal(new[] { primary, disabled, disabled, disabled }, left.tabs.Select(t => t.tabInfo.tabImage.color));
+        left.tabs[2].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Assert.Equal(new[] { disabled, disabled, primary, disabled }, left.tabs.Select(t => t.tabInfo.iconImage.color));
+        Assert.True(Raised(left.tabs[2].tabInfo.tabPanel));
+
+        var rooms = Shell.Find<UIRoomTabsManager>();
+        Assert.Equal(new[] { false, true, false }, rooms.tabs.Select(t => t.tabInfo.barImage.enabled));
+        rooms.tabs[0].TabClicked();
+        Assert.Equal(new[] { primary, disabled, disabled }, rooms.tabs.Select(t => t.tabInfo.title.color));
+        Assert.True(Raised(rooms.tabs[0].tabInfo.tabPanel));
+
+        var settings = Shell.Find<UISettingsTabManager>();
+        settings.tabs[1].TabClicked();
+        Assert.Equal(new[] { false, true }, settings.tabs.Select(t => t.tabInfo.barImage.gameObject.activeSelf));
+        Assert.True(Raised(settings.tabs[1].tabInfo.tabPanel));
+
+        // The download panel's gallery filters show with the gallery only; its label names the spec in the room.
+        var downloads = Shell.Find<UIDownloadTabsManager>();
+        Assert.True(downloads.galleryFilterButtons.activeSelf);
+        downloads.tabs[1].TabClicked();
+        Assert.Equal((false, primary, disabled), (downloads.galleryFilterButtons.activeSelf, downloads.tabs[1].tabInfo.title.color, downloads.tabs[0].tabInfo.title.color));
+        Assert.Equal(spec.Name, downloads.specNameText.text);
+    }
+
+    [Fact]
+    public void TheServersWhiteLabelNamesAndColoursTheAppOverTheDefaultPalette()
+    {
+        var app = Shell.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
+        var original = app["whiteLabel"].DeepClone();
+        try
+        {
+            app["whiteLabel"]["titleProps"] = "Acme Rooms";
+            app["whiteLabel"]["theme"]["palette"]["primary"]["main"] = "#AA2200";
+            app["whiteLabel"]["theme"]["palette"].AsObject().Remove("secondary");
+            Shell.Start();
+        }
+        finally
+        {
+            app["whiteLabel"] = original;
+        }
+
+        Assert.Equal("Acme Rooms", WhiteLabelConfig.Title);
+        Assert.Equal("Welcome to Acme Rooms, from Acme Rooms", WhiteLabelConfig.SetWhiteLabelName("Welcome to Visual Spec Builder, from GALVEFEN DORRATEC"));
+        Assert.Equal(Html("#AA2200"), WhiteLabelConfig.GetColor(("primary", "main")));
+        Assert.Equal(Html("#F29F05"), WhiteLabelConfig.GetColor(("secondary", "main")));
+        Assert.Equal(Html("#AA2200"), Shell.Find<UITabsManager>().tabs[0].tabInfo.tabImage.color);
+    }
+
+    /// <summary>
+    /// The legacy hover and load-spec panel are in no scene of the application; here they stand
+    /// in the room as their old scene had them: a Player, the selection marker, the line and the
+    /// panel with its field, label and buttons.
+    /// </summary>
+    [Fact]
+    public void TheLegacyInterfaceFollowsThePointerAndItsPanelClearsTheSpec()
+    {
+        LookAtTheSinkWall();
+        var drawing = SpecSceneManager.Instance.drawingsInScene[0];
+        var player = new GameObject("Player") { tag = "Player" };
+        var legacy = new GameObject("Interface");
+        legacy.SetActive(false);
+        var hover = legacy.AddComponent<InterfaceManager>();
+        hover.SelectionObject = new GameObject("SelectionModel");
+        hover.SelectionObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("HDRP/Lit"));
+        hover.LineRenderer = legacy.AddComponent<LineRenderer>();
+        var panel = hover.loadSpecPanelController = new GameObject("LoadSpecPanel").AddComponent<LoadSpecPanelController>();
+        panel.specIdInputField = panel.gameObject.AddComponent<UnityEngine.UI.InputField>();
+        panel.SpecIdText = new GameObject("SpecId").AddComponent<UnityEngine.UI.Text>();
+        panel.SpecLoadButton = new GameObject("Load").AddComponent<UnityEngine.UI.Button>();
+        panel.SpecResetButton = new GameObject("Reset").AddComponent<UnityEngine.UI.Button>();
+        panel.specBuilder = SpecBuilder.Instance;
+        legacy.SetActive(true);
+        Assert.False(panel.gameObject.activeSelf);
+
+        var product = drawing.mainProduct.GetComponentInChildren<Collider>();
+        Shell.Run("mouse " + At(product.bounds.center), "wait 0.1");
+        Assert.Same(product.gameObject, hover.HoveredObject);
+        Assert.True(hover.LineRenderer.enabled);
+        Shell.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)), "wait 0.1");
+        Assert.Equal("Wall", hover.HoveredObject.tag);
+
+        // M opens the panel; its load button only reads the id, its reset button clears the spec.
+        Shell.Run("key M");
+        Assert.True(panel.gameObject.activeSelf);
+        panel.SpecIdText.text = "4242";
+        panel.SpecLoadButton.onClick.Invoke();
+        Assert.Equal("", panel.SpecIdText.text);
+        panel.SpecResetButton.onClick.Invoke();
+        Shell.Run("wait 0.1");
+        Assert.Null(SpecBuilder.Instance.currentSpec);
+        Assert.True(drawing == null);
+    }
 }

@@ -103,10 +103,12 @@ public class SpecPanelJobTests
         Shell.Run("call UISpecDrawingController.OnAddToCartButton true", "wait");
         Assert.True(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.Equal((true, false, true), (card.isOnCart, card.addToCartButton.gameObject.activeSelf, card.removeFromCartButton.gameObject.activeSelf));
+        Assert.Equal("1", UIManager.Instance.shoppingCartCountText.text);
 
         Shell.Run("call UISpecDrawingController.OnAddToCartButton false", "wait");
         Assert.False(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.False(card.isOnCart);
+        Assert.Equal("0", UIManager.Instance.shoppingCartCountText.text);
     }
 
     [Fact]
@@ -140,5 +142,25 @@ public class SpecPanelJobTests
             GUIUtility.systemCopyBuffer);
         Assert.Equal(Shell.Server.Files["rfa-ar-100"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "AR-100-W.rfa")));
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Spec Sheets", "AR-100-W.pdf")));
+    }
+
+    [Fact]
+    public void APricesCurrencyFollowsTheSpecsCountryAndOtherCountriesShowNone()
+    {
+        string Price(long countryId, string country)
+        {
+            var spec = MainSceneTests.Seed.Spec("Priced Room " + Guid.NewGuid().ToString("N").Substring(0, 6));
+            Shell.Server.Specs[long.Parse(spec.Id)].Data["address"] = new System.Text.Json.Nodes.JsonObject
+            {
+                ["country"] = new System.Text.Json.Nodes.JsonObject { ["id"] = countryId, ["value"] = country },
+                ["city"] = new System.Text.Json.Nodes.JsonObject { ["id"] = 1, ["value"] = "Springfield" },
+            };
+            Shell.Open(spec);
+            Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
+            return UIManager.Instance.uiSpecProductDetailManager.priceForProduct.text;
+        }
+
+        Assert.Equal("List Price:389.00 USD", Price(6252001, "United States"));
+        Assert.Equal("List Price: - ", Price(2635167, "United Kingdom"));
     }
 }

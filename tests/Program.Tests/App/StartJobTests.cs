@@ -149,11 +149,13 @@ public class StartJobTests
         Shell.Run("call StateChanger.EnterStateTrigger Login", "call StateChanger.EnterStateTrigger LoginTab", "wait 0.5");
         Assert.Equal("LoginTab", Current());
 
-        string output = Shell.Run("call StateChanger.EnterStateTrigger FirstPersonView", "wait 0.5");
-        Assert.Equal(("FirstPersonView", false), (Current(), events.PlayerInteractionEnabled));
-        Assert.Contains("Calling 11 exit state!", output);
-        Shell.Run("call StateChanger.EnableStateBool UserSettingsMenu", "wait 0.5");
-        Assert.Equal(("UserSettingsMenu", true), (Current(), events.PlayerInteractionEnabled));
+        // Code's subscribers and the scene's listeners hear it: the first-person view mutes the
+        // mouse and slides the left menu away, leaving it undoes both.
+        var menu = Shell.Find<MainScreenController>().leftMenu;
+        Shell.Run("call StateChanger.EnterStateTrigger FirstPersonView", "wait 1");
+        Assert.Equal(("FirstPersonView", false, -200f), (Current(), events.PlayerInteractionEnabled, menu.anchoredPosition.x));
+        Shell.Run("call StateChanger.EnableStateBool UserSettingsMenu", "wait 1");
+        Assert.Equal(("UserSettingsMenu", true, 200f), (Current(), events.PlayerInteractionEnabled, menu.anchoredPosition.x));
         Shell.Run("call StateChanger.DisableStateBool UserSettingsMenu", "wait 0.5");
         Assert.Equal("FirstPersonView", Current());
 

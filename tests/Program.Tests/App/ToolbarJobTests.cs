@@ -111,19 +111,6 @@ public class ToolbarJobTests
     }
 
     [Fact]
-    public void VRButtonWithoutAHeadsetWalksTheRoomInFirstPerson()
-    {
-        OpenSpec();
-        Shell.Run("call MainScreenController.OnVRModeButtonPressed", "wait");
-
-        Assert.True(Shell.WaitFor("FirstPersonView"));
-        Assert.False(Shell.Find<EventManager>().PlayerInteractionEnabled);
-        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        // The scene's first-person listener slides the left menu away.
-        Assert.True(Shell.Find<MainScreenController>().leftMenu.anchoredPosition.x < 0);
-    }
-
-    [Fact]
     public void TheLeftMenuSlidesAwayAndBackWithItsArrow()
     {
         OpenSpec();

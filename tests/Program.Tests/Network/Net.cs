@@ -1,22 +1,19 @@
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DORRATEC;
 using DORRATEC.NetworkService;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
-/// The network jobs' scene: the one RemoteDataService (its Awake adds the services) beside what the
-/// jobs reach for (the UI hub that takes the app token, the spec builder with the material names,
-/// the spec scene, analytics), against the server stand-in. The start's config runs once.
+/// The network jobs' scene: the application's main scene (its one RemoteDataService, whose Awake
+/// adds the services, and what the jobs reach for), loaded through the host loop as the start
+/// does, its config from the server stand-in already applied.
 /// </summary>
 static class Net
 {
     public static readonly string[] Materials = { "Vitreous China White", "Polished Chrome", "Brushed Stainless", "Matte Black" };
-    static bool configured;
 
     public static StandinServer.Store Server => TestHost.Server;
 
@@ -24,27 +21,9 @@ static class Net
     {
         _ = TestHost.Server;
         EngineHost.Reset();
-        RemoteDataService rds = null;
-        EngineHost.LoadScene("Network", () =>
-        {
-            rds = new GameObject("RemoteDataService").AddComponent<RemoteDataService>();
-            // The application object, its start flow (which these tests drive themselves) held back.
-            new GameObject("DorratecApplication").AddComponent<DorratecApplication>().enabled = false;
-            var analytics = new GameObject("Analytics");
-            analytics.AddComponent<AmplitudeAnalyticsHandler>();
-            analytics.AddComponent<AnalyticsManager>();
-            new GameObject("StateManager").AddComponent<StateManager>();
-            new GameObject("UIManager").AddComponent<UIManager>();
-            var builder = new GameObject("SpecBuilder").AddComponent<SpecBuilder>();
-            builder.materialsDB = ScriptableObject.CreateInstance<MaterialManagerSO>();
-            builder.materialsDB.materialLists = Materials.Select(n => new SharedMaterial { materialName = n }).ToList();
-            new GameObject("SpecSceneManager").AddComponent<SpecSceneManager>();
-        });
-        if (!configured)
-        {
-            Run(ApiConfig.GetLocalConfig());
-            configured = true;
-        }
+        InputSimulation.Reset();
+        Host.Load("MainScene");
+        var rds = Object.FindObjectOfType<RemoteDataService>();
         if (login) Assert.Equal(0, Run(rds.Login(TestHost.User, TestHost.Password)));
         return rds;
     }
