@@ -194,6 +194,8 @@ namespace UnityEngine
         // Destroys everything and clears the queues and time (for tests).
         public static void Reset()
         {
+            // Async methods the objects' OnDisable/OnDestroy start belong to the context retired below.
+            MainThread.Capture();
             foreach (var go in ObjectRegistry.GameObjects(true))
                 if (go.IsAlive && (object)go.m_Transform.m_Parent == null)
                 {
