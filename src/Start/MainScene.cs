@@ -790,7 +790,8 @@ public static class MainScene
             var tab = Panel<UIDownloadTabController>(downloads.transform, id + "Tab");
             tab.uiDownloadTabsManager = downloads;
             tab.tabInfo = new UIDownloadTabController.TabInfo { tabId = id, barImage = Panel<Image>(tab.transform, "Bar"), title = Panel<TextMeshProUGUI>(tab.transform, "Title"), tabPanel = panel.transform };
-            Button(tab.gameObject, tab.TabClicked);
+            // The download locks and unlocks the tab's own button.
+            tab.gameObject.AddComponent<Button>().onClick.AddListener(tab.TabClicked);
             downloads.tabs.Add(tab);
         }
         var rooms = Panel<UIRoomTabsManager>(roomTemplates.transform, "RoomTabs");
