@@ -1,0 +1,143 @@
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using DORRATEC;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The room's download panel (toolbar's download button, then the brochure, spec-booklet and
+/// submittal tabs): covers, a screenshot per drawing, the booklet's contact card, the prepare and
+/// download steps, and the guest's sign-in popup.
+/// </summary>
+public class DownloadTests
+{
+    static UIBrochureDownloadManager Panel => App.Find<UIBrochureDownloadManager>();
+
+    // The room of a new spec with its download panel open (the covers and the user's card loaded).
+    static string OpenDownloads(string name)
+    {
+        name = App.Unique(name);
+        App.OpenSpec(name);
+        App.Run("call UIDownloadTabsManager.ShowPannel", "wait");
+        Assert.True(App.WaitFor("DownloadPanel"));
+        return name;
+    }
+
+    [Fact]
+    public void BrochureIsPreparedWithTheFirstCoverAndDownloaded()
+    {
+        string name = OpenDownloads("Brochure");
+        Assert.Equal(new[] { "Classic", "Modern" }, Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>().Select(c => c.text.text));
+        Assert.Equal("101", App.Get("UIBrochureDownloadManager.brochureCoverImageId"));
+
+        App.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"", "wait");
+        Assert.True(Panel.loadingSuccessPanel.activeSelf);
+        Assert.True(Panel.downloadButton.interactable);
+        Assert.Equal(Panel.loadingSlider.maxValue, Panel.loadingSlider.value);
+
+        App.Run("call UIBrochureDownloadManager.OnDownloadButtonPressed", "wait");
+        string file = Path.Combine(Application.persistentDataPath, "Downloads", "product-brochure- " + name + ".txt");
+        Assert.Contains("AR-100-W  Aria Wall-Hung Lavatory  (Northshore)", File.ReadAllText(file));
+        Assert.False(Panel.downloadFilePanel.activeSelf);
+    }
+
+    [Fact]
+    public void PickedCoverAndOfficeCardGoIntoTheSpecBooklet()
+    {
+        OpenDownloads("Booklet");
+        Assert.Equal("201", App.Get("UIBrochureDownloadManager.specBookletCoverImageId"));
+        Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>()[1].tgl.isOn = true;
+        Assert.Equal("102", App.Get("UIBrochureDownloadManager.brochureCoverImageId"));
+
+        // The card starts with the user; the office's has no e-mail and can't be edited.
+        Assert.Equal("Dana Reyes", Panel.nameText.text);
+        Assert.Equal("designer@northwind.example", Panel.emailText.text);
+        App.Run("call UIBrochureDownloadManager.OnSpecBookletContactDropdown 1", "wait");
+        Assert.Equal("Northwind Interiors", Panel.nameText.text);
+        Assert.False(Panel.emailHolder.activeSelf);
+        Assert.False(Panel.contactInfoEditButton.interactable);
+        Assert.Equal("office", App.Get("UIBrochureDownloadManager.specBookletContactInfo.type"));
+
+        App.Run("call UIBrochureDownloadManager.OnContinueButtonPressed spec-booklet", "wait");
+        Assert.True(Panel.loadingSuccessPanel.activeSelf);
+        Assert.Contains(TestHost.Server.PrintJobs.Values, job => (string)job.Data["type"] == "spec-booklet" && job.Contents.Contains("Booklet"));
+    }
+
+    [Fact]
+    public void EditedContactDetailsAreSavedToTheUsersProfile()
+    {
+        OpenDownloads("Contact");
+        var user = TestHost.Server.Users[1001];
+        string mobile = (string)user["mobilePhone"];
+        try
+        {
+            App.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait");
+            Assert.True(Panel.contactInfoEditPanel.activeSelf);
+            Assert.Equal("Reyes", Panel.lastNameField.text);
+            App.Run("set UIBrochureDownloadManager.jobTitleField Lead Designer", "set UIBrochureDownloadManager.directLineField \"\"",
+                "set UIBrochureDownloadManager.mobileField 416-555-0177", "call UIBrochureDownloadManager.ContactInfoEditSave", "wait");
+
+            Assert.Equal("Lead Designer", (string)user["jobTitle"]);
+            // No office line: the card shows the mobile number.
+            Assert.Equal("416-555-0177", Panel.phoneText.text);
+        }
+        finally
+        {
+            user["mobilePhone"] = mobile;
+            user["officePhone"] = "416-555-0114";
+            user["jobTitle"] = "Interior Designer";
+        }
+    }
+
+    [Fact]
+    public void ScreenshotChosenForEveryDrawingEnablesContinue()
+    {
+        OpenDownloads("Screenshots");
+        App.Run("call UIBrochureDownloadManager.PopulateDrawingsList", "call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        var row = Panel.drawingScreenshotSelectorHolder.GetComponentInChildren<UIBrochureDrawingScreenshotSelector>();
+        Assert.Equal("Sink wall", row.drawingNameText.text);
+        row.OnScreenshotSelectionButton();
+        Assert.True(Panel.screenshotDropdownPanel.activeSelf);
+        var shot = Panel.screenshotButtonHolder.GetComponentInChildren<UIBrochureScreenshotButton>();
+        shot.OnScreenshotButton();
+
+        Assert.False(Panel.screenshotDropdownPanel.activeSelf);
+        Assert.True(Panel.continueButton.interactable);
+        Assert.Same(shot.screenshotImage.sprite, row.drawingCurrentScreenshotImage.sprite);
+        Assert.True(TestHost.Server.Files.ContainsKey(shot.fileId));
+    }
+
+    [Fact]
+    public void CancelWhilePreparingHidesThePanelAndUnlocksTheTabs()
+    {
+        OpenDownloads("Cancelled");
+        var tab = Panel.uiDownloadTabsManager.tabs[0].GetComponent<Button>();
+
+        App.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"");
+        Assert.False(tab.interactable);
+        App.Run("call UIBrochureDownloadManager.OnCancelButtonPressed", "wait");
+
+        Assert.False(Panel.downloadFilePanel.activeSelf);
+        Assert.False(Panel.loadingSuccessPanel.activeSelf);
+        Assert.True(tab.interactable);
+    }
+
+    [Fact]
+    public void GuestGetsTheSignInPopupInsteadOfTheDownloads()
+    {
+        App.Start();
+        App.Run("call UILoginManager.OnGuestLoginButton", "wait");
+        var popup = App.Find<UIGuestLogin>().canvas;
+        Assert.Equal(0f, popup.alpha);
+
+        App.Run("call UIDownloadTabsManager.ShowPannel", "call UIBrochureDownloadManager.OnContinueButtonPressed submittal", "wait");
+        Assert.Equal(1f, popup.alpha);
+        Assert.True(popup.blocksRaycasts);
+        Assert.Equal("False\n", App.Run("call StateManager.isCurrentState DownloadPanel"));
+        App.Run("call UIGuestLogin.ClosePopUp");
+        Assert.Equal(0f, popup.alpha);
+        Assert.False(popup.interactable);
+    }
+}
