@@ -82,6 +82,11 @@ public class ScreenshotJobTests
         Assert.Equal(new[] { "Lobby_360" }, Shown());
         Shell.Run("call ImageGallery.ShowAllImages");
         Assert.Equal(3, Shown().Length);
+
+        // A tile's click shows its picture large.
+        var gallery = Shell.Find<ImageGallery>();
+        Tiles()[1].PreviewThisImage();
+        Assert.Equal((Tiles()[1].img, true), (gallery.PreviewImage.sprite, gallery.PreviewImagePanel.gameObject.activeSelf));
     }
 
     [Fact]

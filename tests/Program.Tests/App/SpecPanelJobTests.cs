@@ -163,4 +163,37 @@ public class SpecPanelJobTests
         Assert.Equal("List Price:389.00 USD", Price(6252001, "United States"));
         Assert.Equal("List Price: - ", Price(2635167, "United Kingdom"));
     }
+
+    [Fact]
+    public void ADraftProductsCardPublishesItsSeriesAfterAsking()
+    {
+        long seriesId = Shell.Server.NextId(), productId = Shell.Server.NextId();
+        var series = Shell.Server.FindSeries(31002).DeepClone().AsObject();
+        (series["id"], series["draft"], series["draftParentId"]) = (seriesId, true, 0L);
+        var product = Shell.Server.Products.First(p => (long)p["id"] == 41011).DeepClone().AsObject();
+        (product["id"], product["series"], product["draft"]) = (productId, seriesId, true);
+        Shell.Server.Series.Add(series);
+        Shell.Server.Products.Add(product);
+        try
+        {
+            var (spec, _) = Shell.Spec("Draft Room", "Faucet", productId);
+            Shell.Open(spec, "Draft Room");
+            // A tester's debug panel shows drafts.
+            Shell.Run("set SROptions.Current.ShowDrafts true", "call UISpecProductController.SpecProductSelected", "wait");
+            var card = UIManager.Instance.uiSpecProductDetailManager;
+            Assert.True(card.draftTag.activeSelf && card.publishDraftButton.activeSelf);
+
+            card.OnPublishDraftButtonPressed();
+            Shell.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+
+            Assert.False((bool)series["draft"]);
+            Assert.Equal((false, 0f), (card.draftTag.activeSelf, card.canvasGroup.alpha));
+        }
+        finally
+        {
+            SROptions.Current.ShowDrafts = false;
+            Shell.Server.Series.Remove(series);
+            Shell.Server.Products.Remove(product);
+        }
+    }
 }
