@@ -313,6 +313,12 @@ public static class MainScene
         login.remoteDataService = remoteDataService;
         login.signUpErrorText = Label(login, "SignUpError");
         uiManager.loginManager = login;
+        // The e-mail link's registration check: loading until the server answers, then one result.
+        var completed = uiManager.completedRegistration = Panel<UICompletedRegistration>(canvas, "CompletedRegistration");
+        completed.registrationSuccessfulPanel = Panel<RectTransform>(completed.transform, "Successful").gameObject;
+        completed.registrationFailurePanel = Panel<RectTransform>(completed.transform, "Failure").gameObject;
+        completed.registrationSuccessfulPanel.SetActive(false);
+        completed.registrationFailurePanel.SetActive(false);
         var resetPassword = uiManager.resetPassword = Panel<UIResetPassword>(canvas, "ResetPassword");
         resetPassword.newPasswordErrorText = Label(resetPassword, "NewPasswordError");
         resetPassword.confirmPasswordErrorText = Label(resetPassword, "ConfirmPasswordError");
