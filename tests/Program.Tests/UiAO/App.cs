@@ -112,6 +112,22 @@ static class Seed
         return Send(HttpMethod.Post, masters ? "/master-project/blank-spec" : "/project/blank-spec", body, user)["project"]["project"][0].AsObject();
     }
 
+    /// <summary>The spec's saved scene: the 4 m by 3 m room, as the application saves a room.</summary>
+    public static void Room(long specId, string user = TestHost.User)
+    {
+        var walls = new System.Collections.Generic.List<WallProperties>();
+        foreach (var point in new[] { new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f) })
+            walls.Add(new WallProperties(point, new System.Collections.Generic.List<float>(), new System.Collections.Generic.List<Color>(), new System.Collections.Generic.List<MaterialTileObject>(),
+                new System.Collections.Generic.List<int>(), false, false, new System.Collections.Generic.List<GameObject>(), new System.Collections.Generic.List<string>(), new System.Collections.Generic.List<Vector3>()));
+        var room = new RoomDefinitionJson(new RoomDefinition("Rectangular Room", walls, "1", Color.white, null, -1, null, 0, 0.15f, 2.75f, 0.1f, new System.Collections.Generic.List<RoomDefinition.CustomLight>()));
+        var scene = new SpecSceneModel(specId.ToString()) { currentRoomDefinition = room };
+        scene.roomTemplate.roomTitle = room.roomName;
+        scene.roomTemplate.currentRoomId = room.roomId;
+        scene.roomTemplate.lastRoomId = 1;
+        scene.roomTemplate.roomDefinition = new[] { room };
+        Send(HttpMethod.Patch, "/spec/" + specId + "/dorratecConfig", new JsonObject { ["config"] = JsonNode.Parse(JsonUtility.ToJson(scene)) }, user);
+    }
+
     static JsonObject Item(long id, string value) => new JsonObject { ["id"] = id, ["value"] = value };
 
     /// <summary>A new account with an office of its own, not yet verified; its e-mail and activation key.</summary>

@@ -1,0 +1,217 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using DORRATEC;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// What the start and the spec list lead to: the masters cards and tab, copying masters into a
+/// project, the demo rooms to explore, a space made from a floor plan, the e-mail link that
+/// completes a registration, the login screen's language and the start's fade.
+/// </summary>
+public class SpecListTests
+{
+    static UISpecSelectionManager List => App.Find<UISpecSelectionManager>();
+
+    // The spec list's masters toggle, as its click does.
+    static void ShowMasters()
+    {
+        App.Run("set UISpecSelectionManager.mastersToggle true", "call UISpecSelectionManager.ClearSearch", "wait");
+    }
+
+    static UIMastersSelection Card(string name) => List.mastersList.Single(card => card.gameObject.activeSelf && card.mastersTitle.text == name);
+
+    [Fact]
+    public void MastersCardShowsItsRoomsPlaceBuildingAndPeopleAndOpensItsTab()
+    {
+        string name = App.Unique("Clinic Standards");
+        Seed.Project(name, masters: true, buildingClass: "Commercial", collaborators: new[] { "lead@clinic.example", "site@clinic.example" });
+        App.LogIn();
+        ShowMasters();
+
+        var card = Card(name);
+        Assert.Equal(name, card.roomTitle.text);
+        Assert.Equal("Toronto, Ontario, Canada", card.location.text);
+        Assert.Equal("Commercial-Office", card.buildingInfo.text);
+        Assert.Equal("lead@clinic.example, site@clinic.example", card.collaborators.text);
+        Assert.Equal("Dana Reyes", card.creator.text);
+        Assert.Matches(@"^Last Update: \d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", card.lastUpdate.text);
+        Assert.Same(card.collabSprite, card.mastersTypeIcon.sprite);
+
+        card.OnSelected();
+        App.Run("wait");
+        Assert.True(List.mastersTab.gameObject.activeSelf);
+        Assert.Equal(name, List.mastersTab.tabName.text);
+        Assert.True(List.isMaster);
+        Assert.Equal(card.mastersId, List.projectIdToSearch);
+        App.Run("call UIMastersSelectionTab.OnCloseButton", "wait");
+        Assert.False(List.mastersTab.gameObject.activeSelf);
+        Assert.True(List.mastersToggle.isOn);
+    }
+
+    [Fact]
+    public void MastersAreCopiedIntoTheProjectPickedFromTheSearch()
+    {
+        string masters = App.Unique("Lobby Masters"), project = App.Unique("Airport Hotel");
+        Seed.Project(masters, masters: true);
+        long projectId = (long)Seed.Project(project, buildingClass: "Commercial")["id"];
+        App.LogIn();
+        ShowMasters();
+        Card(masters).OnEditOptionsButton();
+
+        var copy = App.Find<UICopyToProjectOptions>();
+        copy.gameObject.SetActive(true);
+        App.Run("wait", $"set UICopyToProjectOptions.SearchField \"{project}\"", "wait");
+        var rows = copy.CopyToProjectSelectionPrefab.transform.parent.GetComponentsInChildren<UICopyToProjectSelection>();
+        Assert.Equal(projectId.ToString(), rows.Single().projectId.text);
+        Assert.StartsWith("Last Update: ", rows.Single().lastUpdate.text);
+
+        rows.Single().OnClick();
+        App.Run("wait");
+        var specs = TestHost.Server.Projects[projectId].Data["specs"].AsArray().Select(s => (string)s["name"]);
+        Assert.Equal(new[] { project, masters }, specs);
+        Assert.Equal(projectId.ToString(), List.projectIdToSearch);
+
+        App.Run("set UICopyToProjectOptions.SearchField \"no such project\"", "wait");
+        Assert.True(copy.SearchPromptGO.activeSelf);
+        Assert.Equal("No Search results found for \"no such project\"", copy.SearchPromptText.text);
+        Assert.Empty(copy.CopyToProjectSelectionPrefab.transform.parent.GetComponentsInChildren<UICopyToProjectSelection>());
+    }
+
+    [Fact]
+    public void ExploringOpensTheLayoutPickedFromAFacility()
+    {
+        // The demo rooms of an account of their own: a clinic's and an office's.
+        string user = Seed.Account(), clinic = App.Unique("Demo Clinic");
+        Seed.Room((long)Seed.Project(clinic, buildingClass: "Institutional", user: user)["specs"][0]["id"], user);
+        Seed.Project(App.Unique("Demo Office"), buildingClass: "Commercial", user: user);
+        App.LogIn(user);
+        App.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+
+        var explore = App.Find<UIExploreDorratec>();
+        Assert.Equal(new[] { true, true, false }, explore.facilities.Select(f => f.FacilityButton.interactable));
+        explore.facilities[1].FacilityButton.onClick.Invoke();
+        App.Run("wait");
+        Assert.Equal("Please choose the layout type of your Institutional building", explore.ChooseLayoutText.text);
+        var layout = explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single();
+        Assert.Equal(clinic, layout.label.text);
+        Assert.False(explore.ContinueBtn.interactable);
+
+        layout.OnLayoutTypeSelected();
+        Assert.True(explore.ContinueBtn.interactable);
+        App.Run("call UIExploreDorratec.OnContinueButtonClicked");
+        Assert.True(App.WaitFor("RoomEdit3D"));
+        Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
+        Assert.False(layout.Selection.activeSelf);
+    }
+
+    [Fact]
+    public void WithoutProjectsTheSpecsAreTheLayoutsAndWithoutEitherTheEmptyNoticeShows()
+    {
+        string user = Seed.Account();
+        App.LogIn(user);
+        App.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+        var explore = App.Find<UIExploreDorratec>();
+        Assert.True(explore.NoDemoSpecsScreen.activeSelf);
+        Assert.False(explore.ContinueBtn.interactable);
+
+        App.Run("call UIExploreDorratec.OnBackButtonClicked");
+        Assert.True(App.WaitFor("Login"));
+        string spec = App.Unique("Demo Lobby");
+        Seed.Spec(spec, user);
+        App.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+        Assert.False(explore.FacilityGO.activeSelf);
+        Assert.False(explore.NoDemoSpecsScreen.activeSelf);
+        Assert.Equal("Please choose a layout type", explore.ChooseLayoutText.text);
+        Assert.Equal(spec, explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single().label.text);
+    }
+
+    // The job goes as far as the new spec: its config is read next, and for a spec never saved
+    // the server stand-in has none (JsonUtility's stand-in then gives null where Unity's gives an
+    // empty config), so the template is not saved and the room not opened here.
+    [Fact]
+    public void MySpaceStartsANewSpecFromTheFloorPlanPickedAndNamed()
+    {
+        string name = App.Unique("My Washroom");
+        App.LogIn();
+        App.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
+        var space = App.Find<UICreateMySpace>();
+        var plan = space.FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
+        Assert.Equal("Rectangular Room", plan.label.text);
+        Assert.Equal(4, plan.roomTemplate.roomDefinition[0].wallProperties.Length);
+        Assert.False(space.LoadingPanel.activeSelf);
+
+        plan.OnClick();
+        Assert.True(plan.Selection.activeSelf);
+        Assert.False(space.ContinueBtn.interactable);
+        App.Run("call UICreateMySpace.OnSpaceNameEdit \"  \"");
+        Assert.False(space.ContinueBtn.interactable);
+        App.Run($"set UICreateMySpace.SpaceName \"{name}\"", $"call UICreateMySpace.OnSpaceNameEdit \"{name}\"");
+        Assert.True(space.ContinueBtn.interactable);
+
+        App.Run("call UICreateMySpace.OnContinueButtonClicked", "wait");
+        Assert.Contains(TestHost.Server.Specs.Values, s => (string)s.Data["name"] == name);
+        Assert.Equal("", space.SpaceName.text);
+        App.Run("call UICreateMySpace.OnBackButtonClicked");
+        Assert.True(App.WaitFor("Login"));
+    }
+
+    [Fact]
+    public void RegistrationLinkVerifiesTheAccountAndShowsItsEmail()
+    {
+        var (email, key) = Seed.Registration();
+        string link = $"visualspecbuilder://load?login%2F{key}%2F{email.Replace("@", "%40")}";
+
+        string output = RunStart(link, "wait", "get UICompletedRegistration.successText", "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf",
+            "get UICompletedRegistration.registrationLoadingPanel.activeSelf", "get UICompletedRegistration.registrationFailurePanel.activeSelf", "quit");
+
+        Assert.True(TestHost.Server.Accounts[email].Verified);
+        Assert.Contains($"\n{email} has been registe\nTrue\nFalse\nFalse\n", output);
+    }
+
+    [Fact]
+    public void ChosenLanguageIsSavedAndTheListCloses()
+    {
+        App.Start();
+        var language = App.Find<UILoginLanguageSwitch>();
+        App.Run("call UILoginLanguageSwitch.OnToggleDropdown");
+        Assert.True(language.languageDropdown.activeSelf);
+        Assert.True(language.dropdownArrowUp.activeSelf);
+
+        App.Run("call UILoginLanguageSwitch.OnLanguageSelect French");
+        Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Contains("\"LANGUAGE\": \"French\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
+        Assert.False(language.languageDropdown.activeSelf);
+        Assert.True(language.dropdownArrowDown.activeSelf);
+        App.Run("call UILoginLanguageSwitch.OnLanguageSelect English");
+    }
+
+    [Fact]
+    public void StartFadesItsOverlayOut()
+    {
+        App.Start();
+        var overlay = App.Find<UIManager>().InitFade.fadeImg.Single();
+        Assert.Equal(0f, overlay.color.a);
+        Assert.False(overlay.gameObject.activeSelf);
+    }
+
+    // The start program in a process of its own (only a real command line reaches the launch
+    // link), with the commands on its standard input; what it printed.
+    static string RunStart(string argument, params string[] commands)
+    {
+        _ = TestHost.Server;
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.ArgumentList.Add(typeof(Host).Assembly.Location);
+        start.ArgumentList.Add(argument);
+        start.Environment["STANDIN_PERSISTENT_DATA"] = Path.Combine(Path.GetTempPath(), "program-tests-start-" + System.Guid.NewGuid().ToString("N"));
+        using var process = Process.Start(start);
+        process.StandardInput.Write(string.Join("\n", commands) + "\n");
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        Assert.True(process.WaitForExit(120000), "start did not end");
+        return output;
+    }
+}
