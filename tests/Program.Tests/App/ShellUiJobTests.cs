@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The application shell's screens and services beside the room: the loading screen, the
-/// white-label theme and the tab panels it colours, the UI hub's panels, the scene's mouse input.
+/// The application shell's screens and services beside the room: the loading screen, the scene's
+/// mouse input, the tab bars and the white-label theme that colours them, the legacy hover.
 /// </summary>
 public class ShellUiJobTests
 {
