@@ -198,6 +198,18 @@ public static class MainScene
         roomEditor.lightOptions.lightDelete.wallDecor = None<GameObject>();
         roomEditor.lightOptions.lightEdit = Panel<UIEditLight>(roomEditor.lightOptions.transform, "EditLight");
         roomEditor.lightOptions.lightEdit.wallDecor = None<GameObject>();
+        // The light editor, closed: its sliders' ranges (intensity, Kelvin) and their events.
+        var lightEditor = roomEditor.lightOptions.lightEdit.lightEditor = Panel<UILightEditor>(roomEditor.transform, "LightEditor");
+        lightEditor.lightIntensityRange = new Vector2(0, 5000);
+        lightEditor.lightTemperatureRange = new Vector2(1500, 10000);
+        lightEditor.lightIntensitySlider = Panel<Slider>(lightEditor.transform, "Intensity");
+        lightEditor.lightIntensitySlider.onValueChanged.AddListener(lightEditor.OnIntensitySliderEdit);
+        lightEditor.lightTemperatureSlider = Panel<Slider>(lightEditor.transform, "Temperature");
+        lightEditor.lightTemperatureSlider.onValueChanged.AddListener(lightEditor.OnTemperatureSliderEdit);
+        lightEditor.lightColorField = Panel<TMP_InputField>(lightEditor.transform, "Colour");
+        lightEditor.lightColorField.onValueChanged.AddListener(lightEditor.OnColorFieldEdit);
+        lightEditor.lightColorImage = Panel<Button>(lightEditor.transform, "ColourSwatch").gameObject.AddComponent<Image>();
+        lightEditor.gameObject.SetActive(false);
         var divisions = roomEditor.finishTabWallDivisions = Panel<UIWallDivisionEditor>(roomEditor.transform, "WallDivisions");
         divisions.trimTopSlider = Panel<UIWallDivision>(divisions.transform, "TrimTop");
         divisions.trimTopSlider.isTopTrim = true;
@@ -339,6 +351,12 @@ public static class MainScene
         login.registrationPanel = Panel<RectTransform>(window.transform, "RegistrationPanel").gameObject;
 
         login.loginButton = Button(login.loginPanel, login.OnLoginButton);
+        // Tab moves between the login fields, Return presses the login button.
+        login.usernameField = Panel<TMP_InputField>(login.loginPanel.transform, "Username");
+        login.passwordField = Panel<TMP_InputField>(login.loginPanel.transform, "Password");
+        var navigation = login.loginPanel.AddComponent<UIFormNavigation>();
+        navigation.allFields = new List<Selectable> { login.usernameField, login.passwordField };
+        navigation.confirmationButton = login.loginButton;
         Button(window.buttonsPanel, login.OnGuestLoginButton);
         Button(window.buttonsPanel, window.ShowLogin);
         Button(window.buttonsPanel, window.ShowSignUp);
@@ -546,6 +564,13 @@ public static class MainScene
         palette.paintTilePrefab = Prefab<UIPaintSelector>("PaletteTile", typeof(Image));
         palette.tabsColours = new List<Image>();
         palette.tabs = new List<Button>();
+        // The palette's own colour: a hex value typed in colours its swatch, a tile of the palette.
+        var hex = Panel<UIHexValueColor>(palette.transform, "HexColour");
+        hex.iField = Panel<TMP_InputField>(hex.transform, "Hex");
+        hex.iField.onValueChanged.AddListener(_ => hex.HexDisplay());
+        hex.paintSelector = Panel<UIPaintSelector>(hex.transform, "Swatch");
+        hex.outputDisplay = hex.paintSelector.gameObject.AddComponent<Image>();
+        hex.paintSelector.gameObject.AddComponent<Button>().onClick.AddListener(hex.paintSelector.SelectedTile);
         foreach (var colour in new[] { "White", "Gray", "Red", "Yellow", "Green", "Blue" })
         {
             palette.tabs.Add(Panel<Button>(palette.transform, colour + "Tab"));
