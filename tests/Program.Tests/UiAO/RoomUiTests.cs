@@ -1,0 +1,230 @@
+using System.Linq;
+using DORRATEC;
+using RoomEditing;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The room's smaller panels: the 2D editor's markers and the light editor, the drawing's floating
+/// options following it, the palette's hex colour, the shopping cart, the offline products' tabs,
+/// and the login form's keys; and the parts nothing in the code shows (the held-item cursor, the
+/// drag icon, an FAQ entry), driven as their callers would.
+/// </summary>
+public class RoomUiTests
+{
+    static WallDecorType Decor(WALL_DECOR_TYPE type) =>
+        MeshCreator.instance.roomCreationLocation.GetComponentsInChildren<WallDecorType>().Single(d => d.type == type);
+
+    // Where the target shows on the screen (a marker sits there; its depth is the canvas's).
+    static Vector2 Screen(Camera camera, Transform target) => camera.WorldToScreenPoint(target.position);
+
+    [Fact]
+    public void LightMarkerOpensTheLightEditorWhichEditsAndCancelRestores()
+    {
+        Editing.Open2D(Editing.Seed(decor: true));
+        var light = Decor(WALL_DECOR_TYPE.Light).GetComponent<CustomLightData>();
+        var marker = UIRoomEditor.instance.followLights.Single();
+        Assert.Equal(Screen(UIRoomEditor.instance.roomEditorCamera, light.transform), marker.pos);
+
+        marker.GetComponent<UIFollowPointLight>().OnPointerClick(null);
+        App.Run("call UIEditLight.ShowLightEditOptions");
+        var editor = App.Find<UILightEditor>();
+        Assert.True(editor.gameObject.activeSelf);
+        Assert.Equal(1000f, editor.lightIntensitySlider.value);
+        Assert.Equal(4000f, editor.lightTemperatureSlider.value);
+
+        App.Run("set UILightEditor.lightIntensitySlider 2500", "set UILightEditor.lightTemperatureSlider 2700.6");
+        Assert.Equal(2500f, light.customLight.lightIntensity);
+        Assert.Equal(2700f, light.customLight.lightTemperature);
+        Assert.Equal("2700K", editor.lightTemperatureValueText.text);
+        Assert.Equal("Soft White", editor.lightTemperatureNameText.text);
+        App.Run("set UILightEditor.lightTemperatureSlider 3000");
+        Assert.False(editor.lightTemperatureNamePanel.activeSelf);
+
+        App.Run("call UILightEditor.OnCancelButton");
+        Assert.False(editor.gameObject.activeSelf);
+        Assert.Equal(1000f, light.customLight.lightIntensity);
+        Assert.Equal(4000f, light.customLight.lightTemperature);
+    }
+
+    [Fact]
+    public void LightColourTypedInIsSavedWithTheRoom()
+    {
+        Editing.Open2D(Editing.Seed(decor: true));
+        var light = Decor(WALL_DECOR_TYPE.Light).GetComponent<CustomLightData>();
+        UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnPointerClick(null);
+        App.Run("call UIEditLight.ShowLightEditOptions", "set UILightEditor.lightColorField ff8000");
+        Assert.Equal(new Color(1, 128 / 255f, 0), light.customLight.lightColor);
+        Assert.Equal(new Color(1, 128 / 255f, 0), App.Find<UILightEditor>().lightColorImage.color);
+
+        App.Run("call UILightEditor.OnSaveButton", "wait");
+        Assert.False(App.Find<UILightEditor>().gameObject.activeSelf);
+        Assert.Equal(new Color(1, 128 / 255f, 0), MeshCreator.instance.lights.Single().lightColor);
+    }
+
+    [Fact]
+    public void MarkersAndFloatingOptionsSitWhereTheirTargetsShow()
+    {
+        Editing.Open2D(Editing.Seed(decor: true));
+        var camera = UIRoomEditor.instance.roomEditorCamera;
+        var door = Decor(WALL_DECOR_TYPE.Door).transform;
+        var marker = UIRoomEditor.instance.followDoors.Single();
+        Assert.Equal(Screen(camera, door), (Vector2)marker.rt.position);
+        Assert.Equal(Mathf.Repeat(-door.parent.eulerAngles.y, 360), marker.rt.eulerAngles.z, 3);
+
+        // A moved decor: the marker goes to it when told to.
+        door.position += new Vector3(0, 0, 0.5f);
+        marker.UpdateTarget(door);
+        Assert.Equal(Screen(camera, door), (Vector2)marker.rt.position);
+
+        // The drawing's floating options keep to it each frame in the 3D room.
+        App.Run("call UIViews.SetPerspView");
+        Assert.True(App.WaitFor("RoomEdit3D"));
+        var drawing = Editing.SelectDrawing();
+        var options = App.Find<UIDrawingFloatingOptions>().GetComponent<RectTransform>();
+        Assert.Equal(Screen(Camera.main, drawing.transform), (Vector2)options.position);
+        Camera.main.transform.parent.position += new Vector3(0.3f, 0, 0);
+        App.Run("wait 0.1");
+        Assert.Equal(Screen(Camera.main, drawing.transform), (Vector2)options.position);
+    }
+
+    [Fact]
+    public void HexValueColoursTheSwatchAndAnEmptyOneGreysIt()
+    {
+        App.OpenSpec(App.Unique("Paint"));
+        var hex = App.Find<UIHexValueColor>();
+        App.Run("set UIHexValueColor.iField 1F6FB2");
+        var colour = new Color(0x1F / 255f, 0x6F / 255f, 0xB2 / 255f);
+        Assert.Equal(colour, hex.outputDisplay.color);
+        Assert.Equal(colour, hex.paintSelector.paintColour);
+        Assert.Equal(colour, hex.paintSelector.paintTileObject.color);
+        Assert.True(hex.outputDisplay.GetComponent<Button>().interactable);
+
+        App.Run("set UIHexValueColor.iField \"\"");
+        Assert.Equal(new Color(.5f, .5f, .5f), hex.outputDisplay.color);
+        Assert.False(hex.outputDisplay.GetComponent<Button>().interactable);
+        Assert.Equal(colour, hex.paintSelector.paintColour);
+    }
+
+    [Fact]
+    public void DrawingInTheCartShowsItsProductsAndLeavesWithItsLastOne()
+    {
+        App.OpenSpec(App.Unique("Cart"));
+        var card = App.Find<UISpecDrawingController>();
+        card.OnAddToCartButton(true);
+        App.Run("wait");
+        var cart = App.Find<UIEcommerceManager>();
+        var row = cart.cartItemRows.Single();
+        Assert.Equal("Sink wall", row.titleText.text);
+        Assert.Equal("1", row.quantityField.text);
+        Assert.Equal("1", App.Get("UIManager.shoppingCartCountText"));
+        var product = row.productsDetails.Single();
+        Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
+        Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
+
+        App.Run("set UIEcommerceShoppingCartItem.quantityField 3", "call UIEcommerceShoppingCartItem.OnEditQuantity 3", "call UIEcommerceShoppingCartItem.OnSelectToggle");
+        Assert.Equal(3, cart.cartItems.Single().quantity);
+        Assert.Same(row, cart.selectedItems.Single());
+
+        product.OnDeleteButton();
+        App.Run("wait");
+        Assert.Empty(cart.cartItems);
+        Assert.Empty(cart.selectedItems);
+        Assert.True(row == null);
+        Assert.False(card.isOnCart);
+    }
+
+    [Fact]
+    public void OfflineProductTabsColourTheOneSelected()
+    {
+        App.LogIn();
+        var tabs = App.Find<UIOfflineProductManager>().typeTabs;
+        Assert.Equal(new[] { GenericType.COUNTERS }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
+        tabs.Single(t => t.type == GenericType.KITCHEN).OnTabSelected();
+        Assert.Equal(new[] { GenericType.KITCHEN }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
+        Assert.Equal(UIOfflineProductManager.Instance.tabActive, tabs.Single(t => t.type == GenericType.KITCHEN).title.color);
+    }
+
+    [Fact]
+    public void TabMovesThroughTheLoginFieldsAndReturnLogsIn()
+    {
+        App.Start();
+        var login = App.Find<UILoginManager>();
+        App.Run("key Tab");
+        Assert.Same(login.usernameField.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        App.Run("key Tab");
+        Assert.Same(login.passwordField.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        App.Run("key Tab");
+        Assert.Same(login.usernameField.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+
+        App.Run("set UILoginManager.usernameField " + TestHost.User, "set UILoginManager.passwordField " + TestHost.Password, "key Return");
+        Assert.True(App.WaitFor("SpecSelection"));
+    }
+
+    [Fact]
+    public void HeldItemIndicatorFollowsThePointerUntilItDisappears()
+    {
+        App.OpenSpec(App.Unique("Held"));
+        var indicator = WallDecorPlacer.Instance.heldWallIndicator;
+        var art = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f), 100);
+        indicator.IndicatorAppear(art);
+        Assert.True(indicator.gameObject.activeSelf);
+        Assert.Same(art, indicator.IconImage.sprite);
+        Assert.Equal(Color.clear, indicator.DefaultIconImage.color);
+
+        App.Run("mouse 5 7");
+        Assert.Equal(new Vector3(5, 7, 0), indicator.transform.position);
+        indicator.IndicatorDisappear();
+        App.Run("mouse 40 50");
+        Assert.False(indicator.gameObject.activeSelf);
+        Assert.Equal(new Vector3(5, 7, 0), indicator.transform.position);
+    }
+
+    [Fact]
+    public void DraggedIconFollowsTheMouseUntilTheDragEnds()
+    {
+        App.Start();
+        var dragger = new GameObject("Dragger").AddComponent<UIElementDragger>();
+        dragger.draggedIcon = new GameObject("Icon").transform;
+        dragger.DragReady();
+        App.Run("mouse 120 80");
+        Assert.Equal(new Vector3(120, 80, 0), dragger.draggedIcon.position);
+        dragger.DragEnd();
+        App.Run("mouse 300 10");
+        Assert.Equal(new Vector3(120, 80, 0), dragger.draggedIcon.position);
+    }
+
+    [Fact]
+    public void FaqEntryTakesTheWhiteLabelNameAndOpensItsAnswer()
+    {
+        App.Start();
+        var list = new GameObject("FAQ", typeof(RectTransform)).AddComponent<VerticalLayoutGroup>();
+        var item = new GameObject("Item", typeof(RectTransform)).AddComponent<UICustomerSupportFAQItem>();
+        item.transform.SetParent(list.transform);
+        item.gameObject.AddComponent<Toggle>();
+        item.gameObject.AddComponent<CanvasGroup>();
+        item.gameObject.AddComponent<ContentSizeFitter>();
+        item.questionText = new GameObject("Question").AddComponent<TextMeshProUGUI>();
+        item.answerText = new GameObject("Answer").AddComponent<TextMeshProUGUI>();
+        item.answerText.transform.SetParent(new GameObject("AnswerPanel").transform);
+        item.arrow = new GameObject("Arrow", typeof(RectTransform)).GetComponent<RectTransform>();
+        var group = list.gameObject.AddComponent<ToggleGroup>();
+        bool expand = list.childForceExpandWidth;
+
+        item.SetQuestionInfo("What is DORRATEC?", "DORRATEC builds specs.", group);
+        // The white label here names no title of its own: the product's name stays.
+        Assert.Equal("What is DORRATEC?", item.questionText.text);
+        Assert.Same(group, item.GetComponent<Toggle>().group);
+        item.OnToggleAnswer(true);
+        Assert.True(item.answerText.transform.parent.gameObject.activeSelf);
+        Assert.Equal(0f, item.GetComponent<CanvasGroup>().alpha);
+        App.Run("wait 0.1");
+        Assert.Equal(1f, item.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(ContentSizeFitter.FitMode.PreferredSize, item.GetComponent<ContentSizeFitter>().verticalFit);
+        Assert.Equal(expand, list.childForceExpandWidth);
+        item.OnToggleAnswer(false);
+        Assert.False(item.answerText.transform.parent.gameObject.activeSelf);
+    }
+}
