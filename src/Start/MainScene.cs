@@ -747,6 +747,10 @@ public static class MainScene
         }
         brochure.screenshotDropdownPanel = Panel<RectTransform>(brochure.transform, "ScreenshotDropdown").gameObject;
         brochure.screenshotDropdownPanel.SetActive(false);
+        // The contact card's edit form: the names and e-mail are required.
+        brochure.firstNameField = ContactField(brochure, "FirstName");
+        brochure.lastNameField = ContactField(brochure, "LastName");
+        brochure.usernameField = ContactField(brochure, "Email");
         // Nothing to download until a file is prepared.
         brochure.downloadButton = Panel<Button>(brochure.transform, "Download");
         brochure.downloadButton.interactable = false;
@@ -1066,6 +1070,17 @@ public static class MainScene
         location.citiesField.onValueChanged.AddListener(location.SearchCities);
         location.citiesField.onEndEdit.AddListener(location.OnEndEditCity);
         return location;
+    }
+
+    // A required field of the booklet's contact form, marked as its editing ends.
+    static TMP_InputField ContactField(Component owner, string name)
+    {
+        var field = Panel<TMP_InputField>(owner.transform, name);
+        var required = field.gameObject.AddComponent<UIContactInfoRequiredFields>();
+        required.isRequired = true;
+        field.onEndEdit.AddListener(required.CheckIfEmpty);
+        field.onSelect.AddListener(_ => required.OnSelectField());
+        return field;
     }
 
     // A form's input field with the marker that checks it as editing ends and shows it selected.
