@@ -92,6 +92,22 @@ public class DownloadTests
     }
 
     [Fact]
+    public void EmptyRequiredContactFieldIsMarkedAndNothingIsSaved()
+    {
+        OpenDownloads("Required");
+        App.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait", "set UIBrochureDownloadManager.lastNameField \"\"",
+            "set UIBrochureDownloadManager.jobTitleField Owner", "call UIBrochureDownloadManager.ContactInfoEditSave", "wait");
+
+        var marker = Panel.lastNameField.GetComponent<UIContactInfoRequiredFields>();
+        Assert.Equal("Required", marker.errorText.text);
+        Assert.Equal(marker.invalidColour, marker.titleText.color);
+        Assert.Equal("Reyes", (string)TestHost.Server.Users[1001]["lastName"]);
+        Assert.Equal("Interior Designer", (string)TestHost.Server.Users[1001]["jobTitle"]);
+        App.Run("set UIBrochureDownloadManager.lastNameField Reyes");
+        Assert.Equal("", marker.errorText.text);
+    }
+
+    [Fact]
     public void ScreenshotChosenForEveryDrawingEnablesContinue()
     {
         OpenDownloads("Screenshots");

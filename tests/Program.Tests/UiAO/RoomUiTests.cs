@@ -65,6 +65,40 @@ public class RoomUiTests
     }
 
     [Fact]
+    public void DraggingTheLightMarkerMovesTheLightAndDropsItWhereReleased()
+    {
+        Editing.Open2D(Editing.Seed(decor: true));
+        var light = Decor(WALL_DECOR_TYPE.Light);
+        UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnDrag(null);
+        Assert.True(WallDecorPlacer.Instance.DraggingWallObj);
+
+        var drop = UIRoomEditor.instance.roomEditorCamera.WorldToScreenPoint(new Vector3(0.5f, 2.75f, 0.5f));
+        App.Run(System.FormattableString.Invariant($"mouse {drop.x} {drop.y} 0"), "wait");
+        Assert.False(WallDecorPlacer.Instance.DraggingWallObj);
+        Assert.Equal(light.gameObject, App.Find<UILightOptionsFloating>().lightEdit.wallDecor);
+        Assert.Single(MeshCreator.instance.lights);
+    }
+
+    [Fact]
+    public void BuildingCodeToggleIsOnlyOfferedForAProjectsSpec()
+    {
+        App.OpenSpec(App.Unique("Loose spec"));
+        var ada = App.Find<UIADAToggleController>();
+        App.Run("call UIADAToggleController.ShowToggle");
+        Assert.False(ada.toggle.interactable);
+        Assert.Equal("Spec must be associated to a project to enable Building Code Rules", ada.tooltip.tooltipText);
+
+        var project = Seed.Project(App.Unique("Code Project"), buildingClass: "Commercial");
+        long spec = (long)project["specs"][0]["id"];
+        Seed.Room(spec);
+        App.LogIn();
+        App.Run($"call UISpecSelectionManager.SelectSpec {spec} \"{project["name"]}\"");
+        Assert.True(App.WaitFor("RoomEdit3D"));
+        App.Run("wait", "call UIADAToggleController.ShowToggle");
+        Assert.True(App.Find<UIADAToggleController>().toggle.interactable);
+    }
+
+    [Fact]
     public void MarkersAndFloatingOptionsSitWhereTheirTargetsShow()
     {
         Editing.Open2D(Editing.Seed(decor: true));
