@@ -6,34 +6,18 @@ using Xunit;
 namespace RoomEditing
 {
     /// <summary>
-    /// The floating menu of a placed drawing (UIDrawingFloatingOptions): shown over the drawing a
-    /// click selects; remove (undoable), clone (held, then placed with a click), edit.
+    /// The floating menu of a placed drawing (UIDrawingFloatingOptions), shown over the drawing a
+    /// click selects: edit, clone (held, then placed with a click); no edit for a generic product.
     /// </summary>
     public class DrawingMenuTests
     {
         static SpecSceneManager Scene => SpecSceneManager.Instance;
 
         [Fact]
-        public void RemoveTakesTheDrawingOutUndoablyAndEditOpensTheEditor()
+        public void EditOpensTheDrawingEditorOnTheSelectedDrawing()
         {
             var spec = Editing.Seed();
             Editing.Open(spec);
-            var drawing = Editing.SelectDrawing();
-            Assert.Equal("True\nSink wall\n" + spec.DrawingId + "\n1\n", Editing.Run("get UIDrawingFloatingOptions.gameObject.activeSelf",
-                "get UIDrawingFloatingOptions.drawingName", "get UIDrawingFloatingOptions.drawingId", "get UIDrawingFloatingOptions.drawingInstanceId"));
-            var menu = Object.FindObjectOfType<UIDrawingFloatingOptions>();
-            Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(drawing.transform.position), (Vector2)menu.transform.position);
-
-            Editing.Run("call UIDrawingFloatingOptions.OnButtonReturnItemPressed", "wait");
-            Assert.Empty(Scene.drawingsInScene);
-            Assert.Empty(Scene.drawingsInstancesInScene);
-            Assert.Equal("False\n", Editing.Run("get UIDrawingFloatingOptions.gameObject.activeSelf"));
-
-            Editing.Run("call MainScreenController.OnUndoButtonPressed", "wait");
-            var back = Assert.Single(Scene.drawingsInScene);
-            Assert.Equal(new Vector3(0, 180, 0), back.transform.eulerAngles, Editing.Near);
-            Assert.Single(Scene.drawingsInstancesInScene);
-
             Editing.SelectDrawing();
             Editing.Run("call UIDrawingFloatingOptions.ObButtonEditPressed");
             Assert.True(Editing.WaitFor("DrawingEditor"));

@@ -84,6 +84,9 @@ namespace RoomEditing
             _ = TestHost.Server;
             EngineHost.Reset();
             InputSimulation.Reset();
+            // As a new process starts: no drawing held or dragged, the pointer over no panel.
+            DrawingPlacer.movingObject = DrawingPlacer.draggingObject = DrawingPlacer.draggingGizmo = EventManager.isDragging = false;
+            UnityEngine.EventSystems.EventSystem.hostPointerOverUI = false;
             Host.Load("MainScene");
             Assert.True(WaitFor("Login"), "no Login state");
             Run("set UILoginManager.usernameField " + TestHost.User,

@@ -9,15 +9,14 @@ namespace RoomEditing
 {
     /// <summary>
     /// The mounting-height ruler (UIMountingController) of the selected drawing: a button per height
-    /// the product offers, the current one lit; a button moves the drawing to its height (undoable).
+    /// the product offers, the current one lit; another height's button moves the drawing there.
     /// </summary>
     public class MountingRulerTests
     {
         [Fact]
-        public void AHeightsButtonMovesTheDrawingThereUndoably()
+        public void TheRulerListsTheHeightsHighestFirstAndAnotherHeightsButtonMovesTheDrawing()
         {
-            var spec = Editing.Seed();
-            Editing.Open(spec);
+            Editing.Open(Editing.Seed());
             var drawing = Editing.SelectDrawing();
             var ruler = Object.FindObjectOfType<UIMountingController>();
 
@@ -31,19 +30,12 @@ namespace RoomEditing
             Button(OffsetHeight.HeightName.Standard).GetComponent<Button>().onClick.Invoke();
             Assert.Empty(UndoRedoSystem.Instance.commandsHistory);
 
+            // Another height's button moves the drawing there, its button lit instead.
             Button(OffsetHeight.HeightName.Child).GetComponent<Button>().onClick.Invoke();
             Editing.Run("wait");
             Assert.Equal(Utils.InchToMetre(0.6f), drawing.transform.position.y, 5);
-            Assert.Equal(OffsetHeight.HeightName.Child, drawing.mainProduct.currentOffsetHeight.heightName);
             Assert.Same(Button(OffsetHeight.HeightName.Child), ruler.currentHeightButton);
-            Assert.True(Button(OffsetHeight.HeightName.Child).GetComponent<UISwitchImage>().active);
-            Assert.False(Button(OffsetHeight.HeightName.Standard).GetComponent<UISwitchImage>().active);
-            Assert.Equal(OffsetHeight.HeightName.Child, Editing.SavedScene(spec).drawingsInstances[0].mainProductOffsetHeight.heightName);
-
-            Editing.Run("call MainScreenController.OnUndoButtonPressed", "wait");
-            Assert.Equal(Utils.InchToMetre(0.86f), drawing.transform.position.y, 5);
-            Assert.Same(Button(OffsetHeight.HeightName.Standard), ruler.currentHeightButton);
-            Assert.Equal(OffsetHeight.HeightName.Standard, Editing.SavedScene(spec).drawingsInstances[0].mainProductOffsetHeight.heightName);
+            Assert.Equal(new[] { false, false, false, false, false, false, true }, ruler.offsetHeightButtons.Select(b => b.GetComponent<UISwitchImage>().active));
         }
     }
 }

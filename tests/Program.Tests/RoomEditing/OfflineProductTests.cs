@@ -49,6 +49,12 @@ namespace RoomEditing
             Assert.Equal("Generic Mirror", placed.offlineProductName);
             Assert.Equal(-1.2f, placed.drawingPosition.x, 2);
             Assert.Equal("Generic Mirror", Editing.SavedScene(spec).drawingsInstances.Last().offlineProductName);
+
+            // Selected, it offers no edit.
+            var generic = SpecSceneManager.Instance.drawingsInScene.Single(d => d.IsOfflineDrawing);
+            Editing.Click3D(generic.mainProduct.colliders[0].bounds.center);
+            Assert.Same(generic, DrawingPlacer.Instance.GetSelectedDrawing());
+            Assert.Equal("Generic Mirror\nFalse\n", Editing.Run("get UIDrawingFloatingOptions.drawingName", "get UIDrawingFloatingOptions.editBtn.interactable"));
         }
     }
 }

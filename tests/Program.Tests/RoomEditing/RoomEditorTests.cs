@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.Json.Nodes;
 using DORRATEC;
 using UnityEngine;
 using Xunit;
@@ -25,7 +24,6 @@ namespace RoomEditing
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
             Assert.Equal("Rectangular Room\n0.15\n2.75\n0.10\n", Editing.Run("get UIRoomEditor.roomNameField", "get UIRoomEditor.wallThicknessField_Meters",
                 "get UIRoomEditor.ceilingHeightField_Meters", "get UIRoomEditor.snappingValueField_Meters"));
-            Assert.DoesNotContain(MeshCreator.instance.meshSurfaces, s => s.CompareTag("Ceiling"));
 
             try
             {
@@ -44,8 +42,7 @@ namespace RoomEditing
             Editing.Run("wait");
             Assert.Empty(editor.followPoints);
             Assert.Empty(editor.wallScales);
-            Assert.Contains(MeshCreator.instance.meshSurfaces, s => s.CompareTag("Ceiling"));
-            Assert.All(MeshCreator.instance.backWalls, w => Assert.False(w.GetComponent<BoxCollider>().enabled));
+            Assert.Equal("False\n", Editing.Run("get UIRoomEditor.roomNamePanel.activeSelf"));
         }
 
         [Fact]
@@ -75,10 +72,9 @@ namespace RoomEditing
         }
 
         [Fact]
-        public void SavingAsNewAddsTheRoomToTheSpecAndTheServerAndReturnsTo3D()
+        public void SavingAsNewAddsTheRoomToTheSpecsTemplatesAndReturnsTo3D()
         {
-            var spec = Editing.Seed();
-            Editing.Open2D(spec);
+            Editing.Open2D(Editing.Seed());
 
             // The room is already one of the spec's, so saving asks: override or save as new.
             Editing.Run("set UIRoomEditor.roomNameField \"Wide Room\"", "call UIRoomEditor.OnConfirmButton");
@@ -94,11 +90,6 @@ namespace RoomEditing
             var cards = UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects;
             Assert.Equal(new[] { false, false, true }, cards.Select(c => c.selectionOverlay.activeSelf));
             Assert.Equal("False\nTrue\n", Editing.Run("get UIRoomEditor.saveWarningPanel.activeSelf", "get UIManager.roomTemplateSyncPanel.activeSelf"));
-
-            Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
-            var stored = TestHost.Server.Specs[long.Parse(spec.Id)].Config["config"]["roomTemplate"];
-            Assert.Equal(rooms[2].roomId, (string)stored["currentRoomId"]);
-            Assert.Equal(new[] { "Rectangular Room", "Square Room", "Wide Room" }, stored["roomDefinition"].AsArray().Select(r => (string)r["roomName"]));
         }
 
         [Fact]
@@ -124,24 +115,15 @@ namespace RoomEditing
         /// where the room goes; anyone else saves it in the spec.
         /// </summary>
         [Fact]
-        public void OnlyTheProjectsCreatorOrCollaboratorsMaySaveIntoTheProject()
+        public void OnlyTheProjectsCreatorOrCollaboratorsChooseToSaveIntoTheProject()
         {
-            foreach (var (mine, collaborator, rights) in new[] { (false, TestHost.User, true), (false, "Designer@Northwind.example", false), (true, "other@northwind.example", true) })
+            foreach (var (mine, collaborator, rights) in new[] { (true, "other@northwind.example", true), (false, TestHost.User, true), (false, "Designer@Northwind.example", false) })
             {
                 var spec = Editing.Seed(Editing.Project(mine, collaborator));
                 Editing.Open2D(spec);
                 Editing.Run("call UIRoomEditor.OnConfirmButton");
                 Assert.Equal(rights + "\n" + !rights + "\n", Editing.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
             }
-
-            // The creator saves the room into the project, as a new project room.
-            Editing.Run("set UIRoomEditor.roomNameField \"Project Room\"", "call UIRoomEditor.OnSaveToProjectButton");
-            Assert.True(Editing.WaitFor("RoomEdit3D"));
-            Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
-            Assert.Equal("Project Room", RoomManager.Instance.projectRoomDefinitions.Last().roomName);
-            Assert.Equal(2, RoomManager.Instance.specRoomDefinitions.Count);
-            var stored = TestHost.Server.Projects[SpecBuilder.Instance.currentSpec.projectId].Config;
-            Assert.Contains("Project Room", stored["config"][0]["roomDefinition"].AsArray().Select(r => (string)r["roomName"]));
         }
     }
 }

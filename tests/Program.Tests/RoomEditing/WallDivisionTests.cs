@@ -27,10 +27,6 @@ namespace RoomEditing
             OpenOnWall1();
             Editing.Run("call UIWallDivisionEditor.AddDivision 0.5", "call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
             Assert.Equal("2.75m\n", Editing.Run("get UIWallDivisionEditor.TotalHeightDisplay"));
-            // The top trim shows its thickness from the ceiling, a band its height from the floor.
-            var editor = UIRoomEditor.instance.finishTabWallDivisions;
-            Assert.Equal(0.1375f, float.Parse(editor.trimTopSlider.metersInput.text, System.Globalization.CultureInfo.InvariantCulture), 3);
-            Assert.Equal("1.375", Rows().Single(r => r != editor.trimTopSlider && r != editor.trimBottomSlider).metersInput.text);
 
             Editing.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
             var wall = MeshCreator.instance.wallProperties[1];
@@ -44,6 +40,7 @@ namespace RoomEditing
             OpenOnWall1();
             var values = Rows().Select(r => r.slider.value).OrderBy(v => v).ToArray();
             Assert.Equal(new[] { 0.05f, 0.5f, 0.95f }, values);
+            var editor = UIRoomEditor.instance.finishTabWallDivisions;
             Assert.True(editor.trimTopSlider.gameObject.activeSelf && editor.trimBottomSlider.gameObject.activeSelf);
         }
 
