@@ -25,21 +25,22 @@ namespace RoomEditing
         {
             Editing.Open2D(Editing.Seed());
             OpenOnWall1();
-            Editing.Run("call UIWallDivisionEditor.AddDivision 0.5", "call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
+            Editing.Run("call UIWallDivisionEditor.AddDivision 0.7", "call UIWallDivisionEditor.AddDivision 0.3",
+                "call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
             Assert.Equal("2.75m\n", Editing.Run("get UIWallDivisionEditor.TotalHeightDisplay"));
 
             Editing.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
             var wall = MeshCreator.instance.wallProperties[1];
-            Assert.Equal(new[] { 0.05f, 0.5f, 0.95f }, wall.division);
+            Assert.Equal(new[] { 0.05f, 0.3f, 0.7f, 0.95f }, wall.division);
             Assert.True(wall.trimTop && wall.trimBottom);
-            Assert.Equal(4, MeshCreator.instance.backWalls[1].GetComponentsInChildren<RoomSurface>().Length);
+            Assert.Equal(5, MeshCreator.instance.backWalls[1].GetComponentsInChildren<RoomSurface>().Length);
             Assert.Equal(1, MeshCreator.instance.backWalls[0].GetComponentsInChildren<RoomSurface>().Length);
             Assert.Equal("False\nnull\n", Editing.Run("get UIWallDivisionEditor.gameObject.activeSelf", "get UIWallEditorFloating.wall"));
 
             // Opened again, the wall's bands come back with the trims at the ends.
             OpenOnWall1();
             var values = Rows().Select(r => r.slider.value).OrderBy(v => v).ToArray();
-            Assert.Equal(new[] { 0.05f, 0.5f, 0.95f }, values);
+            Assert.Equal(new[] { 0.05f, 0.3f, 0.7f, 0.95f }, values);
             var editor = UIRoomEditor.instance.finishTabWallDivisions;
             Assert.True(editor.trimTopSlider.gameObject.activeSelf && editor.trimBottomSlider.gameObject.activeSelf);
         }
