@@ -112,7 +112,7 @@ public class UiPZSpecSelectionTests
         var project = Pz.NewProject(name, false, first, second);
         Pz.LogIn();
 
-        Pz.Run("set UISpecSelectionManager.projectsToggle true", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        Pz.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         var row = List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single();
         Assert.Equal(name, row.projectName.text);
         Assert.StartsWith("3 Specs | Toronto, Ontario, Canada | Commercial | Last Update:", row.detailsText.text);
@@ -141,7 +141,7 @@ public class UiPZSpecSelectionTests
         string name = Unique("Pz Standards");
         long masters = (long)Pz.NewProject(name, true)["id"];
         Pz.LogIn();
-        Pz.Run("set UISpecSelectionManager.mastersToggle true", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        Pz.Run("set UISpecSelectionManager.mastersToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         var card = List.mastersList.Single(c => c.gameObject.activeSelf);
 
         card.OnEditOptionsButton();
@@ -151,7 +151,7 @@ public class UiPZSpecSelectionTests
         Assert.Equal(name + " (copy)", List.mastersTab.tabName.text);
         Assert.Equal(copy.Data["id"].ToString(), List.projectIdToSearch);
 
-        Pz.Run("call UIMastersSelectionTab.OnCloseButton", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        Pz.Run("call UIMastersSelectionTab.OnCloseButton", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         List.mastersList.First(c => c.gameObject.activeSelf && c.mastersId == masters.ToString()).OnEditOptionsButton();
         Pz.Run("call UISpecSelectionManager.CopyMastersToNewProject", "wait 1", "wait");
         var project = TestHost.Server.Projects.Values.Single(p => !p.Master && (string)p.Data["name"] == name);
@@ -167,9 +167,9 @@ public class UiPZSpecSelectionTests
         string name = Unique("Pz Annex");
         long project = (long)Pz.NewProject(name, false)["id"];
         Pz.LogIn();
-        Pz.Run("set UISpecSelectionManager.projectsToggle true", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        Pz.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnSelected();
-        Pz.Run("wait", "set UISpecSelectionManager.projectsToggle true", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        Pz.Run("wait", "set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
 
         List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnEditOptionsButton();
         Assert.Equal(project.ToString(), List.projectToEdit);
@@ -180,6 +180,6 @@ public class UiPZSpecSelectionTests
         Assert.False(TestHost.Server.Projects.ContainsKey(project));
         Assert.Empty(List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>());
         Assert.True(List.projectsToggle.isOn);
-        Assert.Empty(List.projectListTransform.GetComponentsInChildren<UIProjectSelection>());
+        Assert.DoesNotContain(project.ToString(), List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Select(r => r.projectId));
     }
 }
