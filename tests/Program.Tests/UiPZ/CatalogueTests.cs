@@ -63,7 +63,7 @@ public class UiPZCatalogueTests
         Assert.StartsWith("6", Pz.Get("UIProductSearch.tmpSearchCount"));
         Assert.Equal(new[] { "Aria Wall-Hung Lavatory, Northshore", "Flow Deck Faucet Chrome, Northshore", "Grid Drain Chrome, Northshore", "Breeze Hand Dryer Stainless, Aerolite" }, Cards());
         Assert.All(Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>(),
-            c => Assert.Equal((256, 256), (c.ProductImage.sprite.texture.width, c.ProductImage.sprite.texture.height)));
+            c => Assert.Equal((DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE), (c.ProductImage.sprite.texture.width, c.ProductImage.sprite.texture.height)));
         Assert.Equal((false, true), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable));
 
         Pz.Run("call UISearchResultsController.NextPage");

@@ -225,7 +225,7 @@ public class UiPZRoomPanelTests
         var rows = Object.FindObjectsOfType<UIProductDetailCartItem>();
         Assert.Equal(new[] { ("41001", "Aria Wall-Hung Lavatory, Northshore", "AR-100-W\nNorthshore\nPrice with options:"), ("41051", "Steady Grab Bar 36 in, Aerolite", "SG-600-36\nAerolite\nPrice with options:") },
             rows.Select(r => (r.productId, r.productNameText.text, r.productDetailsText.text)));
-        Assert.All(rows, r => Assert.Equal(256, r.productImage.sprite.texture.width));
+        Assert.All(rows, r => Assert.Equal(DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, r.productImage.sprite.texture.width));
 
         rows[0].OnDeleteButton();
         Pz.Run("wait");
