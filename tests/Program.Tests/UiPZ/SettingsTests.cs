@@ -62,10 +62,13 @@ public class UiPZSettingsTests
     public void ProfileShowsTheAccountAndTheFormChangesItsPassword()
     {
         string email = Pz.NewAccount("Rowan", "Hale");
+        TestHost.Server.Users[TestHost.Server.Accounts[email].UserId]["imageId"] = "img-office-logo";
         Pz.LogIn(email, Pz.Password);
         var user = Pz.Find<UIUserSettingsManager>();
         Assert.Equal(("Rowan Hale", "Rowan Hale", email), (user.nameText.text, user.buttonNameText.text, user.emailText.text));
-        Assert.All(user.userImages, photo => Assert.Same(user.defaultUserImage, photo.texture));
+        // The account's photo, untinted, in place of the default picture.
+        Assert.All(user.userImages, photo => Assert.True(photo.texture != null && photo.texture != user.defaultUserImage));
+        Assert.All(user.userImages, photo => Assert.Equal((Color.white, Vector3.zero), (photo.color, photo.rectTransform.localPosition)));
 
         Pz.Run("set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait");
         Assert.Equal("Password entered is incorrect", user.currentPasswordErrorText.text);
