@@ -71,9 +71,9 @@ static class Misc
         return false;
     }
 
-    /// <summary>The analytics events the server recorded after the first `from`, of that type.</summary>
+    /// <summary>The analytics events the server recorded after the first `from`, of that type (a copy: the server may be adding more).</summary>
     public static List<JsonNode> Events(int from, string type) =>
-        TestHost.Server.AnalyticsEvents.Skip(from).Where(e => (string)e["event_type"] == type).ToList();
+        TestHost.Server.AnalyticsEvents.ToArray().Skip(from).Where(e => (string)e["event_type"] == type).ToList();
 
     static string token;
 
