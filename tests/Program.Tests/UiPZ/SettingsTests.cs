@@ -62,7 +62,7 @@ public class UiPZSettingsTests
     public void ProfileShowsTheAccountAndTheFormChangesItsPassword()
     {
         string email = Pz.NewAccount("Rowan", "Hale");
-        TestHost.Server.Users[TestHost.Server.Accounts[email].UserId]["imageId"] = "img-office-logo";
+        TestHost.Server.Users[TestHost.Server.Accounts[email].UserId]["imageId"] = "img-bz-400";
         Pz.LogIn(email, Pz.Password);
         var user = Pz.Find<UIUserSettingsManager>();
         Assert.Equal(("Rowan Hale", "Rowan Hale", email), (user.nameText.text, user.buttonNameText.text, user.emailText.text));
