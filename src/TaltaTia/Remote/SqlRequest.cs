@@ -16,7 +16,33 @@ namespace TaltaTia.Remote
 
         private static string connStr(ENVIRONMENT env)
         {
-            return Environment.GetEnvironmentVariable("CATALOGUE_DB");
+            // The catalogue database of this machine, named by a setting (host and credentials).
+            string setting = Environment.GetEnvironmentVariable("CATALOGUE_DB");
+            if (setting != null) return setting;
+            string dataBase = "";
+            string serverName = "";
+
+            if (env == ENVIRONMENT.uat)
+            {
+                serverName = "system.uat.catalog.example";
+                dataBase = "uat_catalog_system";
+            }
+            else if (env == ENVIRONMENT.DataQA)
+            {
+                serverName = "system.dataqa.catalog.example";
+                dataBase = "dataqa_catalog_system";
+            }
+            else
+            {
+                serverName = "system.staging.catalog.example";
+                dataBase = "staging_catalog_system";
+            }
+
+            return "Server=" + serverName + ";" +
+                   "Port=3306;" +
+                   "Database=" + dataBase + ";" +
+                   "Uid=<db-user>;" +
+                   "Pwd=<db-password>;";
         }
 
         public static string DebugSeriesStatus(ENVIRONMENT env, string seriesName)
