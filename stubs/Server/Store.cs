@@ -53,6 +53,18 @@ public sealed class PrintJob
 
 public sealed record Mail(string To, string Subject, string Body);
 
+/// <summary>A list added to by requests and read by others at the same time: reads see a copy.</summary>
+public sealed class SharedList<T> : IEnumerable<T>
+{
+    readonly List<T> items = new();
+
+    public void Add(T item) { lock (items) items.Add(item); }
+    public int Count { get { lock (items) return items.Count; } }
+    public T this[int index] { get { lock (items) return items[index]; } }
+    public IEnumerator<T> GetEnumerator() { lock (items) return items.ToList().GetEnumerator(); }
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+}
+
 public sealed class Store
 {
     // Seed data
@@ -80,9 +92,10 @@ public sealed class Store
     public readonly Dictionary<string, PrintJob> PrintJobs = new();
 
     // What the server "sent" or was told: mails (activation and reset keys), analytics events, geo lookups.
-    public readonly List<Mail> Outbox = new();
-    public readonly List<JsonNode> AnalyticsEvents = new();
-    public readonly List<string> GeoLookups = new();
+    // Requests add to them while a test reads them.
+    public readonly SharedList<Mail> Outbox = new();
+    public readonly SharedList<JsonNode> AnalyticsEvents = new();
+    public readonly SharedList<string> GeoLookups = new();
 
     long nextId = 100000;
 
