@@ -103,6 +103,8 @@ public class CatalogueJobTests
         var icon = Net.Run(rds.GetProductImageOutsideOfSpecAsync(Net.Run(rds.GetProductAsync("41051"))));
         Assert.Equal((RequestQueries.IMAGE_ICON_SIZE, RequestQueries.IMAGE_ICON_SIZE), (icon.width, icon.height));
         Assert.Same(icon, rds.GetProductImage("41051"));
+        // As on a first read: another test may have left it in the disk cache at another size (its name carries none).
+        File.Delete(Path.Combine(AssetPathCommon.GetImagesCachePath(), "img-office-logo_" + RequestQueries.IMAGE_ICON_SIZE + ".png"));
         var logo = Net.Run(rds.GetAnyImageAsync("img-office-logo", true));
         var seeded = Net.Server.Files["img-office-logo"];
         var expected = new Texture2D(2, 2);
