@@ -1032,14 +1032,14 @@ public static class MainScene
         return tile;
     }
 
-    // The room a spec starts with: 4 m by 3 m, 2.75 m high.
+    // The room a spec starts with: 4 m by 3 m, 2.75 m high, with no id until the spec gives it one.
     static RoomDefinition DefaultRoom(MaterialTileObject floorTile)
     {
         var walls = new List<WallProperties>();
         foreach (var point in new[] { new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f) })
             walls.Add(new WallProperties(point, new List<float>(), new List<Color>(), new List<MaterialTileObject>(), new List<int>(), false, false,
                 new List<GameObject>(), new List<string>(), new List<Vector3>()));
-        return new RoomDefinition("Rectangular Room", walls, "1", Color.white, null, -1, floorTile, 0,
+        return new RoomDefinition("Rectangular Room", walls, "", Color.white, null, -1, floorTile, 0,
             0.15f, 2.75f, 0.1f, new List<RoomDefinition.CustomLight>());
     }
 

@@ -8,15 +8,15 @@ public static partial class Routes
     /// <summary>Fields of a project that a PATCH (the whole ProjectResult) may change.</summary>
     static readonly string[] ProjectFields = { "name", "address", "area", "bidDate", "building", "location", "phase", "collaborators", "permission", "specPermission", "quotePermission" };
 
-    public static void MapProjects(RouteGroupBuilder userToken, Store s)
+    public static void MapProjects(RouteGroupBuilder anyToken, RouteGroupBuilder userToken, Store s)
     {
-        userToken.MapPost("/search/projects", async Task<IResult> (HttpContext ctx) => SearchProjects(ctx, s, await J.Body(ctx.Request), false));
+        anyToken.MapPost("/search/projects", async Task<IResult> (HttpContext ctx) => SearchProjects(ctx, s, await J.Body(ctx.Request), false));
         userToken.MapPost("/search/master-projects", async Task<IResult> (HttpContext ctx) => SearchProjects(ctx, s, await J.Body(ctx.Request), true));
 
         userToken.MapPost("/project/blank-spec", async Task<IResult> (HttpContext ctx) => CreateProject(ctx, s, await J.Body(ctx.Request), false));
         userToken.MapPost("/master-project/blank-spec", async Task<IResult> (HttpContext ctx) => CreateProject(ctx, s, await J.Body(ctx.Request), true));
 
-        userToken.MapGet("/project/{id:long}", (HttpContext ctx, long id) => GetProject(ctx, s, id, false));
+        anyToken.MapGet("/project/{id:long}", (HttpContext ctx, long id) => GetProject(ctx, s, id, false));
         userToken.MapGet("/master-project/{id:long}", (HttpContext ctx, long id) => GetProject(ctx, s, id, true));
 
         userToken.MapPatch("/project/{id:long}", async (HttpContext ctx, long id) => EditProject(ctx, s, id, false, await J.Body(ctx.Request)));
@@ -71,7 +71,7 @@ public static partial class Routes
             return J.Ok(ctx, J.Wrap("project", J.Wrap("project", new JsonArray(copy.Data.DeepClone()))), 201);
         });
 
-        userToken.MapGet("/project/{id:long}/dorratecConfig", (HttpContext ctx, long id) =>
+        anyToken.MapGet("/project/{id:long}/dorratecConfig", (HttpContext ctx, long id) =>
         {
             var project = FindProject(s, ServerApp.SessionOf(ctx), id, null);
             if (project == null) return J.Error(ctx, 404, "no such project");

@@ -23,7 +23,7 @@ public static partial class Routes
     public static void MapSpecs(RouteGroupBuilder anyToken, RouteGroupBuilder userToken, Store s)
     {
         // ---- specs ----
-        userToken.MapPost("/search/specs", async (HttpContext ctx) =>
+        anyToken.MapPost("/search/specs", async (HttpContext ctx) =>
         {
             var q = Queries.ReadSearch(await J.Body(ctx.Request));
             var office = s.OfficeOf(ServerApp.SessionOf(ctx));
@@ -110,8 +110,6 @@ public static partial class Routes
         {
             var spec = FindSpec(s, ServerApp.SessionOf(ctx), id, null);
             if (spec == null) return J.Error(ctx, 404, "no such spec");
-            // None until one is saved: the application then starts the spec from its default rooms.
-            if (spec.Config == null) return J.Ok(ctx, J.Wrap("spec", new JsonObject()));
             return J.Ok(ctx, J.Wrap("spec", J.Wrap("dorratecConfig", SpecConfig(spec))));
         });
 
@@ -336,11 +334,38 @@ public static partial class Routes
         return copy;
     }
 
-    /// <summary>The stored dorratecConfig record, or a new spec's: the SpecSceneModel a new spec starts from.</summary>
+    /// <summary>
+    /// The stored dorratecConfig record, or a new spec's: a 4 m by 3 m room, 2.75 m high, with its
+    /// default light and no room id issued yet (the application then gives the spec its own rooms).
+    /// </summary>
     static JsonObject SpecConfig(Spec spec)
     {
         if (spec.Config != null) return spec.Config.DeepClone().AsObject();
         string id = J.Long(spec.Data["id"]).ToString();
+        JsonObject Room()
+        {
+            var walls = new JsonArray();
+            foreach (var (x, z) in new[] { (-2.0, -1.5), (-2.0, 1.5), (2.0, 1.5), (2.0, -1.5) })
+                walls.Add(new JsonObject
+                {
+                    ["wallPoints"] = new JsonObject { ["x"] = x, ["y"] = 0.0, ["z"] = z },
+                    ["division"] = new JsonArray(), ["divisionColor"] = new JsonArray(), ["divisionMatIds"] = new JsonArray(),
+                    ["trimTop"] = false, ["trimBottom"] = false, ["wallDecorTypes"] = new JsonArray(), ["wallDecorLocalPos"] = new JsonArray(),
+                });
+            return new JsonObject
+            {
+                ["roomName"] = "Rectangular Room",
+                ["wallProperties"] = walls,
+                ["roomId"] = "",
+                ["ceilingMat"] = new JsonObject { ["r"] = 1.0, ["g"] = 1.0, ["b"] = 1.0, ["a"] = 1.0 },
+                ["ceilingMatId"] = -1,
+                ["floorMatId"] = 0,
+                ["wallThickness"] = 0.15,
+                ["ceilingHeight"] = 2.75,
+                ["snappingValue"] = 0.1,
+                ["lights"] = new JsonArray(new JsonObject { ["isDefaultLight"] = true }),
+            };
+        }
         return new JsonObject
         {
             ["config"] = new JsonObject
@@ -348,25 +373,13 @@ public static partial class Routes
                 ["specId"] = id,
                 ["roomTemplate"] = new JsonObject
                 {
-                    ["roomTitle"] = "",
+                    ["roomTitle"] = "Rectangular Room",
                     ["currentRoomId"] = "",
-                    ["roomDefinition"] = new JsonArray(),
+                    ["roomDefinition"] = new JsonArray(Room()),
                     ["lastRoomId"] = 0,
                     ["roomSurfacesMaterials"] = new JsonArray(),
                 },
-                ["currentRoomDefinition"] = new JsonObject
-                {
-                    ["roomName"] = "",
-                    ["wallProperties"] = new JsonArray(),
-                    ["roomId"] = "",
-                    ["ceilingMat"] = new JsonObject { ["r"] = 0, ["g"] = 0, ["b"] = 0, ["a"] = 0 },
-                    ["ceilingMatId"] = -1,
-                    ["floorMatId"] = 0,
-                    ["wallThickness"] = 0.15,
-                    ["ceilingHeight"] = 2.75,
-                    ["snappingValue"] = 0.1,
-                    ["lights"] = new JsonArray(),
-                },
+                ["currentRoomDefinition"] = Room(),
                 ["drawingsInstances"] = new JsonArray(),
                 ["screenShots"] = new JsonArray(),
                 ["modifiedDate"] = "",

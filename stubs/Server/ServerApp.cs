@@ -63,7 +63,7 @@ public static class ServerApp
         Routes.MapAuth(app, anyToken, userToken, store);
         Routes.MapAccount(userToken, store);
         Routes.MapSpecs(anyToken, userToken, store);
-        Routes.MapProjects(userToken, store);
+        Routes.MapProjects(anyToken, userToken, store);
         Routes.MapCatalogue(anyToken, store);
         Routes.MapFiles(anyToken, userToken, store);
         Routes.MapLists(app, store);

@@ -182,7 +182,12 @@ public sealed class Store
         return s;
     }
 
-    public long OfficeOf(Session s) => s.IsUser && UserOffice.TryGetValue(s.UserId, out var o) ? o : 0;
+    /// <summary>A user's office; for the app's token (a guest), the office of the app's guest account, whose projects and specs are the demo rooms.</summary>
+    public long OfficeOf(Session s)
+    {
+        long user = s.IsUser ? s.UserId : J.Long(Apps.FirstOrDefault(a => J.Str(a["appId"]) == s.AppId)?["guestUserId"]);
+        return UserOffice.TryGetValue(user, out var o) ? o : 0;
+    }
 
     /// <summary>CreatorData of a user: {firm:{id,type}, office:{id}, user:{id,name}}.</summary>
     public JsonObject Creator(long userId)

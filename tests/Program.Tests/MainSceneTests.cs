@@ -134,7 +134,7 @@ public class MainSceneTests
                 new SpecSceneModel.DrawingInstanceModel
                 {
                     drawingId = drawingId, drawingInstanceId = "1", drawingPosition = new Vector3(0, 0, 1.4f), drawingRotation = new Vector3(0, 180, 0),
-                    mainProductOffsetHeight = new OffsetHeight(0.86f, OffsetHeight.HeightName.Standard, "34"),
+                    mainProductOffsetHeight = new OffsetHeight(34f, OffsetHeight.HeightName.Standard, "34"),
                     mainProductOffsetHeightName = OffsetHeight.HeightName.Standard,
                 },
             };

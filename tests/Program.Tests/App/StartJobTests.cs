@@ -65,8 +65,11 @@ public class StartJobTests
     }
 
     [Fact]
-    public void AGuestEntersWithTheAppsTokenAndGoesOnToTheDemoRooms()
+    public void AGuestEntersWithTheAppsTokenAndOpensADemoRoom()
     {
+        string demo = "Demo Lobby " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        long spec = Seed.Spec(demo, Seed.Guest);
+        Seed.Room(spec, Seed.Guest);
         Shell.Start();
         Shell.Run("call UILoginManager.OnGuestLoginButton", "wait");
 
@@ -74,6 +77,11 @@ public class StartJobTests
         Assert.True(DorratecApplication.IsGuest);
         Assert.Equal("Guest User", Shell.Find<UIUserSettingsManager>().nameText.text);
         Assert.Equal(0, Shell.Find<DorratecApplication>().userLocation.country.id);
+
+        Shell.Find<UIExploreDorratec>().LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).OnLayoutTypeSelected();
+        Shell.Run("call UIExploreDorratec.OnContinueButtonClicked");
+        Assert.True(Shell.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.Equal(demo, SpecBuilder.Instance.currentSpec.name);
     }
 
     [Fact]

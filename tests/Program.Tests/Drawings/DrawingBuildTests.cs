@@ -63,7 +63,7 @@ public class DrawingBuildTests
         Assert.Equal((null, drawing.transform), (wallFaucet.connectedToParentObject, wallFaucet.transform.parent));
         // The grab bar connects by the rule, straight onto the lavatory at its lowest height.
         Assert.Equal((lavatory, true, lavatory.transform), (grabBar.connectedToParentObject, grabBar.connectedDirectlyToParent, grabBar.transform.parent));
-        Assert.Equal((OffsetHeight.HeightName.Child, Utils.InchToMetre(0.6f)), (grabBar.currentOffsetHeight.heightName, grabBar.transform.localPosition.y));
+        Assert.Equal((OffsetHeight.HeightName.Child, Utils.InchToMetre(24f)), (grabBar.currentOffsetHeight.heightName, grabBar.transform.localPosition.y));
         Assert.False(lavatory.assetMetadata.connections.Single(c => c.name == "DrainOutlet").connectionInUse);
     }
 
@@ -90,7 +90,7 @@ public class DrawingBuildTests
 
         // The catalogue's lavatory: its nine heights, those with a value, lowest first.
         var lavatory = SpecBuilder.Instance.BuildDrawing(spec.DrawingIds[2]).mainProduct;
-        Assert.Equal(new[] { 0.6f, 0.81f, 0.81f, 0.86f, 0.86f, 0.86f, 0.86f }, lavatory.GetAvailableOffsetHeightValues());
+        Assert.Equal(new[] { 24f, 32f, 32f, 34f, 34f, 34f, 34f }, lavatory.GetAvailableOffsetHeightValues());
         Assert.Equal(OffsetHeight.HeightName.Standard, lavatory.currentOffsetHeight.heightName);
     }
 

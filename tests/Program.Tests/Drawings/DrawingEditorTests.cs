@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class DrawingEditorTests
 {
-    static readonly float Standard = Utils.InchToMetre(0.86f);
+    static readonly float Standard = Utils.InchToMetre(34f);
 
     static UISpecDrawingController Card(string drawingId) =>
         Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == drawingId);

@@ -17,7 +17,7 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class DrawingSceneTests
 {
-    static readonly float Standard = Utils.InchToMetre(0.86f);
+    static readonly float Standard = Utils.InchToMetre(34f);
 
     // A wall-hung lavatory placed on the sink wall, the room seen from inside.
     static (Room.Spec spec, DrawingObject drawing) Lavatory(params (int drawing, Vector3 position)[] placed)
@@ -105,7 +105,7 @@ public class DrawingSceneTests
         // The ADA button lowers it to that height.
         ruler.offsetHeightButtons.First(b => b.offsetHeight.heightName == OffsetHeight.HeightName.ADAHeight).GetComponent<Button>().onClick.Invoke();
         TestHost.Run("wait");
-        Assert.Equal(Utils.InchToMetre(0.81f), drawing.transform.position.y, 5);
+        Assert.Equal(Utils.InchToMetre(32f), drawing.transform.position.y, 5);
         Assert.Equal(OffsetHeight.HeightName.ADAHeight, ruler.currentHeightButton.offsetHeight.heightName);
         Assert.Equal(OffsetHeight.HeightName.ADAHeight, Room.SavedScene(spec.Id).drawingsInstances[0].mainProductOffsetHeight.heightName);
 

@@ -50,7 +50,7 @@ static class Room
             scene.drawingsInstances = placed.Select((p, i) => new SpecSceneModel.DrawingInstanceModel
             {
                 drawingId = ids[p.drawing], drawingInstanceId = (i + 1).ToString(), drawingPosition = p.position, drawingRotation = new Vector3(0, 180, 0),
-                mainProductOffsetHeight = new OffsetHeight(0.86f, OffsetHeight.HeightName.Standard, "0.86"),
+                mainProductOffsetHeight = new OffsetHeight(34f, OffsetHeight.HeightName.Standard, "34"),
                 mainProductOffsetHeightName = OffsetHeight.HeightName.Standard,
             }).ToArray();
             Send(HttpMethod.Patch, "/spec/" + id + "/dorratecConfig", new JsonObject { ["config"] = JsonNode.Parse(JsonUtility.ToJson(scene)) });

@@ -35,9 +35,9 @@ namespace RoomJobs
 
             // Saved with the spec's next room id, as a copy the room on show doesn't share.
             var saved = Rooms_.specRoomDefinitions.Last();
-            Assert.Equal((specId + "0001", "Staff Room", 5), (saved.roomId, saved.roomName, saved.wallProperties.Count));
+            Assert.Equal((specId + "0002", "Staff Room", 5), (saved.roomId, saved.roomName, saved.wallProperties.Count));
             Rooms.Near(new Vector3(1, 2.75f, -0.5f), Assert.Single(saved.lights).lightPosition);
-            Assert.Equal(specId + "0001", Rooms_.currentRoomDefinition.roomId);
+            Assert.Equal(specId + "0002", Rooms_.currentRoomDefinition.roomId);
             MeshCreator.instance.UpdateWallPointLocation(2, new Vector3(0, 0, 3));
             Assert.Equal(new Vector3(0, 0, 2.5f), saved.wallProperties[2].wallPoints);
             var cards = UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects;
@@ -51,10 +51,10 @@ namespace RoomJobs
             Assert.Equal(4, MeshCreator.instance.backWalls.Count);
             InputSimulation.SetKey(KeyCode.LeftControl, true);
             TestHost.Run("key Z", "wait");
-            Assert.Equal((specId + "0001", 5), (Rooms_.currentRoomDefinition.roomId, MeshCreator.instance.backWalls.Count));
+            Assert.Equal((specId + "0002", 5), (Rooms_.currentRoomDefinition.roomId, MeshCreator.instance.backWalls.Count));
 
             UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1].OnDeleteButton();
-            Assert.Equal(new[] { "1" }, Rooms_.specRoomDefinitions.Select(r => r.roomId));
+            Assert.Equal(new[] { specId + "0001" }, Rooms_.specRoomDefinitions.Select(r => r.roomId));
         }
 
         [Fact]

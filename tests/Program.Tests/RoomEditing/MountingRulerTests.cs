@@ -21,7 +21,7 @@ namespace RoomEditing
             var ruler = Object.FindObjectOfType<UIMountingController>();
 
             // Highest first; accessibility heights (regional ones too) show their value only.
-            Assert.Equal(new[] { "0.86\" ", "0.86\" ", "0.86\" MountCountertop", "0.86\" Standard", "0.81\" ", "0.81\" ", "0.6\" Child" },
+            Assert.Equal(new[] { "34\" ", "34\" ", "34\" MountCountertop", "34\" Standard", "32\" ", "32\" ", "24\" Child" },
                 ruler.offsetHeightButtons.Select(b => b.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
             Assert.Equal(new[] { false, false, false, true, false, false, false }, ruler.offsetHeightButtons.Select(b => b.GetComponent<UISwitchImage>().active));
             OffsetHeightButton Button(OffsetHeight.HeightName name) => ruler.offsetHeightButtons.Single(b => b.offsetHeight.heightName == name);
@@ -33,7 +33,7 @@ namespace RoomEditing
             // Another height's button moves the drawing there, its button lit instead.
             Button(OffsetHeight.HeightName.Child).GetComponent<Button>().onClick.Invoke();
             Editing.Run("wait");
-            Assert.Equal(Utils.InchToMetre(0.6f), drawing.transform.position.y, 5);
+            Assert.Equal(Utils.InchToMetre(24f), drawing.transform.position.y, 5);
             Assert.Same(Button(OffsetHeight.HeightName.Child), ruler.currentHeightButton);
             Assert.Equal(new[] { false, false, false, false, false, false, true }, ruler.offsetHeightButtons.Select(b => b.GetComponent<UISwitchImage>().active));
         }

@@ -88,6 +88,9 @@ static class Seed
 {
     public const string Password = "Seeded-Pass-1";
 
+    /// <summary>The app's guest account (the server's seed): its projects and specs are the demo rooms.</summary>
+    public const string Guest = "demo-rooms@northwind.example";
+
     /// <summary>A spec of the seeded account with a drawing of the seeded lavatory.</summary>
     public static long Spec(string name, string user = TestHost.User)
     {
@@ -154,7 +157,7 @@ static class Seed
         string token = null;
         if (user != null && !tokens.TryGetValue(user, out token))
             tokens[user] = token = (string)Call(http, null, HttpMethod.Post, "/login",
-                new JsonObject { ["username"] = user, ["password"] = user == TestHost.User ? TestHost.Password : Password })["auth"]["token"];
+                new JsonObject { ["username"] = user, ["password"] = user == TestHost.User ? TestHost.Password : user == Guest ? "Demo-Rooms-1" : Password })["auth"]["token"];
         return Call(http, token, method, path, body);
     }
 

@@ -129,16 +129,16 @@ public class SpecListTests
         Assert.Equal(spec, explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single().label.text);
     }
 
-    // The job goes as far as the new spec: its config is read next, and for a spec never saved
-    // the server stand-in has none (JsonUtility's stand-in then gives null where Unity's gives an
-    // empty config), so the template is not saved and the room not opened here.
     [Fact]
     public void MySpaceStartsANewSpecFromTheFloorPlanPickedAndNamed()
     {
         string name = App.Unique("My Washroom");
         App.LogIn();
-        App.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
+        App.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait", "set UICreateMySpace.SpaceName Draft", "call UICreateMySpace.OnBackButtonClicked");
+        Assert.True(App.WaitFor("Login"));
         var space = App.Find<UICreateMySpace>();
+        Assert.Equal("", space.SpaceName.text);
+        App.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
         var plan = space.FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
         Assert.Equal("Rectangular Room", plan.label.text);
         Assert.Equal(4, plan.roomTemplate.roomDefinition[0].wallProperties.Length);
@@ -153,10 +153,11 @@ public class SpecListTests
         Assert.True(space.ContinueBtn.interactable);
 
         App.Run("call UICreateMySpace.OnContinueButtonClicked", "wait");
-        Assert.Contains(TestHost.Server.Specs.Values, s => (string)s.Data["name"] == name);
+        Assert.True(App.WaitFor("RoomEdit3D"));
+        var spec = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name);
+        Assert.Equal("Rectangular Room", (string)spec.Config["config"]["roomTemplate"]["roomTitle"]);
+        Assert.Equal(name, SpecBuilder.Instance.currentSpec.name);
         Assert.Equal("", space.SpaceName.text);
-        App.Run("call UICreateMySpace.OnBackButtonClicked");
-        Assert.True(App.WaitFor("Login"));
     }
 
     [Fact]

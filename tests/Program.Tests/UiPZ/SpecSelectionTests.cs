@@ -128,7 +128,7 @@ public class UiPZSpecSelectionTests
         Assert.Equal(new[] { name + " Level 1" }, Specs());
 
         Pz.Run($"set UISpecSelectionManager.newSpecNameField \"{name} Level 3\"", "call UISpecSelectionManager.OnCreateNewSpecButton");
-        Assert.True(Pz.WaitFor("InitializeRoomEdit3D"), "no InitializeRoomEdit3D state");
+        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var made = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name + " Level 3");
         Assert.Equal(project["id"].ToString(), made.Data["projectId"].ToString());
         Assert.Contains(name + " Level 3", TestHost.Server.Projects[(long)project["id"]].Data["specs"].AsArray().Select(s => (string)s["name"]));
