@@ -66,8 +66,8 @@ public class AssetPathCommon : MonoBehaviour
         return Path.Combine(Application.persistentDataPath,MASTERS_SPEC_CACHE_FOLDER);
     }
     /// <summary>
-    /// Joins the persistent data path with a relative path that still contains the Assets folder
-    /// and a Windows separator, unlike the sibling helpers, which use bare folder names.
+    /// Joins the persistent data path with a relative path that still contains the Assets folder,
+    /// unlike the sibling helpers, which use bare folder names.
     /// </summary>
     public static string GetProjectCachePath()
     {

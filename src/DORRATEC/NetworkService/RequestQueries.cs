@@ -46,6 +46,23 @@ namespace DORRATEC.NetworkService
         /// </summary>
         public static LocationData Location;
 
+        /// <summary>
+        /// The draft setting of the debug options: only drafts, drafts too, or none.
+        /// </summary>
+        public static ShowDraftOptions GetDraftOption()
+        {
+            SROptions options = SROptions.Current;
+            if (options == null)
+            {
+                return ShowDraftOptions.hide;
+            }
+            if (options.ShowOnlyDrafts)
+            {
+                return ShowDraftOptions.showOnly;
+            }
+            return options.ShowDrafts ? ShowDraftOptions.show : ShowDraftOptions.hide;
+        }
+
         public const string PublishSeriesQuery = "{}";
         public const string MastersCopyToProjectQuery = "{}";
 
@@ -103,6 +120,11 @@ namespace DORRATEC.NetworkService
                 spec = new { id = spec.id, name = spec.name },
                 drawings = drawings
             });
+        }
+
+        public static string SpecBookletInfo(string coverImageId, ContactInfo contactInfo)
+        {
+            return Serialize(new { coverImageId = coverImageId, contactInfo = contactInfo });
         }
 
         public static string SubmittalInfo(bool includePricing)
