@@ -51,8 +51,6 @@ namespace TMPro
 
         public void SetTextWithoutNotify(string input) => SetText(input, false);
 
-        public bool isFocused => m_Focused;
-
         public int caretPosition
         {
             get => m_Caret;

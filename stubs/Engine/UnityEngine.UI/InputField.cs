@@ -36,8 +36,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool isFocused => m_Focused;
-
         public void ActivateInputField()
         {
             if (IsActive() && IsInteractable()) m_Focused = true;

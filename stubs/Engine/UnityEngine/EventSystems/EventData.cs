@@ -14,9 +14,6 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public float distance;
-        public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
     }
 
     public class PointerEventData : BaseEventData
@@ -28,6 +25,5 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 }

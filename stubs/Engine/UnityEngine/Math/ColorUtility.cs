@@ -90,10 +90,5 @@ namespace UnityEngine
             return c.r.ToString("X2", CultureInfo.InvariantCulture) + c.g.ToString("X2", CultureInfo.InvariantCulture) + c.b.ToString("X2", CultureInfo.InvariantCulture);
         }
 
-        public static string ToHtmlStringRGBA(Color color)
-        {
-            Color32 c = color;
-            return ToHtmlStringRGB(color) + c.a.ToString("X2", CultureInfo.InvariantCulture);
-        }
     }
 }

@@ -87,18 +87,6 @@ namespace UnityEngine
         }
 
         public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-        public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-        }
-        public Vector3 GetPosition() { return new Vector3(m03, m13, m23); }
-
-        public bool isIdentity { get { return this == identity; } }
 
         public float determinant
         {
@@ -111,7 +99,6 @@ namespace UnityEngine
                 return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
             }
         }
-        public static float Determinant(Matrix4x4 m) { return m.determinant; }
 
         public Matrix4x4 transpose
         {
@@ -124,7 +111,6 @@ namespace UnityEngine
                 return t;
             }
         }
-        public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
 
         // General inverse by cofactors; the zero matrix when singular.
         public Matrix4x4 inverse
@@ -183,7 +169,6 @@ namespace UnityEngine
                 return new Vector3(sx, new Vector3(m01, m11, m21).magnitude, new Vector3(m02, m12, m22).magnitude);
             }
         }
-        public bool ValidTRS() { return Math.Abs(determinant) > 1E-12f; }
 
         public static Matrix4x4 Translate(Vector3 vector)
         {
@@ -219,7 +204,6 @@ namespace UnityEngine
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             return m;
         }
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
         // OpenGL-style projection (camera looks down -Z, depth -1..1).
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
@@ -234,29 +218,6 @@ namespace UnityEngine
             m.m32 = -1f;
             return m;
         }
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
-        public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = 2f * zNear / (right - left);
-            m.m02 = (right + left) / (right - left);
-            m.m11 = 2f * zNear / (top - bottom);
-            m.m12 = (top + bottom) / (top - bottom);
-            m.m22 = -(zFar + zNear) / (zFar - zNear);
-            m.m23 = -2f * zFar * zNear / (zFar - zNear);
-            m.m32 = -1f;
-            return m;
-        }
         // Places an object at "from" with its +Z towards "to" (not a view matrix).
         public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
         {
@@ -268,15 +229,6 @@ namespace UnityEngine
             return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(from.x, from.y, from.z, 1f));
         }
 
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
             return new Vector3(
@@ -290,14 +242,6 @@ namespace UnityEngine
                 m00 * vector.x + m01 * vector.y + m02 * vector.z,
                 m10 * vector.x + m11 * vector.y + m12 * vector.z,
                 m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-        public Plane TransformPlane(Plane plane)
-        {
-            Matrix4x4 it = inverse.transpose;
-            Vector4 p = it * new Vector4(plane.normal.x, plane.normal.y, plane.normal.z, plane.distance);
-            Vector3 n = new Vector3(p.x, p.y, p.z);
-            float len = n.magnitude;
-            return new Plane(n / len, p.w / len);
         }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)

@@ -94,8 +94,6 @@ namespace UnityEngine
         public static int GetInt(string key) { return Get(key, 0); }
 
         public static void SetFloat(string key, float value) { Set(key, value); }
-        public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
 
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
@@ -116,16 +114,6 @@ namespace UnityEngine
             {
                 EnsureLoaded();
                 if (key != null && s_Values.Remove(key)) Write();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (s_Lock)
-            {
-                EnsureLoaded();
-                s_Values.Clear();
-                Write();
             }
         }
 

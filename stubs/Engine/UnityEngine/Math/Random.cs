@@ -36,8 +36,6 @@ namespace UnityEngine
             return s_State.s3;
         }
 
-        public static void InitState(int seed) { s_State = Seeded(seed); }
-
         public static State state { get { return s_State; } set { s_State = value; } }
 
         // 0..1, both ends included.
@@ -69,7 +67,6 @@ namespace UnityEngine
                 return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
             }
         }
-        public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
         public static Vector2 insideUnitCircle
         {
             get

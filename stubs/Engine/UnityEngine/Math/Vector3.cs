@@ -49,8 +49,6 @@ namespace UnityEngine
         public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
         public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
         public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
-        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -98,10 +96,6 @@ namespace UnityEngine
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            return Angle(from, to) * Mathf.Sign(Dot(axis, Cross(from, to)));
-        }
 
         public static Vector3 Project(Vector3 vector, Vector3 onNormal)
         {
@@ -114,15 +108,6 @@ namespace UnityEngine
             float sqr = Dot(planeNormal, planeNormal);
             if (sqr < Mathf.Epsilon) return vector;
             return vector - planeNormal * (Dot(vector, planeNormal) / sqr);
-        }
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-        }
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-        {
-            normal = Normalize(normal);
-            tangent = Normalize(ProjectOnPlane(tangent, normal));
         }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
@@ -139,7 +124,6 @@ namespace UnityEngine
         }
 
         // Spherical interpolation: the direction turns on the great circle, the length is interpolated linearly.
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
         {
             float magA = a.magnitude, magB = b.magnitude;
@@ -152,20 +136,6 @@ namespace UnityEngine
             if (axis.sqrMagnitude < kEpsilonNormalSqrt) axis = AnyPerpendicular(dirA);
             Vector3 dir = Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * dirA;
             return dir * mag;
-        }
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float magA = current.magnitude, magB = target.magnitude;
-            if (magA < kEpsilon || magB < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-            Vector3 dirA = current / magA, dirB = target / magB;
-            float angle = (float)Math.Acos(Mathf.Clamp(Dot(dirA, dirB), -1f, 1f));
-            float mag = Mathf.MoveTowards(magA, magB, maxMagnitudeDelta);
-            if (angle < 1E-06f) return dirB * mag;
-            float step = Math.Min(angle, maxRadiansDelta);
-            Vector3 axis = Cross(dirA, dirB);
-            if (axis.sqrMagnitude < kEpsilonNormalSqrt) axis = AnyPerpendicular(dirA);
-            Vector3 dir = Quaternion.AngleAxis(step * Mathf.Rad2Deg, axis) * dirA;
-            return dir.normalized * mag;
         }
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
