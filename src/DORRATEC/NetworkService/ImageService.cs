@@ -447,7 +447,7 @@ namespace DORRATEC.NetworkService
                 return;
 
             //try to find the image cached in local storage instead of downloading it from the server
-            texture = await GetImageFromLocalCache(fileId, false);
+            texture = await GetImageFromLocalCache(fileId);
 
 
             if (texture != null)

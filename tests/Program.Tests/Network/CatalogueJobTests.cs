@@ -114,6 +114,14 @@ public class CatalogueJobTests
         var plumbing = Net.Run(rds.GetCategoriesAsync()).First(c => c.productTypes.Any(t => t.id == 2201));
         Net.Run(rds.DownloadCategoryImagesAsync(plumbing));
         Assert.NotNull(rds.GetCategoryImage("2201"));
+
+        // A later session reads the category image from the disk cache, where the first one put it.
+        string png = plumbing.productTypes.First(t => t.id == 2201).png;
+        var marked = new Texture2D(3, 5);
+        File.WriteAllBytes(Path.Combine(AssetPathCommon.GetImagesCachePath(), png + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png"), marked.EncodeToPNG());
+        rds = Net.Scene();
+        Net.Run(rds.DownloadCategoryImagesAsync(plumbing));
+        Assert.Equal((3, 5), (rds.GetCategoryImage("2201").width, rds.GetCategoryImage("2201").height));
     }
 
     [Fact]
