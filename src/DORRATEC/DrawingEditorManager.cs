@@ -490,9 +490,9 @@ namespace DORRATEC
 
         public async Task<bool> ToggleDrawingADA(bool enable, bool setUpForExitDrawingEditor)
         {
-            // Flips the flag and ignores both parameters. The result is the new state read back
-            // through useAda.
-            CurrentDrawing.drawing.useAccessibilityStandard = !CurrentDrawing.drawing.useAccessibilityStandard;
+            // Sets the flag to the toggle's state. The result is the new state read back through
+            // useAda.
+            CurrentDrawing.drawing.useAccessibilityStandard = enable;
 
             return useAda;
         }

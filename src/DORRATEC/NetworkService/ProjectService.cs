@@ -322,9 +322,8 @@ namespace DORRATEC.NetworkService
             var url = ApiConfig.API_MASTERS_SPEC + "/project/" + projectId;
 
             // Builds the URL by concatenation instead of string.Format, so a null projectId yields
-            // a path ending in "/project/". The body sent is the shared masters-copy query, not
-            // specDrawingIds.
-            string response = await POST(url, RequestQueries.MastersCopyToProjectQuery);
+            // a path ending in "/project/". The body names the master specs and their drawings.
+            string response = await POST(url, JsonUtility.ToJson(specDrawingIds));
             // Returns only the first spec in the response. An empty spec array throws here, and a
             // null payload throws a NullReferenceException.
             return JsonUtility.FromJson<SpecGetResponse>(response).payload.spec.spec[0];

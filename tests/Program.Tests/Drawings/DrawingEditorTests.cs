@@ -95,6 +95,9 @@ public class DrawingEditorTests
 
         Add(41011);
         TestHost.Run("set UIADAToggleController.toggle.isOn true", "wait");
+        // The toggle sets the drawing's flag to its own state: switched on again, it stays on.
+        TestHost.Run("call UIADAToggleController.OnADAToggle true", "wait");
+        Assert.True(Editor.CurrentDrawing.drawing.useAccessibilityStandard);
         TestHost.Run("set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
 
         Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");

@@ -75,6 +75,14 @@ public class SpecJobTests
         var filled = Net.Run(rds.CopyMasterToProject(master.id.ToString(), project.id.ToString()));
         Assert.Equal(project.id, filled.id);
         Assert.Contains("Restroom A", filled.specs.Select(s => s.name));
+        // One of the master spec's drawings, copied into a new spec of the project.
+        var kept = Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        var query = new CopyMastersDrawingsToProjectQuery { specs = new[] { new CopyMastersDrawingsToProjectQuery.MastersSpecs {
+            id = (int)spec.id, drawings = new[] { new CopyMastersDrawingsToProjectQuery.MastersSpecs.MastersDrawings { id = int.Parse(kept.id) } } } } };
+        var copied = Net.Run(rds.CopyDrawingsFromMasterToProject(project.id.ToString(), query));
+        Assert.Equal((project.id, "Restroom A"), (copied.projectId, copied.name));
+        Assert.Equal(new[] { kept.name }, copied.drawings.Select(d => d.name));
 
         master.name = name + " B";
         Net.Run(rds.EditMastersAsync(master.id.ToString(), master));
