@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using DORRATEC;
 using DORRATEC.NetworkService;
 using UnityEngine;
@@ -38,6 +39,34 @@ public class AccountJobTests
     }
 
     [Fact]
+    public void ARefusedConfigRequiresAnUpdateFromTheProdLinkOrElseTheSavedEnvironments()
+    {
+        var rds = Net.Scene(login: false);
+        var app = Net.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
+        var prod = Net.Server.Environments["prod"];
+        var saved = prod.DeepClone();
+        var dialogue = UIUpdateDialogue.Instance;
+        app["appId"] = "retired-desktop-app";
+        try
+        {
+            Net.Run(ApiConfig.GetLocalConfig());
+            Assert.Equal(("https://dorratec-installer.example/prod/setup-1.0.0.exe", 1f, true), (dialogue.LinkBox.text, dialogue.canvas.alpha, dialogue.canvas.interactable));
+
+            // No prod link for the app's domain: the installer of the environment saved in LastEnvConfig.json.
+            prod["links"][0]["DORRATECWebDomain"] = "portal.specportal.example";
+            prod["StandaloneInstallerDownloadLink"] = "https://dorratec-installer.example/prod/setup-1.0.0-full.exe";
+            Net.Run(ApiConfig.GetLocalConfig());
+            Assert.Contains("setup-1.0.0-full.exe", File.ReadAllText(Path.Combine(Application.persistentDataPath, "LastEnvConfig.json")));
+            Assert.Equal("https://dorratec-installer.example/prod/setup-1.0.0-full.exe", dialogue.LinkBox.text);
+        }
+        finally
+        {
+            app["appId"] = "standin-desktop-app";
+            Net.Server.Environments["prod"] = saved;
+        }
+    }
+
+    [Fact]
     public void LoginGetsAUserTokenWhoseCheckFillsTheProfile()
     {
         var rds = Net.Scene(login: false);
@@ -52,6 +81,17 @@ public class AccountJobTests
         Assert.Equal(101, Net.Run(rds.GetOfficeIdAsync()));
         Assert.Equal((1001L, TestHost.User), (rds.GetUserId(), rds.GetEmail()));
         Assert.Equal(((string)Net.Server.Users[1001]["firstName"], (string)Net.Server.Users[1001]["lastName"]), (rds.GetGivenName(), rds.GetFamilyName()));
+    }
+
+    [Fact]
+    public void WithNoTokenCachedTheStoredCredentialsLogInAgain()
+    {
+        var rds = Net.Scene();
+        string first = Net.Run(rds.GetAccessTokenAsync());
+        rds.SetAccessToken(null);
+        string second = Net.Run(rds.GetAccessTokenAsync());
+        Assert.NotEqual(first, second);
+        Assert.Equal((true, 1001L), (Net.Server.Sessions[second].IsUser, Net.Server.Sessions[second].UserId));
     }
 
     [Fact]
@@ -91,6 +131,31 @@ public class AccountJobTests
         Assert.True(Net.Run(rds.VerifyPassword("Reset-Pass-2")));
         Assert.True(Net.Run(rds.ChangePassword("Reset-Pass-2", "Changed-Pass-3")));
         Assert.Equal("Changed-Pass-3", Net.Server.Accounts[email].Password);
+    }
+
+    [Fact]
+    public void CollaboratorsOfTheOfficeAndOfTheUserAreTheOfficesOtherUsers()
+    {
+        var rds = Net.Scene();
+        long colleague = Net.Server.NextId();
+        Net.Server.Users[colleague] = new JsonObject { ["id"] = colleague, ["firstName"] = "Lee", ["lastName"] = "Park", ["officePhone"] = "416-555-0177" };
+        Net.Server.UserOffice[colleague] = 101;
+        try
+        {
+            // No RemoteDataService job calls them: the service as RemoteDataService holds it, a component beside it.
+            var accounts = rds.GetComponent<AccountService>();
+            string token = Net.Run(rds.GetAccessTokenAsync());
+            var ofOffice = Net.Run(accounts.GetCollaboratorsByOfficeAsync(token, "101")).collaborator;
+            var lee = Assert.Single(ofOffice, c => c.id == colleague);
+            Assert.Equal(("Lee Park", "Northwind Interiors", "416-555-0177"), (lee.name, lee.company, lee.phone));
+            Assert.DoesNotContain(ofOffice, c => c.id == 1001);
+            Assert.Equal(ofOffice.Select(c => c.id), Net.Run(accounts.GetCollaboratorsByUserAsync(token, "1001")).collaborator.Select(c => c.id));
+        }
+        finally
+        {
+            Net.Server.Users.Remove(colleague);
+            Net.Server.UserOffice.Remove(colleague);
+        }
     }
 
     [Fact]

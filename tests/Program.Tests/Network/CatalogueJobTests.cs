@@ -1,15 +1,19 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Threading.Tasks;
 using DORRATEC;
 using DORRATEC.NetworkService;
 using TaltaTia.Remote.Types;
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
+using Object = UnityEngine.Object;
 
-/// <summary>The product catalogue, files, images, print, lists and asset bundles through RemoteDataService.</summary>
+/// <summary>The product catalogue and its drafts, files, images, print, lists, asset bundles and the local caches through RemoteDataService.</summary>
 public class CatalogueJobTests
 {
     static string[] Numbers(IEnumerable<ProductResult> products) => products.Select(p => p.productNumber).OrderBy(n => n).ToArray();
@@ -38,6 +42,24 @@ public class CatalogueJobTests
         {
             Net.Server.Series.RemoveAll(added.Contains);
         }
+    }
+
+    [Fact]
+    public void SearchesHideDraftsShowThemWithShowDraftsAndOnlyThemWithShowOnlyDrafts()
+    {
+        var rds = Net.Scene();
+        string Found()
+        {
+            var series = Net.Run(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByName("flow", false)));
+            var products = Net.Run(rds.SearchProductsAsync(RequestQueries.ProductSearchByNumber("FL-200-DC", false), CancellationToken.None));
+            return string.Join(",", series.Select(x => x.id).OrderBy(id => id)) + " / " + string.Join(",", products.Select(x => x.id).OrderBy(id => id));
+        }
+        // The seeded draft of the Flow Faucet series (39002) and of its FL-200-DC (49011).
+        Assert.Equal("31002 / 41011", Found());
+        SROptions.Current.ShowDrafts = true;
+        Assert.Equal("31002,39002 / 41011,49011", Found());
+        SROptions.Current.ShowOnlyDrafts = true;
+        Assert.Equal("39002 / 49011", Found());
     }
 
     [Fact]
@@ -94,6 +116,21 @@ public class CatalogueJobTests
         Net.Idle();
         Assert.Equal(Net.Server.Files["rfa-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "Flow Faucet.rfa")));
         Assert.Equal(Net.Server.Files["pdf-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Spec Sheets", "Flow Faucet.pdf")));
+
+        // An image's download opens in the browser: the file's address, the token and the app id in its query.
+        string url = TestHost.Run("call RemoteDataService.DownloadImage img-fl-200", "wait").Split("Application.OpenURL: ")[1].Split('\n')[0];
+        var query = System.Web.HttpUtility.ParseQueryString(new System.Uri(url).Query);
+        Assert.StartsWith(string.Format(ApiConfig.API_FILE, "img-fl-200") + "?", url);
+        Assert.Equal((Net.Run(rds.GetAccessTokenAsync()), "standin-desktop-app"), (query["X-ATS-TOKEN"], query["X-ATS-APP-ID"]));
+        Assert.Equal(Net.Server.Files["img-fl-200"].Bytes, Net.Run(Browse(url)));
+    }
+
+    // A browser's GET: no headers.
+    static async Task<byte[]> Browse(string url)
+    {
+        var request = UnityWebRequest.Get(url);
+        await request.SendWebRequest();
+        return request.downloadHandler.data;
     }
 
     [Fact]
@@ -150,6 +187,77 @@ public class CatalogueJobTests
         Assert.True(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), "submittal", CancellationToken.None, true)));
         Assert.True(Net.Run(rds.PrepareSpecBookletAsync("201", spec.id.ToString(), new ContactInfo(), CancellationToken.None)));
         Assert.Equal(3, Net.Server.PrintJobs.Values.Count(j => j.Contents.Contains(spec.name) && (string)j.Data["status"] == "complete"));
+    }
+
+    [Fact]
+    public void EveryOtherPrintTypeCompletesWithAFileNamingTheSpecAndACancelledOneStops()
+    {
+        var rds = Net.Scene();
+        var spec = Net.Run(rds.CreateNewSpecAsync("Prints " + System.Guid.NewGuid().ToString("N")[..6]));
+        foreach (string type in new[] { "schedule", "long-spec", "short-spec", "manufacturer-specsheet", "revit", "csi" })
+        {
+            Assert.True(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), type, CancellationToken.None)), type);
+            rds.DownloadPrintFileAsync(spec);
+            Net.Idle();
+            Assert.StartsWith($"{type} for spec \"{spec.name}\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Downloads", $"{type} {spec.name}.txt")));
+        }
+
+        Assert.False(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), "schedule", new CancellationToken(true))));
+        Assert.Equal("pending", (string)Net.Server.PrintJobs.Values.Last(j => (string)j.Data["type"] == "schedule" && (long)j.Data["referenceId"] == spec.id).Data["status"]);
+    }
+
+    [Fact]
+    public void WithTheLocalSwitchesOnASpecAndAModelAreReadFromDiskWithoutTheServer()
+    {
+        var rds = Net.Scene();
+        var spec = Net.Run(rds.CreateNewSpecAsync("Cached " + System.Guid.NewGuid().ToString("N")[..6]));
+        Directory.CreateDirectory(AssetPathCommon.GetSpecCachePath());
+        File.WriteAllText(Path.Combine(AssetPathCommon.GetSpecCachePath(), spec.id + ".json"), Net.Server.Specs[spec.id].Data.ToJsonString());
+        Net.Run(rds.DeleteSpecAsync(spec.id.ToString()));
+        // A model bundle under a file id the server does not have.
+        string bundles = Path.Combine(AssetPathCommon.GetLocalBundlesPath(), AssetPathCommon.CURRENT_PLATFORM_FOLDER);
+        Directory.CreateDirectory(bundles);
+        File.WriteAllBytes(Path.Combine(bundles, "local-bz-400-s"), Net.Server.Files["bundle-bz-400-s"].Bytes);
+
+        // The inspector's switches of RemoteDataService.
+        (rds.useSpecCache, rds.useLocalAssets) = (true, true);
+        Assert.Equal(spec.name, Net.Run(rds.GetSpecAsync(spec.id.ToString())).name);
+        Assert.Equal("41031", Net.Run(rds.DownloadProductAssetAsync("41031", "31004", "local-bz-400-s", "")).name);
+    }
+
+    [Fact]
+    public void ADrawingGivenADraftProductHoldsItsParentWithTheDraftsModel()
+    {
+        // A draft of the Flow Faucet series with its products, FL-200-DC's draft given the model of FL-200-DB.
+        var made = Shell.Api(HttpMethod.Post, "/series/draft?cascade=true", Net.Server.FindSeries(31002).DeepClone())["pim"];
+        long draftId = (long)made["product"].AsArray().First(p => (long)p["draftParentId"] == 41011)["id"];
+        var model = Net.Server.FindProduct(41012)["file"]["unity"]["windows"].DeepClone();
+        Shell.Api(HttpMethod.Patch, $"/product/{draftId}/unity", new JsonObject { ["unity"] = new JsonObject { ["windows"] = model } });
+        try
+        {
+            var spec = Room.Seed(new[] { new long[] { 41002 } });
+            Room.Open(spec);
+            Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[0]).EditDrawingButton();
+            Assert.True(Room.WaitFor("DrawingEditor"), "no DrawingEditor state");
+            TestHost.Run("wait");
+
+            // As the catalogue adds it: its data and its model.
+            var rds = UIManager.Instance.remoteDataService;
+            var draft = Net.Run(rds.GetProductAsync(draftId.ToString()));
+            var unity = draft.file.unity.windows;
+            var prefab = Net.Run(rds.DownloadProductAssetAsync(draft.id.ToString(), draft.series.ToString(), unity.assetBundle, unity.assetBundleVersion));
+            DrawingEditorManager.Instance.AddProductToCurrentDrawing(draft, prefab);
+            TestHost.Run("wait", "set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
+
+            Assert.Equal(new[] { 41002L, 41011L }, Room.StoredDrawing(spec.Id, spec.DrawingIds[0])["products"].AsArray().Select(p => (long)p["id"]));
+            Assert.Same(draft, SpecBuilder.Instance.draftProducts["41011"]);
+            Assert.Same(prefab, rds.GetProductPrefab("41011"));
+        }
+        finally
+        {
+            Shell.Api(HttpMethod.Delete, "/series/draft/" + (long)made["series"][0]["id"], null);
+            Net.Server.FindSeries(31002)["draftId"] = 39002L;
+        }
     }
 
     [Fact]

@@ -52,6 +52,10 @@ public class SpecJobTests
         var spec = Net.Run(rds.CreateNewSpecAsync("Lobby"));
         Assert.True(Net.Run(rds.LinkSpecToProject(spec.id.ToString(), project.id.ToString())));
         Assert.Contains(spec.id, Net.Run(rds.GetSpecsByProjectAsync(10, 0, project.id.ToString())).specs.Select(s => s.id));
+        // By name within the project: not its other spec, nor a lobby of no project.
+        Assert.True(Net.Run(rds.LinkSpecToProject(Net.Run(rds.CreateNewSpecAsync("Stair")).id.ToString(), project.id.ToString())));
+        Net.Run(rds.CreateNewSpecAsync("Lobby"));
+        Assert.Equal(spec.id, Assert.Single(Net.Run(rds.GetSpecsByProjectAndNameAsync(project.id.ToString(), 10, 0, "lob")).specs).id);
 
         Net.Run(rds.DeleteProjectAsync(project.id.ToString()));
         Assert.False(Net.Server.Projects.ContainsKey(project.id));
