@@ -137,7 +137,12 @@ public static class MainScene
         new GameObject("ConnectivityChecker").AddComponent<ConnectivityChecker>().checkInterval = 5f;
         var specScene = new GameObject("SpecSceneManager").AddComponent<SpecSceneManager>();
         new GameObject("ProjectConfigManager").AddComponent<ProjectConfigManager>();
-        new GameObject("ReflectionsRendering").AddComponent<ReflectionsRendering>();
+        var reflections = new GameObject("ReflectionsRendering").AddComponent<ReflectionsRendering>();
+        // Its two probes: the room's, and the one that follows the camera mirrored below the floor,
+        // rendered each frame.
+        reflections.roomCenterReflectionProbe = Child(reflections.gameObject, "RoomCenterReflectionProbe").AddComponent<ReflectionProbe>();
+        reflections.cameraFollowReflectionProbe = Child(reflections.gameObject, "CameraFollowReflectionProbe").AddComponent<ReflectionProbe>();
+        reflections.cameraFollowReflectionProbe.gameObject.AddComponent<RealtimeReflection>();
         var undoRedo = new GameObject("UndoRedoSystem").AddComponent<UndoRedoSystem>();
         new GameObject("UndoRedoSystemRoomEditor").AddComponent<UndoRedoSystemRoomEditor>();
         // The theme's colours by schema name: the one the room editor's markers take.
@@ -260,6 +265,20 @@ public static class MainScene
         drawingEditorCamera.AddComponent<Camera>();
         drawingEditor.drawingEditorCamera = drawingEditorCamera.AddComponent<DrawingEditorCamera>();
         drawingEditor.drawingEditorCamera.DrawingRoot = drawingEditor.DrawingRoot = new GameObject("DrawingRoot").transform;
+        // It starts 4 m from the drawing looking down 20°, zooms between 1 m and 10 m half a metre
+        // a wheel step, turns 2° a mouse axis unit and eases at 5 a second; with one side panel
+        // closed it moves a fifth of its distance sideways. The floating panel sits 250 px above
+        // the drawing.
+        var drawingCamera = drawingEditor.drawingEditorCamera;
+        drawingEditorCamera.transform.localPosition = drawingCamera.defaultPos = new Vector3(0, 0, -4);
+        drawingCamera.defaultRot = new Vector3(20, 0, 0);
+        drawingCamera.MaxZoom = -10;
+        drawingCamera.MinZoom = -1;
+        drawingCamera.zoomFactor = 0.5f;
+        drawingCamera.rotFactor = 2;
+        drawingCamera.animSpeed = 5;
+        drawingCamera.OffsetCameraAngle = 5;
+        drawingCamera.uiHeight = 250;
         // Its floating panel follows the drawing on the screen.
         var drawingEditorUI = drawingEditor.drawingEditorUI = Panel<UIDrawingEditor>(canvas, "DrawingEditorUI");
         Button(drawingEditorUI.gameObject, drawingEditorUI.SaveDrawingChanges);
@@ -296,6 +315,8 @@ public static class MainScene
         Listen(DORRATECState.ExploreDorratecNavigation, dialogs.explore.Init);
         Listen(DORRATECState.CreateMySpace, dialogs.createMySpace.Init);
         Listen(DORRATECState.DownloadPanel, panels.brochure.Init);
+        // Entering the room starts the tutorial once a session while its setting is on.
+        Listen(DORRATECState.RoomEdit3D, canvasObject.GetComponentInChildren<TutorialManager>(true).TryStartTutorial);
         ListenExit(DORRATECState.RoomEdit2D, roomEditor.ExitEditMode, () => uiManager.editViews.UpdateViewBtnUI(false));
         Listen(DORRATECState.RoomEdit2D, roomEditor.Init, () => uiManager.editViews.UpdateViewBtnUI(true));
         Listen(DORRATECState.FirstPersonView, panels.toolbar.SetUpFirstPersonViewUI);
@@ -349,6 +370,17 @@ public static class MainScene
         login.forgotPasswordPanel = Panel<RectTransform>(window.transform, "ForgotPasswordPanel").gameObject;
         login.inactiveAccountPanel = Panel<RectTransform>(window.transform, "InactiveAccountPanel").gameObject;
         login.registrationPanel = Panel<RectTransform>(window.transform, "RegistrationPanel").gameObject;
+        // The sign-up page's required fields; the sign-up's success, hidden until it is sent, is
+        // counted in analytics as it shows.
+        login.emailField = SignUpField(login.signUpPanel, "Email");
+        login.firstNameField = SignUpField(login.signUpPanel, "FirstName");
+        login.lastNameField = SignUpField(login.signUpPanel, "LastName");
+        login.signUpPasswordField = SignUpField(login.signUpPanel, "Password");
+        login.confirmPasswordField = SignUpField(login.signUpPanel, "ConfirmPassword");
+        login.signUpSuccessfulPanel = Panel<RectTransform>(window.transform, "SignUpSuccessful").gameObject;
+        var signedUp = login.signUpSuccessfulPanel.AddComponent<AnalyticsController>();
+        (signedUp.eventName, signedUp.onEnable) = ("Sign Up - Complete", true);
+        login.signUpSuccessfulPanel.SetActive(false);
 
         login.loginButton = Button(login.loginPanel, login.OnLoginButton);
         // Tab moves between the login fields, Return presses the login button.
@@ -493,6 +525,20 @@ public static class MainScene
         vrImage.tooltipController = vrButton.AddComponent<UITooltipController>();
         vrImage.vrTooltipText = "VR Mode";
         vrImage.fpvTooltipText = "First Person View";
+        // The capture button opens and closes the list of captures (standard, 4K, 360°), which
+        // closes as one is taken.
+        var capture = Panel<UIScreenCaptureController>(toolbar.transform, "ScreenCapture");
+        Button(capture.gameObject, capture.ShowCaptureDropdown);
+        capture.captureDropdown = Panel<RectTransform>(capture.transform, "CaptureDropdown").gameObject;
+        foreach (var name in new[] { "OnTakeScreenshotButtonPressed", "OnTakeScreenshotButtonPressedHD", "FullRoomCapture" })
+        {
+            var option = Named<Button>(toolbar, name);
+            option.transform.SetParent(capture.captureDropdown.transform, false);
+            option.onClick.AddListener(capture.HideCaptureDropdown);
+        }
+        // The toolbar and the left menu are hidden while the 2D view's screenshot is taken.
+        foreach (var hidden in new Component[] { toolbar, toolbar.leftMenu })
+            hidden.gameObject.AddComponent<HideOnScreenshot>().canvas = hidden.GetComponent<CanvasGroup>();
 
         var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
         mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing");
@@ -533,7 +579,9 @@ public static class MainScene
         user.confirmPasswordField.onEndEdit.AddListener(user.OnConfirmPasswordEdit);
         Button(changePassword, user.OnSaveNewPasswordButton);
         uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
-        Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading..." });
+        // Its hints: the first as it shows, then one after another every 2 s.
+        Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading...", "Tip: Open the 2D view to change the room's walls, doors and windows",
+            "Tip: Search the catalogue by product number, series name or category", "Tip: Your screenshots are kept in the spec's gallery" });
         Set(uiManager.loadingScreenController, "loadingScreenText", Label(uiManager.loadingScreenController, "Hint"));
         uiManager.loadingScreenController.gameObject.SetActive(false);
 
@@ -799,6 +847,7 @@ public static class MainScene
         Panel<TutorialEnterDrawingEditor>(tutorial.transform, "EnterDrawingEditor").Steps = new List<int> { 3 };
         Panel<TutorialAutoCompleteDrawing>(tutorial.transform, "AutoCompleteDrawing").Steps = new List<int> { 4 };
         Panel<TutorialExitDrawingEditor>(tutorial.transform, "ExitDrawingEditor").Steps = new List<int> { 5 };
+        Panel<TutorialSearchProduct>(tutorial.transform, "SearchProduct").Steps = new List<int> { 2 };
         // The tab bars: the left menu's, the download panel's, the room panel's and the settings
         // menu's. A tab's button raises its panel; its manager paints the chosen tab in the
         // palette's primary colour and the others in its disabled text colour.
@@ -815,6 +864,15 @@ public static class MainScene
             tab.gameObject.AddComponent<Button>().onClick.AddListener(tab.TabClicked);
             left.tabs.Add(tab);
         }
+        // The tutorial's step 2 opens the catalogue tab it searches; every step closes the settings
+        // menu the tutorial is started from.
+        var openCatalogue = Panel<TutorialStepListener>(tutorial.transform, "OpenCatalogue");
+        openCatalogue.Steps = new List<int> { 2 };
+        openCatalogue.OnStep = new UnityEvent();
+        openCatalogue.OnStep.AddListener(left.tabs.Find(t => t.tabInfo.tabId == UITabController.TabInfo.TabId.ProductCatalog).TabClicked);
+        var closeSettings = Panel<TutorialAllStepListener>(tutorial.transform, "CloseSettings");
+        closeSettings.OnStep = new UnityEvent<int>();
+        closeSettings.OnStep.AddListener(_ => settings.transform.parent.gameObject.SetActive(false));
         var downloads = Panel<UIDownloadTabsManager>(canvas, "DownloadTabs");
         (downloads.TabActive, downloads.TabInactive) = (active, inactive);
         downloads.galleryFilterButtons = Panel<RectTransform>(downloads.transform, "GalleryFilters").gameObject;
@@ -868,6 +926,8 @@ public static class MainScene
         var tour = mainCamera.gameObject.AddComponent<CinematicCameraManager>();
         tour.mainUI = toolbar.gameObject;
         Button(toolbar.gameObject, tour.EnterPresentationView);
+        // Its button is counted in analytics.
+        Named<Button>(toolbar, "EnterPresentationView").gameObject.AddComponent<AnalyticsController>().eventName = "Presentation_View";
         var presentation = Panel<RectTransform>(canvas, "Presentation").gameObject;
         Button(presentation, tour.NextProductShot);
         // Leaving the tour shows the toolbar again.
@@ -1083,6 +1143,19 @@ public static class MainScene
         return field;
     }
 
+    // A required field of the sign-up page: its underline and title grey, in the primary colour
+    // while selected, in the secondary colour with "Required" when its editing ends empty.
+    static TMP_InputField SignUpField(GameObject page, string name)
+    {
+        var field = Panel<TMP_InputField>(page.transform, name);
+        var highlight = field.gameObject.AddComponent<UIInputFieldHighlight>();
+        highlight.isRequired = true;
+        (highlight.NeutralColor, highlight.SelectedColor, highlight.InvalidColor) = (Palette("text", "disabled"), Palette("primary", "main"), Palette("secondary", "main"));
+        field.onEndEdit.AddListener(highlight.OnDeselect);
+        field.onSelect.AddListener(_ => highlight.OnSelectField());
+        return field;
+    }
+
     // A form's input field with the marker that checks it as editing ends and shows it selected.
     static TMP_InputField Required(Component owner, string name)
     {
@@ -1096,6 +1169,10 @@ public static class MainScene
     // A label under owner with the Localize that writes its term's text into it.
     static Localize Label(Component owner, string name) =>
         Panel<TextMeshProUGUI>(owner.transform, name).gameObject.AddComponent<Localize>();
+
+    // The component on the object of that name under owner.
+    static T Named<T>(Component owner, string name) where T : Component =>
+        Array.Find(owner.GetComponentsInChildren<T>(true), c => c.name == name);
 
     static GameObject Child(GameObject parent, string name)
     {

@@ -37,6 +37,23 @@ public class ShellUiJobTests
         Assert.True(Shell.Find<EventManager>().enabled);
     }
 
+    [Fact]
+    public void TheLoadingScreensHintsFollowOneAnotherEveryTwoSeconds()
+    {
+        Shell.Start();
+        var hint = UIManager.Instance.loadingScreenController.GetComponentsInChildren<TMP_Text>(true).Single();
+
+        Shell.Run("call UIManager.EnableLoadingScreen true");
+        var shown = new System.Collections.Generic.List<string> { hint.text };
+        foreach (var seconds in new[] { "4.5", "2", "2" })
+        {
+            Shell.Run("wait " + seconds);
+            shown.Add(hint.text);
+        }
+        Assert.Equal(new[] { "Loading...", "Tip: Open the 2D view to change the room's walls, doors and windows",
+            "Tip: Search the catalogue by product number, series name or category", "Tip: Your screenshots are kept in the spec's gallery" }, shown);
+    }
+
     // The room opened with the camera turned to the sink wall from inside, as the user orbits in;
     // the screen point of a world point, for the console's mouse command.
     static EventManager LookAtTheSinkWall()

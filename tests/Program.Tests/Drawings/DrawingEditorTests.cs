@@ -7,7 +7,8 @@ using Object = UnityEngine.Object;
 /// <summary>
 /// The drawing editor: a drawing opened from its My Spec card or started new, products added as
 /// the catalogue adds them and removed from the editor's list, the accessibility toggle, the
-/// search for what the drawing still needs, leaving without saving, and saving to the server.
+/// search for what the drawing still needs, leaving without saving, and saving to the server; the
+/// editor's camera zooming, moving aside for a closed panel and orbiting on a drag.
 /// </summary>
 public class DrawingEditorTests
 {
@@ -127,5 +128,38 @@ public class DrawingEditorTests
         Assert.Equal("Staff Sink", (string)stored["name"]);
         Assert.Equal(new[] { 41001L }, stored["products"].AsArray().Select(p => (long)p["id"]));
         Assert.Equal(new[] { (string)stored["id"] }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
+    }
+
+    [Fact]
+    public void ItsCameraZoomsWithinItsBoundsShiftsBesideAClosedPanelAndADragOrbitsTheDrawing()
+    {
+        var spec = Room.Seed(new[] { new long[] { 41002 } });
+        Room.Open(spec);
+        Edit(spec.DrawingIds[0]);
+        var camera = Editor.drawingEditorCamera.transform;
+        // 4 m out, looking down 20°, between the two open panels.
+        Assert.True(new Vector3(0, 0, -4) == camera.localPosition, camera.localPosition.ToString());
+        Assert.Equal(20f, camera.parent.localEulerAngles.x, 3);
+
+        // The wheel zooms half a metre a step, a step past 1 m or 10 m is ignored.
+        float Zoom(int steps)
+        {
+            TestHost.Run("scroll " + steps, "wait 2");
+            return (float)System.Math.Round(camera.localPosition.z, 2);
+        }
+        Assert.Equal(new[] { -1.5f, -1.5f, -4f, -6.5f, -9f, -9f }, new[] { 5, 5, -5, -5, -5, -5 }.Select(Zoom));
+
+        // With the left menu closed it moves a fifth of its distance aside.
+        TestHost.Run("call MainScreenController.OnShowHideLeftMenuButtonPressed", "wait 2");
+        Assert.Equal(1.8f, camera.localPosition.x, 3);
+
+        // A drag right and up turns the drawing left and the camera further down onto it.
+        TestHost.Run("mouse 900 500");
+        InputSimulation.MouseButton(0, true);
+        TestHost.Run("mouse 900 500", "mouse 1000 550");
+        InputSimulation.MouseButton(0, false);
+        TestHost.Run("mouse 1000 550", "wait 3");
+        Assert.Equal(340f, Editor.DrawingRoot.localEulerAngles.y, 1);
+        Assert.Equal(30f, camera.parent.localEulerAngles.x, 1);
     }
 }

@@ -1,12 +1,15 @@
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using DORRATEC;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// Captures of the room beside the toolbar's screenshot: the 360° capture and the debug panel's
 /// HD image. Each is written to the Screenshots folder and added to the spec's gallery on the server.
+/// The toolbar's capture list holds the captures; the 2D view's screenshot is taken without the
+/// toolbar and the left menu.
 /// </summary>
 public class CaptureTests
 {
@@ -39,5 +42,26 @@ public class CaptureTests
         Assert.Equal((int)DORRATECImageType.UHD, (int)shot["imageType"]);
         string file = Path.Combine(Application.persistentDataPath, "Screenshots", (string)shot["screenShotName"] + ".png");
         Assert.True(File.Exists(file), file);
+    }
+
+    [Fact]
+    public void TheCaptureListClosesAsA2DScreenshotIsTakenWithoutTheToolbarAndLeftMenu()
+    {
+        string spec = Misc.OpenRoom();
+        Misc.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+        var capture = Misc.Find<UIScreenCaptureController>();
+        var toolbar = UIManager.Instance.mainUIInterface.GetComponent<CanvasGroup>();
+        var leftMenu = MainScreenController.Instance.leftMenu.GetComponent<CanvasGroup>();
+        Assert.False(capture.captureDropdown.activeSelf);
+
+        Misc.Click("ShowCaptureDropdown");
+        Assert.True(capture.captureDropdown.activeSelf);
+        Misc.Click("OnTakeScreenshotButtonPressed");
+        Assert.False(capture.captureDropdown.activeSelf);
+        Assert.Equal((0f, 0f), (toolbar.alpha, leftMenu.alpha));
+
+        Misc.Run("wait");
+        Assert.Equal((1f, 1f), (toolbar.alpha, leftMenu.alpha));
+        Assert.Single(Screenshots(spec));
     }
 }

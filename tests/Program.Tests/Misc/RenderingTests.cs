@@ -6,7 +6,8 @@ using Xunit;
 /// <summary>
 /// The room's rendering helpers: the selection outline (a selected object moves to the OverUI
 /// layer the glow camera draws, and back to its own layer when deselected) and the room's
-/// reflection probe, put at the floor's centre when a spec loads.
+/// reflection probe, put at the floor's centre when a spec loads, and the probe that follows the
+/// camera mirrored below the floor.
 /// </summary>
 public class RenderingTests
 {
@@ -34,5 +35,24 @@ public class RenderingTests
 
         var centre = MeshCreator.instance.GetCenterOfFloor();
         Assert.Equal(new Vector3(centre.x, 0.9f, centre.z), ReflectionsRendering.Instance.roomCenterReflectionProbe.transform.position);
+    }
+
+    [Fact]
+    public void TheCameraFollowingProbeMirrorsTheCameraBelowTheFloor()
+    {
+        Misc.OpenRoom();
+        var probe = ReflectionsRendering.Instance.cameraFollowReflectionProbe.transform;
+        Vector3 Mirrored()
+        {
+            var camera = Camera.main.transform.position;
+            return new Vector3(camera.x, -camera.y, camera.z);
+        }
+        Assert.True(Vector3.Distance(Mirrored(), probe.position) < 0.001f, probe.position.ToString());
+
+        // Zoomed in, it follows.
+        var before = probe.position;
+        Misc.Run("scroll 5", "wait 2");
+        Assert.True(Vector3.Distance(before, probe.position) > 0.5f, probe.position.ToString());
+        Assert.True(Vector3.Distance(Mirrored(), probe.position) < 0.001f, probe.position.ToString());
     }
 }

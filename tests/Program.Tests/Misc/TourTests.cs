@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// The presentation tour: the toolbar's button builds the Cinemachine shots (a fade from the main
 /// camera, then a spin at the room's centre), hides the toolbar and holds the room's input until
-/// the tour's exit button.
+/// the tour's exit button. Its button is counted in analytics.
 /// </summary>
 public class TourTests
 {
@@ -16,6 +16,7 @@ public class TourTests
     {
         Misc.OpenRoom();
         var tour = CinematicCameraManager.Instance;
+        int events = TestHost.Server.AnalyticsEvents.Count;
 
         Misc.Click("EnterPresentationView");
         Assert.False(tour.mainUI.activeSelf);
@@ -39,5 +40,7 @@ public class TourTests
         Misc.Run("wait 3");
         Assert.True(tour.mainUI.activeSelf);
         Assert.True(Misc.Find<CameraManager>().enabled);
+        // The tour's button is counted in analytics.
+        Assert.Single(Misc.Events(events, "Presentation_View"));
     }
 }

@@ -7,6 +7,7 @@ using Xunit;
 /// The tutorial overlay: the settings' start button shows it; each step (a state of its animator)
 /// moves the shared pointer, card and further-info panel under the anchors listing it, lights the
 /// shadows listing it, tells its hooks and records it in analytics; stop hides it and returns to the room.
+/// Entering the room starts it once a session while the settings' startup toggle is on.
 /// </summary>
 public class TutorialTests
 {
@@ -18,6 +19,9 @@ public class TutorialTests
         var toolbar = GameObject.Find("PNL_Main").transform;
         var shadow = Misc.Find<TutorialShadow>().GetComponent<UnityEngine.UI.Image>();
         int events = TestHost.Server.AnalyticsEvents.Count;
+        // Started from the settings menu, which its steps close.
+        var settingsMenu = Misc.Find<UISettingsManager>().transform.parent.gameObject;
+        settingsMenu.SetActive(true);
 
         Misc.Run("call UISettingsManager.OnStartTutorialButton", "wait");
         Assert.Equal((1f, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf));
@@ -27,9 +31,14 @@ public class TutorialTests
         Assert.Equal((toolbar, toolbar), (tutorial.pointer.parent, tutorial.card.parent));
         Assert.Equal(("Step Number1", "Tutorial step 1"), (tutorial.cardStep.text, tutorial.cardText.text));
         Assert.True(shadow.enabled);
+        Assert.False(settingsMenu.activeSelf);
 
         Misc.Run("call TutorialManager.NextStep", "wait");
         Assert.Equal("Tutorial step 2", tutorial.cardText.text);
+        // Step 2 brings the catalogue forward and searches it for the starting product's number.
+        var catalogue = UIManager.Instance.uiProductCatalogManager;
+        Assert.Equal(catalogue.transform.parent.childCount - 1, catalogue.transform.GetSiblingIndex());
+        Assert.Equal(("AR-100-W", UIProductSearch.SearchType.Product), (catalogue.ProductSearch.LastSearchQuery, catalogue.ProductSearch.LastSearchType));
         Assert.Equal((toolbar, true), (tutorial.furtherInfo.parent, tutorial.furtherInfo.gameObject.activeSelf));
         Assert.False(shadow.enabled);
 
@@ -60,5 +69,37 @@ public class TutorialTests
         Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState RoomEdit3D"));
         var drawings = TestHost.Server.Specs[long.Parse(spec)].Data["drawings"].AsArray();
         Assert.Contains(drawings, d => string.Join(",", d["products"].AsArray().Select(p => (string)p["productNumber"])) == "AR-100-W,FL-200-DC");
+    }
+
+    [Fact]
+    public void EnteringTheRoomStartsItOnceASessionWhileTheStartupSettingIsOn()
+    {
+        try
+        {
+            // A first start: the setting is on, the first room entry opens the tutorial's start window.
+            PlayerPrefs.DeleteKey("TUTORIAL_ON");
+            UISettingsManager.isTutorialStartupOn = true;
+            Misc.OpenRoom();
+            var tutorial = Misc.Find<TutorialManager>();
+            Assert.Equal((1f, true, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf, tutorial.SettingsPrompt.activeSelf));
+
+            // Stopped, it stays closed as the room is entered again.
+            Misc.Run("call TutorialManager.StopTutorial", "wait", "call StateManager.EnterStateTrigger RoomEdit2D", "wait",
+                "call StateManager.EnterStateTrigger RoomEdit3D", "wait");
+            Assert.True(Misc.WaitFor("RoomEdit3D"));
+            Assert.Equal(0f, tutorial.TutorialCanvas.alpha);
+
+            // Turned off in the settings menu, the next start's room opens without it.
+            Misc.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
+            Misc.Run("set UISettingsManager.tutorialShowToggle false");
+            Misc.OpenRoom();
+            tutorial = Misc.Find<TutorialManager>();
+            Assert.Equal((0f, false), (tutorial.TutorialCanvas.alpha, tutorial.SettingsPrompt.activeSelf));
+        }
+        finally
+        {
+            PlayerPrefs.DeleteKey("TUTORIAL_ON");
+            UISettingsManager.isTutorialStartupOn = true;
+        }
     }
 }

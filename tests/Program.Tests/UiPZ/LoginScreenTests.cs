@@ -7,8 +7,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The login screen's P–Z jobs: the window resizing between its forms, the sign-up's company page,
-/// the password reset from the e-mailed link, the update dialogue and the white-label features of
+/// The login screen's P–Z jobs: the window resizing between its forms, the sign-up page's field
+/// highlights, the sign-up's company page, the password reset from the e-mailed link, the update dialogue and the white-label features of
 /// the start.
 /// </summary>
 public class UiPZLoginScreenTests
@@ -72,6 +72,29 @@ public class UiPZLoginScreenTests
         var recorded = TestHost.Server.AnalyticsEvents.Skip(events).Select(e => (string)e["event_type"]).ToList();
         Assert.Contains("Step 2 - Organization type", recorded);
         Assert.Contains("Sign Up - Step 3", recorded);
+        // The sign-up's success shows and is counted.
+        Assert.True(Pz.Find<UILoginManager>().signUpSuccessfulPanel.activeSelf);
+        Assert.Contains("Sign Up - Complete", recorded);
+    }
+
+    [Fact]
+    public void SignUpFieldsShowWhenTheyAreSelectedAndThatTheyAreRequired()
+    {
+        Pz.Start();
+        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        var field = Pz.Find<UILoginManager>().firstNameField;
+        var highlight = field.GetComponent<UIInputFieldHighlight>();
+        Assert.NotEqual(highlight.selectedColour, highlight.invalidColour);
+
+        // Clicked into, its underline takes the selected colour; left empty, it is marked required.
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(field.gameObject);
+        Assert.Equal(highlight.selectedColour, highlight.underline.color);
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
+        Assert.Equal((highlight.invalidColour, highlight.invalidColour, "Required"), (highlight.underline.color, highlight.titleText.color, highlight.errorText.text));
+
+        // Filled in, it is neutral again.
+        Pz.Run("set UILoginManager.firstNameField Ari");
+        Assert.Equal((highlight.neutralColour, highlight.neutralColour, ""), (highlight.underline.color, highlight.titleText.color, highlight.errorText.text));
     }
 
     [Fact]
