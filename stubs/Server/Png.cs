@@ -5,6 +5,11 @@ namespace StandinServer;
 
 public static class Png
 {
+    static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
+
+    /// <summary>Whether the bytes are a PNG, whatever media type they were uploaded as.</summary>
+    public static bool Is(byte[] bytes) => bytes.AsSpan().StartsWith(Signature);
+
     /// <summary>An opaque white RGBA image of the given size.</summary>
     public static byte[] Blank(int width, int height)
     {
@@ -31,7 +36,7 @@ public static class Png
         ihdr[12] = 0; // interlace
 
         using var png = new MemoryStream();
-        png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+        png.Write(Signature);
         Chunk(png, "IHDR", ihdr);
         Chunk(png, "IDAT", idat.ToArray());
         Chunk(png, "IEND", Array.Empty<byte>());

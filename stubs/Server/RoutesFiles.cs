@@ -1,5 +1,7 @@
 // Stand-in for the remote REST server: file upload and download, images, print cover images.
+using System.Text;
 using System.Text.Json.Nodes;
+using Microsoft.Net.Http.Headers;
 
 namespace StandinServer;
 
@@ -14,6 +16,7 @@ public static partial class Routes
         userToken.MapPost("/file", async (HttpContext ctx) =>
         {
             if (!ctx.Request.HasFormContentType) return J.Error(ctx, 400, "expected multipart/form-data");
+            await WithCrlfLines(ctx.Request);
             var form = await ctx.Request.ReadFormAsync();
             if (form.Files.Count == 0) return J.Error(ctx, 400, "no file in the form");
             var session = ServerApp.SessionOf(ctx);
@@ -46,7 +49,7 @@ public static partial class Routes
         });
 
         // "?resize:W,H" (no key=value form): a blank PNG of that size. Without it: an uploaded PNG
-        // as stored, else a blank PNG of the native size.
+        // as stored (the pipeline's library uploads one as "png"), else a blank PNG of the native size.
         anyToken.MapGet("/image/{id}", (HttpContext ctx, string id) =>
         {
             if (!s.Files.TryGetValue(id, out var file)) return J.Error(ctx, 404, "no such image");
@@ -59,7 +62,7 @@ public static partial class Routes
                 int h = size.Length > 1 && int.TryParse(size[1], out var ph) ? ph : w;
                 return Results.File(Png.Blank(w, h), "image/png");
             }
-            if (file.MediaType == "image/png") return Results.File(file.Bytes, "image/png");
+            if (Png.Is(file.Bytes)) return Results.File(file.Bytes, "image/png");
             return Results.File(Png.Blank(NativeImageSize, NativeImageSize), "image/png");
         });
 
@@ -68,5 +71,32 @@ public static partial class Routes
             if (s.CoverImages[type] is not JsonArray covers) return J.Error(ctx, 404, "unknown cover type");
             return J.Ok(ctx, J.Wrap("print", J.Wrap("coverImages", covers.DeepClone())));
         });
+    }
+
+    /// <summary>
+    /// The pipeline's library ends the lines of its multipart bodies with the platform's line
+    /// break, a bare LF off Windows (its body then starts "\n--boundary\n"). Such a body has its
+    /// boundary and header lines ended with CRLF, as from Windows, before the form is read; the
+    /// parts' contents stay as sent (Latin-1 keeps every byte).
+    /// </summary>
+    static async Task WithCrlfLines(HttpRequest request)
+    {
+        string boundary = HeaderUtilities.RemoveQuotes(MediaTypeHeaderValue.Parse(request.ContentType).Boundary).Value;
+        using var buffer = new MemoryStream();
+        await request.Body.CopyToAsync(buffer);
+        string body = Encoding.Latin1.GetString(buffer.ToArray());
+        if (!string.IsNullOrEmpty(boundary) && body.StartsWith("\n--" + boundary + "\n", StringComparison.Ordinal))
+        {
+            var parts = body.Split("\n--" + boundary);
+            var crlf = new StringBuilder();
+            foreach (var part in parts[1..^1])
+            {
+                int blank = part.IndexOf("\n\n", StringComparison.Ordinal);
+                crlf.Append("--" + boundary + part[..blank].Replace("\n", "\r\n") + "\r\n\r\n" + part[(blank + 2)..] + "\r\n");
+            }
+            body = crlf.Append("--" + boundary + "--\r\n").ToString();
+        }
+        request.Body = new MemoryStream(Encoding.Latin1.GetBytes(body));
+        request.ContentLength = request.Body.Length;
     }
 }

@@ -1,11 +1,20 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using DORRATEC.NetworkService;
+using Newtonsoft.Json;
+using TaltaTia;
 using TaltaTia.Remote;
 using TaltaTia.Remote.Types;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The asset pipeline's library: DORRATECRemoteSession against the server stand-in, SqlRequest on
-/// the catalogue database (emptied by each test, which seeds its own rows).
+/// The asset pipeline's library: DORRATECRemoteSession and the TaltaTia.Remote requests against the
+/// server stand-in (tests that change its catalogue or specs work on copies they remove), SqlRequest
+/// on the catalogue database (emptied by each test, which seeds its own rows), SmartAssets, Utility.
 /// </summary>
 public class PipelineTests
 {
@@ -16,12 +25,54 @@ public class PipelineTests
         mountHeight = mountHeight, handicapHeight = "0.81", childHeight = "0.6", mountCountertop = "0.86", ADAHeight = "0.81"
     };
 
+    const string AppId = "standin-desktop-app";
+
     static string LoggedInSession()
     {
+        _ = TestHost.Server;
         var session = DORRATECRemoteSession.Session;
         session.SetUsername(TestHost.User);
         session.SetPassword(TestHost.Password);
         return session.GetToken(AssetPipelineConfig.AUTH_LOGIN_URI(Env), true);
+    }
+
+    static T Authorised<T>(T request) where T : Request
+    {
+        request.SetToken(LoggedInSession());
+        return request;
+    }
+
+    static ProductRequest Products() => Authorised(new ProductRequest(RequestQueries.HEADER_APP_ID, AppId));
+
+    static byte[] Bytes(Stream download)
+    {
+        using var copy = new MemoryStream();
+        using (download) download.CopyTo(copy);
+        return copy.ToArray();
+    }
+
+    /// <summary>A copy of a seeded series or product under a new id, for a test to change.</summary>
+    static JsonObject Copy(List<JsonObject> records, long from, long id)
+    {
+        var copy = records.First(r => (long)r["id"] == from).DeepClone().AsObject();
+        copy["id"] = id;
+        records.Add(copy);
+        return copy;
+    }
+
+    /// <summary>A spec of the user's office with one drawing of the given seeded products.</summary>
+    static (long Spec, string Drawing) AddSpec(params long[] productIds)
+    {
+        var s = TestHost.Server;
+        long id = s.NextId();
+        string drawing = ((int)s.NextId()).ToString();
+        var products = new JsonArray(productIds.Select(p => s.FindProduct(p).DeepClone()).ToArray());
+        s.Specs[id] = new StandinServer.Spec
+        {
+            OfficeId = 101,
+            Data = new JsonObject { ["id"] = id, ["name"] = "Pipeline spec", ["drawings"] = new JsonArray(new JsonObject { ["id"] = drawing, ["name"] = "Drawing 1", ["products"] = products }) },
+        };
+        return (id, drawing);
     }
 
     [Fact]
@@ -139,5 +190,244 @@ public class PipelineTests
         Assert.Equal("31001:0.86,31003:0.7", Catalogue.Exec(
             "SELECT CONCAT(l.seriesId, ':', o.mountHeight) FROM seriesDorratecMountingOffsets AS l JOIN dorratecMountingOffsets AS o ON o.id = l.dorratecMountingOffsetsId ORDER BY l.seriesId"));
         Assert.Equal("2", Catalogue.Exec("SELECT COUNT(*) FROM dorratecMountingOffsets"));
+    }
+
+    [Fact]
+    public async Task ASeriesDraftIsMadeItsUnityFilesPatchedThenDiscarded()
+    {
+        var products = Products();
+        var draft = await products.CreateSeriesDraftAsync(Env, products.GetSeries(AssetPipelineConfig.SERIES_URI(Env, "31003")));
+        try
+        {
+            Assert.Equal(draft.id, (long)TestHost.Server.FindSeries(31003)["draftId"]);
+            Assert.Equal(31003, (long)TestHost.Server.FindSeries(draft.id)["draftParentId"]);
+
+            draft.file.unity.windows = new ProductResult.ProductResultFileUnityPlatform { assetBundle = "bundle-gd-300-v2", assetBundleVersion = "v2" };
+            await products.UpdateFileUnityAsync(Env, draft.id, new SeriesPatchQuery(draft));
+            Assert.Equal("bundle-gd-300-v2", (string)TestHost.Server.FindSeries(draft.id)["file"]["unity"]["windows"]["assetBundle"]);
+
+            draft.file.unity.webgl = new ProductResult.ProductResultFileUnityPlatform { assetBundle = "bundle-gd-300-web", assetBundleVersion = "v1" };
+            await products.UpdateSeriesFileUnityWebGL(Env, draft.id, new SeriesPatchQuery(draft));
+            Assert.Equal("bundle-gd-300-web", (string)TestHost.Server.FindSeries(draft.id)["file"]["unity"]["webgl"]["assetBundle"]);
+
+            Assert.Contains("\"success\":true", await products.DiscardSeriesDraftAsync(Env, draft));
+            Assert.Null(TestHost.Server.FindSeries(draft.id));
+            Assert.Null(TestHost.Server.FindSeries(31003)["draftId"]);
+        }
+        finally
+        {
+            TestHost.Server.Series.RemoveAll(s => (long)s["id"] == draft?.id);
+            TestHost.Server.FindSeries(31003)["draftId"] = null;
+        }
+    }
+
+    [Fact]
+    public async Task ASeriesGetsItsBundleOnThePimThenIsMarkedReady()
+    {
+        var stored = Copy(TestHost.Server.Series, 31003, 81003);
+        stored["testStatus"] = "Pending";
+        try
+        {
+            var products = Products();
+            var series = products.GetSeries(AssetPipelineConfig.SERIES_URI(Env, "81003"));
+            series.file.unity.windows.assetBundle = "bundle-gd-300-v2";
+            await products.UpdateSeriesFileUnityAsync(AssetPipelineConfig.SERIES_PIM_URI(Env) + "/81003", series.id, series);
+            Assert.Equal("bundle-gd-300-v2", (string)stored["file"]["unity"]["windows"]["assetBundle"]);
+
+            Assert.True(products.SetSeriesTestStatus(series));
+            Assert.Equal("DORRATEC Ready", (string)stored["testStatus"]);
+        }
+        finally
+        {
+            TestHost.Server.Series.Remove(stored);
+        }
+    }
+
+    [Fact]
+    public void AProductsMountingOffsetsArePatchedOnThePimAndReadBack()
+    {
+        var stored = Copy(TestHost.Server.Products, 41011, 81011);
+        try
+        {
+            var products = Products();
+            products.UpdateFileUnityMountingOffsets(AssetPipelineConfig.PRODUCT_PIM_UNITY_URI(Env, "81011"), RequestQueries.CONTENT_TYPE_JSON, 81011,
+                new ProductResult.ProductResultFileUnityMountingOffsets { mountingOffsets = { mountHeight = "36", ADAHeight = "32" } });
+
+            Assert.Equal("36", (string)stored["file"]["unity"]["mountingOffsets"]["mountHeight"]);
+            var product = products.Get(AssetPipelineConfig.PRODUCT_URI(Env, "81011"), 81011);
+            Assert.Equal(("FL-200-DC", "36", "32"), (product.productNumber, product.file.unity.mountingOffsets.mountHeight, product.file.unity.mountingOffsets.ADAHeight));
+        }
+        finally
+        {
+            TestHost.Server.Products.Remove(stored);
+        }
+    }
+
+    [Fact]
+    public void AMaterialsBundleIsUploadedDownloadedAndSetAsThePlatforms()
+    {
+        var files = Authorised(new FileRequest(RequestQueries.HEADER_APP_ID, AppId));
+        string path = Path.Combine(Path.GetTempPath(), "materials-webgl-" + System.Environment.ProcessId + ".bundle");
+        byte[] bundle = Bytes(files.Download(AssetPipelineConfig.FILE_URI(Env) + "/bundle-materials-webgl"));
+        File.WriteAllBytes(path, bundle);
+        var entry = TestHost.Server.MaterialBundles.First(m => (string)m["platform"] == "webgl");
+        try
+        {
+            string id = files.Upload(AssetPipelineConfig.FILE_URI(Env), path);
+            Assert.Equal(bundle, Bytes(files.Download(AssetPipelineConfig.FILE_URI(Env) + "/" + id)));
+
+            Assert.Equal(id, Assert.Single(Products().SetMaterialAssetBundle(Env, "webgl", id)).fileId);
+            Assert.Equal(id, (string)entry["fileId"]);
+        }
+        finally
+        {
+            entry["fileId"] = "bundle-materials-webgl";
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void AnImageIsUploadedAndDownloadedAsStored()
+    {
+        var images = Authorised(new ImageRequest(RequestQueries.HEADER_APP_ID, AppId));
+        const string ImageUri = "https://image-service.prod.service-api.example/image/";
+        string path = Path.Combine(Path.GetTempPath(), "image-" + System.Environment.ProcessId + ".png");
+        byte[] image = Bytes(images.Download(ImageUri + "img-ar-100?resize:64,32"));
+        File.WriteAllBytes(path, image);
+        try
+        {
+            string id = images.Upload(AssetPipelineConfig.FILE_URI(Env), path);
+            Assert.Equal(image, Bytes(images.Download(ImageUri + id)));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public void ASpecIsReadAndItsDorratecMetaUpdated()
+    {
+        var (id, drawing) = AddSpec(41002);
+        try
+        {
+            var specs = Authorised(new SpecRequest(RequestQueries.HEADER_APP_ID, AppId));
+            var spec = specs.Get(AssetPipelineConfig.SPEC_URI(Env, id.ToString()), id);
+            Assert.Equal(("Pipeline spec", drawing, "AR-100-C"), (spec.name, spec.drawings[0].id, spec.drawings[0].products[0].productNumber));
+
+            specs.UpdateMeta(AssetPipelineConfig.SPEC_URI(Env, id.ToString()), id, new DORRATECMeta { type = "Curve", position = new[] { 1f, 0f, 2f }, numConnections = 2 });
+            var meta = TestHost.Server.Specs[id].Data["dorratecMeta"];
+            Assert.Equal(("Curve", 2, 2.0), ((string)meta["type"], (int)meta["numConnections"], (double)meta["position"][2]));
+        }
+        finally
+        {
+            TestHost.Server.Specs.Remove(id);
+        }
+    }
+
+    [Fact]
+    public void ADrawingsMissingProductIsSearchedByItsFiltersAndPatchedIn()
+    {
+        var (id, drawingId) = AddSpec(41002);
+        try
+        {
+            var drawings = Authorised(new DrawingRequest(RequestQueries.HEADER_APP_ID, AppId));
+            string validate = AssetPipelineConfig.DRAWING_VALIDATE_URI(Env, id.ToString(), drawingId);
+            Assert.Contains("Faucets missing", drawings.GetDrawingErrors(validate));
+
+            // The undercounter lavatory lacks a deck-mounted faucet first.
+            var faucets = Products().SearchProduct(AssetPipelineConfig.PRODUCT_SEARCH_URI(Env), drawings.GetConnectableProductFilters(validate));
+            Assert.Equal(new[] { "FL-200-DB", "FL-200-DC" }, faucets.Select(p => p.productNumber).OrderBy(n => n));
+
+            var drawing = drawings.GetDrawing(AssetPipelineConfig.DRAWING_URI(Env, "{0}", "{1}"), id.ToString(), drawingId);
+            drawing.products = drawing.products.Append(faucets[0]).ToArray();
+            Assert.Contains("drawing updated", drawings.Patch(AssetPipelineConfig.DRAWING_URI(Env, id.ToString(), drawingId), RequestQueries.CONTENT_TYPE_JSON,
+                JsonConvert.SerializeObject(drawing.drawingPatchResult(), RequestQueries.jsonSerializerSettings)));
+
+            Assert.Equal(2, TestHost.Server.Specs[id].Data["drawings"][0]["products"].AsArray().Count);
+            string errors = drawings.GetDrawingErrors(validate);
+            Assert.DoesNotContain("Faucets", errors);
+            Assert.Contains("Drains missing", errors);
+        }
+        finally
+        {
+            TestHost.Server.Specs.Remove(id);
+        }
+    }
+
+    [Fact]
+    public void TheAppConfigNamesTheEnvironmentsServices()
+    {
+        var config = new ConfigRequest(RequestQueries.HEADER_APP_ID, AppId).GetConfigAsync(
+            "https://auth-service.prod.service-api.example/auth/app/config", RequestQueries.AuthConfigURLRequestBody("dorratec.prod.specportal.example"));
+
+        Assert.Equal((AppId, "dorratec.prod.specportal.example"), (config.appId, config.domain));
+        Assert.Equal("https://product-service.prod.service-api.example", config.env[0].ENDPOINT_PRODUCT2);
+    }
+
+    [Fact]
+    public void CheckForSeriesRaisesTheFirstMatchingConfigurationsHooks()
+    {
+        EngineHost.Reset();
+        var smartAssets = new GameObject("Aria").AddComponent<SmartAssets>();
+        smartAssets.configurations = new List<SeriesConfiguration>
+        {
+            new SeriesConfiguration { attributeKey = "mounting", attributesName = "wall", hasFBX = true },
+            new SeriesConfiguration { attributeKey = "finish", attributesName = "wall", hasMaterial = true },
+            new SeriesConfiguration { attributeKey = "finish", attributesName = "black", hasFBX = true, hasMaterial = true },
+        };
+        var raised = new List<string>();
+        SmartAssets.ProcessFBX = c => raised.Add($"model {c.attributeKey}:{c.attributesName}");
+        SmartAssets.ProcessMaterial = c => raised.Add($"material {c.attributeKey}:{c.attributesName}");
+        try
+        {
+            foreach (var name in new[] { "wall", "black", "chrome" }) smartAssets.CheckForSeries(name);
+
+            Assert.Equal(new[] { "model mounting:wall", "model finish:black", "material finish:black" }, raised);
+        }
+        finally
+        {
+            SmartAssets.ProcessFBX = SmartAssets.ProcessMaterial = null;
+        }
+    }
+
+    [Fact]
+    public async Task UpdateAttributesListsTheSeriesAttributesForTheConfigurator()
+    {
+        EngineHost.Reset();
+        var model = new GameObject("Flow Faucet");
+        var smartAssets = model.AddComponent<SmartAssets>();
+        smartAssets.SetProductObject(model.AddComponent<DORRATEC.ProductObject>());
+        Assert.False(await smartAssets.UpdateAttributes());
+
+        smartAssets.productObject.series = Products().GetSeries(AssetPipelineConfig.SERIES_URI(Env, "31002"));
+        Assert.True(await smartAssets.UpdateAttributes());
+        Assert.Equal(new[] { "mounting option: deck wall", "finish option: chrome black" },
+            smartAssets.GetSortedAttributes().Select(a => $"{a.key} {(a.isOption ? "option" : "attribute")}: {string.Join(" ", a.attribute)}"));
+
+        smartAssets.productObject.series.attributes = null;
+        Assert.False(await smartAssets.UpdateAttributes());
+        Assert.Empty(smartAssets.GetSortedAttributes());
+    }
+
+    [Fact]
+    public void JsonFilesAreWrittenReadBackAndAppendedTo()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "meta-" + System.Environment.ProcessId + ".json");
+        var meta = new DORRATECMeta { type = "Point", position = new[] { 0.5f, 1f, 0f }, numConnections = 1 };
+        try
+        {
+            Utility.ToJsonFile(path, meta);
+            var read = Utility.FromJsonFile<DORRATECMeta>(path);
+            Assert.Equal(("Point", 1, "0.5 1 0"), (read.type, read.numConnections, string.Join(" ", read.position)));
+
+            string once = File.ReadAllText(path);
+            Utility.ToJsonFile(path, meta, append: true);
+            Assert.Equal(once + once, File.ReadAllText(path));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 }

@@ -62,7 +62,7 @@ namespace TaltaTia.Remote
                 // JsonUtility uses the field name, so the body is {"dorratecMeta": {...}}.
                 var data = JsonUtility.ToJson(request);
                 var response = PATCH(uri, RequestQueries.CONTENT_TYPE_JSON, data);
-                Debug.LogFormat($"SpecRequest.UpdateMeta: {response.StatusCode} with: {data}");
+                Debug.Log($"SpecRequest.UpdateMeta: {response.StatusCode} with: {data}");
                 var sr = new System.IO.StreamReader(response.GetResponseStream());
                 var result = sr.ReadToEnd();
                 response.Close();
