@@ -68,4 +68,58 @@ public class AssetToolTests
             finishes.Remove(black);
         }
     }
+
+    [Fact]
+    public void LoginWithAWrongPasswordSaysSoAndKeepsThePanel()
+    {
+        TestHost.StartAssetTool();
+        TestHost.LogIn("Wrong-Password-1");
+
+        Assert.Equal("Your username and/or password is incorrect\nTrue\n", TestHost.Run("get ATLogin.IncorrectUsernameOrPassword", "get ATLogin.gameObject.activeSelf"));
+    }
+
+    [Fact]
+    public void AuditFindsSeriesByNameAndReportsAnUnknownId()
+    {
+        TestHost.StartAssetTool();
+        TestHost.LogIn();
+        // Names are split at spaces as ids are, so the series has a one-word name.
+        var breeze = TestHost.Server.FindSeries(31004).DeepClone().AsObject();
+        (breeze["id"], breeze["name"]) = (81004L, "Breeze");
+        TestHost.Server.Series.Add(breeze);
+        try
+        {
+            string log = TestHost.Run("set ATAssetRetriever.inpf_seriesIds 99999", "set ATAssetRetriever.inpf_seriesNames Breeze",
+                "call ATAssetRetriever.OnDownloadClicked", "wait");
+
+            Assert.Contains("Series <color=#CCAAFF>99999</color> could not be found!", log);
+            Assert.Contains("1/1 logged", log);
+            Assert.Contains("<color=#CCAAFF>81004</color>:<color=yellow>Breeze</color> is up to date with 2 configurations</color> (Windows)", log);
+        }
+        finally
+        {
+            TestHost.Server.Series.Remove(breeze);
+        }
+    }
+
+    [Fact]
+    public void AuditChecksTheWebGLBundleAndCountsASeriesWithoutOne()
+    {
+        TestHost.StartAssetTool();
+        TestHost.LogIn();
+        var unity = TestHost.Server.FindSeries(31001)["file"]["unity"];
+        unity["webgl"] = unity["windows"].DeepClone();
+        try
+        {
+            string log = TestHost.Run("set ATAssetRetriever.inpf_seriesIds 31001,31003", "call ATAssetRetriever.OnDownloadClicked", "wait");
+
+            Assert.Contains("<color=yellow>Aria Lavatory</color> is up to date with 2 configurations</color> (WebGL)", log);
+            Assert.Contains("Series <color=#CCAAFF>31003</color>:<color=yellow>Grid Drain</color> is missing webgl data", log);
+            Assert.Contains("1/2 are missing data on one platform", log);
+        }
+        finally
+        {
+            unity["webgl"] = null;
+        }
+    }
 }
