@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Events: UnityEvent and UnityAction, lists of listeners that Invoke calls in order; the ones the scene builder wires are kept, with their targets mapped, by Instantiate.
+// UnityEditor.Events.UnityEventTools: a wired call with an argument, as the inspector sets it.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -21,6 +22,9 @@ namespace UnityEngine.Events
             public MethodInfo method;
             public Type delegateType;
             public SharedCall shared;
+            // The argument the call is made with, for a method taking one.
+            public bool hasArgument;
+            public object argument;
             [NonSerialized] public Delegate cached;
 
             public Delegate Call
@@ -28,10 +32,19 @@ namespace UnityEngine.Events
                 get
                 {
                     if (shared != null) return shared.call;
-                    if (cached == null) cached = Delegate.CreateDelegate(delegateType, target, method);
+                    if (cached == null)
+                    {
+                        cached = Delegate.CreateDelegate(delegateType, target, method);
+                        if (hasArgument)
+                            cached = (Delegate)BindMethod.MakeGenericMethod(delegateType.GetGenericArguments()[0]).Invoke(null, new[] { cached, argument });
+                    }
                     return cached;
                 }
             }
+
+            static readonly MethodInfo BindMethod = typeof(PersistentCall).GetMethod(nameof(Bind), BindingFlags.Static | BindingFlags.NonPublic);
+
+            static UnityAction Bind<T>(UnityAction<T> call, T argument) => () => call(argument);
         }
 
         private sealed class SharedCall
@@ -65,6 +78,14 @@ namespace UnityEngine.Events
             }
             if (m_Runtime == null) m_Runtime = new List<Delegate>();
             m_Runtime.Add(call);
+        }
+
+        // A wired call of an object's method with the argument given, on an event without
+        // arguments of its own.
+        internal void AddPersistentCall<T>(UnityAction<T> call, T argument)
+        {
+            if (m_Persistent == null) m_Persistent = new List<PersistentCall>();
+            m_Persistent.Add(new PersistentCall { target = (Object)call.Target, method = call.Method, delegateType = call.GetType(), hasArgument = true, argument = argument });
         }
 
         // Removes what code added; the wired calls stay, as in Unity.
@@ -115,5 +136,16 @@ namespace UnityEngine.Events
         {
             foreach (var call in Calls()) ((UnityAction<T0>)call)(arg0);
         }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    using UnityEngine.Events;
+
+    public static class UnityEventTools
+    {
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) =>
+            unityEvent.AddPersistentCall(call, argument);
     }
 }
