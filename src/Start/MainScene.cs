@@ -198,6 +198,13 @@ public static class MainScene
         roomEditor.lightOptions.lightDelete.wallDecor = None<GameObject>();
         roomEditor.lightOptions.lightEdit = Panel<UIEditLight>(roomEditor.lightOptions.transform, "EditLight");
         roomEditor.lightOptions.lightEdit.wallDecor = None<GameObject>();
+        // Each option is the button that does its job: delete the decor or the light, edit the
+        // light; the point's delete option likewise.
+        foreach (var delete in new[] { roomEditor.deleteWallDecorOption, roomEditor.lightOptions.lightDelete })
+            delete.gameObject.AddComponent<Button>().onClick.AddListener(delete.RemoveWallDecor);
+        roomEditor.lightOptions.lightEdit.gameObject.AddComponent<Button>().onClick.AddListener(roomEditor.lightOptions.lightEdit.ShowLightEditOptions);
+        roomEditor.deleteWallPointOption = Panel<UIDeletePoint>(roomEditor.transform, "DeletePoint");
+        roomEditor.deleteWallPointOption.gameObject.AddComponent<Button>().onClick.AddListener(roomEditor.deleteWallPointOption.RemoveWallPoint);
         // The light editor, closed: its sliders' ranges (intensity, Kelvin) and their events.
         var lightEditor = roomEditor.lightOptions.lightEdit.lightEditor = Panel<UILightEditor>(roomEditor.transform, "LightEditor");
         lightEditor.lightIntensityRange = new Vector2(0, 5000);
@@ -222,6 +229,11 @@ public static class MainScene
         division.slider = divisions.WallDivisionSlider;
         division.removeSliderbutton = Button(division.gameObject, division.RemoveDivision);
         division.gameObject.SetActive(false);
+        // The trims' toggle buttons (their images show the trim on or off), save and cancel.
+        divisions.TrimTopToggleImg = Button(divisions.gameObject, divisions.OnTopTrimToggled).gameObject.AddComponent<Image>();
+        divisions.TrimBottomToggleImg = Button(divisions.gameObject, divisions.OnBottomTrimToggled).gameObject.AddComponent<Image>();
+        Button(divisions.gameObject, divisions.SaveAndCloseWindow);
+        Button(divisions.gameObject, divisions.CloseWindow);
         // The selected wall's and decor's highlight materials; the input fields apply the wall
         // thickness, ceiling height and snapping step as their editing ends, within their ranges.
         roomEditor.wallOptions = Panel<UIWallEditorFloating>(roomEditor.transform, "WallOptions");
@@ -231,6 +243,9 @@ public static class MainScene
         roomEditor.ceilingHeightRange = new Vector2(2f, 6f);
         roomEditor.snappingValueRange = new Vector2(0.01f, 1f);
         roomEditor.wallScaleOffset = 0.3f;
+        // The selected wall's options: a point added where it was clicked, its divisions' editor.
+        Button(roomEditor.wallOptions.gameObject, roomEditor.wallOptions.CreatePoint);
+        Button(roomEditor.wallOptions.gameObject, () => roomEditor.wallOptions.OpenWallDivisionEditor(true), "OpenWallDivisionEditor");
         // The room's name, and the save choices (override or new; spec or project), closed until
         // the editor or a save opens them.
         roomEditor.roomNamePanel = Panel<RectTransform>(roomEditor.transform, "RoomName").gameObject;
@@ -239,6 +254,13 @@ public static class MainScene
         roomEditor.saveWarningTitleText = Panel<TextMeshProUGUI>(roomEditor.saveWarningPanel.transform, "Title");
         roomEditor.saveLocationPanel = Panel<RectTransform>(roomEditor.transform, "SaveLocation").gameObject;
         roomEditor.saveLocationTitleText = Panel<TextMeshProUGUI>(roomEditor.saveLocationPanel.transform, "Title");
+        // Their buttons: the name's save, the warning's new or override, the location's spec or
+        // project.
+        Button(roomEditor.roomNamePanel, roomEditor.OnConfirmButton);
+        Button(roomEditor.saveWarningPanel, roomEditor.OnSaveAsNewButton);
+        Button(roomEditor.saveWarningPanel, roomEditor.OnOverrideButton);
+        Button(roomEditor.saveLocationPanel, roomEditor.OnSaveToSpecButton);
+        Button(roomEditor.saveLocationPanel, roomEditor.OnSaveToProjectButton);
         foreach (var panel in new[] { roomEditor.roomNamePanel, roomEditor.saveWarningPanel, roomEditor.saveLocationPanel })
             panel.SetActive(false);
         roomEditor.inputOptionsPanel_Metric = Panel<RectTransform>(roomEditor.transform, "MetricOptions").gameObject;
@@ -358,8 +380,9 @@ public static class MainScene
         navigation.allFields = new List<Selectable> { login.usernameField, login.passwordField };
         navigation.confirmationButton = login.loginButton;
         Button(window.buttonsPanel, login.OnGuestLoginButton);
-        Button(window.buttonsPanel, window.ShowLogin);
-        Button(window.buttonsPanel, window.ShowSignUp);
+        // The login and sign-up buttons enter their tab's state too.
+        EntersState(Button(window.buttonsPanel, window.ShowLogin), DORRATECState.LoginTab);
+        EntersState(Button(window.buttonsPanel, window.ShowSignUp), DORRATECState.SignUpTab);
         Button(login.loginPanel, window.ShowForgotPassword);
         Button(login.forgotPasswordPanel, login.OnSendForgotPasswordButton);
         Button(login.inactiveAccountPanel, login.OnResendActivationButton);
@@ -460,6 +483,8 @@ public static class MainScene
         selection.editMastersOptionsPannel = Panel<RectTransform>(selection.transform, "EditMastersOptions").gameObject;
         Button(selection.editMastersOptionsPannel, () => copy.gameObject.SetActive(true), "CopyToProject");
         Button(selection.editMastersOptionsPannel, selection.OnDeleteButton);
+        // My Space: a new spec from a floor plan.
+        EntersState(Panel<Button>(selection.transform, "MySpace"), DORRATECState.CreateMySpace);
         selection.gameObject.SetActive(false);
         return selection;
     }
@@ -493,12 +518,42 @@ public static class MainScene
         vrImage.tooltipController = vrButton.AddComponent<UITooltipController>();
         vrImage.vrTooltipText = "VR Mode";
         vrImage.fpvTooltipText = "First Person View";
+        // The view buttons, 2D plan and 3D perspective, each a background with its icon.
+        var views = uiManager.editViews = Panel<UIViews>(uiManager.transform, "Views");
+        views.orthoViewBG = Button(views.gameObject, views.SetOrthoView).gameObject.AddComponent<Image>();
+        views.orthoViewIcon = Panel<Image>(views.orthoViewBG.transform, "Icon");
+        views.perspViewBG = Button(views.gameObject, views.SetPerspView).gameObject.AddComponent<Image>();
+        views.perspViewIcon = Panel<Image>(views.perspViewBG.transform, "Icon");
+        // The pop-up that asks before a job goes on: continue and cancel.
+        var warning = uiManager.warningPopUp = Panel<UIWarningWindow>(uiManager.transform, "WarningPopUp");
+        Button(warning.gameObject, warning.OnContinueButtonClicked);
+        warning.CancelButton = Button(warning.gameObject, warning.OnCancelButtonClicked);
 
         var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
         mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing");
         mySpec.prefabUIContainerSpecProduct = Prefab<UISpecProductsContainer>("SpecProductsContainer");
         mySpec.prefabUISpecProduct = Prefab<UISpecProductController>("SpecProduct");
         mySpec.prefabUIProductDivider = Prefab<RectTransform>("ProductDivider");
+        // A drawing card: its click picks the drawing up to place it; its edit and delete buttons,
+        // the cart's add and remove under their holder, and its product pages' arrows (the right
+        // one of four products, beside the cart buttons, and of five). A product's click opens
+        // its card.
+        var drawingCard = mySpec.prefabUISpecDrawing.GetComponent<UISpecDrawingController>();
+        mySpec.prefabUISpecDrawing.AddComponent<Button>().onClick.AddListener(drawingCard.OnClicked);
+        using (EngineHost.BeginPrefab())
+        {
+            drawingCard.editDrawingButton = Button(drawingCard.gameObject, drawingCard.EditDrawingButton);
+            drawingCard.deleteDrawingButton = Button(drawingCard.gameObject, drawingCard.DeleteDrawingButton);
+            drawingCard.cartButtonsHolder = Panel<RectTransform>(drawingCard.transform, "CartButtons").gameObject;
+            drawingCard.addToCartButton = Panel<Button>(drawingCard.cartButtonsHolder.transform, "AddToCart");
+            UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(drawingCard.addToCartButton.onClick, drawingCard.OnAddToCartButton, true);
+            drawingCard.removeFromCartButton = Panel<Button>(drawingCard.cartButtonsHolder.transform, "RemoveFromCart");
+            UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(drawingCard.removeFromCartButton.onClick, drawingCard.OnAddToCartButton, false);
+            drawingCard.LeftArrow = Button(drawingCard.gameObject, drawingCard.PreviousPage, "LeftArrow");
+            drawingCard.FourSlotRightArrow = Button(drawingCard.gameObject, drawingCard.NextPage, "FourSlotRightArrow");
+            drawingCard.FiveSlotRightArrow = Button(drawingCard.gameObject, drawingCard.NextPage, "FiveSlotRightArrow");
+        }
+        mySpec.prefabUISpecProduct.AddComponent<Button>().onClick.AddListener(mySpec.prefabUISpecProduct.GetComponent<UISpecProductController>().SpecProductSelected);
 
         // Two cards of one type: the catalogue product's and the generic product's.
         uiManager.uiSpecProductDetailManager = ProductDetail(canvas, "SpecProductDetail");
@@ -665,6 +720,15 @@ public static class MainScene
         }
         var roomTemplates = uiManager.uIRoomTemplatesManager = Panel<UIRoomTemplatesManager>(canvas, "RoomTemplates");
         roomTemplates.roomTemplateUIPrefab = Prefab<UIRoomTemplate>("RoomTemplateCard");
+        // A card's click loads its room; its edit and delete buttons. The new room's button.
+        var roomCard = roomTemplates.roomTemplateUIPrefab.GetComponent<UIRoomTemplate>();
+        roomTemplates.roomTemplateUIPrefab.AddComponent<Button>().onClick.AddListener(roomCard.RoomTemplateSelected);
+        using (EngineHost.BeginPrefab())
+        {
+            Button(roomCard.gameObject, roomCard.EditRoom);
+            roomCard.deleteButton = Button(roomCard.gameObject, roomCard.OnDeleteButton).gameObject;
+        }
+        Button(roomTemplates.gameObject, roomTemplates.OnCreateNewRoomButton);
         var categories = Panel<UICategoryBrowseManager>(canvas, "CategoryBrowse");
         categories.Category = Prefab<UICategoryController>("Category");
         categories.ProductType = Prefab<UICategoryProductTypeController>("ProductType");
@@ -675,8 +739,19 @@ public static class MainScene
         var tile = gallery.GalleryImagePrefab.GetComponent<UIGalleryImage>();
         tile.toggle = PrefabChild<Toggle>(tile.gameObject, "Select");
         tile.toggle.onValueChanged.AddListener(tile.OnSelect);
+        // A tile's click shows its picture large.
+        gallery.GalleryImagePrefab.AddComponent<Button>().onClick.AddListener(tile.PreviewThisImage);
         gallery.selectionText = Label(gallery, "Selection");
         gallery.selectionTextParams = gallery.selectionText.gameObject.AddComponent<LocalizationParamsManager>();
+        // Select all and download the selected; the selection's bar, to deselect all or delete
+        // them, and the delete's confirmation.
+        Button(gallery.gameObject, gallery.OnSelectAll);
+        gallery.downloadButton = Button(gallery.gameObject, gallery.OnDownload);
+        gallery.selectionPanel = Panel<RectTransform>(gallery.transform, "SelectionBar").gameObject;
+        Button(gallery.selectionPanel, gallery.OnDeselectAll);
+        Button(gallery.selectionPanel, gallery.OnDelete);
+        gallery.deleteConfirmPanel = Panel<RectTransform>(gallery.transform, "DeleteConfirm").gameObject;
+        Button(gallery.deleteConfirmPanel, gallery.OnDeleteConfirm);
         var mounting = Panel<UIMountingController>(canvas, "Mounting");
         mounting.mountPointUI = MountPoint("MountPoint");
         mounting.mountPointUiADA = MountPoint("MountPointADA");
@@ -757,6 +832,24 @@ public static class MainScene
         var cart = Panel<UIEcommerceManager>(canvas, "ShoppingCart");
         cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
         cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
+        // A row: its quantity, taken as its editing ends; its delete button; the toggle that shows
+        // its products (shown at first). The rows' list, a row and its products fit their contents.
+        var cartRow = cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>();
+        cart.cartItemsList = Panel<VerticalLayoutGroup>(cart.transform, "Items").transform;
+        cart.cartItemPrefab.AddComponent<HorizontalLayoutGroup>();
+        cart.cartItemPrefab.AddComponent<ContentSizeFitter>();
+        using (EngineHost.BeginPrefab())
+        {
+            cartRow.quantityField = Panel<TMP_InputField>(cartRow.transform, "Quantity");
+            cartRow.quantityField.onEndEdit.AddListener(cartRow.OnEditQuantity);
+            Button(cartRow.gameObject, cartRow.OnDeleteButton);
+            var cartProducts = Panel<VerticalLayoutGroup>(cartRow.transform, "Products");
+            cartProducts.gameObject.AddComponent<ContentSizeFitter>();
+            cartRow.productDetailsList = Panel<RectTransform>(Panel<RectTransform>(cartProducts.transform, "Details"), "List");
+            var showProducts = Panel<Toggle>(cartRow.transform, "ShowProducts");
+            showProducts.isOn = true;
+            showProducts.onValueChanged.AddListener(cartRow.OnShowProductDetailToggle);
+        }
 
         // The tooltip (its fade is an animation: shown, then faded out by the bool FadeOut) and the
         // tutorial overlay with an animator of its own (the steps were the controller asset's).
@@ -818,6 +911,9 @@ public static class MainScene
         var downloads = Panel<UIDownloadTabsManager>(canvas, "DownloadTabs");
         (downloads.TabActive, downloads.TabInactive) = (active, inactive);
         downloads.galleryFilterButtons = Panel<RectTransform>(downloads.transform, "GalleryFilters").gameObject;
+        // The gallery's filters: all, 4K, standard and 360 pictures.
+        foreach (UnityAction onClick in new UnityAction[] { gallery.ShowAllImages, gallery.ShowHDImages, gallery.ShowStandardImages, gallery.Show360Images })
+            Button(downloads.galleryFilterButtons, onClick);
         downloads.tabs = new List<UIDownloadTabController>();
         foreach (var (id, panel) in new (UIDownloadTabController.TabInfo.TabId, Component)[] { (UIDownloadTabController.TabInfo.TabId.Gallery, gallery),
             (UIDownloadTabController.TabInfo.TabId.Brochure, brochure) })
@@ -977,6 +1073,12 @@ public static class MainScene
         // The product's attributes go in two columns.
         card.containerColumn1 = Panel<VerticalLayoutGroup>(card.transform, "Column1").transform;
         card.containerColumn2 = Panel<VerticalLayoutGroup>(card.transform, "Column2").transform;
+        // Its buttons: copy the details, download the Revit file and the spec sheet, publish the
+        // draft series.
+        Button(card.gameObject, card.OnCopyButtonPressed);
+        card.downloadRevitFileButton = Button(card.gameObject, card.OnDownloadRevitFileButtonPressed).gameObject;
+        card.downloadSpecSheetButton = Button(card.gameObject, card.OnDownloadSpecSheetButtonPressed).gameObject;
+        card.publishDraftButton = Button(card.gameObject, card.OnPublishDraftButtonPressed).gameObject;
         return card;
     }
 
@@ -1169,6 +1271,13 @@ public static class MainScene
     // A private serialised field, as the inspector sets it.
     static void Set(object component, string field, object value) =>
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+
+    // A button's StateChanger, which its click asks to enter the state by name.
+    static void EntersState(Button button, DORRATECState state)
+    {
+        var changer = button.gameObject.AddComponent<StateChanger>();
+        button.onClick.AddListener(() => changer.EnterStateTrigger(state.ToString()));
+    }
 
     // StateListeners calling the handlers when the state is entered, or left.
     static void Listen(DORRATECState state, params UnityAction[] onEnter) => Listener(state, onEnter, new UnityAction[0]);
