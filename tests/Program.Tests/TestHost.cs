@@ -52,6 +52,10 @@ static class TestHost
     /// <summary>Console commands through the host loop; what they printed.</summary>
     public static string Run(params string[] lines) => string.Concat(lines.Select(Host.Execute));
 
+    /// <summary>Presses the scene's button of that name (its handler's, as the scene names it) on or under the object.</summary>
+    public static void Click(Component on, string button) =>
+        on.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == button).onClick.Invoke();
+
     public static string LogIn(string password = Password) => Run(
         "set ATLogin.UserName " + User,
         "set ATLogin.Password " + password,

@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using DORRATEC;
 using StandinServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The room screen's screenshots (standard and 4K) and the spec's screenshot gallery.</summary>
@@ -74,18 +75,20 @@ public class ScreenshotJobTests
         string[] Shown() => Tiles().Where(t => t.gameObject.activeSelf).Select(t => t.ssName).OrderBy(n => n).ToArray();
 
         Assert.Equal(new[] { "Lobby_360", "Lobby_4K", "Lobby_SD" }, Shown());
-        Shell.Run("call ImageGallery.ShowHDImages");
+        // The download panel's filter buttons.
+        var filters = Shell.Find<UIDownloadTabsManager>();
+        TestHost.Click(filters, "ShowHDImages");
         Assert.Equal(new[] { "Lobby_4K" }, Shown());
-        Shell.Run("call ImageGallery.ShowStandardImages");
+        TestHost.Click(filters, "ShowStandardImages");
         Assert.Equal(new[] { "Lobby_SD" }, Shown());
-        Shell.Run("call ImageGallery.Show360Images");
+        TestHost.Click(filters, "Show360Images");
         Assert.Equal(new[] { "Lobby_360" }, Shown());
-        Shell.Run("call ImageGallery.ShowAllImages");
+        TestHost.Click(filters, "ShowAllImages");
         Assert.Equal(3, Shown().Length);
 
         // A tile's click shows its picture large.
         var gallery = Shell.Find<ImageGallery>();
-        Tiles()[1].PreviewThisImage();
+        Tiles()[1].GetComponent<Button>().onClick.Invoke();
         Assert.Equal((Tiles()[1].img, true), (gallery.PreviewImage.sprite, gallery.PreviewImagePanel.gameObject.activeSelf));
     }
 
@@ -95,15 +98,21 @@ public class ScreenshotJobTests
         var spec = RoomWithShots();
         Shell.Open(spec);
         var gallery = Shell.Find<ImageGallery>();
-        Shell.Run("call ImageGallery.OnSelectAll");
+        TestHost.Click(gallery, "OnSelectAll");
+        TestHost.Click(gallery, "OnDeselectAll");
+        Assert.Equal((false, false), (gallery.selectionPanel.activeSelf, gallery.downloadButton.interactable));
+        TestHost.Click(gallery, "OnSelectAll");
         Assert.Equal((true, "3 images selected"), (gallery.selectionPanel.activeSelf, gallery.selectionText.GetComponent<TMPro.TMP_Text>().text));
 
-        Shell.Run("call ImageGallery.OnDownload", "wait");
+        gallery.downloadButton.onClick.Invoke();
+        Shell.Run("wait");
         string folder = Path.Combine(Application.persistentDataPath, "Screenshots", spec.Id);
         Assert.Equal(new[] { "Lobby_360.png", "Lobby_4K.png", "Lobby_SD.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
 
         Tiles().Single(t => t.ssName == "Lobby_SD").toggle.isOn = false;
-        Shell.Run("call ImageGallery.OnDelete", "call ImageGallery.OnDeleteConfirm", "wait");
+        TestHost.Click(gallery, "OnDelete");
+        TestHost.Click(gallery, "OnDeleteConfirm");
+        Shell.Run("wait");
         Assert.Equal(new[] { "Lobby_SD" }, Tiles().Select(t => t.ssName));
         Assert.Equal(new[] { "Lobby_SD" }, StoredShots(spec).Select(s => (string)s["screenShotName"]));
         Assert.False(gallery.selectionPanel.activeSelf);

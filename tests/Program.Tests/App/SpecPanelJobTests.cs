@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -43,9 +44,11 @@ public class SpecPanelJobTests
         Assert.Equal("Vanity wall", (string)Shell.Server.Specs[long.Parse(spec)].Data["drawings"][0]["name"]);
         Assert.Equal(new[] { "AR-100-W", "FL-200-DC", "GD-300-C", "BZ-400-S" }, Rows(card, true));
         Assert.Equal(("1 - 4 of 6 Products", true, false), (card.productQuantity.text, card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
-        card.NextPage();
+        card.FourSlotRightArrow.onClick.Invoke();
         Assert.Equal(new[] { "PS-500-C", "SG-600-36" }, Rows(card, true));
         Assert.Equal((false, true), (card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
+        card.LeftArrow.onClick.Invoke();
+        Assert.Equal(("1 - 4 of 6 Products", "AR-100-W"), (card.productQuantity.text, Rows(card, true)[0]));
     }
 
     [Fact]
@@ -54,9 +57,10 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec("Delete Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Shell.Run("call UISpecDrawingController.DeleteDrawingButton");
+        Assert.Single(Cards()).deleteDrawingButton.onClick.Invoke();
         Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
-        Shell.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+        TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
+        Shell.Run("wait");
 
         Assert.Empty(Cards());
         Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
@@ -70,7 +74,8 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec("Place Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Shell.Run("call UISpecDrawingController.OnClicked", "wait");
+        Assert.Single(Cards()).GetComponent<Button>().onClick.Invoke();
+        Shell.Run("wait");
 
         Assert.NotEqual(DrawingPlacer.PlacementMode.None, DrawingPlacer.Instance.placementMode);
         var held = DrawingPlacer.Instance.GetSelectedDrawing();
@@ -87,7 +92,8 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec("Edit Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Shell.Run("call UISpecDrawingController.EditDrawingButton", "wait");
+        Assert.Single(Cards()).editDrawingButton.onClick.Invoke();
+        Shell.Run("wait");
 
         Assert.True(Shell.WaitFor("DrawingEditor"), "no DrawingEditor state");
         Assert.Equal(spec.DrawingId, DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
@@ -100,12 +106,14 @@ public class SpecPanelJobTests
         Shell.Open(spec);
         var card = Assert.Single(Cards());
 
-        Shell.Run("call UISpecDrawingController.OnAddToCartButton true", "wait");
+        card.addToCartButton.onClick.Invoke();
+        Shell.Run("wait");
         Assert.True(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.Equal((true, false, true), (card.isOnCart, card.addToCartButton.gameObject.activeSelf, card.removeFromCartButton.gameObject.activeSelf));
         Assert.Equal("1", UIManager.Instance.shoppingCartCountText.text);
 
-        Shell.Run("call UISpecDrawingController.OnAddToCartButton false", "wait");
+        card.removeFromCartButton.onClick.Invoke();
+        Shell.Run("wait");
         Assert.False(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.False(card.isOnCart);
         Assert.Equal("0", UIManager.Instance.shoppingCartCountText.text);
@@ -117,7 +125,8 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec("Detail Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
+        Assert.Single(Cards()).panelContainerProduct.GetComponentInChildren<UISpecProductController>().GetComponent<Button>().onClick.Invoke();
+        Shell.Run("wait");
 
         var card = UIManager.Instance.uiSpecProductDetailManager;
         Assert.Equal(1, card.canvasGroup.alpha);
@@ -135,8 +144,9 @@ public class SpecPanelJobTests
         Shell.Open(spec);
         Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
 
-        Shell.Run("call UIProductDetailManager.OnCopyButtonPressed", "call UIProductDetailManager.OnDownloadRevitFileButtonPressed",
-            "call UIProductDetailManager.OnDownloadSpecSheetButtonPressed", "wait");
+        foreach (var button in new[] { "OnCopyButtonPressed", "OnDownloadRevitFileButtonPressed", "OnDownloadSpecSheetButtonPressed" })
+            TestHost.Click(UIManager.Instance.uiSpecProductDetailManager, button);
+        Shell.Run("wait");
 
         Assert.Equal("Aria Wall-Hung Lavatory, Northshore\nAR-100-W\nNorthshore\nList Price:525.15 CAD\n\nFeatures\n\nMounting\nWall-hung\n\nMaterial\nVitreous china\n\n",
             GUIUtility.systemCopyBuffer);
@@ -183,8 +193,9 @@ public class SpecPanelJobTests
             var card = UIManager.Instance.uiSpecProductDetailManager;
             Assert.True(card.draftTag.activeSelf && card.publishDraftButton.activeSelf);
 
-            card.OnPublishDraftButtonPressed();
-            Shell.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+            card.publishDraftButton.GetComponent<Button>().onClick.Invoke();
+            TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
+            Shell.Run("wait");
 
             Assert.False((bool)series["draft"]);
             Assert.Equal((false, 0f), (card.draftTag.activeSelf, card.canvasGroup.alpha));

@@ -145,6 +145,18 @@ public class StartJobTests
     }
 
     [Fact]
+    public void TheLoginWindowsSignUpAndLoginButtonsEnterTheirTabsStates()
+    {
+        Shell.Start();
+        var window = Shell.Find<UIQuickStartWindowController>();
+
+        TestHost.Click(window, "ShowSignUp");
+        Assert.True(Shell.WaitFor("SignUpTab"));
+        TestHost.Click(window, "ShowLogin");
+        Assert.True(Shell.WaitFor("LoginTab"));
+    }
+
+    [Fact]
     public void StatesAreEnteredByNameAndBoolAndTheirListenersHearEnterAndExit()
     {
         Shell.Start();

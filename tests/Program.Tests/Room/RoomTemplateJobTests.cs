@@ -18,7 +18,8 @@ namespace RoomJobs
         // A new room drawn in the room editor (a fifth point on the far wall, a light), named and saved as new.
         internal static void SaveNewRoom(string name, bool toProject = false)
         {
-            TestHost.Run("call UIRoomTemplatesManager.OnCreateNewRoomButton", "wait");
+            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager, "OnCreateNewRoomButton");
+            TestHost.Run("wait");
             Assert.True(Rooms.WaitFor("RoomEdit2D"));
             UIRoomEditor.instance.CreateWallPoint(new Vector3(0, 0, 2.5f), MeshCreator.instance.backWalls[1].transform);
             Rooms.Place(WALL_DECOR_TYPE.Light, new Vector3(1, 0, -0.5f));
@@ -53,7 +54,7 @@ namespace RoomJobs
             TestHost.Run("key Z", "wait");
             Assert.Equal((specId + "0002", 5), (Rooms_.currentRoomDefinition.roomId, MeshCreator.instance.backWalls.Count));
 
-            UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1].OnDeleteButton();
+            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1], "OnDeleteButton");
             Assert.Equal(new[] { specId + "0001" }, Rooms_.specRoomDefinitions.Select(r => r.roomId));
         }
 

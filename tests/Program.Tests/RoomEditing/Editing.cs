@@ -102,7 +102,7 @@ namespace RoomEditing
         public static void Open2D(Spec spec)
         {
             Open(spec);
-            Run("call UIViews.SetOrthoView");
+            UIManager.Instance.editViews.orthoViewBG.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.True(WaitFor("RoomEdit2D"), "no RoomEdit2D state");
             Run("wait");
         }

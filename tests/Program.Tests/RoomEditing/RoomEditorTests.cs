@@ -37,7 +37,7 @@ namespace RoomEditing
                 Editing.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
             }
 
-            Editing.Run("call UIViews.SetPerspView");
+            UIManager.Instance.editViews.perspViewBG.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.True(Editing.WaitFor("RoomEdit3D"));
             Editing.Run("wait");
             Assert.Empty(editor.followPoints);
@@ -77,10 +77,11 @@ namespace RoomEditing
             Editing.Open2D(Editing.Seed());
 
             // The room is already one of the spec's, so saving asks: override or save as new.
-            Editing.Run("set UIRoomEditor.roomNameField \"Wide Room\"", "call UIRoomEditor.OnConfirmButton");
+            Editing.Run("set UIRoomEditor.roomNameField \"Wide Room\"");
+            TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
             Assert.Equal("True\nFalse\nSaving Wide Room\n", Editing.Run("get UIRoomEditor.saveWarningPanel.activeSelf",
                 "get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningTitleText"));
-            Editing.Run("call UIRoomEditor.OnSaveAsNewButton");
+            TestHost.Click(UIRoomEditor.instance, "OnSaveAsNewButton");
             Assert.True(Editing.WaitFor("RoomEdit3D"));
             Editing.Run("wait");
 
@@ -99,7 +100,8 @@ namespace RoomEditing
             Editing.Open2D(spec);
             Editing.DragCorner(2, new Vector3(3.04f, 0, 1.54f));
 
-            Editing.Run("call UIRoomEditor.OnConfirmButton", "call UIRoomEditor.OnOverrideButton");
+            TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
+            TestHost.Click(UIRoomEditor.instance, "OnOverrideButton");
             Assert.True(Editing.WaitFor("RoomEdit3D"));
             Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
 
@@ -123,6 +125,10 @@ namespace RoomEditing
                 Editing.Open2D(spec);
                 Editing.Run("call UIRoomEditor.OnConfirmButton");
                 Assert.Equal(rights + "\n" + !rights + "\n", Editing.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
+                if (!mine) continue;
+                // Into the spec, which has the room already: override or save as new.
+                TestHost.Click(UIRoomEditor.instance, "OnSaveToSpecButton");
+                Assert.Equal("False\nTrue\n", Editing.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace RoomEditing
@@ -24,17 +25,23 @@ namespace RoomEditing
             Assert.Equal("False\n", Editing.Run("get UIRoomTemplatesManager.projectRoomTemplatesHolder.activeSelf"));
 
             // Cancelled, the warning leaves the room as it is and forgets the card.
-            Picker.specRoomTemplateUIObjects[1].RoomTemplateSelected();
+            Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
             Assert.Equal("True\nLoading Square Room\n", Editing.Run("get UIWarningWindow.gameObject.activeSelf", "get UIWarningWindow.LeftAlignedTitle"));
-            Editing.Run("call UIWarningWindow.OnCancelButtonClicked", "wait");
+            TestHost.Click(UIManager.Instance.warningPopUp, "OnCancelButtonClicked");
+            Editing.Run("wait");
             Assert.Equal("1", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Null(UIManager.Instance.warningPopUp.OnWarningWindowContinue);
 
-            Picker.specRoomTemplateUIObjects[1].RoomTemplateSelected();
-            Editing.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+            Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
+            TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
+            Editing.Run("wait");
             Assert.Equal("2", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Equal(3f, RoomWidth());
             Assert.Equal(new[] { false, true }, Picker.specRoomTemplateUIObjects.Select(c => c.selectionOverlay.activeSelf));
+
+            // A card's edit button puts the room editor's name panel and corner markers up.
+            TestHost.Click(Picker.specRoomTemplateUIObjects[1], "EditRoom");
+            Assert.Equal((true, MeshCreator.instance.wallProperties.Count), (UIRoomEditor.instance.roomNamePanel.activeSelf, UIRoomEditor.instance.followPoints.Count));
         }
     }
 }

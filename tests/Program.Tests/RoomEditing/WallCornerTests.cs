@@ -30,7 +30,8 @@ namespace RoomEditing
             Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
             var wall = MeshCreator.instance.backWalls[1].GetComponent<MeshRenderer>();
             Assert.Equal("Selected Wall", wall.material.name);
-            Editing.Run("call UIWallEditorFloating.CreatePoint", "wait");
+            TestHost.Click(UIRoomEditor.instance.wallOptions, "CreatePoint");
+            Editing.Run("wait");
             Assert.Equal(new Vector3(0.5f, 0, 1.55f), Corners()[2], Editing.Near);
             Assert.Equal(5, UIRoomEditor.instance.followPoints.Count);
             Assert.Equal(new[] { "3.00", "2.50", "1.50", "3.00", "4.00" }, Editing.WallLabels());
@@ -39,7 +40,8 @@ namespace RoomEditing
             // The new corner's marker clicked, then its delete option.
             UIRoomEditor.instance.followPoints[2].OnPointerClick(null);
             Assert.Equal("2\n", Editing.Run("get UIDeletePoint.id"));
-            Editing.Run("call UIDeletePoint.RemoveWallPoint", "wait");
+            UIRoomEditor.instance.deleteWallPointOption.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Editing.Run("wait");
             Assert.Equal(4, UIRoomEditor.instance.followPoints.Count);
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
         }

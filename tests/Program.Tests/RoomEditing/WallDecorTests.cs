@@ -1,6 +1,7 @@
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace RoomEditing
@@ -32,7 +33,8 @@ namespace RoomEditing
             Assert.Equal(material, model.material.name);
 
             Editing.Click2D(door.transform.position + new Vector3(0.2f, 0, 0));
-            Editing.Run("call UIDeleteWallDecor.RemoveWallDecor", "wait");
+            UIRoomEditor.instance.deleteWallDecorOption.GetComponent<Button>().onClick.Invoke();
+            Editing.Run("wait");
             Assert.True(door == null);
             Assert.Empty(MeshCreator.instance.wallProperties[0].wallDecorTypes);
             Assert.Empty(UIRoomEditor.instance.followDoors);
@@ -48,10 +50,10 @@ namespace RoomEditing
 
             Editing.Click2D(light.transform.position);
             Assert.Equal("Light(Clone)\nLight(Clone)\n", Editing.Run("get UILightOptionsFloating.lightEdit.wallDecor", "get UILightOptionsFloating.lightDelete.wallDecor"));
-            Editing.Run("call UIEditLight.ShowLightEditOptions");
+            UIRoomEditor.instance.lightOptions.lightEdit.GetComponent<Button>().onClick.Invoke();
             Assert.Equal("True\nLight(Clone)\n", Editing.Run("get UILightEditor.gameObject.activeSelf", "get UILightEditor.lightToEdit"));
 
-            UIRoomEditor.instance.lightOptions.lightDelete.RemoveWallDecor();
+            UIRoomEditor.instance.lightOptions.lightDelete.GetComponent<Button>().onClick.Invoke();
             Editing.Run("wait");
             Assert.True(light == null);
             Assert.Empty(MeshCreator.instance.lights);

@@ -14,10 +14,13 @@ namespace RoomEditing
         // The editor's rows shown: the bands and the trims.
         static UIWallDivision[] Rows() => UIRoomEditor.instance.finishTabWallDivisions.GetComponentsInChildren<UIWallDivision>();
 
+        static UIWallDivisionEditor Editor => UIRoomEditor.instance.finishTabWallDivisions;
+
         static void OpenOnWall1()
         {
             Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
-            Editing.Run("call UIWallEditorFloating.OpenWallDivisionEditor true");
+            TestHost.Click(UIRoomEditor.instance.wallOptions, "OpenWallDivisionEditor");
+            Editing.Run("wait");
         }
 
         [Fact]
@@ -25,11 +28,13 @@ namespace RoomEditing
         {
             Editing.Open2D(Editing.Seed());
             OpenOnWall1();
-            Editing.Run("call UIWallDivisionEditor.AddDivision 0.7", "call UIWallDivisionEditor.AddDivision 0.3",
-                "call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
+            Editing.Run("call UIWallDivisionEditor.AddDivision 0.7", "call UIWallDivisionEditor.AddDivision 0.3");
+            TestHost.Click(Editor, "OnTopTrimToggled");
+            TestHost.Click(Editor, "OnBottomTrimToggled");
             Assert.Equal("2.75m\n", Editing.Run("get UIWallDivisionEditor.TotalHeightDisplay"));
 
-            Editing.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
+            TestHost.Click(Editor, "SaveAndCloseWindow");
+            Editing.Run("wait");
             var wall = MeshCreator.instance.wallProperties[1];
             Assert.Equal(new[] { 0.05f, 0.3f, 0.7f, 0.95f }, wall.division);
             Assert.True(wall.trimTop && wall.trimBottom);
@@ -41,8 +46,13 @@ namespace RoomEditing
             OpenOnWall1();
             var values = Rows().Select(r => r.slider.value).OrderBy(v => v).ToArray();
             Assert.Equal(new[] { 0.05f, 0.3f, 0.7f, 0.95f }, values);
-            var editor = UIRoomEditor.instance.finishTabWallDivisions;
-            Assert.True(editor.trimTopSlider.gameObject.activeSelf && editor.trimBottomSlider.gameObject.activeSelf);
+            Assert.True(Editor.trimTopSlider.gameObject.activeSelf && Editor.trimBottomSlider.gameObject.activeSelf);
+
+            // Closed without saving, a band added is not kept.
+            Editing.Run("call UIWallDivisionEditor.AddDivision 0.5");
+            TestHost.Click(Editor, "CloseWindow");
+            Editing.Run("wait");
+            Assert.Equal((false, 4), (Editor.gameObject.activeSelf, MeshCreator.instance.wallProperties[1].division.Count));
         }
 
         /// <summary>Up to ten bands besides the trims: the add button hides at the limit and comes back when one goes.</summary>

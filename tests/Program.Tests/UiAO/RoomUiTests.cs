@@ -158,7 +158,7 @@ public class RoomUiTests
         Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
         Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
 
-        App.Run("set UIEcommerceShoppingCartItem.quantityField 3", "call UIEcommerceShoppingCartItem.OnEditQuantity 3", "call UIEcommerceShoppingCartItem.OnSelectToggle");
+        App.Run("set UIEcommerceShoppingCartItem.quantityField 3", "call UIEcommerceShoppingCartItem.OnSelectToggle");
         Assert.Equal(3, cart.cartItems.Single().quantity);
         Assert.Same(row, cart.selectedItems.Single());
 

@@ -134,7 +134,10 @@ public class SpecListTests
     {
         string name = App.Unique("My Washroom");
         App.LogIn();
-        App.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait", "set UICreateMySpace.SpaceName Draft", "call UICreateMySpace.OnBackButtonClicked");
+        // The spec list's My Space button.
+        TestHost.Click(List, "MySpace");
+        Assert.True(App.WaitFor("CreateMySpace"));
+        App.Run("wait", "set UICreateMySpace.SpaceName Draft", "call UICreateMySpace.OnBackButtonClicked");
         Assert.True(App.WaitFor("Login"));
         var space = App.Find<UICreateMySpace>();
         Assert.Equal("", space.SpaceName.text);

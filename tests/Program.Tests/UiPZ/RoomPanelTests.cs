@@ -230,7 +230,15 @@ public class UiPZRoomPanelTests
         rows[0].OnDeleteButton();
         Pz.Run("wait");
         Assert.Equal(new[] { "41051" }, Object.FindObjectsOfType<UIProductDetailCartItem>().Select(r => r.productId));
-        Assert.Equal(1, Object.FindObjectOfType<UIEcommerceShoppingCartItem>().productCount);
+        var row = Object.FindObjectOfType<UIEcommerceShoppingCartItem>();
+        Assert.Equal(1, row.productCount);
+
+        // The row's toggle hides its products; its delete button takes the drawing out of the cart.
+        row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "ShowProducts").isOn = false;
+        Assert.Equal((false, true), (row.productDetailsList.parent.gameObject.activeSelf, row.productDetailsUnderline.activeSelf));
+        TestHost.Click(row, "OnDeleteButton");
+        Pz.Run("wait");
+        Assert.Empty(Pz.Find<UIEcommerceManager>().cartItems);
     }
 
     [Fact]
