@@ -897,6 +897,10 @@ public static class MainScene
             var showProducts = Panel<Toggle>(cartRow.transform, "ShowProducts");
             showProducts.isOn = true;
             showProducts.onValueChanged.AddListener(cartRow.OnShowProductDetailToggle);
+            // Its select toggle, and a product row's delete button.
+            Panel<Toggle>(cartRow.transform, "Select").onValueChanged.AddListener(cartRow.OnSelectToggle);
+            var cartProduct = cartRow.productDetailsPrefab.GetComponent<UIProductDetailCartItem>();
+            Button(cartProduct.gameObject, cartProduct.OnDeleteButton, "DeleteProduct");
         }
 
         // The tooltip (its fade is an animation: shown, then faded out by the bool FadeOut) and the
@@ -1058,7 +1062,18 @@ public static class MainScene
             slot.projectType = type;
             slot.FacilityButton = Button(slot.gameObject, slot.OnFacilityTypeClicked);
         }
+        // The layout and floor-plan tiles pick themselves; the dialogues' continue and back
+        // buttons, and the space's name checked as it is typed.
+        explore.LayoutPrefab.AddComponent<Button>().onClick.AddListener(explore.LayoutPrefab.GetComponent<UILayoutType>().OnLayoutTypeSelected);
+        explore.ContinueBtn = Button(explore.gameObject, explore.OnContinueButtonClicked);
+        Button(explore.gameObject, explore.OnBackButtonClicked);
         var createMySpace = Panel<UICreateMySpace>(canvas, "CreateMySpace");
+        createMySpace.FloorPlanPrefab = Prefab<UISpaceFloorPlan>("FloorPlan").GetComponent<UISpaceFloorPlan>();
+        createMySpace.FloorPlanPrefab.gameObject.AddComponent<Button>().onClick.AddListener(createMySpace.FloorPlanPrefab.OnClick);
+        createMySpace.ContinueBtn = Button(createMySpace.gameObject, createMySpace.OnContinueButtonClicked);
+        Button(createMySpace.gameObject, createMySpace.OnBackButtonClicked);
+        createMySpace.SpaceName = Panel<TMP_InputField>(createMySpace.transform, "SpaceName");
+        createMySpace.SpaceName.onValueChanged.AddListener(createMySpace.OnSpaceNameEdit);
         // The guest's sign-in popup starts hidden.
         var guestLogin = Panel<UIGuestLogin>(canvas, "GuestLogin");
         guestLogin.canvas = guestLogin.gameObject.AddComponent<CanvasGroup>();

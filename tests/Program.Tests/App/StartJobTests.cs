@@ -78,8 +78,9 @@ public class StartJobTests
         Assert.Equal("Guest User", Shell.Find<UIUserSettingsManager>().nameText.text);
         Assert.Equal(0, Shell.Find<DorratecApplication>().userLocation.country.id);
 
-        Shell.Find<UIExploreDorratec>().LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).OnLayoutTypeSelected();
-        Shell.Run("call UIExploreDorratec.OnContinueButtonClicked");
+        var explore = Shell.Find<UIExploreDorratec>();
+        explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        TestHost.Click(explore, "OnContinueButtonClicked");
         Assert.True(Shell.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal(demo, SpecBuilder.Instance.currentSpec.name);
     }

@@ -158,11 +158,12 @@ public class RoomUiTests
         Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
         Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
 
-        App.Run("set UIEcommerceShoppingCartItem.quantityField 3", "call UIEcommerceShoppingCartItem.OnSelectToggle");
+        App.Run("set UIEcommerceShoppingCartItem.quantityField 3");
+        row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "Select").isOn = true;
         Assert.Equal(3, cart.cartItems.Single().quantity);
         Assert.Same(row, cart.selectedItems.Single());
 
-        product.OnDeleteButton();
+        TestHost.Click(product, "DeleteProduct");
         App.Run("wait");
         Assert.Empty(cart.cartItems);
         Assert.Empty(cart.selectedItems);

@@ -100,9 +100,9 @@ public class SpecListTests
         Assert.Equal(clinic, layout.label.text);
         Assert.False(explore.ContinueBtn.interactable);
 
-        layout.OnLayoutTypeSelected();
+        layout.GetComponent<Button>().onClick.Invoke();
         Assert.True(explore.ContinueBtn.interactable);
-        App.Run("call UIExploreDorratec.OnContinueButtonClicked");
+        TestHost.Click(explore, "OnContinueButtonClicked");
         Assert.True(App.WaitFor("RoomEdit3D"));
         Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
         Assert.False(layout.Selection.activeSelf);
@@ -118,7 +118,7 @@ public class SpecListTests
         Assert.True(explore.NoDemoSpecsScreen.activeSelf);
         Assert.False(explore.ContinueBtn.interactable);
 
-        App.Run("call UIExploreDorratec.OnBackButtonClicked");
+        TestHost.Click(explore, "OnBackButtonClicked");
         Assert.True(App.WaitFor("Login"));
         string spec = App.Unique("Demo Lobby");
         Seed.Spec(spec, user);
@@ -137,7 +137,8 @@ public class SpecListTests
         // The spec list's My Space button.
         TestHost.Click(List, "MySpace");
         Assert.True(App.WaitFor("CreateMySpace"));
-        App.Run("wait", "set UICreateMySpace.SpaceName Draft", "call UICreateMySpace.OnBackButtonClicked");
+        App.Run("wait", "set UICreateMySpace.SpaceName Draft");
+        TestHost.Click(App.Find<UICreateMySpace>(), "OnBackButtonClicked");
         Assert.True(App.WaitFor("Login"));
         var space = App.Find<UICreateMySpace>();
         Assert.Equal("", space.SpaceName.text);
@@ -147,15 +148,16 @@ public class SpecListTests
         Assert.Equal(4, plan.roomTemplate.roomDefinition[0].wallProperties.Length);
         Assert.False(space.LoadingPanel.activeSelf);
 
-        plan.OnClick();
+        plan.GetComponent<Button>().onClick.Invoke();
         Assert.True(plan.Selection.activeSelf);
         Assert.False(space.ContinueBtn.interactable);
-        App.Run("call UICreateMySpace.OnSpaceNameEdit \"  \"");
+        App.Run("set UICreateMySpace.SpaceName \"  \"");
         Assert.False(space.ContinueBtn.interactable);
-        App.Run($"set UICreateMySpace.SpaceName \"{name}\"", $"call UICreateMySpace.OnSpaceNameEdit \"{name}\"");
+        App.Run($"set UICreateMySpace.SpaceName \"{name}\"");
         Assert.True(space.ContinueBtn.interactable);
 
-        App.Run("call UICreateMySpace.OnContinueButtonClicked", "wait");
+        TestHost.Click(space, "OnContinueButtonClicked");
+        App.Run("wait");
         Assert.True(App.WaitFor("RoomEdit3D"));
         var spec = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name);
         Assert.Equal("Rectangular Room", (string)spec.Config["config"]["roomTemplate"]["roomTitle"]);

@@ -227,7 +227,7 @@ public class UiPZRoomPanelTests
             rows.Select(r => (r.productId, r.productNameText.text, r.productDetailsText.text)));
         Assert.All(rows, r => Assert.Equal(DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, r.productImage.sprite.texture.width));
 
-        rows[0].OnDeleteButton();
+        TestHost.Click(rows[0], "DeleteProduct");
         Pz.Run("wait");
         Assert.Equal(new[] { "41051" }, Object.FindObjectsOfType<UIProductDetailCartItem>().Select(r => r.productId));
         var row = Object.FindObjectOfType<UIEcommerceShoppingCartItem>();
