@@ -27,7 +27,7 @@ public class AssetToolTests
     public void LoginWithTheSeededAccountSignsInAndHidesThePanel()
     {
         TestHost.StartAssetTool();
-        TestHost.LogIn();
+        TestHost.LogInAssetTool();
 
         Assert.Equal("False\n", TestHost.Run("get ATLogin.gameObject.activeSelf"));
         Assert.Equal("1001\n", TestHost.Run("call RemoteDataService.GetUserId"));
@@ -37,7 +37,7 @@ public class AssetToolTests
     public void HeaderShowsTheUserAndTheEnvironment()
     {
         TestHost.StartAssetTool();
-        TestHost.LogIn();
+        TestHost.LogInAssetTool();
 
         Assert.Equal(TestHost.User + "\nprod\n", TestHost.Run("get ATHeader.usernameDisplay", "get ATHeader.environmentDisplay"));
     }
@@ -46,7 +46,7 @@ public class AssetToolTests
     public void AuditComparesEachBundlesSmartAssetsWithTheSeriesAttributes()
     {
         TestHost.StartAssetTool();
-        TestHost.LogIn();
+        TestHost.LogInAssetTool();
         // The hand dryer's series gains a finish its bundle has no configuration for.
         var finishes = (JsonArray)TestHost.Server.Series.First(s => (long)s["id"] == 31004)["attributes"]["finish"]["values"];
         var black = finishes[0].DeepClone();
@@ -73,7 +73,7 @@ public class AssetToolTests
     public void LoginWithAWrongPasswordSaysSoAndKeepsThePanel()
     {
         TestHost.StartAssetTool();
-        TestHost.LogIn("Wrong-Password-1");
+        TestHost.LogInAssetTool("Wrong-Password-1");
 
         Assert.Equal("Your username and/or password is incorrect\nTrue\n", TestHost.Run("get ATLogin.IncorrectUsernameOrPassword", "get ATLogin.gameObject.activeSelf"));
     }
@@ -82,7 +82,7 @@ public class AssetToolTests
     public void AuditFindsSeriesByNameAndReportsAnUnknownId()
     {
         TestHost.StartAssetTool();
-        TestHost.LogIn();
+        TestHost.LogInAssetTool();
         // Names are split at spaces as ids are, so the series has a one-word name.
         var breeze = TestHost.Server.FindSeries(31004).DeepClone().AsObject();
         (breeze["id"], breeze["name"]) = (81004L, "Breeze");
@@ -106,7 +106,7 @@ public class AssetToolTests
     public void AuditChecksTheWebGLBundleAndCountsASeriesWithoutOne()
     {
         TestHost.StartAssetTool();
-        TestHost.LogIn();
+        TestHost.LogInAssetTool();
         var unity = TestHost.Server.FindSeries(31001)["file"]["unity"];
         unity["webgl"] = unity["windows"].DeepClone();
         try

@@ -11,21 +11,21 @@ using Xunit;
 /// <summary>The room screen's screenshots (standard and 4K) and the spec's screenshot gallery.</summary>
 public class ScreenshotJobTests
 {
-    static UIGalleryImage[] Tiles() => Shell.Find<ImageGallery>().GalleryImagesContainer.GetComponentsInChildren<UIGalleryImage>(true);
+    static UIGalleryImage[] Tiles() => TestHost.Find<ImageGallery>().GalleryImagesContainer.GetComponentsInChildren<UIGalleryImage>(true);
 
-    static JsonArray StoredShots(MainSceneTests.Seed.Made spec) => Shell.Server.Specs[long.Parse(spec.Id)].Config["config"]["screenShots"].AsArray();
+    static JsonArray StoredShots(MainSceneTests.Seed.Made spec) => TestHost.Server.Specs[long.Parse(spec.Id)].Config["config"]["screenShots"].AsArray();
 
     // A PNG's width and height, from its header.
     static (int, int) Size(byte[] png) => ((png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19], (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
 
-    static MainSceneTests.Seed.Made Room() => MainSceneTests.Seed.Spec("Shot Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+    static MainSceneTests.Seed.Made Room() => MainSceneTests.Seed.Spec(TestHost.Unique("Shot Room"), withPlacedDrawing: true);
 
     [Fact]
     public void AStandardScreenshotIsSavedUploadedKeptWithTheSpecAndShownInTheGallery()
     {
         var spec = Room();
         Shell.Open(spec);
-        Shell.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
 
         var shot = Assert.Single(StoredShots(spec));
         string name = (string)shot["screenShotName"];
@@ -33,8 +33,8 @@ public class ScreenshotJobTests
         Assert.Equal(0, (int)shot["imageType"]);
         string file = Path.Combine(Application.persistentDataPath, "Screenshots", name + ".png");
         Assert.Equal((1920, 1080), Size(File.ReadAllBytes(file)));
-        Assert.Equal((1920, 1080), Size(Shell.Server.Files[(string)shot["screenShotId"]].Bytes));
-        Assert.Equal("Saved at " + Path.Combine(Application.persistentDataPath, "Screenshots", name), Shell.Find<ScreenshotEffectController>().path.text);
+        Assert.Equal((1920, 1080), Size(TestHost.Server.Files[(string)shot["screenShotId"]].Bytes));
+        Assert.Equal("Saved at " + Path.Combine(Application.persistentDataPath, "Screenshots", name), TestHost.Find<ScreenshotEffectController>().path.text);
         var tile = Assert.Single(Tiles());
         Assert.Equal((name, "SD", (string)shot["screenShotId"]), (tile.ssName, tile.imgeTypeText.text, tile.ssFileID));
     }
@@ -44,12 +44,12 @@ public class ScreenshotJobTests
     {
         var spec = Room();
         Shell.Open(spec);
-        Shell.Run("call MainScreenController.OnTakeScreenshotButtonPressedHD", "wait");
+        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressedHD", "wait");
 
         var shot = Assert.Single(StoredShots(spec));
         Assert.EndsWith("_4K", (string)shot["screenShotName"]);
         Assert.Equal(1, (int)shot["imageType"]);
-        Assert.Equal((3840, 2160), Size(Shell.Server.Files[(string)shot["screenShotId"]].Bytes));
+        Assert.Equal((3840, 2160), Size(TestHost.Server.Files[(string)shot["screenShotId"]].Bytes));
         Assert.Equal("4K", Assert.Single(Tiles()).imgeTypeText.text);
     }
 
@@ -61,10 +61,10 @@ public class ScreenshotJobTests
         foreach (var (name, type) in new[] { ("Lobby_SD", 0), ("Lobby_4K", 1), ("Lobby_360", 2) })
         {
             string id = Guid.NewGuid().ToString("N");
-            Shell.Server.Files[id] = new StoredFile { Id = id, MediaType = "image/png", FileName = name + ".png", Bytes = Png.Blank(64, 36), UserId = 1001 };
+            TestHost.Server.Files[id] = new StoredFile { Id = id, MediaType = "image/png", FileName = name + ".png", Bytes = Png.Blank(64, 36), UserId = 1001 };
             shots.Add(new JsonObject { ["screenShotId"] = id, ["screenShotName"] = name, ["imageType"] = type });
         }
-        Shell.Server.Specs[long.Parse(spec.Id)].Config["config"]["screenShots"] = shots;
+        TestHost.Server.Specs[long.Parse(spec.Id)].Config["config"]["screenShots"] = shots;
         return spec;
     }
 
@@ -76,7 +76,7 @@ public class ScreenshotJobTests
 
         Assert.Equal(new[] { "Lobby_360", "Lobby_4K", "Lobby_SD" }, Shown());
         // The download panel's filter buttons.
-        var filters = Shell.Find<UIDownloadTabsManager>();
+        var filters = TestHost.Find<UIDownloadTabsManager>();
         TestHost.Click(filters, "ShowHDImages");
         Assert.Equal(new[] { "Lobby_4K" }, Shown());
         TestHost.Click(filters, "ShowStandardImages");
@@ -87,7 +87,7 @@ public class ScreenshotJobTests
         Assert.Equal(3, Shown().Length);
 
         // A tile's click shows its picture large.
-        var gallery = Shell.Find<ImageGallery>();
+        var gallery = TestHost.Find<ImageGallery>();
         Tiles()[1].GetComponent<Button>().onClick.Invoke();
         Assert.Equal((Tiles()[1].img, true), (gallery.PreviewImage.sprite, gallery.PreviewImagePanel.gameObject.activeSelf));
     }
@@ -97,7 +97,7 @@ public class ScreenshotJobTests
     {
         var spec = RoomWithShots();
         Shell.Open(spec);
-        var gallery = Shell.Find<ImageGallery>();
+        var gallery = TestHost.Find<ImageGallery>();
         TestHost.Click(gallery, "OnSelectAll");
         TestHost.Click(gallery, "OnDeselectAll");
         Assert.Equal((false, false), (gallery.selectionPanel.activeSelf, gallery.downloadButton.interactable));
@@ -105,14 +105,14 @@ public class ScreenshotJobTests
         Assert.Equal((true, "3 images selected"), (gallery.selectionPanel.activeSelf, gallery.selectionText.GetComponent<TMPro.TMP_Text>().text));
 
         gallery.downloadButton.onClick.Invoke();
-        Shell.Run("wait");
+        TestHost.Run("wait");
         string folder = Path.Combine(Application.persistentDataPath, "Screenshots", spec.Id);
         Assert.Equal(new[] { "Lobby_360.png", "Lobby_4K.png", "Lobby_SD.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
 
         Tiles().Single(t => t.ssName == "Lobby_SD").toggle.isOn = false;
         TestHost.Click(gallery, "OnDelete");
         TestHost.Click(gallery, "OnDeleteConfirm");
-        Shell.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(new[] { "Lobby_SD" }, Tiles().Select(t => t.ssName));
         Assert.Equal(new[] { "Lobby_SD" }, StoredShots(spec).Select(s => (string)s["screenShotName"]));
         Assert.False(gallery.selectionPanel.activeSelf);

@@ -14,40 +14,40 @@ public class ShellUiJobTests
     [Fact]
     public void TheLoadingScreenSpinsWithItsHintWhileASpecLoadsThenGivesWayToTheRoom()
     {
-        var spec = MainSceneTests.Seed.Spec("Loading Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
-        Shell.Start();
-        Shell.LogIn();
-        Assert.True(Shell.WaitFor("SpecSelection"));
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Loading Room"), withPlacedDrawing: true);
+        TestHost.StartMain();
+        TestHost.LogIn();
+        Assert.True(TestHost.WaitFor("SpecSelection"));
         var loading = UIManager.Instance.loadingScreenController;
         var throbber = (RectTransform)typeof(LoadingScreenController).GetField("throbberTransform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(loading);
 
-        Shell.Run("call UISpecSelectionManager.SelectSpec " + spec.Id + " \"" + spec.Name + "\"");
+        TestHost.Run("call UISpecSelectionManager.SelectSpec " + spec.Id + " \"" + spec.Name + "\"");
         for (int i = 0; i < 60 && !loading.gameObject.activeSelf; i++) EngineHost.Frame();
         Assert.True(loading.gameObject.activeSelf, "no loading screen");
         Assert.False(UIManager.Instance.mainUIInterface.activeSelf);
-        Assert.False(Shell.Find<EventManager>().enabled);
+        Assert.False(TestHost.Find<EventManager>().enabled);
         var angle = throbber.localEulerAngles;
         EngineHost.Frame();
         Assert.NotEqual(angle, throbber.localEulerAngles);
         Assert.Equal("Loading...", loading.GetComponentsInChildren<TMP_Text>(true).Single().text);
 
-        Assert.True(Shell.WaitFor("RoomEdit3D"));
+        Assert.True(TestHost.WaitFor("RoomEdit3D"));
         Assert.False(loading.gameObject.activeSelf);
         Assert.True(UIManager.Instance.mainUIInterface.activeSelf);
-        Assert.True(Shell.Find<EventManager>().enabled);
+        Assert.True(TestHost.Find<EventManager>().enabled);
     }
 
     [Fact]
     public void TheLoadingScreensHintsFollowOneAnotherEveryTwoSeconds()
     {
-        Shell.Start();
+        TestHost.StartMain();
         var hint = UIManager.Instance.loadingScreenController.GetComponentsInChildren<TMP_Text>(true).Single();
 
-        Shell.Run("call UIManager.EnableLoadingScreen true");
+        TestHost.Run("call UIManager.EnableLoadingScreen true");
         var shown = new System.Collections.Generic.List<string> { hint.text };
         foreach (var seconds in new[] { "4.5", "2", "2" })
         {
-            Shell.Run("wait " + seconds);
+            TestHost.Run("wait " + seconds);
             shown.Add(hint.text);
         }
         Assert.Equal(new[] { "Loading...", "Tip: Open the 2D view to change the room's walls, doors and windows",
@@ -58,12 +58,12 @@ public class ShellUiJobTests
     // the screen point of a world point, for the console's mouse command.
     static EventManager LookAtTheSinkWall()
     {
-        Shell.Open(MainSceneTests.Seed.Spec("Pointer Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true));
+        Shell.Open(MainSceneTests.Seed.Spec(TestHost.Unique("Pointer Room"), withPlacedDrawing: true));
         var camera = Camera.main.transform;
         camera.parent.SetPositionAndRotation(new Vector3(0, 1.2f, -0.5f), Quaternion.identity);
         camera.localPosition = Vector3.zero;
         camera.localRotation = Quaternion.Euler(20, 0, 0);
-        return Shell.Find<EventManager>();
+        return TestHost.Find<EventManager>();
     }
 
     static string At(Vector3 world)
@@ -78,11 +78,11 @@ public class ShellUiJobTests
         var events = LookAtTheSinkWall();
         var drawing = SpecSceneManager.Instance.drawingsInScene[0];
 
-        Shell.Run("mouse " + At(drawing.mainProduct.GetComponentInChildren<Collider>().bounds.center));
+        TestHost.Run("mouse " + At(drawing.mainProduct.GetComponentInChildren<Collider>().bounds.center));
         Assert.Same(drawing.gameObject, events.hoveredObject);
-        Shell.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)));
+        TestHost.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)));
         Assert.Equal(("Wall", new Vector3(0, 1.375f, 1.5f)), (events.hoveredObject.tag, events.hoveredObject.GetComponent<Collider>().bounds.center));
-        Shell.Run("mouse " + At(new Vector3(-1, 0, 0.5f)));
+        TestHost.Run("mouse " + At(new Vector3(-1, 0, 0.5f)));
         Assert.Equal("Floor", events.hoveredObject.tag);
     }
 
@@ -96,7 +96,7 @@ public class ShellUiJobTests
         EventManager.DraggingEvent += (button, _, _, _, _) => heard.Add("drag " + button);
         EventManager.MouseMoveEvent += (_, _, _) => heard.Add("move");
         string floor = At(new Vector3(-1, 0, 0.5f)), wall = At(new Vector3(1.5f, 1.8f, 1.5f));
-        void Click(string at, int button) => Shell.Run("mouse " + at + " " + button, "wait 0.1");
+        void Click(string at, int button) => TestHost.Run("mouse " + at + " " + button, "wait 0.1");
 
         // Released where pressed: a click; twice within the window with one button: a double click
         // (heard before the second click's other listeners); another button's click is no double.
@@ -108,23 +108,23 @@ public class ShellUiJobTests
 
         // Moved with the button down: drags and no click.
         heard.Clear();
-        Shell.Run("mouse " + floor);
+        TestHost.Run("mouse " + floor);
         InputSimulation.MouseButton(0, true);
-        Shell.Run("mouse " + floor, "mouse " + wall);
+        TestHost.Run("mouse " + floor, "mouse " + wall);
         InputSimulation.MouseButton(0, false);
-        Shell.Run("mouse " + wall, "wait 0.5");
+        TestHost.Run("mouse " + wall, "wait 0.5");
         Assert.Equal(new[] { "drag 0" }, heard.Where(h => h != "move").Distinct());
 
         // The first-person view keeps the pointer's events to itself; the room editor raycasts nothing.
-        Shell.Run("call StateManager.EnterStateTrigger FirstPersonView", "wait 1");
+        TestHost.Run("call StateManager.EnterStateTrigger FirstPersonView", "wait 1");
         heard.Clear();
-        Shell.Run("mouse " + floor);
+        TestHost.Run("mouse " + floor);
         Assert.Empty(heard);
-        Shell.Run("call StateManager.EnterStateTrigger RoomEdit3D", "wait 1", "call UIViews.SetOrthoView", "wait 1");
-        Assert.True(Shell.WaitFor("RoomEdit2D"));
+        TestHost.Run("call StateManager.EnterStateTrigger RoomEdit3D", "wait 1", "call UIViews.SetOrthoView", "wait 1");
+        Assert.True(TestHost.WaitFor("RoomEdit2D"));
         var hovered = events.hoveredObject;
         heard.Clear();
-        Shell.Run("mouse " + wall, "mouse " + floor + " 0");
+        TestHost.Run("mouse " + wall, "mouse " + floor + " 0");
         Assert.Empty(heard);
         Assert.Same(hovered, events.hoveredObject);
     }
@@ -134,31 +134,31 @@ public class ShellUiJobTests
     [Fact]
     public void EachTabBarRaisesTheChosenPanelAndPaintsItsTab()
     {
-        var spec = MainSceneTests.Seed.Spec("Tab Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Tab Room"), withPlacedDrawing: true);
         Shell.Open(spec);
         Color primary = Html("#1F6FB2"), disabled = Html("#9E9E9E");
         bool Raised(Transform panel) => panel.GetSiblingIndex() == panel.parent.childCount - 1;
 
         // At the palette's arrival each bar showed its first tab.
-        var left = Shell.Find<UITabsManager>();
+        var left = TestHost.Find<UITabsManager>();
         Assert.Equal(new[] { primary, disabled, disabled, disabled }, left.tabs.Select(t => t.tabInfo.tabImage.color));
         left.tabs[2].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.Equal(new[] { disabled, disabled, primary, disabled }, left.tabs.Select(t => t.tabInfo.iconImage.color));
         Assert.True(Raised(left.tabs[2].tabInfo.tabPanel));
 
-        var rooms = Shell.Find<UIRoomTabsManager>();
+        var rooms = TestHost.Find<UIRoomTabsManager>();
         Assert.Equal(new[] { false, true, false }, rooms.tabs.Select(t => t.tabInfo.barImage.enabled));
         rooms.tabs[0].TabClicked();
         Assert.Equal(new[] { primary, disabled, disabled }, rooms.tabs.Select(t => t.tabInfo.title.color));
         Assert.True(Raised(rooms.tabs[0].tabInfo.tabPanel));
 
-        var settings = Shell.Find<UISettingsTabManager>();
+        var settings = TestHost.Find<UISettingsTabManager>();
         settings.tabs[1].TabClicked();
         Assert.Equal(new[] { false, true }, settings.tabs.Select(t => t.tabInfo.barImage.gameObject.activeSelf));
         Assert.True(Raised(settings.tabs[1].tabInfo.tabPanel));
 
         // The download panel's gallery filters show with the gallery only; its label names the spec in the room.
-        var downloads = Shell.Find<UIDownloadTabsManager>();
+        var downloads = TestHost.Find<UIDownloadTabsManager>();
         Assert.True(downloads.galleryFilterButtons.activeSelf);
         downloads.tabs[1].TabClicked();
         Assert.Equal((false, primary, disabled), (downloads.galleryFilterButtons.activeSelf, downloads.tabs[1].tabInfo.title.color, downloads.tabs[0].tabInfo.title.color));
@@ -168,14 +168,14 @@ public class ShellUiJobTests
     [Fact]
     public void TheServersWhiteLabelNamesAndColoursTheAppOverTheDefaultPalette()
     {
-        var app = Shell.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
+        var app = TestHost.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
         var original = app["whiteLabel"].DeepClone();
         try
         {
             app["whiteLabel"]["titleProps"] = "Acme Rooms";
             app["whiteLabel"]["theme"]["palette"]["primary"]["main"] = "#AA2200";
             app["whiteLabel"]["theme"]["palette"].AsObject().Remove("secondary");
-            Shell.Start();
+            TestHost.StartMain();
         }
         finally
         {
@@ -186,7 +186,7 @@ public class ShellUiJobTests
         Assert.Equal("Welcome to Acme Rooms, from Acme Rooms", WhiteLabelConfig.SetWhiteLabelName("Welcome to Visual Spec Builder, from GALVEFEN DORRATEC"));
         Assert.Equal(Html("#AA2200"), WhiteLabelConfig.GetColor(("primary", "main")));
         Assert.Equal(Html("#F29F05"), WhiteLabelConfig.GetColor(("secondary", "main")));
-        Assert.Equal(Html("#AA2200"), Shell.Find<UITabsManager>().tabs[0].tabInfo.tabImage.color);
+        Assert.Equal(Html("#AA2200"), TestHost.Find<UITabsManager>().tabs[0].tabInfo.tabImage.color);
     }
 
     /// <summary>
@@ -216,20 +216,20 @@ public class ShellUiJobTests
         Assert.False(panel.gameObject.activeSelf);
 
         var product = drawing.mainProduct.GetComponentInChildren<Collider>();
-        Shell.Run("mouse " + At(product.bounds.center), "wait 0.1");
+        TestHost.Run("mouse " + At(product.bounds.center), "wait 0.1");
         Assert.Same(product.gameObject, hover.HoveredObject);
         Assert.True(hover.LineRenderer.enabled);
-        Shell.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)), "wait 0.1");
+        TestHost.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)), "wait 0.1");
         Assert.Equal("Wall", hover.HoveredObject.tag);
 
         // M opens the panel; its load button only reads the id, its reset button clears the spec.
-        Shell.Run("key M");
+        TestHost.Run("key M");
         Assert.True(panel.gameObject.activeSelf);
         panel.SpecIdText.text = "4242";
         panel.SpecLoadButton.onClick.Invoke();
         Assert.Equal("", panel.SpecIdText.text);
         panel.SpecResetButton.onClick.Invoke();
-        Shell.Run("wait 0.1");
+        TestHost.Run("wait 0.1");
         Assert.Null(SpecBuilder.Instance.currentSpec);
         Assert.True(drawing == null);
     }

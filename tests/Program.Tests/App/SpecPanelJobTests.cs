@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using DORRATEC;
@@ -12,7 +11,7 @@ using Xunit;
 /// </summary>
 public class SpecPanelJobTests
 {
-    static UISpecDrawingController[] Cards() => Shell.Find<UIMySpecManager>().uiSpecDrawingControllers.ToArray();
+    static UISpecDrawingController[] Cards() => TestHost.Find<UIMySpecManager>().uiSpecDrawingControllers.ToArray();
 
     static string[] Rows(UISpecDrawingController card, bool shownOnly) =>
         card.panelContainerProduct.GetComponentsInChildren<UISpecProductController>(true).Where(r => !shownOnly || r.gameObject.activeSelf).Select(r => r.productNumber.text).ToArray();
@@ -20,7 +19,7 @@ public class SpecPanelJobTests
     [Fact]
     public void OpeningASpecShowsACardPerDrawingWithItsProductsPlacedCountAndWhatItStillNeeds()
     {
-        var spec = MainSceneTests.Seed.Spec("Card Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Card Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
         var card = Assert.Single(Cards());
@@ -29,19 +28,19 @@ public class SpecPanelJobTests
         Assert.Equal(("Aria Wall-Hung L...", "AR-100-W", "Lavatories", "41001"), (row.productName.text, row.productNumber.text, row.productCategory.text, row.productId));
         Assert.Equal("Drawing is incomplete:\nA wall-hung lavatory needs a wall-mounted faucet\nA lavatory needs a drain", card.incompleteDrawingTooltip.tooltipText);
         Assert.Equal((true, false, false), (card.incompleteDrawingImage.activeSelf, card.missingMainProductImage.activeSelf, card.noProductsImage.activeSelf));
-        Assert.Equal(spec.Name, Shell.Find<UIMySpecManager>().specTitle.text);
+        Assert.Equal(spec.Name, TestHost.Find<UIMySpecManager>().specTitle.text);
     }
 
     [Fact]
     public void ADrawingNameLosesItsZeroWidthSpacesOnTheServerTooAndLongListsArePaged()
     {
         string name = "Vanity\u200B wall\u200B";
-        var (spec, drawing) = Shell.Spec("Paged Room", name, 41001, 41011, 41021, 41031, 41041, 41051);
-        Shell.Open(spec, "Paged Room");
+        string spec = TestHost.NewSpec("Paged Room"), drawing = TestHost.NewDrawing(spec, name, 41001, 41011, 41021, 41031, 41041, 41051);
+        TestHost.Open(spec, "Paged Room");
 
         var card = Assert.Single(Cards());
         Assert.Equal("Vanity wall", card.drawingTitle.text);
-        Assert.Equal("Vanity wall", (string)Shell.Server.Specs[long.Parse(spec)].Data["drawings"][0]["name"]);
+        Assert.Equal("Vanity wall", (string)TestHost.Server.Specs[long.Parse(spec)].Data["drawings"][0]["name"]);
         Assert.Equal(new[] { "AR-100-W", "FL-200-DC", "GD-300-C", "BZ-400-S" }, Rows(card, true));
         Assert.Equal(("1 - 4 of 6 Products", true, false), (card.productQuantity.text, card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
         card.FourSlotRightArrow.onClick.Invoke();
@@ -54,66 +53,66 @@ public class SpecPanelJobTests
     [Fact]
     public void DeletingADrawingAsksThenTakesItOffTheRoomThePanelAndTheServer()
     {
-        var spec = MainSceneTests.Seed.Spec("Delete Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Delete Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
         Assert.Single(Cards()).deleteDrawingButton.onClick.Invoke();
         Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
         TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
-        Shell.Run("wait");
+        TestHost.Run("wait");
 
         Assert.Empty(Cards());
         Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
         Assert.Empty(SpecBuilder.Instance.currentSpec.drawings);
-        Assert.Empty(Shell.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
+        Assert.Empty(TestHost.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
     }
 
     [Fact]
     public void ClickingACardBuildsTheDrawingAndPicksItUpToPlace()
     {
-        var spec = MainSceneTests.Seed.Spec("Place Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Place Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
         Assert.Single(Cards()).GetComponent<Button>().onClick.Invoke();
-        Shell.Run("wait");
+        TestHost.Run("wait");
 
         Assert.NotEqual(DrawingPlacer.PlacementMode.None, DrawingPlacer.Instance.placementMode);
         var held = DrawingPlacer.Instance.GetSelectedDrawing();
         Assert.Equal(spec.DrawingId, held.drawing.id);
         Assert.Equal("Lavatories_[Aria Wall-Hung Lavatory]_41001", held.mainProduct.name);
         // A right click lets go of it.
-        Shell.Run("mouse 10 10 1", "wait");
+        TestHost.Run("mouse 10 10 1", "wait");
         Assert.False(DrawingPlacer.movingObject);
     }
 
     [Fact]
     public void EditOpensTheDrawingEditorOnTheCardsDrawing()
     {
-        var spec = MainSceneTests.Seed.Spec("Edit Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Edit Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
         Assert.Single(Cards()).editDrawingButton.onClick.Invoke();
-        Shell.Run("wait");
+        TestHost.Run("wait");
 
-        Assert.True(Shell.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         Assert.Equal(spec.DrawingId, DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
     }
 
     [Fact]
     public void AddToCartPutsTheDrawingInTheShoppingCartAndRemoveTakesItOut()
     {
-        var spec = MainSceneTests.Seed.Spec("Cart Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Cart Room"), withPlacedDrawing: true);
         Shell.Open(spec);
         var card = Assert.Single(Cards());
 
         card.addToCartButton.onClick.Invoke();
-        Shell.Run("wait");
+        TestHost.Run("wait");
         Assert.True(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.Equal((true, false, true), (card.isOnCart, card.addToCartButton.gameObject.activeSelf, card.removeFromCartButton.gameObject.activeSelf));
         Assert.Equal("1", UIManager.Instance.shoppingCartCountText.text);
 
         card.removeFromCartButton.onClick.Invoke();
-        Shell.Run("wait");
+        TestHost.Run("wait");
         Assert.False(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.False(card.isOnCart);
         Assert.Equal("0", UIManager.Instance.shoppingCartCountText.text);
@@ -122,11 +121,11 @@ public class SpecPanelJobTests
     [Fact]
     public void AProductRowOpensItsDetailCardWithThePriceOfTheOfficesCountry()
     {
-        var spec = MainSceneTests.Seed.Spec("Detail Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Detail Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
         Assert.Single(Cards()).panelContainerProduct.GetComponentInChildren<UISpecProductController>().GetComponent<Button>().onClick.Invoke();
-        Shell.Run("wait");
+        TestHost.Run("wait");
 
         var card = UIManager.Instance.uiSpecProductDetailManager;
         Assert.Equal(1, card.canvasGroup.alpha);
@@ -140,17 +139,17 @@ public class SpecPanelJobTests
     [Fact]
     public void TheDetailCardCopiesItsTextAndDownloadsTheRevitFileAndSpecSheet()
     {
-        var spec = MainSceneTests.Seed.Spec("Copy Room " + Guid.NewGuid().ToString("N").Substring(0, 6), withPlacedDrawing: true);
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Copy Room"), withPlacedDrawing: true);
         Shell.Open(spec);
-        Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
+        TestHost.Run("call UISpecProductController.SpecProductSelected", "wait");
 
         foreach (var button in new[] { "OnCopyButtonPressed", "OnDownloadRevitFileButtonPressed", "OnDownloadSpecSheetButtonPressed" })
             TestHost.Click(UIManager.Instance.uiSpecProductDetailManager, button);
-        Shell.Run("wait");
+        TestHost.Run("wait");
 
         Assert.Equal("Aria Wall-Hung Lavatory, Northshore\nAR-100-W\nNorthshore\nList Price:525.15 CAD\n\nFeatures\n\nMounting\nWall-hung\n\nMaterial\nVitreous china\n\n",
             GUIUtility.systemCopyBuffer);
-        Assert.Equal(Shell.Server.Files["rfa-ar-100"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "AR-100-W.rfa")));
+        Assert.Equal(TestHost.Server.Files["rfa-ar-100"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "AR-100-W.rfa")));
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Spec Sheets", "AR-100-W.pdf")));
     }
 
@@ -159,14 +158,14 @@ public class SpecPanelJobTests
     {
         string Price(long countryId, string country)
         {
-            var spec = MainSceneTests.Seed.Spec("Priced Room " + Guid.NewGuid().ToString("N").Substring(0, 6));
-            Shell.Server.Specs[long.Parse(spec.Id)].Data["address"] = new System.Text.Json.Nodes.JsonObject
+            var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Priced Room"));
+            TestHost.Server.Specs[long.Parse(spec.Id)].Data["address"] = new System.Text.Json.Nodes.JsonObject
             {
                 ["country"] = new System.Text.Json.Nodes.JsonObject { ["id"] = countryId, ["value"] = country },
                 ["city"] = new System.Text.Json.Nodes.JsonObject { ["id"] = 1, ["value"] = "Springfield" },
             };
             Shell.Open(spec);
-            Shell.Run("call UISpecProductController.SpecProductSelected", "wait");
+            TestHost.Run("call UISpecProductController.SpecProductSelected", "wait");
             return UIManager.Instance.uiSpecProductDetailManager.priceForProduct.text;
         }
 
@@ -177,25 +176,26 @@ public class SpecPanelJobTests
     [Fact]
     public void ADraftProductsCardPublishesItsSeriesAfterAsking()
     {
-        long seriesId = Shell.Server.NextId(), productId = Shell.Server.NextId();
-        var series = Shell.Server.FindSeries(31002).DeepClone().AsObject();
+        long seriesId = TestHost.Server.NextId(), productId = TestHost.Server.NextId();
+        var series = TestHost.Server.FindSeries(31002).DeepClone().AsObject();
         (series["id"], series["draft"], series["draftParentId"]) = (seriesId, true, 0L);
-        var product = Shell.Server.Products.First(p => (long)p["id"] == 41011).DeepClone().AsObject();
+        var product = TestHost.Server.Products.First(p => (long)p["id"] == 41011).DeepClone().AsObject();
         (product["id"], product["series"], product["draft"]) = (productId, seriesId, true);
-        Shell.Server.Series.Add(series);
-        Shell.Server.Products.Add(product);
+        TestHost.Server.Series.Add(series);
+        TestHost.Server.Products.Add(product);
         try
         {
-            var (spec, _) = Shell.Spec("Draft Room", "Faucet", productId);
-            Shell.Open(spec, "Draft Room");
+            string spec = TestHost.NewSpec("Draft Room");
+            TestHost.NewDrawing(spec, "Faucet", productId);
+            TestHost.Open(spec, "Draft Room");
             // A tester's debug panel shows drafts.
-            Shell.Run("set SROptions.Current.ShowDrafts true", "call UISpecProductController.SpecProductSelected", "wait");
+            TestHost.Run("set SROptions.Current.ShowDrafts true", "call UISpecProductController.SpecProductSelected", "wait");
             var card = UIManager.Instance.uiSpecProductDetailManager;
             Assert.True(card.draftTag.activeSelf && card.publishDraftButton.activeSelf);
 
             card.publishDraftButton.GetComponent<Button>().onClick.Invoke();
             TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
-            Shell.Run("wait");
+            TestHost.Run("wait");
 
             Assert.False((bool)series["draft"]);
             Assert.Equal((false, 0f), (card.draftTag.activeSelf, card.canvasGroup.alpha));
@@ -203,8 +203,8 @@ public class SpecPanelJobTests
         finally
         {
             SROptions.Current.ShowDrafts = false;
-            Shell.Server.Series.Remove(series);
-            Shell.Server.Products.Remove(product);
+            TestHost.Server.Series.Remove(series);
+            TestHost.Server.Products.Remove(product);
         }
     }
 }

@@ -19,10 +19,10 @@ public class StartJobTests
     [Fact]
     public void ATokenLinkWithoutASpecSignsInToTheSpecList()
     {
-        var spec = MainSceneTests.Seed.Spec("Token Room " + Guid.NewGuid().ToString("N").Substring(0, 6));
-        var user = Shell.Server.Users[1001];
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Token Room"));
+        var user = TestHost.Server.Users[1001];
 
-        string output = Shell.Launch(Link("token=" + spec.Token + "&specId="), "wait",
+        string output = TestHost.Launch(Link("token=" + spec.Token + "&specId="), "wait",
             "call StateManager.isCurrentState SpecSelection", "get UIUserSettingsManager.nameText", "get UIUserSettingsManager.emailText",
             "get DorratecApplication.userLocation.country.value");
 
@@ -34,7 +34,7 @@ public class StartJobTests
     public void KeyLinksOpenThePasswordResetOrCompleteTheRegistration()
     {
         var forgetful = Shell.Account(true, resetKey: Guid.NewGuid().ToString("N"));
-        string reset = Shell.Launch(Link("resetpassword%2F" + Encoded(forgetful.Email) + "%2F" + forgetful.ResetKey), "wait",
+        string reset = TestHost.Launch(Link("resetpassword%2F" + Encoded(forgetful.Email) + "%2F" + forgetful.ResetKey), "wait",
             "set UIResetPassword.newPasswordField New-Pass-77", "set UIResetPassword.confirmPasswordField New-Pass-77",
             "call UIResetPassword.OnSaveButton", "wait",
             "get UIResetPassword.gameObject.activeSelf", "get UIResetPassword.resetPasswordSuccessfulPanel.activeSelf");
@@ -42,7 +42,7 @@ public class StartJobTests
         Assert.Equal("New-Pass-77", forgetful.Password);
 
         var registered = Shell.Account(false, activationKey: Guid.NewGuid().ToString("N"));
-        string complete = Shell.Launch(Link("login%2F" + registered.ActivationKey + "%2F" + Encoded(registered.Email)), "wait",
+        string complete = TestHost.Launch(Link("login%2F" + registered.ActivationKey + "%2F" + Encoded(registered.Email)), "wait",
             "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf", "call StateManager.isCurrentState Login");
         Assert.Contains("\nTrue\nTrue\n", complete);
         Assert.True(registered.Verified);
@@ -51,15 +51,15 @@ public class StartJobTests
     [Fact]
     public void CollaborationLinksFillInTheLoginOrTheSignUpPage()
     {
-        string project = Shell.Api(HttpMethod.Post, "/project/blank-spec", new JsonObject { ["name"] = "Shared Tower" })["project"]["project"][0]["id"].ToString();
-        string login = Shell.Launch(Link("login%2Fcollab=" + Encoded(TestHost.User) + "&projectDetail%2Fproject%2F" + project), "wait",
+        string project = TestHost.Api(HttpMethod.Post, "/project/blank-spec", new JsonObject { ["name"] = "Shared Tower" })["project"]["project"][0]["id"].ToString();
+        string login = TestHost.Launch(Link("login%2Fcollab=" + Encoded(TestHost.User) + "&projectDetail%2Fproject%2F" + project), "wait",
             "get UILoginManager.usernameField",
             "set UILoginManager.passwordField " + TestHost.Password, "call UILoginManager.OnLoginButton", "wait",
             "get UISpecSelectionManager.projectTabList.0.tabSearchId");
         Assert.Contains("\n" + TestHost.User + "\n", login);
         Assert.Contains("\n" + project + "\n", login);
 
-        string signUp = Shell.Launch(Link("signup%2Fcollab=" + Encoded("new.partner@example.test")), "wait",
+        string signUp = TestHost.Launch(Link("signup%2Fcollab=" + Encoded("new.partner@example.test")), "wait",
             "get UILoginManager.signUpPanel.activeSelf", "get UILoginManager.emailField");
         Assert.Contains("\nTrue\nnew.partner@example.test\n", signUp);
     }
@@ -67,21 +67,21 @@ public class StartJobTests
     [Fact]
     public void AGuestEntersWithTheAppsTokenAndOpensADemoRoom()
     {
-        string demo = "Demo Lobby " + Guid.NewGuid().ToString("N").Substring(0, 6);
-        long spec = Seed.Spec(demo, Seed.Guest);
-        Seed.Room(spec, Seed.Guest);
-        Shell.Start();
-        Shell.Run("call UILoginManager.OnGuestLoginButton", "wait");
+        string demo = TestHost.Unique("Demo Lobby");
+        long spec = Seed.Spec(demo, TestHost.Guest);
+        Seed.Room(spec, TestHost.Guest);
+        TestHost.StartMain();
+        TestHost.Run("call UILoginManager.OnGuestLoginButton", "wait");
 
-        Assert.True(Shell.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
+        Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
         Assert.True(DorratecApplication.IsGuest);
-        Assert.Equal("Guest User", Shell.Find<UIUserSettingsManager>().nameText.text);
-        Assert.Equal(0, Shell.Find<DorratecApplication>().userLocation.country.id);
+        Assert.Equal("Guest User", TestHost.Find<UIUserSettingsManager>().nameText.text);
+        Assert.Equal(0, TestHost.Find<DorratecApplication>().userLocation.country.id);
 
-        var explore = Shell.Find<UIExploreDorratec>();
+        var explore = TestHost.Find<UIExploreDorratec>();
         explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         TestHost.Click(explore, "OnContinueButtonClicked");
-        Assert.True(Shell.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal(demo, SpecBuilder.Instance.currentSpec.name);
     }
 
@@ -89,15 +89,15 @@ public class StartJobTests
     public void SignUpNamesWhatIsMissingOrWrongBeforeTheCompanyPage()
     {
         var inactive = Shell.Account(false, activationKey: "k");
-        Shell.Start();
-        var login = Shell.Find<UILoginManager>();
-        Shell.Run("call UIQuickStartWindowController.ShowLogin", "wait", "call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
+        TestHost.Run("call UIQuickStartWindowController.ShowLogin", "wait", "call UIQuickStartWindowController.ShowSignUp", "wait");
         string Continue(string email, string first, string password, string confirm)
         {
-            Shell.Run("set UILoginManager.emailField " + email, "set UILoginManager.firstNameField " + first, "set UILoginManager.lastNameField Byron",
+            TestHost.Run("set UILoginManager.emailField " + email, "set UILoginManager.firstNameField " + first, "set UILoginManager.lastNameField Byron",
                 "set UILoginManager.signUpPasswordField " + password, "set UILoginManager.confirmPasswordField " + confirm,
                 "call UILoginManager.OnSignUpContinueButton", "wait");
-            return Shell.Find<UILoginManager>().signUpErrorText.Term;
+            return TestHost.Find<UILoginManager>().signUpErrorText.Term;
         }
 
         Assert.Equal("Required", Continue("ada@example.test", "\"\"", "Pass-12345", "Pass-12345"));
@@ -114,74 +114,74 @@ public class StartJobTests
     public void AForgottenPasswordMailsAResetKeyToTheAddressTyped()
     {
         var account = Shell.Account(true);
-        Shell.Start();
-        var login = Shell.Find<UILoginManager>();
-        Shell.Run("set UILoginManager.usernameField " + account.Email, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
+        TestHost.Run("set UILoginManager.usernameField " + account.Email, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
         Assert.Equal((true, account.Email), (login.forgotPasswordPanel.activeSelf, login.forgotPasswordEmailField.text));
 
-        Shell.Run("call UILoginManager.OnSendForgotPasswordButton", "wait");
+        TestHost.Run("call UILoginManager.OnSendForgotPasswordButton", "wait");
 
         Assert.True(login.forgotPasswordSentPanel.activeSelf);
-        Assert.Contains(Shell.Server.Outbox, m => m.To == account.Email && m.Body == "key=" + account.ResetKey);
+        Assert.Contains(TestHost.Server.Outbox, m => m.To == account.Email && m.Body == "key=" + account.ResetKey);
     }
 
     [Fact]
     public void ARefusedLoginShowsTheErrorOrOffersToResendTheActivation()
     {
         var inactive = Shell.Account(false, activationKey: Guid.NewGuid().ToString("N"));
-        Shell.Start();
-        var login = Shell.Find<UILoginManager>();
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
 
-        Shell.LogIn(TestHost.User, "not-the-password");
+        TestHost.LogIn(TestHost.User, "not-the-password", succeeds: false);
         Assert.Equal((true, false), (login.loginErrorPanel.activeSelf, login.inactiveAccountPanel.activeSelf));
-        Assert.True(Shell.WaitFor("Login"));
+        Assert.True(TestHost.WaitFor("Login"));
 
-        Shell.LogIn(inactive.Email, inactive.Password);
+        TestHost.LogIn(inactive.Email, inactive.Password, succeeds: false);
         Assert.Equal((false, true), (login.loginErrorPanel.activeSelf, login.inactiveAccountPanel.activeSelf));
-        Shell.Run("call UILoginManager.OnResendActivationButton", "wait");
+        TestHost.Run("call UILoginManager.OnResendActivationButton", "wait");
 
         Assert.Equal((false, true), (login.inactiveAccountPanel.activeSelf, login.activationSentPanel.activeSelf));
-        Assert.Contains(Shell.Server.Outbox, m => m.To == inactive.Email && m.Body == "key=" + inactive.ActivationKey);
+        Assert.Contains(TestHost.Server.Outbox, m => m.To == inactive.Email && m.Body == "key=" + inactive.ActivationKey);
         Assert.True(login.loginButton.interactable);
     }
 
     [Fact]
     public void TheLoginWindowsSignUpAndLoginButtonsEnterTheirTabsStates()
     {
-        Shell.Start();
-        var window = Shell.Find<UIQuickStartWindowController>();
+        TestHost.StartMain();
+        var window = TestHost.Find<UIQuickStartWindowController>();
 
         TestHost.Click(window, "ShowSignUp");
-        Assert.True(Shell.WaitFor("SignUpTab"));
+        Assert.True(TestHost.WaitFor("SignUpTab"));
         TestHost.Click(window, "ShowLogin");
-        Assert.True(Shell.WaitFor("LoginTab"));
+        Assert.True(TestHost.WaitFor("LoginTab"));
     }
 
     [Fact]
     public void StatesAreEnteredByNameAndBoolAndTheirListenersHearEnterAndExit()
     {
-        Shell.Start();
+        TestHost.StartMain();
         // A button's StateChanger, as the scene's state buttons carry it.
         new GameObject("StateButton").AddComponent<StateChanger>();
-        var events = Shell.Find<EventManager>();
+        var events = TestHost.Find<EventManager>();
         string Current() => Enum.GetNames(typeof(DORRATECState)).Single(s => StateManager.Instance.isCurrentState(Enum.Parse<DORRATECState>(s)));
 
         // Asking for the state it is in leaves no trigger behind to pull it back later.
-        Shell.Run("call StateChanger.EnterStateTrigger Login", "call StateChanger.EnterStateTrigger LoginTab", "wait 0.5");
+        TestHost.Run("call StateChanger.EnterStateTrigger Login", "call StateChanger.EnterStateTrigger LoginTab", "wait 0.5");
         Assert.Equal("LoginTab", Current());
 
         // Code's subscribers and the scene's listeners hear it: the first-person view mutes the
         // mouse and slides the left menu away, leaving it undoes both.
-        var menu = Shell.Find<MainScreenController>().leftMenu;
-        Shell.Run("call StateChanger.EnterStateTrigger FirstPersonView", "wait 1");
+        var menu = TestHost.Find<MainScreenController>().leftMenu;
+        TestHost.Run("call StateChanger.EnterStateTrigger FirstPersonView", "wait 1");
         Assert.Equal(("FirstPersonView", false, -200f), (Current(), events.PlayerInteractionEnabled, menu.anchoredPosition.x));
-        Shell.Run("call StateChanger.EnableStateBool UserSettingsMenu", "wait 1");
+        TestHost.Run("call StateChanger.EnableStateBool UserSettingsMenu", "wait 1");
         Assert.Equal(("UserSettingsMenu", true, 200f), (Current(), events.PlayerInteractionEnabled, menu.anchoredPosition.x));
-        Shell.Run("call StateChanger.DisableStateBool UserSettingsMenu", "wait 0.5");
+        TestHost.Run("call StateChanger.DisableStateBool UserSettingsMenu", "wait 0.5");
         Assert.Equal("FirstPersonView", Current());
 
         // A name that is no state takes the machine back to Init.
-        Shell.Run("call StateChanger.EnterStateTrigger Nowhere", "wait 0.5");
+        TestHost.Run("call StateChanger.EnterStateTrigger Nowhere", "wait 0.5");
         Assert.Equal("Init", Current());
     }
 }

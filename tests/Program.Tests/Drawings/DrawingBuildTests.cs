@@ -33,9 +33,9 @@ public class DrawingBuildTests
     public void WhatTheRoomCannotResolveIsLeftOut()
     {
         // A product without a model in the first drawing; the second drawing deleted since it was placed.
-        var noModel = Room.Product(41011);
+        var noModel = TestHost.Product(41011);
         noModel["file"]["unity"] = null;
-        var spec = Room.Seed(new[] { new[] { Room.Product(41001), noModel }, new[] { Room.Product(41031) } },
+        var spec = Room.Seed(new[] { new[] { TestHost.Product(41001), noModel }, new[] { TestHost.Product(41031) } },
             (0, new Vector3(-1, 0.02f, 1.3f)), (1, new Vector3(1, 1, 1.3f)));
         Room.Delete(spec, spec.DrawingIds[1]);
         Room.Open(spec);
@@ -71,10 +71,10 @@ public class DrawingBuildTests
     public void MountHeightsComeFromTheProductItsChosenVariantOrItsCategory()
     {
         // A hand dryer (finish: white) whose model holds both finishes, the white one with its own heights.
-        var dryer = Room.WithBundle(Room.Product(41032), SmartDryerBundle);
-        var grabBar = Room.Product(41051);
+        var dryer = Room.WithBundle(TestHost.Product(41032), SmartDryerBundle);
+        var grabBar = TestHost.Product(41051);
         grabBar["file"]["unity"]["mountingOffsets"] = new JsonObject();
-        var spec = Room.Seed(new[] { new[] { dryer }, new[] { grabBar }, new[] { Room.Product(41001) } });
+        var spec = Room.Seed(new[] { new[] { dryer }, new[] { grabBar }, new[] { TestHost.Product(41001) } });
         // The scene's category of grab bars: 33 inches unless the product says otherwise.
         Room.Open(spec, () => Object.FindObjectOfType<SpecBuilder>().categoryDB.productCategories =
             new List<ProductCategory> { Category("Grab Bars", "33") });
@@ -113,10 +113,7 @@ public class DrawingBuildTests
     [Fact]
     public void TheStartLoadsTheSharedMaterialsFromTheMaterialsBundle()
     {
-        _ = TestHost.Server;
-        EngineHost.Reset();
-        Host.Load("MainScene");
-        Assert.True(Room.WaitFor("Login"), "no Login state");
+        TestHost.StartMain();
 
         var cache = Object.FindObjectOfType<AssetCache>().materialMemoryCache;
         Assert.Equal(new[] { "Brushed Stainless", "Matte Black", "Polished Chrome", "Vitreous China White" }, cache.Keys.OrderBy(k => k));
@@ -126,10 +123,7 @@ public class DrawingBuildTests
     [Fact]
     public void TheAssetPipelinesSeriesLookupFindsTheModelsSeriesByIdOrName()
     {
-        _ = TestHost.Server;
-        EngineHost.Reset();
-        Host.Load("MainScene");
-        Assert.True(Room.WaitFor("Login"), "no Login state");
+        TestHost.StartMain();
         // The pipeline's account, as the developer sets it in the editor.
         AssetPipelineConfig.username = TestHost.User;
         AssetPipelineConfig.password = TestHost.Password;
@@ -149,7 +143,7 @@ public class DrawingBuildTests
     static (string name, string id) Lookup(string modelName)
     {
         var model = new GameObject(modelName).AddComponent<ProductObject>();
-        Net.Run(model.UpdateSeriesData(ENVIRONMENT.uat));
+        TestHost.Await(model.UpdateSeriesData(ENVIRONMENT.uat));
         return (model.series?.name, model.series?.id.ToString());
     }
 

@@ -23,7 +23,7 @@ public class DrawingEditorTests
     static void Edit(string drawingId)
     {
         Card(drawingId).EditDrawingButton();
-        Assert.True(Room.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         TestHost.Run("wait");
     }
 
@@ -31,8 +31,8 @@ public class DrawingEditorTests
     static void Add(long productId)
     {
         var rds = UIManager.Instance.remoteDataService;
-        var product = Net.Run(rds.GetProductAsync(productId.ToString()));
-        var model = Net.Run(rds.DownloadProductAssetAsync(product.id.ToString(), product.series.ToString(),
+        var product = TestHost.Await(rds.GetProductAsync(productId.ToString()));
+        var model = TestHost.Await(rds.DownloadProductAssetAsync(product.id.ToString(), product.series.ToString(),
             product.file.unity.windows.assetBundle, product.file.unity.windows.assetBundleVersion));
         Editor.AddProductToCurrentDrawing(product, model);
         TestHost.Run("wait");
@@ -56,7 +56,7 @@ public class DrawingEditorTests
 
         Add(41011);
         TestHost.Run("call UIDrawingEditor.ExitDrawingEditorWithoutSaving");
-        Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         // The spec, the server and the room keep the drawing as it was.
         Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
         Assert.Single(Room.StoredDrawing(spec.Id, spec.DrawingIds[0])["products"].AsArray());
@@ -101,7 +101,7 @@ public class DrawingEditorTests
         Assert.True(Editor.CurrentDrawing.drawing.useAccessibilityStandard);
         TestHost.Run("set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
 
-        Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var stored = Room.StoredDrawing(spec.Id, spec.DrawingIds[0]);
         Assert.Equal(("Vanity", true), ((string)stored["name"], (bool)stored["useAccessibilityStandard"]));
         Assert.Equal(new[] { 41002L, 41011L }, stored["products"].AsArray().Select(p => (long)p["id"]));
@@ -119,14 +119,14 @@ public class DrawingEditorTests
 
         // My Spec's "add drawing": an empty drawing "0" in the spec, open in the editor.
         TestHost.Run("call UISpecDrawingAdd.NewDrawing", "wait");
-        Assert.True(Room.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         Assert.Equal("0", Editor.CurrentDrawing.drawing.id);
         Assert.Equal(new[] { "0" }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
 
         Add(41001);
         TestHost.Run("set UIDrawingEditor.drawingNameField \"Staff Sink\"", "call UIDrawingEditor.SaveDrawingChanges", "wait");
 
-        Assert.True(Room.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var stored = Assert.Single(TestHost.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
         Assert.Equal("Staff Sink", (string)stored["name"]);
         Assert.Equal(new[] { 41001L }, stored["products"].AsArray().Select(p => (long)p["id"]));

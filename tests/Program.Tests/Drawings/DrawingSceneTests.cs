@@ -24,7 +24,8 @@ public class DrawingSceneTests
     {
         var spec = Room.Seed(new[] { new long[] { 41001 }, new long[] { 41031 } }, placed.Length > 0 ? placed : new[] { (0, new Vector3(0, Standard, 1.5f)) });
         Room.Open(spec);
-        Pointer.LookAtSinkWall();
+        TestHost.LookAtSinkWall();
+        TestHost.Run("wait");
         return (spec, Room.Placed(spec.DrawingIds[0], "1"));
     }
 

@@ -13,7 +13,8 @@ public class AnalyticsTests
     public void LoginIsRecordedUnderTheAccount()
     {
         int from = TestHost.Server.AnalyticsEvents.Count;
-        Misc.LogIn();
+        TestHost.StartMain();
+        TestHost.LogIn();
 
         var login = Assert.Single(Misc.Events(from, "Login"));
         Assert.Equal(TestHost.User, (string)login["user_id"]);
@@ -26,8 +27,8 @@ public class AnalyticsTests
     public void EventsBeforeLoginAreUntrackedAndCarryTheLocationLookedUpAtStart()
     {
         int from = TestHost.Server.AnalyticsEvents.Count, lookups = TestHost.Server.GeoLookups.Count;
-        Misc.Start();
-        Misc.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.StartMain();
+        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
 
         var signUp = Assert.Single(Misc.Events(from, "Sign Up - Step 1"));
         Assert.Equal("Untracked User", (string)signUp["user_id"]);
@@ -40,8 +41,8 @@ public class AnalyticsTests
     public void QuittingRecordsTheSessionLength()
     {
         int from = TestHost.Server.AnalyticsEvents.Count;
-        Misc.Start();
-        Misc.Run("quit");
+        TestHost.StartMain();
+        TestHost.Run("quit");
         EngineHost.RunUntilIdle();
 
         var quit = Assert.Single(Misc.Events(from, "Quit"));

@@ -23,7 +23,7 @@ public class CaptureTests
         File.Delete(file);
         int events = TestHost.Server.AnalyticsEvents.Count;
 
-        Misc.Run("call MainScreenController.FullRoomCapture", "wait");
+        TestHost.Run("call MainScreenController.FullRoomCapture", "wait");
 
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(file).Take(2));
         Assert.Contains(Screenshots(spec), s => (int)s["imageType"] == (int)DORRATECImageType.pano);
@@ -36,7 +36,7 @@ public class CaptureTests
         string spec = Misc.OpenRoom();
 
         SROptions.Current.TakeHDImage();
-        Misc.Run("wait");
+        TestHost.Run("wait");
 
         var shot = Assert.Single(Screenshots(spec));
         Assert.Equal((int)DORRATECImageType.UHD, (int)shot["imageType"]);
@@ -48,8 +48,8 @@ public class CaptureTests
     public void TheCaptureListClosesAsA2DScreenshotIsTakenWithoutTheToolbarAndLeftMenu()
     {
         string spec = Misc.OpenRoom();
-        Misc.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
-        var capture = Misc.Find<UIScreenCaptureController>();
+        TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+        var capture = TestHost.Find<UIScreenCaptureController>();
         var toolbar = UIManager.Instance.mainUIInterface.GetComponent<CanvasGroup>();
         var leftMenu = MainScreenController.Instance.leftMenu.GetComponent<CanvasGroup>();
         Assert.False(capture.captureDropdown.activeSelf);
@@ -60,7 +60,7 @@ public class CaptureTests
         Assert.False(capture.captureDropdown.activeSelf);
         Assert.Equal((0f, 0f), (toolbar.alpha, leftMenu.alpha));
 
-        Misc.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal((1f, 1f), (toolbar.alpha, leftMenu.alpha));
         Assert.Single(Screenshots(spec));
     }

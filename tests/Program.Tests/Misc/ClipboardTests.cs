@@ -13,7 +13,7 @@ public class ClipboardTests
     [Fact]
     public void ADoubleClickedLabelIsCopied()
     {
-        Misc.Start();
+        TestHost.StartMain();
         var label = new GameObject("SpecId", typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
         label.text = "100042";
         var copy = label.gameObject.AddComponent<CopyTextToClipboard>();
@@ -21,9 +21,9 @@ public class ClipboardTests
             typeof(CopyTextToClipboard).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(copy, value);
         GUIUtility.systemCopyBuffer = "";
 
-        Misc.Run("wait 1", "call CopyTextToClipboard.TextWasClicked", "wait 1", "call CopyTextToClipboard.TextWasClicked");
+        TestHost.Run("wait 1", "call CopyTextToClipboard.TextWasClicked", "wait 1", "call CopyTextToClipboard.TextWasClicked");
         Assert.Equal("", GUIUtility.systemCopyBuffer);
-        Misc.Run("call CopyTextToClipboard.TextWasClicked");
+        TestHost.Run("call CopyTextToClipboard.TextWasClicked");
         Assert.Equal("100042", GUIUtility.systemCopyBuffer);
     }
 }

@@ -14,31 +14,31 @@ public class ConnectivityTests
     [Fact]
     public void TheStartShowsTheConnectionQuality()
     {
-        Misc.Start();
+        TestHost.StartMain();
 
-        Assert.Contains(Misc.Run("get UIManager.connectionLoadingText"), Connected);
-        Assert.Equal("True\n", Misc.Run("get ConnectivityChecker.isConnected"));
+        Assert.Contains(TestHost.Run("get UIManager.connectionLoadingText"), Connected);
+        Assert.Equal("True\n", TestHost.Run("get ConnectivityChecker.isConnected"));
     }
 
     [Fact]
     public void TheLoopNoticesTheNetworkGoingAndComingBack()
     {
-        Misc.Start();
+        TestHost.StartMain();
         string network = Environment.GetEnvironmentVariable("STANDIN_REDIRECT");
         try
         {
             // The network goes: the address the pings reach answers no more.
             Environment.SetEnvironmentVariable("STANDIN_REDIRECT", "http://127.0.0.1:9");
-            Misc.Run("wait 6", "wait");
-            Assert.Equal("No connection\n", Misc.Run("get UIManager.connectionLoadingText"));
-            Assert.Equal("False\n", Misc.Run("get ConnectivityChecker.isConnected"));
+            TestHost.Run("wait 6", "wait");
+            Assert.Equal("No connection\n", TestHost.Run("get UIManager.connectionLoadingText"));
+            Assert.Equal("False\n", TestHost.Run("get ConnectivityChecker.isConnected"));
         }
         finally
         {
             Environment.SetEnvironmentVariable("STANDIN_REDIRECT", network);
         }
-        Misc.Run("wait 6", "wait");
-        Assert.Contains(Misc.Run("get UIManager.connectionLoadingText"), Connected);
-        Assert.Equal("True\n", Misc.Run("get ConnectivityChecker.isConnected"));
+        TestHost.Run("wait 6", "wait");
+        Assert.Contains(TestHost.Run("get UIManager.connectionLoadingText"), Connected);
+        Assert.Equal("True\n", TestHost.Run("get ConnectivityChecker.isConnected"));
     }
 }

@@ -12,7 +12,7 @@ public class HotKeyTests
     [Fact]
     public void EachPressTogglesAndPressesWithinHalfASecondAreIgnored()
     {
-        Misc.Start();
+        TestHost.StartMain();
         var raised = new List<string>();
         var hotKey = new GameObject("HotKeys").AddComponent<HotKeyEvents>();
         hotKey.ActivateEvent = new UnityEngine.Events.UnityEvent();
@@ -20,9 +20,9 @@ public class HotKeyTests
         hotKey.ActivateEvent.AddListener(() => raised.Add("on"));
         hotKey.DeactivateEvent.AddListener(() => raised.Add("off"));
 
-        Misc.Run("key H", "wait 0.2", "key H");
+        TestHost.Run("key H", "wait 0.2", "key H");
         Assert.Equal(new[] { "on" }, raised);
-        Misc.Run("wait 0.5", "key H", "wait 1", "key H");
+        TestHost.Run("wait 0.5", "key H", "wait 1", "key H");
         Assert.Equal(new[] { "on", "off", "on" }, raised);
     }
 }

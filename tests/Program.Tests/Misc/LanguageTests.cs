@@ -10,20 +10,20 @@ public class LanguageTests
     [Fact]
     public void ALanguageChangeIsRecordedAndTheConnectionLabelRewritten()
     {
-        Misc.Start();
+        TestHost.StartMain();
         int from = TestHost.Server.AnalyticsEvents.Count;
-        string status = Misc.Run("get UIManager.connectionLoadingText");
-        Misc.Run("set UIManager.connectionLoadingText.text x");
+        string status = TestHost.Run("get UIManager.connectionLoadingText");
+        TestHost.Run("set UIManager.connectionLoadingText.text x");
         try
         {
             LocalizationManager.CurrentLanguage = "French";
-            Misc.Run("wait");
+            TestHost.Run("wait");
         }
         finally
         {
             LocalizationManager.CurrentLanguage = "English";
         }
-        Assert.Equal(status, Misc.Run("get UIManager.connectionLoadingText"));
+        Assert.Equal(status, TestHost.Run("get UIManager.connectionLoadingText"));
         Assert.Equal("French", (string)Misc.Events(from, "Language Switched")[0]["event_properties"]["Language"]);
     }
 }

@@ -16,15 +16,15 @@ public class RenderingTests
     {
         Misc.OpenRoom();
         // Zoomed in to the room's centre, the back wall straight ahead.
-        for (int i = 0; i < 10; i++) Misc.Run("scroll 5");
-        Misc.Run("wait 2");
+        for (int i = 0; i < 10; i++) TestHost.Run("scroll 5");
+        TestHost.Run("wait 2");
         var layers = GameObject.FindGameObjectsWithTag("Wall").ToDictionary(w => w, w => w.layer);
 
-        Misc.Run("mouse 960 540", "mouse 960 540 0", "wait");
+        TestHost.Run("mouse 960 540", "mouse 960 540 0", "wait");
         var wall = layers.Keys.Single(w => w.layer != layers[w]);
         Assert.Equal(LayerMask.NameToLayer("OverUI"), wall.layer);
 
-        Misc.Run("mouse 960 540 1", "wait");
+        TestHost.Run("mouse 960 540 1", "wait");
         Assert.Equal(layers[wall], wall.layer);
     }
 
@@ -51,7 +51,7 @@ public class RenderingTests
 
         // Zoomed in, it follows.
         var before = probe.position;
-        Misc.Run("scroll 5", "wait 2");
+        TestHost.Run("scroll 5", "wait 2");
         Assert.True(Vector3.Distance(before, probe.position) > 0.5f, probe.position.ToString());
         Assert.True(Vector3.Distance(Mirrored(), probe.position) < 0.001f, probe.position.ToString());
     }

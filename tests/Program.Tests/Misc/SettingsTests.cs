@@ -11,14 +11,14 @@ public class SettingsTests
     [Fact]
     public void TheQualitySwitchCyclesTheLevelsAndAppliesThem()
     {
-        Misc.Start();
-        Misc.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
+        TestHost.StartMain();
+        TestHost.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
         EngineHost.Frame();
-        Assert.Equal(("Very High", "High"), (QualitySettings.names[QualitySettings.GetQualityLevel()], Misc.Run("get QualityManager.qualityText.Term").Trim()));
+        Assert.Equal(("Very High", "High"), (QualitySettings.names[QualitySettings.GetQualityLevel()], TestHost.Run("get QualityManager.qualityText.Term").Trim()));
 
         Misc.Click("Next");
         Misc.Click("SwitchSetting");
-        Assert.Equal(("Ultra", "Ultra"), (QualitySettings.names[QualitySettings.GetQualityLevel()], Misc.Run("get QualityManager.qualityText.Term").Trim()));
+        Assert.Equal(("Ultra", "Ultra"), (QualitySettings.names[QualitySettings.GetQualityLevel()], TestHost.Run("get QualityManager.qualityText.Term").Trim()));
 
         Misc.Click("Next");
         Misc.Click("SwitchSetting");

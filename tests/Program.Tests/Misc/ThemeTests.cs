@@ -14,8 +14,8 @@ public class ThemeTests
     [Fact]
     public void TheLoginScreenTakesTheWhiteLabelsColoursLogoAndCopyright()
     {
-        Misc.Start();
-        var login = Misc.Find<UILoginManager>();
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
 
         ColorUtility.TryParseHtmlString("#1F6FB2", out var primary);
         Assert.Equal(primary, login.loginButton.colors.normalColor);

@@ -20,26 +20,26 @@ public class TourTests
 
         Misc.Click("EnterPresentationView");
         Assert.False(tour.mainUI.activeSelf);
-        Assert.False(Misc.Find<CameraManager>().enabled);
+        Assert.False(TestHost.Find<CameraManager>().enabled);
         var fade = tour.currentCinematicShot;
         Assert.Equal(("Main Camera Fade", true), (fade.name, fade.gameObject.activeSelf));
         Assert.Equal(Camera.main.transform.position, fade.transform.position);
 
         // The fade to black ends its shot and moves on.
-        Misc.Run("wait 3");
+        TestHost.Run("wait 3");
         Assert.False(fade);
         var spin = tour.currentCinematicShot;
         Assert.Equal(("Center of Room Rotation", true), (spin.name, spin.gameObject.activeSelf));
         Assert.Equal(MeshCreator.instance.GetCenterOfFloor(), spin.shotProp.vcam.transform.position);
         Assert.Equal(100f, spin.shotProp.vcam.m_Lens.FieldOfView);
         float yaw = spin.shotProp.vcam.transform.eulerAngles.y;
-        Misc.Run("wait 1");
+        TestHost.Run("wait 1");
         Assert.NotEqual(yaw, spin.shotProp.vcam.transform.eulerAngles.y);
 
         Misc.Click("ExitPresentationView");
-        Misc.Run("wait 3");
+        TestHost.Run("wait 3");
         Assert.True(tour.mainUI.activeSelf);
-        Assert.True(Misc.Find<CameraManager>().enabled);
+        Assert.True(TestHost.Find<CameraManager>().enabled);
         // The tour's button is counted in analytics.
         Assert.Single(Misc.Events(events, "Presentation_View"));
     }

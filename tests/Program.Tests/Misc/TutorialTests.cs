@@ -15,25 +15,25 @@ public class TutorialTests
     public void StepsMoveTheOverlaysOntoTheirAnchorsAndStopReturnsToTheRoom()
     {
         Misc.OpenRoom();
-        var tutorial = Misc.Find<TutorialManager>();
+        var tutorial = TestHost.Find<TutorialManager>();
         var toolbar = GameObject.Find("PNL_Main").transform;
-        var shadow = Misc.Find<TutorialShadow>().GetComponent<UnityEngine.UI.Image>();
+        var shadow = TestHost.Find<TutorialShadow>().GetComponent<UnityEngine.UI.Image>();
         int events = TestHost.Server.AnalyticsEvents.Count;
         // Started from the settings menu, which its steps close.
-        var settingsMenu = Misc.Find<UISettingsManager>().transform.parent.gameObject;
+        var settingsMenu = TestHost.Find<UISettingsManager>().transform.parent.gameObject;
         settingsMenu.SetActive(true);
 
-        Misc.Run("call UISettingsManager.OnStartTutorialButton", "wait");
+        TestHost.Run("call UISettingsManager.OnStartTutorialButton", "wait");
         Assert.Equal((1f, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf));
 
-        Misc.Run("call TutorialManager.NextStep", "wait");
+        TestHost.Run("call TutorialManager.NextStep", "wait");
         Assert.False(tutorial.StartWindow.activeSelf);
         Assert.Equal((toolbar, toolbar), (tutorial.pointer.parent, tutorial.card.parent));
         Assert.Equal(("Step Number1", "Tutorial step 1"), (tutorial.cardStep.text, tutorial.cardText.text));
         Assert.True(shadow.enabled);
         Assert.False(settingsMenu.activeSelf);
 
-        Misc.Run("call TutorialManager.NextStep", "wait");
+        TestHost.Run("call TutorialManager.NextStep", "wait");
         Assert.Equal("Tutorial step 2", tutorial.cardText.text);
         // Step 2 brings the catalogue forward and searches it for the starting product's number.
         var catalogue = UIManager.Instance.uiProductCatalogManager;
@@ -42,13 +42,13 @@ public class TutorialTests
         Assert.Equal((toolbar, true), (tutorial.furtherInfo.parent, tutorial.furtherInfo.gameObject.activeSelf));
         Assert.False(shadow.enabled);
 
-        Misc.Run("call TutorialManager.BackStep", "wait");
+        TestHost.Run("call TutorialManager.BackStep", "wait");
         Assert.Equal("Tutorial step 1", tutorial.cardText.text);
 
-        Misc.Run("call TutorialManager.StopTutorial", "wait");
+        TestHost.Run("call TutorialManager.StopTutorial", "wait");
         Assert.Equal(0f, tutorial.TutorialCanvas.alpha);
         Assert.Equal((tutorial.transform, tutorial.transform), (tutorial.pointer.parent, tutorial.card.parent));
-        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState RoomEdit3D"));
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
         Assert.Equal(new long[] { 1, 2, 1, -1 }, Misc.Events(events, "Tutorial_Step").Select(e => (long)e["event_properties"]["Step"]));
     }
 
@@ -56,17 +56,17 @@ public class TutorialTests
     public void ItsScriptedStepsBuildAndSaveADrawingOfTheStartingAndFinishingProducts()
     {
         string spec = Misc.OpenRoom();
-        Misc.Run("call UISettingsManager.OnStartTutorialButton", "wait");
+        TestHost.Run("call UISettingsManager.OnStartTutorialButton", "wait");
 
-        Misc.Run("call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait");
-        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState DrawingEditor"));
+        TestHost.Run("call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait", "call TutorialManager.NextStep", "wait");
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState DrawingEditor"));
         Assert.Equal("AR-100-W", Assert.Single(DrawingEditorManager.Instance.CurrentDrawing.drawing.products).productNumber);
 
-        Misc.Run("call TutorialManager.NextStep", "wait");
+        TestHost.Run("call TutorialManager.NextStep", "wait");
         Assert.Equal(new[] { "AR-100-W", "FL-200-DC" }, DrawingEditorManager.Instance.CurrentDrawing.drawing.products.Select(p => p.productNumber));
 
-        Misc.Run("call TutorialManager.NextStep", "wait");
-        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState RoomEdit3D"));
+        TestHost.Run("call TutorialManager.NextStep", "wait");
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
         var drawings = TestHost.Server.Specs[long.Parse(spec)].Data["drawings"].AsArray();
         Assert.Contains(drawings, d => string.Join(",", d["products"].AsArray().Select(p => (string)p["productNumber"])) == "AR-100-W,FL-200-DC");
     }
@@ -80,20 +80,20 @@ public class TutorialTests
             PlayerPrefs.DeleteKey("TUTORIAL_ON");
             UISettingsManager.isTutorialStartupOn = true;
             Misc.OpenRoom();
-            var tutorial = Misc.Find<TutorialManager>();
+            var tutorial = TestHost.Find<TutorialManager>();
             Assert.Equal((1f, true, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf, tutorial.SettingsPrompt.activeSelf));
 
             // Stopped, it stays closed as the room is entered again.
-            Misc.Run("call TutorialManager.StopTutorial", "wait", "call StateManager.EnterStateTrigger RoomEdit2D", "wait",
+            TestHost.Run("call TutorialManager.StopTutorial", "wait", "call StateManager.EnterStateTrigger RoomEdit2D", "wait",
                 "call StateManager.EnterStateTrigger RoomEdit3D", "wait");
-            Assert.True(Misc.WaitFor("RoomEdit3D"));
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
             Assert.Equal(0f, tutorial.TutorialCanvas.alpha);
 
             // Turned off in the settings menu, the next start's room opens without it.
-            Misc.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
-            Misc.Run("set UISettingsManager.tutorialShowToggle false");
+            TestHost.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
+            TestHost.Run("set UISettingsManager.tutorialShowToggle false");
             Misc.OpenRoom();
-            tutorial = Misc.Find<TutorialManager>();
+            tutorial = TestHost.Find<TutorialManager>();
             Assert.Equal((0f, false), (tutorial.TutorialCanvas.alpha, tutorial.SettingsPrompt.activeSelf));
         }
         finally

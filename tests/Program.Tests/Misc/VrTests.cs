@@ -15,16 +15,16 @@ public class VrTests
     public void WithoutAHeadsetTheVrButtonOffersAndEntersTheFirstPersonView()
     {
         Misc.OpenRoom();
-        var button = Misc.Find<UIVRButtonImageController>();
+        var button = TestHost.Find<UIVRButtonImageController>();
         Assert.Same(button.fpvButtonSprite, button.GetComponent<Image>().sprite);
         Assert.Equal("First Person View", (string)button.tooltipController.localizedString);
 
         Misc.Click("OnVRModeButtonPressed");
-        Misc.Run("wait");
-        Assert.Equal("True\n", Misc.Run("call StateManager.isCurrentState FirstPersonView"));
+        TestHost.Run("wait");
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState FirstPersonView"));
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.True(Camera.main.gameObject.activeInHierarchy);
-        Assert.False(Misc.Find<DORRATEC.CameraManager>().xrRig.activeSelf);
-        Assert.True(Misc.Find<VRInputManager>().leftControllerObj.activeSelf);
+        Assert.False(TestHost.Find<DORRATEC.CameraManager>().xrRig.activeSelf);
+        Assert.True(TestHost.Find<VRInputManager>().leftControllerObj.activeSelf);
     }
 }

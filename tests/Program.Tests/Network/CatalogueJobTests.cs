@@ -22,25 +22,25 @@ public class CatalogueJobTests
     public void ProductsAndSeriesAreReadAndSearchedByNumberNameFiltersAndCategoryPages()
     {
         var rds = Net.Scene();
-        Assert.Equal(("FL-200-DC", 31002L), (Net.Run(rds.GetProductAsync("41011")) is var p ? (p.productNumber, p.series) : default));
-        Assert.Equal("Flow Faucet", Net.Run(rds.GetSeriesAsync("31002")).name);
+        Assert.Equal(("FL-200-DC", 31002L), (TestHost.Await(rds.GetProductAsync("41011")) is var p ? (p.productNumber, p.series) : default));
+        Assert.Equal("Flow Faucet", TestHost.Await(rds.GetSeriesAsync("31002")).name);
 
-        Assert.Equal(new[] { "FL-200-DB", "FL-200-DC" }, Numbers(Net.Run(rds.SearchProductsAsync(RequestQueries.ProductSearchByNumber("FL-200-D", true), CancellationToken.None))));
-        Assert.Equal(31001, Assert.Single(Net.Run(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByName("lav", true)))).id);
+        Assert.Equal(new[] { "FL-200-DB", "FL-200-DC" }, Numbers(TestHost.Await(rds.SearchProductsAsync(RequestQueries.ProductSearchByNumber("FL-200-D", true), CancellationToken.None))));
+        Assert.Equal(31001, Assert.Single(TestHost.Await(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByName("lav", true)))).id);
         var black = new CategoryFilterResult { value = "finish", values = new[] { new AttributeFilterResult { value = "black" } } };
-        Assert.Equal(31002, Assert.Single(Net.Run(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByCategoryIDs("2202", new List<CategoryFilterResult> { black })))).id);
+        Assert.Equal(31002, Assert.Single(TestHost.Await(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByCategoryIDs("2202", new List<CategoryFilterResult> { black })))).id);
 
         // A category with more series than one page holds.
         var added = Enumerable.Range(0, 130).Select(i => (JsonObject)new JsonObject { ["id"] = 80000L + i, ["name"] = "Paged " + i, ["category"] = 9901L, ["draft"] = false }).ToList();
-        Net.Server.Series.AddRange(added);
+        TestHost.Server.Series.AddRange(added);
         try
         {
-            var all = Net.Run(rds.SearchAllSeriesInCategory("9901"));
+            var all = TestHost.Await(rds.SearchAllSeriesInCategory("9901"));
             Assert.Equal(added.Select(s => (long)s["id"]).OrderBy(id => id), all.Select(s => s.id).OrderBy(id => id));
         }
         finally
         {
-            Net.Server.Series.RemoveAll(added.Contains);
+            TestHost.Server.Series.RemoveAll(added.Contains);
         }
     }
 
@@ -50,8 +50,8 @@ public class CatalogueJobTests
         var rds = Net.Scene();
         string Found()
         {
-            var series = Net.Run(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByName("flow", false)));
-            var products = Net.Run(rds.SearchProductsAsync(RequestQueries.ProductSearchByNumber("FL-200-DC", false), CancellationToken.None));
+            var series = TestHost.Await(rds.SearchSeriesAsync(RequestQueries.SeriesSearchByName("flow", false)));
+            var products = TestHost.Await(rds.SearchProductsAsync(RequestQueries.ProductSearchByNumber("FL-200-DC", false), CancellationToken.None));
             return string.Join(",", series.Select(x => x.id).OrderBy(id => id)) + " / " + string.Join(",", products.Select(x => x.id).OrderBy(id => id));
         }
         // The seeded draft of the Flow Faucet series (39002) and of its FL-200-DC (49011).
@@ -66,16 +66,16 @@ public class CatalogueJobTests
     public void CategoriesFiltersAndMatchingProductsComeFromTheCatalogue()
     {
         var rds = Net.Scene();
-        var types = Net.Run(rds.GetCategoriesAsync()).SelectMany(c => c.productTypes).Select(t => t.name).ToList();
+        var types = TestHost.Await(rds.GetCategoriesAsync()).SelectMany(c => c.productTypes).Select(t => t.name).ToList();
         Assert.Contains("Faucets", types);
-        Assert.Equal(new[] { "mounting", "finish", "brand" }, Net.Run(rds.GetCategoryFiltersAsync("2202")).Select(f => f.value));
+        Assert.Equal(new[] { "mounting", "finish", "brand" }, TestHost.Await(rds.GetCategoryFiltersAsync("2202")).Select(f => f.value));
 
-        var options = Net.Run(rds.MatchProductAsync("31002", "false", RequestQueries.FormatMatchProductAttributes(new SeriesAttributeData[0]), CancellationToken.None));
+        var options = TestHost.Await(rds.MatchProductAsync("31002", "false", RequestQueries.FormatMatchProductAttributes(new SeriesAttributeData[0]), CancellationToken.None));
         Assert.Equal(3, options.product.Length);
         var selection = options.MatchProductAttributes();
         foreach (var attribute in selection)
             attribute.values = attribute.values.Where(v => v.value == "deck" || v.value == "black").ToArray();
-        var match = Net.Run(rds.MatchProductAsync("31002", "false", RequestQueries.FormatMatchProductAttributes(selection), CancellationToken.None));
+        var match = TestHost.Await(rds.MatchProductAsync("31002", "false", RequestQueries.FormatMatchProductAttributes(selection), CancellationToken.None));
         Assert.Equal("FL-200-DB", Assert.Single(match.product).productNumber);
     }
 
@@ -83,21 +83,21 @@ public class CatalogueJobTests
     public void ASeriesDraftIsReadThenPublishedOverItsSeries()
     {
         var rds = Net.Scene();
-        var series = Net.Server.FindSeries(31006).DeepClone().AsObject();
-        var draft = Net.Server.FindSeries(31006).DeepClone().AsObject();
+        var series = TestHost.Server.FindSeries(31006).DeepClone().AsObject();
+        var draft = TestHost.Server.FindSeries(31006).DeepClone().AsObject();
         (series["id"], series["name"]) = (81001L, "Grab Bar");
         (draft["id"], draft["name"], draft["draft"], draft["draftParentId"]) = (89001L, "Grab Bar 2", true, 81001L);
-        Net.Server.Series.AddRange(new[] { series, draft });
+        TestHost.Server.Series.AddRange(new[] { series, draft });
         try
         {
-            Assert.Equal((81001L, "Grab Bar 2"), Net.Run(rds.GetSeriesDraftAsync("89001", CancellationToken.None)) is var d ? (d.draftParentId ?? 0, d.name) : default);
-            Net.Run(rds.PublishSeriesDraft("89001"));
-            Assert.Equal("Grab Bar 2", (string)Net.Server.FindSeries(81001)["name"]);
-            Assert.Null(Net.Server.FindSeries(89001));
+            Assert.Equal((81001L, "Grab Bar 2"), TestHost.Await(rds.GetSeriesDraftAsync("89001", CancellationToken.None)) is var d ? (d.draftParentId ?? 0, d.name) : default);
+            TestHost.Await(rds.PublishSeriesDraft("89001"));
+            Assert.Equal("Grab Bar 2", (string)TestHost.Server.FindSeries(81001)["name"]);
+            Assert.Null(TestHost.Server.FindSeries(89001));
         }
         finally
         {
-            Net.Server.Series.RemoveAll(s => s == series || s == draft);
+            TestHost.Server.Series.RemoveAll(s => s == series || s == draft);
         }
     }
 
@@ -105,8 +105,8 @@ public class CatalogueJobTests
     public void AScreenshotIsUploadedAndAStoredFileIsDownloadedToItsFolder()
     {
         var rds = Net.Scene();
-        string id = Net.Run(rds.PostScreenshotAsync("room", new Texture2D(32, 16)));
-        var stored = Net.Server.Files[id];
+        string id = TestHost.Await(rds.PostScreenshotAsync("room", new Texture2D(32, 16)));
+        var stored = TestHost.Server.Files[id];
         var image = new Texture2D(2, 2);
         Assert.True(image.LoadImage(stored.Bytes));
         Assert.Equal(("room.png", 32, 16), (stored.FileName, image.width, image.height));
@@ -114,15 +114,15 @@ public class CatalogueJobTests
         rds.DownloadRevitFileAsync("rfa-fl-200", "Flow Faucet.rfa");
         rds.DownloadSpecSheetAsync("pdf-fl-200", "Flow Faucet.pdf");
         Net.Idle();
-        Assert.Equal(Net.Server.Files["rfa-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "Flow Faucet.rfa")));
-        Assert.Equal(Net.Server.Files["pdf-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Spec Sheets", "Flow Faucet.pdf")));
+        Assert.Equal(TestHost.Server.Files["rfa-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Revit", "Flow Faucet.rfa")));
+        Assert.Equal(TestHost.Server.Files["pdf-fl-200"].Bytes, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Spec Sheets", "Flow Faucet.pdf")));
 
         // An image's download opens in the browser: the file's address, the token and the app id in its query.
         string url = TestHost.Run("call RemoteDataService.DownloadImage img-fl-200", "wait").Split("Application.OpenURL: ")[1].Split('\n')[0];
         var query = System.Web.HttpUtility.ParseQueryString(new System.Uri(url).Query);
         Assert.StartsWith(string.Format(ApiConfig.API_FILE, "img-fl-200") + "?", url);
-        Assert.Equal((Net.Run(rds.GetAccessTokenAsync()), "standin-desktop-app"), (query["X-ATS-TOKEN"], query["X-ATS-APP-ID"]));
-        Assert.Equal(Net.Server.Files["img-fl-200"].Bytes, Net.Run(Browse(url)));
+        Assert.Equal((TestHost.Await(rds.GetAccessTokenAsync()), "standin-desktop-app"), (query["X-ATS-TOKEN"], query["X-ATS-APP-ID"]));
+        Assert.Equal(TestHost.Server.Files["img-fl-200"].Bytes, TestHost.Await(Browse(url)));
     }
 
     // A browser's GET: no headers.
@@ -137,19 +137,19 @@ public class CatalogueJobTests
     public void ImagesComeResizedOrAtTheirOwnSizeAndCategoryImagesFromTheEnvironmentsHost()
     {
         var rds = Net.Scene();
-        var icon = Net.Run(rds.GetProductImageOutsideOfSpecAsync(Net.Run(rds.GetProductAsync("41051"))));
+        var icon = TestHost.Await(rds.GetProductImageOutsideOfSpecAsync(TestHost.Await(rds.GetProductAsync("41051"))));
         Assert.Equal((RequestQueries.IMAGE_ICON_SIZE, RequestQueries.IMAGE_ICON_SIZE), (icon.width, icon.height));
         Assert.Same(icon, rds.GetProductImage("41051"));
         // As on a first read: another test may have left it in the disk cache at another size (its name carries none).
         File.Delete(Path.Combine(AssetPathCommon.GetImagesCachePath(), "img-office-logo_" + RequestQueries.IMAGE_ICON_SIZE + ".png"));
-        var logo = Net.Run(rds.GetAnyImageAsync("img-office-logo", true));
-        var seeded = Net.Server.Files["img-office-logo"];
+        var logo = TestHost.Await(rds.GetAnyImageAsync("img-office-logo", true));
+        var seeded = TestHost.Server.Files["img-office-logo"];
         var expected = new Texture2D(2, 2);
         expected.LoadImage(seeded.Bytes);
         Assert.Equal((expected.width, expected.height), (logo.width, logo.height));
 
-        var plumbing = Net.Run(rds.GetCategoriesAsync()).First(c => c.productTypes.Any(t => t.id == 2201));
-        Net.Run(rds.DownloadCategoryImagesAsync(plumbing));
+        var plumbing = TestHost.Await(rds.GetCategoriesAsync()).First(c => c.productTypes.Any(t => t.id == 2201));
+        TestHost.Await(rds.DownloadCategoryImagesAsync(plumbing));
         Assert.NotNull(rds.GetCategoryImage("2201"));
 
         // A later session reads the category image from the disk cache, where the first one put it.
@@ -157,7 +157,7 @@ public class CatalogueJobTests
         var marked = new Texture2D(3, 5);
         File.WriteAllBytes(Path.Combine(AssetPathCommon.GetImagesCachePath(), png + "_" + RequestQueries.IMAGE_ICON_SIZE + ".png"), marked.EncodeToPNG());
         rds = Net.Scene();
-        Net.Run(rds.DownloadCategoryImagesAsync(plumbing));
+        TestHost.Await(rds.DownloadCategoryImagesAsync(plumbing));
         Assert.Equal((3, 5), (rds.GetCategoryImage("2201").width, rds.GetCategoryImage("2201").height));
     }
 
@@ -165,17 +165,17 @@ public class CatalogueJobTests
     public void PrintJobsGoFromPendingToCompleteWithAFileNamingTheSpecAndItsProducts()
     {
         var rds = Net.Scene();
-        var covers = Net.Run(rds.GetBrochureCoverImagesAsync("productBrochure"));
+        var covers = TestHost.Await(rds.GetBrochureCoverImagesAsync("productBrochure"));
         Assert.Equal(new[] { "Classic", "Modern" }, covers.Select(c => c.title));
         Assert.NotNull(covers[0].thumbnailTexture);
 
-        var spec = Net.Run(rds.CreateNewSpecAsync("Print " + System.Guid.NewGuid().ToString("N")[..6]));
-        var drawing = Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
-        drawing.products = new[] { Net.Run(rds.GetProductAsync("41012")) };
-        Net.Run(rds.PatchDrawingAsync(spec.id.ToString(), drawing.id, drawing.drawingPatchResult()));
-        spec = Net.Run(rds.GetSpecAsync(spec.id.ToString()));
+        var spec = TestHost.Await(rds.CreateNewSpecAsync(TestHost.Unique("Print")));
+        var drawing = TestHost.Await(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        drawing.products = new[] { TestHost.Await(rds.GetProductAsync("41012")) };
+        TestHost.Await(rds.PatchDrawingAsync(spec.id.ToString(), drawing.id, drawing.drawingPatchResult()));
+        spec = TestHost.Await(rds.GetSpecAsync(spec.id.ToString()));
 
-        Assert.True(Net.Run(rds.PrepareBrochureAsync(covers[0].id.ToString(), spec, "2", new List<string>(), CancellationToken.None)));
+        Assert.True(TestHost.Await(rds.PrepareBrochureAsync(covers[0].id.ToString(), spec, "2", new List<string>(), CancellationToken.None)));
         string downloads = Path.Combine(Application.persistentDataPath, "Downloads");
         var before = Directory.Exists(downloads) ? Directory.GetFiles(downloads) : new string[0];
         rds.DownloadPrintFileAsync(spec);
@@ -184,68 +184,68 @@ public class CatalogueJobTests
         Assert.Contains(spec.name, text);
         Assert.Contains("FL-200-DB", text);
 
-        Assert.True(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), "submittal", CancellationToken.None, true)));
-        Assert.True(Net.Run(rds.PrepareSpecBookletAsync("201", spec.id.ToString(), new ContactInfo(), CancellationToken.None)));
-        Assert.Equal(3, Net.Server.PrintJobs.Values.Count(j => j.Contents.Contains(spec.name) && (string)j.Data["status"] == "complete"));
+        Assert.True(TestHost.Await(rds.PreparePrintJobAsync(spec.id.ToString(), "submittal", CancellationToken.None, true)));
+        Assert.True(TestHost.Await(rds.PrepareSpecBookletAsync("201", spec.id.ToString(), new ContactInfo(), CancellationToken.None)));
+        Assert.Equal(3, TestHost.Server.PrintJobs.Values.Count(j => j.Contents.Contains(spec.name) && (string)j.Data["status"] == "complete"));
     }
 
     [Fact]
     public void EveryOtherPrintTypeCompletesWithAFileNamingTheSpecAndACancelledOneStops()
     {
         var rds = Net.Scene();
-        var spec = Net.Run(rds.CreateNewSpecAsync("Prints " + System.Guid.NewGuid().ToString("N")[..6]));
+        var spec = TestHost.Await(rds.CreateNewSpecAsync(TestHost.Unique("Prints")));
         foreach (string type in new[] { "schedule", "long-spec", "short-spec", "manufacturer-specsheet", "revit", "csi" })
         {
-            Assert.True(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), type, CancellationToken.None)), type);
+            Assert.True(TestHost.Await(rds.PreparePrintJobAsync(spec.id.ToString(), type, CancellationToken.None)), type);
             rds.DownloadPrintFileAsync(spec);
             Net.Idle();
             Assert.StartsWith($"{type} for spec \"{spec.name}\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Downloads", $"{type} {spec.name}.txt")));
         }
 
-        Assert.False(Net.Run(rds.PreparePrintJobAsync(spec.id.ToString(), "schedule", new CancellationToken(true))));
-        Assert.Equal("pending", (string)Net.Server.PrintJobs.Values.Last(j => (string)j.Data["type"] == "schedule" && (long)j.Data["referenceId"] == spec.id).Data["status"]);
+        Assert.False(TestHost.Await(rds.PreparePrintJobAsync(spec.id.ToString(), "schedule", new CancellationToken(true))));
+        Assert.Equal("pending", (string)TestHost.Server.PrintJobs.Values.Last(j => (string)j.Data["type"] == "schedule" && (long)j.Data["referenceId"] == spec.id).Data["status"]);
     }
 
     [Fact]
     public void WithTheLocalSwitchesOnASpecAndAModelAreReadFromDiskWithoutTheServer()
     {
         var rds = Net.Scene();
-        var spec = Net.Run(rds.CreateNewSpecAsync("Cached " + System.Guid.NewGuid().ToString("N")[..6]));
+        var spec = TestHost.Await(rds.CreateNewSpecAsync(TestHost.Unique("Cached")));
         Directory.CreateDirectory(AssetPathCommon.GetSpecCachePath());
-        File.WriteAllText(Path.Combine(AssetPathCommon.GetSpecCachePath(), spec.id + ".json"), Net.Server.Specs[spec.id].Data.ToJsonString());
-        Net.Run(rds.DeleteSpecAsync(spec.id.ToString()));
+        File.WriteAllText(Path.Combine(AssetPathCommon.GetSpecCachePath(), spec.id + ".json"), TestHost.Server.Specs[spec.id].Data.ToJsonString());
+        TestHost.Await(rds.DeleteSpecAsync(spec.id.ToString()));
         // A model bundle under a file id the server does not have.
         string bundles = Path.Combine(AssetPathCommon.GetLocalBundlesPath(), AssetPathCommon.CURRENT_PLATFORM_FOLDER);
         Directory.CreateDirectory(bundles);
-        File.WriteAllBytes(Path.Combine(bundles, "local-bz-400-s"), Net.Server.Files["bundle-bz-400-s"].Bytes);
+        File.WriteAllBytes(Path.Combine(bundles, "local-bz-400-s"), TestHost.Server.Files["bundle-bz-400-s"].Bytes);
 
         // The inspector's switches of RemoteDataService.
         (rds.useSpecCache, rds.useLocalAssets) = (true, true);
-        Assert.Equal(spec.name, Net.Run(rds.GetSpecAsync(spec.id.ToString())).name);
-        Assert.Equal("41031", Net.Run(rds.DownloadProductAssetAsync("41031", "31004", "local-bz-400-s", "")).name);
+        Assert.Equal(spec.name, TestHost.Await(rds.GetSpecAsync(spec.id.ToString())).name);
+        Assert.Equal("41031", TestHost.Await(rds.DownloadProductAssetAsync("41031", "31004", "local-bz-400-s", "")).name);
     }
 
     [Fact]
     public void ADrawingGivenADraftProductHoldsItsParentWithTheDraftsModel()
     {
         // A draft of the Flow Faucet series with its products, FL-200-DC's draft given the model of FL-200-DB.
-        var made = Shell.Api(HttpMethod.Post, "/series/draft?cascade=true", Net.Server.FindSeries(31002).DeepClone())["pim"];
+        var made = TestHost.Api(HttpMethod.Post, "/series/draft?cascade=true", TestHost.Server.FindSeries(31002).DeepClone())["pim"];
         long draftId = (long)made["product"].AsArray().First(p => (long)p["draftParentId"] == 41011)["id"];
-        var model = Net.Server.FindProduct(41012)["file"]["unity"]["windows"].DeepClone();
-        Shell.Api(HttpMethod.Patch, $"/product/{draftId}/unity", new JsonObject { ["unity"] = new JsonObject { ["windows"] = model } });
+        var model = TestHost.Server.FindProduct(41012)["file"]["unity"]["windows"].DeepClone();
+        TestHost.Api(HttpMethod.Patch, $"/product/{draftId}/unity", new JsonObject { ["unity"] = new JsonObject { ["windows"] = model } });
         try
         {
             var spec = Room.Seed(new[] { new long[] { 41002 } });
             Room.Open(spec);
             Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[0]).EditDrawingButton();
-            Assert.True(Room.WaitFor("DrawingEditor"), "no DrawingEditor state");
+            Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
             TestHost.Run("wait");
 
             // As the catalogue adds it: its data and its model.
             var rds = UIManager.Instance.remoteDataService;
-            var draft = Net.Run(rds.GetProductAsync(draftId.ToString()));
+            var draft = TestHost.Await(rds.GetProductAsync(draftId.ToString()));
             var unity = draft.file.unity.windows;
-            var prefab = Net.Run(rds.DownloadProductAssetAsync(draft.id.ToString(), draft.series.ToString(), unity.assetBundle, unity.assetBundleVersion));
+            var prefab = TestHost.Await(rds.DownloadProductAssetAsync(draft.id.ToString(), draft.series.ToString(), unity.assetBundle, unity.assetBundleVersion));
             DrawingEditorManager.Instance.AddProductToCurrentDrawing(draft, prefab);
             TestHost.Run("wait", "set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
 
@@ -255,8 +255,8 @@ public class CatalogueJobTests
         }
         finally
         {
-            Shell.Api(HttpMethod.Delete, "/series/draft/" + (long)made["series"][0]["id"], null);
-            Net.Server.FindSeries(31002)["draftId"] = 39002L;
+            TestHost.Api(HttpMethod.Delete, "/series/draft/" + (long)made["series"][0]["id"], null);
+            TestHost.Server.FindSeries(31002)["draftId"] = 39002L;
         }
     }
 
@@ -264,35 +264,35 @@ public class CatalogueJobTests
     public void ReferenceListsAreTheSeededOnes()
     {
         var rds = Net.Scene(login: false);
-        var lists = Net.Server.Lists;
+        var lists = TestHost.Server.Lists;
         string[] Values(JsonNode list) => list.AsArray().Select(i => (string)i["value"]).ToArray();
         string[] Got(ListItem[] items) => items.Select(i => i.value).ToArray();
 
-        Assert.Equal(Values(lists["countries"]), Got(Net.Run(rds.GetCountriesListAsync())));
-        Assert.Equal(Values(lists["states"]["6251999"]), Got(Net.Run(rds.GetStatesListAsync("6251999"))));
-        Assert.Equal(Values(lists["cities"]["6093943"]), Got(Net.Run(rds.GetCitiesListAsync("6093943"))));
-        Assert.Equal(Values(lists["buildingClasses"]), Got(Net.Run(rds.GetBuildingClassListAsync())));
-        Assert.Equal(Values(lists["buildingTypes"]["1"]), Got(Net.Run(rds.GetBuildingTypeListAsync("1"))));
-        Assert.Equal(Values(lists["firmTypes"]), Got(Net.Run(rds.GetFirmTypeListAsync())));
+        Assert.Equal(Values(lists["countries"]), Got(TestHost.Await(rds.GetCountriesListAsync())));
+        Assert.Equal(Values(lists["states"]["6251999"]), Got(TestHost.Await(rds.GetStatesListAsync("6251999"))));
+        Assert.Equal(Values(lists["cities"]["6093943"]), Got(TestHost.Await(rds.GetCitiesListAsync("6093943"))));
+        Assert.Equal(Values(lists["buildingClasses"]), Got(TestHost.Await(rds.GetBuildingClassListAsync())));
+        Assert.Equal(Values(lists["buildingTypes"]["1"]), Got(TestHost.Await(rds.GetBuildingTypeListAsync("1"))));
+        Assert.Equal(Values(lists["firmTypes"]), Got(TestHost.Await(rds.GetFirmTypeListAsync())));
     }
 
     [Fact]
     public void ProductModelsLoadFromTheirBundlesWithTheRemoteMaterials()
     {
         var rds = Net.Scene();
-        Net.Run(SpecBuilder.Instance.SetUpMaterialsAsync());
+        TestHost.Await(SpecBuilder.Instance.SetUpMaterialsAsync());
         var materials = rds.GetComponent<AssetCache>().materialMemoryCache;
         var spec = new SpecResult { drawings = new[] { new SpecResult.SpecDrawing { id = "1",
-            products = new[] { Net.Run(rds.GetProductAsync("41012")), Net.Run(rds.GetProductAsync("41002")) } } } };
+            products = new[] { TestHost.Await(rds.GetProductAsync("41012")), TestHost.Await(rds.GetProductAsync("41002")) } } } };
 
-        Net.Run(rds.DownloadProductsAssetsAsync(spec));
+        TestHost.Await(rds.DownloadProductsAssetsAsync(spec));
         var faucet = rds.GetProductPrefab("41012");
         Assert.Equal("41012", faucet.name);
         Assert.Same(materials["Polished Chrome"], faucet.GetComponentInChildren<Renderer>().sharedMaterial);
         Assert.NotNull(rds.GetProductPrefab("41002").GetComponent<AssetMetadata>());
 
-        var dryer = Net.Run(rds.GetProductAsync("41031")).file.unity.windows;
-        var prefab = Net.Run(rds.DownloadProductAssetAsync("41031", "31004", dryer.assetBundle, dryer.assetBundleVersion));
+        var dryer = TestHost.Await(rds.GetProductAsync("41031")).file.unity.windows;
+        var prefab = TestHost.Await(rds.DownloadProductAssetAsync("41031", "31004", dryer.assetBundle, dryer.assetBundleVersion));
         Assert.Equal("41031", prefab.name);
         Assert.True(Caching.IsVersionCached(string.Format(ApiConfig.API_FILE, dryer.assetBundle), Hash128.Parse(dryer.assetBundleVersion)));
     }

@@ -11,8 +11,6 @@ using Xunit;
 /// <summary>Specs, projects, masters, scene configs and drawings through RemoteDataService.</summary>
 public class SpecJobTests
 {
-    static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..6];
-
     static ProjectInfo Info(string name) => new ProjectInfo { name = name, bidDate = "2024-05-01", area = "1200", address = "1 Main St",
         countryId = 6251999, countryValue = "Canada", collaborators = new CollaboratorInfo[0] };
 
@@ -20,97 +18,97 @@ public class SpecJobTests
     public void SpecsAreCreatedFoundPagedRenamedReadAndDeleted()
     {
         var rds = Net.Scene();
-        string name = Unique("Kitchen");
-        var spec = Net.Run(rds.CreateNewSpecAsync(name));
-        Assert.Equal(name, (string)Net.Server.Specs[spec.id].Data["name"]);
-        Assert.Contains(Net.Server.AnalyticsEvents, e => e.ToJsonString().Contains("New Spec Created"));
+        string name = TestHost.Unique("Kitchen");
+        var spec = TestHost.Await(rds.CreateNewSpecAsync(name));
+        Assert.Equal(name, (string)TestHost.Server.Specs[spec.id].Data["name"]);
+        Assert.Contains(TestHost.Server.AnalyticsEvents, e => e.ToJsonString().Contains("New Spec Created"));
 
-        Assert.Equal(spec.id, Assert.Single(Net.Run(rds.GetSpecsByNameAsync(10, 0, name)).specs).id);
-        var page = Net.Run(rds.GetAllSpecsAsync(1, 0));
-        Assert.Equal(Net.Server.Specs.Values.Count(s => !s.Master && s.OfficeId == 101), page.count);
+        Assert.Equal(spec.id, Assert.Single(TestHost.Await(rds.GetSpecsByNameAsync(10, 0, name)).specs).id);
+        var page = TestHost.Await(rds.GetAllSpecsAsync(1, 0));
+        Assert.Equal(TestHost.Server.Specs.Values.Count(s => !s.Master && s.OfficeId == 101), page.count);
         Assert.Equal(page.count > 1, page.hasNextPage);
 
-        Net.Run(rds.RenameSpecAsync(spec.id.ToString(), name + " B", false));
-        Assert.Equal(name + " B", Net.Run(rds.GetSpecAsync(spec.id.ToString())).name);
-        Net.Run(rds.DeleteSpecAsync(spec.id.ToString()));
-        Assert.False(Net.Server.Specs.ContainsKey(spec.id));
+        TestHost.Await(rds.RenameSpecAsync(spec.id.ToString(), name + " B", false));
+        Assert.Equal(name + " B", TestHost.Await(rds.GetSpecAsync(spec.id.ToString())).name);
+        TestHost.Await(rds.DeleteSpecAsync(spec.id.ToString()));
+        Assert.False(TestHost.Server.Specs.ContainsKey(spec.id));
     }
 
     [Fact]
     public void ProjectsAreCreatedFoundEditedGivenASpecAndDeleted()
     {
         var rds = Net.Scene();
-        string name = Unique("Tower");
-        var project = Net.Run(rds.CreateNewProject(Info(name)));
-        Assert.Equal(("Canada", 1200L), ((string)Net.Server.Projects[project.id].Data["location"]["country"]["value"], project.area));
-        Assert.Equal(project.id, Assert.Single(Net.Run(rds.GetProjectsByNameAsync(10, 0, name)).projects).id);
+        string name = TestHost.Unique("Tower");
+        var project = TestHost.Await(rds.CreateNewProject(Info(name)));
+        Assert.Equal(("Canada", 1200L), ((string)TestHost.Server.Projects[project.id].Data["location"]["country"]["value"], project.area));
+        Assert.Equal(project.id, Assert.Single(TestHost.Await(rds.GetProjectsByNameAsync(10, 0, name)).projects).id);
 
         project.name = name + " B";
-        Net.Run(rds.EditProjectAsync(project.id.ToString(), project));
-        Assert.Equal(name + " B", Net.Run(rds.GetProjectAsync(project.id.ToString())).name);
+        TestHost.Await(rds.EditProjectAsync(project.id.ToString(), project));
+        Assert.Equal(name + " B", TestHost.Await(rds.GetProjectAsync(project.id.ToString())).name);
 
-        var spec = Net.Run(rds.CreateNewSpecAsync("Lobby"));
-        Assert.True(Net.Run(rds.LinkSpecToProject(spec.id.ToString(), project.id.ToString())));
-        Assert.Contains(spec.id, Net.Run(rds.GetSpecsByProjectAsync(10, 0, project.id.ToString())).specs.Select(s => s.id));
+        var spec = TestHost.Await(rds.CreateNewSpecAsync("Lobby"));
+        Assert.True(TestHost.Await(rds.LinkSpecToProject(spec.id.ToString(), project.id.ToString())));
+        Assert.Contains(spec.id, TestHost.Await(rds.GetSpecsByProjectAsync(10, 0, project.id.ToString())).specs.Select(s => s.id));
         // By name within the project: not its other spec, nor a lobby of no project.
-        Assert.True(Net.Run(rds.LinkSpecToProject(Net.Run(rds.CreateNewSpecAsync("Stair")).id.ToString(), project.id.ToString())));
-        Net.Run(rds.CreateNewSpecAsync("Lobby"));
-        Assert.Equal(spec.id, Assert.Single(Net.Run(rds.GetSpecsByProjectAndNameAsync(project.id.ToString(), 10, 0, "lob")).specs).id);
+        Assert.True(TestHost.Await(rds.LinkSpecToProject(TestHost.Await(rds.CreateNewSpecAsync("Stair")).id.ToString(), project.id.ToString())));
+        TestHost.Await(rds.CreateNewSpecAsync("Lobby"));
+        Assert.Equal(spec.id, Assert.Single(TestHost.Await(rds.GetSpecsByProjectAndNameAsync(project.id.ToString(), 10, 0, "lob")).specs).id);
 
-        Net.Run(rds.DeleteProjectAsync(project.id.ToString()));
-        Assert.False(Net.Server.Projects.ContainsKey(project.id));
+        TestHost.Await(rds.DeleteProjectAsync(project.id.ToString()));
+        Assert.False(TestHost.Server.Projects.ContainsKey(project.id));
     }
 
     [Fact]
     public void MastersGetSpecsAreDuplicatedCopiedToAProjectEditedAndDeleted()
     {
         var rds = Net.Scene();
-        string name = Unique("Template");
-        var master = Net.Run(rds.CreateNewMasters(Info(name)));
-        Assert.True(Net.Server.Projects[master.id].Master);
-        var spec = Net.Run(rds.AddSpecToMasterAsync("Restroom", master.id.ToString()));
-        Net.Run(rds.RenameSpecAsync(spec.id.ToString(), "Restroom A", true));
-        Assert.Equal("Restroom A", Net.Run(rds.GetMastersSpecAsync(spec.id.ToString())).name);
-        Assert.Equal(master.id, Assert.Single(Net.Run(rds.GetMastersProjectsAsync(10, 0, name)).projects).id);
+        string name = TestHost.Unique("Template");
+        var master = TestHost.Await(rds.CreateNewMasters(Info(name)));
+        Assert.True(TestHost.Server.Projects[master.id].Master);
+        var spec = TestHost.Await(rds.AddSpecToMasterAsync("Restroom", master.id.ToString()));
+        TestHost.Await(rds.RenameSpecAsync(spec.id.ToString(), "Restroom A", true));
+        Assert.Equal("Restroom A", TestHost.Await(rds.GetMastersSpecAsync(spec.id.ToString())).name);
+        Assert.Equal(master.id, Assert.Single(TestHost.Await(rds.GetMastersProjectsAsync(10, 0, name)).projects).id);
 
-        var copy = Net.Run(rds.DuplicateMastersAsync(master.id.ToString()));
-        Assert.True(Net.Server.Projects[copy.id].Master && copy.id != master.id);
-        var project = Net.Run(rds.CreateNewProject(Info(Unique("Site"))));
-        var filled = Net.Run(rds.CopyMasterToProject(master.id.ToString(), project.id.ToString()));
+        var copy = TestHost.Await(rds.DuplicateMastersAsync(master.id.ToString()));
+        Assert.True(TestHost.Server.Projects[copy.id].Master && copy.id != master.id);
+        var project = TestHost.Await(rds.CreateNewProject(Info(TestHost.Unique("Site"))));
+        var filled = TestHost.Await(rds.CopyMasterToProject(master.id.ToString(), project.id.ToString()));
         Assert.Equal(project.id, filled.id);
         Assert.Contains("Restroom A", filled.specs.Select(s => s.name));
         // One of the master spec's drawings, copied into a new spec of the project.
-        var kept = Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
-        Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        var kept = TestHost.Await(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        TestHost.Await(rds.CreateNewDrawingAsync(spec.id.ToString()));
         var query = new CopyMastersDrawingsToProjectQuery { specs = new[] { new CopyMastersDrawingsToProjectQuery.MastersSpecs {
             id = (int)spec.id, drawings = new[] { new CopyMastersDrawingsToProjectQuery.MastersSpecs.MastersDrawings { id = int.Parse(kept.id) } } } } };
-        var copied = Net.Run(rds.CopyDrawingsFromMasterToProject(project.id.ToString(), query));
+        var copied = TestHost.Await(rds.CopyDrawingsFromMasterToProject(project.id.ToString(), query));
         Assert.Equal((project.id, "Restroom A"), (copied.projectId, copied.name));
         Assert.Equal(new[] { kept.name }, copied.drawings.Select(d => d.name));
 
         master.name = name + " B";
-        Net.Run(rds.EditMastersAsync(master.id.ToString(), master));
-        Assert.Equal(name + " B", Net.Run(rds.GetMastersProjectResponseAsync(master.id.ToString())).payload.project.project[0].name);
-        Net.Run(rds.DeleteMastersSpecAsync(spec.id.ToString()));
-        Net.Run(rds.DeleteMastersAsync(master.id.ToString()));
-        Assert.False(Net.Server.Specs.ContainsKey(spec.id) || Net.Server.Projects.ContainsKey(master.id));
+        TestHost.Await(rds.EditMastersAsync(master.id.ToString(), master));
+        Assert.Equal(name + " B", TestHost.Await(rds.GetMastersProjectResponseAsync(master.id.ToString())).payload.project.project[0].name);
+        TestHost.Await(rds.DeleteMastersSpecAsync(spec.id.ToString()));
+        TestHost.Await(rds.DeleteMastersAsync(master.id.ToString()));
+        Assert.False(TestHost.Server.Specs.ContainsKey(spec.id) || TestHost.Server.Projects.ContainsKey(master.id));
     }
 
     [Fact]
     public void SceneConfigsOfASpecAndOfAProjectLoadAsSaved()
     {
         var rds = Net.Scene();
-        var spec = Net.Run(rds.CreateNewSpecAsync(Unique("Room")));
+        var spec = TestHost.Await(rds.CreateNewSpecAsync(TestHost.Unique("Room")));
         var scene = new SpecSceneModel(spec.id.ToString()) { modifiedBy = 1001 };
         scene.drawingsInstances = new[] { new SpecSceneModel.DrawingInstanceModel { drawingId = "7", drawingInstanceId = "0", drawingPosition = new Vector3(1, 0, 2) } };
-        Net.Run(rds.SaveSpecConfigRemotelyAsync(scene));
-        var loaded = Net.Run(rds.GetSpecDORRATECConfigAsync(spec.id.ToString())).config;
+        TestHost.Await(rds.SaveSpecConfigRemotelyAsync(scene));
+        var loaded = TestHost.Await(rds.GetSpecDORRATECConfigAsync(spec.id.ToString())).config;
         Assert.Equal(("7", new Vector3(1, 0, 2)), (loaded.drawingsInstances[0].drawingId, loaded.drawingsInstances[0].drawingPosition));
 
-        var project = Net.Run(rds.CreateNewProject(Info(Unique("Floor"))));
+        var project = TestHost.Await(rds.CreateNewProject(Info(TestHost.Unique("Floor"))));
         var rooms = new ProjectSceneModel(project.id.ToString()) { lastRoomId = 3, roomDefinition = new[] { new RoomDefinitionJson { roomName = "Lobby", roomId = "3" } } };
-        Net.Run(rds.SaveProjectConfigRemotelyAsync(rooms));
-        var back = Assert.Single(Net.Run(rds.GetProjectDORRATECConfigAsync(project.id.ToString())).config);
+        TestHost.Await(rds.SaveProjectConfigRemotelyAsync(rooms));
+        var back = Assert.Single(TestHost.Await(rds.GetProjectDORRATECConfigAsync(project.id.ToString())).config);
         Assert.Equal((3, "Lobby"), (back.lastRoomId, back.roomDefinition[0].roomName));
     }
 
@@ -118,36 +116,36 @@ public class SpecJobTests
     public void DrawingsAreCreatedPatchedReadWithTheirSpecAndDeleted()
     {
         var rds = Net.Scene();
-        var spec = Net.Run(rds.CreateNewSpecAsync(Unique("Bath")));
-        var drawing = Net.Run(rds.CreateNewDrawingAsync(spec.id.ToString()));
-        Assert.Equal(drawing.id, (string)Net.Server.Specs[spec.id].Data["drawings"][0]["id"]);
+        var spec = TestHost.Await(rds.CreateNewSpecAsync(TestHost.Unique("Bath")));
+        var drawing = TestHost.Await(rds.CreateNewDrawingAsync(spec.id.ToString()));
+        Assert.Equal(drawing.id, (string)TestHost.Server.Specs[spec.id].Data["drawings"][0]["id"]);
 
         drawing.name = "Vanity";
-        drawing.products = new[] { Net.Run(rds.GetProductAsync("41002")) };
-        Net.Run(rds.PatchDrawingAsync(spec.id.ToString(), drawing.id, drawing.drawingPatchResult()));
-        var back = Net.Run(rds.GetDrawingAsync(spec.id.ToString(), drawing.id));
+        drawing.products = new[] { TestHost.Await(rds.GetProductAsync("41002")) };
+        TestHost.Await(rds.PatchDrawingAsync(spec.id.ToString(), drawing.id, drawing.drawingPatchResult()));
+        var back = TestHost.Await(rds.GetDrawingAsync(spec.id.ToString(), drawing.id));
         Assert.Equal(("Vanity", 41002L), (back.name, back.products[0].id));
-        Net.Run(rds.GetSpecAsync(spec.id.ToString()));
+        TestHost.Await(rds.GetSpecAsync(spec.id.ToString()));
         Assert.Equal("AR-100-C", rds.GetProductResultFromSpec("41002").productNumber);
 
-        Net.Run(rds.DeleteDrawingAsync(spec.id.ToString(), drawing.id));
-        Assert.Empty(Net.Server.Specs[spec.id].Data["drawings"].AsArray());
+        TestHost.Await(rds.DeleteDrawingAsync(spec.id.ToString(), drawing.id));
+        Assert.Empty(TestHost.Server.Specs[spec.id].Data["drawings"].AsArray());
     }
 
     [Fact]
     public void ValidationNamesTheMissingCategoriesWithFiltersThatFindWhatFits()
     {
         var rds = Net.Scene();
-        SpecBuilder.Instance.currentSpec = Net.Run(rds.CreateNewSpecAsync(Unique("Washroom")));
-        var drawing = new SpecResult.SpecDrawing { id = "1", products = new[] { Net.Run(rds.GetProductAsync("41002")) } };
+        SpecBuilder.Instance.currentSpec = TestHost.Await(rds.CreateNewSpecAsync(TestHost.Unique("Washroom")));
+        var drawing = new SpecResult.SpecDrawing { id = "1", products = new[] { TestHost.Await(rds.GetProductAsync("41002")) } };
 
-        var answer = Net.Run(rds.ValidateDrawing(drawing, null, false, false));
+        var answer = TestHost.Await(rds.ValidateDrawing(drawing, null, false, false));
         Assert.Equal(new long[] { 2202, 2203 }, answer.missing.Select(m => m.category.id).OrderBy(id => id));
-        Assert.Contains(1003L, Net.Run(rds.ValidateDrawing(drawing, null, true, false)).missing.Select(m => m.category.id));
-        var faucet = Assert.Single(Net.Run(rds.ValidateDrawing(drawing, "2202", false, false)).missing);
+        Assert.Contains(1003L, TestHost.Await(rds.ValidateDrawing(drawing, null, true, false)).missing.Select(m => m.category.id));
+        var faucet = Assert.Single(TestHost.Await(rds.ValidateDrawing(drawing, "2202", false, false)).missing);
 
         string query = RequestQueries.CombineValidateFiltersWithCategoryFilters(faucet.filters, new List<CategoryFilterResult>());
-        var fitting = Net.Run(rds.SearchProductsAsync(query, CancellationToken.None));
+        var fitting = TestHost.Await(rds.SearchProductsAsync(query, CancellationToken.None));
         Assert.Equal(new[] { "FL-200-DB", "FL-200-DC" }, fitting.Select(p => p.productNumber).OrderBy(n => n));
     }
 }

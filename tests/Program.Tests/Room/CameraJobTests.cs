@@ -25,7 +25,7 @@ namespace RoomJobs
         [Fact]
         public void MouseDragsAndScrollOrbitPanAndZoomTheRoomCamera()
         {
-            Rooms.Open(Rooms.NewSpec("Orbit"));
+            TestHost.Open(TestHost.NewSpec("Orbit"), "Room");
             Assert.Equal(new Vector3(0, 0.9f, 0), Anchor.position);
 
             TestHost.Run("scroll -2");
@@ -43,7 +43,7 @@ namespace RoomJobs
         [Fact]
         public void ZoomAndPanStopAtTheirLimits()
         {
-            Rooms.Open(Rooms.NewSpec("Limits"));
+            TestHost.Open(TestHost.NewSpec("Limits"), "Room");
 
             for (int i = 0; i < 12; i++) TestHost.Run("scroll -1");
             Assert.Equal(-10f, Camera.main.transform.localPosition.z, 3);
@@ -61,7 +61,7 @@ namespace RoomJobs
         [Fact]
         public void RightDoubleClickRecentresOnTheFloorAndRecenterGoesBackToTheDefaultView()
         {
-            Rooms.Open(Rooms.NewSpec("Recentre"));
+            TestHost.Open(TestHost.NewSpec("Recentre"), "Room");
             var ray = Camera.main.ScreenPointToRay(new Vector3(500, 200, 0));
             Assert.True(new Plane(Vector3.up, Vector3.zero).Raycast(ray, out float enter));
             var floorPoint = ray.GetPoint(enter);
@@ -79,11 +79,11 @@ namespace RoomJobs
         [Fact]
         public void FirstPersonViewWalksWithTheKeysAndEscapeReturnsToTheOrbitView()
         {
-            Rooms.Open(Rooms.NewSpec("Walk"));
+            TestHost.Open(TestHost.NewSpec("Walk"), "Room");
             var orbit = (Camera.main.transform.position, Anchor.position);
 
             TestHost.Run("call MainScreenController.OnVRModeButtonPressed", "wait");
-            Assert.True(Rooms.WaitFor("FirstPersonView"));
+            Assert.True(TestHost.WaitFor("FirstPersonView"));
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
             Rooms.Near(Anchor.position, Camera.main.transform.position);
             var start = Anchor.position;
@@ -95,7 +95,7 @@ namespace RoomJobs
             Assert.Equal(start.y, Anchor.position.y, 4);
 
             TestHost.Run("key Escape", "wait");
-            Assert.True(Rooms.WaitFor("RoomEdit3D"));
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
             Assert.Equal(CursorLockMode.None, Cursor.lockState);
             Rooms.Near(orbit.Item1, Camera.main.transform.position);
             Rooms.Near(orbit.Item2, Anchor.position);

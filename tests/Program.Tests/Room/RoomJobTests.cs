@@ -27,7 +27,7 @@ namespace RoomJobs
         [Fact]
         public void OpeningASpecBuildsTheRoomFromItsWallPoints()
         {
-            Rooms.Open(Rooms.NewSpec("Build"));
+            TestHost.Open(TestHost.NewSpec("Build"), "Room");
 
             var corners = Mesh.wallProperties.Select(w => w.wallPoints).ToArray();
             Assert.Equal(new[] { new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f) }, corners);
@@ -65,7 +65,7 @@ namespace RoomJobs
         [Fact]
         public void SurfacesFacingAwayFromTheCameraAreHidden()
         {
-            Rooms.Open(Rooms.NewSpec("Visibility"));
+            TestHost.Open(TestHost.NewSpec("Visibility"), "Room");
             // The camera looks from the -z side: the near wall (the fourth) is hidden, the far one shown.
             var walls = Mesh.backWalls.Select(b => b.GetComponentInChildren<RoomSurface>()).ToArray();
             Assert.Equal(new[] { true, true, true, false }, walls.Select(w => w.IsVisible()));
@@ -80,7 +80,7 @@ namespace RoomJobs
         [Fact]
         public void WallPointsDivisionsAndTrimsEditedInTheRoomEditorRebuildTheRoom()
         {
-            Rooms.Open(Rooms.NewSpec("Edit"));
+            TestHost.Open(TestHost.NewSpec("Edit"), "Room");
             TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
             Assert.True(Mesh.backWalls.All(b => b.GetComponent<BoxCollider>().enabled));
             Assert.DoesNotContain(Mesh.meshSurfaces, s => s.name == "Ceiling");
@@ -114,7 +114,7 @@ namespace RoomJobs
         [Fact]
         public void DoorsAndLightsArePlacedAndMovedInTheRoomEditor()
         {
-            Rooms.Open(Rooms.NewSpec("Decor"));
+            TestHost.Open(TestHost.NewSpec("Decor"), "Room");
             TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
 
             // A door held over the far wall near its corner stays its half width and padding (0.6 m) in.
@@ -157,7 +157,7 @@ namespace RoomJobs
         [Fact]
         public void AClickedWallIsPaintedThenTiledAndCtrlZUndoesBoth()
         {
-            Rooms.Open(Rooms.NewSpec("Paint"));
+            TestHost.Open(TestHost.NewSpec("Paint"), "Room");
             TestHost.Run("scroll 10");   // zoomed in: the camera inside the room
             TestHost.Run(Click(new Vector3(0.5f, 1.5f, 1.5f)), "wait 0.1");
             var wall = Mesh.backWalls[1].GetComponentInChildren<RoomSurface>();
@@ -190,13 +190,13 @@ namespace RoomJobs
         [Fact]
         public void LeavingForTheSpecListClearsTheRoomsFinishes()
         {
-            Rooms.Open(Rooms.NewSpec("Reset"));
+            TestHost.Open(TestHost.NewSpec("Reset"), "Room");
             TestHost.Run("scroll 10", Click(new Vector3(0.5f, 1.5f, 1.5f)), "wait 0.1", "call UITileSelector.SelectedTile");
             var wall = Mesh.backWalls[1].GetComponentInChildren<RoomSurface>();
             Assert.NotNull(wall.assignedMaterial);
 
             TestHost.Run("call MainScreenController.OnDashboardButtonPressed");
-            Assert.True(Rooms.WaitFor("SpecSelection"));
+            Assert.True(TestHost.WaitFor("SpecSelection"));
             Assert.Null(wall.assignedMaterial);
             Assert.Equal(Color.white, wall.assignedColor);
             Assert.Equal(Color.white, wall.GetComponent<Renderer>().material.GetColor("_BaseColor"));
@@ -206,7 +206,7 @@ namespace RoomJobs
         [Fact]
         public void RoomEditorEditsOfWallPointsAreUndoneAndRedoneWithCtrlZAndCtrlY()
         {
-            Rooms.Open(Rooms.NewSpec("Undo"));
+            TestHost.Open(TestHost.NewSpec("Undo"), "Room");
             TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
 
             // A point added where the near wall is clicked.
@@ -240,7 +240,7 @@ namespace RoomJobs
         [Fact]
         public void AClickedCornerMarkerTakesTheThemesPrimaryColour()
         {
-            Rooms.Open(Rooms.NewSpec("Theme"));
+            TestHost.Open(TestHost.NewSpec("Theme"), "Room");
             TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
             var marker = UIRoomEditor.instance.followPoints[0];
             marker.OnPointerClick(new PointerEventData(EventSystem.current));

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using DORRATEC;
@@ -20,18 +19,18 @@ namespace RoomJobs
         {
             TestHost.Click(UIManager.Instance.uIRoomTemplatesManager, "OnCreateNewRoomButton");
             TestHost.Run("wait");
-            Assert.True(Rooms.WaitFor("RoomEdit2D"));
+            Assert.True(TestHost.WaitFor("RoomEdit2D"));
             UIRoomEditor.instance.CreateWallPoint(new Vector3(0, 0, 2.5f), MeshCreator.instance.backWalls[1].transform);
             Rooms.Place(WALL_DECOR_TYPE.Light, new Vector3(1, 0, -0.5f));
             TestHost.Run($"set UIRoomEditor.roomNameField \"{name}\"", toProject ? "call UIRoomEditor.OnSaveToProjectButton" : "call UIRoomEditor.OnSaveAsNewButton", "wait");
-            Assert.True(Rooms.WaitFor("RoomEdit3D"));
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
         }
 
         [Fact]
         public void ARoomSavedAsNewJoinsTheSpecsTemplatesAndTemplatesAreSwitchedAndDeleted()
         {
-            string specId = Rooms.NewSpec("Templates");
-            Rooms.Open(specId);
+            string specId = TestHost.NewSpec("Templates");
+            TestHost.Open(specId, "Room");
             SaveNewRoom("Staff Room");
 
             // Saved with the spec's next room id, as a copy the room on show doesn't share.
@@ -61,10 +60,10 @@ namespace RoomJobs
         [Fact]
         public void ARoomSavedToTheProjectKeepsItsLightAndOnlyTheProjectsPeopleDeleteIt()
         {
-            long projectId = Rooms.NewProject("Tower " + Guid.NewGuid().ToString("N")[..6]);
-            string specId = Rooms.NewSpec("Tower lobby", projectId);
+            long projectId = Rooms.NewProject(TestHost.Unique("Tower"));
+            string specId = TestHost.NewSpec("Tower lobby", projectId);
             Rooms.SaveScene(specId, "Lobby", new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f));
-            Rooms.Open(specId);
+            TestHost.Open(specId, "Room");
             SaveNewRoom("Tower Room", toProject: true);
 
             var saved = Rooms_.projectRoomDefinitions.Last();
@@ -84,9 +83,9 @@ namespace RoomJobs
         [Fact]
         public void EveryTemplateGetsA512PixelThumbnailFramingItsRoomFromAbove()
         {
-            string specId = Rooms.NewSpec("Thumbnails");
+            string specId = TestHost.NewSpec("Thumbnails");
             Rooms.SaveScene(specId, "Wide Room", new Vector3(0, 0, 0), new Vector3(0, 0, 4), new Vector3(6, 0, 4), new Vector3(6, 0, 0));
-            Rooms.Open(specId);
+            TestHost.Open(specId, "Room");
 
             var icons = Rooms_.projectRoomDefinitions.Concat(Rooms_.specRoomDefinitions).Select(r => r.icon).ToArray();
             Assert.Equal(2, icons.Length);

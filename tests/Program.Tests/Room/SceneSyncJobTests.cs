@@ -22,8 +22,8 @@ namespace RoomJobs
         [Fact]
         public void ANewSpecStartsFromTheDefaultRoomWhichIsCachedAndUploadedAndTheToolbarSavesTheRoomOnShow()
         {
-            string specId = Rooms.NewSpec("Cache");
-            Rooms.Open(specId);
+            string specId = TestHost.NewSpec("Cache");
+            TestHost.Open(specId, "Room");
             Assert.Equal("Rectangular Room", (string)SpecScene(specId)["roomTemplate"]["roomDefinition"][0]["roomName"]);
             Assert.Contains("Rectangular Room", File.ReadAllText(Path.Combine(Application.persistentDataPath, "CachedSpecs", specId + "_scene.json")));
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "CachedSpecs", specId + "_vsbconfig.json")));
@@ -40,15 +40,15 @@ namespace RoomJobs
         [Fact]
         public void ALaterSceneOnTheServerIsOfferedInTheSyncPanelAndTakenOnRequest()
         {
-            string specId = Rooms.NewSpec("Sync");
+            string specId = TestHost.NewSpec("Sync");
             Rooms.SaveScene(specId, "Lobby", Rectangle);
-            Rooms.Open(specId);   // the first scene the server gives is taken at once
+            TestHost.Open(specId, "Room");   // the first scene the server gives is taken at once
             Assert.Equal("Lobby", RoomManager.Instance.specRoomDefinitions.Single().roomName);
             Assert.False(UIManager.Instance.syncPanel.activeSelf);
 
             // Saved later on another computer: a wider room.
             Rooms.SaveScene(specId, DateTime.Now.AddMinutes(5), "Wide Lobby", new Vector3(-3, 0, -1.5f), new Vector3(-3, 0, 1.5f), new Vector3(3, 0, 1.5f), new Vector3(3, 0, -1.5f));
-            Rooms.Open(specId);
+            TestHost.Open(specId, "Room");
             Assert.True(UIManager.Instance.syncPanel.activeSelf);
             Assert.Equal("Lobby", RoomManager.Instance.specRoomDefinitions.Single().roomName);
 
@@ -61,10 +61,10 @@ namespace RoomJobs
         [Fact]
         public void ASpecOfANewProjectGivesTheProjectItsRoomsCachedAndUploadedAndTakesTheirChangesOnTheNextOpen()
         {
-            long projectId = Rooms.NewProject("Tower " + Guid.NewGuid().ToString("N")[..6]);
-            string specId = Rooms.NewSpec("Tower lobby", projectId);
+            long projectId = Rooms.NewProject(TestHost.Unique("Tower"));
+            string specId = TestHost.NewSpec("Tower lobby", projectId);
             Rooms.SaveScene(specId, "Lobby", Rectangle);
-            Rooms.Open(specId);
+            TestHost.Open(specId, "Room");
 
             var stored = TestHost.Server.Projects[projectId].Config["config"][0];
             Assert.Equal((projectId + "0001", 1), ((string)stored["roomDefinition"][0]["roomId"], (int)stored["lastRoomId"]));
@@ -77,18 +77,18 @@ namespace RoomJobs
             // Renamed on another computer.
             var renamed = stored.DeepClone();
             renamed["roomDefinition"][0]["roomName"] = "Tower Standard";
-            Rooms.Send(HttpMethod.Patch, "/project/" + projectId + "/dorratecConfig", new JsonObject { ["config"] = new JsonArray(renamed) });
-            Rooms.Open(specId);
+            TestHost.Api(HttpMethod.Patch, "/project/" + projectId + "/dorratecConfig", new JsonObject { ["config"] = new JsonArray(renamed) });
+            TestHost.Open(specId, "Room");
             Assert.Equal("Tower Standard", RoomManager.Instance.projectRoomDefinitions.Single().roomName);
         }
 
         [Fact]
         public void TheSyncPanelsUploadSendsTheSpecsAndTheProjectsTemplates()
         {
-            long projectId = Rooms.NewProject("Annex " + Guid.NewGuid().ToString("N")[..6]);
-            string specId = Rooms.NewSpec("Annex lobby", projectId);
+            long projectId = Rooms.NewProject(TestHost.Unique("Annex"));
+            string specId = TestHost.NewSpec("Annex lobby", projectId);
             Rooms.SaveScene(specId, "Lobby", Rectangle);
-            Rooms.Open(specId);
+            TestHost.Open(specId, "Room");
             RoomTemplateJobTests.SaveNewRoom("Annex Room");
             RoomTemplateJobTests.SaveNewRoom("Annex Standard", toProject: true);
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);

@@ -19,8 +19,8 @@ namespace RoomEditing
             var spec = Editing.Seed();
             Editing.Open(spec);
             Editing.SelectDrawing();
-            Editing.Run("call UIDrawingFloatingOptions.ObButtonEditPressed");
-            Assert.True(Editing.WaitFor("DrawingEditor"));
+            TestHost.Run("call UIDrawingFloatingOptions.ObButtonEditPressed");
+            Assert.True(TestHost.WaitFor("DrawingEditor"));
             Assert.Equal(spec.DrawingId, DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
         }
 
@@ -31,7 +31,7 @@ namespace RoomEditing
             Editing.Open(spec);
             var drawing = Editing.SelectDrawing();
 
-            Editing.Run("call UIDrawingFloatingOptions.OnButtonCloneItemPressed", "wait");
+            TestHost.Run("call UIDrawingFloatingOptions.OnButtonCloneItemPressed", "wait");
             var clone = DrawingPlacer.Instance.GetSelectedDrawing();
             Assert.True(DrawingPlacer.movingObject);
             Assert.NotSame(drawing, clone);

@@ -32,7 +32,7 @@ namespace RoomEditing
 
             // Another height's button moves the drawing there, its button lit instead.
             Button(OffsetHeight.HeightName.Child).GetComponent<Button>().onClick.Invoke();
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal(Utils.InchToMetre(24f), drawing.transform.position.y, 5);
             Assert.Same(Button(OffsetHeight.HeightName.Child), ruler.currentHeightButton);
             Assert.Equal(new[] { false, false, false, false, false, false, true }, ruler.offsetHeightButtons.Select(b => b.GetComponent<UISwitchImage>().active));

@@ -22,27 +22,27 @@ namespace RoomEditing
             Assert.Equal(manager.offlineProducts.Select(p => p.name), cards.Select(c => c.headerText.text));
             // Counters first.
             Assert.Equal(new[] { "Generic Counter", "Generic Corner Counter" }, cards.Where(c => c.gameObject.activeSelf).Select(c => c.headerText.text));
-            Assert.StartsWith("2", Editing.Run("get UIOfflineProductManager.productQuantityText"));
+            Assert.StartsWith("2", TestHost.Run("get UIOfflineProductManager.productQuantityText"));
 
             manager.typeTabs.Single(t => t.type == GenericType.DECOR).GetComponentInChildren<Button>().onClick.Invoke();
             var mirror = Assert.Single(cards, c => c.gameObject.activeSelf);
             Assert.Equal("Generic Mirror", mirror.headerText.text);
-            Assert.StartsWith("1", Editing.Run("get UIOfflineProductManager.productQuantityText"));
+            Assert.StartsWith("1", TestHost.Run("get UIOfflineProductManager.productQuantityText"));
 
             // With nothing being placed, the card does nothing.
             mirror.GetComponent<Button>().onClick.Invoke();
             Assert.False(DrawingPlacer.movingObject);
 
             // While the spec's drawing is being placed, the card puts the mirror in its place.
-            Editing.Run("call UISpecDrawingController.OnClicked", "wait");
+            TestHost.Run("call UISpecDrawingController.OnClicked", "wait");
             var held = DrawingPlacer.Instance.GetSelectedDrawing();
             Assert.Equal(spec.DrawingId, held.drawing.id);
             mirror.GetComponent<Button>().onClick.Invoke();
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.True(held == null);
             Assert.True(DrawingPlacer.Instance.GetSelectedDrawing().IsOfflineDrawing);
 
-            Editing.LookAtSinkWall();
+            TestHost.LookAtSinkWall();
             Editing.Click3D(new Vector3(-1.2f, 1.2f, 1.5f));
             Assert.False(DrawingPlacer.movingObject);
             var placed = SpecSceneManager.Instance.drawingsInstancesInScene.Last();
@@ -54,7 +54,7 @@ namespace RoomEditing
             var generic = SpecSceneManager.Instance.drawingsInScene.Single(d => d.IsOfflineDrawing);
             Editing.Click3D(generic.mainProduct.colliders[0].bounds.center);
             Assert.Same(generic, DrawingPlacer.Instance.GetSelectedDrawing());
-            Assert.Equal("Generic Mirror\nFalse\n", Editing.Run("get UIDrawingFloatingOptions.drawingName", "get UIDrawingFloatingOptions.editBtn.interactable"));
+            Assert.Equal("Generic Mirror\nFalse\n", TestHost.Run("get UIDrawingFloatingOptions.drawingName", "get UIDrawingFloatingOptions.editBtn.interactable"));
         }
     }
 }

@@ -22,27 +22,27 @@ namespace RoomEditing
             Assert.Equal(corners, editor.followPoints.Select(p => p.target));
             Assert.Equal(corners.Select(c => (Vector2)editor.roomEditorCamera.WorldToScreenPoint(c)), editor.followPoints.Select(p => (Vector2)p.transform.position));
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
-            Assert.Equal("Rectangular Room\n0.15\n2.75\n0.10\n", Editing.Run("get UIRoomEditor.roomNameField", "get UIRoomEditor.wallThicknessField_Meters",
+            Assert.Equal("Rectangular Room\n0.15\n2.75\n0.10\n", TestHost.Run("get UIRoomEditor.roomNameField", "get UIRoomEditor.wallThicknessField_Meters",
                 "get UIRoomEditor.ceilingHeightField_Meters", "get UIRoomEditor.snappingValueField_Meters"));
 
             try
             {
-                Editing.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
+                TestHost.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
                 Assert.Equal(new[] { "9'10\"", "13'1\"", "9'10\"", "13'1\"" }, Editing.WallLabels());
-                Assert.Equal("False\nTrue\n0\n6\n9\n", Editing.Run("get UIRoomEditor.inputOptionsPanel_Metric.activeSelf", "get UIRoomEditor.inputOptionsPanel_Imperial.activeSelf",
+                Assert.Equal("False\nTrue\n0\n6\n9\n", TestHost.Run("get UIRoomEditor.inputOptionsPanel_Metric.activeSelf", "get UIRoomEditor.inputOptionsPanel_Imperial.activeSelf",
                     "get UIRoomEditor.wallThicknessField_Feet", "get UIRoomEditor.wallThicknessField_Inches", "get UIRoomEditor.ceilingHeightField_Feet"));
             }
             finally
             {
-                Editing.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
+                TestHost.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
             }
 
             UIManager.Instance.editViews.perspViewBG.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Assert.True(Editing.WaitFor("RoomEdit3D"));
-            Editing.Run("wait");
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
+            TestHost.Run("wait");
             Assert.Empty(editor.followPoints);
             Assert.Empty(editor.wallScales);
-            Assert.Equal("False\n", Editing.Run("get UIRoomEditor.roomNamePanel.activeSelf"));
+            Assert.Equal("False\n", TestHost.Run("get UIRoomEditor.roomNamePanel.activeSelf"));
         }
 
         [Fact]
@@ -50,24 +50,24 @@ namespace RoomEditing
         {
             Editing.Open2D(Editing.Seed());
 
-            Editing.Run("set UIRoomEditor.wallThicknessField_Meters 0.9");
-            Assert.Equal("0.50\n", Editing.Run("get UIRoomEditor.wallThicknessField_Meters"));
+            TestHost.Run("set UIRoomEditor.wallThicknessField_Meters 0.9");
+            Assert.Equal("0.50\n", TestHost.Run("get UIRoomEditor.wallThicknessField_Meters"));
             Assert.Equal(0.5f, MeshCreator.instance.backWallDistance);
             // The back wall behind the first wall (x = -2) now reaches 0.5 m out.
             Assert.Equal(-2.5f, MeshCreator.instance.backWalls[0].GetComponent<Renderer>().bounds.min.x, 3);
 
             try
             {
-                Editing.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
+                TestHost.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
                 // 7 ft 15 in carries into 8 ft 3 in (2.51 m).
-                Editing.Run("set UIRoomEditor.ceilingHeightField_Feet 7", "set UIRoomEditor.ceilingHeightField_Inches 15");
-                Assert.Equal("8\n3\n", Editing.Run("get UIRoomEditor.ceilingHeightField_Feet", "get UIRoomEditor.ceilingHeightField_Inches"));
+                TestHost.Run("set UIRoomEditor.ceilingHeightField_Feet 7", "set UIRoomEditor.ceilingHeightField_Inches 15");
+                Assert.Equal("8\n3\n", TestHost.Run("get UIRoomEditor.ceilingHeightField_Feet", "get UIRoomEditor.ceilingHeightField_Inches"));
                 Assert.Equal(2.5146f, MeshCreator.instance.ceilingHeight, 3);
                 Assert.Equal(2.5146f, MeshCreator.instance.backWalls[0].GetComponent<Renderer>().bounds.max.y, 3);
             }
             finally
             {
-                Editing.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
+                TestHost.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
             }
         }
 
@@ -77,20 +77,20 @@ namespace RoomEditing
             Editing.Open2D(Editing.Seed());
 
             // The room is already one of the spec's, so saving asks: override or save as new.
-            Editing.Run("set UIRoomEditor.roomNameField \"Wide Room\"");
+            TestHost.Run("set UIRoomEditor.roomNameField \"Wide Room\"");
             TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
-            Assert.Equal("True\nFalse\nSaving Wide Room\n", Editing.Run("get UIRoomEditor.saveWarningPanel.activeSelf",
+            Assert.Equal("True\nFalse\nSaving Wide Room\n", TestHost.Run("get UIRoomEditor.saveWarningPanel.activeSelf",
                 "get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningTitleText"));
             TestHost.Click(UIRoomEditor.instance, "OnSaveAsNewButton");
-            Assert.True(Editing.WaitFor("RoomEdit3D"));
-            Editing.Run("wait");
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
+            TestHost.Run("wait");
 
             var rooms = RoomManager.Instance.specRoomDefinitions;
             Assert.Equal(new[] { "Rectangular Room", "Square Room", "Wide Room" }, rooms.Select(r => r.roomName));
             Assert.Equal(rooms[2].roomId, RoomManager.Instance.currentRoomDefinition.roomId);
             var cards = UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects;
             Assert.Equal(new[] { false, false, true }, cards.Select(c => c.selectionOverlay.activeSelf));
-            Assert.Equal("False\nTrue\n", Editing.Run("get UIRoomEditor.saveWarningPanel.activeSelf", "get UIManager.roomTemplateSyncPanel.activeSelf"));
+            Assert.Equal("False\nTrue\n", TestHost.Run("get UIRoomEditor.saveWarningPanel.activeSelf", "get UIManager.roomTemplateSyncPanel.activeSelf"));
         }
 
         [Fact]
@@ -102,8 +102,8 @@ namespace RoomEditing
 
             TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
             TestHost.Click(UIRoomEditor.instance, "OnOverrideButton");
-            Assert.True(Editing.WaitFor("RoomEdit3D"));
-            Editing.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
+            TestHost.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
 
             Assert.Equal(new[] { "1", "2" }, RoomManager.Instance.specRoomDefinitions.Select(r => r.roomId));
             Assert.Equal(3f, RoomManager.Instance.specRoomDefinitions[0].wallProperties[2].wallPoints.x, 3);
@@ -123,12 +123,12 @@ namespace RoomEditing
             {
                 var spec = Editing.Seed(Editing.Project(mine, collaborator));
                 Editing.Open2D(spec);
-                Editing.Run("call UIRoomEditor.OnConfirmButton");
-                Assert.Equal(rights + "\n" + !rights + "\n", Editing.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
+                TestHost.Run("call UIRoomEditor.OnConfirmButton");
+                Assert.Equal(rights + "\n" + !rights + "\n", TestHost.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
                 if (!mine) continue;
                 // Into the spec, which has the room already: override or save as new.
                 TestHost.Click(UIRoomEditor.instance, "OnSaveToSpecButton");
-                Assert.Equal("False\nTrue\n", Editing.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
+                Assert.Equal("False\nTrue\n", TestHost.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
             }
         }
     }

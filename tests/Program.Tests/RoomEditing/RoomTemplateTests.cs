@@ -22,19 +22,19 @@ namespace RoomEditing
             Editing.Open(Editing.Seed());
             Assert.Equal(new[] { "Rectangular Room", "Square Room" }, Picker.specRoomTemplateUIObjects.Select(c => c.roomTemplateTitle.text));
             Assert.Equal(new[] { true, false }, Picker.specRoomTemplateUIObjects.Select(c => c.selectionOverlay.activeSelf));
-            Assert.Equal("False\n", Editing.Run("get UIRoomTemplatesManager.projectRoomTemplatesHolder.activeSelf"));
+            Assert.Equal("False\n", TestHost.Run("get UIRoomTemplatesManager.projectRoomTemplatesHolder.activeSelf"));
 
             // Cancelled, the warning leaves the room as it is and forgets the card.
             Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
-            Assert.Equal("True\nLoading Square Room\n", Editing.Run("get UIWarningWindow.gameObject.activeSelf", "get UIWarningWindow.LeftAlignedTitle"));
+            Assert.Equal("True\nLoading Square Room\n", TestHost.Run("get UIWarningWindow.gameObject.activeSelf", "get UIWarningWindow.LeftAlignedTitle"));
             TestHost.Click(UIManager.Instance.warningPopUp, "OnCancelButtonClicked");
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal("1", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Null(UIManager.Instance.warningPopUp.OnWarningWindowContinue);
 
             Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
             TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal("2", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Equal(3f, RoomWidth());
             Assert.Equal(new[] { false, true }, Picker.specRoomTemplateUIObjects.Select(c => c.selectionOverlay.activeSelf));

@@ -23,7 +23,7 @@ namespace RoomEditing
             Editing.DragCorner(2, new Vector3(2.53f, 0, 2.07f));
             Assert.Equal(new Vector3(2.5f, 0, 2), Corners()[2], Editing.Near);
             Assert.Equal(new[] { "3.00", "4.53", "3.54", "4.00" }, Editing.WallLabels());
-            Editing.Run("call MainScreenController.OnUndoButtonPressed", "wait");
+            TestHost.Run("call MainScreenController.OnUndoButtonPressed", "wait");
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
 
             // A click on the wall along z = 1.5 highlights it and offers a corner where it was clicked.
@@ -31,17 +31,17 @@ namespace RoomEditing
             var wall = MeshCreator.instance.backWalls[1].GetComponent<MeshRenderer>();
             Assert.Equal("Selected Wall", wall.material.name);
             TestHost.Click(UIRoomEditor.instance.wallOptions, "CreatePoint");
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal(new Vector3(0.5f, 0, 1.55f), Corners()[2], Editing.Near);
             Assert.Equal(5, UIRoomEditor.instance.followPoints.Count);
             Assert.Equal(new[] { "3.00", "2.50", "1.50", "3.00", "4.00" }, Editing.WallLabels());
-            Assert.Equal("null\n", Editing.Run("get UIWallEditorFloating.wall"));
+            Assert.Equal("null\n", TestHost.Run("get UIWallEditorFloating.wall"));
 
             // The new corner's marker clicked, then its delete option.
             UIRoomEditor.instance.followPoints[2].OnPointerClick(null);
-            Assert.Equal("2\n", Editing.Run("get UIDeletePoint.id"));
+            Assert.Equal("2\n", TestHost.Run("get UIDeletePoint.id"));
             UIRoomEditor.instance.deleteWallPointOption.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal(4, UIRoomEditor.instance.followPoints.Count);
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
         }
@@ -52,14 +52,14 @@ namespace RoomEditing
         {
             Editing.Open(Editing.Seed());
             Editing.SelectDrawing();
-            Editing.Run("call UIDrawingFloatingOptions.OnButtonReturnItemPressed", "wait");
-            Editing.Run("call UIViews.SetOrthoView");
-            Assert.True(Editing.WaitFor("RoomEdit2D"));
-            Editing.Run("wait");
+            TestHost.Run("call UIDrawingFloatingOptions.OnButtonReturnItemPressed", "wait");
+            TestHost.Run("call UIViews.SetOrthoView");
+            Assert.True(TestHost.WaitFor("RoomEdit2D"));
+            TestHost.Run("wait");
             Editing.DragCorner(0, new Vector3(-2.5f, 0, -1.5f));
 
             InputSimulation.SetKey(KeyCode.LeftControl, true);
-            Editing.Run("key Z", "wait");
+            TestHost.Run("key Z", "wait");
             InputSimulation.SetKey(KeyCode.LeftControl, false);
 
             Assert.Equal(new Vector3(-2, 0, -1.5f), Corners()[0], Editing.Near);

@@ -26,7 +26,7 @@ namespace RoomEditing
 
             // Just inside the room, in front of the wall it is on.
             Editing.Click2D(door.transform.position + new Vector3(0.2f, 0, 0));
-            Assert.Equal(door.name + "\n", Editing.Run("get UIRoomEditor.deleteWallDecorOption.wallDecor"));
+            Assert.Equal(door.name + "\n", TestHost.Run("get UIRoomEditor.deleteWallDecorOption.wallDecor"));
             Assert.Equal("Selected Decor", model.material.name);
             // A click on a wall puts the door's own material back.
             Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
@@ -34,11 +34,11 @@ namespace RoomEditing
 
             Editing.Click2D(door.transform.position + new Vector3(0.2f, 0, 0));
             UIRoomEditor.instance.deleteWallDecorOption.GetComponent<Button>().onClick.Invoke();
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.True(door == null);
             Assert.Empty(MeshCreator.instance.wallProperties[0].wallDecorTypes);
             Assert.Empty(UIRoomEditor.instance.followDoors);
-            Assert.Equal("null\n", Editing.Run("get UIRoomEditor.deleteWallDecorOption.wallDecor"));
+            Assert.Equal("null\n", TestHost.Run("get UIRoomEditor.deleteWallDecorOption.wallDecor"));
         }
 
         [Fact]
@@ -49,12 +49,12 @@ namespace RoomEditing
             Assert.Single(MeshCreator.instance.lights);
 
             Editing.Click2D(light.transform.position);
-            Assert.Equal("Light(Clone)\nLight(Clone)\n", Editing.Run("get UILightOptionsFloating.lightEdit.wallDecor", "get UILightOptionsFloating.lightDelete.wallDecor"));
+            Assert.Equal("Light(Clone)\nLight(Clone)\n", TestHost.Run("get UILightOptionsFloating.lightEdit.wallDecor", "get UILightOptionsFloating.lightDelete.wallDecor"));
             UIRoomEditor.instance.lightOptions.lightEdit.GetComponent<Button>().onClick.Invoke();
-            Assert.Equal("True\nLight(Clone)\n", Editing.Run("get UILightEditor.gameObject.activeSelf", "get UILightEditor.lightToEdit"));
+            Assert.Equal("True\nLight(Clone)\n", TestHost.Run("get UILightEditor.gameObject.activeSelf", "get UILightEditor.lightToEdit"));
 
             UIRoomEditor.instance.lightOptions.lightDelete.GetComponent<Button>().onClick.Invoke();
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.True(light == null);
             Assert.Empty(MeshCreator.instance.lights);
             Assert.Empty(UIRoomEditor.instance.followLights);

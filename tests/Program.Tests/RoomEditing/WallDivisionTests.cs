@@ -20,7 +20,7 @@ namespace RoomEditing
         {
             Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
             TestHost.Click(UIRoomEditor.instance.wallOptions, "OpenWallDivisionEditor");
-            Editing.Run("wait");
+            TestHost.Run("wait");
         }
 
         [Fact]
@@ -28,19 +28,19 @@ namespace RoomEditing
         {
             Editing.Open2D(Editing.Seed());
             OpenOnWall1();
-            Editing.Run("call UIWallDivisionEditor.AddDivision 0.7", "call UIWallDivisionEditor.AddDivision 0.3");
+            TestHost.Run("call UIWallDivisionEditor.AddDivision 0.7", "call UIWallDivisionEditor.AddDivision 0.3");
             TestHost.Click(Editor, "OnTopTrimToggled");
             TestHost.Click(Editor, "OnBottomTrimToggled");
-            Assert.Equal("2.75m\n", Editing.Run("get UIWallDivisionEditor.TotalHeightDisplay"));
+            Assert.Equal("2.75m\n", TestHost.Run("get UIWallDivisionEditor.TotalHeightDisplay"));
 
             TestHost.Click(Editor, "SaveAndCloseWindow");
-            Editing.Run("wait");
+            TestHost.Run("wait");
             var wall = MeshCreator.instance.wallProperties[1];
             Assert.Equal(new[] { 0.05f, 0.3f, 0.7f, 0.95f }, wall.division);
             Assert.True(wall.trimTop && wall.trimBottom);
             Assert.Equal(5, MeshCreator.instance.backWalls[1].GetComponentsInChildren<RoomSurface>().Length);
             Assert.Equal(1, MeshCreator.instance.backWalls[0].GetComponentsInChildren<RoomSurface>().Length);
-            Assert.Equal("False\nnull\n", Editing.Run("get UIWallDivisionEditor.gameObject.activeSelf", "get UIWallEditorFloating.wall"));
+            Assert.Equal("False\nnull\n", TestHost.Run("get UIWallDivisionEditor.gameObject.activeSelf", "get UIWallEditorFloating.wall"));
 
             // Opened again, the wall's bands come back with the trims at the ends.
             OpenOnWall1();
@@ -49,9 +49,9 @@ namespace RoomEditing
             Assert.True(Editor.trimTopSlider.gameObject.activeSelf && Editor.trimBottomSlider.gameObject.activeSelf);
 
             // Closed without saving, a band added is not kept.
-            Editing.Run("call UIWallDivisionEditor.AddDivision 0.5");
+            TestHost.Run("call UIWallDivisionEditor.AddDivision 0.5");
             TestHost.Click(Editor, "CloseWindow");
-            Editing.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal((false, 4), (Editor.gameObject.activeSelf, MeshCreator.instance.wallProperties[1].division.Count));
         }
 
@@ -61,17 +61,17 @@ namespace RoomEditing
         {
             Editing.Open2D(Editing.Seed());
             OpenOnWall1();
-            Editing.Run("call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
-            for (int i = 1; i < 10; i++) Editing.Run("call UIWallDivisionEditor.AddDivision " + (i / 10f).ToString(System.Globalization.CultureInfo.InvariantCulture));
-            Assert.Equal("True\n", Editing.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
-            Editing.Run("call UIWallDivisionEditor.AddDivision 0.55");
-            Assert.Equal("False\n", Editing.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
+            TestHost.Run("call UIWallDivisionEditor.OnTopTrimToggled", "call UIWallDivisionEditor.OnBottomTrimToggled");
+            for (int i = 1; i < 10; i++) TestHost.Run("call UIWallDivisionEditor.AddDivision " + (i / 10f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("True\n", TestHost.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
+            TestHost.Run("call UIWallDivisionEditor.AddDivision 0.55");
+            Assert.Equal("False\n", TestHost.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
 
             var band = Rows().First(r => !r.isTopTrim && r != UIRoomEditor.instance.finishTabWallDivisions.trimBottomSlider);
             band.removeSliderbutton.onClick.Invoke();
-            Editing.Run("wait");
-            Assert.Equal("True\n", Editing.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
-            Editing.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
+            TestHost.Run("wait");
+            Assert.Equal("True\n", TestHost.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
+            TestHost.Run("call UIWallDivisionEditor.SaveAndCloseWindow", "wait");
             Assert.Equal(11, MeshCreator.instance.wallProperties[1].division.Count);
         }
     }

@@ -11,8 +11,8 @@ using Xunit;
 /// </summary>
 public class CatalogueTests
 {
-    static UICategoryBrowseManager Browse => App.Find<UICategoryBrowseManager>();
-    static UIFilterOptionManager Filters => App.Find<UIFilterOptionManager>();
+    static UICategoryBrowseManager Browse => TestHost.Find<UICategoryBrowseManager>();
+    static UIFilterOptionManager Filters => TestHost.Find<UIFilterOptionManager>();
 
     static UICategoryProductTypeController Type(string name) =>
         Resources.FindObjectsOfTypeAll<UICategoryProductTypeController>().Single(t => t.TMProlabel != null && t.TMProlabel.text == name);
@@ -21,22 +21,22 @@ public class CatalogueTests
 
     static List<UISearchFilter.FilterData> ActiveFilters =>
         (List<UISearchFilter.FilterData>)typeof(UISearchResultsController).GetField("activeFilters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .GetValue(App.Find<UISearchResultsController>());
+            .GetValue(TestHost.Find<UISearchResultsController>());
 
     // The room of a new spec, the catalogue searched for lavatories from its category tab.
     static void SearchLavatories()
     {
-        App.OpenSpec(App.Unique("Catalogue"));
+        App.OpenSpec(TestHost.Unique("Catalogue"));
         Tabs[1].OnTabClicked();
-        App.Run("wait");
+        TestHost.Run("wait");
         Type("Lavatories").SearchProductType();
-        App.Run("wait");
+        TestHost.Run("wait");
     }
 
     [Fact]
     public void CategoryTabsOpenByDivisionAndAProductTypeSearchesItsSeries()
     {
-        App.OpenSpec(App.Unique("Categories"));
+        App.OpenSpec(TestHost.Unique("Categories"));
         Assert.Equal(new[] { "Toilet Accessories", "Plumbing Fixtures" }, Tabs.Select(t => t.categoryLabel.text));
         Assert.Equal("Division 10", Tabs[0].divisionNumberLabel.text);
         Assert.True(Type("Hand Dryers").gameObject.activeInHierarchy);
@@ -45,24 +45,24 @@ public class CatalogueTests
         Assert.Null(Type("Lavatories").image.sprite);
 
         Tabs[1].OnTabClicked();
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.True(Type("Lavatories").gameObject.activeInHierarchy);
         Assert.False(Type("Hand Dryers").gameObject.activeInHierarchy);
         Assert.NotNull(Type("Lavatories").image.sprite);
         Assert.Equal(new Color(1, 1, 1, 0), Tabs[0].VerticalDivider.color);
 
         Type("Lavatories").SearchProductType();
-        App.Run("wait");
-        var search = App.Find<UIProductSearch>();
+        TestHost.Run("wait");
+        var search = TestHost.Find<UIProductSearch>();
         Assert.Equal("2201", search.primarySearchFilter.filterData.selectedFilterValue);
-        Assert.Equal(new[] { "Aria Lavatory" }, App.Find<UISearchResultsController>().LastSeriesSearchResult.Select(s => s.name));
+        Assert.Equal(new[] { "Aria Lavatory" }, TestHost.Find<UISearchResultsController>().LastSeriesSearchResult.Select(s => s.name));
         Assert.Contains(TestHost.Server.AnalyticsEvents, e => e.ToJsonString().Contains("Category Clicked") && e.ToJsonString().Contains("Lavatories"));
     }
 
     [Fact]
     public void CategoryLookupsFindTypesByNameAndId()
     {
-        App.OpenSpec(App.Unique("Lookups"));
+        App.OpenSpec(TestHost.Unique("Lookups"));
         Assert.Equal(new long[] { 2201 }, Browse.GetCategoryID("LAVATORIES"));
         Assert.Empty(Browse.GetCategoryID("Bathtubs"));
         Assert.Equal("Soap Dispensers", Browse.GetCategoryName(1002));
@@ -85,11 +85,11 @@ public class CatalogueTests
         // A toggle's change (its event is wired to SetFilter with itself) adds its filter, and takes it off again.
         toggles[1].isOn = true;
         mounting.SetFilter(toggles[1]);
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.Contains(ActiveFilters, f => f.filterTypeValue == "mounting" && f.selectedFilterValue == "counter");
         toggles[1].isOn = false;
         mounting.SetFilter(toggles[1]);
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.DoesNotContain(ActiveFilters, f => f.filterTypeValue == "mounting");
 
         // The search's filters set the toggles without a new search; resetting clears them.
@@ -109,17 +109,17 @@ public class CatalogueTests
     public void SeriesOptionsListEachValueAndAPickNarrowsTheProducts()
     {
         SearchLavatories();
-        App.Find<UISearchResultCard>().OnCardClicked();
-        App.Run("wait");
-        var mounting = App.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == "Mounting");
+        TestHost.Find<UISearchResultCard>().OnCardClicked();
+        TestHost.Run("wait");
+        var mounting = TestHost.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == "Mounting");
         Assert.Equal(new[] { "Wall-hung", "Undercounter" }, mounting.Answers.Select(a => a.attributeLabel.text));
         Assert.All(mounting.Answers, a => Assert.False(a.isOn));
 
         // Options are picked together, and a pick leaves the one product that has it.
         mounting.Answers[1].Toggle();
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(new[] { false, true }, mounting.Answers.Select(a => a.isOn));
-        Assert.Equal("Aria Undercounter Lavatory", App.Get("UIRightProductResultDisplay.viableProductsInSeries.0.name"));
+        Assert.Equal("Aria Undercounter Lavatory", TestHost.Get("UIRightProductResultDisplay.viableProductsInSeries.0.name"));
         mounting.Answers[0].Toggle();
         Assert.Equal(new[] { true, true }, mounting.Answers.Select(a => a.isOn));
     }

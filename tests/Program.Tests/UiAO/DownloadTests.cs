@@ -13,15 +13,15 @@ using Xunit;
 /// </summary>
 public class DownloadTests
 {
-    static UIBrochureDownloadManager Panel => App.Find<UIBrochureDownloadManager>();
+    static UIBrochureDownloadManager Panel => TestHost.Find<UIBrochureDownloadManager>();
 
     // The room of a new spec with its download panel open (the covers and the user's card loaded).
     static string OpenDownloads(string name)
     {
-        name = App.Unique(name);
+        name = TestHost.Unique(name);
         App.OpenSpec(name);
-        App.Run("call UIDownloadTabsManager.ShowPannel", "wait");
-        Assert.True(App.WaitFor("DownloadPanel"));
+        TestHost.Run("call UIDownloadTabsManager.ShowPannel", "wait");
+        Assert.True(TestHost.WaitFor("DownloadPanel"));
         return name;
     }
 
@@ -30,14 +30,14 @@ public class DownloadTests
     {
         string name = OpenDownloads("Brochure");
         Assert.Equal(new[] { "Classic", "Modern" }, Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>().Select(c => c.text.text));
-        Assert.Equal("101", App.Get("UIBrochureDownloadManager.brochureCoverImageId"));
+        Assert.Equal("101", TestHost.Get("UIBrochureDownloadManager.brochureCoverImageId"));
 
-        App.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"", "wait");
+        TestHost.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"", "wait");
         Assert.True(Panel.loadingSuccessPanel.activeSelf);
         Assert.True(Panel.downloadButton.interactable);
         Assert.Equal(Panel.loadingSlider.maxValue, Panel.loadingSlider.value);
 
-        App.Run("call UIBrochureDownloadManager.OnDownloadButtonPressed", "wait");
+        TestHost.Run("call UIBrochureDownloadManager.OnDownloadButtonPressed", "wait");
         string file = Path.Combine(Application.persistentDataPath, "Downloads", "product-brochure- " + name + ".txt");
         Assert.Contains("AR-100-W  Aria Wall-Hung Lavatory  (Northshore)", File.ReadAllText(file));
         Assert.False(Panel.downloadFilePanel.activeSelf);
@@ -47,20 +47,20 @@ public class DownloadTests
     public void PickedCoverAndOfficeCardGoIntoTheSpecBooklet()
     {
         OpenDownloads("Booklet");
-        Assert.Equal("201", App.Get("UIBrochureDownloadManager.specBookletCoverImageId"));
+        Assert.Equal("201", TestHost.Get("UIBrochureDownloadManager.specBookletCoverImageId"));
         Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>()[1].tgl.isOn = true;
-        Assert.Equal("102", App.Get("UIBrochureDownloadManager.brochureCoverImageId"));
+        Assert.Equal("102", TestHost.Get("UIBrochureDownloadManager.brochureCoverImageId"));
 
         // The card starts with the user; the office's has no e-mail and can't be edited.
         Assert.Equal("Dana Reyes", Panel.nameText.text);
         Assert.Equal("designer@northwind.example", Panel.emailText.text);
-        App.Run("call UIBrochureDownloadManager.OnSpecBookletContactDropdown 1", "wait");
+        TestHost.Run("call UIBrochureDownloadManager.OnSpecBookletContactDropdown 1", "wait");
         Assert.Equal("Northwind Interiors", Panel.nameText.text);
         Assert.False(Panel.emailHolder.activeSelf);
         Assert.False(Panel.contactInfoEditButton.interactable);
-        Assert.Equal("office", App.Get("UIBrochureDownloadManager.specBookletContactInfo.type"));
+        Assert.Equal("office", TestHost.Get("UIBrochureDownloadManager.specBookletContactInfo.type"));
 
-        App.Run("call UIBrochureDownloadManager.OnContinueButtonPressed spec-booklet", "wait");
+        TestHost.Run("call UIBrochureDownloadManager.OnContinueButtonPressed spec-booklet", "wait");
         Assert.True(Panel.loadingSuccessPanel.activeSelf);
         Assert.Contains(TestHost.Server.PrintJobs.Values, job => (string)job.Data["type"] == "spec-booklet" && job.Contents.Contains("Booklet"));
     }
@@ -73,10 +73,10 @@ public class DownloadTests
         string mobile = (string)user["mobilePhone"];
         try
         {
-            App.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait");
+            TestHost.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait");
             Assert.True(Panel.contactInfoEditPanel.activeSelf);
             Assert.Equal("Reyes", Panel.lastNameField.text);
-            App.Run("set UIBrochureDownloadManager.jobTitleField Lead Designer", "set UIBrochureDownloadManager.directLineField \"\"",
+            TestHost.Run("set UIBrochureDownloadManager.jobTitleField Lead Designer", "set UIBrochureDownloadManager.directLineField \"\"",
                 "set UIBrochureDownloadManager.mobileField 416-555-0177", "call UIBrochureDownloadManager.ContactInfoEditSave", "wait");
 
             Assert.Equal("Lead Designer", (string)user["jobTitle"]);
@@ -95,7 +95,7 @@ public class DownloadTests
     public void EmptyRequiredContactFieldIsMarkedAndNothingIsSaved()
     {
         OpenDownloads("Required");
-        App.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait", "set UIBrochureDownloadManager.lastNameField \"\"",
+        TestHost.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait", "set UIBrochureDownloadManager.lastNameField \"\"",
             "set UIBrochureDownloadManager.jobTitleField Owner", "call UIBrochureDownloadManager.ContactInfoEditSave", "wait");
 
         var marker = Panel.lastNameField.GetComponent<UIContactInfoRequiredFields>();
@@ -103,7 +103,7 @@ public class DownloadTests
         Assert.Equal(marker.invalidColour, marker.titleText.color);
         Assert.Equal("Reyes", (string)TestHost.Server.Users[1001]["lastName"]);
         Assert.Equal("Interior Designer", (string)TestHost.Server.Users[1001]["jobTitle"]);
-        App.Run("set UIBrochureDownloadManager.lastNameField Reyes");
+        TestHost.Run("set UIBrochureDownloadManager.lastNameField Reyes");
         Assert.Equal("", marker.errorText.text);
     }
 
@@ -111,7 +111,7 @@ public class DownloadTests
     public void ScreenshotChosenForEveryDrawingEnablesContinue()
     {
         OpenDownloads("Screenshots");
-        App.Run("call UIBrochureDownloadManager.PopulateDrawingsList", "call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        TestHost.Run("call UIBrochureDownloadManager.PopulateDrawingsList", "call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
         var row = Panel.drawingScreenshotSelectorHolder.GetComponentInChildren<UIBrochureDrawingScreenshotSelector>();
         Assert.Equal("Sink wall", row.drawingNameText.text);
         row.OnScreenshotSelectionButton();
@@ -131,9 +131,9 @@ public class DownloadTests
         OpenDownloads("Cancelled");
         var tab = Panel.uiDownloadTabsManager.tabs[0].GetComponent<Button>();
 
-        App.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"");
+        TestHost.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"");
         Assert.False(tab.interactable);
-        App.Run("call UIBrochureDownloadManager.OnCancelButtonPressed", "wait");
+        TestHost.Run("call UIBrochureDownloadManager.OnCancelButtonPressed", "wait");
 
         Assert.False(Panel.downloadFilePanel.activeSelf);
         Assert.False(Panel.loadingSuccessPanel.activeSelf);
@@ -143,16 +143,16 @@ public class DownloadTests
     [Fact]
     public void GuestGetsTheSignInPopupInsteadOfTheDownloads()
     {
-        App.Start();
-        App.Run("call UILoginManager.OnGuestLoginButton", "wait");
-        var popup = App.Find<UIGuestLogin>().canvas;
+        TestHost.StartMain();
+        TestHost.Run("call UILoginManager.OnGuestLoginButton", "wait");
+        var popup = TestHost.Find<UIGuestLogin>().canvas;
         Assert.Equal(0f, popup.alpha);
 
-        App.Run("call UIDownloadTabsManager.ShowPannel", "call UIBrochureDownloadManager.OnContinueButtonPressed submittal", "wait");
+        TestHost.Run("call UIDownloadTabsManager.ShowPannel", "call UIBrochureDownloadManager.OnContinueButtonPressed submittal", "wait");
         Assert.Equal(1f, popup.alpha);
         Assert.True(popup.blocksRaycasts);
-        Assert.Equal("False\n", App.Run("call StateManager.isCurrentState DownloadPanel"));
-        App.Run("call UIGuestLogin.ClosePopUp");
+        Assert.Equal("False\n", TestHost.Run("call StateManager.isCurrentState DownloadPanel"));
+        TestHost.Run("call UIGuestLogin.ClosePopUp");
         Assert.Equal(0f, popup.alpha);
         Assert.False(popup.interactable);
     }

@@ -29,21 +29,21 @@ public class RoomUiTests
         Assert.Equal(Screen(UIRoomEditor.instance.roomEditorCamera, light.transform), marker.pos);
 
         marker.GetComponent<UIFollowPointLight>().OnPointerClick(null);
-        App.Run("call UIEditLight.ShowLightEditOptions");
-        var editor = App.Find<UILightEditor>();
+        TestHost.Run("call UIEditLight.ShowLightEditOptions");
+        var editor = TestHost.Find<UILightEditor>();
         Assert.True(editor.gameObject.activeSelf);
         Assert.Equal(1000f, editor.lightIntensitySlider.value);
         Assert.Equal(4000f, editor.lightTemperatureSlider.value);
 
-        App.Run("set UILightEditor.lightIntensitySlider 2500", "set UILightEditor.lightTemperatureSlider 2700.6");
+        TestHost.Run("set UILightEditor.lightIntensitySlider 2500", "set UILightEditor.lightTemperatureSlider 2700.6");
         Assert.Equal(2500f, light.customLight.lightIntensity);
         Assert.Equal(2700f, light.customLight.lightTemperature);
         Assert.Equal("2700K", editor.lightTemperatureValueText.text);
         Assert.Equal("Soft White", editor.lightTemperatureNameText.text);
-        App.Run("set UILightEditor.lightTemperatureSlider 3000");
+        TestHost.Run("set UILightEditor.lightTemperatureSlider 3000");
         Assert.False(editor.lightTemperatureNamePanel.activeSelf);
 
-        App.Run("call UILightEditor.OnCancelButton");
+        TestHost.Run("call UILightEditor.OnCancelButton");
         Assert.False(editor.gameObject.activeSelf);
         Assert.Equal(1000f, light.customLight.lightIntensity);
         Assert.Equal(4000f, light.customLight.lightTemperature);
@@ -55,12 +55,12 @@ public class RoomUiTests
         Editing.Open2D(Editing.Seed(decor: true));
         var light = Decor(WALL_DECOR_TYPE.Light).GetComponent<CustomLightData>();
         UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnPointerClick(null);
-        App.Run("call UIEditLight.ShowLightEditOptions", "set UILightEditor.lightColorField ff8000");
+        TestHost.Run("call UIEditLight.ShowLightEditOptions", "set UILightEditor.lightColorField ff8000");
         Assert.Equal(new Color(1, 128 / 255f, 0), light.customLight.lightColor);
-        Assert.Equal(new Color(1, 128 / 255f, 0), App.Find<UILightEditor>().lightColorImage.color);
+        Assert.Equal(new Color(1, 128 / 255f, 0), TestHost.Find<UILightEditor>().lightColorImage.color);
 
-        App.Run("call UILightEditor.OnSaveButton", "wait");
-        Assert.False(App.Find<UILightEditor>().gameObject.activeSelf);
+        TestHost.Run("call UILightEditor.OnSaveButton", "wait");
+        Assert.False(TestHost.Find<UILightEditor>().gameObject.activeSelf);
         Assert.Equal(new Color(1, 128 / 255f, 0), MeshCreator.instance.lights.Single().lightColor);
     }
 
@@ -73,29 +73,30 @@ public class RoomUiTests
         Assert.True(WallDecorPlacer.Instance.DraggingWallObj);
 
         var drop = UIRoomEditor.instance.roomEditorCamera.WorldToScreenPoint(new Vector3(0.5f, 2.75f, 0.5f));
-        App.Run(System.FormattableString.Invariant($"mouse {drop.x} {drop.y} 0"), "wait");
+        TestHost.Run(System.FormattableString.Invariant($"mouse {drop.x} {drop.y} 0"), "wait");
         Assert.False(WallDecorPlacer.Instance.DraggingWallObj);
-        Assert.Equal(light.gameObject, App.Find<UILightOptionsFloating>().lightEdit.wallDecor);
+        Assert.Equal(light.gameObject, TestHost.Find<UILightOptionsFloating>().lightEdit.wallDecor);
         Assert.Single(MeshCreator.instance.lights);
     }
 
     [Fact]
     public void BuildingCodeToggleIsOnlyOfferedForAProjectsSpec()
     {
-        App.OpenSpec(App.Unique("Loose spec"));
-        var ada = App.Find<UIADAToggleController>();
-        App.Run("call UIADAToggleController.ShowToggle");
+        App.OpenSpec(TestHost.Unique("Loose spec"));
+        var ada = TestHost.Find<UIADAToggleController>();
+        TestHost.Run("call UIADAToggleController.ShowToggle");
         Assert.False(ada.toggle.interactable);
         Assert.Equal("Spec must be associated to a project to enable Building Code Rules", ada.tooltip.tooltipText);
 
-        var project = Seed.Project(App.Unique("Code Project"), buildingClass: "Commercial");
+        var project = Seed.Project(TestHost.Unique("Code Project"), buildingClass: "Commercial");
         long spec = (long)project["specs"][0]["id"];
         Seed.Room(spec);
-        App.LogIn();
-        App.Run($"call UISpecSelectionManager.SelectSpec {spec} \"{project["name"]}\"");
-        Assert.True(App.WaitFor("RoomEdit3D"));
-        App.Run("wait", "call UIADAToggleController.ShowToggle");
-        Assert.True(App.Find<UIADAToggleController>().toggle.interactable);
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run($"call UISpecSelectionManager.SelectSpec {spec} \"{project["name"]}\"");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"));
+        TestHost.Run("wait", "call UIADAToggleController.ShowToggle");
+        Assert.True(TestHost.Find<UIADAToggleController>().toggle.interactable);
     }
 
     [Fact]
@@ -114,29 +115,29 @@ public class RoomUiTests
         Assert.Equal(Screen(camera, door), (Vector2)marker.rt.position);
 
         // The drawing's floating options keep to it each frame in the 3D room.
-        App.Run("call UIViews.SetPerspView");
-        Assert.True(App.WaitFor("RoomEdit3D"));
+        TestHost.Run("call UIViews.SetPerspView");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"));
         var drawing = Editing.SelectDrawing();
-        var options = App.Find<UIDrawingFloatingOptions>().GetComponent<RectTransform>();
+        var options = TestHost.Find<UIDrawingFloatingOptions>().GetComponent<RectTransform>();
         Assert.Equal(Screen(Camera.main, drawing.transform), (Vector2)options.position);
         Camera.main.transform.parent.position += new Vector3(0.3f, 0, 0);
-        App.Run("wait 0.1");
+        TestHost.Run("wait 0.1");
         Assert.Equal(Screen(Camera.main, drawing.transform), (Vector2)options.position);
     }
 
     [Fact]
     public void HexValueColoursTheSwatchAndAnEmptyOneGreysIt()
     {
-        App.OpenSpec(App.Unique("Paint"));
-        var hex = App.Find<UIHexValueColor>();
-        App.Run("set UIHexValueColor.iField 1F6FB2");
+        App.OpenSpec(TestHost.Unique("Paint"));
+        var hex = TestHost.Find<UIHexValueColor>();
+        TestHost.Run("set UIHexValueColor.iField 1F6FB2");
         var colour = new Color(0x1F / 255f, 0x6F / 255f, 0xB2 / 255f);
         Assert.Equal(colour, hex.outputDisplay.color);
         Assert.Equal(colour, hex.paintSelector.paintColour);
         Assert.Equal(colour, hex.paintSelector.paintTileObject.color);
         Assert.True(hex.outputDisplay.GetComponent<Button>().interactable);
 
-        App.Run("set UIHexValueColor.iField \"\"");
+        TestHost.Run("set UIHexValueColor.iField \"\"");
         Assert.Equal(new Color(.5f, .5f, .5f), hex.outputDisplay.color);
         Assert.False(hex.outputDisplay.GetComponent<Button>().interactable);
         Assert.Equal(colour, hex.paintSelector.paintColour);
@@ -145,26 +146,26 @@ public class RoomUiTests
     [Fact]
     public void DrawingInTheCartShowsItsProductsAndLeavesWithItsLastOne()
     {
-        App.OpenSpec(App.Unique("Cart"));
-        var card = App.Find<UISpecDrawingController>();
+        App.OpenSpec(TestHost.Unique("Cart"));
+        var card = TestHost.Find<UISpecDrawingController>();
         card.OnAddToCartButton(true);
-        App.Run("wait");
-        var cart = App.Find<UIEcommerceManager>();
+        TestHost.Run("wait");
+        var cart = TestHost.Find<UIEcommerceManager>();
         var row = cart.cartItemRows.Single();
         Assert.Equal("Sink wall", row.titleText.text);
         Assert.Equal("1", row.quantityField.text);
-        Assert.Equal("1", App.Get("UIManager.shoppingCartCountText"));
+        Assert.Equal("1", TestHost.Get("UIManager.shoppingCartCountText"));
         var product = row.productsDetails.Single();
         Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
         Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
 
-        App.Run("set UIEcommerceShoppingCartItem.quantityField 3");
+        TestHost.Run("set UIEcommerceShoppingCartItem.quantityField 3");
         row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "Select").isOn = true;
         Assert.Equal(3, cart.cartItems.Single().quantity);
         Assert.Same(row, cart.selectedItems.Single());
 
         TestHost.Click(product, "DeleteProduct");
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.Empty(cart.cartItems);
         Assert.Empty(cart.selectedItems);
         Assert.True(row == null);
@@ -174,8 +175,9 @@ public class RoomUiTests
     [Fact]
     public void OfflineProductTabsColourTheOneSelected()
     {
-        App.LogIn();
-        var tabs = App.Find<UIOfflineProductManager>().typeTabs;
+        TestHost.StartMain();
+        TestHost.LogIn();
+        var tabs = TestHost.Find<UIOfflineProductManager>().typeTabs;
         Assert.Equal(new[] { GenericType.COUNTERS }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
         tabs.Single(t => t.type == GenericType.KITCHEN).OnTabSelected();
         Assert.Equal(new[] { GenericType.KITCHEN }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
@@ -185,23 +187,23 @@ public class RoomUiTests
     [Fact]
     public void TabMovesThroughTheLoginFieldsAndReturnLogsIn()
     {
-        App.Start();
-        var login = App.Find<UILoginManager>();
-        App.Run("key Tab");
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
+        TestHost.Run("key Tab");
         Assert.Same(login.usernameField.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
-        App.Run("key Tab");
+        TestHost.Run("key Tab");
         Assert.Same(login.passwordField.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
-        App.Run("key Tab");
+        TestHost.Run("key Tab");
         Assert.Same(login.usernameField.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
 
-        App.Run("set UILoginManager.usernameField " + TestHost.User, "set UILoginManager.passwordField " + TestHost.Password, "key Return");
-        Assert.True(App.WaitFor("SpecSelection"));
+        TestHost.Run("set UILoginManager.usernameField " + TestHost.User, "set UILoginManager.passwordField " + TestHost.Password, "key Return");
+        Assert.True(TestHost.WaitFor("SpecSelection"));
     }
 
     [Fact]
     public void HeldItemIndicatorFollowsThePointerUntilItDisappears()
     {
-        App.OpenSpec(App.Unique("Held"));
+        App.OpenSpec(TestHost.Unique("Held"));
         var indicator = WallDecorPlacer.Instance.heldWallIndicator;
         var art = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(.5f, .5f), 100);
         indicator.IndicatorAppear(art);
@@ -209,10 +211,10 @@ public class RoomUiTests
         Assert.Same(art, indicator.IconImage.sprite);
         Assert.Equal(Color.clear, indicator.DefaultIconImage.color);
 
-        App.Run("mouse 5 7");
+        TestHost.Run("mouse 5 7");
         Assert.Equal(new Vector3(5, 7, 0), indicator.transform.position);
         indicator.IndicatorDisappear();
-        App.Run("mouse 40 50");
+        TestHost.Run("mouse 40 50");
         Assert.False(indicator.gameObject.activeSelf);
         Assert.Equal(new Vector3(5, 7, 0), indicator.transform.position);
     }
@@ -220,21 +222,21 @@ public class RoomUiTests
     [Fact]
     public void DraggedIconFollowsTheMouseUntilTheDragEnds()
     {
-        App.Start();
+        TestHost.StartMain();
         var dragger = new GameObject("Dragger").AddComponent<UIElementDragger>();
         dragger.draggedIcon = new GameObject("Icon").transform;
         dragger.DragReady();
-        App.Run("mouse 120 80");
+        TestHost.Run("mouse 120 80");
         Assert.Equal(new Vector3(120, 80, 0), dragger.draggedIcon.position);
         dragger.DragEnd();
-        App.Run("mouse 300 10");
+        TestHost.Run("mouse 300 10");
         Assert.Equal(new Vector3(120, 80, 0), dragger.draggedIcon.position);
     }
 
     [Fact]
     public void FaqEntryTakesTheWhiteLabelNameAndOpensItsAnswer()
     {
-        App.Start();
+        TestHost.StartMain();
         var list = new GameObject("FAQ", typeof(RectTransform)).AddComponent<VerticalLayoutGroup>();
         var item = new GameObject("Item", typeof(RectTransform)).AddComponent<UICustomerSupportFAQItem>();
         item.transform.SetParent(list.transform);
@@ -255,7 +257,7 @@ public class RoomUiTests
         item.OnToggleAnswer(true);
         Assert.True(item.answerText.transform.parent.gameObject.activeSelf);
         Assert.Equal(0f, item.GetComponent<CanvasGroup>().alpha);
-        App.Run("wait 0.1");
+        TestHost.Run("wait 0.1");
         Assert.Equal(1f, item.GetComponent<CanvasGroup>().alpha);
         Assert.Equal(ContentSizeFitter.FitMode.PreferredSize, item.GetComponent<ContentSizeFitter>().verticalFit);
         Assert.Equal(expand, list.childForceExpandWidth);

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using DORRATEC;
@@ -14,12 +13,12 @@ using Xunit;
 /// </summary>
 public class SpecListTests
 {
-    static UISpecSelectionManager List => App.Find<UISpecSelectionManager>();
+    static UISpecSelectionManager List => TestHost.Find<UISpecSelectionManager>();
 
     // The spec list's masters toggle, as its click does.
     static void ShowMasters()
     {
-        App.Run("set UISpecSelectionManager.mastersToggle true", "call UISpecSelectionManager.ClearSearch", "wait");
+        TestHost.Run("set UISpecSelectionManager.mastersToggle true", "call UISpecSelectionManager.ClearSearch", "wait");
     }
 
     static UIMastersSelection Card(string name) => List.mastersList.Single(card => card.gameObject.activeSelf && card.mastersTitle.text == name);
@@ -27,9 +26,10 @@ public class SpecListTests
     [Fact]
     public void MastersCardShowsItsRoomsPlaceBuildingAndPeopleAndOpensItsTab()
     {
-        string name = App.Unique("Clinic Standards");
+        string name = TestHost.Unique("Clinic Standards");
         Seed.Project(name, masters: true, buildingClass: "Commercial", collaborators: new[] { "lead@clinic.example", "site@clinic.example" });
-        App.LogIn();
+        TestHost.StartMain();
+        TestHost.LogIn();
         ShowMasters();
 
         var card = Card(name);
@@ -42,12 +42,12 @@ public class SpecListTests
         Assert.Same(card.collabSprite, card.mastersTypeIcon.sprite);
 
         card.OnSelected();
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.True(List.mastersTab.gameObject.activeSelf);
         Assert.Equal(name, List.mastersTab.tabName.text);
         Assert.True(List.isMaster);
         Assert.Equal(card.mastersId, List.projectIdToSearch);
-        App.Run("call UIMastersSelectionTab.OnCloseButton", "wait");
+        TestHost.Run("call UIMastersSelectionTab.OnCloseButton", "wait");
         Assert.False(List.mastersTab.gameObject.activeSelf);
         Assert.True(List.mastersToggle.isOn);
     }
@@ -55,27 +55,28 @@ public class SpecListTests
     [Fact]
     public void MastersAreCopiedIntoTheProjectPickedFromTheSearch()
     {
-        string masters = App.Unique("Lobby Masters"), project = App.Unique("Airport Hotel");
+        string masters = TestHost.Unique("Lobby Masters"), project = TestHost.Unique("Airport Hotel");
         Seed.Project(masters, masters: true);
         long projectId = (long)Seed.Project(project, buildingClass: "Commercial")["id"];
-        App.LogIn();
+        TestHost.StartMain();
+        TestHost.LogIn();
         ShowMasters();
         Card(masters).OnEditOptionsButton();
 
-        var copy = App.Find<UICopyToProjectOptions>();
+        var copy = TestHost.Find<UICopyToProjectOptions>();
         copy.gameObject.SetActive(true);
-        App.Run("wait", $"set UICopyToProjectOptions.SearchField \"{project}\"", "wait");
+        TestHost.Run("wait", $"set UICopyToProjectOptions.SearchField \"{project}\"", "wait");
         var rows = copy.CopyToProjectSelectionPrefab.transform.parent.GetComponentsInChildren<UICopyToProjectSelection>();
         Assert.Equal(projectId.ToString(), rows.Single().projectId.text);
         Assert.StartsWith("Last Update: ", rows.Single().lastUpdate.text);
 
         rows.Single().OnClick();
-        App.Run("wait");
+        TestHost.Run("wait");
         var specs = TestHost.Server.Projects[projectId].Data["specs"].AsArray().Select(s => (string)s["name"]);
         Assert.Equal(new[] { project, masters }, specs);
         Assert.Equal(projectId.ToString(), List.projectIdToSearch);
 
-        App.Run("set UICopyToProjectOptions.SearchField \"no such project\"", "wait");
+        TestHost.Run("set UICopyToProjectOptions.SearchField \"no such project\"", "wait");
         Assert.True(copy.SearchPromptGO.activeSelf);
         Assert.Equal("No Search results found for \"no such project\"", copy.SearchPromptText.text);
         Assert.Empty(copy.CopyToProjectSelectionPrefab.transform.parent.GetComponentsInChildren<UICopyToProjectSelection>());
@@ -85,16 +86,17 @@ public class SpecListTests
     public void ExploringOpensTheLayoutPickedFromAFacility()
     {
         // The demo rooms of an account of their own: a clinic's and an office's.
-        string user = Seed.Account(), clinic = App.Unique("Demo Clinic");
+        string user = Seed.Account(), clinic = TestHost.Unique("Demo Clinic");
         Seed.Room((long)Seed.Project(clinic, buildingClass: "Institutional", user: user)["specs"][0]["id"], user);
-        Seed.Project(App.Unique("Demo Office"), buildingClass: "Commercial", user: user);
-        App.LogIn(user);
-        App.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+        Seed.Project(TestHost.Unique("Demo Office"), buildingClass: "Commercial", user: user);
+        TestHost.StartMain();
+        TestHost.LogIn(user);
+        TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
 
-        var explore = App.Find<UIExploreDorratec>();
+        var explore = TestHost.Find<UIExploreDorratec>();
         Assert.Equal(new[] { true, true, false }, explore.facilities.Select(f => f.FacilityButton.interactable));
         explore.facilities[1].FacilityButton.onClick.Invoke();
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal("Please choose the layout type of your Institutional building", explore.ChooseLayoutText.text);
         var layout = explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single();
         Assert.Equal(clinic, layout.label.text);
@@ -103,7 +105,7 @@ public class SpecListTests
         layout.GetComponent<Button>().onClick.Invoke();
         Assert.True(explore.ContinueBtn.interactable);
         TestHost.Click(explore, "OnContinueButtonClicked");
-        Assert.True(App.WaitFor("RoomEdit3D"));
+        Assert.True(TestHost.WaitFor("RoomEdit3D"));
         Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
         Assert.False(layout.Selection.activeSelf);
     }
@@ -112,17 +114,18 @@ public class SpecListTests
     public void WithoutProjectsTheSpecsAreTheLayoutsAndWithoutEitherTheEmptyNoticeShows()
     {
         string user = Seed.Account();
-        App.LogIn(user);
-        App.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
-        var explore = App.Find<UIExploreDorratec>();
+        TestHost.StartMain();
+        TestHost.LogIn(user);
+        TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+        var explore = TestHost.Find<UIExploreDorratec>();
         Assert.True(explore.NoDemoSpecsScreen.activeSelf);
         Assert.False(explore.ContinueBtn.interactable);
 
         TestHost.Click(explore, "OnBackButtonClicked");
-        Assert.True(App.WaitFor("Login"));
-        string spec = App.Unique("Demo Lobby");
+        Assert.True(TestHost.WaitFor("Login"));
+        string spec = TestHost.Unique("Demo Lobby");
         Seed.Spec(spec, user);
-        App.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+        TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
         Assert.False(explore.FacilityGO.activeSelf);
         Assert.False(explore.NoDemoSpecsScreen.activeSelf);
         Assert.Equal("Please choose a layout type", explore.ChooseLayoutText.text);
@@ -132,17 +135,18 @@ public class SpecListTests
     [Fact]
     public void MySpaceStartsANewSpecFromTheFloorPlanPickedAndNamed()
     {
-        string name = App.Unique("My Washroom");
-        App.LogIn();
+        string name = TestHost.Unique("My Washroom");
+        TestHost.StartMain();
+        TestHost.LogIn();
         // The spec list's My Space button.
         TestHost.Click(List, "MySpace");
-        Assert.True(App.WaitFor("CreateMySpace"));
-        App.Run("wait", "set UICreateMySpace.SpaceName Draft");
-        TestHost.Click(App.Find<UICreateMySpace>(), "OnBackButtonClicked");
-        Assert.True(App.WaitFor("Login"));
-        var space = App.Find<UICreateMySpace>();
+        Assert.True(TestHost.WaitFor("CreateMySpace"));
+        TestHost.Run("wait", "set UICreateMySpace.SpaceName Draft");
+        TestHost.Click(TestHost.Find<UICreateMySpace>(), "OnBackButtonClicked");
+        Assert.True(TestHost.WaitFor("Login"));
+        var space = TestHost.Find<UICreateMySpace>();
         Assert.Equal("", space.SpaceName.text);
-        App.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
+        TestHost.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
         var plan = space.FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
         Assert.Equal("Rectangular Room", plan.label.text);
         Assert.Equal(4, plan.roomTemplate.roomDefinition[0].wallProperties.Length);
@@ -151,14 +155,14 @@ public class SpecListTests
         plan.GetComponent<Button>().onClick.Invoke();
         Assert.True(plan.Selection.activeSelf);
         Assert.False(space.ContinueBtn.interactable);
-        App.Run("set UICreateMySpace.SpaceName \"  \"");
+        TestHost.Run("set UICreateMySpace.SpaceName \"  \"");
         Assert.False(space.ContinueBtn.interactable);
-        App.Run($"set UICreateMySpace.SpaceName \"{name}\"");
+        TestHost.Run($"set UICreateMySpace.SpaceName \"{name}\"");
         Assert.True(space.ContinueBtn.interactable);
 
         TestHost.Click(space, "OnContinueButtonClicked");
-        App.Run("wait");
-        Assert.True(App.WaitFor("RoomEdit3D"));
+        TestHost.Run("wait");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"));
         var spec = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name);
         Assert.Equal("Rectangular Room", (string)spec.Config["config"]["roomTemplate"]["roomTitle"]);
         Assert.Equal(name, SpecBuilder.Instance.currentSpec.name);
@@ -171,8 +175,8 @@ public class SpecListTests
         var (email, key) = Seed.Registration();
         string link = $"visualspecbuilder://load?login%2F{key}%2F{email.Replace("@", "%40")}";
 
-        string output = RunStart(link, "wait", "get UICompletedRegistration.successText", "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf",
-            "get UICompletedRegistration.registrationLoadingPanel.activeSelf", "get UICompletedRegistration.registrationFailurePanel.activeSelf", "quit");
+        string output = TestHost.Launch(link, "wait", "get UICompletedRegistration.successText", "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf",
+            "get UICompletedRegistration.registrationLoadingPanel.activeSelf", "get UICompletedRegistration.registrationFailurePanel.activeSelf");
 
         Assert.True(TestHost.Server.Accounts[email].Verified);
         Assert.Contains($"\n{email} has been registe\nTrue\nFalse\nFalse\n", output);
@@ -181,43 +185,26 @@ public class SpecListTests
     [Fact]
     public void ChosenLanguageIsSavedAndTheListCloses()
     {
-        App.Start();
-        var language = App.Find<UILoginLanguageSwitch>();
-        App.Run("call UILoginLanguageSwitch.OnToggleDropdown");
+        TestHost.StartMain();
+        var language = TestHost.Find<UILoginLanguageSwitch>();
+        TestHost.Run("call UILoginLanguageSwitch.OnToggleDropdown");
         Assert.True(language.languageDropdown.activeSelf);
         Assert.True(language.dropdownArrowUp.activeSelf);
 
-        App.Run("call UILoginLanguageSwitch.OnLanguageSelect French");
+        TestHost.Run("call UILoginLanguageSwitch.OnLanguageSelect French");
         Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Contains("\"LANGUAGE\": \"French\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
         Assert.False(language.languageDropdown.activeSelf);
         Assert.True(language.dropdownArrowDown.activeSelf);
-        App.Run("call UILoginLanguageSwitch.OnLanguageSelect English");
+        TestHost.Run("call UILoginLanguageSwitch.OnLanguageSelect English");
     }
 
     [Fact]
     public void StartFadesItsOverlayOut()
     {
-        App.Start();
-        var overlay = App.Find<UIManager>().InitFade.fadeImg.Single();
+        TestHost.StartMain();
+        var overlay = TestHost.Find<UIManager>().InitFade.fadeImg.Single();
         Assert.Equal(0f, overlay.color.a);
         Assert.False(overlay.gameObject.activeSelf);
-    }
-
-    // The start program in a process of its own (only a real command line reaches the launch
-    // link), with the commands on its standard input; what it printed.
-    static string RunStart(string argument, params string[] commands)
-    {
-        _ = TestHost.Server;
-        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(argument);
-        start.Environment["STANDIN_PERSISTENT_DATA"] = Path.Combine(Path.GetTempPath(), "program-tests-start-" + System.Guid.NewGuid().ToString("N"));
-        using var process = Process.Start(start);
-        process.StandardInput.Write(string.Join("\n", commands) + "\n");
-        process.StandardInput.Close();
-        string output = process.StandardOutput.ReadToEnd();
-        Assert.True(process.WaitForExit(120000), "start did not end");
-        return output;
     }
 }

@@ -13,22 +13,22 @@ using Xunit;
 /// </summary>
 public class WizardTests
 {
-    static UINewProjectValidator Project => App.Find<UINewProjectValidator>();
-    static UINewMastersValidator Masters => App.Find<UINewMastersValidator>();
+    static UINewProjectValidator Project => TestHost.Find<UINewProjectValidator>();
+    static UINewMastersValidator Masters => TestHost.Find<UINewMastersValidator>();
 
     // The spec list's new-project (or new-masters) button: the wizard's window opens.
     static void Open(Component wizard)
     {
         wizard.transform.parent.gameObject.SetActive(true);
-        App.Run("wait");
+        TestHost.Run("wait");
     }
 
     // The place typed into the wizard's location fields, each picked as its editing ends.
     static void TypeLocation(string wizard, string country, string state = null, string city = null)
     {
-        App.Run($"set {wizard}.locationSelector.countriesField \"{country}\"", "wait");
-        if (state != null) App.Run($"set {wizard}.locationSelector.statesField \"{state}\"", "wait");
-        if (city != null) App.Run($"set {wizard}.locationSelector.citiesField \"{city}\"", "wait");
+        TestHost.Run($"set {wizard}.locationSelector.countriesField \"{country}\"", "wait");
+        if (state != null) TestHost.Run($"set {wizard}.locationSelector.statesField \"{state}\"", "wait");
+        if (city != null) TestHost.Run($"set {wizard}.locationSelector.citiesField \"{city}\"", "wait");
     }
 
     static JsonObject Stored(string name) => TestHost.Server.Projects.Values.Single(p => (string)p.Data["name"] == name).Data;
@@ -36,27 +36,28 @@ public class WizardTests
     [Fact]
     public void NewProjectWizardCreatesTheProjectWithItsPlaceBuildingAndCollaborator()
     {
-        App.LogIn();
-        string name = App.Unique("Harbour Clinic");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        string name = TestHost.Unique("Harbour Clinic");
         Open(Project);
         Assert.Equal("Create New Project", Project.panelTitle.text);
-        App.Run($"set UINewProjectValidator.newProjectNameField \"{name}\"", "set UINewProjectValidator.newProjectAddressField \"1 Harbour St\"",
+        TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name}\"", "set UINewProjectValidator.newProjectAddressField \"1 Harbour St\"",
             "set UINewProjectValidator.newProjectAreaField 1200", "call UINewProjectValidator.OnBidDatePressed",
             "call UIDatePickerManager.OnYearEdit 2031", "call UIDatePickerManager.SetSelectedMonth 5 true");
-        var picker = App.Find<UIDatePickerManager>();
+        var picker = TestHost.Find<UIDatePickerManager>();
         picker.dayButtonsContainer.GetComponentsInChildren<Button>().Single(day => day.GetComponentInChildren<TMP_Text>().text == "17").onClick.Invoke();
         Assert.Equal("2031-05-17", Project.newProjectBidDateField.text);
         Assert.False(picker.transform.parent.gameObject.activeSelf);
         TypeLocation("UINewProjectValidator", "canada", "Ontario", "toronto");
 
-        App.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait");
         Assert.Equal(new[] { "Commercial", "Institutional", "Residential" }, Project.buildingClassList.Select(b => b.text.text));
         Project.buildingClassList[0].GetComponentInChildren<Button>().onClick.Invoke();
-        App.Run("wait");
+        TestHost.Run("wait");
         var types = Project.buildingTypeListTransform.GetComponentsInChildren<UIBuildingTypeButton>();
         Assert.Equal(new[] { "Office", "Retail", "Hospitality" }, types.Select(t => t.text.text));
         types[0].OnButtonPressed();
-        App.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.AddCollaborator partner@harbour.example", "wait",
+        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.AddCollaborator partner@harbour.example", "wait",
             "call UINewProjectValidator.OnFinishButton", "wait");
 
         var project = Stored(name);
@@ -73,28 +74,29 @@ public class WizardTests
     [Fact]
     public void EditedProjectKeepsItsPlaceAndBuildingAndTakesTheNewName()
     {
-        App.LogIn();
-        string name = App.Unique("Ferry Terminal");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        string name = TestHost.Unique("Ferry Terminal");
         Open(Project);
-        App.Run($"set UINewProjectValidator.newProjectNameField \"{name}\"", "set UINewProjectValidator.newProjectBidDateField 2030-01-09",
+        TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name}\"", "set UINewProjectValidator.newProjectBidDateField 2030-01-09",
             "set UINewProjectValidator.newProjectAreaField 300");
         TypeLocation("UINewProjectValidator", "United States", "Illinois", "Chicago");
-        App.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait");
         Project.buildingClassList[1].GetComponentInChildren<Button>().onClick.Invoke();
-        App.Run("wait");
+        TestHost.Run("wait");
         Project.buildingTypeListTransform.GetComponentsInChildren<UIBuildingTypeButton>()[1].OnButtonPressed();
-        App.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.OnFinishButton", "wait");
+        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.OnFinishButton", "wait");
         string id = Stored(name)["id"].ToString();
 
         // The project row's edit option, then the wizard again: it opens filled in.
-        App.Find<UISpecSelectionManager>().ShowEditProjectOptions(id, App.Find<UISpecSelectionManager>().transform);
+        TestHost.Find<UISpecSelectionManager>().ShowEditProjectOptions(id, TestHost.Find<UISpecSelectionManager>().transform);
         Open(Project);
         Assert.Equal("Edit Project", Project.panelTitle.text);
         Assert.Equal(name, Project.newProjectNameField.text);
         Assert.Equal("2030-01-09", Project.newProjectBidDateField.text);
         Assert.Equal("Chicago", Project.locationSelector.citiesField.text);
-        App.Run($"set UINewProjectValidator.newProjectNameField \"{name} II\"", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
-        App.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.OnFinishButton", "wait");
+        TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name} II\"", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.OnFinishButton", "wait");
 
         var project = Stored(name + " II");
         Assert.Equal(id, project["id"].ToString());
@@ -106,9 +108,10 @@ public class WizardTests
     [Fact]
     public void StepsWaitForTheirRequiredFieldsAndAProjectsTypeButNotAMastersPlace()
     {
-        App.LogIn();
+        TestHost.StartMain();
+        TestHost.LogIn();
         Open(Project);
-        App.Run("set UINewProjectValidator.newProjectNameField \"  \"", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run("set UINewProjectValidator.newProjectNameField \"  \"", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
         var nameMarker = Project.newProjectNameField.GetComponent<UINewProjectRequiredField>();
         var countryMarker = Project.locationSelector.countriesField.GetComponent<UINewProjectRequiredField>();
         Assert.Equal("Required", nameMarker.errorText.text);
@@ -116,26 +119,26 @@ public class WizardTests
         nameMarker.OnSelectField();
         Assert.Equal("", nameMarker.errorText.text);
 
-        App.Run("set UINewProjectValidator.newProjectNameField Depot", "set UINewProjectValidator.newProjectBidDateField 2030-02-02",
+        TestHost.Run("set UINewProjectValidator.newProjectNameField Depot", "set UINewProjectValidator.newProjectBidDateField 2030-02-02",
             "set UINewProjectValidator.newProjectAreaField 10", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
         Assert.Equal("Required", countryMarker.errorText.text);
         Assert.Equal(0, Project.buildingClassList.Count(b => b.text.text == "Commercial"));
         TypeLocation("UINewProjectValidator", "Canada", "Quebec", "Montreal");
-        App.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait", "call UINewProjectValidator.OnContinueButtonStepTwo");
+        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait", "call UINewProjectValidator.OnContinueButtonStepTwo");
         Assert.Equal("Required", Project.buildingClassErrorText.text);
         Project.buildingClassList[2].GetComponentInChildren<Button>().onClick.Invoke();
-        App.Run("wait", "call UINewProjectValidator.OnContinueButtonStepTwo");
+        TestHost.Run("wait", "call UINewProjectValidator.OnContinueButtonStepTwo");
         Assert.Equal("Required", Project.buildingTypeErrorText.text);
         Project.transform.parent.gameObject.SetActive(false);
 
         // Masters need a name and a country only.
-        string masters = App.Unique("Washroom Standards");
+        string masters = TestHost.Unique("Washroom Standards");
         Open(Masters);
         Assert.Equal("Create New Master", Masters.panelTitle.text);
-        App.Run($"set UINewMastersValidator.newProjectNameField \"{masters}\"", "call UINewMastersValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{masters}\"", "call UINewMastersValidator.OnContinueButtonStepOne", "wait");
         Assert.Equal("Required", Masters.locationSelector.countriesField.GetComponent<UINewProjectRequiredField>().errorText.text);
         TypeLocation("UINewMastersValidator", "Canada");
-        App.Run("call UINewMastersValidator.OnContinueButtonStepOne", "wait", "call UINewMastersValidator.OnContinueButtonStepTwo",
+        TestHost.Run("call UINewMastersValidator.OnContinueButtonStepOne", "wait", "call UINewMastersValidator.OnContinueButtonStepTwo",
             "call UINewMastersValidator.OnFinishButton", "wait");
         var stored = Stored(masters);
         Assert.True((bool)stored["isMaster"]);
@@ -146,22 +149,23 @@ public class WizardTests
     [Fact]
     public void MastersWizardCreatesTheMastersWithItsBuildingAndCollaborators()
     {
-        App.LogIn();
-        string name = App.Unique("Clinic Masters");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        string name = TestHost.Unique("Clinic Masters");
         Open(Masters);
-        App.Run($"set UINewMastersValidator.newProjectNameField \"{name}\"");
+        TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{name}\"");
         TypeLocation("UINewMastersValidator", "Canada", "British Columbia", "Victoria");
-        App.Run("call UINewMastersValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run("call UINewMastersValidator.OnContinueButtonStepOne", "wait");
         Masters.buildingClassList[2].GetComponentInChildren<Button>().onClick.Invoke();
-        App.Run("wait");
+        TestHost.Run("wait");
         Masters.buildingTypeListTransform.GetComponentsInChildren<UIMastersBuildingTypeButton>()[1].OnButtonPressed();
-        App.Run("call UINewMastersValidator.OnContinueButtonStepTwo", "call UINewMastersValidator.AddCollaborator lead@clinic.example",
+        TestHost.Run("call UINewMastersValidator.OnContinueButtonStepTwo", "call UINewMastersValidator.AddCollaborator lead@clinic.example",
             "call UINewMastersValidator.AddCollaborator LEAD@clinic.example", "call UINewMastersValidator.AddCollaborator not-an-address",
             "call UINewMastersValidator.AddCollaborator second@clinic.example", "wait");
         var tabs = Masters.collaboratorTabHolder.GetComponentsInChildren<UINewMastersCollaboratorTab>();
         Assert.Equal(new[] { "lead@clinic.example", "second@clinic.example" }, tabs.Select(t => t.emailText.text));
         tabs[0].OnChangePermissions(1);
-        App.Run("wait", "call UINewMastersValidator.OnFinishButton", "wait");
+        TestHost.Run("wait", "call UINewMastersValidator.OnFinishButton", "wait");
 
         var masters = Stored(name);
         Assert.Equal("Victoria", (string)masters["location"]["city"]["value"]);
@@ -172,17 +176,18 @@ public class WizardTests
     [Fact]
     public void LocationListsFilterByPrefixAndAnUnknownCountryLocksTheLowerLevels()
     {
-        App.LogIn();
+        TestHost.StartMain();
+        TestHost.LogIn();
         Open(Project);
         TypeLocation("UINewProjectValidator", "Canada");
-        App.Run("set UINewProjectValidator.locationSelector.statesField.text b");
+        TestHost.Run("set UINewProjectValidator.locationSelector.statesField.text b");
         var shown = Project.locationSelector.stateItemListTransform.GetComponentsInChildren<UIRegistrationListItem>().Select(r => r.listItemName.text);
         Assert.Equal(new[] { "British Columbia" }, shown);
         Assert.True(Project.locationSelector.statesDropdownListToggle.isOn);
 
         // Picking a state's row fills the field and loads its cities.
         Project.locationSelector.stateItemListTransform.GetComponentInChildren<UIRegistrationListItem>().SetSelectedState();
-        App.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal("British Columbia", Project.locationSelector.statesField.text);
         Assert.True(Project.locationSelector.citiesField.interactable);
         Assert.Equal(new[] { "Vancouver", "Victoria" }, Project.locationSelector.cityItemListTransform.GetComponentsInChildren<UIRegistrationListItem>().Select(r => r.listItemName.text));

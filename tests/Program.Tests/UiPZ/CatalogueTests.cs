@@ -12,28 +12,28 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class UiPZCatalogueTests
 {
-    static UISearchResultsController Results => Pz.Find<UISearchResultsController>();
+    static UISearchResultsController Results => TestHost.Find<UISearchResultsController>();
 
     // The shown cards' names, in the pool's order.
     static IEnumerable<string> Cards() =>
-        Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Select(c => c.txtName.text);
+        TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Select(c => c.txtName.text);
 
     static UISearchResultCard Card(string name) =>
-        Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Single(c => c.txtName.text.StartsWith(name));
+        TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Single(c => c.txtName.text.StartsWith(name));
 
-    static UIOptionController Option(string attribute) => Pz.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == attribute);
+    static UIOptionController Option(string attribute) => TestHost.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == attribute);
 
     // The breadcrumb chips under the search bar.
     static IEnumerable<string> Chips() =>
-        Pz.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Select(f => f.filter.text);
+        TestHost.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Select(f => f.filter.text);
 
     // The room of a new spec, the series of the product number searched shown, one clicked.
     static void ShowSeries(string productNumber, string series)
     {
         Pz.OpenNewSpec("Catalogue " + productNumber);
-        Pz.Run("set UIProductSearch.inpfSearchBarContents " + productNumber, "wait");
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents " + productNumber, "wait");
         Card(series).OnCardClicked();
-        Pz.Run("wait");
+        TestHost.Run("wait");
     }
 
     // The product of the option picked added to a new drawing from the room: the drawing editor.
@@ -41,37 +41,37 @@ public class UiPZCatalogueTests
     {
         ShowSeries(productNumber, series);
         Option(attribute).Answers.Single(a => a.attributeLabel.text == value).Toggle();
-        Pz.Run("wait", "call UIRightProductResultDisplay.CreateNewDrawing", "wait");
-        Assert.True(Pz.WaitFor("DrawingEditor"), "no DrawingEditor state");
-        Pz.Run("wait");
+        TestHost.Run("wait", "call UIRightProductResultDisplay.CreateNewDrawing", "wait");
+        Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        TestHost.Run("wait");
     }
 
     [Fact]
     public void ProductNumberSearchShowsItsSeriesOnPagedCards()
     {
         Pz.OpenNewSpec("Catalogue search");
-        var loading = Pz.Find<UIProductSearchLoadingController>();
+        var loading = TestHost.Find<UIProductSearchLoadingController>();
         Assert.False(loading.gameObject.activeSelf);
 
-        Pz.Run("set UIProductSearch.inpfSearchBarContents -");
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents -");
         Assert.True(loading.gameObject.activeSelf);
         Assert.Equal("Searching for products that contain - We thank you for your patience", loading.GetComponentInChildren<TMPro.TMP_Text>().text);
-        Pz.Run("wait");
+        TestHost.Run("wait");
 
         Assert.False(loading.gameObject.activeSelf);
-        Assert.Equal("Product Number \uF054 -", Pz.Get("UIProductSearch.primarySearchFilter.filter"));
-        Assert.StartsWith("6", Pz.Get("UIProductSearch.tmpSearchCount"));
+        Assert.Equal("Product Number \uF054 -", TestHost.Get("UIProductSearch.primarySearchFilter.filter"));
+        Assert.StartsWith("6", TestHost.Get("UIProductSearch.tmpSearchCount"));
         Assert.Equal(new[] { "Aria Wall-Hung Lavatory, Northshore", "Flow Deck Faucet Chrome, Northshore", "Grid Drain Chrome, Northshore", "Breeze Hand Dryer Stainless, Aerolite" }, Cards());
-        Assert.All(Pz.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>(),
+        Assert.All(TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>(),
             c => Assert.Equal((DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE), (c.ProductImage.sprite.texture.width, c.ProductImage.sprite.texture.height)));
         Assert.Equal((false, true), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable));
 
-        Pz.Run("call UISearchResultsController.NextPage");
+        TestHost.Run("call UISearchResultsController.NextPage");
         Assert.Equal(new[] { "Pump Soap Dispenser Counter, Aerolite", "Steady Grab Bar 36 in, Aerolite" }, Cards());
         Assert.Equal((true, false, false), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable, Results.BtnFinalPage.interactable));
-        Pz.Run("call UISearchResultsController.FirstPage", "call UISearchResultsController.FinalPage");
+        TestHost.Run("call UISearchResultsController.FirstPage", "call UISearchResultsController.FinalPage");
         Assert.Equal(2, Cards().Count());
-        Pz.Run("call UISearchResultsController.PreviousPage");
+        TestHost.Run("call UISearchResultsController.PreviousPage");
         Assert.Equal(4, Cards().Count());
     }
 
@@ -79,32 +79,32 @@ public class UiPZCatalogueTests
     public void SearchTypeListSwitchesToSeriesAndCategorySearches()
     {
         Pz.OpenNewSpec("Catalogue types");
-        var type = Pz.Find<UISearchTypeDropdown>();
+        var type = TestHost.Find<UISearchTypeDropdown>();
         // The list opens from its button and a click outside it closes it.
-        Pz.Run("call UISearchTypeDropdown.ToggleDropdown");
+        TestHost.Run("call UISearchTypeDropdown.ToggleDropdown");
         Assert.True(type.dropdownPanel.activeSelf);
-        Pz.Run("mouse 10 10 0");
+        TestHost.Run("mouse 10 10 0");
         Assert.False(type.dropdownPanel.activeSelf);
-        Pz.Run("call UISearchTypeDropdown.ToggleDropdown");
+        TestHost.Run("call UISearchTypeDropdown.ToggleDropdown");
         type.SetSearchType(1);
         Assert.False(type.dropdownPanel.activeSelf);
-        Assert.Equal(("Series Name", "Search by product series or brand"), (type.dropdownLabel.Term, Pz.Get("UIProductSearch.searchBarPlaceholderLocalize.Term")));
+        Assert.Equal(("Series Name", "Search by product series or brand"), (type.dropdownLabel.Term, TestHost.Get("UIProductSearch.searchBarPlaceholderLocalize.Term")));
         Assert.Equal(new[] { false, true, false }, type.itemCheckmarks.Select(c => c.activeSelf));
 
-        Pz.Run("set UIProductSearch.inpfSearchBarContents Flow", "wait");
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents Flow", "wait");
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
-        Assert.Equal("Series Name \uF054 Flow", Pz.Get("UIProductSearch.primarySearchFilter.filter"));
+        Assert.Equal("Series Name \uF054 Flow", TestHost.Get("UIProductSearch.primarySearchFilter.filter"));
 
         // A category's name finds its series (what the room's drawing would still need of it); an
         // unknown name says so without asking the server.
         type.SetSearchType(2);
-        Assert.Equal("", Pz.Get("UIProductSearch.inpfSearchBarContents"));
-        Pz.Run("set UIProductSearch.inpfSearchBarContents faucets", "wait");
+        Assert.Equal("", TestHost.Get("UIProductSearch.inpfSearchBarContents"));
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents faucets", "wait");
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
-        Assert.Equal("Product Category \uF054 faucets", Pz.Get("UIProductSearch.primarySearchFilter.filter"));
-        Assert.Equal("2202", Pz.Get("UIProductSearch.primarySearchFilter.filterData.selectedFilterValue"));
-        Pz.Run("set UIProductSearch.inpfSearchBarContents Bathtubs", "wait");
-        Assert.Equal("We can't seem to find any categories that match your search for Bathtubs", Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("Product Category \uF054 faucets", TestHost.Get("UIProductSearch.primarySearchFilter.filter"));
+        Assert.Equal("2202", TestHost.Get("UIProductSearch.primarySearchFilter.filterData.selectedFilterValue"));
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents Bathtubs", "wait");
+        Assert.Equal("We can't seem to find any categories that match your search for Bathtubs", TestHost.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
 
     }
 
@@ -112,18 +112,18 @@ public class UiPZCatalogueTests
     public void ManufacturerFilterNarrowsTheCardsAndItsChipTakesItOff()
     {
         Pz.OpenNewSpec("Catalogue filters");
-        Pz.Run("set UIProductSearch.inpfSearchBarContents -", "wait");
-        var brands = Pz.Find<UIFilterOptionManager>().brandFilter;
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents -", "wait");
+        var brands = TestHost.Find<UIFilterOptionManager>().brandFilter;
         var aerolite = brands.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.GetComponentInChildren<TMPro.TMP_Text>().text == "Aerolite");
 
         aerolite.isOn = true;
         brands.SetFilter(aerolite);
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(new[] { "Breeze Hand Dryer Stainless, Aerolite", "Pump Soap Dispenser Counter, Aerolite", "Steady Grab Bar 36 in, Aerolite" }, Cards());
         Assert.Contains("Manufacturer \uF054 Aerolite", Chips());
 
-        Pz.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Single(f => f.filter.text == "Manufacturer \uF054 Aerolite").RemoveFilter();
-        Pz.Run("wait");
+        TestHost.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Single(f => f.filter.text == "Manufacturer \uF054 Aerolite").RemoveFilter();
+        TestHost.Run("wait");
         Assert.Equal(4, Cards().Count());
         Assert.DoesNotContain("Manufacturer \uF054 Aerolite", Chips());
     }
@@ -132,7 +132,7 @@ public class UiPZCatalogueTests
     public void CardShowsItsSeriesCategoryAvailabilityAndOptionsTab()
     {
         ShowSeries("FL-200", "Flow Deck Faucet Chrome");
-        var panel = Pz.Find<UIRightProductResultDisplay>();
+        var panel = TestHost.Find<UIRightProductResultDisplay>();
         Assert.Equal("Faucets", panel.CategoryName.text);
         Assert.True(panel.canadaFlagPanel.activeSelf);
         Assert.True(panel.unitedStatesFlagPanel.activeSelf);
@@ -144,7 +144,7 @@ public class UiPZCatalogueTests
         Assert.False(panel.featuresTab.tabInfo.activeBar.activeSelf);
         Assert.False(panel.optionsTab.tabInfo.btn.enabled);
         Assert.Equal(panel.transform.childCount - 1, panel.optionsTab.tabInfo.tabPannel.GetSiblingIndex());
-        Assert.Equal(new[] { "Mounting", "Finish" }, Pz.Find<UISearchResultOptionsManager>().Options.Select(o => o.attributeName.text));
+        Assert.Equal(new[] { "Mounting", "Finish" }, TestHost.Find<UISearchResultOptionsManager>().Options.Select(o => o.attributeName.text));
         Assert.Equal(new[] { "Mounting" }, panel.productSeriesOptions.containerColumn1.GetComponentsInChildren<UIOptionController>().Select(o => o.attributeName.text));
     }
 
@@ -152,17 +152,17 @@ public class UiPZCatalogueTests
     public void OptionsGreyWhatNoProductOffersAndResetClearsTheChoice()
     {
         ShowSeries("FL-200", "Flow Deck Faucet Chrome");
-        var options = Pz.Find<UISearchResultOptionsManager>();
+        var options = TestHost.Find<UISearchResultOptionsManager>();
 
         Option("Mounting").Answers.Single(a => a.attributeLabel.text == "Wall-mounted").Toggle();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(new[] { true, false }, Option("Finish").Answers.Select(a => a.toggle.interactable));
         Assert.True(options.ResetOptionsBtn.interactable);
-        var detail = Pz.Find<UIRightProductResultDisplay>().productDetailManager;
+        var detail = TestHost.Find<UIRightProductResultDisplay>().productDetailManager;
         Assert.Equal("FL-200-WC", detail.productNumber.text);
         Assert.Equal("Flow Wall Faucet Chrome, Northshore", detail.productTitle.text);
 
-        Pz.Run("call UISearchResultOptionsManager.ResetSelection", "wait");
+        TestHost.Run("call UISearchResultOptionsManager.ResetSelection", "wait");
         Assert.All(options.Options.SelectMany(o => o.Answers), a => Assert.True(a.toggle.interactable));
         Assert.False(Option("Mounting").Answers.Any(a => a.isOn));
     }
@@ -180,7 +180,7 @@ public class UiPZCatalogueTests
         Assert.False(Object.FindObjectOfType<UIProductEditorController>().noAssetWarning.activeSelf);
         // The first missing category is searched at once, with the filters the lavatory asks of it.
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
-        Assert.Equal("Drawing", Pz.Find<UIProductSearch>().primarySearchFilter.filterData.filterTypeValue);
+        Assert.Equal("Drawing", TestHost.Find<UIProductSearch>().primarySearchFilter.filterData.filterTypeValue);
     }
 
     [Fact]
@@ -189,9 +189,9 @@ public class UiPZCatalogueTests
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
 
         Object.FindObjectsOfType<UIProductEditorAddController>().Single(c => c.AddText.text == "Add\nDrains").OnClicked();
-        Pz.Run("wait");
+        TestHost.Run("wait");
 
-        var search = Pz.Find<UIProductSearch>();
+        var search = TestHost.Find<UIProductSearch>();
         Assert.Equal(UIProductSearch.SearchType.Drawing, search.LastSearchType);
         Assert.Equal((2203L, "Drains"), (search.LastSearchedCategoryId, search.LastSearchedCategory));
         Assert.Equal("Matching Products \uF054 Drawing ", search.primarySearchFilter.filter.text);
@@ -207,14 +207,14 @@ public class UiPZCatalogueTests
         entry.ClickedThisProduct();
         Assert.True(entry.productOptions.activeSelf);
         entry.EditProduct();
-        Pz.Run("wait");
-        var panel = Pz.Find<UIRightProductResultDisplay>();
+        TestHost.Run("wait");
+        var panel = TestHost.Find<UIRightProductResultDisplay>();
         Assert.Same(entry, panel.productToReplace);
         Assert.Equal("Lavatories", panel.CategoryName.text);
         Assert.Equal(new[] { true, false }, Option("Mounting").Answers.Select(a => a.isOn));
 
         entry.RemoveProduct();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Empty(DrawingEditorManager.Instance.CurrentDrawing.drawing.products);
         Assert.Empty(Object.FindObjectsOfType<UIProductEditorController>());
         Assert.Empty(DrawingEditorManager.Instance.CurrentDrawing.GetComponentsInChildren<ProductObject>());
@@ -226,18 +226,18 @@ public class UiPZCatalogueTests
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
 
         // The drawing has its lavatory: browsing lavatories shows them all...
-        Pz.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
+        TestHost.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
         Assert.Equal(new[] { "Aria Lavatory by Northshore" }, Cards());
 
         // ...but under the standard nothing more of the category is asked for.
-        Pz.Await(DrawingEditorManager.Instance.ToggleDrawingADA(true, false));
-        Pz.Run("call UIProductSearch.RefreshCategorySearch", "wait");
+        TestHost.Await(DrawingEditorManager.Instance.ToggleDrawingADA(true, false));
+        TestHost.Run("call UIProductSearch.RefreshCategorySearch", "wait");
         Assert.Null(Results.LastSeriesSearchResult);
         Assert.Equal("We can't seem to find any Categories that match your search for Lavatories",
-            Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
+            TestHost.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
 
         // The standard's grab bar is.
-        Pz.Run("call UIProductSearch.SearchCategory 1003 false", "wait");
+        TestHost.Run("call UIProductSearch.SearchCategory 1003 false", "wait");
         Assert.Equal(new[] { "Steady Grab Bar by Aerolite" }, Cards());
     }
 
@@ -247,11 +247,11 @@ public class UiPZCatalogueTests
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
         // A wall-mounted faucet of the series found for the wall-hung lavatory.
         Card("Flow Faucet").OnCardClicked();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Option("Mounting").Answers.Single(a => a.attributeLabel.text == "Wall-mounted").Toggle();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Option("Finish").Answers.Single(a => a.attributeLabel.text == "Polished chrome").Toggle();
-        Pz.Run("wait", "call UIRightProductResultDisplay.AddProductToDrawing", "wait");
+        TestHost.Run("wait", "call UIRightProductResultDisplay.AddProductToDrawing", "wait");
 
         Assert.Equal(new[] { "AR-100-W", "FL-200-WC" }, DrawingEditorManager.Instance.CurrentDrawing.drawing.products.Select(p => p.productNumber));
         Assert.Equal(new[] { "AR-100-W", "FL-200-WC" }, Object.FindObjectsOfType<UIProductEditorController>().Select(c => c.tmpLabel.text).OrderBy(t => t));
@@ -263,16 +263,16 @@ public class UiPZCatalogueTests
     public void FilterOnACategoryTheDrawingAlreadyHasRunsItsSearchAgain()
     {
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
-        Pz.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
+        TestHost.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
         Assert.Equal(new[] { "Aria Lavatory by Northshore" }, Cards());
 
         // The drawing needs no more lavatories, so the filtered search finds none to add.
-        Pz.Find<UISearchResultsController>().AddFilter(new UISearchFilter.FilterData
+        TestHost.Find<UISearchResultsController>().AddFilter(new UISearchFilter.FilterData
             { filterTypeValue = "mounting", filterTypeLabel = "Mounting", selectedFilterValue = "wall", selectedFilterLabel = "Wall-hung" });
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Null(Results.LastSeriesSearchResult);
         Assert.Equal("We can't seem to find any Categories that match your search for Lavatories",
-            Pz.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
+            TestHost.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
         Assert.Contains("Mounting \uF054 Wall-hung", Chips());
     }
 }

@@ -16,23 +16,23 @@ public class UiPZLoginScreenTests
     [Fact]
     public void SignUpAndLoginButtonsResizeTheWindowToTheirForms()
     {
-        Pz.Start();
-        var login = Pz.Find<UILoginManager>();
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
         var window = login.uiQuickStartWindowController.GetComponent<RectTransform>();
 
-        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
         Assert.Equal(720f, window.sizeDelta.y);
         Assert.True(login.signUpPanel.activeSelf);
         Assert.False(login.loginPanel.activeSelf);
         Assert.False(login.uiQuickStartWindowController.buttonsPanel.activeSelf);
 
-        Pz.Run("set UILoginManager.usernameField " + TestHost.User, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
+        TestHost.Run("set UILoginManager.usernameField " + TestHost.User, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
         Assert.Equal(920f, window.sizeDelta.y);
         Assert.True(login.forgotPasswordPanel.activeSelf);
         Assert.Equal(TestHost.User, login.forgotPasswordEmailField.text);
         Assert.False(login.signUpPanel.activeSelf);
 
-        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "call UIQuickStartWindowController.ShowLogin", "wait");
+        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "call UIQuickStartWindowController.ShowLogin", "wait");
         Assert.Equal(920f, window.sizeDelta.y);
         Assert.True(login.loginPanel.activeSelf);
         Assert.True(login.uiQuickStartWindowController.buttonsPanel.activeSelf);
@@ -42,29 +42,29 @@ public class UiPZLoginScreenTests
     [Fact]
     public void CompanyPageHandsTheCompanyToTheSignedUpAccount()
     {
-        Pz.Start();
+        TestHost.StartMain();
         string email = "pz-" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@harbour.example";
         int events = TestHost.Server.AnalyticsEvents.Count;
-        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField " + email,
+        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField " + email,
             "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
             "set UILoginManager.confirmPasswordField " + Pz.Password, "call UILoginManager.OnSignUpContinueButton", "wait");
-        var registration = Pz.Find<UIRegistrationManager>();
+        var registration = TestHost.Find<UIRegistrationManager>();
         Assert.Equal(new[] { "", "Architect", "Interior Designer", "Contractor", "Facility Manager" }, registration.companyTypesDropdown.options.Select(o => o.text));
 
-        Pz.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyAddressField \"12 Quay Street\"",
+        TestHost.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyAddressField \"12 Quay Street\"",
             "set UIRegistrationManager.companyPostcodeField \"M5J 2N8\"", "set UIRegistrationManager.companyTypesDropdown \"Interior Designer\"",
             "set UIRegistrationManager.locationInfo.countriesDropdownListToggle true", "wait");
         Row(registration.locationInfo.countryItemListTransform, "Canada").SetSelectedCountry();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Row(registration.locationInfo.stateItemListTransform, "Ontario").SetSelectedState();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Row(registration.locationInfo.cityItemListTransform, "Toronto").SetSelectedCity();
-        Pz.Run("call UIRegistrationManager.ConfirmInformation", "wait");
+        TestHost.Run("call UIRegistrationManager.ConfirmInformation", "wait");
         Assert.True(registration.indexController.rolePanel.activeSelf);
         Assert.False(registration.indexController.companyInfoPanel.activeSelf);
         Assert.Equal(420f, registration.indexController.GetComponent<RectTransform>().offsetMin.y);
 
-        Pz.Run("call UILoginManager.OnSignUpButton", "wait");
+        TestHost.Run("call UILoginManager.OnSignUpButton", "wait");
         var account = TestHost.Server.Accounts[email];
         var office = TestHost.Server.Offices[TestHost.Server.UserOffice[account.UserId]];
         Assert.Equal(("Harbour Works", "12 Quay Street", "M5J 2N8"), ((string)office["officeName"], (string)office["address1"], (string)office["postalZip"]));
@@ -73,16 +73,16 @@ public class UiPZLoginScreenTests
         Assert.Contains("Step 2 - Organization type", recorded);
         Assert.Contains("Sign Up - Step 3", recorded);
         // The sign-up's success shows and is counted.
-        Assert.True(Pz.Find<UILoginManager>().signUpSuccessfulPanel.activeSelf);
+        Assert.True(TestHost.Find<UILoginManager>().signUpSuccessfulPanel.activeSelf);
         Assert.Contains("Sign Up - Complete", recorded);
     }
 
     [Fact]
     public void SignUpFieldsShowWhenTheyAreSelectedAndThatTheyAreRequired()
     {
-        Pz.Start();
-        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
-        var field = Pz.Find<UILoginManager>().firstNameField;
+        TestHost.StartMain();
+        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        var field = TestHost.Find<UILoginManager>().firstNameField;
         var highlight = field.GetComponent<UIInputFieldHighlight>();
         Assert.NotEqual(highlight.selectedColour, highlight.invalidColour);
 
@@ -93,20 +93,20 @@ public class UiPZLoginScreenTests
         Assert.Equal((highlight.invalidColour, highlight.invalidColour, "Required"), (highlight.underline.color, highlight.titleText.color, highlight.errorText.text));
 
         // Filled in, it is neutral again.
-        Pz.Run("set UILoginManager.firstNameField Ari");
+        TestHost.Run("set UILoginManager.firstNameField Ari");
         Assert.Equal((highlight.neutralColour, highlight.neutralColour, ""), (highlight.underline.color, highlight.titleText.color, highlight.errorText.text));
     }
 
     [Fact]
     public void CompanyPageMarksWhatIsMissingAndStays()
     {
-        Pz.Start();
-        Pz.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField pz-missing@harbour.example",
+        TestHost.StartMain();
+        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField pz-missing@harbour.example",
             "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
             "set UILoginManager.confirmPasswordField " + Pz.Password, "call UILoginManager.OnSignUpContinueButton", "wait");
-        var registration = Pz.Find<UIRegistrationManager>();
+        var registration = TestHost.Find<UIRegistrationManager>();
 
-        Pz.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyTypesDropdown 2",
+        TestHost.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyTypesDropdown 2",
             "set UIRegistrationManager.companyTypesDropdown 0", "call UIRegistrationManager.ConfirmInformation", "wait");
 
         Assert.Equal("", registration.companyNameRequiredField.errorText.Term);
@@ -124,15 +124,15 @@ public class UiPZLoginScreenTests
     public void ResetLinkSavesAStrongConfirmedPassword()
     {
         string email = Pz.NewAccount();
-        Pz.Send(HttpMethod.Post, "/forgotpassword", new JsonObject { ["email"] = email }, null);
-        Pz.Start();
+        TestHost.Api(HttpMethod.Post, "/forgotpassword", new JsonObject { ["email"] = email }, null);
+        TestHost.StartMain();
 
-        Pz.Run("call UIManager.OnResetPassword " + Pz.Key(email),
+        TestHost.Run("call UIManager.OnResetPassword " + Pz.Key(email),
             "set UIResetPassword.newPasswordField Tide-Harbour-42",
             "set UIResetPassword.confirmPasswordField Tide-Harbour-42",
             "call UIResetPassword.OnSaveButton", "wait");
 
-        var reset = Pz.Find<UIResetPassword>();
+        var reset = TestHost.Find<UIResetPassword>();
         Assert.False(reset.loginButtons.activeSelf);
         Assert.True(reset.resetPasswordSuccessfulPanel.activeSelf);
         Assert.False(reset.resetPasswordFailurePanel.activeSelf);
@@ -143,9 +143,9 @@ public class UiPZLoginScreenTests
     [Fact]
     public void ResetRefusesShortLetterOnlyOrUnconfirmedPasswordsWithoutAsking()
     {
-        Pz.Start();
-        var reset = Pz.Find<UIResetPassword>();
-        Pz.Run("call UIManager.OnResetPassword no-such-key");
+        TestHost.StartMain();
+        var reset = TestHost.Find<UIResetPassword>();
+        TestHost.Run("call UIManager.OnResetPassword no-such-key");
         foreach (var (password, confirm, newError, confirmError) in new[]
         {
             ("harbour1", "harbour1", true, false),
@@ -153,7 +153,7 @@ public class UiPZLoginScreenTests
             ("harbour12", "harbour21", false, true),
         })
         {
-            Pz.Run("set UIResetPassword.newPasswordField " + password, "set UIResetPassword.confirmPasswordField " + confirm,
+            TestHost.Run("set UIResetPassword.newPasswordField " + password, "set UIResetPassword.confirmPasswordField " + confirm,
                 "call UIResetPassword.OnSaveButton", "wait");
             Assert.Equal(newError ? "Please input minimum of 9 characters with at least 1 letter and number." : "", reset.newPasswordErrorText.Term);
             Assert.Equal(confirmError ? "The password and confirmation password do not match." : "", reset.confirmPasswordErrorText.Term);
@@ -171,20 +171,20 @@ public class UiPZLoginScreenTests
         prod["Version"] = "0.9.9";
         try
         {
-            Pz.Load(untilIdle: false);
-            Assert.True(Pz.WaitFor("UpdateDialogue"), "no UpdateDialogue state");
-            var dialogue = Pz.Find<UIUpdateDialogue>();
+            TestHost.StartMain(untilIdle: false);
+            Assert.True(TestHost.WaitFor("UpdateDialogue"), "no UpdateDialogue state");
+            var dialogue = TestHost.Find<UIUpdateDialogue>();
             Assert.Equal("https://dorratec-installer.example/prod/setup-1.0.0.exe", dialogue.LinkBox.text);
             Assert.Equal(1f, dialogue.canvas.alpha);
             Assert.True(dialogue.canvas.interactable);
-            Assert.Contains("Application.OpenURL: https://dorratec-installer.example/prod/setup-1.0.0.exe", Pz.Run("call UIUpdateDialogue.LinkClicked"));
-            Pz.Run("call UIUpdateDialogue.OnHoverLink");
+            Assert.Contains("Application.OpenURL: https://dorratec-installer.example/prod/setup-1.0.0.exe", TestHost.Run("call UIUpdateDialogue.LinkClicked"));
+            TestHost.Run("call UIUpdateDialogue.OnHoverLink");
             Assert.Equal(FontStyles.Underline, dialogue.LinkBox.fontStyle);
-            Pz.Run("call UIUpdateDialogue.onExitHoverLink");
+            TestHost.Run("call UIUpdateDialogue.onExitHoverLink");
             Assert.Equal(FontStyles.Normal, dialogue.LinkBox.fontStyle);
 
             // Leaving the state fades it out again.
-            Pz.Run("call StateManager.EnterStateTrigger Login", "wait");
+            TestHost.Run("call StateManager.EnterStateTrigger Login", "wait");
             Assert.Equal(0f, dialogue.canvas.alpha);
             Assert.False(dialogue.canvas.blocksRaycasts);
         }
@@ -197,18 +197,18 @@ public class UiPZLoginScreenTests
     [Fact]
     public void WhiteLabelFeaturesOfTheAppsIdTurnOn()
     {
-        Pz.Start();
+        TestHost.StartMain();
         var ours = new GameObject("OurFeature");
         var theirs = new GameObject("TheirFeature");
         ours.SetActive(false);
         theirs.SetActive(false);
-        Pz.Find<UIWhitelabelFeatureManager>().whitelabelFeatures = new System.Collections.Generic.List<WhitelabelFeatures>
+        TestHost.Find<UIWhitelabelFeatureManager>().whitelabelFeatures = new System.Collections.Generic.List<WhitelabelFeatures>
         {
             new WhitelabelFeatures { appId = "standin-desktop-app", features = new System.Collections.Generic.List<GameObject> { ours } },
             new WhitelabelFeatures { appId = "another-app", features = new System.Collections.Generic.List<GameObject> { theirs } },
         };
 
-        Pz.Run("call UIWhitelabelFeatureManager.CheckForWhitelabelFeatures");
+        TestHost.Run("call UIWhitelabelFeatureManager.CheckForWhitelabelFeatures");
 
         Assert.True(ours.activeSelf);
         Assert.False(theirs.activeSelf);

@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class UiPZRoomPanelTests
 {
-    static UITabsMaterialManager Tabs => Pz.Find<UITabsMaterialManager>();
+    static UITabsMaterialManager Tabs => TestHost.Find<UITabsMaterialManager>();
 
     static string N(float v) => v.ToString(CultureInfo.InvariantCulture);
 
@@ -22,8 +22,8 @@ public class UiPZRoomPanelTests
     {
         var wall = Object.FindObjectsOfType<RoomSurface>().First(s => s.CompareTag("Wall") && s.IsVisible());
         var point = Camera.main.WorldToScreenPoint(wall.GetComponent<Renderer>().bounds.center);
-        Pz.Run($"mouse {N(point.x)} {N(point.y)} 0", "wait");
-        var selected = Pz.Find<RoomManager>().selectedObject.GetComponent<RoomSurface>();
+        TestHost.Run($"mouse {N(point.x)} {N(point.y)} 0", "wait");
+        var selected = TestHost.Find<RoomManager>().selectedObject.GetComponent<RoomSurface>();
         Assert.Equal(RoomSurface.surface.wall, selected.assignedSurface);
         return selected;
     }
@@ -38,7 +38,7 @@ public class UiPZRoomPanelTests
     {
         Pz.OpenNewSpec("Surfaces");
         var wall = ClickWall();
-        var options = Pz.Find<UITabWallOptionsManager>();
+        var options = TestHost.Find<UITabWallOptionsManager>();
         Assert.Same(wall, Tabs.currentSurface);
         Assert.True(options.DivisionsTab.gameObject.activeSelf);
         Assert.False(options.TrimTab.gameObject.activeSelf);
@@ -56,7 +56,7 @@ public class UiPZRoomPanelTests
         // The floor (as the room's click on it reports): its tile tab alone, locked, its tile marked.
         var floor = Object.FindObjectsOfType<RoomSurface>().Single(s => s.assignedSurface == RoomSurface.surface.floor && s.GetComponent<Renderer>() != null);
         EventManager.ClickEvent(0, floor.gameObject, false);
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.False(options.DivisionsTab.gameObject.activeSelf);
         Assert.False(options.FinishTabButton.interactable);
         Assert.Equal(new[] { true, false }, Tabs.matTabs.Select(t => t.gameObject.activeSelf));
@@ -71,19 +71,19 @@ public class UiPZRoomPanelTests
     {
         Pz.OpenNewSpec("Palette");
         var wall = ClickWall();
-        var palette = Pz.Find<UIPaintColourPaletteManager>();
+        var palette = TestHost.Find<UIPaintColourPaletteManager>();
         var red = Palette("Red");
         Assert.Equal(72, palette.paintTiles.Count);
         Assert.Equal(red[36].Colour, palette.tabsColours[2].color);
 
-        Pz.Run("call UIPaintColourPaletteManager.OnColourTabPress 2");
+        TestHost.Run("call UIPaintColourPaletteManager.OnColourTabPress 2");
         Assert.Equal(new[] { true, true, false, true, true, true }, palette.tabs.Select(t => t.interactable));
         Assert.Equal(red.Select(c => c.Colour), palette.paintTiles.Select(t => t.paintColour));
         Assert.Equal((red[4].Colour, red[36].Colour, red[68].Colour),
             (palette.gradientBar.material.GetColor("_ColourLeft"), palette.gradientBar.material.GetColor("_ColourMid"), palette.gradientBar.material.GetColor("_ColourRight")));
 
         palette.paintTiles[10].SelectedTile();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(red[10].Colour, wall.assignedColor);
         Assert.Null(wall.assignedMaterial);
         Assert.Equal(red[10].Colour, wall.GetComponent<Renderer>().material.GetColor("_BaseColor"));
@@ -92,7 +92,7 @@ public class UiPZRoomPanelTests
 
         // Shown again from another tab, the wall's colour is found on its own tab and scrolled to:
         // row 1 of 9 across, column 2 of 8 down.
-        Pz.Run("call UIPaintColourPaletteManager.OnColourTabPress 0", "call UIPaintColourPaletteManager.ShowHighlightedPaintTile", "wait");
+        TestHost.Run("call UIPaintColourPaletteManager.OnColourTabPress 0", "call UIPaintColourPaletteManager.ShowHighlightedPaintTile", "wait");
         Assert.False(palette.tabs[2].interactable);
         Assert.True(palette.tileHighlight.activeSelf);
         Assert.Equal(1f / 8, palette.horizontalScrollbar.value, 4);
@@ -110,7 +110,7 @@ public class UiPZRoomPanelTests
         Assert.Equal(new[] { true, false }, Tabs.matTabs.Select(t => t.tabMatInfo.tabPanel.activeSelf));
         var wallTile = Tabs.materialTileObjects[1].GetComponent<UITileSelector>();
         wallTile.SelectedTile();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Same(wallTile.materialTileObject, wall.assignedMaterial);
         // A wall takes the tile's cut-out variant, its openings cut out of it.
         Assert.StartsWith("Wall Tiles Cutout", wall.GetComponent<Renderer>().material.name);
@@ -134,8 +134,8 @@ public class UiPZRoomPanelTests
         {
             Pz.OpenNewSpec("Divisions");
             ClickWall();
-            var editor = Pz.Find<UIWallDivisionEditor>();
-            Pz.Run("call UIWallDivisionEditor.AddDivision 0.4", "wait");
+            var editor = TestHost.Find<UIWallDivisionEditor>();
+            TestHost.Run("call UIWallDivisionEditor.AddDivision 0.4", "wait");
             var row = Object.FindObjectsOfType<UIWallDivision>().Single(r => r != editor.trimTopSlider && r != editor.trimBottomSlider);
             // 0.4 of the 2.75 m ceiling.
             Assert.Equal(("1.1", "3", "7"), (row.metersInput.text, row.feetInput.text, row.inchesInput.text));
@@ -154,9 +154,9 @@ public class UiPZRoomPanelTests
             Assert.Equal(0.8f, editor.trimTopSlider.slider.value, 4);
 
             // Imperial units chosen in the settings: the rows take feet and inches.
-            settings = Pz.Find<UISettingsManager>();
+            settings = TestHost.Find<UISettingsManager>();
             settings.transform.parent.gameObject.SetActive(true);
-            Pz.Run("set UISettingsManager.imperialToggle true");
+            TestHost.Run("set UISettingsManager.imperialToggle true");
             Assert.True(row.imperialInputPannel.activeSelf);
             row.feetInput.text = "4";
             row.inchesInput.text = "6";
@@ -165,7 +165,7 @@ public class UiPZRoomPanelTests
         }
         finally
         {
-            if (settings != null) Pz.Run("set UISettingsManager.metricToggle true");
+            if (settings != null) TestHost.Run("set UISettingsManager.metricToggle true");
             PlayerPrefs.DeleteKey("METRIC_ON");
             UISettingsManager.isMetric = true;
         }
@@ -175,19 +175,19 @@ public class UiPZRoomPanelTests
     public void ViewButtonsSwitchToTheRoomEditorAndBackAndMarkTheActiveView()
     {
         Pz.OpenNewSpec("Views");
-        var views = Pz.Find<UIViews>();
-        Pz.Run("call UIViews.SetPerspView", "wait");
-        Assert.Equal("True\n", Pz.Run("call StateManager.isCurrentState RoomEdit3D"));
+        var views = TestHost.Find<UIViews>();
+        TestHost.Run("call UIViews.SetPerspView", "wait");
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
 
-        Pz.Run("call UIViews.ToggleViews");
-        Assert.True(Pz.WaitFor("RoomEdit2D"), "no RoomEdit2D state");
+        TestHost.Run("call UIViews.ToggleViews");
+        Assert.True(TestHost.WaitFor("RoomEdit2D"), "no RoomEdit2D state");
         Assert.Equal(Color.clear, views.perspViewBG.color);
         Assert.NotEqual(Color.clear, views.orthoViewBG.color);
-        Pz.Run("call UIViews.SetOrthoView", "wait");
-        Assert.Equal("True\n", Pz.Run("call StateManager.isCurrentState RoomEdit2D"));
+        TestHost.Run("call UIViews.SetOrthoView", "wait");
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit2D"));
 
-        Pz.Run("call UIViews.ToggleViews");
-        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        TestHost.Run("call UIViews.ToggleViews");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal(Color.clear, views.orthoViewBG.color);
         Assert.NotEqual(Color.clear, views.perspViewBG.color);
     }
@@ -195,19 +195,19 @@ public class UiPZRoomPanelTests
     [Fact]
     public void FloorPlanTileShowsItsRoomsThumbnailAndHoldsTheRoomAsBuilt()
     {
-        Pz.Start();
-        Pz.Run("call UILoginManager.OnGuestLoginButton");
-        Assert.True(Pz.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
-        Pz.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
+        TestHost.StartMain();
+        TestHost.Run("call UILoginManager.OnGuestLoginButton");
+        Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
+        TestHost.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
 
-        var plan = Pz.Find<UICreateMySpace>().FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
+        var plan = TestHost.Find<UICreateMySpace>().FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
         Assert.Equal(("Rectangular Room", "Rectangular Room"), (plan.label.text, plan.labelToolTip.tooltipText));
         Assert.Equal((512, 512), (plan.Icon.sprite.texture.width, plan.Icon.sprite.texture.height));
         Assert.Equal(Color.white, plan.Icon.color);
         // The template as the room builds it: its four walls, and the default light it gains.
         Assert.Equal(4, plan.roomTemplate.roomDefinition[0].wallProperties.Length);
         Assert.Single(plan.roomTemplate.roomDefinition[0].lights);
-        Assert.Null(Pz.Find<RoomManager>().thumbnailCamera.targetTexture);
+        Assert.Null(TestHost.Find<RoomManager>().thumbnailCamera.targetTexture);
 
         plan.OnClick();
         Assert.True(plan.Selection.activeSelf);
@@ -216,11 +216,13 @@ public class UiPZRoomPanelTests
     [Fact]
     public void CartRowsListTheDrawingsProductsAndADeleteTakesOneOut()
     {
-        long id = Pz.NewSpecWithDrawing("Pz Cart", "Vanity wall", 41001, 41051);
-        Pz.LogIn();
-        Pz.Run($"call UISpecSelectionManager.SelectSpec {id} \"Pz Cart\"");
-        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
-        Pz.Run("wait", "call UISpecDrawingController.OnAddToCartButton true", "wait");
+        long id = Pz.NewSpec("Pz Cart");
+        TestHost.NewDrawing(id.ToString(), "Vanity wall", 41001, 41051);
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run($"call UISpecSelectionManager.SelectSpec {id} \"Pz Cart\"");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        TestHost.Run("wait", "call UISpecDrawingController.OnAddToCartButton true", "wait");
 
         var rows = Object.FindObjectsOfType<UIProductDetailCartItem>();
         Assert.Equal(new[] { ("41001", "Aria Wall-Hung Lavatory, Northshore", "AR-100-W\nNorthshore\nPrice with options:"), ("41051", "Steady Grab Bar 36 in, Aerolite", "SG-600-36\nAerolite\nPrice with options:") },
@@ -228,7 +230,7 @@ public class UiPZRoomPanelTests
         Assert.All(rows, r => Assert.Equal(DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, r.productImage.sprite.texture.width));
 
         TestHost.Click(rows[0], "DeleteProduct");
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(new[] { "41051" }, Object.FindObjectsOfType<UIProductDetailCartItem>().Select(r => r.productId));
         var row = Object.FindObjectOfType<UIEcommerceShoppingCartItem>();
         Assert.Equal(1, row.productCount);
@@ -237,24 +239,24 @@ public class UiPZRoomPanelTests
         row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "ShowProducts").isOn = false;
         Assert.Equal((false, true), (row.productDetailsList.parent.gameObject.activeSelf, row.productDetailsUnderline.activeSelf));
         TestHost.Click(row, "OnDeleteButton");
-        Pz.Run("wait");
-        Assert.Empty(Pz.Find<UIEcommerceManager>().cartItems);
+        TestHost.Run("wait");
+        Assert.Empty(TestHost.Find<UIEcommerceManager>().cartItems);
     }
 
     [Fact]
     public void AddDrawingButtonWaitsUntilTheNewDrawingsEditorCloses()
     {
         Pz.OpenNewSpec("Add drawing");
-        var add = Pz.Find<UISpecDrawingAdd>();
+        var add = TestHost.Find<UISpecDrawingAdd>();
 
-        Pz.Run("call UISpecDrawingAdd.NewDrawing");
+        TestHost.Run("call UISpecDrawingAdd.NewDrawing");
         Assert.False(add.AddDrawingButton.interactable);
-        Assert.True(Pz.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         Assert.Equal("0", DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
         Assert.False(add.AddDrawingButton.interactable);
 
-        Pz.Run("call DrawingEditorManager.ExitWithoutSaving");
-        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        TestHost.Run("call DrawingEditorManager.ExitWithoutSaving");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.True(add.AddDrawingButton.interactable);
     }
 }

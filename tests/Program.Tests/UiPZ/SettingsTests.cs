@@ -15,37 +15,37 @@ public class UiPZSettingsTests
     {
         try
         {
-            Pz.Start();
-            Assert.Equal("v1.0.0", Pz.Get("UISettingsManager.versionNumberText"));
-            Assert.Equal("1920 x 1080 (Recommended)", Pz.Get("UISettingsManager.resolutionDropdown"));
+            TestHost.StartMain();
+            Assert.Equal("v1.0.0", TestHost.Get("UISettingsManager.versionNumberText"));
+            Assert.Equal("1920 x 1080 (Recommended)", TestHost.Get("UISettingsManager.resolutionDropdown"));
 
             // The menu's button opens it.
-            Pz.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
-            Pz.Run("set UISettingsManager.imperialToggle true", "set UISettingsManager.remoteHideToggle true",
+            TestHost.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
+            TestHost.Run("set UISettingsManager.imperialToggle true", "set UISettingsManager.remoteHideToggle true",
                 "set UISettingsManager.tutorialShowToggle false", "set UISettingsManager.resolutionDropdown \"1600 x 900\"",
                 "set UISettingsManager.windowedToggle true");
             Assert.False(UISettingsManager.isMetric);
             Assert.False(UISettingsManager.isRemoteOn);
-            Assert.False(Pz.Find<UISettingsManager>().remoteControlPanel.activeSelf);
+            Assert.False(TestHost.Find<UISettingsManager>().remoteControlPanel.activeSelf);
             Assert.False(UISettingsManager.isTutorialStartupOn);
             Assert.Equal((FullScreenMode.Windowed, 1600, 900), (Screen.fullScreenMode, Screen.width, Screen.height));
             Assert.Equal(0, PlayerPrefs.GetInt("METRIC_ON"));
             Assert.Equal(1, PlayerPrefs.GetInt("RESOLUTION_INDEX"));
-            Assert.Contains("Application.OpenURL: https://vendor-home.example/", Pz.Run("call UISettingsManager.OnDORRATECLinkButton"));
+            Assert.Contains("Application.OpenURL: https://vendor-home.example/", TestHost.Run("call UISettingsManager.OnDORRATECLinkButton"));
 
             // The next start, as a new process: the choices come back from the saved preferences,
             // with the language the login screen saved.
             UISettingsManager.isMetric = UISettingsManager.isRemoteOn = UISettingsManager.isTutorialStartupOn = UISettingsManager.isFullscreen = true;
             PlayerPrefs.SetString("LANGUAGE", "French");
-            Pz.Start();
-            var settings = Pz.Find<UISettingsManager>();
+            TestHost.StartMain();
+            var settings = TestHost.Find<UISettingsManager>();
             Assert.True(settings.imperialToggle.isOn);
             Assert.False(settings.metricToggle.isOn);
             Assert.False(UISettingsManager.isMetric);
             Assert.True(settings.remoteHideToggle.isOn);
             Assert.False(settings.tutorialShowToggle.isOn);
             Assert.True(settings.windowedToggle.isOn);
-            Assert.Equal("1600 x 900", Pz.Get("UISettingsManager.resolutionDropdown"));
+            Assert.Equal("1600 x 900", TestHost.Get("UISettingsManager.resolutionDropdown"));
             Assert.Equal("French", LocalizationManager.CurrentLanguage);
         }
         finally
@@ -63,20 +63,21 @@ public class UiPZSettingsTests
     {
         string email = Pz.NewAccount("Rowan", "Hale");
         TestHost.Server.Users[TestHost.Server.Accounts[email].UserId]["imageId"] = "img-bz-400";
-        Pz.LogIn(email, Pz.Password);
-        var user = Pz.Find<UIUserSettingsManager>();
+        TestHost.StartMain();
+        TestHost.LogIn(email, Pz.Password);
+        var user = TestHost.Find<UIUserSettingsManager>();
         Assert.Equal(("Rowan Hale", "Rowan Hale", email), (user.nameText.text, user.buttonNameText.text, user.emailText.text));
         // The account's photo, untinted, in place of the default picture.
         Assert.All(user.userImages, photo => Assert.True(photo.texture != null && photo.texture != user.defaultUserImage));
         Assert.All(user.userImages, photo => Assert.Equal((Color.white, Vector3.zero), (photo.color, photo.rectTransform.localPosition)));
 
-        Pz.Run("set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait");
+        TestHost.Run("set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait");
         Assert.Equal("Password entered is incorrect", user.currentPasswordErrorText.text);
-        Pz.Run("set UIUserSettingsManager.currentPasswordField " + Pz.Password, "wait",
+        TestHost.Run("set UIUserSettingsManager.currentPasswordField " + Pz.Password, "wait",
             "set UIUserSettingsManager.newPasswordField New-Tide-88", "set UIUserSettingsManager.confirmPasswordField New-Tide-88");
         Assert.Equal(("", "", ""), (user.currentPasswordErrorText.text, user.newPasswordErrorText.text, user.confirmPasswordErrorText.text));
 
-        Pz.Run("call UIUserSettingsManager.OnSaveNewPasswordButton", "wait 1.5");
+        TestHost.Run("call UIUserSettingsManager.OnSaveNewPasswordButton", "wait 1.5");
         Assert.Equal("New-Tide-88", TestHost.Server.Accounts[email].Password);
         Assert.False(user.closeChangePasswordPanel.activeSelf);
         Assert.Equal("", user.currentPasswordField.text);
@@ -87,8 +88,9 @@ public class UiPZSettingsTests
     public void PasswordFormKeepsTheSaveBackUntilEveryFieldPasses()
     {
         string email = Pz.NewAccount();
-        Pz.LogIn(email, Pz.Password);
-        var user = Pz.Find<UIUserSettingsManager>();
+        TestHost.StartMain();
+        TestHost.LogIn(email, Pz.Password);
+        var user = TestHost.Find<UIUserSettingsManager>();
         foreach (var (current, next, confirm, errors) in new[]
         {
             (Pz.Password, "short-1", "short-1", ("", "Please input a minimum of 9 characters with at least 1 letter and number.", "The new password and confirmation password do not match.")),
@@ -97,7 +99,7 @@ public class UiPZSettingsTests
             ("", "Tide-Harbour-9", "Tide-Harbour-9", ("Required", "", "")),
         })
         {
-            Pz.Run("set UIUserSettingsManager.currentPasswordField " + current, "wait", "set UIUserSettingsManager.newPasswordField " + next,
+            TestHost.Run("set UIUserSettingsManager.currentPasswordField " + current, "wait", "set UIUserSettingsManager.newPasswordField " + next,
                 "set UIUserSettingsManager.confirmPasswordField " + confirm, "call UIUserSettingsManager.OnSaveNewPasswordButton", "wait");
             Assert.Equal(errors, (user.currentPasswordErrorText.text, user.newPasswordErrorText.text, user.confirmPasswordErrorText.text));
             Assert.True(user.closeChangePasswordPanel.activeSelf);
@@ -108,43 +110,43 @@ public class UiPZSettingsTests
     [Fact]
     public void TooltipShowsAtTheMouseAfterItsDelayAndFadesWhenTheMouseMoves()
     {
-        Pz.Start();
+        TestHost.StartMain();
         var hover = System.Array.Find(Object.FindObjectsOfType<UITooltipController>(), c => c.tooltip != null);
         hover.tooltipText = "Aria Lavatory";
-        var tooltip = Pz.Find<UITooltip>();
+        var tooltip = TestHost.Find<UITooltip>();
 
-        Pz.Run("mouse 1500 1050");
+        TestHost.Run("mouse 1500 1050");
         hover.OnPointerEnter(null);
-        Pz.Run("wait 0.5");
+        TestHost.Run("wait 0.5");
         Assert.False(tooltip.gameObject.activeSelf);
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.True(tooltip.gameObject.activeSelf);
         Assert.Equal("Aria Lavatory", tooltip.tooltipText.text);
         Assert.Equal(new Vector3(1500, 1050, 0), tooltip.transform.position);
         Assert.Equal(new Vector2(1, 1), tooltip.GetComponent<RectTransform>().pivot);
         Assert.Equal(TextAnchor.MiddleRight, tooltip.GetComponent<HorizontalLayoutGroup>().childAlignment);
 
-        Pz.Run("mouse 1510 1040", "wait");
+        TestHost.Run("mouse 1510 1040", "wait");
         Assert.True(tooltip.gameObject.activeSelf);
-        Pz.Run("mouse 1400 1000", "wait");
+        TestHost.Run("mouse 1400 1000", "wait");
         Assert.False(tooltip.gameObject.activeSelf);
 
         // Low on the left the tooltip opens the other way; leaving before the delay shows nothing.
-        Pz.Run("mouse 200 300");
+        TestHost.Run("mouse 200 300");
         hover.OnPointerEnter(null);
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(Vector2.zero, tooltip.GetComponent<RectTransform>().pivot);
-        Pz.Run("mouse 1500 1050", "wait");
+        TestHost.Run("mouse 1500 1050", "wait");
         hover.OnPointerEnter(null);
         hover.OnPointerExit(null);
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.False(tooltip.gameObject.activeSelf);
     }
 
     [Fact]
     public void WarningPopupContinuesThenClosesAndHides()
     {
-        Pz.Start();
+        TestHost.StartMain();
         var popup = UIManager.Instance.warningPopUp;
         var calls = new System.Collections.Generic.List<string>();
         popup.OnWarningWindowContinue += () => calls.Add("continue");
@@ -153,7 +155,7 @@ public class UiPZSettingsTests
         popup.gameObject.SetActive(true);
         popup.Init("Caution", "The product has no model.", "CONTINUE", true);
         Assert.Equal(("", "Caution", "The product has no model.", "CONTINUE"), (popup.CenterTitle.text, popup.LeftAlignedTitle.text, popup.CenteredMessage.text, popup.ContinueButtonText.text));
-        Pz.Run("call UIWarningWindow.OnContinueButtonClicked");
+        TestHost.Run("call UIWarningWindow.OnContinueButtonClicked");
         Assert.Equal(new[] { "continue", "closed" }, calls);
         Assert.False(popup.gameObject.activeSelf);
 
@@ -163,29 +165,29 @@ public class UiPZSettingsTests
         Assert.Equal(("Coming Soon!", ""), (popup.CenterTitle.text, popup.LeftAlignedTitle.text));
         Assert.Equal(0f, popup.CancelButton.transform.localPosition.x);
         Assert.Equal(0f, popup.WarningIcon.color.a);
-        Pz.Run("call UIWarningWindow.OnCancelButtonClicked");
+        TestHost.Run("call UIWarningWindow.OnCancelButtonClicked");
         Assert.Equal(new[] { "continue", "closed", "closed" }, calls);
     }
 
     [Fact]
     public void SaveEffectTintsTheButtonShowsThePopupAndHidesItAgain()
     {
-        Pz.Start();
-        var effects = Pz.Find<MainScreenController>().specSaveEffects;
+        TestHost.StartMain();
+        var effects = TestHost.Find<MainScreenController>().specSaveEffects;
         effects.saveImage.color = Color.gray;
         var button = effects.saveImage.GetComponent<Button>();
 
         effects.SaveEffect();
         Assert.False(button.interactable);
-        Pz.Run("wait 0.6");
+        TestHost.Run("wait 0.6");
         Assert.Equal(effects.end, effects.saveImage.color);
-        Pz.Run("wait 0.3");
+        TestHost.Run("wait 0.3");
         Assert.Equal(1f, effects.popup.alpha);
-        Pz.Run("wait 2.5");
+        TestHost.Run("wait 2.5");
         Assert.Equal(Color.gray, effects.saveImage.color);
         Assert.True(button.interactable);
         Assert.Equal(1f, effects.popup.alpha);
-        Pz.Run("wait");
+        TestHost.Run("wait");
         Assert.Equal(0f, effects.popup.alpha);
     }
 }

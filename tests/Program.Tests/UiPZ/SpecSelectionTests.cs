@@ -13,9 +13,7 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class UiPZSpecSelectionTests
 {
-    static UISpecSelectionManager List => Pz.Find<UISpecSelectionManager>();
-
-    static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+    static UISpecSelectionManager List => TestHost.Find<UISpecSelectionManager>();
 
     // The shown rows of the spec list: their names, in order.
     static string[] Specs() => List.specListTransform.GetComponentsInChildren<UISpecSelection>().Select(r => r.specName.text).ToArray();
@@ -25,28 +23,29 @@ public class UiPZSpecSelectionTests
     [Fact]
     public void SpecPagesOfTenFollowTheSearchAndTheLanguageAndARowOpensItsSpec()
     {
-        string prefix = Unique("Pz Page");
+        string prefix = TestHost.Unique("Pz Page");
         for (int i = 1; i <= 12; i++) Pz.NewSpec($"{prefix} {i:00}");
         try
         {
-            Pz.LogIn();
-            Pz.Run($"set UISpecSelectionManager.searchField \"{prefix}\"", "wait");
+            TestHost.StartMain();
+            TestHost.LogIn();
+            TestHost.Run($"set UISpecSelectionManager.searchField \"{prefix}\"", "wait");
             Assert.Equal(Enumerable.Range(3, 10).Reverse().Select(i => $"{prefix} {i:00}"), Specs());
             Assert.Equal("1 - 10", List.navigationCountText.text);
             Assert.Equal((false, true), (List.previousPageButton.interactable, List.nextPageButton.interactable));
             Assert.True(List.cancelSearchButton.activeSelf);
 
-            Pz.Run("call UISpecSelectionManager.OnNavigationButton 1", "wait");
+            TestHost.Run("call UISpecSelectionManager.OnNavigationButton 1", "wait");
             Assert.Equal(new[] { prefix + " 02", prefix + " 01" }, Specs());
             Assert.Equal("11 - 12", List.navigationCountText.text);
             Assert.Equal((true, false), (List.previousPageButton.interactable, List.nextPageButton.interactable));
-            Pz.Run("call UISpecSelectionManager.OnNavigationButton 1", "wait");
+            TestHost.Run("call UISpecSelectionManager.OnNavigationButton 1", "wait");
             Assert.Equal("11 - 12", List.navigationCountText.text);
 
             // A language change shows the list again, from its first page.
             Pz.NewSpec(prefix + " 13");
             LocalizationManager.CurrentLanguage = "French";
-            Pz.Run("wait");
+            TestHost.Run("wait");
             Assert.Equal(prefix + " 13", Specs()[0]);
             Assert.Equal("1 - 10", List.navigationCountText.text);
         }
@@ -58,102 +57,105 @@ public class UiPZSpecSelectionTests
         // The search cleared, the newest spec comes first: one left without a name opens as Untitled.
         long nameless = Pz.NewSpec("Pz Nameless");
         TestHost.Server.Specs[nameless].Data["name"] = "";
-        Pz.Run("call UISpecSelectionManager.ClearSearch", "wait");
+        TestHost.Run("call UISpecSelectionManager.ClearSearch", "wait");
         Assert.False(List.cancelSearchButton.activeSelf);
         var row = List.specListTransform.GetComponentsInChildren<UISpecSelection>()[0];
         Assert.Equal((nameless.ToString(), ""), (row.specIdText.text, row.specName.text));
         row.OnSelected();
-        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal("Untitled", (string)TestHost.Server.Specs[nameless].Data["name"]);
-        Assert.Equal(nameless.ToString(), Pz.Get("DorratecApplication.specId"));
+        Assert.Equal(nameless.ToString(), TestHost.Get("DorratecApplication.specId"));
     }
 
     [Fact]
     public void SpecsAreRenamedDeletedAndMadeFromTheList()
     {
-        string name = Unique("Pz Edit");
+        string name = TestHost.Unique("Pz Edit");
         long id = Pz.NewSpec(name);
-        Pz.LogIn();
-        Pz.Run($"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run($"set UISpecSelectionManager.searchField \"{name}\"", "wait");
 
         SpecRow(name).OnEditOptionsButton();
         Assert.True(List.editSpecOptionsPanel.activeSelf);
-        Pz.Run("call UISpecSelectionManager.OnEditNameButton");
+        TestHost.Run("call UISpecSelectionManager.OnEditNameButton");
         Assert.Equal(name, List.editSpecNameField.text);
-        Pz.Run("set UISpecSelectionManager.editSpecNameField \" \"");
+        TestHost.Run("set UISpecSelectionManager.editSpecNameField \" \"");
         Assert.False(List.editSpecConfirmButton.interactable);
-        Pz.Run($"set UISpecSelectionManager.editSpecNameField \"{name} Lobby\"", "call UISpecSelectionManager.OnEditNameConfirmButton", "wait");
+        TestHost.Run($"set UISpecSelectionManager.editSpecNameField \"{name} Lobby\"", "call UISpecSelectionManager.OnEditNameConfirmButton", "wait");
         Assert.Equal(name + " Lobby", (string)TestHost.Server.Specs[id].Data["name"]);
         Assert.Equal(new[] { name + " Lobby" }, Specs());
 
         SpecRow(name + " Lobby").OnEditOptionsButton();
-        Pz.Run("call UISpecSelectionManager.OnDeleteButton");
+        TestHost.Run("call UISpecSelectionManager.OnDeleteButton");
         Assert.True(List.deleteSpecConfirmPanel.activeSelf);
-        Pz.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
+        TestHost.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
         Assert.False(TestHost.Server.Specs.ContainsKey(id));
         Assert.Empty(Specs());
         Assert.Equal("0 - 0", List.navigationCountText.text);
 
-        Pz.Run("set UISpecSelectionManager.newSpecNameField \"   \"");
+        TestHost.Run("set UISpecSelectionManager.newSpecNameField \"   \"");
         Assert.False(List.newSpecConfirmButton.interactable);
-        Pz.Run($"set UISpecSelectionManager.newSpecNameField \"{name} New\"");
+        TestHost.Run($"set UISpecSelectionManager.newSpecNameField \"{name} New\"");
         Assert.True(List.newSpecConfirmButton.interactable);
-        Pz.Run("call UISpecSelectionManager.OnCreateNewSpecButton");
-        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        TestHost.Run("call UISpecSelectionManager.OnCreateNewSpecButton");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var made = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name + " New");
-        Assert.Equal(made.Data["id"].ToString(), Pz.Get("DorratecApplication.specId"));
+        Assert.Equal(made.Data["id"].ToString(), TestHost.Get("DorratecApplication.specId"));
     }
 
     [Fact]
     public void ProjectRowOpensATabOfItsSpecsWhereANewSpecJoinsTheProject()
     {
-        string name = Unique("Pz Tower");
+        string name = TestHost.Unique("Pz Tower");
         long first = Pz.NewSpec(name + " Level 1"), second = Pz.NewSpec(name + " Level 2");
         var project = Pz.NewProject(name, false, first, second);
-        Pz.LogIn();
+        TestHost.StartMain();
+        TestHost.LogIn();
 
-        Pz.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         var row = List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single();
         Assert.Equal(name, row.projectName.text);
         Assert.StartsWith("3 Specs | Toronto, Ontario, Canada | Commercial | Last Update:", row.detailsText.text);
 
         row.OnSelected();
-        Pz.Run("wait");
+        TestHost.Run("wait");
         var tab = List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>().Single();
         Assert.Equal(name, tab.tabName.text);
         Assert.True(tab.GetComponent<UnityEngine.UI.Toggle>().isOn);
         Assert.Equal(new[] { name + " Level 2", name + " Level 1", name }, Specs());
         Assert.Equal("1 - 3", List.navigationCountText.text);
-        Pz.Run($"set UISpecSelectionManager.searchField \"Level 1\"", "wait");
+        TestHost.Run($"set UISpecSelectionManager.searchField \"Level 1\"", "wait");
         Assert.Equal(new[] { name + " Level 1" }, Specs());
 
-        Pz.Run($"set UISpecSelectionManager.newSpecNameField \"{name} Level 3\"", "call UISpecSelectionManager.OnCreateNewSpecButton");
-        Assert.True(Pz.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        TestHost.Run($"set UISpecSelectionManager.newSpecNameField \"{name} Level 3\"", "call UISpecSelectionManager.OnCreateNewSpecButton");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var made = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name + " Level 3");
         Assert.Equal(project["id"].ToString(), made.Data["projectId"].ToString());
         Assert.Contains(name + " Level 3", TestHost.Server.Projects[(long)project["id"]].Data["specs"].AsArray().Select(s => (string)s["name"]));
-        Assert.Equal(made.Data["id"].ToString(), Pz.Get("DorratecApplication.specId"));
+        Assert.Equal(made.Data["id"].ToString(), TestHost.Get("DorratecApplication.specId"));
     }
 
     [Fact]
     public void MastersDuplicatedOpensItsCopyAndCopiedIntoANewProjectOpensThat()
     {
-        string name = Unique("Pz Standards");
+        string name = TestHost.Unique("Pz Standards");
         long masters = (long)Pz.NewProject(name, true)["id"];
-        Pz.LogIn();
-        Pz.Run("set UISpecSelectionManager.mastersToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run("set UISpecSelectionManager.mastersToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         var card = List.mastersList.Single(c => c.gameObject.activeSelf);
 
         card.OnEditOptionsButton();
-        Pz.Run("call UISpecSelectionManager.OnDuplicateMastersButton", "wait 1", "wait");
+        TestHost.Run("call UISpecSelectionManager.OnDuplicateMastersButton", "wait 1", "wait");
         var copy = TestHost.Server.Projects.Values.Single(p => p.Master && (string)p.Data["name"] == name + " (copy)");
         Assert.True(List.mastersTab.gameObject.activeSelf);
         Assert.Equal(name + " (copy)", List.mastersTab.tabName.text);
         Assert.Equal(copy.Data["id"].ToString(), List.projectIdToSearch);
 
-        Pz.Run("call UIMastersSelectionTab.OnCloseButton", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.Run("call UIMastersSelectionTab.OnCloseButton", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         List.mastersList.First(c => c.gameObject.activeSelf && c.mastersId == masters.ToString()).OnEditOptionsButton();
-        Pz.Run("call UISpecSelectionManager.CopyMastersToNewProject", "wait 1", "wait");
+        TestHost.Run("call UISpecSelectionManager.CopyMastersToNewProject", "wait 1", "wait");
         var project = TestHost.Server.Projects.Values.Single(p => !p.Master && (string)p.Data["name"] == name);
         Assert.Equal("120", project.Data["area"].ToString());
         Assert.Contains(name, project.Data["specs"].AsArray().Select(s => (string)s["name"]));
@@ -164,18 +166,19 @@ public class UiPZSpecSelectionTests
     [Fact]
     public void DeletedProjectLeavesTheListAndItsTabCloses()
     {
-        string name = Unique("Pz Annex");
+        string name = TestHost.Unique("Pz Annex");
         long project = (long)Pz.NewProject(name, false)["id"];
-        Pz.LogIn();
-        Pz.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnSelected();
-        Pz.Run("wait", "set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.Run("wait", "set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
 
         List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnEditOptionsButton();
         Assert.Equal(project.ToString(), List.projectToEdit);
-        Pz.Run("call UISpecSelectionManager.OnDeleteButton");
+        TestHost.Run("call UISpecSelectionManager.OnDeleteButton");
         Assert.True(List.deleteSpecConfirmPanel.activeSelf);
-        Pz.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
+        TestHost.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
 
         Assert.False(TestHost.Server.Projects.ContainsKey(project));
         Assert.Empty(List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>());
