@@ -93,6 +93,9 @@ public static class Host
             case "call":
                 Call(words[1], words.Skip(2).ToArray());
                 break;
+            case "press":
+                Press(words[1], words.Length > 2 ? int.Parse(words[2], CultureInfo.InvariantCulture) : 0);
+                break;
             case "set":
                 string rest = line.Substring(3).Trim();
                 int space = rest.IndexOf(' ');
@@ -150,12 +153,49 @@ public static class Host
     static string Unquote(string text) =>
         text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text;
 
-    // call <Type>.<Method> [args]: a public method of the scene's object of that type (or a static one),
-    // as a button wired to it calls it; a returned task runs on in the frames.
+    // press <object name> [n]: the user's click on the n-th active object of that name, in scene
+    // order: its Button, else its Toggle, else its pointer-click handlers; not if it isn't interactable.
+    static void Press(string name, int n)
+    {
+        var active = Object.FindObjectsOfType<GameObject>();
+        var live = new HashSet<GameObject>(active);
+        var named = new List<GameObject>();
+        void Visit(Transform t)
+        {
+            if (!live.Contains(t.gameObject)) return;
+            if (t.gameObject.name == name) named.Add(t.gameObject);
+            for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i));
+        }
+        foreach (var root in active.Where(o => o.transform.parent == null)) Visit(root.transform);
+        if (n >= named.Count) throw new ArgumentException($"no active object {name} [{n}] ({named.Count} found)");
+        var target = named[n];
+        var selectable = target.GetComponent<Selectable>();
+        if (selectable != null && !selectable.IsInteractable()) { Console.WriteLine(name + " is not interactable"); return; }
+        if (target.GetComponent<Button>() is Button button && button) button.onClick.Invoke();
+        else if (target.GetComponent<Toggle>() is Toggle toggle && toggle) toggle.isOn = !toggle.isOn;
+        else
+        {
+            var handlers = target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
+            if (handlers.Length == 0) throw new ArgumentException(name + " has no button, toggle or click handler");
+            foreach (var handler in handlers)
+                handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        }
+    }
+
+    // call <Type>.<Method> [args]: a public method of the scene's object of that type (or a static one,
+    // or of the object a path reaches as get takes it), as a button wired to it calls it; a returned
+    // task runs on in the frames.
     static void Call(string path, string[] args)
     {
         int dot = path.LastIndexOf('.');
-        var type = FindType(path.Substring(0, dot)) ?? throw new ArgumentException("no type " + path.Substring(0, dot));
+        var type = FindType(path.Substring(0, dot));
+        object target = null;
+        if (type == null)
+        {
+            target = Resolve(path.Substring(0, dot)) ?? throw new ArgumentException(path.Substring(0, dot) + " is null");
+            type = target as Type ?? target.GetType();
+            if (target is Type) target = null;
+        }
         string name = path.Substring(dot + 1);
         var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .Where(m => m.Name == name && !m.ContainsGenericParameters)
@@ -165,7 +205,7 @@ public static class Host
         var values = new object[parameters.Length];
         for (int i = 0; i < parameters.Length; i++)
             values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
-        object result = method.Invoke(method.IsStatic ? null : SceneObject(type), values);
+        object result = method.Invoke(method.IsStatic ? null : target ?? SceneObject(type), values);
         if (result is Task task) task.ContinueWith(t => Debug.LogException(t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
         else if (method.ReturnType != typeof(void)) Console.WriteLine(Describe(result));
     }

@@ -459,7 +459,8 @@ public static class MainScene
         selection.maxItemsPerPage = 10;
         selection.specListItemPrefab = Prefab<UISpecSelection>("SpecListItem");
         selection.projectListItemPrefab = Prefab<UIProjectSelection>("ProjectListItem");
-        selection.mastersListItemPrefab = Prefab<UIMastersSelection>("MastersListItem");
+        // The masters row's tooltip lists its rooms.
+        selection.mastersListItemPrefab = Prefab<UIMastersSelection>("MastersListItem", typeof(UITooltipController));
         selection.projectTabPrefab = Prefab<UIProjectSelectionTab>("ProjectTab", typeof(Toggle));
         // The specs list is the one shown first.
         selection.optionsToggleGroup = selection.gameObject.AddComponent<ToggleGroup>();
@@ -576,7 +577,8 @@ public static class MainScene
         warning.CancelButton = Button(warning.gameObject, warning.OnCancelButtonClicked);
 
         var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
-        mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing");
+        // A drawing card's tooltip tells what the drawing still needs.
+        mySpec.prefabUISpecDrawing = Prefab<UISpecDrawingController>("SpecDrawing", typeof(UITooltipController));
         mySpec.prefabUIContainerSpecProduct = Prefab<UISpecProductsContainer>("SpecProductsContainer");
         mySpec.prefabUISpecProduct = Prefab<UISpecProductController>("SpecProduct");
         mySpec.prefabUIProductDivider = Prefab<RectTransform>("ProductDivider");
@@ -782,7 +784,7 @@ public static class MainScene
         categories.ProductType = Prefab<UICategoryProductTypeController>("ProductType");
         categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
         var gallery = Panel<ImageGallery>(canvas, "Gallery");
-        gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage");
+        gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage", typeof(UITooltipController));
         // A tile's toggle selects it for download or delete.
         var tile = gallery.GalleryImagePrefab.GetComponent<UIGalleryImage>();
         tile.toggle = PrefabChild<Toggle>(tile.gameObject, "Select");
@@ -837,9 +839,12 @@ public static class MainScene
         // The series' options: a row of two columns of attributes; the manager's own button, and
         // the one that clears the choices.
         var options = Panel<UISearchResultOptionsManager>(canvas, "SearchResultOptions");
-        options.OptionPrefab = Prefab<UIOptionController>("Option");
+        // An attribute's answers in a column that fits them.
+        options.OptionPrefab = Prefab<UIOptionController>("Option", typeof(VerticalLayoutGroup), typeof(ContentSizeFitter));
+        var optionRow = options.OptionPrefab.GetComponent<UIOptionController>();
+        (optionRow.VLGroup, optionRow.contentSizeFitter) = (optionRow.GetComponent<VerticalLayoutGroup>(), optionRow.GetComponent<ContentSizeFitter>());
         // An attribute's first answer, not chosen: its chosen mark is hidden.
-        var answer = options.OptionPrefab.GetComponent<UIOptionController>().defaultAnswer = PrefabChild<UIAttributeToggle>(options.OptionPrefab, "Answer");
+        var answer = optionRow.defaultAnswer = PrefabChild<UIAttributeToggle>(options.OptionPrefab, "Answer");
         answer.selectionImage = PrefabChild<Image>(answer.gameObject, "Selection");
         answer.selectionImage.gameObject.SetActive(false);
         options.gameObject.AddComponent<Button>();
@@ -880,7 +885,7 @@ public static class MainScene
         var cart = Panel<UIEcommerceManager>(canvas, "ShoppingCart");
         cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
         cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
-        // A row: its quantity, taken as its editing ends; its delete button; the toggle that shows
+        // A row: its quantity (a whole number), taken as its editing ends; its delete button; the toggle that shows
         // its products (shown at first). The rows' list, a row and its products fit their contents.
         var cartRow = cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>();
         cart.cartItemsList = Panel<VerticalLayoutGroup>(cart.transform, "Items").transform;
@@ -889,6 +894,7 @@ public static class MainScene
         using (EngineHost.BeginPrefab())
         {
             cartRow.quantityField = Panel<TMP_InputField>(cartRow.transform, "Quantity");
+            cartRow.quantityField.contentType = TMP_InputField.ContentType.IntegerNumber;
             cartRow.quantityField.onEndEdit.AddListener(cartRow.OnEditQuantity);
             Button(cartRow.gameObject, cartRow.OnDeleteButton);
             var cartProducts = Panel<VerticalLayoutGroup>(cartRow.transform, "Products");
@@ -1053,7 +1059,7 @@ public static class MainScene
     static (UIExploreDorratec explore, UICreateMySpace createMySpace) Dialogs(Transform canvas)
     {
         var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
-        explore.LayoutPrefab = Prefab<UILayoutType>("Layout");
+        explore.LayoutPrefab = Prefab<UILayoutType>("Layout", typeof(UITooltipController));
         // The demo facilities: a fixed slot per building class.
         explore.FacilityContentContainer = Panel<RectTransform>(explore.transform, "Facilities");
         foreach (var type in new[] { "Commercial", "Institutional", "Residential" })
@@ -1068,7 +1074,7 @@ public static class MainScene
         explore.ContinueBtn = Button(explore.gameObject, explore.OnContinueButtonClicked);
         Button(explore.gameObject, explore.OnBackButtonClicked);
         var createMySpace = Panel<UICreateMySpace>(canvas, "CreateMySpace");
-        createMySpace.FloorPlanPrefab = Prefab<UISpaceFloorPlan>("FloorPlan").GetComponent<UISpaceFloorPlan>();
+        createMySpace.FloorPlanPrefab = Prefab<UISpaceFloorPlan>("FloorPlan", typeof(UITooltipController)).GetComponent<UISpaceFloorPlan>();
         createMySpace.FloorPlanPrefab.gameObject.AddComponent<Button>().onClick.AddListener(createMySpace.FloorPlanPrefab.OnClick);
         createMySpace.ContinueBtn = Button(createMySpace.gameObject, createMySpace.OnContinueButtonClicked);
         Button(createMySpace.gameObject, createMySpace.OnBackButtonClicked);
@@ -1093,7 +1099,7 @@ public static class MainScene
         newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");
         newProject.indexControllerStepTwo = Panel<UINewProjectIndexController>(newProject.transform, "StepTwo");
         newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType");
-        newProject.locationSelector = Location(newProject.transform);
+        newProject.locationSelector = Location(newProject.transform, true);
         newProject.collaboratorTabPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorTab");
         newProject.collaboratorEmailButtonPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorEmail");
         // Step one's required fields (the bid date takes its dashes as it is typed), a button per
@@ -1110,7 +1116,7 @@ public static class MainScene
         newMasters.indexControllerStepOne = Panel<UINewProjectIndexController>(newMasters.transform, "StepOne");
         newMasters.indexControllerStepTwo = Panel<UINewProjectIndexController>(newMasters.transform, "StepTwo");
         newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType");
-        newMasters.locationSelector = Location(newMasters.transform);
+        newMasters.locationSelector = Location(newMasters.transform, true);
         newMasters.collaboratorTabPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorTab");
         newMasters.collaboratorEmailButtonPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorEmail");
         newMasters.gameObject.AddComponent<VerticalLayoutGroup>();
@@ -1229,13 +1235,22 @@ public static class MainScene
     }
 
     // A form's country, state and city fields: typing filters a list, ending the edit picks the
-    // name matched; the form's checks mark them.
-    static UILocationSelection Location(Transform form)
+    // name matched, clicking a row of the list picks it (through the project's handlers in the
+    // project and masters forms); the form's checks mark them.
+    static UILocationSelection Location(Transform form, bool project = false)
     {
         var location = Panel<UILocationSelection>(form, "Location");
-        location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem");
-        location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem");
-        location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem");
+        location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem", typeof(Button));
+        location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem", typeof(Button));
+        location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem", typeof(Button));
+        foreach (var (prefab, pick, pickInProject) in new (GameObject, Func<UIRegistrationListItem, UnityAction>, Func<UIRegistrationListItem, UnityAction>)[] {
+            (location.countryListItemPrefab, row => row.SetSelectedCountry, row => row.SetSelectedProjectCountry),
+            (location.stateListItemPrefab, row => row.SetSelectedState, row => row.SetSelectedProjectState),
+            (location.cityListItemPrefab, row => row.SetSelectedCity, row => row.SetSelectedProjectCity) })
+        {
+            var row = prefab.GetComponent<UIRegistrationListItem>();
+            prefab.GetComponent<Button>().onClick.AddListener((project ? pickInProject : pick)(row));
+        }
         location.cityCap = 200;
         location.countriesField = Required(location, "Country");
         location.countriesField.onValueChanged.AddListener(location.SearchCountries);

@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro: TMP_InputField, text that raises onValueChanged when it changes, onSelect/onDeselect, and onSubmit/onEndEdit when editing ends (deselected, deactivated or Return pressed); nothing is typed into it.
+// Stand-in for TextMeshPro: TMP_InputField, text that raises onValueChanged when it changes (an integer field takes digits only), onSelect/onDeselect, and onSubmit/onEndEdit when editing ends (deselected, deactivated or Return pressed); nothing is typed into it.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -60,6 +60,16 @@ namespace TMPro
         private void SetText(string value, bool sendCallback)
         {
             value = value ?? "";
+            // An integer field takes digits and a leading minus: other characters typed are not
+            // taken, and text of none of them leaves the field as it was.
+            if (m_ContentType == ContentType.IntegerNumber && value.Length > 0)
+            {
+                var digits = new System.Text.StringBuilder();
+                foreach (char c in value)
+                    if (char.IsDigit(c) || (c == '-' && digits.Length == 0)) digits.Append(c);
+                if (digits.Length == 0) return;
+                value = digits.ToString();
+            }
             if (m_Text == value) return;
             m_Text = value;
             if (m_Caret > m_Text.Length) m_Caret = m_Text.Length;

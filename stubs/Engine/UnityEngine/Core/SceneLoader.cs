@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (core): the scene-load rule, filling what the scene asset held: serialised non-Object fields are
-// never null, and unassigned Object fields get the scene's object of that type or a fresh one named after the field.
+// never null, and unassigned Object fields get the scene's object of that type or a fresh one named after the field; a prefab's
+// field gets the prefab's own object, stays empty where only the scene holds one, else gets a fresh one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,6 +70,7 @@ namespace UnityEngine
             var ft = f.FieldType;
             bool prefab = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             bool sceneKind = ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft);
+            bool sceneOnly = false;
             if (!(prefab && sceneKind) && ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(RectTransform))
             {
                 foreach (var o in ObjectRegistry.Snapshot())
@@ -79,10 +81,17 @@ namespace UnityEngine
                     {
                         var go = oc.m_GameObject;
                         if ((object)go == null) continue;
-                        if (go.m_InScene ? (project || (byBuilder.Contains(o) && !IsWidget(o))) : project && SameRoot(go, owner.m_GameObject)) return o;
+                        if (go.m_InScene ? (project || (byBuilder.Contains(o) && !IsWidget(o))) : project && SameRoot(go, owner.m_GameObject))
+                        {
+                            // A prefab can't refer to an object of the scene.
+                            if (go.m_InScene && !owner.m_GameObject.m_InScene) sceneOnly = true;
+                            else return o;
+                        }
                     }
                     else if (project || byBuilder.Contains(o)) return o;
                 }
+                // The prefab's field stays empty where only the scene holds one.
+                if (sceneOnly) return null;
             }
             if (prefab && sceneKind && !owner.m_GameObject.m_InScene && rulePrefabs.TryGetValue(ft, out var made) && made.IsAlive) return made;
             if (ft.IsAbstract || ft.IsInterface) return null;

@@ -134,7 +134,10 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (var call in Calls()) ((UnityAction<T0>)call)(arg0);
+            // A wired call with its own argument ignores the event's.
+            foreach (var call in Calls())
+                if (call is UnityAction fixedCall) fixedCall();
+                else ((UnityAction<T0>)call)(arg0);
         }
     }
 }
@@ -146,6 +149,9 @@ namespace UnityEditor.Events
     public static class UnityEventTools
     {
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) =>
+            unityEvent.AddPersistentCall(call, argument);
+
+        public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object =>
             unityEvent.AddPersistentCall(call, argument);
     }
 }
