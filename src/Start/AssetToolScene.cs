@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using DORRATEC.NetworkService;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 /// <summary>
 /// The asset tool's scene, as the missing scene asset held it: ATApplication with its modules in
 /// order, each on its own object under the root (the login panel hides its own object), the shared
-/// RemoteDataService, and the material list the server's materials bundle holds. The widgets the
+/// RemoteDataService, the material list the server's materials bundle holds, and the modules' buttons. The widgets the
 /// modules name come from the scene-load rule.
 /// </summary>
 public static class AssetToolScene
@@ -26,13 +28,39 @@ public static class AssetToolScene
             network.materialsDB.materialLists.Add(new SharedMaterial { materialName = name });
         }
 
+        var login = Module<ATLogin>(root, "LoginPanel");
+        var retriever = Module<ATAssetRetriever>(root, "AssetRetriever");
         application.modules = new List<ATModule>
         {
             network,
-            Module<ATLogin>(root, "LoginPanel"),
+            login,
             Module<ATHeader>(root, "Header"),
-            Module<ATAssetRetriever>(root, "AssetRetriever")
+            retriever
         };
+
+        // The login panel's button; the retriever's download button and its toggles of what the
+        // audit logs (Windows, WebGL, up-to-date series), on at first as the log starts.
+        Button(login.gameObject, login.OnLoginButtonClicked);
+        Button(retriever.gameObject, retriever.OnDownloadClicked);
+        foreach (UnityAction onToggle in new UnityAction[] { retriever.OnWindowsToggle, retriever.OnWebGLToggle, retriever.OnUpdatedToggle })
+        {
+            var toggle = Child<Toggle>(retriever.gameObject, onToggle.Method.Name);
+            toggle.isOn = true;
+            toggle.onValueChanged.AddListener(_ => onToggle());
+        }
+    }
+
+    // A button under parent, named after its handler, that calls it.
+    static void Button(GameObject parent, UnityAction onClick)
+    {
+        Child<Button>(parent, onClick.Method.Name).onClick.AddListener(onClick);
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child.AddComponent<T>();
     }
 
     static T Module<T>(GameObject root, string name) where T : ATModule

@@ -55,7 +55,7 @@ public class AssetToolTests
         try
         {
             string log = TestHost.Run("set ATAssetRetriever.inpf_seriesIds 31001", "set ATAssetRetriever.inpf_categoryIds 1001",
-                "call ATAssetRetriever.OnWebGLToggle", "call ATAssetRetriever.OnDownloadClicked", "wait");
+                "press OnWebGLToggle", "press OnDownloadClicked", "wait");
 
             Assert.Contains("2/2 logged", log);
             Assert.Contains("<color=yellow>Aria Lavatory</color> is up to date with 2 configurations</color> (Windows)", log);
@@ -90,7 +90,7 @@ public class AssetToolTests
         try
         {
             string log = TestHost.Run("set ATAssetRetriever.inpf_seriesIds 99999", "set ATAssetRetriever.inpf_seriesNames Breeze",
-                "call ATAssetRetriever.OnDownloadClicked", "wait");
+                "press OnDownloadClicked", "wait");
 
             Assert.Contains("Series <color=#CCAAFF>99999</color> could not be found!", log);
             Assert.Contains("1/1 logged", log);
@@ -111,7 +111,7 @@ public class AssetToolTests
         unity["webgl"] = unity["windows"].DeepClone();
         try
         {
-            string log = TestHost.Run("set ATAssetRetriever.inpf_seriesIds 31001,31003", "call ATAssetRetriever.OnDownloadClicked", "wait");
+            string log = TestHost.Run("set ATAssetRetriever.inpf_seriesIds 31001,31003", "press OnDownloadClicked", "wait");
 
             Assert.Contains("<color=yellow>Aria Lavatory</color> is up to date with 2 configurations</color> (WebGL)", log);
             Assert.Contains("Series <color=#CCAAFF>31003</color>:<color=yellow>Grid Drain</color> is missing webgl data", log);

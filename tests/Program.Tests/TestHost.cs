@@ -72,7 +72,7 @@ static class TestHost
     public static string LogInAssetTool(string password = Password) => Run(
         "set ATLogin.UserName " + User,
         "set ATLogin.Password " + password,
-        "call ATLogin.OnLoginButtonClicked",
+        "press OnLoginButtonClicked",
         "wait");
 
     /// <summary>
@@ -115,7 +115,7 @@ static class TestHost
         string output = Run(
             "set UILoginManager.usernameField " + user,
             "set UILoginManager.passwordField " + (password ?? PasswordOf(user)),
-            "call UILoginManager.OnLoginButton");
+            "press OnLoginButton");
         if (succeeds) Assert.True(WaitFor("SpecSelection", printed => output += printed), "no SpecSelection state:\n" + output);
         return output + Run("wait");
     }
