@@ -444,9 +444,12 @@ public static class MainScene
         pages.rolePanel = Panel<RectTransform>(pages.transform, "Role").gameObject;
         registration.roleToggleGroup = Panel<ToggleGroup>(pages.rolePanel.transform, "Roles");
         pages.rolePanel.SetActive(false);
-        // The language list under its button, closed.
+        // The language list under its button, closed; a row per language picks it.
         var language = Panel<UILoginLanguageSwitch>(login.transform, "LanguageSwitch");
+        Button(language.gameObject, language.OnToggleDropdown);
         language.languageDropdown = Panel<RectTransform>(language.transform, "Languages").gameObject;
+        foreach (var name in new[] { "English", "French" })
+            Button(language.languageDropdown, () => language.OnLanguageSelect(name), name);
         language.dropdownArrowUp = Panel<RectTransform>(language.transform, "ArrowUp").gameObject;
         language.languageDropdown.SetActive(false);
         language.dropdownArrowUp.SetActive(false);

@@ -1,6 +1,7 @@
-// Stand-in for I2 Localization: the language manager; a term that no loaded source translates reads as the term, and a language change re-localizes every enabled Localize.
+// Stand-in for I2 Localization: the language manager; it loads the global language source (I2Languages.csv in StreamingAssets) as I2 loads its asset at start; a term that no loaded source translates reads as the term, and a language change re-localizes every enabled Localize.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace I2.Loc
@@ -11,6 +12,14 @@ namespace I2.Loc
 
         // Sources loaded so far (each LanguageSourceData adds itself when made).
         internal static readonly List<LanguageSourceData> Sources = new List<LanguageSourceData>();
+
+        // The global language source, loaded on the manager's first use.
+        static LocalizationManager()
+        {
+            string path = Path.Combine(Application.streamingAssetsPath, "I2Languages.csv");
+            if (File.Exists(path))
+                new LanguageSourceData().ImportCsv(File.ReadAllText(path));
+        }
 
         public delegate void OnLanguageChangeHandler();
 

@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization: the parameters of a Localize on the same GameObject; a value replaces {[name]} (and {name}, as the untranslated terms here write it) in the shown text.
+// Stand-in for I2 Localization: the parameters of a Localize on the same GameObject; a value replaces {[name]} in the shown text.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,7 +23,7 @@ namespace I2.Loc
             foreach (var pair in m_Params)
             {
                 string value = pair.Value ?? string.Empty;
-                text = text.Replace("{[" + pair.Key + "]}", value).Replace("{" + pair.Key + "}", value);
+                text = text.Replace("{[" + pair.Key + "]}", value);
             }
             return text;
         }

@@ -179,7 +179,7 @@ public class SpecListTests
             "get UICompletedRegistration.registrationLoadingPanel.activeSelf", "get UICompletedRegistration.registrationFailurePanel.activeSelf");
 
         Assert.True(TestHost.Server.Accounts[email].Verified);
-        Assert.Contains($"\n{email} has been registe\nTrue\nFalse\nFalse\n", output);
+        Assert.Contains($"\n{email} has been registered\nTrue\nFalse\nFalse\n", output);
     }
 
     [Fact]
