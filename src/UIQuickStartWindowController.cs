@@ -43,6 +43,8 @@ public class UIQuickStartWindowController : MonoBehaviour
     {
         if (rectTransform.sizeDelta.y != loginHeight)
             StartCoroutine(I_ShowForgotPassword());
+        else
+            uiLoginManager.OnForgotPasswordButton();
     }
 
     public void ShowSignUp()

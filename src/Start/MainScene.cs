@@ -368,12 +368,17 @@ public static class MainScene
         login.remoteDataService = remoteDataService;
         login.signUpErrorText = Label(login, "SignUpError");
         uiManager.loginManager = login;
+        // The screen's version label, which the start fills in.
+        uiManager.txtVersionList = new List<TextMeshProUGUI> { Panel<TextMeshProUGUI>(login.transform, "Version") };
         // The e-mail link's registration check: loading until the server answers, then one result.
         var completed = uiManager.completedRegistration = Panel<UICompletedRegistration>(canvas, "CompletedRegistration");
         completed.registrationSuccessfulPanel = Panel<RectTransform>(completed.transform, "Successful").gameObject;
         completed.registrationFailurePanel = Panel<RectTransform>(completed.transform, "Failure").gameObject;
         completed.registrationSuccessfulPanel.SetActive(false);
         completed.registrationFailurePanel.SetActive(false);
+        // Continue closes it; only the link opens it.
+        Button(completed.gameObject, completed.OnContinueButton);
+        completed.gameObject.SetActive(false);
         var resetPassword = uiManager.resetPassword = Panel<UIResetPassword>(canvas, "ResetPassword");
         resetPassword.newPasswordErrorText = Label(resetPassword, "NewPasswordError");
         resetPassword.confirmPasswordErrorText = Label(resetPassword, "ConfirmPasswordError");
@@ -382,6 +387,15 @@ public static class MainScene
         resetPassword.resetPasswordFailurePanel = Panel<RectTransform>(resetPassword.transform, "Failure").gameObject;
         resetPassword.resetPasswordSuccessfulPanel.SetActive(false);
         resetPassword.resetPasswordFailurePanel.SetActive(false);
+        // The form's save button and a button showing or hiding each password typed (the new one,
+        // its confirmation); the outcomes' log-in and try-again buttons. Only the link opens it.
+        resetPassword.resetPasswordPanel = Panel<RectTransform>(resetPassword.transform, "Form").gameObject;
+        Button(resetPassword.resetPasswordPanel, resetPassword.OnSaveButton);
+        foreach (int field in new[] { 0, 1 })
+            Button(resetPassword.resetPasswordPanel, () => resetPassword.OnShowPasswordToggle(field), "OnShowPasswordToggle");
+        Button(resetPassword.resetPasswordSuccessfulPanel, resetPassword.OnLogInButton);
+        Button(resetPassword.resetPasswordFailurePanel, resetPassword.OnTryAgainButton);
+        resetPassword.gameObject.SetActive(false);
         // The window that resizes between the login and sign-up forms shows the same forms.
         var window = Panel<UIQuickStartWindowController>(login.transform, "QuickStartWindow");
         login.uiQuickStartWindowController = window;
@@ -430,7 +444,8 @@ public static class MainScene
         registration.locationInfo = Location(registration.transform);
         // Each field is the input under its required marker and keeps its text as editing ends;
         // the company types' list (blank first) has its own marker; opening the country list
-        // fetches the countries. The two pages: the company's, then the role's (one of a group).
+        // fetches the countries. The two pages: the company's, whose confirm button checks it and
+        // goes on, then the role's (one of a group).
         registration.companyNameField = RequiredInput(registration.companyNameRequiredField, registration.OnEndEditCompanyName);
         registration.companyAddressField = RequiredInput(registration.companyAddressRequiredField, registration.OnEndEditCompanyAddress);
         registration.companyPostcodeField = RequiredInput(registration.copmanyPostcodeRequiredField, registration.OnEndEditCompanyPostcode);
@@ -442,6 +457,7 @@ public static class MainScene
         var pages = registration.indexController = Panel<UIRegistrationIndexController>(registration.transform, "Pages");
         pages.companyInfoPanel = Panel<RectTransform>(pages.transform, "CompanyInfo").gameObject;
         pages.rolePanel = Panel<RectTransform>(pages.transform, "Role").gameObject;
+        Button(pages.companyInfoPanel, registration.ConfirmInformation);
         registration.roleToggleGroup = Panel<ToggleGroup>(pages.rolePanel.transform, "Roles");
         pages.rolePanel.SetActive(false);
         // The language list under its button, closed.
@@ -623,6 +639,13 @@ public static class MainScene
         settings.tutorialShowToggle.onValueChanged.AddListener(settings.OnToggleTutorialOnStartup);
         settings.resolutionDropdown = Panel<TMP_Dropdown>(settings.transform, "Resolution");
         settings.resolutionDropdown.onValueChanged.AddListener(settings.OnSelectScreenResolution);
+        // The toolbar's settings button opens and closes it. Its start-tutorial button (with the
+        // tooltip saying why it is locked) and the maker's link.
+        var settingsMenu = settings.transform.parent.gameObject;
+        Button(toolbar.gameObject, () => settingsMenu.SetActive(!settingsMenu.activeSelf), "SettingsButton");
+        settings.startTutorialButton = Button(settings.gameObject, settings.OnStartTutorialButton);
+        settings.startTutorialButtonTooltip = settings.startTutorialButton.gameObject.AddComponent<UITooltipController>();
+        Button(settings.gameObject, settings.OnDORRATECLinkButton);
         // The profile: the photo on the menu's button and in the panel; the change of password,
         // whose fields are checked as their editing ends.
         var user = uiManager.userSettingsManager = Panel<UIUserSettingsManager>(canvas, "UserSettings");
@@ -635,6 +658,12 @@ public static class MainScene
         user.confirmPasswordField = Panel<TMP_InputField>(changePassword.transform, "ConfirmPassword");
         user.confirmPasswordField.onEndEdit.AddListener(user.OnConfirmPasswordEdit);
         Button(changePassword, user.OnSaveNewPasswordButton);
+        // The profile's button opens the form; its close button, and by each field (current, new,
+        // confirmation) a button showing or hiding the password typed.
+        Button(user.gameObject, () => changePassword.SetActive(true), "ChangePasswordButton");
+        Button(changePassword, user.OnCloseChangePassword);
+        foreach (int field in new[] { 0, 1, 2 })
+            Button(changePassword, () => user.OnShowPasswordToggle(field), "OnShowPasswordToggle");
         uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
         // Its hints: the first as it shows, then one after another every 2 s.
         Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading...", "Tip: Open the 2D view to change the room's walls, doors and windows",
@@ -1080,11 +1109,12 @@ public static class MainScene
         Button(createMySpace.gameObject, createMySpace.OnBackButtonClicked);
         createMySpace.SpaceName = Panel<TMP_InputField>(createMySpace.transform, "SpaceName");
         createMySpace.SpaceName.onValueChanged.AddListener(createMySpace.OnSpaceNameEdit);
-        // The guest's sign-in popup starts hidden.
+        // The guest's sign-in popup starts hidden; its close button hides it again.
         var guestLogin = Panel<UIGuestLogin>(canvas, "GuestLogin");
         guestLogin.canvas = guestLogin.gameObject.AddComponent<CanvasGroup>();
         guestLogin.canvas.alpha = 0;
         guestLogin.canvas.interactable = guestLogin.canvas.blocksRaycasts = false;
+        Button(guestLogin.gameObject, guestLogin.ClosePopUp);
         // The update dialogue fades in while the start waits in its state.
         var update = Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
         update.canvas = update.gameObject.AddComponent<CanvasGroup>();
@@ -1094,6 +1124,17 @@ public static class MainScene
         Set(updateFade, "State", new List<DORRATECState> { DORRATECState.UpdateDialogue });
         Set(updateFade, "IncludeFade", update.canvas);
         Set(updateFade, "ExcludeFade", None<CanvasGroup>());
+        // Its link: the installer's address, underlined while the pointer is over it, opened when
+        // clicked.
+        var link = Button(update.gameObject, update.LinkClicked);
+        update.LinkBox = Panel<TextMeshProUGUI>(link.transform, "Link");
+        var hover = link.gameObject.AddComponent<EventTrigger>();
+        foreach (var (id, call) in new (EventTriggerType, UnityAction)[] { (EventTriggerType.PointerEnter, update.OnHoverLink), (EventTriggerType.PointerExit, update.onExitHoverLink) })
+        {
+            var entry = new EventTrigger.Entry { eventID = id };
+            entry.callback.AddListener(_ => call());
+            hover.triggers.Add(entry);
+        }
         // The wizards and the date picker hide their own parent when done.
         var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
         newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");

@@ -147,6 +147,7 @@ public static partial class Routes
                 ["postalZip"] = J.Str(J.Find(body, "postalZip")) ?? "",
                 ["imageId"] = "",
                 ["firmId"] = s.NextId(),
+                ["firmTypeId"] = J.Long(J.Find(body, "firmTypeId")),
                 ["headOffice"] = 1,
                 ["deleted"] = 0,
                 ["status"] = "active",
