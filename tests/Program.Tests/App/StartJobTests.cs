@@ -33,19 +33,29 @@ public class StartJobTests
     [Fact]
     public void KeyLinksOpenThePasswordResetOrCompleteTheRegistration()
     {
+        // The reset form saves through its button; its log-in button goes back to the login form.
         var forgetful = Shell.Account(true, resetKey: Guid.NewGuid().ToString("N"));
         string reset = TestHost.Launch(Link("resetpassword%2F" + Encoded(forgetful.Email) + "%2F" + forgetful.ResetKey), "wait",
             "set UIResetPassword.newPasswordField New-Pass-77", "set UIResetPassword.confirmPasswordField New-Pass-77",
-            "call UIResetPassword.OnSaveButton", "wait",
-            "get UIResetPassword.gameObject.activeSelf", "get UIResetPassword.resetPasswordSuccessfulPanel.activeSelf");
-        Assert.Contains("\nTrue\nTrue\n", reset);
+            "press OnSaveButton", "wait",
+            "get UIResetPassword.gameObject.activeSelf", "get UIResetPassword.resetPasswordSuccessfulPanel.activeSelf",
+            "press OnLogInButton", "wait", "get UIResetPassword.gameObject.activeSelf", "get UILoginManager.loginPanel.activeSelf");
+        Assert.Contains("\nTrue\nTrue\nFalse\nTrue\n", reset);
         Assert.Equal("New-Pass-77", forgetful.Password);
 
         var registered = Shell.Account(false, activationKey: Guid.NewGuid().ToString("N"));
         string complete = TestHost.Launch(Link("login%2F" + registered.ActivationKey + "%2F" + Encoded(registered.Email)), "wait",
-            "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf", "call StateManager.isCurrentState Login");
-        Assert.Contains("\nTrue\nTrue\n", complete);
+            "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf", "call StateManager.isCurrentState Login",
+            "press OnContinueButton", "get UICompletedRegistration.gameObject.activeSelf");
+        Assert.Contains("\nTrue\nTrue\nFalse\n", complete);
         Assert.True(registered.Verified);
+
+        // A key the server doesn't know: the failure shows and the account stays inactive.
+        var unregistered = Shell.Account(false, activationKey: Guid.NewGuid().ToString("N"));
+        string failed = TestHost.Launch(Link("login%2Fno-such-key%2F" + Encoded(unregistered.Email)), "wait",
+            "get UICompletedRegistration.registrationFailurePanel.activeSelf", "get UICompletedRegistration.registrationSuccessfulPanel.activeSelf");
+        Assert.Contains("\nTrue\nFalse\n", failed);
+        Assert.False(unregistered.Verified);
     }
 
     [Fact]
@@ -54,7 +64,7 @@ public class StartJobTests
         string project = TestHost.Api(HttpMethod.Post, "/project/blank-spec", new JsonObject { ["name"] = "Shared Tower" })["project"]["project"][0]["id"].ToString();
         string login = TestHost.Launch(Link("login%2Fcollab=" + Encoded(TestHost.User) + "&projectDetail%2Fproject%2F" + project), "wait",
             "get UILoginManager.usernameField",
-            "set UILoginManager.passwordField " + TestHost.Password, "call UILoginManager.OnLoginButton", "wait",
+            "set UILoginManager.passwordField " + TestHost.Password, "press OnLoginButton", "wait",
             "get UISpecSelectionManager.projectTabList.0.tabSearchId");
         Assert.Contains("\n" + TestHost.User + "\n", login);
         Assert.Contains("\n" + project + "\n", login);
@@ -65,24 +75,31 @@ public class StartJobTests
     }
 
     [Fact]
-    public void AGuestEntersWithTheAppsTokenAndOpensADemoRoom()
+    public void AGuestEntersWithTheAppsTokenOpensADemoRoomAndClosesTheSignInPopup()
     {
         string demo = TestHost.Unique("Demo Lobby");
         long spec = Seed.Spec(demo, TestHost.Guest);
         Seed.Room(spec, TestHost.Guest);
         TestHost.StartMain();
-        TestHost.Run("call UILoginManager.OnGuestLoginButton", "wait");
+        TestHost.Run("press OnGuestLoginButton", "wait");
 
         Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
         Assert.True(DorratecApplication.IsGuest);
         Assert.Equal("Guest User", TestHost.Find<UIUserSettingsManager>().nameText.text);
         Assert.Equal(0, TestHost.Find<DorratecApplication>().userLocation.country.id);
 
-        var explore = TestHost.Find<UIExploreDorratec>();
-        explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        TestHost.Click(explore, "OnContinueButtonClicked");
+        var tiles = TestHost.Find<UIExploreDorratec>().LayoutContentContainer.GetComponentsInChildren<UILayoutType>();
+        // The dialogue's continue button, the second of that name after the warning popup's.
+        TestHost.Run($"press \"Layout(Clone)\" {Array.FindIndex(tiles, l => l.label.text == demo)}", "press OnContinueButtonClicked 1");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal(demo, SpecBuilder.Instance.currentSpec.name);
+
+        // What only an account may do asks the guest to sign in; the popup's button closes it.
+        var popup = TestHost.Find<UIGuestLogin>().canvas;
+        TestHost.Run("press OnSaveNewPasswordButton");
+        Assert.Equal((1f, true), (popup.alpha, popup.blocksRaycasts));
+        TestHost.Run("press ClosePopUp");
+        Assert.Equal((0f, false), (popup.alpha, popup.blocksRaycasts));
     }
 
     [Fact]
@@ -91,12 +108,12 @@ public class StartJobTests
         var inactive = Shell.Account(false, activationKey: "k");
         TestHost.StartMain();
         var login = TestHost.Find<UILoginManager>();
-        TestHost.Run("call UIQuickStartWindowController.ShowLogin", "wait", "call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.Run("press ShowLogin", "wait", "press ShowSignUp", "wait");
         string Continue(string email, string first, string password, string confirm)
         {
             TestHost.Run("set UILoginManager.emailField " + email, "set UILoginManager.firstNameField " + first, "set UILoginManager.lastNameField Byron",
                 "set UILoginManager.signUpPasswordField " + password, "set UILoginManager.confirmPasswordField " + confirm,
-                "call UILoginManager.OnSignUpContinueButton", "wait");
+                "press OnSignUpContinueButton", "wait");
             return TestHost.Find<UILoginManager>().signUpErrorText.Term;
         }
 
@@ -111,15 +128,16 @@ public class StartJobTests
     }
 
     [Fact]
-    public void AForgottenPasswordMailsAResetKeyToTheAddressTyped()
+    public void AForgottenPasswordMailsAResetKeyToTheAddressTypedInTheLogInTab()
     {
         var account = Shell.Account(true);
         TestHost.StartMain();
         var login = TestHost.Find<UILoginManager>();
-        TestHost.Run("set UILoginManager.usernameField " + account.Email, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
+        // The Log in tab brings the window to its login height first.
+        TestHost.Run("press ShowLogin", "wait", "set UILoginManager.usernameField " + account.Email, "press ShowForgotPassword", "wait");
         Assert.Equal((true, account.Email), (login.forgotPasswordPanel.activeSelf, login.forgotPasswordEmailField.text));
 
-        TestHost.Run("call UILoginManager.OnSendForgotPasswordButton", "wait");
+        TestHost.Run("press OnSendForgotPasswordButton", "wait");
 
         Assert.True(login.forgotPasswordSentPanel.activeSelf);
         Assert.Contains(TestHost.Server.Outbox, m => m.To == account.Email && m.Body == "key=" + account.ResetKey);
@@ -138,7 +156,7 @@ public class StartJobTests
 
         TestHost.LogIn(inactive.Email, inactive.Password, succeeds: false);
         Assert.Equal((false, true), (login.loginErrorPanel.activeSelf, login.inactiveAccountPanel.activeSelf));
-        TestHost.Run("call UILoginManager.OnResendActivationButton", "wait");
+        TestHost.Run("press OnResendActivationButton", "wait");
 
         Assert.Equal((false, true), (login.inactiveAccountPanel.activeSelf, login.activationSentPanel.activeSelf));
         Assert.Contains(TestHost.Server.Outbox, m => m.To == inactive.Email && m.Body == "key=" + inactive.ActivationKey);
@@ -149,12 +167,11 @@ public class StartJobTests
     public void TheLoginWindowsSignUpAndLoginButtonsEnterTheirTabsStates()
     {
         TestHost.StartMain();
-        var window = TestHost.Find<UIQuickStartWindowController>();
 
-        TestHost.Click(window, "ShowSignUp");
-        Assert.True(TestHost.WaitFor("SignUpTab"));
-        TestHost.Click(window, "ShowLogin");
+        TestHost.Run("press ShowLogin");
         Assert.True(TestHost.WaitFor("LoginTab"));
+        TestHost.Run("press ShowSignUp");
+        Assert.True(TestHost.WaitFor("SignUpTab"));
     }
 
     [Fact]

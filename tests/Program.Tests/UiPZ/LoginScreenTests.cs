@@ -1,74 +1,64 @@
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using DORRATEC;
 using TMPro;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The login screen's P–Z jobs: the window resizing between its forms, the sign-up page's field
-/// highlights, the sign-up's company page, the password reset from the e-mailed link, the update dialogue and the white-label features of
-/// the start.
+/// The login screen's P–Z jobs: its version label and the window resizing between its forms, the
+/// sign-up page's field highlights, the sign-up's company page, the password reset's checks, the
+/// update dialogue and the white-label features of the start.
 /// </summary>
 public class UiPZLoginScreenTests
 {
     [Fact]
-    public void SignUpAndLoginButtonsResizeTheWindowToTheirForms()
+    public void TheLoginWindowShowsTheVersionAndResizesToEachForm()
     {
         TestHost.StartMain();
+        Assert.Equal("v1.0.0", TestHost.Get("UIManager.txtVersionList.0"));
+        // Without a link the reset and registration panels stay closed.
+        Assert.False(TestHost.Find<UIResetPassword>().gameObject.activeSelf || TestHost.Find<UICompletedRegistration>().gameObject.activeSelf);
         var login = TestHost.Find<UILoginManager>();
         var window = login.uiQuickStartWindowController.GetComponent<RectTransform>();
 
-        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.Run("press ShowLogin", "wait");
+        Assert.Equal(920f, window.sizeDelta.y);
+        Assert.True(login.loginPanel.activeSelf);
+        Assert.True(login.uiQuickStartWindowController.buttonsPanel.activeSelf);
+
+        TestHost.Run("press ShowSignUp", "wait");
         Assert.Equal(720f, window.sizeDelta.y);
         Assert.True(login.signUpPanel.activeSelf);
         Assert.False(login.loginPanel.activeSelf);
         Assert.False(login.uiQuickStartWindowController.buttonsPanel.activeSelf);
-
-        TestHost.Run("set UILoginManager.usernameField " + TestHost.User, "call UIQuickStartWindowController.ShowForgotPassword", "wait");
-        Assert.Equal(920f, window.sizeDelta.y);
-        Assert.True(login.forgotPasswordPanel.activeSelf);
-        Assert.Equal(TestHost.User, login.forgotPasswordEmailField.text);
-        Assert.False(login.signUpPanel.activeSelf);
-
-        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "call UIQuickStartWindowController.ShowLogin", "wait");
-        Assert.Equal(920f, window.sizeDelta.y);
-        Assert.True(login.loginPanel.activeSelf);
-        Assert.True(login.uiQuickStartWindowController.buttonsPanel.activeSelf);
-        Assert.False(login.signUpPanel.activeSelf);
     }
 
     [Fact]
-    public void CompanyPageHandsTheCompanyToTheSignedUpAccount()
+    public void CompanyPageHandsTheCompanyAndThePlacePickedToTheSignedUpAccount()
     {
         TestHost.StartMain();
         string email = "pz-" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@harbour.example";
         int events = TestHost.Server.AnalyticsEvents.Count;
-        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField " + email,
+        TestHost.Run("press ShowSignUp", "wait", "set UILoginManager.emailField " + email,
             "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
-            "set UILoginManager.confirmPasswordField " + Pz.Password, "call UILoginManager.OnSignUpContinueButton", "wait");
+            "set UILoginManager.confirmPasswordField " + Pz.Password, "press OnSignUpContinueButton", "wait");
         var registration = TestHost.Find<UIRegistrationManager>();
         Assert.Equal(new[] { "", "Architect", "Interior Designer", "Contractor", "Facility Manager" }, registration.companyTypesDropdown.options.Select(o => o.text));
 
+        // The second row of each list: United States, California, San Francisco.
         TestHost.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyAddressField \"12 Quay Street\"",
-            "set UIRegistrationManager.companyPostcodeField \"M5J 2N8\"", "set UIRegistrationManager.companyTypesDropdown \"Interior Designer\"",
-            "set UIRegistrationManager.locationInfo.countriesDropdownListToggle true", "wait");
-        Row(registration.locationInfo.countryItemListTransform, "Canada").SetSelectedCountry();
-        TestHost.Run("wait");
-        Row(registration.locationInfo.stateItemListTransform, "Ontario").SetSelectedState();
-        TestHost.Run("wait");
-        Row(registration.locationInfo.cityItemListTransform, "Toronto").SetSelectedCity();
-        TestHost.Run("call UIRegistrationManager.ConfirmInformation", "wait");
+            "set UIRegistrationManager.companyPostcodeField 94105", "set UIRegistrationManager.companyTypesDropdown \"Interior Designer\"",
+            "press CountryList", "wait", "press \"CountryItem(Clone)\" 1", "wait", "press \"StateItem(Clone)\" 1", "wait", "press \"CityItem(Clone)\" 1",
+            "press ConfirmInformation", "wait");
         Assert.True(registration.indexController.rolePanel.activeSelf);
         Assert.False(registration.indexController.companyInfoPanel.activeSelf);
         Assert.Equal(420f, registration.indexController.GetComponent<RectTransform>().offsetMin.y);
 
-        TestHost.Run("call UILoginManager.OnSignUpButton", "wait");
+        TestHost.Run("press OnSignUpButton", "wait");
         var account = TestHost.Server.Accounts[email];
         var office = TestHost.Server.Offices[TestHost.Server.UserOffice[account.UserId]];
-        Assert.Equal(("Harbour Works", "12 Quay Street", "M5J 2N8"), ((string)office["officeName"], (string)office["address1"], (string)office["postalZip"]));
-        Assert.Equal(("Canada", "Ontario", "Toronto"), ((string)office["location"]["country"]["value"], (string)office["location"]["province"]["value"], (string)office["location"]["city"]["value"]));
+        Assert.Equal(("Harbour Works", "12 Quay Street", "94105", 2L), ((string)office["officeName"], (string)office["address1"], (string)office["postalZip"], (long)office["firmTypeId"]));
+        Assert.Equal(("United States", "California", "San Francisco"), ((string)office["location"]["country"]["value"], (string)office["location"]["province"]["value"], (string)office["location"]["city"]["value"]));
         var recorded = TestHost.Server.AnalyticsEvents.Skip(events).Select(e => (string)e["event_type"]).ToList();
         Assert.Contains("Step 2 - Organization type", recorded);
         Assert.Contains("Sign Up - Step 3", recorded);
@@ -81,7 +71,7 @@ public class UiPZLoginScreenTests
     public void SignUpFieldsShowWhenTheyAreSelectedAndThatTheyAreRequired()
     {
         TestHost.StartMain();
-        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.Run("press ShowSignUp", "wait");
         var field = TestHost.Find<UILoginManager>().firstNameField;
         var highlight = field.GetComponent<UIInputFieldHighlight>();
         Assert.NotEqual(highlight.selectedColour, highlight.invalidColour);
@@ -101,13 +91,13 @@ public class UiPZLoginScreenTests
     public void CompanyPageMarksWhatIsMissingAndStays()
     {
         TestHost.StartMain();
-        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait", "set UILoginManager.emailField pz-missing@harbour.example",
+        TestHost.Run("press ShowSignUp", "wait", "set UILoginManager.emailField pz-missing@harbour.example",
             "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
-            "set UILoginManager.confirmPasswordField " + Pz.Password, "call UILoginManager.OnSignUpContinueButton", "wait");
+            "set UILoginManager.confirmPasswordField " + Pz.Password, "press OnSignUpContinueButton", "wait");
         var registration = TestHost.Find<UIRegistrationManager>();
 
         TestHost.Run("set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyTypesDropdown 2",
-            "set UIRegistrationManager.companyTypesDropdown 0", "call UIRegistrationManager.ConfirmInformation", "wait");
+            "set UIRegistrationManager.companyTypesDropdown 0", "press ConfirmInformation", "wait");
 
         Assert.Equal("", registration.companyNameRequiredField.errorText.Term);
         Assert.Equal("Required", registration.companyAddressRequiredField.errorText.Term);
@@ -117,34 +107,12 @@ public class UiPZLoginScreenTests
         Assert.False(registration.indexController.rolePanel.activeSelf);
     }
 
-    static UIRegistrationListItem Row(Transform list, string name) =>
-        list.GetComponentsInChildren<UIRegistrationListItem>().First(row => row.listItemName.text == name);
-
     [Fact]
-    public void ResetLinkSavesAStrongConfirmedPassword()
-    {
-        string email = Pz.NewAccount();
-        TestHost.Api(HttpMethod.Post, "/forgotpassword", new JsonObject { ["email"] = email }, null);
-        TestHost.StartMain();
-
-        TestHost.Run("call UIManager.OnResetPassword " + Pz.Key(email),
-            "set UIResetPassword.newPasswordField Tide-Harbour-42",
-            "set UIResetPassword.confirmPasswordField Tide-Harbour-42",
-            "call UIResetPassword.OnSaveButton", "wait");
-
-        var reset = TestHost.Find<UIResetPassword>();
-        Assert.False(reset.loginButtons.activeSelf);
-        Assert.True(reset.resetPasswordSuccessfulPanel.activeSelf);
-        Assert.False(reset.resetPasswordFailurePanel.activeSelf);
-        Assert.False(reset.resetPasswordPanel.activeSelf);
-        Assert.Equal("Tide-Harbour-42", TestHost.Server.Accounts[email].Password);
-    }
-
-    [Fact]
-    public void ResetRefusesShortLetterOnlyOrUnconfirmedPasswordsWithoutAsking()
+    public void ResetRefusesWeakOrUnconfirmedPasswordsWithoutAskingAndAWrongKeyOffersToTryAgain()
     {
         TestHost.StartMain();
         var reset = TestHost.Find<UIResetPassword>();
+        // The start opens the form for a reset link with this key.
         TestHost.Run("call UIManager.OnResetPassword no-such-key");
         foreach (var (password, confirm, newError, confirmError) in new[]
         {
@@ -154,13 +122,22 @@ public class UiPZLoginScreenTests
         })
         {
             TestHost.Run("set UIResetPassword.newPasswordField " + password, "set UIResetPassword.confirmPasswordField " + confirm,
-                "call UIResetPassword.OnSaveButton", "wait");
+                "press OnSaveButton", "wait");
             Assert.Equal(newError ? "Please input minimum of 9 characters with at least 1 letter and number." : "", reset.newPasswordErrorText.Term);
             Assert.Equal(confirmError ? "The password and confirmation password do not match." : "", reset.confirmPasswordErrorText.Term);
             // Nothing was sent: a request with this key would have shown the failure.
             Assert.False(reset.resetPasswordFailurePanel.activeSelf);
             Assert.True(reset.resetPasswordPanel.activeSelf);
         }
+
+        // A strong confirmed password with a key the server doesn't know: the failure, whose
+        // button closes the form for the forgotten-password form.
+        TestHost.Run("set UIResetPassword.newPasswordField Tide-Harbour-42", "set UIResetPassword.confirmPasswordField Tide-Harbour-42",
+            "press OnSaveButton", "wait");
+        Assert.True(reset.resetPasswordFailurePanel.activeSelf);
+        TestHost.Run("press OnTryAgainButton", "wait");
+        Assert.False(reset.gameObject.activeSelf);
+        Assert.True(TestHost.Find<UILoginManager>().forgotPasswordPanel.activeSelf);
     }
 
     [Fact]
@@ -177,10 +154,12 @@ public class UiPZLoginScreenTests
             Assert.Equal("https://dorratec-installer.example/prod/setup-1.0.0.exe", dialogue.LinkBox.text);
             Assert.Equal(1f, dialogue.canvas.alpha);
             Assert.True(dialogue.canvas.interactable);
-            Assert.Contains("Application.OpenURL: https://dorratec-installer.example/prod/setup-1.0.0.exe", TestHost.Run("call UIUpdateDialogue.LinkClicked"));
-            TestHost.Run("call UIUpdateDialogue.OnHoverLink");
+            Assert.Contains("Application.OpenURL: https://dorratec-installer.example/prod/setup-1.0.0.exe", TestHost.Run("press LinkClicked"));
+            // The pointer over the link underlines it, leaving it clears that.
+            var link = dialogue.GetComponentInChildren<UnityEngine.EventSystems.EventTrigger>();
+            link.OnPointerEnter(null);
             Assert.Equal(FontStyles.Underline, dialogue.LinkBox.fontStyle);
-            TestHost.Run("call UIUpdateDialogue.onExitHoverLink");
+            link.OnPointerExit(null);
             Assert.Equal(FontStyles.Normal, dialogue.LinkBox.fontStyle);
 
             // Leaving the state fades it out again.

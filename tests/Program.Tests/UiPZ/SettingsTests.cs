@@ -19,11 +19,11 @@ public class UiPZSettingsTests
             Assert.Equal("v1.0.0", TestHost.Get("UISettingsManager.versionNumberText"));
             Assert.Equal("1920 x 1080 (Recommended)", TestHost.Get("UISettingsManager.resolutionDropdown"));
 
-            // The menu's button opens it.
-            TestHost.Find<UISettingsManager>().transform.parent.gameObject.SetActive(true);
-            TestHost.Run("set UISettingsManager.imperialToggle true", "set UISettingsManager.remoteHideToggle true",
-                "set UISettingsManager.tutorialShowToggle false", "set UISettingsManager.resolutionDropdown \"1600 x 900\"",
-                "set UISettingsManager.windowedToggle true");
+            // The toolbar's button opens it; the tutorial can't start from the login screen.
+            TestHost.Run("press SettingsButton", "wait");
+            Assert.Contains("not interactable", TestHost.Run("press OnStartTutorialButton"));
+            Assert.Equal("You must load a spec before you start the tutorial", TestHost.Get("UISettingsManager.startTutorialButtonTooltip.tooltipText"));
+            TestHost.Run("press Imperial", "press RemoteHide", "press TutorialShow", "set UISettingsManager.resolutionDropdown \"1600 x 900\"", "press Windowed");
             Assert.False(UISettingsManager.isMetric);
             Assert.False(UISettingsManager.isRemoteOn);
             Assert.False(TestHost.Find<UISettingsManager>().remoteControlPanel.activeSelf);
@@ -31,7 +31,7 @@ public class UiPZSettingsTests
             Assert.Equal((FullScreenMode.Windowed, 1600, 900), (Screen.fullScreenMode, Screen.width, Screen.height));
             Assert.Equal(0, PlayerPrefs.GetInt("METRIC_ON"));
             Assert.Equal(1, PlayerPrefs.GetInt("RESOLUTION_INDEX"));
-            Assert.Contains("Application.OpenURL: https://vendor-home.example/", TestHost.Run("call UISettingsManager.OnDORRATECLinkButton"));
+            Assert.Contains("Application.OpenURL: https://vendor-home.example/", TestHost.Run("press OnDORRATECLinkButton"));
 
             // The next start, as a new process: the choices come back from the saved preferences,
             // with the language the login screen saved.
