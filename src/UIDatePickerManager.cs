@@ -71,7 +71,9 @@ public class UIDatePickerManager : MonoBehaviour
         {
             int pickedDay = day;
             Button button = Instantiate(dayButtonPrefab, dayButtonsContainer);
-            button.GetComponentInChildren<TMP_Text>().text = day.ToString();
+            // The days may be made while the picker is still closed (the bid date sets its month
+            // before opening it).
+            button.gameObject.GetComponentInChildren<TMP_Text>(true).text = day.ToString();
             button.onClick.AddListener(() => SelectDay(pickedDay));
             dayButtons.Add(button);
         }

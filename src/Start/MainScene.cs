@@ -324,7 +324,7 @@ public static class MainScene
         var selection = uiManager.uiSpecSelectionManager = SpecSelection(canvas, application);
         var panels = RoomPanels(canvas, uiManager, floorTile);
         drawingEditor.drawingEditorCamera.leftMenu = panels.toolbar.leftMenu;
-        var dialogs = Dialogs(canvas);
+        var dialogs = Dialogs(canvas, selection);
         TourQualityAndBranding(mainCamera, canvas, uiManager, panels.toolbar);
 
         // The scene's state events: what entering and leaving states call beside code's own
@@ -462,6 +462,22 @@ public static class MainScene
         // The masters row's tooltip lists its rooms.
         selection.mastersListItemPrefab = Prefab<UIMastersSelection>("MastersListItem", typeof(UITooltipController));
         selection.projectTabPrefab = Prefab<UIProjectSelectionTab>("ProjectTab", typeof(Toggle));
+        // A card's click opens its spec, project or masters; its options button shows the card's
+        // options there. A project's tab closes with its button.
+        var specCard = selection.specListItemPrefab.GetComponent<UISpecSelection>();
+        var projectCard = selection.projectListItemPrefab.GetComponent<UIProjectSelection>();
+        var mastersCard = selection.mastersListItemPrefab.GetComponent<UIMastersSelection>();
+        var projectTab = selection.projectTabPrefab.GetComponent<UIProjectSelectionTab>();
+        using (EngineHost.BeginPrefab())
+        {
+            Button(specCard.gameObject, specCard.OnSelected);
+            specCard.editOptionsButton = Button(specCard.gameObject, specCard.OnEditOptionsButton).transform;
+            Button(projectCard.gameObject, projectCard.OnSelected);
+            projectCard.editOptionsButton = Button(projectCard.gameObject, projectCard.OnEditOptionsButton).transform;
+            Button(mastersCard.gameObject, mastersCard.OnSelected);
+            mastersCard.editOptionsButton = Button(mastersCard.gameObject, mastersCard.OnEditOptionsButton).transform;
+            Button(projectTab.gameObject, projectTab.OnCloseButton);
+        }
         // The specs list is the one shown first.
         selection.optionsToggleGroup = selection.gameObject.AddComponent<ToggleGroup>();
         selection.specsToggle = Panel<Toggle>(selection.transform, "SpecsToggle");
@@ -473,19 +489,28 @@ public static class MainScene
 
         selection.nextPageButton = Button(selection.gameObject, () => selection.OnNavigationButton(1), "NextPage");
         selection.previousPageButton = Button(selection.gameObject, () => selection.OnNavigationButton(-1), "PreviousPage");
-        selection.editSpecOptionsPanel = Panel<RectTransform>(selection.transform, "EditSpecOptions").gameObject;
+        // A spec card's options, rename and delete, and their dialogues, each with its cancel, hidden
+        // until they are asked for.
+        selection.editSpecOptionsPanel = Options(selection, "EditSpecOptions");
         selection.editSpecNamePanel = Panel<RectTransform>(selection.transform, "EditSpecName").gameObject;
         selection.deleteSpecConfirmPanel = Panel<RectTransform>(selection.transform, "DeleteSpecConfirm").gameObject;
         selection.newSpecConfirmButton = Button(selection.gameObject, selection.OnCreateNewSpecButton);
-        Button(selection.editSpecOptionsPanel, selection.OnEditNameButton);
-        Button(selection.editSpecOptionsPanel, selection.OnDeleteButton);
+        Option(selection.editSpecOptionsPanel, selection.OnEditNameButton);
+        Option(selection.editSpecOptionsPanel, selection.OnDeleteButton);
         selection.editSpecConfirmButton = Button(selection.editSpecNamePanel, selection.OnEditNameConfirmButton);
         Button(selection.deleteSpecConfirmPanel, selection.OnDeleteConfirmButton);
-        // The one masters tab: hidden until a masters opens, its toggle one of the list's options.
+        foreach (var dialogue in new[] { selection.editSpecNamePanel, selection.deleteSpecConfirmPanel })
+        {
+            Button(dialogue, () => dialogue.SetActive(false), "Cancel" + dialogue.name);
+            dialogue.SetActive(false);
+        }
+        // The one masters tab: hidden until a masters opens, its toggle one of the list's options,
+        // with its close button.
         selection.mastersTab = Panel<UIMastersSelectionTab>(selection.transform, "MastersTab");
         selection.mastersTab.toggle = selection.mastersTab.gameObject.AddComponent<Toggle>();
         selection.mastersTab.toggle.group = selection.optionsToggleGroup;
         selection.mastersTab.toggle.onValueChanged.AddListener(selection.mastersTab.OnSelected);
+        Button(selection.mastersTab.gameObject, selection.mastersTab.OnCloseButton);
         selection.mastersTab.gameObject.SetActive(false);
         // The search runs as its field's editing ends and its cancel button clears it; the new and
         // edited names enable their confirm buttons; an option toggle turned on shows its list, a
@@ -499,28 +524,49 @@ public static class MainScene
         selection.editSpecNameField.onValueChanged.AddListener(selection.OnSpecNameEdit);
         foreach (var toggle in new[] { selection.specsToggle, selection.projectsToggle, selection.mastersToggle })
             toggle.onValueChanged.AddListener(on => { if (on) selection.ClearSearch(); });
-        var projectTab = selection.projectTabPrefab.GetComponent<UIProjectSelectionTab>();
         projectTab.GetComponent<Toggle>().onValueChanged.AddListener(projectTab.OnSelected);
-        // The masters' copy-to-project list: a hidden row the projects found are copied from; the
-        // search runs as its field's editing ends.
+        // The masters' copy-to-project list: a hidden row the projects found are copied from, whose
+        // click copies the masters there and closes the list; the search runs as its field's
+        // editing ends; its close button.
         var copy = Panel<UICopyToProjectOptions>(selection.transform, "CopyToProject");
         copy.CopyToProjectSelectionPrefab = Panel<UICopyToProjectSelection>(Panel<RectTransform>(copy.transform, "Projects"), "ProjectRow");
+        var row = copy.CopyToProjectSelectionPrefab.gameObject.AddComponent<Button>();
+        row.onClick.AddListener(copy.CopyToProjectSelectionPrefab.OnClick);
+        row.onClick.AddListener(() => copy.gameObject.SetActive(false));
         copy.CopyToProjectSelectionPrefab.gameObject.SetActive(false);
         copy.SearchField = Panel<TMP_InputField>(copy.transform, "Search");
         copy.SearchField.onEndEdit.AddListener(_ => copy.SearchProjects());
+        Button(copy.gameObject, () => copy.gameObject.SetActive(false), "CloseCopyToProject");
         copy.gameObject.SetActive(false);
-        // The project and masters rows' option boxes, put at the row's button; the masters' one
-        // opens the copy-to-project list.
-        selection.editProjectOptionsPanel = Panel<RectTransform>(selection.transform, "EditProjectOptions").gameObject;
-        Button(selection.editProjectOptionsPanel, selection.OnDeleteButton);
-        selection.editMastersOptionsPannel = Panel<RectTransform>(selection.transform, "EditMastersOptions").gameObject;
-        Button(selection.editMastersOptionsPannel, () => copy.gameObject.SetActive(true), "CopyToProject");
-        Button(selection.editMastersOptionsPannel, selection.OnDeleteButton);
+        // The project and masters cards' options (their Edit comes with the wizards): delete; the
+        // masters' also duplicate, copy to a new project, or open the copy-to-project list.
+        selection.editProjectOptionsPanel = Options(selection, "EditProjectOptions");
+        Option(selection.editProjectOptionsPanel, selection.OnDeleteButton);
+        selection.editMastersOptionsPannel = Options(selection, "EditMastersOptions");
+        Option(selection.editMastersOptionsPannel, selection.OnDuplicateMastersButton);
+        Option(selection.editMastersOptionsPannel, selection.CopyMastersToNewProject);
+        Option(selection.editMastersOptionsPannel, () => copy.gameObject.SetActive(true), "CopyToProject");
+        Option(selection.editMastersOptionsPannel, selection.OnDeleteButton);
         // My Space: a new spec from a floor plan.
         EntersState(Panel<Button>(selection.transform, "MySpace"), DORRATECState.CreateMySpace);
         selection.gameObject.SetActive(false);
         return selection;
     }
+
+    // A card's options: a box (the first child, which the list puts at the card's options button)
+    // over a background whose click closes them with nothing chosen; hidden until shown.
+    static GameObject Options(UISpecSelectionManager selection, string name)
+    {
+        var options = Panel<RectTransform>(selection.transform, name).gameObject;
+        Panel<RectTransform>(options.transform, "Box");
+        Button(options, () => { selection.ShowNoOptions(); options.SetActive(false); }, "ShowNoOptions");
+        options.SetActive(false);
+        return options;
+    }
+
+    // An option in the box: its handler, then the options close.
+    static void Option(GameObject options, UnityAction onClick, string name = null) =>
+        Button(options.transform.GetChild(0).gameObject, onClick, name).onClick.AddListener(() => options.SetActive(false));
 
     // The room editing screen: the toolbar the loading screen hides, and the panels that fill
     // while it shows (their lists need them active).
@@ -1056,7 +1102,7 @@ public static class MainScene
     }
 
     // The spec selection's and sign-up's dialogs; the windows start closed.
-    static (UIExploreDorratec explore, UICreateMySpace createMySpace) Dialogs(Transform canvas)
+    static (UIExploreDorratec explore, UICreateMySpace createMySpace) Dialogs(Transform canvas, UISpecSelectionManager selection)
     {
         var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
         explore.LayoutPrefab = Prefab<UILayoutType>("Layout", typeof(UITooltipController));
@@ -1098,9 +1144,10 @@ public static class MainScene
         var newProject = Panel<UINewProjectValidator>(Panel<RectTransform>(canvas, "NewProjectWindow"), "NewProject");
         newProject.indexControllerStepOne = Panel<UINewProjectIndexController>(newProject.transform, "StepOne");
         newProject.indexControllerStepTwo = Panel<UINewProjectIndexController>(newProject.transform, "StepTwo");
-        newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType");
+        newProject.buildingTypePrefab = Prefab<UIBuildingTypeButton>("BuildingType", typeof(Button));
         newProject.locationSelector = Location(newProject.transform, true);
         newProject.collaboratorTabPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorTab");
+        Permission(newProject.collaboratorTabPrefab, newProject.collaboratorTabPrefab.GetComponent<UINewProjectCollaboratorTab>().OnChangePermissions);
         newProject.collaboratorEmailButtonPrefab = Prefab<UINewProjectCollaboratorTab>("CollaboratorEmail");
         // Step one's required fields (the bid date takes its dashes as it is typed), a button per
         // building class, and the layout groups the steps and collaborator lists rebuild.
@@ -1115,9 +1162,10 @@ public static class MainScene
         var newMasters = Panel<UINewMastersValidator>(Panel<RectTransform>(canvas, "NewMastersWindow"), "NewMasters");
         newMasters.indexControllerStepOne = Panel<UINewProjectIndexController>(newMasters.transform, "StepOne");
         newMasters.indexControllerStepTwo = Panel<UINewProjectIndexController>(newMasters.transform, "StepTwo");
-        newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType");
+        newMasters.buildingTypePrefab = Prefab<UIMastersBuildingTypeButton>("MastersBuildingType", typeof(Button));
         newMasters.locationSelector = Location(newMasters.transform, true);
         newMasters.collaboratorTabPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorTab");
+        Permission(newMasters.collaboratorTabPrefab, newMasters.collaboratorTabPrefab.GetComponent<UINewMastersCollaboratorTab>().OnChangePermissions);
         newMasters.collaboratorEmailButtonPrefab = Prefab<UINewMastersCollaboratorTab>("MastersCollaboratorEmail");
         newMasters.gameObject.AddComponent<VerticalLayoutGroup>();
         newMasters.newProjectNameField = Panel<TMP_InputField>(newMasters.transform, "MastersName");
@@ -1136,13 +1184,63 @@ public static class MainScene
             Button(mastersClass.gameObject, mastersClass.OnButtonPressed);
             newMasters.buildingClassList.Add(mastersClass);
         }
+        // A building type's button picks it.
+        var projectType = newProject.buildingTypePrefab.GetComponent<UIBuildingTypeButton>();
+        newProject.buildingTypePrefab.GetComponent<Button>().onClick.AddListener(projectType.OnButtonPressed);
+        var mastersType = newMasters.buildingTypePrefab.GetComponent<UIMastersBuildingTypeButton>();
+        newMasters.buildingTypePrefab.GetComponent<Button>().onClick.AddListener(mastersType.OnButtonPressed);
+        // The collaborator's address is typed in its field.
+        newProject.collaboratorField = Panel<TMP_InputField>(newProject.transform, "Collaborator");
+        newMasters.collaboratorField = Panel<TMP_InputField>(newMasters.transform, "Collaborator");
+        Steps(newProject, newProject.indexControllerStepOne, newProject.indexControllerStepTwo, newProject.collaboratorField, newProject.AddCollaborator,
+            newProject.OnContinueButtonStepOne, newProject.OnContinueButtonStepTwo, newProject.OnFinishButton);
+        Steps(newMasters, newMasters.indexControllerStepOne, newMasters.indexControllerStepTwo, newMasters.collaboratorField, newMasters.AddCollaborator,
+            newMasters.OnContinueButtonStepOne, newMasters.OnContinueButtonStepTwo, newMasters.OnFinishButton);
+        // The bid date's button opens the date picker at the date typed; the picker's year is typed
+        // in.
+        Button(newProject.newProjectBidDateField.gameObject, newProject.OnBidDatePressed);
         var datePicker = Panel<UIDatePickerManager>(Panel<RectTransform>(canvas, "DatePickerWindow"), "DatePicker");
         datePicker.dayButtonPrefab = Prefab<Button>("Day").GetComponent<Button>();
         PrefabChild<TextMeshProUGUI>(datePicker.dayButtonPrefab.gameObject, "Label");
         datePicker.onDateSelected.AddListener(newProject.SetNewProjectBidDate);
+        datePicker.yearField = Panel<TMP_InputField>(datePicker.transform, "Year");
+        datePicker.yearField.onEndEdit.AddListener(datePicker.OnYearEdit);
+        // The spec list's New Project and New Master buttons open the wizards for a new one, the
+        // cards' Edit options for the card's (the list names it).
+        var projectWindow = newProject.transform.parent.gameObject;
+        var mastersWindow = newMasters.transform.parent.gameObject;
+        Button(selection.gameObject, () => { selection.ShowNoOptions(); projectWindow.SetActive(true); }, "NewProjectButton");
+        Button(selection.gameObject, () => { selection.ShowNoOptions(); mastersWindow.SetActive(true); }, "NewMastersButton");
+        Option(selection.editProjectOptionsPanel, () => projectWindow.SetActive(true), "EditProject");
+        Option(selection.editMastersOptionsPannel, () => mastersWindow.SetActive(true), "EditMasters");
         foreach (var window in new Component[] { newProject.transform.parent, newMasters.transform.parent, datePicker.transform.parent })
             window.gameObject.SetActive(false);
         return (explore, createMySpace);
+    }
+
+    // A wizard's buttons: its steps' continue and finish, the collaborator's add (the address
+    // typed in), and its close. A step done shows its summary, whose back button opens the step
+    // again and closes the next.
+    static void Steps(Component wizard, UINewProjectIndexController one, UINewProjectIndexController two, TMP_InputField collaborator,
+        UnityAction<string> addCollaborator, params UnityAction[] steps)
+    {
+        foreach (var step in steps) Button(wizard.gameObject, step);
+        Button(wizard.gameObject, () => addCollaborator(collaborator.text), "AddCollaborator");
+        Button(wizard.gameObject, () => wizard.transform.parent.gameObject.SetActive(false), "Close" + wizard.name);
+        one.collapsePanel = Panel<RectTransform>(one.transform, "Done").gameObject;
+        Button(one.collapsePanel, () => { one.Collapse(true); two.ResetToCollapse(false); }, "BackToStepOne");
+        two.collapsePanel = Panel<RectTransform>(two.transform, "Done").gameObject;
+        Button(two.collapsePanel, () => two.Collapse(true), "BackToStepTwo");
+        one.collapsePanel.SetActive(false);
+        two.collapsePanel.SetActive(false);
+    }
+
+    // A collaborator's permission list on its tab: owner, or removed.
+    static void Permission(GameObject tab, UnityAction<int> onChange)
+    {
+        var permission = PrefabChild<TMP_Dropdown>(tab, "Permission");
+        permission.AddOptions(new List<string> { "Owner", "Remove" });
+        permission.onValueChanged.AddListener(onChange);
     }
 
     static UIProductDetailManager ProductDetail(Transform canvas, string name)

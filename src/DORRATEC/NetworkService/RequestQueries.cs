@@ -404,8 +404,9 @@ namespace DORRATEC.NetworkService
                 {
                     address1 = projectInfo.address,
                     country = new { id = projectInfo.countryId, value = projectInfo.countryValue },
-                    province = new { id = projectInfo.provinceId, value = projectInfo.provinceValue },
-                    city = new { id = projectInfo.cityId, value = projectInfo.cityValue }
+                    // A province or city not chosen (id 0) is sent as none.
+                    province = projectInfo.provinceId == 0 ? null : new { id = projectInfo.provinceId, value = projectInfo.provinceValue },
+                    city = projectInfo.cityId == 0 ? null : new { id = projectInfo.cityId, value = projectInfo.cityValue }
                 },
                 building = new { buildingClasses = buildingClasses },
                 collaborators = projectInfo.collaborators ?? new CollaboratorInfo[0]

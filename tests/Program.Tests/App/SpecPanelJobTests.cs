@@ -141,7 +141,7 @@ public class SpecPanelJobTests
     {
         var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Copy Room"), withPlacedDrawing: true);
         Shell.Open(spec);
-        TestHost.Run("call UISpecProductController.SpecProductSelected", "wait");
+        TestHost.Run("press \"SpecProduct(Clone)\" 0", "wait");
 
         foreach (var button in new[] { "OnCopyButtonPressed", "OnDownloadRevitFileButtonPressed", "OnDownloadSpecSheetButtonPressed" })
             TestHost.Click(UIManager.Instance.uiSpecProductDetailManager, button);
@@ -165,7 +165,7 @@ public class SpecPanelJobTests
                 ["city"] = new System.Text.Json.Nodes.JsonObject { ["id"] = 1, ["value"] = "Springfield" },
             };
             Shell.Open(spec);
-            TestHost.Run("call UISpecProductController.SpecProductSelected", "wait");
+            TestHost.Run("press \"SpecProduct(Clone)\" 0", "wait");
             return UIManager.Instance.uiSpecProductDetailManager.priceForProduct.text;
         }
 
@@ -189,7 +189,7 @@ public class SpecPanelJobTests
             TestHost.NewDrawing(spec, "Faucet", productId);
             TestHost.Open(spec, "Draft Room");
             // A tester's debug panel shows drafts.
-            TestHost.Run("set SROptions.Current.ShowDrafts true", "call UISpecProductController.SpecProductSelected", "wait");
+            TestHost.Run("set SROptions.Current.ShowDrafts true", "press \"SpecProduct(Clone)\" 0", "wait");
             var card = UIManager.Instance.uiSpecProductDetailManager;
             Assert.True(card.draftTag.activeSelf && card.publishDraftButton.activeSelf);
 

@@ -40,7 +40,9 @@ public class SpecJobTests
         var rds = Net.Scene();
         string name = TestHost.Unique("Tower");
         var project = TestHost.Await(rds.CreateNewProject(Info(name)));
-        Assert.Equal(("Canada", 1200L), ((string)TestHost.Server.Projects[project.id].Data["location"]["country"]["value"], project.area));
+        // No province or city chosen: none sent.
+        var location = TestHost.Server.Projects[project.id].Data["location"];
+        Assert.Equal(("Canada", null, null, 1200L), ((string)location["country"]["value"], location["province"], location["city"], project.area));
         Assert.Equal(project.id, Assert.Single(TestHost.Await(rds.GetProjectsByNameAsync(10, 0, name)).projects).id);
 
         project.name = name + " B";

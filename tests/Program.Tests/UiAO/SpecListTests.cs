@@ -15,10 +15,10 @@ public class SpecListTests
 {
     static UISpecSelectionManager List => TestHost.Find<UISpecSelectionManager>();
 
-    // The spec list's masters toggle, as its click does.
-    static void ShowMasters()
+    // The spec list's masters, found by name.
+    static void ShowMasters(string name)
     {
-        TestHost.Run("set UISpecSelectionManager.mastersToggle true", "call UISpecSelectionManager.ClearSearch", "wait");
+        TestHost.Run("press MastersToggle", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
     }
 
     static UIMastersSelection Card(string name) => List.mastersList.Single(card => card.gameObject.activeSelf && card.mastersTitle.text == name);
@@ -30,7 +30,7 @@ public class SpecListTests
         Seed.Project(name, masters: true, buildingClass: "Commercial", collaborators: new[] { "lead@clinic.example", "site@clinic.example" });
         TestHost.StartMain();
         TestHost.LogIn();
-        ShowMasters();
+        ShowMasters(name);
 
         var card = Card(name);
         Assert.Equal(name, card.roomTitle.text);
@@ -41,13 +41,12 @@ public class SpecListTests
         Assert.Matches(@"^Last Update: \d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", card.lastUpdate.text);
         Assert.Same(card.collabSprite, card.mastersTypeIcon.sprite);
 
-        card.OnSelected();
-        TestHost.Run("wait");
+        TestHost.Run("press OnSelected 0", "wait");
         Assert.True(List.mastersTab.gameObject.activeSelf);
         Assert.Equal(name, List.mastersTab.tabName.text);
         Assert.True(List.isMaster);
         Assert.Equal(card.mastersId, List.projectIdToSearch);
-        TestHost.Run("call UIMastersSelectionTab.OnCloseButton", "wait");
+        TestHost.Run("press OnCloseButton", "wait");
         Assert.False(List.mastersTab.gameObject.activeSelf);
         Assert.True(List.mastersToggle.isOn);
     }
@@ -60,23 +59,23 @@ public class SpecListTests
         long projectId = (long)Seed.Project(project, buildingClass: "Commercial")["id"];
         TestHost.StartMain();
         TestHost.LogIn();
-        ShowMasters();
-        Card(masters).OnEditOptionsButton();
+        ShowMasters(masters);
+        TestHost.Run("press OnEditOptionsButton 0", "press CopyToProject", "wait");
 
         var copy = TestHost.Find<UICopyToProjectOptions>();
-        copy.gameObject.SetActive(true);
-        TestHost.Run("wait", $"set UICopyToProjectOptions.SearchField \"{project}\"", "wait");
+        TestHost.Run($"set UICopyToProjectOptions.SearchField \"{project}\"", "wait");
         var rows = copy.CopyToProjectSelectionPrefab.transform.parent.GetComponentsInChildren<UICopyToProjectSelection>();
         Assert.Equal(projectId.ToString(), rows.Single().projectId.text);
         Assert.StartsWith("Last Update: ", rows.Single().lastUpdate.text);
 
-        rows.Single().OnClick();
-        TestHost.Run("wait");
+        TestHost.Run("press \"ProjectRow(Clone)\" 0", "wait");
         var specs = TestHost.Server.Projects[projectId].Data["specs"].AsArray().Select(s => (string)s["name"]);
         Assert.Equal(new[] { project, masters }, specs);
         Assert.Equal(projectId.ToString(), List.projectIdToSearch);
+        Assert.False(copy.gameObject.activeSelf);
 
-        TestHost.Run("set UICopyToProjectOptions.SearchField \"no such project\"", "wait");
+        TestHost.Run("press MastersToggle", "wait", "press OnEditOptionsButton 0", "press CopyToProject", "wait",
+            "set UICopyToProjectOptions.SearchField \"no such project\"", "wait");
         Assert.True(copy.SearchPromptGO.activeSelf);
         Assert.Equal("No Search results found for \"no such project\"", copy.SearchPromptText.text);
         Assert.Empty(copy.CopyToProjectSelectionPrefab.transform.parent.GetComponentsInChildren<UICopyToProjectSelection>());

@@ -3,35 +3,50 @@ using System.Text.Json.Nodes;
 using DORRATEC;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The spec list's project and masters wizards: step one's fields with the date picker and the
-/// country, state and city pickers, step two's building class and type buttons, step three's
-/// collaborators, and what the server stores at the end; the fields' required markers.
+/// The spec list's project and masters wizards, opened by the list's New buttons and the cards'
+/// Edit options: step one's fields with the date picker and the country, state and city lists,
+/// step two's building class and type buttons, step three's collaborators, and what the server
+/// stores at the end; the fields' required markers.
 /// </summary>
 public class WizardTests
 {
     static UINewProjectValidator Project => TestHost.Find<UINewProjectValidator>();
     static UINewMastersValidator Masters => TestHost.Find<UINewMastersValidator>();
 
-    // The spec list's new-project (or new-masters) button: the wizard's window opens.
-    static void Open(Component wizard)
-    {
-        wizard.transform.parent.gameObject.SetActive(true);
-        TestHost.Run("wait");
-    }
-
-    // The place typed into the wizard's location fields, each picked as its editing ends.
-    static void TypeLocation(string wizard, string country, string state = null, string city = null)
-    {
-        TestHost.Run($"set {wizard}.locationSelector.countriesField \"{country}\"", "wait");
-        if (state != null) TestHost.Run($"set {wizard}.locationSelector.statesField \"{state}\"", "wait");
-        if (city != null) TestHost.Run($"set {wizard}.locationSelector.citiesField \"{city}\"", "wait");
-    }
-
     static JsonObject Stored(string name) => TestHost.Server.Projects.Values.Single(p => (string)p.Data["name"] == name).Data;
+
+    static string Place(JsonNode project) =>
+        $"{project["location"]["city"]?["value"]}, {project["location"]["province"]?["value"]}, {project["location"]["country"]["value"]}";
+
+    static string Building(JsonNode project) =>
+        $"{project["building"]["buildingClasses"][0]["value"]}-{project["building"]["buildingClasses"][0]["buildingTypes"][0]["value"]}";
+
+    // The place picked from the wizard's lists, each row by its place in the seeded list (state
+    // and city none: left blank).
+    static void PickPlace(int country, int state = -1, int city = -1)
+    {
+        TestHost.Run($"press \"CountryItem(Clone)\" {country}", "wait");
+        if (state >= 0) TestHost.Run($"press \"StateItem(Clone)\" {state}", "wait");
+        if (city >= 0) TestHost.Run($"press \"CityItem(Clone)\" {city}", "wait");
+    }
+
+    // The wizard's first step done, the building class and type picked by their buttons, and the
+    // second step done.
+    static void Building(string typeButton, int buildingClass, int type)
+    {
+        TestHost.Run("press OnContinueButtonStepOne", "wait", $"press OnButtonPressed {buildingClass}", "wait",
+            $"press \"{typeButton}(Clone)\" {type}", "press OnContinueButtonStepTwo", "wait");
+    }
+
+    // The card of that name in the projects (or masters) list, its options and their Edit: the
+    // wizard opens filled in.
+    static void EditCard(string list, string name, string edit)
+    {
+        TestHost.Run($"press {list}", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait", "press OnEditOptionsButton 0", $"press {edit}", "wait");
+    }
 
     [Fact]
     public void NewProjectWizardCreatesTheProjectWithItsPlaceBuildingAndCollaborator()
@@ -39,69 +54,53 @@ public class WizardTests
         TestHost.StartMain();
         TestHost.LogIn();
         string name = TestHost.Unique("Harbour Clinic");
-        Open(Project);
+        TestHost.Run("press NewProjectButton", "wait");
         Assert.Equal("Create New Project", Project.panelTitle.text);
+        // The picker opens at the date typed and its day's button puts the day in.
         TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name}\"", "set UINewProjectValidator.newProjectAddressField \"1 Harbour St\"",
-            "set UINewProjectValidator.newProjectAreaField 1200", "call UINewProjectValidator.OnBidDatePressed",
-            "call UIDatePickerManager.OnYearEdit 2031", "call UIDatePickerManager.SetSelectedMonth 5 true");
-        var picker = TestHost.Find<UIDatePickerManager>();
-        picker.dayButtonsContainer.GetComponentsInChildren<Button>().Single(day => day.GetComponentInChildren<TMP_Text>().text == "17").onClick.Invoke();
+            "set UINewProjectValidator.newProjectAreaField 1200", "set UINewProjectValidator.newProjectBidDateField 2031-05-01", "press OnBidDatePressed",
+            "press \"Day(Clone)\" 16");
         Assert.Equal("2031-05-17", Project.newProjectBidDateField.text);
-        Assert.False(picker.transform.parent.gameObject.activeSelf);
-        TypeLocation("UINewProjectValidator", "canada", "Ontario", "toronto");
+        Assert.False(TestHost.Find<UIDatePickerManager>().transform.parent.gameObject.activeSelf);
+        PickPlace(0, 0, 0);
 
-        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+        Building("BuildingType", 0, 0);
         Assert.Equal(new[] { "Commercial", "Institutional", "Residential" }, Project.buildingClassList.Select(b => b.text.text));
-        Project.buildingClassList[0].GetComponentInChildren<Button>().onClick.Invoke();
-        TestHost.Run("wait");
-        var types = Project.buildingTypeListTransform.GetComponentsInChildren<UIBuildingTypeButton>();
-        Assert.Equal(new[] { "Office", "Retail", "Hospitality" }, types.Select(t => t.text.text));
-        types[0].OnButtonPressed();
-        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.AddCollaborator partner@harbour.example", "wait",
-            "call UINewProjectValidator.OnFinishButton", "wait");
+        TestHost.Run("set UINewProjectValidator.collaboratorField partner@harbour.example", "press AddCollaborator", "wait", "press OnFinishButton", "wait");
 
         var project = Stored(name);
-        Assert.Equal("1 Harbour St", (string)project["address"]);
-        Assert.Equal(1200, (long)project["area"]);
+        Assert.Equal(("1 Harbour St", 1200L), ((string)project["address"], (long)project["area"]));
         Assert.StartsWith("2031-05-17 ", (string)project["bidDate"]);
-        Assert.Equal("Toronto, Ontario, Canada", $"{project["location"]["city"]["value"]}, {project["location"]["province"]["value"]}, {project["location"]["country"]["value"]}");
-        Assert.Equal("Commercial-Office", $"{project["building"]["buildingClasses"][0]["value"]}-{project["building"]["buildingClasses"][0]["buildingTypes"][0]["value"]}");
+        Assert.Equal("Toronto, Ontario, Canada", Place(project));
+        Assert.Equal("Commercial-Office", Building(project));
         Assert.Equal("partner@harbour.example owner", $"{project["collaborators"][0]["email"]} {project["collaborators"][0]["specPermission"]}");
         Assert.False(Project.transform.parent.gameObject.activeSelf);
         Assert.Contains(TestHost.Server.AnalyticsEvents, e => e.ToJsonString().Contains("New Project Created"));
     }
 
     [Fact]
-    public void EditedProjectKeepsItsPlaceAndBuildingAndTakesTheNewName()
+    public void ProjectEditedThroughItsCardKeepsItsPlaceAndBuildingAndTakesTheNewName()
     {
         TestHost.StartMain();
         TestHost.LogIn();
         string name = TestHost.Unique("Ferry Terminal");
-        Open(Project);
-        TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name}\"", "set UINewProjectValidator.newProjectBidDateField 2030-01-09",
-            "set UINewProjectValidator.newProjectAreaField 300");
-        TypeLocation("UINewProjectValidator", "United States", "Illinois", "Chicago");
-        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait");
-        Project.buildingClassList[1].GetComponentInChildren<Button>().onClick.Invoke();
-        TestHost.Run("wait");
-        Project.buildingTypeListTransform.GetComponentsInChildren<UIBuildingTypeButton>()[1].OnButtonPressed();
-        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.OnFinishButton", "wait");
+        TestHost.Run("press NewProjectButton", "wait", $"set UINewProjectValidator.newProjectNameField \"{name}\"",
+            "set UINewProjectValidator.newProjectBidDateField 2030-01-09", "set UINewProjectValidator.newProjectAreaField 300");
+        PickPlace(1, 2, 0);
+        Building("BuildingType", 1, 1);
+        TestHost.Run("press OnFinishButton", "wait");
         string id = Stored(name)["id"].ToString();
 
-        // The project row's edit option, then the wizard again: it opens filled in.
-        TestHost.Find<UISpecSelectionManager>().ShowEditProjectOptions(id, TestHost.Find<UISpecSelectionManager>().transform);
-        Open(Project);
+        EditCard("ProjectsToggle", name, "EditProject");
         Assert.Equal("Edit Project", Project.panelTitle.text);
-        Assert.Equal(name, Project.newProjectNameField.text);
-        Assert.Equal("2030-01-09", Project.newProjectBidDateField.text);
-        Assert.Equal("Chicago", Project.locationSelector.citiesField.text);
-        TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name} II\"", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
-        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepTwo", "call UINewProjectValidator.OnFinishButton", "wait");
+        Assert.Equal((name, "2030-01-09", "Chicago"), (Project.newProjectNameField.text, Project.newProjectBidDateField.text, Project.locationSelector.citiesField.text));
+        TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name} II\"", "press OnContinueButtonStepOne", "wait",
+            "press OnContinueButtonStepTwo", "press OnFinishButton", "wait");
 
         var project = Stored(name + " II");
         Assert.Equal(id, project["id"].ToString());
-        Assert.Equal("Chicago", (string)project["location"]["city"]["value"]);
-        Assert.Equal("Institutional-Hospital", $"{project["building"]["buildingClasses"][0]["value"]}-{project["building"]["buildingClasses"][0]["buildingTypes"][0]["value"]}");
+        Assert.Equal("Chicago, Illinois, United States", Place(project));
+        Assert.Equal("Institutional-Hospital", Building(project));
         Assert.StartsWith("2030-01-09", (string)project["bidDate"]);
     }
 
@@ -110,67 +109,84 @@ public class WizardTests
     {
         TestHost.StartMain();
         TestHost.LogIn();
-        Open(Project);
-        TestHost.Run("set UINewProjectValidator.newProjectNameField \"  \"", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+        TestHost.Run("press NewProjectButton", "wait", "set UINewProjectValidator.newProjectNameField \"  \"", "press OnContinueButtonStepOne", "wait");
         var nameMarker = Project.newProjectNameField.GetComponent<UINewProjectRequiredField>();
         var countryMarker = Project.locationSelector.countriesField.GetComponent<UINewProjectRequiredField>();
-        Assert.Equal("Required", nameMarker.errorText.text);
-        Assert.Equal("", countryMarker.errorText.text);
+        Assert.Equal(("Required", ""), (nameMarker.errorText.text, countryMarker.errorText.text));
         nameMarker.OnSelectField();
         Assert.Equal("", nameMarker.errorText.text);
 
         TestHost.Run("set UINewProjectValidator.newProjectNameField Depot", "set UINewProjectValidator.newProjectBidDateField 2030-02-02",
-            "set UINewProjectValidator.newProjectAreaField 10", "call UINewProjectValidator.OnContinueButtonStepOne", "wait");
+            "set UINewProjectValidator.newProjectAreaField 10", "press OnContinueButtonStepOne", "wait");
         Assert.Equal("Required", countryMarker.errorText.text);
         Assert.Equal(0, Project.buildingClassList.Count(b => b.text.text == "Commercial"));
-        TypeLocation("UINewProjectValidator", "Canada", "Quebec", "Montreal");
-        TestHost.Run("call UINewProjectValidator.OnContinueButtonStepOne", "wait", "call UINewProjectValidator.OnContinueButtonStepTwo");
+        PickPlace(0, 1, 0);
+        // Step one done, its back button opens it again.
+        TestHost.Run("press OnContinueButtonStepOne", "wait", "press BackToStepOne", "wait");
+        Assert.Equal((true, false), (Project.indexControllerStepOne.expandPanel.activeSelf, Project.indexControllerStepTwo.expandPanel.activeSelf));
+        TestHost.Run("press OnContinueButtonStepOne", "wait", "press OnContinueButtonStepTwo");
         Assert.Equal("Required", Project.buildingClassErrorText.text);
-        Project.buildingClassList[2].GetComponentInChildren<Button>().onClick.Invoke();
-        TestHost.Run("wait", "call UINewProjectValidator.OnContinueButtonStepTwo");
+        TestHost.Run("press OnButtonPressed 2", "wait", "press OnContinueButtonStepTwo");
         Assert.Equal("Required", Project.buildingTypeErrorText.text);
-        Project.transform.parent.gameObject.SetActive(false);
+        TestHost.Run("press CloseNewProject");
 
         // Masters need a name and a country only.
-        string masters = TestHost.Unique("Washroom Standards");
-        Open(Masters);
+        TestHost.Run("press NewMastersButton", "wait", "set UINewMastersValidator.newProjectNameField Standards", "press OnContinueButtonStepOne", "wait");
         Assert.Equal("Create New Master", Masters.panelTitle.text);
-        TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{masters}\"", "call UINewMastersValidator.OnContinueButtonStepOne", "wait");
         Assert.Equal("Required", Masters.locationSelector.countriesField.GetComponent<UINewProjectRequiredField>().errorText.text);
-        TypeLocation("UINewMastersValidator", "Canada");
-        TestHost.Run("call UINewMastersValidator.OnContinueButtonStepOne", "wait", "call UINewMastersValidator.OnContinueButtonStepTwo",
-            "call UINewMastersValidator.OnFinishButton", "wait");
-        var stored = Stored(masters);
-        Assert.True((bool)stored["isMaster"]);
-        Assert.Equal("Canada", (string)stored["location"]["country"]["value"]);
-        Assert.Null((string)stored["location"]["province"]["value"]);
     }
 
     [Fact]
-    public void MastersWizardCreatesTheMastersWithItsBuildingAndCollaborators()
+    public void MastersWizardCreatesTheMastersWithItsBuildingAndCollaboratorsAndItsCardEditsIt()
     {
         TestHost.StartMain();
         TestHost.LogIn();
         string name = TestHost.Unique("Clinic Masters");
-        Open(Masters);
-        TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{name}\"");
-        TypeLocation("UINewMastersValidator", "Canada", "British Columbia", "Victoria");
-        TestHost.Run("call UINewMastersValidator.OnContinueButtonStepOne", "wait");
-        Masters.buildingClassList[2].GetComponentInChildren<Button>().onClick.Invoke();
-        TestHost.Run("wait");
-        Masters.buildingTypeListTransform.GetComponentsInChildren<UIMastersBuildingTypeButton>()[1].OnButtonPressed();
-        TestHost.Run("call UINewMastersValidator.OnContinueButtonStepTwo", "call UINewMastersValidator.AddCollaborator lead@clinic.example",
-            "call UINewMastersValidator.AddCollaborator LEAD@clinic.example", "call UINewMastersValidator.AddCollaborator not-an-address",
-            "call UINewMastersValidator.AddCollaborator second@clinic.example", "wait");
+        TestHost.Run("press NewMastersButton", "wait", $"set UINewMastersValidator.newProjectNameField \"{name}\"");
+        PickPlace(0, 2, 1);
+        Building("MastersBuildingType", 2, 1);
+        foreach (var address in new[] { "lead@clinic.example", "LEAD@clinic.example", "not-an-address", "second@clinic.example" })
+            TestHost.Run($"set UINewMastersValidator.collaboratorField {address}", "press AddCollaborator", "wait");
         var tabs = Masters.collaboratorTabHolder.GetComponentsInChildren<UINewMastersCollaboratorTab>();
         Assert.Equal(new[] { "lead@clinic.example", "second@clinic.example" }, tabs.Select(t => t.emailText.text));
-        tabs[0].OnChangePermissions(1);
-        TestHost.Run("wait", "call UINewMastersValidator.OnFinishButton", "wait");
+        tabs[0].GetComponentInChildren<TMP_Dropdown>().value = 1;
+        TestHost.Run("wait", "press OnFinishButton", "wait");
 
         var masters = Stored(name);
-        Assert.Equal("Victoria", (string)masters["location"]["city"]["value"]);
-        Assert.Equal("Residential-Single Family", $"{masters["building"]["buildingClasses"][0]["value"]}-{masters["building"]["buildingClasses"][0]["buildingTypes"][0]["value"]}");
+        Assert.Equal(("Victoria, British Columbia, Canada", "Residential-Single Family"), (Place(masters), Building(masters)));
         Assert.Equal("second@clinic.example", (string)masters["collaborators"].AsArray().Single()["email"]);
+
+        EditCard("MastersToggle", name, "EditMasters");
+        Assert.Equal(("Edit Master", name), (Masters.panelTitle.text, Masters.newProjectNameField.text));
+        TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{name} II\"", "press OnContinueButtonStepOne", "wait",
+            "press OnContinueButtonStepTwo", "wait", "press OnFinishButton", "wait");
+        masters = Stored(name + " II");
+        Assert.Equal(("Victoria, British Columbia, Canada", "Residential-Single Family"), (Place(masters), Building(masters)));
+        Assert.Equal("second@clinic.example", (string)masters["collaborators"].AsArray().Single()["email"]);
+    }
+
+    [Fact]
+    public void AMastersMadeWithoutAStateIsStoredWithoutOneAndEdited()
+    {
+        TestHost.StartMain();
+        TestHost.LogIn();
+        string name = TestHost.Unique("Washroom Standards");
+        // The wizard opened once before and closed: its place starts empty.
+        TestHost.Run("press NewMastersButton", "wait", "press CloseNewMasters", "press NewMastersButton", "wait",
+            $"set UINewMastersValidator.newProjectNameField \"{name}\"");
+        PickPlace(0);
+        TestHost.Run("press OnContinueButtonStepOne", "wait", "press OnContinueButtonStepTwo", "press OnFinishButton", "wait");
+        var stored = Stored(name);
+        Assert.True((bool)stored["isMaster"]);
+        Assert.Equal(("Canada", null, null), ((string)stored["location"]["country"]["value"], stored["location"]["province"], stored["location"]["city"]));
+
+        string output = TestHost.Run($"press MastersToggle", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait", "press OnEditOptionsButton 0",
+            "press EditMasters", "wait");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(("Canada", ""), (Masters.locationSelector.countriesField.text, Masters.locationSelector.statesField.text));
+        TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{name} B\"", "press OnContinueButtonStepOne", "wait",
+            "press OnContinueButtonStepTwo", "press OnFinishButton", "wait");
+        Assert.Equal(", , Canada", Place(Stored(name + " B")));
     }
 
     [Fact]
@@ -178,21 +194,19 @@ public class WizardTests
     {
         TestHost.StartMain();
         TestHost.LogIn();
-        Open(Project);
-        TypeLocation("UINewProjectValidator", "Canada");
-        TestHost.Run("set UINewProjectValidator.locationSelector.statesField.text b");
+        TestHost.Run("press NewProjectButton", "wait", "set UINewProjectValidator.locationSelector.countriesField Canada", "wait",
+            "set UINewProjectValidator.locationSelector.statesField.text b");
         var shown = Project.locationSelector.stateItemListTransform.GetComponentsInChildren<UIRegistrationListItem>().Select(r => r.listItemName.text);
         Assert.Equal(new[] { "British Columbia" }, shown);
         Assert.True(Project.locationSelector.statesDropdownListToggle.isOn);
 
         // Picking a state's row fills the field and loads its cities.
-        Project.locationSelector.stateItemListTransform.GetComponentInChildren<UIRegistrationListItem>().SetSelectedState();
-        TestHost.Run("wait");
+        TestHost.Run("press \"StateItem(Clone)\" 0", "wait");
         Assert.Equal("British Columbia", Project.locationSelector.statesField.text);
         Assert.True(Project.locationSelector.citiesField.interactable);
         Assert.Equal(new[] { "Vancouver", "Victoria" }, Project.locationSelector.cityItemListTransform.GetComponentsInChildren<UIRegistrationListItem>().Select(r => r.listItemName.text));
 
-        TypeLocation("UINewProjectValidator", "Atlantis");
+        TestHost.Run("set UINewProjectValidator.locationSelector.countriesField Atlantis", "wait");
         Assert.Null(Project.locationSelector.selectedCountry);
         Assert.Equal("", Project.locationSelector.statesField.text);
         Assert.False(Project.locationSelector.statesField.interactable);

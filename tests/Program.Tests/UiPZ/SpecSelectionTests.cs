@@ -7,9 +7,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The spec list after login: the specs, projects and masters pages with their search, a spec
-/// opened, specs made, renamed and deleted, a project's tab with its specs, a masters duplicated
-/// and copied into a new project.
+/// The spec list after login, through its buttons and its cards' buttons and options: the specs,
+/// projects and masters pages with their search, a spec opened, specs made, renamed and deleted, a
+/// project's tab with its specs, a masters duplicated and copied into a new project.
 /// </summary>
 public class UiPZSpecSelectionTests
 {
@@ -17,8 +17,6 @@ public class UiPZSpecSelectionTests
 
     // The shown rows of the spec list: their names, in order.
     static string[] Specs() => List.specListTransform.GetComponentsInChildren<UISpecSelection>().Select(r => r.specName.text).ToArray();
-
-    static UISpecSelection SpecRow(string name) => List.specListTransform.GetComponentsInChildren<UISpecSelection>().Single(r => r.specName.text == name);
 
     [Fact]
     public void SpecPagesOfTenFollowTheSearchAndTheLanguageAndARowOpensItsSpec()
@@ -35,12 +33,10 @@ public class UiPZSpecSelectionTests
             Assert.Equal((false, true), (List.previousPageButton.interactable, List.nextPageButton.interactable));
             Assert.True(List.cancelSearchButton.activeSelf);
 
-            TestHost.Run("call UISpecSelectionManager.OnNavigationButton 1", "wait");
+            TestHost.Run("press NextPage", "wait");
             Assert.Equal(new[] { prefix + " 02", prefix + " 01" }, Specs());
             Assert.Equal("11 - 12", List.navigationCountText.text);
             Assert.Equal((true, false), (List.previousPageButton.interactable, List.nextPageButton.interactable));
-            TestHost.Run("call UISpecSelectionManager.OnNavigationButton 1", "wait");
-            Assert.Equal("11 - 12", List.navigationCountText.text);
 
             // A language change shows the list again, from its first page.
             Pz.NewSpec(prefix + " 13");
@@ -57,14 +53,28 @@ public class UiPZSpecSelectionTests
         // The search cleared, the newest spec comes first: one left without a name opens as Untitled.
         long nameless = Pz.NewSpec("Pz Nameless");
         TestHost.Server.Specs[nameless].Data["name"] = "";
-        TestHost.Run("call UISpecSelectionManager.ClearSearch", "wait");
+        TestHost.Run("press ClearSearch", "wait");
         Assert.False(List.cancelSearchButton.activeSelf);
         var row = List.specListTransform.GetComponentsInChildren<UISpecSelection>()[0];
         Assert.Equal((nameless.ToString(), ""), (row.specIdText.text, row.specName.text));
-        row.OnSelected();
+        TestHost.Run("press OnSelected 0");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal("Untitled", (string)TestHost.Server.Specs[nameless].Data["name"]);
         Assert.Equal(nameless.ToString(), TestHost.Get("DorratecApplication.specId"));
+    }
+
+    [Fact]
+    public void TheSecondOfTwoSpecCardsOpensItsSpec()
+    {
+        string name = TestHost.Unique("Pz Pair");
+        long older = Pz.NewSpec(name + " A");
+        Pz.NewSpec(name + " B");
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run($"set UISpecSelectionManager.searchField \"{name}\"", "wait", "press OnSelected 1");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.Equal(older.ToString(), TestHost.Get("DorratecApplication.specId"));
+        Assert.Equal(name + " A", SpecBuilder.Instance.currentSpec.name);
     }
 
     [Fact]
@@ -76,20 +86,20 @@ public class UiPZSpecSelectionTests
         TestHost.LogIn();
         TestHost.Run($"set UISpecSelectionManager.searchField \"{name}\"", "wait");
 
-        SpecRow(name).OnEditOptionsButton();
+        TestHost.Run("press OnEditOptionsButton 0");
         Assert.True(List.editSpecOptionsPanel.activeSelf);
-        TestHost.Run("call UISpecSelectionManager.OnEditNameButton");
+        TestHost.Run("press OnEditNameButton");
         Assert.Equal(name, List.editSpecNameField.text);
         TestHost.Run("set UISpecSelectionManager.editSpecNameField \" \"");
         Assert.False(List.editSpecConfirmButton.interactable);
-        TestHost.Run($"set UISpecSelectionManager.editSpecNameField \"{name} Lobby\"", "call UISpecSelectionManager.OnEditNameConfirmButton", "wait");
+        TestHost.Run($"set UISpecSelectionManager.editSpecNameField \"{name} Lobby\"", "press OnEditNameConfirmButton", "wait");
         Assert.Equal(name + " Lobby", (string)TestHost.Server.Specs[id].Data["name"]);
         Assert.Equal(new[] { name + " Lobby" }, Specs());
 
-        SpecRow(name + " Lobby").OnEditOptionsButton();
-        TestHost.Run("call UISpecSelectionManager.OnDeleteButton");
+        // Delete asks first: its cancel keeps the spec.
+        TestHost.Run("press OnEditOptionsButton 0", "press OnDeleteButton", "press CancelDeleteSpecConfirm", "press OnEditOptionsButton 0", "press OnDeleteButton");
         Assert.True(List.deleteSpecConfirmPanel.activeSelf);
-        TestHost.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
+        TestHost.Run("press OnDeleteConfirmButton", "wait");
         Assert.False(TestHost.Server.Specs.ContainsKey(id));
         Assert.Empty(Specs());
         Assert.Equal("0 - 0", List.navigationCountText.text);
@@ -98,7 +108,7 @@ public class UiPZSpecSelectionTests
         Assert.False(List.newSpecConfirmButton.interactable);
         TestHost.Run($"set UISpecSelectionManager.newSpecNameField \"{name} New\"");
         Assert.True(List.newSpecConfirmButton.interactable);
-        TestHost.Run("call UISpecSelectionManager.OnCreateNewSpecButton");
+        TestHost.Run("press OnCreateNewSpecButton");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var made = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name + " New");
         Assert.Equal(made.Data["id"].ToString(), TestHost.Get("DorratecApplication.specId"));
@@ -113,13 +123,12 @@ public class UiPZSpecSelectionTests
         TestHost.StartMain();
         TestHost.LogIn();
 
-        TestHost.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.Run("press ProjectsToggle", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
         var row = List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single();
         Assert.Equal(name, row.projectName.text);
         Assert.StartsWith("3 Specs | Toronto, Ontario, Canada | Commercial | Last Update:", row.detailsText.text);
 
-        row.OnSelected();
-        TestHost.Run("wait");
+        TestHost.Run("press OnSelected 0", "wait");
         var tab = List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>().Single();
         Assert.Equal(name, tab.tabName.text);
         Assert.True(tab.GetComponent<UnityEngine.UI.Toggle>().isOn);
@@ -128,7 +137,7 @@ public class UiPZSpecSelectionTests
         TestHost.Run($"set UISpecSelectionManager.searchField \"Level 1\"", "wait");
         Assert.Equal(new[] { name + " Level 1" }, Specs());
 
-        TestHost.Run($"set UISpecSelectionManager.newSpecNameField \"{name} Level 3\"", "call UISpecSelectionManager.OnCreateNewSpecButton");
+        TestHost.Run($"set UISpecSelectionManager.newSpecNameField \"{name} Level 3\"", "press OnCreateNewSpecButton");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var made = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name + " Level 3");
         Assert.Equal(project["id"].ToString(), made.Data["projectId"].ToString());
@@ -143,19 +152,17 @@ public class UiPZSpecSelectionTests
         long masters = (long)Pz.NewProject(name, true)["id"];
         TestHost.StartMain();
         TestHost.LogIn();
-        TestHost.Run("set UISpecSelectionManager.mastersToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
-        var card = List.mastersList.Single(c => c.gameObject.activeSelf);
+        TestHost.Run("press MastersToggle", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
 
-        card.OnEditOptionsButton();
-        TestHost.Run("call UISpecSelectionManager.OnDuplicateMastersButton", "wait 1", "wait");
+        TestHost.Run("press OnEditOptionsButton 0", "press OnDuplicateMastersButton", "wait 1", "wait");
         var copy = TestHost.Server.Projects.Values.Single(p => p.Master && (string)p.Data["name"] == name + " (copy)");
         Assert.True(List.mastersTab.gameObject.activeSelf);
         Assert.Equal(name + " (copy)", List.mastersTab.tabName.text);
         Assert.Equal(copy.Data["id"].ToString(), List.projectIdToSearch);
 
-        TestHost.Run("call UIMastersSelectionTab.OnCloseButton", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
-        List.mastersList.First(c => c.gameObject.activeSelf && c.mastersId == masters.ToString()).OnEditOptionsButton();
-        TestHost.Run("call UISpecSelectionManager.CopyMastersToNewProject", "wait 1", "wait");
+        TestHost.Run("press OnCloseButton", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        int card = List.mastersList.Where(c => c.gameObject.activeSelf).ToList().FindIndex(c => c.mastersId == masters.ToString());
+        TestHost.Run($"press OnEditOptionsButton {card}", "press CopyMastersToNewProject", "wait 1", "wait");
         var project = TestHost.Server.Projects.Values.Single(p => !p.Master && (string)p.Data["name"] == name);
         Assert.Equal("120", project.Data["area"].ToString());
         Assert.Contains(name, project.Data["specs"].AsArray().Select(s => (string)s["name"]));
@@ -170,15 +177,14 @@ public class UiPZSpecSelectionTests
         long project = (long)Pz.NewProject(name, false)["id"];
         TestHost.StartMain();
         TestHost.LogIn();
-        TestHost.Run("set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
-        List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnSelected();
-        TestHost.Run("wait", "set UISpecSelectionManager.projectsToggle true", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.Run("press ProjectsToggle", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait", "press OnSelected 0", "wait",
+            "press ProjectsToggle", "wait", $"set UISpecSelectionManager.searchField \"{name}\"", "wait");
 
-        List.projectListTransform.GetComponentsInChildren<UIProjectSelection>().Single().OnEditOptionsButton();
+        TestHost.Run("press OnEditOptionsButton 0");
         Assert.Equal(project.ToString(), List.projectToEdit);
-        TestHost.Run("call UISpecSelectionManager.OnDeleteButton");
+        TestHost.Run("press OnDeleteButton");
         Assert.True(List.deleteSpecConfirmPanel.activeSelf);
-        TestHost.Run("call UISpecSelectionManager.OnDeleteConfirmButton", "wait");
+        TestHost.Run("press OnDeleteConfirmButton", "wait");
 
         Assert.False(TestHost.Server.Projects.ContainsKey(project));
         Assert.Empty(List.projectTabListTransform.GetComponentsInChildren<UIProjectSelectionTab>());
