@@ -157,7 +157,8 @@ public static class MainScene
         gizmo.horizontalArrow.tag = "Gizmo";
         gizmo.horizontalArrow.transform.localPosition = new Vector3(0, 0, 0.5f);
         gizmo.horizontalArrow.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.05f, 0.2f);
-        new GameObject("ScreenShooter").AddComponent<ScreenShooter>().mainCamera = mainCamera;
+        var screenShooter = new GameObject("ScreenShooter").AddComponent<ScreenShooter>();
+        screenShooter.mainCamera = mainCamera;
         new GameObject("WhitelabelFeatureManager").AddComponent<UIWhitelabelFeatureManager>();
 
         var canvasObject = new GameObject("Canvas", typeof(RectTransform));
@@ -170,9 +171,12 @@ public static class MainScene
         uiManager.InitFade = Panel<UIFade>(canvas, "InitFade");
         uiManager.InitFade.fadeImg.Add(Panel<Image>(uiManager.InitFade.transform, "Overlay"));
 
-        // The room editor's instance must be set (its Awake) before its camera's Awake.
+        // The room editor's instance must be set (its Awake) before its camera's Awake. The wall
+        // decor placer goes before the camera too: a click that starts a door's drag is not taken
+        // for the camera's pan on the same frame.
         var roomEditor = Panel<UIRoomEditor>(canvas, "RoomEditor");
         roomEditor.mainCanvas = canvasObject.GetComponent<Canvas>();
+        var wallDecorPlacer = roomManager.wallDecorPlacer = new GameObject("WallDecorPlacer").AddComponent<WallDecorPlacer>();
         var roomEditorCamera = Child(new GameObject("RoomEditorCameraAnchor"), "RoomEditorCamera");
         roomEditor.roomEditorCamera = roomEditorCamera.AddComponent<Camera>();
         roomEditor.roomEditorCamera.orthographic = true;
@@ -185,11 +189,20 @@ public static class MainScene
         editorCamera.zoomSpeed = 0.5f;
         editorCamera.maxZoom = 2;
         editorCamera.minZoom = 10;
+        // It is on only in the 2D editor.
+        roomEditorCamera.SetActive(false);
         roomEditor.wallMarkerGuide = Prefab<UIFollowPoint>("WallMarker", typeof(Image));
         roomEditor.doorMarkerGuide = Prefab<UIFollowTarget>("DoorMarker", typeof(Image));
         roomEditor.windowMarkerGuide = Prefab<UIFollowTarget>("WindowMarker", typeof(Image));
         // A light's marker passes its clicks and drags on to the wall decor placer.
         roomEditor.lightMarkerGuide = Prefab<UIFollowTarget>("LightMarker", typeof(Image), typeof(UIFollowPointLight));
+        // The add buttons: a new door, window or light held to be placed.
+        foreach (var (type, name) in new[] { (WALL_DECOR_TYPE.Door, "AddDoor"), (WALL_DECOR_TYPE.Window, "AddWindow"), (WALL_DECOR_TYPE.Light, "AddLight") })
+        {
+            var decor = roomManager.wallDecorPrefabs.Find(p => p.GetComponent<WallDecorType>().type == type);
+            var add = Button(roomEditor.gameObject, () => wallDecorPlacer.StartHoldingWallDecorMode(decor), name).gameObject;
+            if (type == WALL_DECOR_TYPE.Light) roomEditor.addLightButton = add;
+        }
         roomEditor.wallScalePrefab = Prefab<RectTransform>("WallScale");
         PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "LeftBorder");
         PrefabChild<RectTransform>(roomEditor.wallScalePrefab, "RightBorder");
@@ -210,7 +223,8 @@ public static class MainScene
         roomEditor.lightOptions.lightEdit.gameObject.AddComponent<Button>().onClick.AddListener(roomEditor.lightOptions.lightEdit.ShowLightEditOptions);
         roomEditor.deleteWallPointOption = Panel<UIDeletePoint>(roomEditor.transform, "DeletePoint");
         roomEditor.deleteWallPointOption.gameObject.AddComponent<Button>().onClick.AddListener(roomEditor.deleteWallPointOption.RemoveWallPoint);
-        // The light editor, closed: its sliders' ranges (intensity, Kelvin) and their events.
+        // The light editor, closed: its sliders' ranges (intensity, Kelvin) and their events; its
+        // save and cancel buttons.
         var lightEditor = roomEditor.lightOptions.lightEdit.lightEditor = Panel<UILightEditor>(roomEditor.transform, "LightEditor");
         lightEditor.lightIntensityRange = new Vector2(0, 5000);
         lightEditor.lightTemperatureRange = new Vector2(1500, 10000);
@@ -221,19 +235,27 @@ public static class MainScene
         lightEditor.lightColorField = Panel<TMP_InputField>(lightEditor.transform, "Colour");
         lightEditor.lightColorField.onValueChanged.AddListener(lightEditor.OnColorFieldEdit);
         lightEditor.lightColorImage = Panel<Button>(lightEditor.transform, "ColourSwatch").gameObject.AddComponent<Image>();
+        Button(lightEditor.gameObject, lightEditor.OnSaveButton);
+        Button(lightEditor.gameObject, lightEditor.OnCancelButton);
         lightEditor.gameObject.SetActive(false);
         var divisions = roomEditor.finishTabWallDivisions = Panel<UIWallDivisionEditor>(roomEditor.transform, "WallDivisions");
-        divisions.trimTopSlider = Panel<UIWallDivision>(divisions.transform, "TrimTop");
+        // Its trim rows, hidden until a trim is on.
+        divisions.trimTopSlider = DivisionRow(Panel<Slider>(divisions.transform, "TrimTop"));
         divisions.trimTopSlider.isTopTrim = true;
-        divisions.trimBottomSlider = Panel<UIWallDivision>(divisions.transform, "TrimBottom");
+        divisions.trimBottomSlider = DivisionRow(Panel<Slider>(divisions.transform, "TrimBottom"));
         divisions.trimHeight = 0.05f;
-        // The hidden band row the editor copies for each division, with its remove button.
+        divisions.trimTopSlider.gameObject.SetActive(false);
+        divisions.trimBottomSlider.gameObject.SetActive(false);
+        // The hidden band row the editor copies for each division, with its remove button; the
+        // add button under the rows, a slider, adds a band at its own value (half way up at first).
         divisions.SlidersContainer = Panel<ContentSizeFitter>(divisions.transform, "Sliders");
         divisions.WallDivisionSlider = Panel<Slider>(divisions.SlidersContainer.transform, "DivisionSlider");
-        var division = divisions.WallDivisionSlider.gameObject.AddComponent<UIWallDivision>();
-        division.slider = divisions.WallDivisionSlider;
+        var division = DivisionRow(divisions.WallDivisionSlider);
         division.removeSliderbutton = Button(division.gameObject, division.RemoveDivision);
         division.gameObject.SetActive(false);
+        divisions.AddSliderIcon = Panel<Slider>(divisions.SlidersContainer.transform, "AddDivision");
+        divisions.AddSliderIcon.value = 0.5f;
+        divisions.AddSliderIcon.gameObject.AddComponent<Button>().onClick.AddListener(() => divisions.AddDivision(divisions.AddSliderIcon.value));
         // The trims' toggle buttons (their images show the trim on or off), save and cancel.
         divisions.TrimTopToggleImg = Button(divisions.gameObject, divisions.OnTopTrimToggled).gameObject.AddComponent<Image>();
         divisions.TrimBottomToggleImg = Button(divisions.gameObject, divisions.OnBottomTrimToggled).gameObject.AddComponent<Image>();
@@ -324,6 +346,13 @@ public static class MainScene
         var selection = uiManager.uiSpecSelectionManager = SpecSelection(canvas, application);
         var panels = RoomPanels(canvas, uiManager, floorTile);
         drawingEditor.drawingEditorCamera.leftMenu = panels.toolbar.leftMenu;
+        // The product editors' holder, which the drawing editor's camera makes room for beside the
+        // side panels.
+        drawingEditor.drawingEditorCamera.drawingEditorProducts = canvasObject.GetComponentInChildren<UIProductEditorControllerManager>(true).gameObject.AddComponent<VerticalLayoutGroup>();
+        RemoteControl(uiManager.settingsMenu.remoteControlPanel, cameraManager);
+        // One screenshot effect: the toolbar's captures turn it on, the screen shooter shows the
+        // picture and where it was saved.
+        panels.toolbar.screenShotEffect = (screenShooter.effectController = ScreenshotEffect(canvas)).gameObject;
         var dialogs = Dialogs(canvas);
         TourQualityAndBranding(mainCamera, canvas, uiManager, panels.toolbar);
 
@@ -339,12 +368,80 @@ public static class MainScene
         Listen(DORRATECState.DownloadPanel, panels.brochure.Init);
         // Entering the room starts the tutorial once a session while its setting is on.
         Listen(DORRATECState.RoomEdit3D, canvasObject.GetComponentInChildren<TutorialManager>(true).TryStartTutorial);
-        ListenExit(DORRATECState.RoomEdit2D, roomEditor.ExitEditMode, () => uiManager.editViews.UpdateViewBtnUI(false));
-        Listen(DORRATECState.RoomEdit2D, roomEditor.Init, () => uiManager.editViews.UpdateViewBtnUI(true));
+        ListenExit(DORRATECState.RoomEdit2D, roomEditor.ExitEditMode, () => uiManager.editViews.UpdateViewBtnUI(false), () => roomEditorCamera.SetActive(false));
+        Listen(DORRATECState.RoomEdit2D, () => roomEditorCamera.SetActive(true), roomEditor.Init, () => uiManager.editViews.UpdateViewBtnUI(true));
         Listen(DORRATECState.FirstPersonView, panels.toolbar.SetUpFirstPersonViewUI);
         ListenExit(DORRATECState.FirstPersonView, panels.toolbar.SetUpSceneViewUI);
         Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor);
         ListenExit(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(false));
+    }
+
+    // A wall division row on its slider: the slider, and the metres, feet and inches fields (feet
+    // and inches on the imperial panel) as their editing ends, give the editor the band's height.
+    static UIWallDivision DivisionRow(Slider slider)
+    {
+        var row = slider.gameObject.AddComponent<UIWallDivision>();
+        row.slider = slider;
+        UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(slider.onValueChanged, row.SliderValuechanged);
+        row.metersInput = Panel<TMP_InputField>(row.transform, "Meters");
+        row.imperialInputPannel = Panel<RectTransform>(row.transform, "Imperial").gameObject;
+        row.feetInput = Panel<TMP_InputField>(row.imperialInputPannel.transform, "Feet");
+        row.inchesInput = Panel<TMP_InputField>(row.imperialInputPannel.transform, "Inches");
+        foreach (var field in new[] { row.metersInput, row.feetInput, row.inchesInput })
+            UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(field.onEndEdit, row.InputValueChanged);
+        return row;
+    }
+
+    // The on-screen remote control of the room's camera: back to the default view, a wheel step in
+    // or out, an eighth of a turn either way, and half a metre's pan each way.
+    static void RemoteControl(GameObject panel, CameraManager cameraManager)
+    {
+        Button(panel, cameraManager.RecenterCamera);
+        Button(panel, () => cameraManager.Zoom(1), "ZoomIn");
+        Button(panel, () => cameraManager.Zoom(-1), "ZoomOut");
+        Button(panel, () => cameraManager.RotateY(-45), "RotateLeft");
+        Button(panel, () => cameraManager.RotateY(45), "RotateRight");
+        Button(panel, () => cameraManager.MoveVertical(0.5f), "MoveUp");
+        Button(panel, () => cameraManager.MoveVertical(-0.5f), "MoveDown");
+        Button(panel, () => cameraManager.MoveHorizontal(-0.5f), "MoveLeft");
+        Button(panel, () => cameraManager.MoveHorizontal(0.5f), "MoveRight");
+    }
+
+    // The screenshot effect, off until a capture turns it on: the picture on its frame, the line
+    // saying where it was saved, and its sound.
+    static ScreenshotEffectController ScreenshotEffect(Transform canvas)
+    {
+        var effect = Panel<ScreenshotEffectController>(canvas, "ScreenshotEffect");
+        effect.img = Panel<Image>(Panel<RectTransform>(effect.transform, "Frame"), "Picture");
+        effect.path = Panel<TextMeshProUGUI>(effect.transform, "Path");
+        effect.screenshotSound = effect.gameObject.AddComponent<AudioSource>();
+        var clip = new AnimatorController { defaultState = "Flash" };
+        clip.AddState("Flash", ScriptableObject.CreateInstance<ScreenshotClip>());
+        effect.gameObject.AddComponent<Animator>().runtimeAnimatorController = clip;
+        effect.gameObject.SetActive(false);
+        return effect;
+    }
+
+    // The effect's clip and its events, played as the effect is turned on (Unity's animator starts
+    // over then): the picture shown with the sound, then after a second and a half hidden and the
+    // effect turned off.
+    class ScreenshotClip : StateMachineBehaviour
+    {
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            var effect = animator.GetComponent<ScreenshotEffectController>();
+            effect.TurnScreenshotImgOn();
+            effect.PlayScreenShotClip();
+            effect.StartCoroutine(End(effect, animator));
+        }
+
+        static System.Collections.IEnumerator End(ScreenshotEffectController effect, Animator animator)
+        {
+            yield return new WaitForSeconds(1.5f);
+            effect.TurnScreenshotImgOff();
+            animator.Play("Flash", 0);
+            effect.TurnObjectOff();
+        }
     }
 
     // A state per DORRATECState (Init among them), each relaying enter and exit to StateManager.
@@ -539,6 +636,8 @@ public static class MainScene
             toolbar.OnRedoButtonPressed, toolbar.OnEraseButtonPressed, toolbar.OnTakeScreenshotButtonPressed,
             toolbar.OnTakeScreenshotButtonPressedHD, toolbar.FullRoomCapture, toolbar.OnExitButtonPressed })
             Button(toolbar.gameObject, onClick);
+        // The check for a newer copy of the spec's room on the server.
+        Button(toolbar.gameObject, uiManager.CheckForSyncUpdates);
         // The left menu and the button that slides it, which takes its Button from its own object.
         toolbar.leftMenu = Panel<RectTransform>(canvas, "LeftMenu");
         // It starts shown, its edge in from the screen's left (a positive x is the shown menu).
@@ -643,6 +742,8 @@ public static class MainScene
         uiManager.loadingScreenController.gameObject.SetActive(false);
 
         var tabs = uiManager.uiTabsMaterialManager = Panel<UITabsMaterialManager>(canvas, "TabsMaterial");
+        // Its chosen tab's title in the palette's primary colour, the other's in its disabled text colour.
+        (tabs.TabActive, tabs.TabInactive) = (Palette("primary", "main"), Palette("text", "disabled"));
         tabs.panelTitle = Label(tabs, "Title");
         tabs.productTile = Label(tabs, "ProductTile");
         tabs.productInfo = Label(tabs, "ProductInfo");
@@ -663,10 +764,18 @@ public static class MainScene
             tabs.matTabs.Add(tab);
         }
         tabs.prefabPaintsTile = Prefab<UIPaintSelector>("PaintTile", typeof(Image));
+        // A material tile's or a palette tile's click finishes the surface with it.
         tabs.prefabMaterialTile = Prefab<UITileSelector>("MaterialTile", typeof(Image));
-        // The palette's tabs: white, gray, red, yellow, green, blue.
+        tabs.prefabMaterialTile.AddComponent<Button>().onClick.AddListener(tabs.prefabMaterialTile.GetComponent<UITileSelector>().SelectedTile);
+        // The tiles' type filter: all types, or one.
+        var materialTypes = Panel<RectTransform>(tabs.matTabs[0].tabMatInfo.tabPanel.transform, "MaterialTypes").gameObject;
+        Button(materialTypes, tabs.ShowAllMaterialTypes);
+        foreach (MaterialTypes type in Enum.GetValues(typeof(MaterialTypes)))
+            Button(materialTypes, () => tabs.FilterOutByMaterialType((int)type), type.ToString());
+        // The palette's tabs: white, gray, red, yellow, green, blue; each shows its colours.
         var palette = tabs.paintColourPaletteManager = Panel<UIPaintColourPaletteManager>(tabs.transform, "PaintColourPalette");
         palette.paintTilePrefab = Prefab<UIPaintSelector>("PaletteTile", typeof(Image));
+        palette.paintTilePrefab.AddComponent<Button>().onClick.AddListener(palette.paintTilePrefab.GetComponent<UIPaintSelector>().SelectedTile);
         palette.tabsColours = new List<Image>();
         palette.tabs = new List<Button>();
         // The palette's own colour: a hex value typed in colours its swatch, a tile of the palette.
@@ -678,18 +787,24 @@ public static class MainScene
         hex.paintSelector.gameObject.AddComponent<Button>().onClick.AddListener(hex.paintSelector.SelectedTile);
         foreach (var colour in new[] { "White", "Gray", "Red", "Yellow", "Green", "Blue" })
         {
-            palette.tabs.Add(Panel<Button>(palette.transform, colour + "Tab"));
-            palette.tabsColours.Add(palette.tabs[palette.tabs.Count - 1].gameObject.AddComponent<Image>());
+            int index = palette.tabs.Count;
+            palette.tabs.Add(Button(palette.gameObject, () => palette.OnColourTabPress(index), colour + "Tab"));
+            palette.tabsColours.Add(palette.tabs[index].gameObject.AddComponent<Image>());
         }
 
-        // The wall options' three tabs.
+        // The wall options' three tabs, each a button that brings its panel forward (the finish
+        // tab's is locked for floors and ceilings).
         var wallOptions = uiManager.uITabWallOptionsManager = Panel<UITabWallOptionsManager>(canvas, "WallOptions");
         wallOptions.FinishTab = Panel<UITabWallOptionsController>(wallOptions.transform, "FinishTab");
         wallOptions.DivisionsTab = Panel<UITabWallOptionsController>(wallOptions.transform, "DivisionsTab");
         wallOptions.TrimTab = Panel<UITabWallOptionsController>(wallOptions.transform, "TrimTab");
         wallOptions.tabsList = new List<UIUnderlineTabController> { wallOptions.FinishTab, wallOptions.DivisionsTab, wallOptions.TrimTab };
         foreach (var tab in wallOptions.tabsList)
+        {
             tab.tabManager = wallOptions;
+            tab.gameObject.AddComponent<Button>().onClick.AddListener(tab.ClickTab);
+        }
+        wallOptions.FinishTabButton = wallOptions.FinishTab.GetComponent<Button>();
         // The catalogue: its result card's two tabs and nothing to replace yet, the filters' two.
         var catalogue = uiManager.uiProductCatalogManager = Panel<UIProductCatalogManager>(canvas, "ProductCatalog");
         // The results: a fixed pool of cards (each its own tooltip, clicked to show its series)
@@ -779,12 +894,17 @@ public static class MainScene
             roomCard.deleteButton = Button(roomCard.gameObject, roomCard.OnDeleteButton).gameObject;
         }
         Button(roomTemplates.gameObject, roomTemplates.OnCreateNewRoomButton);
+        // The panel offering to upload the rooms saved as templates, and its button.
+        uiManager.roomTemplateSyncPanel = Panel<RectTransform>(uiManager.transform, "RoomTemplateSync").gameObject;
+        Button(uiManager.roomTemplateSyncPanel, uiManager.SaveRoomTemplatesRemotely);
         var categories = Panel<UICategoryBrowseManager>(canvas, "CategoryBrowse");
         categories.Category = Prefab<UICategoryController>("Category");
         categories.ProductType = Prefab<UICategoryProductTypeController>("ProductType");
         categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
         var gallery = Panel<ImageGallery>(canvas, "Gallery");
         gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage", typeof(UITooltipController));
+        // The tiles' grid.
+        gallery.GalleryImagesContainer = Panel<GridLayoutGroup>(gallery.transform, "Images");
         // A tile's toggle selects it for download or delete.
         var tile = gallery.GalleryImagePrefab.GetComponent<UIGalleryImage>();
         tile.toggle = PrefabChild<Toggle>(tile.gameObject, "Select");

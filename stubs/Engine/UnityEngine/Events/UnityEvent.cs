@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Events: UnityEvent and UnityAction, lists of listeners that Invoke calls in order; the ones the scene builder wires are kept, with their targets mapped, by Instantiate.
-// UnityEditor.Events.UnityEventTools: a wired call with an argument, as the inspector sets it.
+// UnityEditor.Events.UnityEventTools: a wired call with an argument or none, as the inspector sets it.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -88,6 +88,14 @@ namespace UnityEngine.Events
             m_Persistent.Add(new PersistentCall { target = (Object)call.Target, method = call.Method, delegateType = call.GetType(), hasArgument = true, argument = argument });
         }
 
+        // A wired call of an object's method without arguments, on an event with or without an
+        // argument of its own.
+        internal void AddPersistentCall(UnityAction call)
+        {
+            if (m_Persistent == null) m_Persistent = new List<PersistentCall>();
+            m_Persistent.Add(new PersistentCall { target = (Object)call.Target, method = call.Method, delegateType = call.GetType() });
+        }
+
         // Removes what code added; the wired calls stay, as in Unity.
         protected void RemoveCall(Delegate call)
         {
@@ -150,6 +158,9 @@ namespace UnityEditor.Events
     {
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument) =>
             unityEvent.AddPersistentCall(call, argument);
+
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call) =>
+            unityEvent.AddPersistentCall(call);
 
         public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object =>
             unityEvent.AddPersistentCall(call, argument);
