@@ -21,36 +21,31 @@ public class ScreenshotJobTests
     static MainSceneTests.Seed.Made Room() => MainSceneTests.Seed.Spec(TestHost.Unique("Shot Room"), withPlacedDrawing: true);
 
     [Fact]
-    public void AStandardScreenshotIsSavedUploadedKeptWithTheSpecAndShownInTheGallery()
+    public void AStandardAndA4KScreenshotAreSavedUploadedAndShownAsTilesAndOnePickedIsDownloaded()
     {
         var spec = Room();
         Shell.Open(spec);
-        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        // The capture list's standard shot: the effect shows the picture as it is taken, and goes.
+        TestHost.Run("press ShowCaptureDropdown", "press OnTakeScreenshotButtonPressed");
+        var effect = TestHost.Find<ScreenshotEffectController>();
+        Assert.True(effect.img.transform.parent.gameObject.activeInHierarchy);
+        TestHost.Run("wait", "press ShowCaptureDropdown", "press OnTakeScreenshotButtonPressedHD", "wait");
+        Assert.False(effect.gameObject.activeSelf);
 
-        var shot = Assert.Single(StoredShots(spec));
-        string name = (string)shot["screenShotName"];
-        Assert.EndsWith("_SD", name);
-        Assert.Equal(0, (int)shot["imageType"]);
-        string file = Path.Combine(Application.persistentDataPath, "Screenshots", name + ".png");
-        Assert.Equal((1920, 1080), Size(File.ReadAllBytes(file)));
-        Assert.Equal((1920, 1080), Size(TestHost.Server.Files[(string)shot["screenShotId"]].Bytes));
-        Assert.Equal("Saved at " + Path.Combine(Application.persistentDataPath, "Screenshots", name), TestHost.Find<ScreenshotEffectController>().path.text);
-        var tile = Assert.Single(Tiles());
-        Assert.Equal((name, "SD", (string)shot["screenShotId"]), (tile.ssName, tile.imgeTypeText.text, tile.ssFileID));
-    }
+        var shots = StoredShots(spec);
+        Assert.Equal(2, shots.Count);
+        string name = (string)shots[0]["screenShotName"], name4K = (string)shots[1]["screenShotName"];
+        Assert.Equal((true, 0, true, 1), (name.EndsWith("_SD"), (int)shots[0]["imageType"], name4K.EndsWith("_4K"), (int)shots[1]["imageType"]));
+        Assert.Equal((1920, 1080), Size(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Screenshots", name + ".png"))));
+        Assert.Equal((1920, 1080), Size(TestHost.Server.Files[(string)shots[0]["screenShotId"]].Bytes));
+        Assert.Equal((3840, 2160), Size(TestHost.Server.Files[(string)shots[1]["screenShotId"]].Bytes));
+        Assert.Equal("Saved at " + Path.Combine(Application.persistentDataPath, "Screenshots", name4K), effect.path.text);
+        Assert.Equal(new[] { (name, "SD", (string)shots[0]["screenShotId"]), (name4K, "4K", (string)shots[1]["screenShotId"]) },
+            Tiles().Select(t => (t.ssName, t.imgeTypeText.text, t.ssFileID)));
 
-    [Fact]
-    public void A4KScreenshotIs3840By2160WhateverTheScreen()
-    {
-        var spec = Room();
-        Shell.Open(spec);
-        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressedHD", "wait");
-
-        var shot = Assert.Single(StoredShots(spec));
-        Assert.EndsWith("_4K", (string)shot["screenShotName"]);
-        Assert.Equal(1, (int)shot["imageType"]);
-        Assert.Equal((3840, 2160), Size(TestHost.Server.Files[(string)shot["screenShotId"]].Bytes));
-        Assert.Equal("4K", Assert.Single(Tiles()).imgeTypeText.text);
+        // The 4K tile picked by its toggle, then the gallery's download.
+        TestHost.Run("press Select 1", "press OnDownload", "wait");
+        Assert.Equal(new[] { name4K + ".png" }, Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Screenshots", spec.Id)).Select(Path.GetFileName));
     }
 
     // A spec whose config lists screenshots already uploaded: a standard one, a 4K one and a 360.

@@ -23,7 +23,7 @@ public class CaptureTests
         File.Delete(file);
         int events = TestHost.Server.AnalyticsEvents.Count;
 
-        TestHost.Run("call MainScreenController.FullRoomCapture", "wait");
+        TestHost.Run("press ShowCaptureDropdown", "press FullRoomCapture", "wait");
 
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(file).Take(2));
         Assert.Contains(Screenshots(spec), s => (int)s["imageType"] == (int)DORRATECImageType.pano);
@@ -48,15 +48,15 @@ public class CaptureTests
     public void TheCaptureListClosesAsA2DScreenshotIsTakenWithoutTheToolbarAndLeftMenu()
     {
         string spec = Misc.OpenRoom();
-        TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+        TestHost.Run("press SetOrthoView", "wait");
         var capture = TestHost.Find<UIScreenCaptureController>();
         var toolbar = UIManager.Instance.mainUIInterface.GetComponent<CanvasGroup>();
         var leftMenu = MainScreenController.Instance.leftMenu.GetComponent<CanvasGroup>();
         Assert.False(capture.captureDropdown.activeSelf);
 
-        Misc.Click("ShowCaptureDropdown");
+        TestHost.Run("press ShowCaptureDropdown");
         Assert.True(capture.captureDropdown.activeSelf);
-        Misc.Click("OnTakeScreenshotButtonPressed");
+        TestHost.Run("press OnTakeScreenshotButtonPressed");
         Assert.False(capture.captureDropdown.activeSelf);
         Assert.Equal((0f, 0f), (toolbar.alpha, leftMenu.alpha));
 

@@ -7,7 +7,8 @@ namespace RoomJobs
 {
     /// <summary>
     /// The room's editor camera (CameraManager on the orbit rig): mouse drags and the scroll wheel
-    /// through the console, the re-centre, and first-person view without a headset.
+    /// through the console, the on-screen remote control, and first-person view without a headset;
+    /// the 2D editor's camera, on only there.
     /// </summary>
     public class CameraJobTests
     {
@@ -54,7 +55,7 @@ namespace RoomJobs
             Assert.Equal(4f, Vector3.Distance(Anchor.position, new Vector3(0, 0.9f, 0)), 3);
 
             // Outside the 3D room (here the 2D room editor) the wheel does nothing.
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait 0.1", "scroll -1");
+            TestHost.Run("press SetOrthoView", "wait 0.1", "scroll -1");
             Assert.Equal(-1f, Camera.main.transform.localPosition.z, 3);
         }
 
@@ -70,10 +71,27 @@ namespace RoomJobs
             Rooms.Near(new Vector3(floorPoint.x, 0.9f, floorPoint.z), Anchor.position);
 
             Drag(1, 400, 300, 500, 300);
-            TestHost.Run("scroll -3", "call CameraManager.RecenterCamera", "wait");
+            TestHost.Run("scroll -3", "press RecenterCamera", "wait");
             Rooms.Near(new Vector3(0, 0.9f, 0), Anchor.position);
             Rooms.Near(new Vector3(30, 0, 0), Anchor.eulerAngles);
             Assert.Equal(-6f, Camera.main.transform.localPosition.z, 3);
+        }
+
+        [Fact]
+        public void TheRemoteControlZoomsTurnsAndPansTheRoomAndTheWheelThereLeavesThe2DCamera()
+        {
+            TestHost.Open(TestHost.NewSpec("Remote"), "Room");
+            TestHost.Run("press ZoomOut", "press RotateRight", "press MoveRight");
+            Assert.Equal(-6.5f, Camera.main.transform.localPosition.z, 3);
+            Rooms.Near(new Vector3(30, 45, 0), Anchor.eulerAngles);
+            Assert.Equal(0.5f, Vector3.Distance(Anchor.position, new Vector3(0, 0.9f, 0)), 3);
+
+            // A wheel step in the 3D room is the room's alone: the 2D editor opens at its own size.
+            TestHost.Run("scroll 1", "wait");
+            Assert.Empty(UIRoomEditor.instance.followPoints);
+            TestHost.Run("press SetOrthoView", "wait");
+            Assert.Equal(5f, UIRoomEditor.instance.roomEditorCamera.orthographicSize);
+            Assert.Equal(4, UIRoomEditor.instance.followPoints.Count);
         }
 
         [Fact]
@@ -82,7 +100,7 @@ namespace RoomJobs
             TestHost.Open(TestHost.NewSpec("Walk"), "Room");
             var orbit = (Camera.main.transform.position, Anchor.position);
 
-            TestHost.Run("call MainScreenController.OnVRModeButtonPressed", "wait");
+            TestHost.Run("press OnVRModeButtonPressed", "wait");
             Assert.True(TestHost.WaitFor("FirstPersonView"));
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
             Rooms.Near(Anchor.position, Camera.main.transform.position);

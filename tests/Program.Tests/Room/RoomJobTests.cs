@@ -72,7 +72,7 @@ namespace RoomJobs
             Assert.Equal((int)Layer.Mask, Mesh.backWalls[3].layer);
             Assert.True(Mesh.meshSurfaces.Single(s => s.name == "Floor").GetComponent<RoomSurface>().IsVisible());
 
-            TestHost.Run("call CameraManager.RotateY 180", "wait 0.1");
+            TestHost.Run("press RotateRight", "press RotateRight", "press RotateRight", "press RotateRight", "wait 0.1");   // on-screen, an eighth of a turn each
             Assert.Equal(new[] { true, false, true, true }, walls.Select(w => w.IsVisible()));
             Assert.Equal((int)Layer.RoomWithCutout, Mesh.backWalls[3].layer);
         }
@@ -81,7 +81,7 @@ namespace RoomJobs
         public void WallPointsDivisionsAndTrimsEditedInTheRoomEditorRebuildTheRoom()
         {
             TestHost.Open(TestHost.NewSpec("Edit"), "Room");
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+            TestHost.Run("press SetOrthoView", "wait");
             Assert.True(Mesh.backWalls.All(b => b.GetComponent<BoxCollider>().enabled));
             Assert.DoesNotContain(Mesh.meshSurfaces, s => s.name == "Ceiling");
 
@@ -100,28 +100,43 @@ namespace RoomJobs
 
             // Deleting the added point joins the far wall again; the first wall keeps its division.
             UIRoomEditor.instance.followPoints[2].OnPointerClick(new PointerEventData(EventSystem.current));
-            TestHost.Run("call UIDeletePoint.RemoveWallPoint", "wait");
+            TestHost.Run("press DeletePoint", "wait");
             Assert.Equal(4, Mesh.backWalls.Count);
             Assert.Equal(new List<float> { 0.4f }, Mesh.GetWallDivisions(Mesh.backWalls[0].transform));
 
             // Back in the 3D room the ceiling is built again, and the room definition holds the walls.
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit3D", "wait");
+            TestHost.Run("press SetPerspView", "wait");
             Assert.Contains(Mesh.meshSurfaces, s => s.name == "Ceiling");
             Assert.False(Mesh.backWalls[0].GetComponent<BoxCollider>().enabled);
             Assert.Equal(new List<float> { 0.4f }, RoomManager.Instance.currentRoomDefinition.wallProperties[0].division);
         }
 
         [Fact]
-        public void DoorsAndLightsArePlacedAndMovedInTheRoomEditor()
+        public void ADoorAWindowAndALightPlacedFromTheEditorsButtonsAreMovedAndStoredWithTheSpec()
         {
-            TestHost.Open(TestHost.NewSpec("Decor"), "Room");
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+            string specId = TestHost.NewSpec("Decor");
+            TestHost.Open(specId, "Room");
+            TestHost.Run("press SetOrthoView", "wait");
 
             // A door held over the far wall near its corner stays its half width and padding (0.6 m) in.
             Rooms.Place(WALL_DECOR_TYPE.Door, new Vector3(-1.9f, 0, 1.575f));
             var door = Mesh.wallProperties[1].wallDecor.Single();
             Assert.Equal("Door", Mesh.wallProperties[1].wallDecorTypes.Single());
             Rooms.Near(new Vector3(-1.4f, 0, 1.5f), door.transform.position);
+
+            // The door (selected as placed) dragged along its wall; the 2D camera doesn't pan with it.
+            var camera = UIRoomEditor.instance.roomEditorCamera.transform.position;
+            string onDoor = Rooms.Over(door.transform.position + new Vector3(0, 0, -0.2f));
+            TestHost.Run(onDoor);
+            InputSimulation.MouseButton(0, true);
+            TestHost.Run(onDoor, Rooms.Over(new Vector3(-0.5f, 0, 1.4f)));
+            InputSimulation.MouseButton(0, false);
+            TestHost.Run("wait 0.1");
+            Rooms.Near(new Vector3(-0.5f, 0, 1.5f), door.transform.position);
+            Assert.Equal(camera, UIRoomEditor.instance.roomEditorCamera.transform.position);
+
+            Rooms.Place(WALL_DECOR_TYPE.Window, new Vector3(1, 0, -1.575f));
+            Assert.Equal("Window", Mesh.wallProperties[3].wallDecorTypes.Single());
 
             // A light follows the cursor at the ceiling; its marker then drags it elsewhere.
             Rooms.Place(WALL_DECOR_TYPE.Light, new Vector3(1, 0, -0.5f));
@@ -138,13 +153,17 @@ namespace RoomJobs
             Assert.Equal(2, Mesh.lights.Count);
             Rooms.Near(new Vector3(-1, 2.75f, 1), Mesh.lights[1].lightPosition);
 
-            // The 3D room rebuilt from the edited definition has them where they were put.
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit3D", "wait");
-            Rooms.Near(new Vector3(-1.4f, 0, 1.5f), Mesh.wallProperties[1].wallDecor.Single().transform.position);
+            // The 3D room rebuilt from the edited definition has them where they were put; the
+            // toolbar's save (confirmed) stores them with the spec.
+            TestHost.Run("press SetPerspView", "wait");
+            Rooms.Near(new Vector3(-0.5f, 0, 1.5f), Mesh.wallProperties[1].wallDecor.Single().transform.position);
             Assert.Equal(2, Mesh.lightObjects.Count);
             Rooms.Near(new Vector3(0, 2.75f, 0), Mesh.lightObjects[0].transform.position);
             Rooms.Near(new Vector3(-1, 2.75f, 1), Mesh.lightObjects[1].transform.position);
-            Assert.Equal(2, RoomManager.Instance.currentRoomDefinition.lights.Count);
+            TestHost.Run("press OnSaveSpecRemotelyButtonPressed", "press OnContinueButtonClicked", "wait");
+            var stored = TestHost.Server.Specs[long.Parse(specId)].Config["config"]["currentRoomDefinition"];
+            Assert.Equal(new[] { "", "Door", "", "Window" }, stored["wallProperties"].AsArray().Select(w => string.Join(",", w["wallDecorTypes"].AsArray().Select(t => (string)t))));
+            Assert.Equal(2, stored["lights"].AsArray().Count);
         }
 
         // A left click on a point of the room as the 3D room's camera shows it.
@@ -165,13 +184,13 @@ namespace RoomJobs
             Assert.Equal(wall, UIManager.Instance.uiTabsMaterialManager.currentSurface);
 
             var paint = UIManager.Instance.uiTabsMaterialManager.paintColourPaletteManager.paintTiles[12];
-            paint.SelectedTile();
+            TestHost.Run("press " + paint.name);
             Assert.Equal(paint.paintColour, wall.assignedColor);
             Assert.Equal(paint.paintColour, wall.GetComponent<Renderer>().material.GetColor("_BaseColor"));
             var saved = RoomManager.Instance.currentRoomDefinition.wallProperties[1];
             Assert.Equal((paint.paintColour, -1), (saved.divisionColor.Single(), saved.divisionMatIds.Single()));
 
-            TestHost.Run("call UITileSelector.SelectedTile", "wait");
+            TestHost.Run("press MATERIAL_IMG_Tile_1", "wait");
             Assert.Equal("Floor Tiles", wall.assignedMaterial.productTitle);
             Assert.StartsWith("Floor Tiles Cutout", wall.GetComponent<Renderer>().material.name);
             Assert.Equal(0, RoomManager.Instance.currentRoomDefinition.wallProperties[1].divisionMatIds.Single());
@@ -191,11 +210,11 @@ namespace RoomJobs
         public void LeavingForTheSpecListClearsTheRoomsFinishes()
         {
             TestHost.Open(TestHost.NewSpec("Reset"), "Room");
-            TestHost.Run("scroll 10", Click(new Vector3(0.5f, 1.5f, 1.5f)), "wait 0.1", "call UITileSelector.SelectedTile");
+            TestHost.Run("scroll 10", Click(new Vector3(0.5f, 1.5f, 1.5f)), "wait 0.1", "press MATERIAL_IMG_Tile_1");
             var wall = Mesh.backWalls[1].GetComponentInChildren<RoomSurface>();
             Assert.NotNull(wall.assignedMaterial);
 
-            TestHost.Run("call MainScreenController.OnDashboardButtonPressed");
+            TestHost.Run("press OnDashboardButtonPressed");
             Assert.True(TestHost.WaitFor("SpecSelection"));
             Assert.Null(wall.assignedMaterial);
             Assert.Equal(Color.white, wall.assignedColor);
@@ -207,11 +226,11 @@ namespace RoomJobs
         public void RoomEditorEditsOfWallPointsAreUndoneAndRedoneWithCtrlZAndCtrlY()
         {
             TestHost.Open(TestHost.NewSpec("Undo"), "Room");
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+            TestHost.Run("press SetOrthoView", "wait");
 
             // A point added where the near wall is clicked.
             // (The mouse is there a frame before the click, or the editor camera's drag would take the jump.)
-            TestHost.Run(Rooms.Over(new Vector3(0, 0, -1.575f)), Rooms.Over(new Vector3(0, 0, -1.575f)) + " 0", "wait 0.1", "call UIWallEditorFloating.CreatePoint");
+            TestHost.Run(Rooms.Over(new Vector3(0, 0, -1.575f)), Rooms.Over(new Vector3(0, 0, -1.575f)) + " 0", "wait 0.1", "press CreatePoint");
             Assert.Equal(5, Mesh.wallProperties.Count);
             Rooms.Near(new Vector3(0, 0, -1.575f), Mesh.wallProperties[4].wallPoints, 0.01f);
 
@@ -225,7 +244,7 @@ namespace RoomJobs
             Rooms.Near(new Vector3(2.5f, 0, 2), Mesh.wallProperties[2].wallPoints);
 
             UIRoomEditor.instance.followPoints[1].OnPointerClick(drag);   // the marker clicked shows its delete button
-            TestHost.Run("call UIDeletePoint.RemoveWallPoint");
+            TestHost.Run("press DeletePoint");
             Assert.Equal(4, Mesh.wallProperties.Count);
 
             InputSimulation.SetKey(KeyCode.LeftControl, true);
@@ -241,7 +260,7 @@ namespace RoomJobs
         public void AClickedCornerMarkerTakesTheThemesPrimaryColour()
         {
             TestHost.Open(TestHost.NewSpec("Theme"), "Room");
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+            TestHost.Run("press SetOrthoView", "wait");
             var marker = UIRoomEditor.instance.followPoints[0];
             marker.OnPointerClick(new PointerEventData(EventSystem.current));
             Assert.True(ColorUtility.TryParseHtmlString("#1F6FB2", out var primaryMain));   // the account's app config

@@ -14,7 +14,8 @@ namespace RoomJobs
     {
         static RoomManager Rooms_ => RoomManager.Instance;
 
-        // A new room drawn in the room editor (a fifth point on the far wall, a light), named and saved as new.
+        // A new room drawn in the room editor (a fifth point on the far wall, a light), named and
+        // saved as new: in a project's spec, into the spec or the project as chosen.
         internal static void SaveNewRoom(string name, bool toProject = false)
         {
             TestHost.Click(UIManager.Instance.uIRoomTemplatesManager, "OnCreateNewRoomButton");
@@ -22,7 +23,9 @@ namespace RoomJobs
             Assert.True(TestHost.WaitFor("RoomEdit2D"));
             UIRoomEditor.instance.CreateWallPoint(new Vector3(0, 0, 2.5f), MeshCreator.instance.backWalls[1].transform);
             Rooms.Place(WALL_DECOR_TYPE.Light, new Vector3(1, 0, -0.5f));
-            TestHost.Run($"set UIRoomEditor.roomNameField \"{name}\"", toProject ? "call UIRoomEditor.OnSaveToProjectButton" : "call UIRoomEditor.OnSaveAsNewButton", "wait");
+            TestHost.Run($"set UIRoomEditor.roomNameField \"{name}\"", "press OnConfirmButton");
+            if (UIRoomEditor.instance.saveLocationPanel.activeSelf) TestHost.Run(toProject ? "press OnSaveToProjectButton" : "press OnSaveToSpecButton");
+            TestHost.Run("wait");
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
         }
 
@@ -46,8 +49,8 @@ namespace RoomJobs
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
 
             // The first card chosen (and confirmed) puts its room up; Ctrl+Z brings the saved one back.
-            cards[0].RoomTemplateSelected();
-            TestHost.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+            cards[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestHost.Run("press OnContinueButtonClicked", "wait");
             Assert.Equal(4, MeshCreator.instance.backWalls.Count);
             InputSimulation.SetKey(KeyCode.LeftControl, true);
             TestHost.Run("key Z", "wait");
@@ -73,10 +76,10 @@ namespace RoomJobs
 
             // Someone else's project: its templates stay.
             ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1;
-            UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
+            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1], "OnDeleteButton");
             Assert.Equal(2, Rooms_.projectRoomDefinitions.Count);
             ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1001;
-            UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1].OnDeleteButton();
+            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1], "OnDeleteButton");
             Assert.Equal(new[] { projectId + "0001" }, Rooms_.projectRoomDefinitions.Select(r => r.roomId));
         }
 

@@ -46,11 +46,8 @@ namespace RoomJobs
             return $"mouse {screen.x} {screen.y}";
         }
 
-        /// <summary>Picks the wall decor of the type (from the room editor's panel) and puts it where the mouse is over the point.</summary>
-        public static void Place(WALL_DECOR_TYPE type, Vector3 world)
-        {
-            WallDecorPlacer.Instance.StartHoldingWallDecorMode(RoomManager.Instance.wallDecorPrefabs.Find(p => p.GetComponent<WallDecorType>().type == type));
-            TestHost.Run(Over(world), "wait 0.2", Over(world) + " 0", "wait 0.1");
-        }
+        /// <summary>Picks the wall decor of the type with the room editor's add button and puts it where the mouse is over the point.</summary>
+        public static void Place(WALL_DECOR_TYPE type, Vector3 world) =>
+            TestHost.Run("press Add" + type, Over(world), "wait 0.2", Over(world) + " 0", "wait 0.1");
     }
 }

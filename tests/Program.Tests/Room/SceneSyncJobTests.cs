@@ -29,10 +29,10 @@ namespace RoomJobs
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "CachedSpecs", specId + "_vsbconfig.json")));
 
             // A corner taken out in the room editor, then the spec saved (and the warning confirmed).
-            TestHost.Run("call StateManager.EnterStateTrigger RoomEdit2D", "wait");
+            TestHost.Run("press SetOrthoView", "wait");
             UIRoomEditor.instance.followPoints[1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
-            TestHost.Run("call UIDeletePoint.RemoveWallPoint", "call StateManager.EnterStateTrigger RoomEdit3D", "wait");
-            TestHost.Run("call MainScreenController.OnSaveSpecRemotelyButtonPressed", "call UIWarningWindow.OnContinueButtonClicked", "wait");
+            TestHost.Run("press DeletePoint", "press SetPerspView", "wait");
+            TestHost.Run("press OnSaveSpecRemotelyButtonPressed", "press OnContinueButtonClicked", "wait");
             Assert.Equal(3, SpecScene(specId)["currentRoomDefinition"]["wallProperties"].AsArray().Count);
             Assert.Equal(1001, (long)SpecScene(specId)["modifiedBy"]);
         }
@@ -46,13 +46,13 @@ namespace RoomJobs
             Assert.Equal("Lobby", RoomManager.Instance.specRoomDefinitions.Single().roomName);
             Assert.False(UIManager.Instance.syncPanel.activeSelf);
 
-            // Saved later on another computer: a wider room.
+            // Saved later on another computer (a wider room), found by the toolbar's check.
             Rooms.SaveScene(specId, DateTime.Now.AddMinutes(5), "Wide Lobby", new Vector3(-3, 0, -1.5f), new Vector3(-3, 0, 1.5f), new Vector3(3, 0, 1.5f), new Vector3(3, 0, -1.5f));
-            TestHost.Open(specId, "Room");
+            TestHost.Run("press CheckForSyncUpdates", "wait");
             Assert.True(UIManager.Instance.syncPanel.activeSelf);
             Assert.Equal("Lobby", RoomManager.Instance.specRoomDefinitions.Single().roomName);
 
-            TestHost.Run("call MainScreenController.OnSyncSpecDORRATECConfigButtonPressed", "wait");
+            TestHost.Run("press OnSyncSpecDORRATECConfigButtonPressed", "wait");
             Assert.False(UIManager.Instance.syncPanel.activeSelf);
             Assert.Equal("Wide Lobby", RoomManager.Instance.specRoomDefinitions.Single().roomName);
             Assert.Equal(new Vector3(3, 0, 1.5f), MeshCreator.instance.wallProperties[2].wallPoints);
@@ -83,7 +83,7 @@ namespace RoomJobs
         }
 
         [Fact]
-        public void TheSyncPanelsUploadSendsTheSpecsAndTheProjectsTemplates()
+        public void TheSyncPanelsButtonUploadsTheSpecsAndTheProjectsTemplatesThereOnTheNextOpen()
         {
             long projectId = Rooms.NewProject(TestHost.Unique("Annex"));
             string specId = TestHost.NewSpec("Annex lobby", projectId);
@@ -94,16 +94,19 @@ namespace RoomJobs
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
 
             // With the last connection check failed nothing goes, and the panel stays for a retry.
-            TestHost.Run("set ConnectivityChecker.isConnected false", "call UIManager.SaveRoomTemplatesRemotely", "wait");
+            TestHost.Run("set ConnectivityChecker.isConnected false", "press SaveRoomTemplatesRemotely", "wait");
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
             Assert.Single(SpecScene(specId)["roomTemplate"]["roomDefinition"].AsArray());
 
-            TestHost.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
+            TestHost.Run("press SaveRoomTemplatesRemotely", "wait");
             Assert.False(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
             Assert.Equal(new[] { "Lobby", "Annex Room" }, SpecScene(specId)["roomTemplate"]["roomDefinition"].AsArray().Select(r => (string)r["roomName"]));
             Assert.Equal(1001, (long)SpecScene(specId)["modifiedBy"]);
             var projectRooms = TestHost.Server.Projects[projectId].Config["config"][0]["roomDefinition"].AsArray();
             Assert.Equal(new[] { "Rectangular Room", "Annex Standard" }, projectRooms.Select(r => (string)r["roomName"]));
+
+            TestHost.Open(specId, "Room");
+            Assert.Equal(new[] { "Rectangular Room", "Annex Standard" }, RoomManager.Instance.projectRoomDefinitions.Select(r => r.roomName));
         }
     }
 }

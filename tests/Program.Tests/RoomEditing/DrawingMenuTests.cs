@@ -19,7 +19,7 @@ namespace RoomEditing
             var spec = Editing.Seed();
             Editing.Open(spec);
             Editing.SelectDrawing();
-            TestHost.Run("call UIDrawingFloatingOptions.ObButtonEditPressed");
+            TestHost.Run("press ObButtonEditPressed");
             Assert.True(TestHost.WaitFor("DrawingEditor"));
             Assert.Equal(spec.DrawingId, DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
         }
@@ -31,7 +31,7 @@ namespace RoomEditing
             Editing.Open(spec);
             var drawing = Editing.SelectDrawing();
 
-            TestHost.Run("call UIDrawingFloatingOptions.OnButtonCloneItemPressed", "wait");
+            TestHost.Run("press OnButtonCloneItemPressed", "wait");
             var clone = DrawingPlacer.Instance.GetSelectedDrawing();
             Assert.True(DrawingPlacer.movingObject);
             Assert.NotSame(drawing, clone);

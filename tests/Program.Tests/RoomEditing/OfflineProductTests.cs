@@ -34,7 +34,8 @@ namespace RoomEditing
             Assert.False(DrawingPlacer.movingObject);
 
             // While the spec's drawing is being placed, the card puts the mirror in its place.
-            TestHost.Run("call UISpecDrawingController.OnClicked", "wait");
+            TestHost.Find<UISpecDrawingController>().GetComponent<Button>().onClick.Invoke();
+            TestHost.Run("wait");
             var held = DrawingPlacer.Instance.GetSelectedDrawing();
             Assert.Equal(spec.DrawingId, held.drawing.id);
             mirror.GetComponent<Button>().onClick.Invoke();

@@ -27,14 +27,14 @@ namespace RoomEditing
 
             try
             {
-                TestHost.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
+                TestHost.Run("set UISettingsManager.metricToggle false", "wait");
                 Assert.Equal(new[] { "9'10\"", "13'1\"", "9'10\"", "13'1\"" }, Editing.WallLabels());
                 Assert.Equal("False\nTrue\n0\n6\n9\n", TestHost.Run("get UIRoomEditor.inputOptionsPanel_Metric.activeSelf", "get UIRoomEditor.inputOptionsPanel_Imperial.activeSelf",
                     "get UIRoomEditor.wallThicknessField_Feet", "get UIRoomEditor.wallThicknessField_Inches", "get UIRoomEditor.ceilingHeightField_Feet"));
             }
             finally
             {
-                TestHost.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
+                TestHost.Run("set UISettingsManager.metricToggle true", "wait");
             }
 
             UIManager.Instance.editViews.perspViewBG.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -58,7 +58,7 @@ namespace RoomEditing
 
             try
             {
-                TestHost.Run("call UISettingsManager.OnToggleMetricSystem false", "wait");
+                TestHost.Run("set UISettingsManager.metricToggle false", "wait");
                 // 7 ft 15 in carries into 8 ft 3 in (2.51 m).
                 TestHost.Run("set UIRoomEditor.ceilingHeightField_Feet 7", "set UIRoomEditor.ceilingHeightField_Inches 15");
                 Assert.Equal("8\n3\n", TestHost.Run("get UIRoomEditor.ceilingHeightField_Feet", "get UIRoomEditor.ceilingHeightField_Inches"));
@@ -67,7 +67,7 @@ namespace RoomEditing
             }
             finally
             {
-                TestHost.Run("call UISettingsManager.OnToggleMetricSystem true", "wait");
+                TestHost.Run("set UISettingsManager.metricToggle true", "wait");
             }
         }
 
@@ -103,7 +103,7 @@ namespace RoomEditing
             TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
             TestHost.Click(UIRoomEditor.instance, "OnOverrideButton");
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
-            TestHost.Run("call UIManager.SaveRoomTemplatesRemotely", "wait");
+            TestHost.Run("press SaveRoomTemplatesRemotely", "wait");
 
             Assert.Equal(new[] { "1", "2" }, RoomManager.Instance.specRoomDefinitions.Select(r => r.roomId));
             Assert.Equal(3f, RoomManager.Instance.specRoomDefinitions[0].wallProperties[2].wallPoints.x, 3);
@@ -123,7 +123,7 @@ namespace RoomEditing
             {
                 var spec = Editing.Seed(Editing.Project(mine, collaborator));
                 Editing.Open2D(spec);
-                TestHost.Run("call UIRoomEditor.OnConfirmButton");
+                TestHost.Run("press OnConfirmButton");
                 Assert.Equal(rights + "\n" + !rights + "\n", TestHost.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
                 if (!mine) continue;
                 // Into the spec, which has the room already: override or save as new.

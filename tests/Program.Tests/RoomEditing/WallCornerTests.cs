@@ -23,7 +23,7 @@ namespace RoomEditing
             Editing.DragCorner(2, new Vector3(2.53f, 0, 2.07f));
             Assert.Equal(new Vector3(2.5f, 0, 2), Corners()[2], Editing.Near);
             Assert.Equal(new[] { "3.00", "4.53", "3.54", "4.00" }, Editing.WallLabels());
-            TestHost.Run("call MainScreenController.OnUndoButtonPressed", "wait");
+            TestHost.Run("press OnUndoButtonPressed", "wait");
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());
 
             // A click on the wall along z = 1.5 highlights it and offers a corner where it was clicked.
@@ -52,8 +52,8 @@ namespace RoomEditing
         {
             Editing.Open(Editing.Seed());
             Editing.SelectDrawing();
-            TestHost.Run("call UIDrawingFloatingOptions.OnButtonReturnItemPressed", "wait");
-            TestHost.Run("call UIViews.SetOrthoView");
+            TestHost.Run("press OnButtonReturnItemPressed", "wait");
+            TestHost.Run("press SetOrthoView");
             Assert.True(TestHost.WaitFor("RoomEdit2D"));
             TestHost.Run("wait");
             Editing.DragCorner(0, new Vector3(-2.5f, 0, -1.5f));

@@ -21,7 +21,7 @@ public class RoomUiTests
     static Vector2 Screen(Camera camera, Transform target) => camera.WorldToScreenPoint(target.position);
 
     [Fact]
-    public void LightMarkerOpensTheLightEditorWhichEditsAndCancelRestores()
+    public void LightMarkerOpensTheLightEditorWhoseSaveKeepsAnEditAndCancelRevertsOne()
     {
         Editing.Open2D(Editing.Seed(decor: true));
         var light = Decor(WALL_DECOR_TYPE.Light).GetComponent<CustomLightData>();
@@ -29,7 +29,7 @@ public class RoomUiTests
         Assert.Equal(Screen(UIRoomEditor.instance.roomEditorCamera, light.transform), marker.pos);
 
         marker.GetComponent<UIFollowPointLight>().OnPointerClick(null);
-        TestHost.Run("call UIEditLight.ShowLightEditOptions");
+        TestHost.Run("press EditLight");
         var editor = TestHost.Find<UILightEditor>();
         Assert.True(editor.gameObject.activeSelf);
         Assert.Equal(1000f, editor.lightIntensitySlider.value);
@@ -42,11 +42,16 @@ public class RoomUiTests
         Assert.Equal("Soft White", editor.lightTemperatureNameText.text);
         TestHost.Run("set UILightEditor.lightTemperatureSlider 3000");
         Assert.False(editor.lightTemperatureNamePanel.activeSelf);
-
-        TestHost.Run("call UILightEditor.OnCancelButton");
+        TestHost.Run("press OnSaveButton", "wait");
         Assert.False(editor.gameObject.activeSelf);
-        Assert.Equal(1000f, light.customLight.lightIntensity);
-        Assert.Equal(4000f, light.customLight.lightTemperature);
+        Assert.Equal((2500f, 3000f), (MeshCreator.instance.lights.Single().lightIntensity, MeshCreator.instance.lights.Single().lightTemperature));
+
+        // Opened again, an edit cancelled goes back to what was saved.
+        UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnPointerClick(null);
+        TestHost.Run("press EditLight", "set UILightEditor.lightIntensitySlider 400", "press OnCancelButton", "wait");
+        Assert.False(editor.gameObject.activeSelf);
+        Assert.Equal(2500f, light.customLight.lightIntensity);
+        Assert.Equal(2500f, MeshCreator.instance.lights.Single().lightIntensity);
     }
 
     [Fact]
@@ -55,11 +60,11 @@ public class RoomUiTests
         Editing.Open2D(Editing.Seed(decor: true));
         var light = Decor(WALL_DECOR_TYPE.Light).GetComponent<CustomLightData>();
         UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnPointerClick(null);
-        TestHost.Run("call UIEditLight.ShowLightEditOptions", "set UILightEditor.lightColorField ff8000");
+        TestHost.Run("press EditLight", "set UILightEditor.lightColorField ff8000");
         Assert.Equal(new Color(1, 128 / 255f, 0), light.customLight.lightColor);
         Assert.Equal(new Color(1, 128 / 255f, 0), TestHost.Find<UILightEditor>().lightColorImage.color);
 
-        TestHost.Run("call UILightEditor.OnSaveButton", "wait");
+        TestHost.Run("press OnSaveButton", "wait");
         Assert.False(TestHost.Find<UILightEditor>().gameObject.activeSelf);
         Assert.Equal(new Color(1, 128 / 255f, 0), MeshCreator.instance.lights.Single().lightColor);
     }
@@ -115,7 +120,7 @@ public class RoomUiTests
         Assert.Equal(Screen(camera, door), (Vector2)marker.rt.position);
 
         // The drawing's floating options keep to it each frame in the 3D room.
-        TestHost.Run("call UIViews.SetPerspView");
+        TestHost.Run("press SetPerspView");
         Assert.True(TestHost.WaitFor("RoomEdit3D"));
         var drawing = Editing.SelectDrawing();
         var options = TestHost.Find<UIDrawingFloatingOptions>().GetComponent<RectTransform>();
@@ -148,7 +153,7 @@ public class RoomUiTests
     {
         App.OpenSpec(TestHost.Unique("Cart"));
         var card = TestHost.Find<UISpecDrawingController>();
-        card.OnAddToCartButton(true);
+        TestHost.Click(card, "AddToCart");
         TestHost.Run("wait");
         var cart = TestHost.Find<UIEcommerceManager>();
         var row = cart.cartItemRows.Single();
@@ -179,7 +184,7 @@ public class RoomUiTests
         TestHost.LogIn();
         var tabs = TestHost.Find<UIOfflineProductManager>().typeTabs;
         Assert.Equal(new[] { GenericType.COUNTERS }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
-        tabs.Single(t => t.type == GenericType.KITCHEN).OnTabSelected();
+        TestHost.Click(tabs.Single(t => t.type == GenericType.KITCHEN), "OnTabSelected");
         Assert.Equal(new[] { GenericType.KITCHEN }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
         Assert.Equal(UIOfflineProductManager.Instance.tabActive, tabs.Single(t => t.type == GenericType.KITCHEN).title.color);
     }

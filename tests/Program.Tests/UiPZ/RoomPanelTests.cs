@@ -48,7 +48,7 @@ public class UiPZRoomPanelTests
         Assert.Equal(new[] { false, true }, Tabs.matTabs.Select(t => t.tabMatInfo.tabPanel.activeSelf));
         Assert.Equal(("PAINT", "PAINT"), (Tabs.panelTitle.Term, Tabs.productTile.Term));
         // Its divisions tab, clicked, is underlined and its panel brought in front.
-        options.DivisionsTab.ClickTab();
+        TestHost.Run("press DivisionsTab");
         Assert.Equal(new[] { false, true, false }, new[] { options.FinishTab, options.DivisionsTab, options.TrimTab }.Select(t => t.bottomBar.enabled));
         var panel = options.DivisionsTab.tabContentPanel.transform;
         Assert.Equal(panel.parent.childCount - 1, panel.GetSiblingIndex());
@@ -76,14 +76,13 @@ public class UiPZRoomPanelTests
         Assert.Equal(72, palette.paintTiles.Count);
         Assert.Equal(red[36].Colour, palette.tabsColours[2].color);
 
-        TestHost.Run("call UIPaintColourPaletteManager.OnColourTabPress 2");
+        TestHost.Run("press RedTab");
         Assert.Equal(new[] { true, true, false, true, true, true }, palette.tabs.Select(t => t.interactable));
         Assert.Equal(red.Select(c => c.Colour), palette.paintTiles.Select(t => t.paintColour));
         Assert.Equal((red[4].Colour, red[36].Colour, red[68].Colour),
             (palette.gradientBar.material.GetColor("_ColourLeft"), palette.gradientBar.material.GetColor("_ColourMid"), palette.gradientBar.material.GetColor("_ColourRight")));
 
-        palette.paintTiles[10].SelectedTile();
-        TestHost.Run("wait");
+        TestHost.Run("press " + palette.paintTiles[10].name, "wait");
         Assert.Equal(red[10].Colour, wall.assignedColor);
         Assert.Null(wall.assignedMaterial);
         Assert.Equal(red[10].Colour, wall.GetComponent<Renderer>().material.GetColor("_BaseColor"));
@@ -92,7 +91,7 @@ public class UiPZRoomPanelTests
 
         // Shown again from another tab, the wall's colour is found on its own tab and scrolled to:
         // row 1 of 9 across, column 2 of 8 down.
-        TestHost.Run("call UIPaintColourPaletteManager.OnColourTabPress 0", "call UIPaintColourPaletteManager.ShowHighlightedPaintTile", "wait");
+        TestHost.Run("press WhiteTab", "call UIPaintColourPaletteManager.ShowHighlightedPaintTile", "wait");
         Assert.False(palette.tabs[2].interactable);
         Assert.True(palette.tileHighlight.activeSelf);
         Assert.Equal(1f / 8, palette.horizontalScrollbar.value, 4);
@@ -106,21 +105,24 @@ public class UiPZRoomPanelTests
         var wall = ClickWall();
         Assert.Equal(new[] { "Floor Tiles", "Wall Tiles" }, Tabs.materialTileObjects.Select(t => t.GetComponent<UITileSelector>().materialTileObject.productTitle));
 
-        Tabs.matTabs[0].TabClicked();
+        // The chosen tab's title in the theme's primary colour, the other's not.
+        TestHost.Click(Tabs.matTabs[0], "TabClicked");
         Assert.Equal(new[] { true, false }, Tabs.matTabs.Select(t => t.tabMatInfo.tabPanel.activeSelf));
+        Assert.True(ColorUtility.TryParseHtmlString("#1F6FB2", out var primaryMain));   // the account's app config
+        Assert.Equal(primaryMain, Tabs.matTabs[0].tabMatInfo.tabTitle.color);
+        Assert.NotEqual(primaryMain, Tabs.matTabs[1].tabMatInfo.tabTitle.color);
         var wallTile = Tabs.materialTileObjects[1].GetComponent<UITileSelector>();
-        wallTile.SelectedTile();
-        TestHost.Run("wait");
+        TestHost.Run("press " + wallTile.name, "wait");
         Assert.Same(wallTile.materialTileObject, wall.assignedMaterial);
         // A wall takes the tile's cut-out variant, its openings cut out of it.
         Assert.StartsWith("Wall Tiles Cutout", wall.GetComponent<Renderer>().material.name);
         Assert.Equal("Wall Tiles", Tabs.productTile.Term);
         Assert.Equal(wallTile.transform.position, Tabs.materialHighlight.transform.position);
 
-        Tabs.FilterOutByMaterialType((int)MaterialTypes.Tiles);
+        TestHost.Run("press Tiles");
         Assert.Equal(new[] { true, false }, Tabs.materialTileObjects.Select(t => t.activeSelf));
         Assert.False(Tabs.materialHighlight.activeSelf);
-        Tabs.ShowAllMaterialTypes();
+        TestHost.Run("press ShowAllMaterialTypes");
         Assert.All(Tabs.materialTileObjects, t => Assert.True(t.activeSelf));
         Assert.Same(wallTile.materialTileObject, Tabs.GetMaterialTile(1));
         Assert.Null(Tabs.GetMaterialTile("Ceiling Tiles"));
@@ -129,43 +131,36 @@ public class UiPZRoomPanelTests
     [Fact]
     public void DivisionRowsTurnMetresOrFeetIntoTheirShareOfTheCeilingHeight()
     {
-        var settings = (UISettingsManager)null;
         try
         {
             Pz.OpenNewSpec("Divisions");
             ClickWall();
             var editor = TestHost.Find<UIWallDivisionEditor>();
-            TestHost.Run("call UIWallDivisionEditor.AddDivision 0.4", "wait");
+            TestHost.Run("set UIWallDivisionEditor.AddSliderIcon 0.4", "press AddDivision", "wait");
             var row = Object.FindObjectsOfType<UIWallDivision>().Single(r => r != editor.trimTopSlider && r != editor.trimBottomSlider);
             // 0.4 of the 2.75 m ceiling.
             Assert.Equal(("1.1", "3", "7"), (row.metersInput.text, row.feetInput.text, row.inchesInput.text));
             Assert.False(row.imperialInputPannel.activeSelf);
 
             // Each row's fields hand their text over as their editing ends.
-            row.metersInput.text = "1.375";
-            row.InputValueChanged();
+            TestHost.Run("set UIWallDivision.metersInput 1.375");
             Assert.Equal(0.5f, row.slider.value, 4);
 
             // The top trim counts down from the ceiling.
-            editor.OnTopTrimToggled();
+            TestHost.Run("press OnTopTrimToggled");
             Assert.Equal(0.95f, editor.trimTopSlider.slider.value, 4);
-            editor.trimTopSlider.metersInput.text = "0.55";
-            editor.trimTopSlider.InputValueChanged();
+            TestHost.Run("set UIWallDivisionEditor.trimTopSlider.metersInput 0.55");
             Assert.Equal(0.8f, editor.trimTopSlider.slider.value, 4);
 
             // Imperial units chosen in the settings: the rows take feet and inches.
-            settings = TestHost.Find<UISettingsManager>();
-            settings.transform.parent.gameObject.SetActive(true);
-            TestHost.Run("set UISettingsManager.imperialToggle true");
+            TestHost.Run("set UISettingsManager.metricToggle false");
             Assert.True(row.imperialInputPannel.activeSelf);
-            row.feetInput.text = "4";
-            row.inchesInput.text = "6";
-            row.InputValueChanged();
+            TestHost.Run("set UIWallDivisionEditor.wallDivisionSliders.0.feetInput 4", "set UIWallDivisionEditor.wallDivisionSliders.0.inchesInput 6");
             Assert.Equal((4 * 0.3048f + 6 * 0.0254f) / 2.75f, row.slider.value, 4);
         }
         finally
         {
-            if (settings != null) TestHost.Run("set UISettingsManager.metricToggle true");
+            TestHost.Run("set UISettingsManager.metricToggle true");
             PlayerPrefs.DeleteKey("METRIC_ON");
             UISettingsManager.isMetric = true;
         }
@@ -176,14 +171,14 @@ public class UiPZRoomPanelTests
     {
         Pz.OpenNewSpec("Views");
         var views = TestHost.Find<UIViews>();
-        TestHost.Run("call UIViews.SetPerspView", "wait");
+        TestHost.Run("press SetPerspView", "wait");
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
 
         TestHost.Run("call UIViews.ToggleViews");
         Assert.True(TestHost.WaitFor("RoomEdit2D"), "no RoomEdit2D state");
         Assert.Equal(Color.clear, views.perspViewBG.color);
         Assert.NotEqual(Color.clear, views.orthoViewBG.color);
-        TestHost.Run("call UIViews.SetOrthoView", "wait");
+        TestHost.Run("press SetOrthoView", "wait");
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit2D"));
 
         TestHost.Run("call UIViews.ToggleViews");
@@ -196,7 +191,7 @@ public class UiPZRoomPanelTests
     public void FloorPlanTileShowsItsRoomsThumbnailAndHoldsTheRoomAsBuilt()
     {
         TestHost.StartMain();
-        TestHost.Run("call UILoginManager.OnGuestLoginButton");
+        TestHost.Run("press OnGuestLoginButton");
         Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
         TestHost.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
 
@@ -222,7 +217,7 @@ public class UiPZRoomPanelTests
         TestHost.LogIn();
         TestHost.Run($"call UISpecSelectionManager.SelectSpec {id} \"Pz Cart\"");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
-        TestHost.Run("wait", "call UISpecDrawingController.OnAddToCartButton true", "wait");
+        TestHost.Run("wait", "press AddToCart", "wait");
 
         var rows = Object.FindObjectsOfType<UIProductDetailCartItem>();
         Assert.Equal(new[] { ("41001", "Aria Wall-Hung Lavatory, Northshore", "AR-100-W\nNorthshore\nPrice with options:"), ("41051", "Steady Grab Bar 36 in, Aerolite", "SG-600-36\nAerolite\nPrice with options:") },
@@ -255,7 +250,7 @@ public class UiPZRoomPanelTests
         Assert.Equal("0", DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
         Assert.False(add.AddDrawingButton.interactable);
 
-        TestHost.Run("call DrawingEditorManager.ExitWithoutSaving");
+        TestHost.Run("press ExitDrawingEditorWithoutSaving");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.True(add.AddDrawingButton.interactable);
     }
