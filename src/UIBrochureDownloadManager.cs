@@ -599,6 +599,7 @@ public class UIBrochureDownloadManager : MonoBehaviour {
         UIManager.Instance.remoteDataService.DownloadPrintFileAsync(SpecBuilder.Instance.currentSpec);
         loadingFailPanel.SetActive(false);
         loadingSuccessPanel.SetActive(false);
+        downloadButton.interactable = false;
 
         foreach (var tab in uiDownloadTabsManager.tabs)
             tab.GetComponent<Button>().interactable = true;

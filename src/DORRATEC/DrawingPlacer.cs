@@ -48,6 +48,9 @@ namespace DORRATEC {
         private Vector2 lastDragPosition;
         private Vector3 previousPosition;
         private Vector3 previousRotation;
+        // The held drawing's colliders and their layers, which the drag's raycast is kept off until it is let go.
+        private Collider[] heldColliders = new Collider[0];
+        private int[] heldLayers = new int[0];
 
         private static DrawingPlacer instance;
         public static DrawingPlacer Instance {
@@ -168,11 +171,23 @@ namespace DORRATEC {
             heldOverWorld = false;
             previousPosition = drawing.transform.position;
             previousRotation = drawing.transform.eulerAngles;
+            heldColliders = drawing.GetComponentsInChildren<Collider>();
+            heldLayers = new int[heldColliders.Length];
+            for (int i = 0; i < heldColliders.Length; i++) {
+                heldLayers[i] = heldColliders[i].gameObject.layer;
+                heldColliders[i].gameObject.layer = (int)Layer.SEE_THROUGH;
+            }
             movingObject = true;
             EventManager.isDragging = true;
         }
 
         private void StopMoving() {
+            // Backwards, so an object with two colliders gets back the layer it had before the first.
+            for (int i = heldColliders.Length - 1; i >= 0; i--) {
+                if (heldColliders[i] != null) {
+                    heldColliders[i].gameObject.layer = heldLayers[i];
+                }
+            }
             heldDrawing = null;
             placementMode = PlacementMode.None;
             movingObject = false;
