@@ -309,6 +309,7 @@ public static class MainScene
         var ada = Panel<UIADAToggleController>(drawingEditorUI.transform, "ADAToggle");
         ada.toggle = Panel<Toggle>(ada.transform, "Toggle");
         ada.toggle.onValueChanged.AddListener(ada.OnADAToggle);
+        ada.tooltip = ada.gameObject.AddComponent<UITooltipController>();
         drawingEditorCamera.SetActive(false);
 
         // The selected drawing's floating options (edit, return, clone), following the drawing.
@@ -336,14 +337,16 @@ public static class MainScene
             undoRedo.ClearCommandsHistory, selection.Init);
         Listen(DORRATECState.ExploreDorratecNavigation, dialogs.explore.Init);
         Listen(DORRATECState.CreateMySpace, dialogs.createMySpace.Init);
-        Listen(DORRATECState.DownloadPanel, panels.brochure.Init);
+        // Opening the downloads lists the spec's drawings, each to be given its screenshot.
+        Listen(DORRATECState.DownloadPanel, panels.brochure.Init, panels.brochure.PopulateDrawingsList);
         // Entering the room starts the tutorial once a session while its setting is on.
         Listen(DORRATECState.RoomEdit3D, canvasObject.GetComponentInChildren<TutorialManager>(true).TryStartTutorial);
         ListenExit(DORRATECState.RoomEdit2D, roomEditor.ExitEditMode, () => uiManager.editViews.UpdateViewBtnUI(false));
         Listen(DORRATECState.RoomEdit2D, roomEditor.Init, () => uiManager.editViews.UpdateViewBtnUI(true));
         Listen(DORRATECState.FirstPersonView, panels.toolbar.SetUpFirstPersonViewUI);
         ListenExit(DORRATECState.FirstPersonView, panels.toolbar.SetUpSceneViewUI);
-        Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor);
+        // The accessibility toggle is offered only for a spec of a project.
+        Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor, ada.ShowToggle);
         ListenExit(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(false));
     }
 
@@ -582,6 +585,10 @@ public static class MainScene
         mySpec.prefabUIContainerSpecProduct = Prefab<UISpecProductsContainer>("SpecProductsContainer");
         mySpec.prefabUISpecProduct = Prefab<UISpecProductController>("SpecProduct");
         mySpec.prefabUIProductDivider = Prefab<RectTransform>("ProductDivider");
+        // The drawing cards' list ends with the button that starts a new drawing.
+        mySpec.contentSpecDrawing = Panel<RectTransform>(mySpec.transform, "Drawings");
+        mySpec.addDrawingBtn = Panel<UISpecDrawingAdd>(mySpec.contentSpecDrawing, "AddDrawing");
+        mySpec.addDrawingBtn.AddDrawingButton = Button(mySpec.addDrawingBtn.gameObject, mySpec.addDrawingBtn.NewDrawing);
         // A drawing card: its click picks the drawing up to place it; its edit and delete buttons,
         // the cart's add and remove under their holder, and its product pages' arrows (the right
         // one of four products, beside the cart buttons, and of five). A product's click opens
@@ -731,16 +738,25 @@ public static class MainScene
         seriesTabs.TabNames = new[] { result.featuresTab.tabInfo.tabName, result.optionsTab.tabInfo.tabName };
         seriesTabs.buttons = new[] { result.featuresTab.tabInfo.btn, result.optionsTab.tabInfo.btn };
         result.productToReplace = None<UIProductEditorController>();
+        // Its add buttons, each in its navigation (both under one parent, the state's one in
+        // front): to the drawing being edited, or to a new drawing from the room.
+        var navigation = Panel<RectTransform>(result.transform, "Navigation");
+        result.DrawingEditorNavigationOptions = Panel<RectTransform>(navigation, "DrawingEditorNavigation");
+        result.AddToDrawing = Button(result.DrawingEditorNavigationOptions.gameObject, result.AddProductToDrawing);
+        result.RoomEditorNavigationOptions = Panel<RectTransform>(navigation, "RoomEditorNavigation");
+        result.AddToNewDrawing = Button(result.RoomEditorNavigationOptions.gameObject, result.CreateNewDrawing);
         result.productDetailManager = ProductDetail(result.transform, "ProductDetail");
         var filters = catalogue.SearchFilterOptions = Panel<UIFilterOptionManager>(catalogue.transform, "SearchFilters");
         filters.brandFilter = Panel<UIFilterOption>(filters.transform, "BrandFilter");
         filters.attributeFilter = Panel<UIFilterOption>(filters.transform, "AttributeFilter");
         // Each group's first option: a toggle with its label on it (the options cloned from it
-        // take their label from their children); the attribute group is a hidden template.
+        // take their label from their children), whose change sets its group's filter with the
+        // toggle itself (each clone with its own); the attribute group is a hidden template.
         foreach (var filter in new[] { filters.brandFilter, filters.attributeFilter })
         {
             filter.firstFilter = Panel<Toggle>(filter.transform, "FirstFilter");
             filter.firstFilterLabel = Panel<TextMeshProUGUI>(filter.firstFilter.transform, "Label");
+            UnityEditor.Events.UnityEventTools.AddObjectPersistentListener<Toggle>(filter.firstFilter.onValueChanged, filter.SetFilter, filter.firstFilter);
         }
         filters.attributeFilter.gameObject.SetActive(false);
         // The generic products: a card per placeholder model (a click places it, its info button
@@ -782,6 +798,12 @@ public static class MainScene
         var categories = Panel<UICategoryBrowseManager>(canvas, "CategoryBrowse");
         categories.Category = Prefab<UICategoryController>("Category");
         categories.ProductType = Prefab<UICategoryProductTypeController>("ProductType");
+        // A category's tab opens its product types; a type's tile searches its products.
+        using (EngineHost.BeginPrefab())
+        {
+            Button(categories.Category, categories.Category.GetComponent<UICategoryController>().OnTabClicked);
+            Button(categories.ProductType, categories.ProductType.GetComponent<UICategoryProductTypeController>().SearchProductType);
+        }
         categories.ProductTypesContainer = Prefab<RectTransform>("ProductTypesContainer");
         var gallery = Panel<ImageGallery>(canvas, "Gallery");
         gallery.GalleryImagePrefab = Prefab<UIGalleryImage>("GalleryImage", typeof(UITooltipController));
@@ -809,6 +831,11 @@ public static class MainScene
         mounting.mountPointDraggablePrefab = Prefab<RectTransform>("MountPointDraggable");
         var search = Panel<UIProductSearch>(canvas, "ProductSearch");
         search.searchFilterPrefab = Prefab<UISearchFilter>("SearchFilter");
+        // A filter's chip takes it off the search; the catalogue's filters button shows the
+        // filters.
+        using (EngineHost.BeginPrefab())
+            Button(search.searchFilterPrefab, search.searchFilterPrefab.GetComponent<UISearchFilter>().RemoveFilter);
+        catalogue.FiltersButton = Button(catalogue.gameObject, search.ToggleSearchFilterPannel);
         search.searchBarPlaceholderLocalize = Label(search, "SearchPlaceholder");
         // Its Awake takes the header's layout element from its own object. The bar searches as its
         // text changes; the type list (product number, series name, category) sets the search's
@@ -847,6 +874,9 @@ public static class MainScene
         var answer = optionRow.defaultAnswer = PrefabChild<UIAttributeToggle>(options.OptionPrefab, "Answer");
         answer.selectionImage = PrefabChild<Image>(answer.gameObject, "Selection");
         answer.selectionImage.gameObject.SetActive(false);
+        // Its button picks it or takes the pick back.
+        using (EngineHost.BeginPrefab())
+            answer.toggle = Button(answer.gameObject, answer.Toggle);
         options.gameObject.AddComponent<Button>();
         options.content = Panel<HorizontalLayoutGroup>(options.transform, "Columns");
         options.containerColumn1 = Panel<VerticalLayoutGroup>(options.content.transform, "Column1").transform;
@@ -854,10 +884,20 @@ public static class MainScene
         options.ResetOptionsBtn = Button(options.gameObject, options.ResetSelection);
         var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
         productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
-        // A product's options under its entry open when it is clicked.
-        var editorOptions = productEditors.productEditorPrefab.GetComponent<UIProductEditorController>().productOptions = PrefabChild<RectTransform>(productEditors.productEditorPrefab, "Options").gameObject;
+        // A product's options under its entry open when it is clicked: edit (its series shown to
+        // replace it) and remove. A missing category's icon searches for what the drawing needs
+        // of it.
+        var entry = productEditors.productEditorPrefab.GetComponent<UIProductEditorController>();
+        var editorOptions = entry.productOptions = PrefabChild<RectTransform>(productEditors.productEditorPrefab, "Options").gameObject;
         editorOptions.SetActive(false);
         productEditors.productEditorAddPrefab = Prefab<UIProductEditorAddController>("ProductEditorAdd");
+        using (EngineHost.BeginPrefab())
+        {
+            Button(entry.gameObject, entry.ClickedThisProduct);
+            Button(editorOptions, entry.EditProduct);
+            Button(editorOptions, entry.RemoveProduct);
+            Button(productEditors.productEditorAddPrefab, productEditors.productEditorAddPrefab.GetComponent<UIProductEditorAddController>().OnClicked);
+        }
         var brochure = Panel<UIBrochureDownloadManager>(canvas, "BrochureDownload");
         brochure.brochureCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("BrochureCover", typeof(Toggle));
         brochure.specBookletCoverImageButtonPrefab = Prefab<UIBrochureCoverImageButton>("SpecBookletCover", typeof(Toggle));
@@ -873,16 +913,64 @@ public static class MainScene
             cover.tgl = prefab.GetComponent<Toggle>();
             cover.tgl.onValueChanged.AddListener(cover.OnButtonPressed);
         }
+        // The list holds the gallery's screenshots (added as they are taken): a drawing's row
+        // opens it and a screenshot's button gives the row that one; another button opens it to
+        // give one to every drawing.
         brochure.screenshotDropdownPanel = Panel<RectTransform>(brochure.transform, "ScreenshotDropdown").gameObject;
+        brochure.screenshotButtonHolder = Panel<RectTransform>(brochure.screenshotDropdownPanel.transform, "Screenshots");
         brochure.screenshotDropdownPanel.SetActive(false);
-        // The contact card's edit form: the names and e-mail are required.
-        brochure.firstNameField = ContactField(brochure, "FirstName");
-        brochure.lastNameField = ContactField(brochure, "LastName");
-        brochure.usernameField = ContactField(brochure, "Email");
-        // Nothing to download until a file is prepared.
-        brochure.downloadButton = Panel<Button>(brochure.transform, "Download");
+        var drawingRow = brochure.drawingScreenshotSelectorPrefab.GetComponent<UIBrochureDrawingScreenshotSelector>();
+        var screenshot = brochure.screenshotButtonPrefab.GetComponent<UIBrochureScreenshotButton>();
+        using (EngineHost.BeginPrefab())
+        {
+            Button(drawingRow.gameObject, drawingRow.OnScreenshotSelectionButton);
+            Button(screenshot.gameObject, screenshot.OnScreenshotButton);
+        }
+        var replaceAll = Panel<Button>(brochure.transform, "ReplaceAllScreenshots");
+        replaceAll.onClick.AddListener(() => brochure.ShowScreenshotSelectionDropdown(replaceAll.transform, -1));
+        // The booklet's contact card: the user's, the office's or a blank one, picked from its
+        // list; the user's edited in its form (the names and e-mail are required) and saved; its
+        // logo shown or left out.
+        brochure.contactInfoDropdown = Panel<TMP_Dropdown>(brochure.transform, "Contact");
+        brochure.contactInfoDropdown.AddOptions(new List<string> { "User", "Office", "Custom" });
+        brochure.contactInfoDropdown.onValueChanged.AddListener(brochure.OnSpecBookletContactDropdown);
+        brochure.contactInfoEditButton = Button(brochure.gameObject, brochure.ContactInfoEditInit);
+        var contactEdit = brochure.contactInfoEditPanel = Panel<RectTransform>(brochure.transform, "ContactEdit").gameObject;
+        brochure.firstNameField = ContactField(contactEdit.transform, "FirstName");
+        brochure.lastNameField = ContactField(contactEdit.transform, "LastName");
+        brochure.usernameField = ContactField(contactEdit.transform, "Email");
+        brochure.jobTitleField = Panel<TMP_InputField>(contactEdit.transform, "JobTitle");
+        brochure.directLineField = Panel<TMP_InputField>(contactEdit.transform, "DirectLine");
+        brochure.extensionField = Panel<TMP_InputField>(contactEdit.transform, "Extension");
+        brochure.mobileField = Panel<TMP_InputField>(contactEdit.transform, "Mobile");
+        Button(contactEdit, brochure.ContactInfoEditSave);
+        contactEdit.SetActive(false);
+        var showLogo = Panel<Toggle>(brochure.transform, "ShowLogo");
+        showLogo.isOn = true;
+        showLogo.onValueChanged.AddListener(brochure.ToggleLogoOnContactPreview);
+        // The prepared file's panel, shown from a continue on: its download (nothing to download
+        // until a file is prepared) and its cancel, which stops the preparing or closes it.
+        brochure.downloadFilePanel = Panel<RectTransform>(brochure.transform, "DownloadFile").gameObject;
+        brochure.downloadButton = Button(brochure.downloadFilePanel, brochure.OnDownloadButtonPressed);
         brochure.downloadButton.interactable = false;
+        Button(brochure.downloadFilePanel, brochure.OnCancelButtonPressed);
+        brochure.downloadFilePanel.SetActive(false);
         var cart = Panel<UIEcommerceManager>(canvas, "ShoppingCart");
+        // The cart button beside the quit button, with the count of drawings in the cart (the
+        // drawing cards offer the cart while it shows), opens the cart: the cart shows while its
+        // state lasts, and its close button goes back to the room.
+        var cartButton = Panel<Button>(uiManager.transform, "Cart");
+        uiManager.ecommerceButton = cartButton.gameObject;
+        uiManager.shoppingCartCountText = Panel<TextMeshProUGUI>(cartButton.transform, "Count");
+        EntersState(cartButton, DORRATECState.EcommerceSummary);
+        var cartCanvas = cart.gameObject.AddComponent<CanvasGroup>();
+        cartCanvas.alpha = 0;
+        cartCanvas.interactable = cartCanvas.blocksRaycasts = false;
+        var cartFade = cart.gameObject.AddComponent<UiTransition>();
+        Set(cartFade, "State", new List<DORRATECState> { DORRATECState.EcommerceSummary });
+        Set(cartFade, "IncludeFade", cartCanvas);
+        Set(cartFade, "ExcludeFade", None<CanvasGroup>());
+        EntersState(Panel<Button>(cart.transform, "CloseCart"), DORRATECState.RoomEdit3D);
         cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
         cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
         // A row: its quantity (a whole number), taken as its editing ends; its delete button; the toggle that shows
@@ -982,17 +1070,33 @@ public static class MainScene
         // The gallery's filters: all, 4K, standard and 360 pictures.
         foreach (UnityAction onClick in new UnityAction[] { gallery.ShowAllImages, gallery.ShowHDImages, gallery.ShowStandardImages, gallery.Show360Images })
             Button(downloads.galleryFilterButtons, onClick);
+        // A tab per download: the gallery's pictures, the brochure (its panel the one with the
+        // covers and drawings) and the other prints, a panel each; a print's panel has the
+        // continue button that prepares its file by its print type. The brochure's waits until
+        // each drawing has its screenshot.
+        var printTypes = new[] { null, "", "spec-booklet", "submittal", "schedule", "long-spec", "short-spec", "manufacturer-specsheet", "revit", "csi" };
         downloads.tabs = new List<UIDownloadTabController>();
-        foreach (var (id, panel) in new (UIDownloadTabController.TabInfo.TabId, Component)[] { (UIDownloadTabController.TabInfo.TabId.Gallery, gallery),
-            (UIDownloadTabController.TabInfo.TabId.Brochure, brochure) })
+        foreach (UIDownloadTabController.TabInfo.TabId id in Enum.GetValues(typeof(UIDownloadTabController.TabInfo.TabId)))
         {
+            Component panel = id == UIDownloadTabController.TabInfo.TabId.Gallery ? gallery
+                : id == UIDownloadTabController.TabInfo.TabId.Brochure ? brochure : Panel<RectTransform>(canvas, id + "Panel");
             var tab = Panel<UIDownloadTabController>(downloads.transform, id + "Tab");
             tab.uiDownloadTabsManager = downloads;
             tab.tabInfo = new UIDownloadTabController.TabInfo { tabId = id, barImage = Panel<Image>(tab.transform, "Bar"), title = Panel<TextMeshProUGUI>(tab.transform, "Title"), tabPanel = panel.transform };
             // The download locks and unlocks the tab's own button.
             tab.gameObject.AddComponent<Button>().onClick.AddListener(tab.TabClicked);
             downloads.tabs.Add(tab);
+            string printType = printTypes[(int)id];
+            if (printType != null)
+            {
+                var continueButton = Button(panel.gameObject, () => brochure.OnContinueButtonPressed(printType), "Continue" + id);
+                if (id == UIDownloadTabController.TabInfo.TabId.Brochure) brochure.continueButton = continueButton;
+            }
         }
+        brochure.continueButton.interactable = false;
+        // The toolbar's button opens the downloads; their close button goes back to the room.
+        Button(toolbar.gameObject, downloads.ShowPannel);
+        EntersState(Panel<Button>(downloads.transform, "CloseDownloads"), DORRATECState.RoomEdit3D);
         var rooms = Panel<UIRoomTabsManager>(roomTemplates.transform, "RoomTabs");
         (rooms.TabActive, rooms.IconActive, rooms.TabInactive, rooms.IconInactive) = (active, active, inactive, inactive);
         rooms.initialTab = UIRoomTabController.TabInfo.TabId.RoomTemplate;
