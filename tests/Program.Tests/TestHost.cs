@@ -185,6 +185,24 @@ static class TestHost
     public static void Click(Component on, string button) =>
         on.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == button).onClick.Invoke();
 
+    /// <summary>Presses the object as `press` names it: by its name and its place among the active objects of that name, in scene order.</summary>
+    public static string Press(Component target)
+    {
+        var named = new List<GameObject>();
+        void Visit(Transform t)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            if (t.name == target.name) named.Add(t.gameObject);
+            for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i));
+        }
+        foreach (var root in Object.FindObjectsOfType<GameObject>().Where(o => o.transform.parent == null)) Visit(root.transform);
+        return Run($"press \"{target.name}\" {named.IndexOf(target.gameObject)}");
+    }
+
+    /// <summary>Presses the button of that name (its handler's, as the scene names it) on or under the object, as `press` does.</summary>
+    public static string Press(Component on, string button) =>
+        Press(on.GetComponentsInChildren<Transform>().Single(t => t.name == button));
+
     /// <summary>The user turns the camera of the 3D room to look at the sink wall (+z) from inside, at eye height.</summary>
     public static void LookAtSinkWall()
     {

@@ -111,6 +111,27 @@ public class ToolbarJobTests
     }
 
     [Fact]
+    public void TheCartOpensFromTheToolbarWithTheDrawingsPutInItAndClosesBackToTheRoom()
+    {
+        OpenSpec();
+        var cart = TestHost.Find<UIEcommerceManager>().GetComponent<CanvasGroup>();
+        Assert.Equal(0f, cart.alpha);
+        TestHost.Press(TestHost.Find<UISpecDrawingController>().addToCartButton);
+        Assert.Equal("1", UIManager.Instance.shoppingCartCountText.text);
+
+        TestHost.Run("press Cart");
+        Assert.True(TestHost.WaitFor("EcommerceSummary"));
+        TestHost.Run("wait");
+        Assert.Equal((1f, true), (cart.alpha, cart.interactable));
+        Assert.Equal("Sink wall", UIEcommerceManager.Instance.cartItemRows.Single().titleText.text);
+
+        TestHost.Run("press CloseCart");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"));
+        TestHost.Run("wait");
+        Assert.Equal(0f, cart.alpha);
+    }
+
+    [Fact]
     public void TheLeftMenuSlidesAwayAndBackWithItsArrow()
     {
         OpenSpec();

@@ -104,7 +104,7 @@ public class DrawingBuildTests
         Assert.Equal(41002, SpecBuilder.Instance.GetMainProduct(spec.DrawingIds[0]).product.id);
         // A faucet and a drain have none: the drawing's card warns instead of picking it up.
         Assert.Null(SpecBuilder.Instance.GetMainProduct(spec.DrawingIds[1]));
-        Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]).OnClicked();
+        TestHost.Press(Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]));
         TestHost.Run("wait");
         Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
         Assert.False(DrawingPlacer.movingObject);

@@ -22,7 +22,7 @@ public class DrawingEditorTests
     // The drawing's card's edit button.
     static void Edit(string drawingId)
     {
-        Card(drawingId).EditDrawingButton();
+        TestHost.Press(Card(drawingId), "EditDrawingButton");
         Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         TestHost.Run("wait");
     }
@@ -55,7 +55,7 @@ public class DrawingEditorTests
         Assert.Equal("Drawing 1\n", TestHost.Run("get UIDrawingEditor.drawingNameField"));
 
         Add(41011);
-        TestHost.Run("call UIDrawingEditor.ExitDrawingEditorWithoutSaving");
+        TestHost.Run("press ExitDrawingEditorWithoutSaving");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         // The spec, the server and the room keep the drawing as it was.
         Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
@@ -80,7 +80,9 @@ public class DrawingEditorTests
         Assert.Equal(new[] { 31003L }, search.SearchResultsController.LastSeriesSearchResult.Select(s => s.id));
 
         // The faucet's entry in the editor's list removes it.
-        Object.FindObjectsOfType<UIProductEditorController>().Single(c => c.Product.id == 41011).RemoveProduct();
+        var faucet = Object.FindObjectsOfType<UIProductEditorController>().Single(c => c.Product.id == 41011);
+        TestHost.Press(faucet, "ClickedThisProduct");
+        TestHost.Press(faucet, "RemoveProduct");
         TestHost.Run("wait");
         Assert.Equal(new[] { "Lavatories_[Aria Undercounter Lavatory]_41002" }, Editor.CurrentDrawing.products.Select(p => p.name));
         Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
@@ -91,15 +93,14 @@ public class DrawingEditorTests
     public void SavingAnEditedDrawingStoresItAndRebuildsItsPlacedInstances()
     {
         var spec = Room.Seed(new[] { new long[] { 41002 } }, (0, new Vector3(-1, Standard, 1.5f)), (0, new Vector3(1, Standard, 1.5f)));
+        // A spec of a project: the accessibility toggle is offered.
+        Pz.NewProject(TestHost.Unique("Vanities"), false, long.Parse(spec.Id));
         Room.Open(spec);
         Edit(spec.DrawingIds[0]);
 
         Add(41011);
-        TestHost.Run("set UIADAToggleController.toggle.isOn true", "wait");
-        // The toggle sets the drawing's flag to its own state: switched on again, it stays on.
-        TestHost.Run("call UIADAToggleController.OnADAToggle true", "wait");
-        Assert.True(Editor.CurrentDrawing.drawing.useAccessibilityStandard);
-        TestHost.Run("set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
+        TestHost.Press(TestHost.Find<UIADAToggleController>().toggle);
+        TestHost.Run("set UIDrawingEditor.drawingNameField Vanity", "press SaveDrawingChanges", "wait");
 
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var stored = Room.StoredDrawing(spec.Id, spec.DrawingIds[0]);
@@ -111,20 +112,44 @@ public class DrawingEditorTests
         Assert.Equal("Vanity", Card(spec.DrawingIds[0]).drawingTitle.text);
     }
 
+    // The catalogue's card of the series found for the product number, clicked, and the options
+    // picked with their answers' buttons.
+    static void Show(string productNumber, string card, params (string attribute, string value)[] picks)
+    {
+        if (productNumber != null) TestHost.Run("set UIProductSearch.inpfSearchBarContents " + productNumber, "wait");
+        TestHost.Press(Object.FindObjectsOfType<UISearchResultCard>().Single(c => c.txtName.text.StartsWith(card)), "OnCardClicked");
+        TestHost.Run("wait");
+        foreach (var (attribute, value) in picks)
+        {
+            var option = TestHost.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == attribute);
+            TestHost.Press(option.Answers.Single(a => a.attributeLabel.text == value).toggle);
+            TestHost.Run("wait");
+        }
+    }
+
     [Fact]
-    public void ANewDrawingIsCreatedOnTheServerWhenSaved()
+    public void ANewDrawingFromMySpecTakesTheCataloguesProductsAndIsCreatedOnTheServerWhenSaved()
     {
         var spec = Room.Seed(new long[0][]);
         Room.Open(spec);
 
         // My Spec's "add drawing": an empty drawing "0" in the spec, open in the editor.
-        TestHost.Run("call UISpecDrawingAdd.NewDrawing", "wait");
+        TestHost.Run("press NewDrawing", "wait");
         Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         Assert.Equal("0", Editor.CurrentDrawing.drawing.id);
         Assert.Equal(new[] { "0" }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
 
-        Add(41001);
-        TestHost.Run("set UIDrawingEditor.drawingNameField \"Staff Sink\"", "call UIDrawingEditor.SaveDrawingChanges", "wait");
+        // The lavatory, then a faucet of the series searched for it next, each added with the
+        // result's button; the faucet's entry in the strip takes it out again.
+        Show("AR-100", "Aria Wall-Hung Lavatory", ("Mounting", "Wall-hung"));
+        TestHost.Run("press AddProductToDrawing", "wait");
+        Show(null, "Flow Faucet", ("Mounting", "Wall-mounted"), ("Finish", "Polished chrome"));
+        TestHost.Run("press AddProductToDrawing", "wait");
+        Assert.Equal(new[] { 41001L, 41013L }, Products(Editor.CurrentDrawing.drawing));
+        var faucet = Object.FindObjectsOfType<UIProductEditorController>().Single(c => c.Product.id == 41013);
+        TestHost.Press(faucet, "ClickedThisProduct");
+        TestHost.Press(faucet, "RemoveProduct");
+        TestHost.Run("set UIDrawingEditor.drawingNameField \"Staff Sink\"", "press SaveDrawingChanges", "wait");
 
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         var stored = Assert.Single(TestHost.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
@@ -153,7 +178,7 @@ public class DrawingEditorTests
         Assert.Equal(new[] { -1.5f, -1.5f, -4f, -6.5f, -9f, -9f }, new[] { 5, 5, -5, -5, -5, -5 }.Select(Zoom));
 
         // With the left menu closed it moves a fifth of its distance aside.
-        TestHost.Run("call MainScreenController.OnShowHideLeftMenuButtonPressed", "wait 2");
+        TestHost.Run("press OnShowHideLeftMenuButtonPressed", "wait 2");
         Assert.Equal(1.8f, camera.localPosition.x, 3);
 
         // A drag right and up turns the drawing left and the camera further down onto it.

@@ -40,7 +40,7 @@ public class DrawingSceneTests
         var (spec, placed) = Lavatory();
         var card = Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[0]);
 
-        card.OnClicked();
+        TestHost.Press(card);
         var held = DrawingPlacer.Instance.GetSelectedDrawing();
         Pointer.Move(new Vector3(-1, 1.2f, 1.5f));
         Near((new Vector3(-1, Standard, 1.5f), new Vector3(0, 180, 0)), held);
@@ -55,7 +55,7 @@ public class DrawingSceneTests
         Assert.Equal("x 2", card.drawingInstanceQuantity.text);
 
         // A right click drops the next one picked.
-        card.OnClicked();
+        TestHost.Press(card);
         var dropped = DrawingPlacer.Instance.GetSelectedDrawing();
         Pointer.Move(new Vector3(1, 1.2f, 1.5f));
         Pointer.Click(new Vector3(1, 1.2f, 1.5f), 1);
@@ -77,6 +77,32 @@ public class DrawingSceneTests
         // Onto the left wall: it turns to face out of that wall, at its mounting height.
         Pointer.Drag(Pointer.On(drawing), new Vector3(-2, 1.5f, 0));
         Near((new Vector3(-2, Standard, 0), new Vector3(0, 90, 0)), drawing);
+    }
+
+    [Fact]
+    public void ADrawingHeldAndDraggedAlongTheWallWithThePointerOnItsFaucetStaysAtTheWallsFace()
+    {
+        var spec = Room.Seed(new[] { new long[] { 41001, 41011 } }, (0, new Vector3(0, Standard, 1.5f)));
+        Room.Open(spec);
+        TestHost.LookAtSinkWall();
+        var drawing = Room.Placed(spec.DrawingIds[0], "1");
+        var faucet = drawing.products[1].GetComponentInChildren<Collider>();
+
+        // Pressed on the lavatory, then held over the wall where its faucet (behind the wall's
+        // face) comes under the pointer: the drawing's own products are no surface to stack on.
+        string press = "mouse " + Pointer.At(Pointer.On(drawing));
+        TestHost.Run(press);
+        InputSimulation.MouseButton(0, true);
+        TestHost.Run(press);
+        foreach (float x in new[] { 0f, 0.3f, 0.6f, 0.6f, 0.6f })
+            TestHost.Run("mouse " + Pointer.At(new Vector3(x, 1.2f, 1.5f)));
+        Assert.Equal((int)Layer.SEE_THROUGH, faucet.gameObject.layer);
+        InputSimulation.MouseButton(0, false);
+        TestHost.Run("mouse " + Pointer.At(new Vector3(0.6f, 1.2f, 1.5f)), "wait");
+
+        Near((new Vector3(0.6f, Standard, 1.5f), new Vector3(0, 180, 0)), drawing);
+        // Let go, its colliders are off that layer again (the selected drawing's glow has its own).
+        Assert.NotEqual((int)Layer.SEE_THROUGH, faucet.gameObject.layer);
     }
 
     [Fact]
@@ -104,7 +130,7 @@ public class DrawingSceneTests
         Assert.Equal(140f, Room.SavedScene(spec.Id).drawingsInstances[0].drawingRotation.y, 1);
 
         // The ADA button lowers it to that height.
-        ruler.offsetHeightButtons.First(b => b.offsetHeight.heightName == OffsetHeight.HeightName.ADAHeight).GetComponent<Button>().onClick.Invoke();
+        TestHost.Press(ruler.offsetHeightButtons.First(b => b.offsetHeight.heightName == OffsetHeight.HeightName.ADAHeight));
         TestHost.Run("wait");
         Assert.Equal(Utils.InchToMetre(32f), drawing.transform.position.y, 5);
         Assert.Equal(OffsetHeight.HeightName.ADAHeight, ruler.currentHeightButton.offsetHeight.heightName);
@@ -126,15 +152,15 @@ public class DrawingSceneTests
 
         // The selected drawing's return button.
         Pointer.Click(Pointer.On(drawing));
-        TestHost.Run("call UIDrawingFloatingOptions.OnButtonReturnItemPressed", "wait");
+        TestHost.Run("press OnButtonReturnItemPressed", "wait");
         Assert.True(drawing == null);
         Assert.Equal(new[] { "2", "3" }, Room.Scene.drawingsInScene.Select(d => d.drawingObjectInstanceId));
         Assert.Equal(new[] { "2", "3" }, Room.SavedScene(spec.Id).drawingsInstances.Select(i => i.drawingInstanceId));
         Assert.Equal("x 1", card.drawingInstanceQuantity.text);
 
         // Deleting the other drawing from the spec (its card, confirmed) takes its instance too.
-        Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]).DeleteDrawingButton();
-        TestHost.Run("call UIWarningWindow.OnContinueButtonClicked", "wait");
+        TestHost.Press(Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]), "DeleteDrawingButton");
+        TestHost.Run("press OnContinueButtonClicked", "wait");
         Assert.Equal(new[] { spec.DrawingIds[0] }, Room.Scene.drawingsInScene.Select(d => d.drawing.id));
         Assert.Equal(new[] { "2" }, Room.SavedScene(spec.Id).drawingsInstances.Select(i => i.drawingInstanceId));
         Assert.Single(Object.FindObjectsOfType<ProductObject>());
@@ -148,7 +174,7 @@ public class DrawingSceneTests
         Pointer.Drag(Pointer.On(drawing), new Vector3(1, 1.5f, 1.5f));
         var moved = drawing.transform.position;
         Pointer.Click(Pointer.On(drawing));
-        TestHost.Run("call UIDrawingFloatingOptions.OnButtonReturnItemPressed", "wait");
+        TestHost.Run("press OnButtonReturnItemPressed", "wait");
         Assert.Empty(Room.Scene.drawingsInScene);
 
         // Undo the return: the drawing is back where it was moved to, in the file too.
@@ -169,7 +195,7 @@ public class DrawingSceneTests
 
         // A new edit after an undo drops what could have been redone.
         Room.Control("Z");
-        Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]).OnClicked();
+        TestHost.Press(Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[1]));
         Pointer.Move(new Vector3(-1, 1.2f, 1.5f));
         Pointer.Click(new Vector3(-1, 1.2f, 1.5f));
         Assert.Equal(new[] { typeof(MoveDrawingCommand), typeof(AddDrawingCommand) }, UndoRedoSystem.Instance.commandsHistory.Select(c => c.GetType()));
@@ -185,14 +211,14 @@ public class DrawingSceneTests
         string[] Saved() => Room.SavedScene(spec.Id).screenShots.Select(s => s.screenShotId).ToArray();
 
         // The toolbar's screenshot: uploaded and listed in the spec's config.
-        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        TestHost.Run("press ShowCaptureDropdown", "press OnTakeScreenshotButtonPressed", "wait");
         var first = Assert.Single(Room.StoredConfig(spec.Id)["screenShots"].AsArray());
         Assert.EndsWith("_SD", (string)first["screenShotName"]);
         Assert.Equal((int)DORRATECImageType.Standard, (int)first["imageType"]);
 
         // Another session lists one of its own; the next screenshot keeps both lists, this session's first.
         Room.StoredConfig(spec.Id)["screenShots"].AsArray().Add(new JsonObject { ["screenShotId"] = "elsewhere", ["screenShotName"] = "Elsewhere_SD", ["imageType"] = 0 });
-        TestHost.Run("call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
+        TestHost.Run("press ShowCaptureDropdown", "press OnTakeScreenshotButtonPressed", "wait");
         var ids = Stored();
         Assert.Equal(3, ids.Length);
         Assert.Equal(((string)first["screenShotId"], "elsewhere"), (ids[0], ids[2]));

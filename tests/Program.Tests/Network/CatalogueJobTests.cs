@@ -237,7 +237,7 @@ public class CatalogueJobTests
         {
             var spec = Room.Seed(new[] { new long[] { 41002 } });
             Room.Open(spec);
-            Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[0]).EditDrawingButton();
+            TestHost.Press(Object.FindObjectsOfType<UISpecDrawingController>().Single(c => c.Drawing.DrawingID == spec.DrawingIds[0]), "EditDrawingButton");
             Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
             TestHost.Run("wait");
 
@@ -247,7 +247,7 @@ public class CatalogueJobTests
             var unity = draft.file.unity.windows;
             var prefab = TestHost.Await(rds.DownloadProductAssetAsync(draft.id.ToString(), draft.series.ToString(), unity.assetBundle, unity.assetBundleVersion));
             DrawingEditorManager.Instance.AddProductToCurrentDrawing(draft, prefab);
-            TestHost.Run("wait", "set UIDrawingEditor.drawingNameField Vanity", "call UIDrawingEditor.SaveDrawingChanges", "wait");
+            TestHost.Run("wait", "set UIDrawingEditor.drawingNameField Vanity", "press SaveDrawingChanges", "wait");
 
             Assert.Equal(new[] { 41002L, 41011L }, Room.StoredDrawing(spec.Id, spec.DrawingIds[0])["products"].AsArray().Select(p => (long)p["id"]));
             Assert.Same(draft, SpecBuilder.Instance.draftProducts["41011"]);

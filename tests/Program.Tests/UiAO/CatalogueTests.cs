@@ -27,9 +27,9 @@ public class CatalogueTests
     static void SearchLavatories()
     {
         App.OpenSpec(TestHost.Unique("Catalogue"));
-        Tabs[1].OnTabClicked();
+        TestHost.Press(Tabs[1], "OnTabClicked");
         TestHost.Run("wait");
-        Type("Lavatories").SearchProductType();
+        TestHost.Press(Type("Lavatories"), "SearchProductType");
         TestHost.Run("wait");
     }
 
@@ -44,14 +44,14 @@ public class CatalogueTests
         Assert.False(Type("Lavatories").gameObject.activeInHierarchy);
         Assert.Null(Type("Lavatories").image.sprite);
 
-        Tabs[1].OnTabClicked();
+        TestHost.Press(Tabs[1], "OnTabClicked");
         TestHost.Run("wait");
         Assert.True(Type("Lavatories").gameObject.activeInHierarchy);
         Assert.False(Type("Hand Dryers").gameObject.activeInHierarchy);
         Assert.NotNull(Type("Lavatories").image.sprite);
         Assert.Equal(new Color(1, 1, 1, 0), Tabs[0].VerticalDivider.color);
 
-        Type("Lavatories").SearchProductType();
+        TestHost.Press(Type("Lavatories"), "SearchProductType");
         TestHost.Run("wait");
         var search = TestHost.Find<UIProductSearch>();
         Assert.Equal("2201", search.primarySearchFilter.filterData.selectedFilterValue);
@@ -82,13 +82,11 @@ public class CatalogueTests
         Assert.Equal(new[] { "Wall-hung", "Undercounter" }, toggles.Select(t => t.GetComponentInChildren<TMPro.TextMeshProUGUI>().text));
         Assert.Equal("Northshore", Filters.brandFilter.firstFilterLabel.text);
 
-        // A toggle's change (its event is wired to SetFilter with itself) adds its filter, and takes it off again.
-        toggles[1].isOn = true;
-        mounting.SetFilter(toggles[1]);
+        // A toggle's press adds its filter, and takes it off again.
+        TestHost.Press(toggles[1]);
         TestHost.Run("wait");
         Assert.Contains(ActiveFilters, f => f.filterTypeValue == "mounting" && f.selectedFilterValue == "counter");
-        toggles[1].isOn = false;
-        mounting.SetFilter(toggles[1]);
+        TestHost.Press(toggles[1]);
         TestHost.Run("wait");
         Assert.DoesNotContain(ActiveFilters, f => f.filterTypeValue == "mounting");
 
@@ -109,18 +107,18 @@ public class CatalogueTests
     public void SeriesOptionsListEachValueAndAPickNarrowsTheProducts()
     {
         SearchLavatories();
-        TestHost.Find<UISearchResultCard>().OnCardClicked();
+        TestHost.Press(TestHost.Find<UISearchResultCard>(), "OnCardClicked");
         TestHost.Run("wait");
         var mounting = TestHost.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == "Mounting");
         Assert.Equal(new[] { "Wall-hung", "Undercounter" }, mounting.Answers.Select(a => a.attributeLabel.text));
         Assert.All(mounting.Answers, a => Assert.False(a.isOn));
 
-        // Options are picked together, and a pick leaves the one product that has it.
-        mounting.Answers[1].Toggle();
+        // Options are picked with their buttons, together, and a pick leaves the one product that has it.
+        TestHost.Press(mounting.Answers[1].toggle);
         TestHost.Run("wait");
         Assert.Equal(new[] { false, true }, mounting.Answers.Select(a => a.isOn));
         Assert.Equal("Aria Undercounter Lavatory", TestHost.Get("UIRightProductResultDisplay.viableProductsInSeries.0.name"));
-        mounting.Answers[0].Toggle();
+        TestHost.Press(mounting.Answers[0].toggle);
         Assert.Equal(new[] { true, true }, mounting.Answers.Select(a => a.isOn));
     }
 }

@@ -20,27 +20,46 @@ public class DownloadTests
     {
         name = TestHost.Unique(name);
         App.OpenSpec(name);
-        TestHost.Run("call UIDownloadTabsManager.ShowPannel", "wait");
+        TestHost.Run("press ShowPannel", "wait");
         Assert.True(TestHost.WaitFor("DownloadPanel"));
         return name;
     }
 
     [Fact]
-    public void BrochureIsPreparedWithTheFirstCoverAndDownloaded()
+    public void BrochureIsPreparedWithTheDrawingsScreenshotAndDownloadedThenTheNextPreparationIsCancelled()
     {
         string name = OpenDownloads("Brochure");
         Assert.Equal(new[] { "Classic", "Modern" }, Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>().Select(c => c.text.text));
         Assert.Equal("101", TestHost.Get("UIBrochureDownloadManager.brochureCoverImageId"));
+        // Nothing to prepare until the drawing has a screenshot: one taken, picked from its row's list.
+        Assert.Equal("ContinueBrochure is not interactable\n", TestHost.Run("press ContinueBrochure"));
+        TestHost.Run("press ShowCaptureDropdown", "press OnTakeScreenshotButtonPressed", "wait");
+        var row = Panel.drawingScreenshotSelectorHolder.GetComponentInChildren<UIBrochureDrawingScreenshotSelector>();
+        Assert.Equal("Sink wall", row.drawingNameText.text);
+        TestHost.Press(row, "OnScreenshotSelectionButton");
+        var shot = Panel.screenshotButtonHolder.GetComponentInChildren<UIBrochureScreenshotButton>();
+        TestHost.Press(shot, "OnScreenshotButton");
+        Assert.False(Panel.screenshotDropdownPanel.activeSelf);
+        Assert.Same(shot.screenshotImage.sprite, row.drawingCurrentScreenshotImage.sprite);
+        Assert.True(TestHost.Server.Files.ContainsKey(shot.fileId));
 
-        TestHost.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"", "wait");
+        TestHost.Run("press ContinueBrochure", "wait");
         Assert.True(Panel.loadingSuccessPanel.activeSelf);
-        Assert.True(Panel.downloadButton.interactable);
         Assert.Equal(Panel.loadingSlider.maxValue, Panel.loadingSlider.value);
-
-        TestHost.Run("call UIBrochureDownloadManager.OnDownloadButtonPressed", "wait");
+        TestHost.Run("press OnDownloadButtonPressed", "wait");
         string file = Path.Combine(Application.persistentDataPath, "Downloads", "product-brochure- " + name + ".txt");
         Assert.Contains("AR-100-W  Aria Wall-Hung Lavatory  (Northshore)", File.ReadAllText(file));
         Assert.False(Panel.downloadFilePanel.activeSelf);
+
+        // The next one, cancelled while it is prepared: the tabs are locked meanwhile, and no file
+        // is offered.
+        var tab = Panel.uiDownloadTabsManager.tabs[0].GetComponent<Button>();
+        TestHost.Run("press ContinueBrochure");
+        Assert.False(tab.interactable);
+        TestHost.Run("press OnCancelButtonPressed", "wait");
+        Assert.False(Panel.downloadFilePanel.activeSelf);
+        Assert.False(Panel.loadingSuccessPanel.activeSelf);
+        Assert.True(tab.interactable);
     }
 
     [Fact]
@@ -48,19 +67,19 @@ public class DownloadTests
     {
         OpenDownloads("Booklet");
         Assert.Equal("201", TestHost.Get("UIBrochureDownloadManager.specBookletCoverImageId"));
-        Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>()[1].tgl.isOn = true;
+        TestHost.Press(Panel.brochureCoverImagesHolder.GetComponentsInChildren<UIBrochureCoverImageButton>()[1]);
         Assert.Equal("102", TestHost.Get("UIBrochureDownloadManager.brochureCoverImageId"));
 
         // The card starts with the user; the office's has no e-mail and can't be edited.
         Assert.Equal("Dana Reyes", Panel.nameText.text);
         Assert.Equal("designer@northwind.example", Panel.emailText.text);
-        TestHost.Run("call UIBrochureDownloadManager.OnSpecBookletContactDropdown 1", "wait");
+        TestHost.Run("set UIBrochureDownloadManager.contactInfoDropdown 1", "wait");
         Assert.Equal("Northwind Interiors", Panel.nameText.text);
         Assert.False(Panel.emailHolder.activeSelf);
         Assert.False(Panel.contactInfoEditButton.interactable);
         Assert.Equal("office", TestHost.Get("UIBrochureDownloadManager.specBookletContactInfo.type"));
 
-        TestHost.Run("call UIBrochureDownloadManager.OnContinueButtonPressed spec-booklet", "wait");
+        TestHost.Run("press SpecificationBookletTab", "press ContinueSpecificationBooklet", "wait");
         Assert.True(Panel.loadingSuccessPanel.activeSelf);
         Assert.Contains(TestHost.Server.PrintJobs.Values, job => (string)job.Data["type"] == "spec-booklet" && job.Contents.Contains("Booklet"));
     }
@@ -73,11 +92,11 @@ public class DownloadTests
         string mobile = (string)user["mobilePhone"];
         try
         {
-            TestHost.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait");
+            TestHost.Run("press ContactInfoEditInit", "wait");
             Assert.True(Panel.contactInfoEditPanel.activeSelf);
             Assert.Equal("Reyes", Panel.lastNameField.text);
             TestHost.Run("set UIBrochureDownloadManager.jobTitleField Lead Designer", "set UIBrochureDownloadManager.directLineField \"\"",
-                "set UIBrochureDownloadManager.mobileField 416-555-0177", "call UIBrochureDownloadManager.ContactInfoEditSave", "wait");
+                "set UIBrochureDownloadManager.mobileField 416-555-0177", "press ContactInfoEditSave", "wait");
 
             Assert.Equal("Lead Designer", (string)user["jobTitle"]);
             // No office line: the card shows the mobile number.
@@ -95,8 +114,8 @@ public class DownloadTests
     public void EmptyRequiredContactFieldIsMarkedAndNothingIsSaved()
     {
         OpenDownloads("Required");
-        TestHost.Run("call UIBrochureDownloadManager.ContactInfoEditInit", "wait", "set UIBrochureDownloadManager.lastNameField \"\"",
-            "set UIBrochureDownloadManager.jobTitleField Owner", "call UIBrochureDownloadManager.ContactInfoEditSave", "wait");
+        TestHost.Run("press ContactInfoEditInit", "wait", "set UIBrochureDownloadManager.lastNameField \"\"",
+            "set UIBrochureDownloadManager.jobTitleField Owner", "press ContactInfoEditSave", "wait");
 
         var marker = Panel.lastNameField.GetComponent<UIContactInfoRequiredFields>();
         Assert.Equal("Required", marker.errorText.text);
@@ -108,39 +127,6 @@ public class DownloadTests
     }
 
     [Fact]
-    public void ScreenshotChosenForEveryDrawingEnablesContinue()
-    {
-        OpenDownloads("Screenshots");
-        TestHost.Run("call UIBrochureDownloadManager.PopulateDrawingsList", "call MainScreenController.OnTakeScreenshotButtonPressed", "wait");
-        var row = Panel.drawingScreenshotSelectorHolder.GetComponentInChildren<UIBrochureDrawingScreenshotSelector>();
-        Assert.Equal("Sink wall", row.drawingNameText.text);
-        row.OnScreenshotSelectionButton();
-        Assert.True(Panel.screenshotDropdownPanel.activeSelf);
-        var shot = Panel.screenshotButtonHolder.GetComponentInChildren<UIBrochureScreenshotButton>();
-        shot.OnScreenshotButton();
-
-        Assert.False(Panel.screenshotDropdownPanel.activeSelf);
-        Assert.True(Panel.continueButton.interactable);
-        Assert.Same(shot.screenshotImage.sprite, row.drawingCurrentScreenshotImage.sprite);
-        Assert.True(TestHost.Server.Files.ContainsKey(shot.fileId));
-    }
-
-    [Fact]
-    public void CancelWhilePreparingHidesThePanelAndUnlocksTheTabs()
-    {
-        OpenDownloads("Cancelled");
-        var tab = Panel.uiDownloadTabsManager.tabs[0].GetComponent<Button>();
-
-        TestHost.Run("call UIBrochureDownloadManager.OnContinueButtonPressed \"\"");
-        Assert.False(tab.interactable);
-        TestHost.Run("call UIBrochureDownloadManager.OnCancelButtonPressed", "wait");
-
-        Assert.False(Panel.downloadFilePanel.activeSelf);
-        Assert.False(Panel.loadingSuccessPanel.activeSelf);
-        Assert.True(tab.interactable);
-    }
-
-    [Fact]
     public void GuestGetsTheSignInPopupInsteadOfTheDownloads()
     {
         TestHost.StartMain();
@@ -148,7 +134,7 @@ public class DownloadTests
         var popup = TestHost.Find<UIGuestLogin>().canvas;
         Assert.Equal(0f, popup.alpha);
 
-        TestHost.Run("call UIDownloadTabsManager.ShowPannel", "call UIBrochureDownloadManager.OnContinueButtonPressed submittal", "wait");
+        TestHost.Run("press ShowPannel", "press ContinueSubmittal", "wait");
         Assert.Equal(1f, popup.alpha);
         Assert.True(popup.blocksRaycasts);
         Assert.Equal("False\n", TestHost.Run("call StateManager.isCurrentState DownloadPanel"));

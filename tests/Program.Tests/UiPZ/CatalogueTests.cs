@@ -23,25 +23,38 @@ public class UiPZCatalogueTests
 
     static UIOptionController Option(string attribute) => TestHost.Find<UISearchResultOptionsManager>().Options.Single(o => o.attributeName.text == attribute);
 
+    // The answer's button.
+    static void Pick(string attribute, string value)
+    {
+        TestHost.Press(Option(attribute).Answers.Single(a => a.attributeLabel.text == value).toggle);
+        TestHost.Run("wait");
+    }
+
     // The breadcrumb chips under the search bar.
     static IEnumerable<string> Chips() =>
         TestHost.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Select(f => f.filter.text);
 
-    // The room of a new spec, the series of the product number searched shown, one clicked.
-    static void ShowSeries(string productNumber, string series)
+    // The room of a new spec (of a project if asked), the series of the product number searched shown, one clicked.
+    static void ShowSeries(string productNumber, string series, bool inProject = false)
     {
-        Pz.OpenNewSpec("Catalogue " + productNumber);
+        if (inProject)
+        {
+            long id = Pz.NewSpec("Project " + productNumber);
+            Pz.NewProject(TestHost.Unique("Accessible"), false, id);
+            TestHost.Open(id.ToString(), "Project " + productNumber);
+        }
+        else Pz.OpenNewSpec("Catalogue " + productNumber);
         TestHost.Run("set UIProductSearch.inpfSearchBarContents " + productNumber, "wait");
-        Card(series).OnCardClicked();
+        TestHost.Press(Card(series), "OnCardClicked");
         TestHost.Run("wait");
     }
 
     // The product of the option picked added to a new drawing from the room: the drawing editor.
-    static void NewDrawingWith(string productNumber, string series, string attribute, string value)
+    static void NewDrawingWith(string productNumber, string series, string attribute, string value, bool inProject = false)
     {
-        ShowSeries(productNumber, series);
-        Option(attribute).Answers.Single(a => a.attributeLabel.text == value).Toggle();
-        TestHost.Run("wait", "call UIRightProductResultDisplay.CreateNewDrawing", "wait");
+        ShowSeries(productNumber, series, inProject);
+        Pick(attribute, value);
+        TestHost.Run("press CreateNewDrawing", "wait");
         Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         TestHost.Run("wait");
     }
@@ -66,12 +79,13 @@ public class UiPZCatalogueTests
             c => Assert.Equal((DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE), (c.ProductImage.sprite.texture.width, c.ProductImage.sprite.texture.height)));
         Assert.Equal((false, true), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable));
 
-        TestHost.Run("call UISearchResultsController.NextPage");
+        TestHost.Press(Results, "NextPage");
         Assert.Equal(new[] { "Pump Soap Dispenser Counter, Aerolite", "Steady Grab Bar 36 in, Aerolite" }, Cards());
         Assert.Equal((true, false, false), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable, Results.BtnFinalPage.interactable));
-        TestHost.Run("call UISearchResultsController.FirstPage", "call UISearchResultsController.FinalPage");
+        TestHost.Press(Results, "FirstPage");
+        TestHost.Press(Results, "FinalPage");
         Assert.Equal(2, Cards().Count());
-        TestHost.Run("call UISearchResultsController.PreviousPage");
+        TestHost.Press(Results, "PreviousPage");
         Assert.Equal(4, Cards().Count());
     }
 
@@ -81,12 +95,11 @@ public class UiPZCatalogueTests
         Pz.OpenNewSpec("Catalogue types");
         var type = TestHost.Find<UISearchTypeDropdown>();
         // The list opens from its button and a click outside it closes it.
-        TestHost.Run("call UISearchTypeDropdown.ToggleDropdown");
+        TestHost.Run("press ToggleDropdown");
         Assert.True(type.dropdownPanel.activeSelf);
         TestHost.Run("mouse 10 10 0");
         Assert.False(type.dropdownPanel.activeSelf);
-        TestHost.Run("call UISearchTypeDropdown.ToggleDropdown");
-        type.SetSearchType(1);
+        TestHost.Run("press ToggleDropdown", "press \"Series Name\"");
         Assert.False(type.dropdownPanel.activeSelf);
         Assert.Equal(("Series Name", "Search by product series or brand"), (type.dropdownLabel.Term, TestHost.Get("UIProductSearch.searchBarPlaceholderLocalize.Term")));
         Assert.Equal(new[] { false, true, false }, type.itemCheckmarks.Select(c => c.activeSelf));
@@ -95,9 +108,10 @@ public class UiPZCatalogueTests
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
         Assert.Equal("Series Name \uF054 Flow", TestHost.Get("UIProductSearch.primarySearchFilter.filter"));
 
-        // A category's name finds its series (what the room's drawing would still need of it); an
-        // unknown name says so without asking the server.
-        type.SetSearchType(2);
+        // With the search closed (the list is hidden while results show), a category's name finds
+        // its series (what the room's drawing would still need of it); an unknown name says so
+        // without asking the server.
+        TestHost.Run("call UIProductSearch.DisplayCategoryBrowser", "press ToggleDropdown", "press \"Product Category\"");
         Assert.Equal("", TestHost.Get("UIProductSearch.inpfSearchBarContents"));
         TestHost.Run("set UIProductSearch.inpfSearchBarContents faucets", "wait");
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
@@ -116,15 +130,15 @@ public class UiPZCatalogueTests
         var brands = TestHost.Find<UIFilterOptionManager>().brandFilter;
         var aerolite = brands.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.GetComponentInChildren<TMPro.TMP_Text>().text == "Aerolite");
 
-        aerolite.isOn = true;
-        brands.SetFilter(aerolite);
+        TestHost.Press(aerolite);
         TestHost.Run("wait");
         Assert.Equal(new[] { "Breeze Hand Dryer Stainless, Aerolite", "Pump Soap Dispenser Counter, Aerolite", "Steady Grab Bar 36 in, Aerolite" }, Cards());
         Assert.Contains("Manufacturer \uF054 Aerolite", Chips());
 
-        TestHost.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Single(f => f.filter.text == "Manufacturer \uF054 Aerolite").RemoveFilter();
+        TestHost.Press(TestHost.Find<UIProductSearch>().searchFiltersLayoutGroup.GetComponentsInChildren<UISearchFilter>().Single(f => f.filter.text == "Manufacturer \uF054 Aerolite"), "RemoveFilter");
         TestHost.Run("wait");
         Assert.Equal(4, Cards().Count());
+        Assert.DoesNotContain(brands.GetComponentsInChildren<UnityEngine.UI.Toggle>(), t => t.isOn);
         Assert.DoesNotContain("Manufacturer \uF054 Aerolite", Chips());
     }
 
@@ -154,15 +168,14 @@ public class UiPZCatalogueTests
         ShowSeries("FL-200", "Flow Deck Faucet Chrome");
         var options = TestHost.Find<UISearchResultOptionsManager>();
 
-        Option("Mounting").Answers.Single(a => a.attributeLabel.text == "Wall-mounted").Toggle();
-        TestHost.Run("wait");
+        Pick("Mounting", "Wall-mounted");
         Assert.Equal(new[] { true, false }, Option("Finish").Answers.Select(a => a.toggle.interactable));
         Assert.True(options.ResetOptionsBtn.interactable);
         var detail = TestHost.Find<UIRightProductResultDisplay>().productDetailManager;
         Assert.Equal("FL-200-WC", detail.productNumber.text);
         Assert.Equal("Flow Wall Faucet Chrome, Northshore", detail.productTitle.text);
 
-        TestHost.Run("call UISearchResultOptionsManager.ResetSelection", "wait");
+        TestHost.Run("press ResetSelection", "wait");
         Assert.All(options.Options.SelectMany(o => o.Answers), a => Assert.True(a.toggle.interactable));
         Assert.False(Option("Mounting").Answers.Any(a => a.isOn));
     }
@@ -181,6 +194,8 @@ public class UiPZCatalogueTests
         // The first missing category is searched at once, with the filters the lavatory asks of it.
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
         Assert.Equal("Drawing", TestHost.Find<UIProductSearch>().primarySearchFilter.filterData.filterTypeValue);
+        // A spec outside a project has no building code rules to offer.
+        Assert.False(TestHost.Find<UIADAToggleController>().toggle.interactable);
     }
 
     [Fact]
@@ -188,7 +203,7 @@ public class UiPZCatalogueTests
     {
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
 
-        Object.FindObjectsOfType<UIProductEditorAddController>().Single(c => c.AddText.text == "Add\nDrains").OnClicked();
+        TestHost.Press(Object.FindObjectsOfType<UIProductEditorAddController>().Single(c => c.AddText.text == "Add\nDrains"), "OnClicked");
         TestHost.Run("wait");
 
         var search = TestHost.Find<UIProductSearch>();
@@ -204,16 +219,16 @@ public class UiPZCatalogueTests
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
         var entry = Object.FindObjectOfType<UIProductEditorController>();
 
-        entry.ClickedThisProduct();
+        TestHost.Press(entry, "ClickedThisProduct");
         Assert.True(entry.productOptions.activeSelf);
-        entry.EditProduct();
+        TestHost.Press(entry, "EditProduct");
         TestHost.Run("wait");
         var panel = TestHost.Find<UIRightProductResultDisplay>();
         Assert.Same(entry, panel.productToReplace);
         Assert.Equal("Lavatories", panel.CategoryName.text);
         Assert.Equal(new[] { true, false }, Option("Mounting").Answers.Select(a => a.isOn));
 
-        entry.RemoveProduct();
+        TestHost.Press(entry, "RemoveProduct");
         TestHost.Run("wait");
         Assert.Empty(DrawingEditorManager.Instance.CurrentDrawing.drawing.products);
         Assert.Empty(Object.FindObjectsOfType<UIProductEditorController>());
@@ -223,15 +238,17 @@ public class UiPZCatalogueTests
     [Fact]
     public void CategoryRefreshUnderTheAccessibilityStandardFindsOnlyWhatItAsks()
     {
-        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
+        NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung", inProject: true);
 
         // The drawing has its lavatory: browsing lavatories shows them all...
         TestHost.Run("call UIProductSearch.SearchCategory 2201 false", "wait");
         Assert.Equal(new[] { "Aria Lavatory by Northshore" }, Cards());
 
-        // ...but under the standard nothing more of the category is asked for.
-        TestHost.Await(DrawingEditorManager.Instance.ToggleDrawingADA(true, false));
-        TestHost.Run("call UIProductSearch.RefreshCategorySearch", "wait");
+        // ...but under the standard (the spec is a project's: its toggle is offered) nothing more of
+        // the category is asked for.
+        TestHost.Press(TestHost.Find<UIADAToggleController>().toggle);
+        TestHost.Run("wait");
+        Assert.True(DrawingEditorManager.Instance.CurrentDrawing.drawing.useAccessibilityStandard);
         Assert.Null(Results.LastSeriesSearchResult);
         Assert.Equal("We can't seem to find any Categories that match your search for Lavatories",
             TestHost.Find<UIProductCatalogManager>().SearchExceptionReporterDetails.GetComponent<TMPro.TMP_Text>().text);
@@ -246,12 +263,11 @@ public class UiPZCatalogueTests
     {
         NewDrawingWith("AR-100", "Aria Wall-Hung Lavatory", "Mounting", "Wall-hung");
         // A wall-mounted faucet of the series found for the wall-hung lavatory.
-        Card("Flow Faucet").OnCardClicked();
+        TestHost.Press(Card("Flow Faucet"), "OnCardClicked");
         TestHost.Run("wait");
-        Option("Mounting").Answers.Single(a => a.attributeLabel.text == "Wall-mounted").Toggle();
-        TestHost.Run("wait");
-        Option("Finish").Answers.Single(a => a.attributeLabel.text == "Polished chrome").Toggle();
-        TestHost.Run("wait", "call UIRightProductResultDisplay.AddProductToDrawing", "wait");
+        Pick("Mounting", "Wall-mounted");
+        Pick("Finish", "Polished chrome");
+        TestHost.Run("press AddProductToDrawing", "wait");
 
         Assert.Equal(new[] { "AR-100-W", "FL-200-WC" }, DrawingEditorManager.Instance.CurrentDrawing.drawing.products.Select(p => p.productNumber));
         Assert.Equal(new[] { "AR-100-W", "FL-200-WC" }, Object.FindObjectsOfType<UIProductEditorController>().Select(c => c.tmpLabel.text).OrderBy(t => t));
