@@ -938,7 +938,24 @@ public static class MainScene
             tutorialController.AddTransition("NextStep", "Step" + step, step == 1 ? "Init" : "Step" + (step - 1));
             if (step > 1) tutorialController.AddTransition("BackStep", "Step" + (step - 1), "Step" + step);
         }
+        // After the last step NextStep shows the end window.
+        tutorialController.AddState("End", ScriptableObject.CreateInstance<TutorialEnd>());
+        tutorialController.AddTransition("NextStep", "End", "Step" + TutorialSteps);
         tutorial.TutorialAnimator.runtimeAnimatorController = tutorialController;
+        // Its start window (start: the first step, or close), its card (next, back, close) with
+        // the step's number and text, and its end window (close); the windows start hidden.
+        tutorial.StartWindow = Panel<RectTransform>(tutorial.transform, "StartWindow").gameObject;
+        Button(tutorial.StartWindow, tutorial.NextStep);
+        Button(tutorial.StartWindow, tutorial.StopTutorial);
+        tutorial.card = Panel<RectTransform>(tutorial.transform, "Card");
+        tutorial.cardStep = Panel<TextMeshProUGUI>(tutorial.card, "Step");
+        tutorial.cardText = Panel<TextMeshProUGUI>(tutorial.card, "Text");
+        foreach (UnityAction onClick in new UnityAction[] { tutorial.NextStep, tutorial.BackStep, tutorial.StopTutorial })
+            Button(tutorial.card.gameObject, onClick);
+        tutorial.EndWindow = Panel<RectTransform>(tutorial.transform, "EndWindow").gameObject;
+        Button(tutorial.EndWindow, tutorial.StopTutorial);
+        tutorial.StartWindow.SetActive(false);
+        tutorial.EndWindow.SetActive(false);
         tutorial.startingProductNumber = "AR-100-W";
         tutorial.finishingProductNumber = "FL-200-DC";
         tutorial.gameObject.AddComponent<AnalyticsTutorialController>();
@@ -1182,6 +1199,13 @@ public static class MainScene
         colour.ColorCategory = category;
         colour.ColorName = name;
         return colour;
+    }
+
+    // The tutorial's end: its window shows.
+    class TutorialEnd : StateMachineBehaviour
+    {
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
+            animator.GetComponent<TutorialManager>().EndWindow.SetActive(true);
     }
 
     // The tooltip's fade-out clip and the event at its end: the tooltip hides itself.

@@ -19,6 +19,13 @@ static class Misc
         return id;
     }
 
+    /// <summary>As at a first start: the tutorial's setting on, the tutorial opens as the room is entered.</summary>
+    public static void TutorialOn()
+    {
+        PlayerPrefs.DeleteKey("TUTORIAL_ON");
+        UISettingsManager.isTutorialStartupOn = true;
+    }
+
     /// <summary>Clicks the scene's button of that name (the scene names a button after its handler), then a frame.</summary>
     public static void Click(string button)
     {
