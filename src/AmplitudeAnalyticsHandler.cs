@@ -66,7 +66,7 @@ public class AmplitudeAnalyticsHandler : MonoBehaviour
     {
         print(RemoteDataService.Instance.GetEmail());
         // Anonymous users get a fixed id and no EmailDomain property.
-        if (RemoteDataService.Instance.GetEmail() == null)
+        if (string.IsNullOrEmpty(RemoteDataService.Instance.GetEmail()))
         {
             print("untracked user settting default");
             amplitudeEvent.user_id = "Untracked User";

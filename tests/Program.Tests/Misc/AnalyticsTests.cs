@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using DORRATEC.NetworkService;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -35,6 +37,37 @@ public class AnalyticsTests
         Assert.Null(signUp["event_properties"]["EmailDomain"]);
         Assert.Equal(TestHost.Server.GeoLookups[lookups], (string)signUp["ip"]);
         Assert.Equal((string)TestHost.Server.Geo["city"], (string)signUp["city"]);
+    }
+
+    [Fact]
+    public void AGuestsEventsAreUntrackedAndItsTutorialRunsToItsLastStep()
+    {
+        string demo = TestHost.Unique("Demo Tour");
+        Seed.Room(Seed.Spec(demo, TestHost.Guest), TestHost.Guest);
+        int from = TestHost.Server.AnalyticsEvents.Count;
+        Misc.TutorialOn();
+        TestHost.StartMain();
+        string output = TestHost.Run("press OnGuestLoginButton", "wait");
+        Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"));
+        var explore = TestHost.Find<UIExploreDorratec>();
+        explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).GetComponent<Button>().onClick.Invoke();
+        TestHost.Click(explore, "OnContinueButtonClicked");
+        Assert.True(TestHost.WaitFor("RoomEdit3D", printed => output += printed));
+
+        // The tutorial opens with the room; its steps open the drawing editor, fill the drawing and leave it.
+        output += TestHost.Run("press NextStep", "wait", "press NextStep", "wait", "press NextStep", "wait");
+        Assert.True(TestHost.WaitFor("DrawingEditor", printed => output += printed));
+        output += TestHost.Run("press NextStep", "wait", "press NextStep", "wait");
+        Assert.True(TestHost.WaitFor("RoomEdit3D", printed => output += printed));
+        Assert.Equal("Tutorial step 5", TestHost.Find<TutorialManager>().cardText.text);
+        output += TestHost.Run("press QuitApplication");
+        EngineHost.RunUntilIdle();
+
+        Assert.DoesNotContain("Exception", output);
+        foreach (var type in new[] { "Spec Loaded", "Tutorial_Step", "Quit" })
+            Assert.All(Misc.Events(from, type), e => Assert.Equal("Untracked User", (string)e["user_id"]));
+        Assert.Equal(new long[] { 1, 2, 3, 4, 5 }, Misc.Events(from, "Tutorial_Step").Select(e => (long)e["event_properties"]["Step"]));
+        Assert.Single(Misc.Events(from, "Quit"));
     }
 
     [Fact]
