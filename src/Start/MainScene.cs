@@ -1042,7 +1042,8 @@ public static class MainScene
 
     // The presentation tour (its manager beside the brain on the main camera, hiding the toolbar;
     // started from the toolbar, next and exit on its own panel), the settings' quality switch, and
-    // the login screen's white-label logo, button colours and copyright.
+    // the white label: the login screen's logo, title and copyright, the colours of the login
+    // screen and the toolbar, the room's background.
     static void TourQualityAndBranding(Camera mainCamera, Transform canvas, UIManager uiManager, MainScreenController toolbar)
     {
         mainCamera.gameObject.AddComponent<CinemachineBrain>();
@@ -1070,6 +1071,48 @@ public static class MainScene
         link.LinkType = LinkOverride.linkType.copyright;
         link.tmpro = copyright;
         link.tmpInput = None<TMP_InputField>();
+        // The title names the app (the white label's title in its place).
+        var title = Panel<TextMeshProUGUI>(login.transform, "Title");
+        title.text = "Visual Spec Builder";
+        var appName = title.gameObject.AddComponent<NameOverride>();
+        appName.tmpro = title;
+        appName.tmpInput = None<TMP_InputField>();
+
+        // The palette's colours on the login screen and the toolbar: their backgrounds in the
+        // surface's light shade (keeping their alpha), labels in the text colour, buttons and
+        // toggles in the primary's shades, a shade a state (the login button too); an input
+        // field's parts keep the colours its marker gives them. The room's background takes the
+        // surface's dark shade.
+        PaletteColor main = Palette("primary", "main"), light = Palette("primary", "light"), dark = Palette("primary", "dark"),
+            disabled = Palette("text", "disabled"), text = Palette("text", "primary");
+        var loginColours = login.loginButton.GetComponent<ButtonColorsOverride>();
+        (loginColours.colorRef, loginColours.disabledColorRef, loginColours.highlightColorRef, loginColours.pressedColorRef, loginColours.selectedColorRef) = (main, disabled, light, dark, main);
+        foreach (var screen in new Component[] { login, toolbar })
+        {
+            var background = Panel<Image>(screen.transform, "Background");
+            background.transform.SetAsFirstSibling();
+            background.gameObject.AddComponent<ImageColorOverride>().colorRef = Palette("surface", "light");
+            foreach (var widget in screen.GetComponentsInChildren<UIBehaviour>(true))
+            {
+                var go = widget.gameObject;
+                if (go.GetComponentInParent<TMP_InputField>(true) || go.GetComponentInParent<TMP_Dropdown>(true) || go.GetComponent<ColorOverride>())
+                    continue;
+                if (widget is TextMeshProUGUI)
+                    go.AddComponent<TextColorOverride>().colorRef = text;
+                else if (widget is Toggle)
+                {
+                    var colours = go.AddComponent<ToggleColorOverride>();
+                    (colours.colorRef, colours.disabledColorRef, colours.highlightColorRef, colours.pressedColorRef, colours.selectedColorRef) = (main, disabled, light, dark, main);
+                }
+                else if (widget is Button)
+                {
+                    var colours = go.AddComponent<ButtonColorsOverrideAlpha>();
+                    (colours.colorRef, colours.disabledColorRef, colours.highlightColorRef, colours.pressedColorRef, colours.selectedColorRef) = (main, disabled, light, dark, main);
+                }
+            }
+        }
+        mainCamera.gameObject.AddComponent<HDAdditionalCameraData>();
+        mainCamera.gameObject.AddComponent<CameraOverride>().colorRef = Palette("surface", "dark");
     }
 
     // The spec selection's and sign-up's dialogs; the windows start closed.

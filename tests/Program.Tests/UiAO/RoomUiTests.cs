@@ -251,8 +251,8 @@ public class RoomUiTests
         bool expand = list.childForceExpandWidth;
 
         item.SetQuestionInfo("What is DORRATEC?", "DORRATEC builds specs.", group);
-        // The white label here names no title of its own: the product's name stays.
-        Assert.Equal("What is DORRATEC?", item.questionText.text);
+        // The white label's title stands in the product's name.
+        Assert.Equal("What is Stand-in Spec Builder?", item.questionText.text);
         Assert.Same(group, item.GetComponent<Toggle>().group);
         item.OnToggleAnswer(true);
         Assert.True(item.answerText.transform.parent.gameObject.activeSelf);
