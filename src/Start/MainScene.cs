@@ -1214,6 +1214,13 @@ public static class MainScene
         // The product's attributes go in two columns.
         card.containerColumn1 = Panel<VerticalLayoutGroup>(card.transform, "Column1").transform;
         card.containerColumn2 = Panel<VerticalLayoutGroup>(card.transform, "Column2").transform;
+        // The product number's field shows its text in its label; a click on the label copies it.
+        card.productNumber = Panel<TMP_InputField>(card.transform, "ProductNumber");
+        var number = Panel<TextMeshProUGUI>(card.productNumber.transform, "ProductNumberText");
+        card.productNumber.onValueChanged.AddListener(value => number.text = value);
+        var copy = number.gameObject.AddComponent<CopyTextToClipboard>();
+        Set(copy, "tmproText", number);
+        number.gameObject.AddComponent<Button>().onClick.AddListener(copy.TextWasClicked);
         // Its buttons: copy the details, download the Revit file and the spec sheet, publish the
         // draft series.
         Button(card.gameObject, card.OnCopyButtonPressed);
