@@ -116,11 +116,11 @@ public class ShellUiJobTests
         Assert.Equal(new[] { "drag 0" }, heard.Where(h => h != "move").Distinct());
 
         // The first-person view keeps the pointer's events to itself; the room editor raycasts nothing.
-        TestHost.Run("call StateManager.EnterStateTrigger FirstPersonView", "wait 1");
+        TestHost.Run("press OnVRModeButtonPressed", "wait 1");
         heard.Clear();
         TestHost.Run("mouse " + floor);
         Assert.Empty(heard);
-        TestHost.Run("call StateManager.EnterStateTrigger RoomEdit3D", "wait 1", "call UIViews.SetOrthoView", "wait 1");
+        TestHost.Run("key Escape", "wait 1", "press SetOrthoView", "wait 1");
         Assert.True(TestHost.WaitFor("RoomEdit2D"));
         var hovered = events.hoveredObject;
         heard.Clear();
@@ -148,19 +148,19 @@ public class ShellUiJobTests
 
         var rooms = TestHost.Find<UIRoomTabsManager>();
         Assert.Equal(new[] { false, true, false }, rooms.tabs.Select(t => t.tabInfo.barImage.enabled));
-        rooms.tabs[0].TabClicked();
+        TestHost.Click(rooms.tabs[0], "TabClicked");
         Assert.Equal(new[] { primary, disabled, disabled }, rooms.tabs.Select(t => t.tabInfo.title.color));
         Assert.True(Raised(rooms.tabs[0].tabInfo.tabPanel));
 
         var settings = TestHost.Find<UISettingsTabManager>();
-        settings.tabs[1].TabClicked();
+        TestHost.Click(settings.tabs[1], "TabClicked");
         Assert.Equal(new[] { false, true }, settings.tabs.Select(t => t.tabInfo.barImage.gameObject.activeSelf));
         Assert.True(Raised(settings.tabs[1].tabInfo.tabPanel));
 
         // The download panel's gallery filters show with the gallery only; its label names the spec in the room.
         var downloads = TestHost.Find<UIDownloadTabsManager>();
         Assert.True(downloads.galleryFilterButtons.activeSelf);
-        downloads.tabs[1].TabClicked();
+        downloads.tabs[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         Assert.Equal((false, primary, disabled), (downloads.galleryFilterButtons.activeSelf, downloads.tabs[1].tabInfo.title.color, downloads.tabs[0].tabInfo.title.color));
         Assert.Equal(spec.Name, downloads.specNameText.text);
     }

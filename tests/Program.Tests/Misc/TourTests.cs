@@ -18,7 +18,7 @@ public class TourTests
         var tour = CinematicCameraManager.Instance;
         int events = TestHost.Server.AnalyticsEvents.Count;
 
-        Misc.Click("EnterPresentationView");
+        TestHost.Run("press EnterPresentationView");
         Assert.False(tour.mainUI.activeSelf);
         Assert.False(TestHost.Find<CameraManager>().enabled);
         var fade = tour.currentCinematicShot;
@@ -36,8 +36,7 @@ public class TourTests
         TestHost.Run("wait 1");
         Assert.NotEqual(yaw, spin.shotProp.vcam.transform.eulerAngles.y);
 
-        Misc.Click("ExitPresentationView");
-        TestHost.Run("wait 3");
+        TestHost.Run("press ExitPresentationView", "wait 3");
         Assert.True(tour.mainUI.activeSelf);
         Assert.True(TestHost.Find<CameraManager>().enabled);
         // The tour's button is counted in analytics.

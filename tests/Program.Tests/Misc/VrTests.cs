@@ -19,8 +19,7 @@ public class VrTests
         Assert.Same(button.fpvButtonSprite, button.GetComponent<Image>().sprite);
         Assert.Equal("First Person View", (string)button.tooltipController.localizedString);
 
-        Misc.Click("OnVRModeButtonPressed");
-        TestHost.Run("wait");
+        TestHost.Run("press OnVRModeButtonPressed", "wait");
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState FirstPersonView"));
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.True(Camera.main.gameObject.activeInHierarchy);
