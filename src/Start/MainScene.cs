@@ -1224,7 +1224,24 @@ public static class MainScene
             tutorialController.AddTransition("NextStep", "Step" + step, step == 1 ? "Init" : "Step" + (step - 1));
             if (step > 1) tutorialController.AddTransition("BackStep", "Step" + (step - 1), "Step" + step);
         }
+        // After the last step NextStep shows the end window.
+        tutorialController.AddState("End", ScriptableObject.CreateInstance<TutorialEnd>());
+        tutorialController.AddTransition("NextStep", "End", "Step" + TutorialSteps);
         tutorial.TutorialAnimator.runtimeAnimatorController = tutorialController;
+        // Its start window (start: the first step, or close), its card (next, back, close) with
+        // the step's number and text, and its end window (close); the windows start hidden.
+        tutorial.StartWindow = Panel<RectTransform>(tutorial.transform, "StartWindow").gameObject;
+        Button(tutorial.StartWindow, tutorial.NextStep);
+        Button(tutorial.StartWindow, tutorial.StopTutorial);
+        tutorial.card = Panel<RectTransform>(tutorial.transform, "Card");
+        tutorial.cardStep = Panel<TextMeshProUGUI>(tutorial.card, "Step");
+        tutorial.cardText = Panel<TextMeshProUGUI>(tutorial.card, "Text");
+        foreach (UnityAction onClick in new UnityAction[] { tutorial.NextStep, tutorial.BackStep, tutorial.StopTutorial })
+            Button(tutorial.card.gameObject, onClick);
+        tutorial.EndWindow = Panel<RectTransform>(tutorial.transform, "EndWindow").gameObject;
+        Button(tutorial.EndWindow, tutorial.StopTutorial);
+        tutorial.StartWindow.SetActive(false);
+        tutorial.EndWindow.SetActive(false);
         tutorial.startingProductNumber = "AR-100-W";
         tutorial.finishingProductNumber = "FL-200-DC";
         tutorial.gameObject.AddComponent<AnalyticsTutorialController>();
@@ -1327,7 +1344,8 @@ public static class MainScene
 
     // The presentation tour (its manager beside the brain on the main camera, hiding the toolbar;
     // started from the toolbar, next and exit on its own panel), the settings' quality switch, and
-    // the login screen's white-label logo, button colours and copyright.
+    // the white label: the login screen's logo, title and copyright, the colours of the login
+    // screen and the toolbar, the room's background.
     static void TourQualityAndBranding(Camera mainCamera, Transform canvas, UIManager uiManager, MainScreenController toolbar)
     {
         mainCamera.gameObject.AddComponent<CinemachineBrain>();
@@ -1355,6 +1373,48 @@ public static class MainScene
         link.LinkType = LinkOverride.linkType.copyright;
         link.tmpro = copyright;
         link.tmpInput = None<TMP_InputField>();
+        // The title names the app (the white label's title in its place).
+        var title = Panel<TextMeshProUGUI>(login.transform, "Title");
+        title.text = "Visual Spec Builder";
+        var appName = title.gameObject.AddComponent<NameOverride>();
+        appName.tmpro = title;
+        appName.tmpInput = None<TMP_InputField>();
+
+        // The palette's colours on the login screen and the toolbar: their backgrounds in the
+        // surface's light shade (keeping their alpha), labels in the text colour, buttons and
+        // toggles in the primary's shades, a shade a state (the login button too); an input
+        // field's parts keep the colours its marker gives them. The room's background takes the
+        // surface's dark shade.
+        PaletteColor main = Palette("primary", "main"), light = Palette("primary", "light"), dark = Palette("primary", "dark"),
+            disabled = Palette("text", "disabled"), text = Palette("text", "primary");
+        var loginColours = login.loginButton.GetComponent<ButtonColorsOverride>();
+        (loginColours.colorRef, loginColours.disabledColorRef, loginColours.highlightColorRef, loginColours.pressedColorRef, loginColours.selectedColorRef) = (main, disabled, light, dark, main);
+        foreach (var screen in new Component[] { login, toolbar })
+        {
+            var background = Panel<Image>(screen.transform, "Background");
+            background.transform.SetAsFirstSibling();
+            background.gameObject.AddComponent<ImageColorOverride>().colorRef = Palette("surface", "light");
+            foreach (var widget in screen.GetComponentsInChildren<UIBehaviour>(true))
+            {
+                var go = widget.gameObject;
+                if (go.GetComponentInParent<TMP_InputField>(true) || go.GetComponentInParent<TMP_Dropdown>(true) || go.GetComponent<ColorOverride>())
+                    continue;
+                if (widget is TextMeshProUGUI)
+                    go.AddComponent<TextColorOverride>().colorRef = text;
+                else if (widget is Toggle)
+                {
+                    var colours = go.AddComponent<ToggleColorOverride>();
+                    (colours.colorRef, colours.disabledColorRef, colours.highlightColorRef, colours.pressedColorRef, colours.selectedColorRef) = (main, disabled, light, dark, main);
+                }
+                else if (widget is Button)
+                {
+                    var colours = go.AddComponent<ButtonColorsOverrideAlpha>();
+                    (colours.colorRef, colours.disabledColorRef, colours.highlightColorRef, colours.pressedColorRef, colours.selectedColorRef) = (main, disabled, light, dark, main);
+                }
+            }
+        }
+        mainCamera.gameObject.AddComponent<HDAdditionalCameraData>();
+        mainCamera.gameObject.AddComponent<CameraOverride>().colorRef = Palette("surface", "dark");
     }
 
     // The spec selection's and sign-up's dialogs; the windows start closed.
@@ -1520,6 +1580,13 @@ public static class MainScene
         // The product's attributes go in two columns.
         card.containerColumn1 = Panel<VerticalLayoutGroup>(card.transform, "Column1").transform;
         card.containerColumn2 = Panel<VerticalLayoutGroup>(card.transform, "Column2").transform;
+        // The product number's field shows its text in its label; a click on the label copies it.
+        card.productNumber = Panel<TMP_InputField>(card.transform, "ProductNumber");
+        var number = Panel<TextMeshProUGUI>(card.productNumber.transform, "ProductNumberText");
+        card.productNumber.onValueChanged.AddListener(value => number.text = value);
+        var copy = number.gameObject.AddComponent<CopyTextToClipboard>();
+        Set(copy, "tmproText", number);
+        number.gameObject.AddComponent<Button>().onClick.AddListener(copy.TextWasClicked);
         // Its buttons: copy the details, download the Revit file and the spec sheet, publish the
         // draft series.
         Button(card.gameObject, card.OnCopyButtonPressed);
@@ -1548,6 +1615,13 @@ public static class MainScene
         colour.ColorCategory = category;
         colour.ColorName = name;
         return colour;
+    }
+
+    // The tutorial's end: its window shows.
+    class TutorialEnd : StateMachineBehaviour
+    {
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) =>
+            animator.GetComponent<TutorialManager>().EndWindow.SetActive(true);
     }
 
     // The tooltip's fade-out clip and the event at its end: the tooltip hides itself.
