@@ -120,20 +120,37 @@ static class TestHost
         return output + Run("wait");
     }
 
-    /// <summary>Opens the spec from the spec list (logged in), as its row does: the 3D room shows. What it printed.</summary>
-    public static string OpenSpec(string id, string name)
+    /// <summary>
+    /// Picks the spec from the spec list (logged in) as the user does: its name searched, the list's
+    /// pages turned until its card shows, the card pressed. What it printed.
+    /// </summary>
+    public static string PressSpecCard(string id)
     {
-        string output = Run($"call UISpecSelectionManager.SelectSpec {id} \"{name}\"", "wait");
+        string output = Run($"set UISpecSelectionManager.searchField \"{Server.Specs[long.Parse(id)].Data["name"]}\"", "wait");
+        UISpecSelection card;
+        while ((card = Object.FindObjectsOfType<UISpecSelection>().FirstOrDefault(c => c.specIdText.text == id)) == null)
+        {
+            var next = Find<UISpecSelectionManager>().nextPageButton;
+            Assert.True(next.interactable, "spec " + id + " is not listed:\n" + output);
+            output += Press(next) + Run("wait");
+        }
+        return output + Press(card, "OnSelected");
+    }
+
+    /// <summary>Opens the spec from the spec list (logged in) through its card: the 3D room shows. What it printed.</summary>
+    public static string OpenSpec(string id)
+    {
+        string output = PressSpecCard(id) + Run("wait");
         Assert.True(WaitFor("RoomEdit3D", printed => output += printed), "no RoomEdit3D state:\n" + output);
         return output + Run("wait");
     }
 
     /// <summary>Starts the application, logs in with the seeded account and opens the spec from the spec list; what the opening printed.</summary>
-    public static string Open(string id, string name)
+    public static string Open(string id)
     {
         StartMain();
         LogIn();
-        return OpenSpec(id, name);
+        return OpenSpec(id);
     }
 
     /// <summary>

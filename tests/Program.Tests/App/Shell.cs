@@ -8,7 +8,7 @@ using StandinServer;
 static class Shell
 {
     /// <summary>Starts, logs in and opens the spec from the spec list, as the user does; what it printed.</summary>
-    public static string Open(MainSceneTests.Seed.Made spec) => TestHost.Open(spec.Id, spec.Name);
+    public static string Open(MainSceneTests.Seed.Made spec) => TestHost.Open(spec.Id);
 
     /// <summary>An account of the seeded office, not yet activated or with a password reset asked.</summary>
     public static Account Account(bool verified, string activationKey = null, string resetKey = null)

@@ -21,7 +21,7 @@ public class ShellUiJobTests
         var loading = UIManager.Instance.loadingScreenController;
         var throbber = (RectTransform)typeof(LoadingScreenController).GetField("throbberTransform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(loading);
 
-        TestHost.Run("call UISpecSelectionManager.SelectSpec " + spec.Id + " \"" + spec.Name + "\"");
+        TestHost.PressSpecCard(spec.Id);
         for (int i = 0; i < 60 && !loading.gameObject.activeSelf; i++) EngineHost.Frame();
         Assert.True(loading.gameObject.activeSelf, "no loading screen");
         Assert.False(UIManager.Instance.mainUIInterface.activeSelf);

@@ -36,7 +36,7 @@ public class SpecPanelJobTests
     {
         string name = "Vanity\u200B wall\u200B";
         string spec = TestHost.NewSpec("Paged Room"), drawing = TestHost.NewDrawing(spec, name, 41001, 41011, 41021, 41031, 41041, 41051);
-        TestHost.Open(spec, "Paged Room");
+        TestHost.Open(spec);
 
         var card = Assert.Single(Cards());
         Assert.Equal("Vanity wall", card.drawingTitle.text);
@@ -187,7 +187,7 @@ public class SpecPanelJobTests
         {
             string spec = TestHost.NewSpec("Draft Room");
             TestHost.NewDrawing(spec, "Faucet", productId);
-            TestHost.Open(spec, "Draft Room");
+            TestHost.Open(spec);
             // A tester's debug panel shows drafts.
             TestHost.Run("set SROptions.Current.ShowDrafts true", "press \"SpecProduct(Clone)\" 0", "wait");
             var card = UIManager.Instance.uiSpecProductDetailManager;

@@ -26,15 +26,15 @@ public class ToolbarJobTests
     public void SaveAsksFirstThenStoresTheRoomAsItIsNow()
     {
         var spec = OpenSpec();
-        TestHost.Run("call MainScreenController.OnEraseButtonPressed", "wait");
+        TestHost.Run("press OnEraseButtonPressed", "wait");
 
         // Closing the question stores nothing, and the next save asks again.
-        TestHost.Run("call MainScreenController.OnSaveSpecRemotelyButtonPressed", "wait");
+        TestHost.Run("press OnSaveSpecRemotelyButtonPressed", "wait");
         Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
-        TestHost.Run("call UIWarningWindow.OnCancelButtonClicked", "wait");
+        TestHost.Run("press OnCancelButtonClicked", "wait");
         Assert.Single(StoredConfig(spec)["drawingsInstances"].AsArray());
 
-        TestHost.Run("call MainScreenController.OnSaveSpecRemotelyButtonPressed", "call UIWarningWindow.OnContinueButtonClicked", "wait");
+        TestHost.Run("press OnSaveSpecRemotelyButtonPressed", "press OnContinueButtonClicked", "wait");
         Assert.Empty(StoredConfig(spec)["drawingsInstances"].AsArray());
         Assert.Equal("1001", StoredConfig(spec)["modifiedBy"].ToString());
         Assert.False(UIManager.Instance.warningPopUp.gameObject.activeSelf);
@@ -44,7 +44,7 @@ public class ToolbarJobTests
     public void SaveAndQuitStoresTheRoomThenEnds()
     {
         var spec = OpenSpec();
-        TestHost.Run("call MainScreenController.OnEraseButtonPressed", "call MainScreenController.OnSaveAndExitButtonPressed", "wait");
+        TestHost.Run("press OnEraseButtonPressed", "press OnSaveAndExitButtonPressed", "wait");
 
         Assert.True(Host.Ended);
         Assert.Empty(StoredConfig(spec)["drawingsInstances"].AsArray());
@@ -54,13 +54,13 @@ public class ToolbarJobTests
     public void EraseAllRemovesEveryDrawingThenUndoAndRedoFollow()
     {
         OpenSpec();
-        TestHost.Run("call MainScreenController.OnEraseButtonPressed", "wait");
+        TestHost.Run("press OnEraseButtonPressed", "wait");
         Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
 
-        TestHost.Run("call MainScreenController.OnUndoButtonPressed", "wait");
+        TestHost.Run("press OnUndoButtonPressed", "wait");
         var back = Assert.Single(SpecSceneManager.Instance.drawingsInScene);
         Assert.Equal(new Vector3(0, 0, 1.4f), back.transform.position);
-        TestHost.Run("call MainScreenController.OnRedoButtonPressed", "wait");
+        TestHost.Run("press OnRedoButtonPressed", "wait");
         Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
     }
 
@@ -68,16 +68,17 @@ public class ToolbarJobTests
     public void InTheRoomEditorUndoAndRedoTakeTheRoomsOwnHistory()
     {
         OpenSpec();
-        TestHost.Run("call MainScreenController.OnEraseButtonPressed", "call UIViews.SetOrthoView", "wait");
+        TestHost.Run("press OnEraseButtonPressed", "press SetOrthoView", "wait");
         Assert.True(TestHost.WaitFor("RoomEdit2D"));
         int corners = RoomManager.Instance.currentRoomDefinition.wallProperties.Count;
-        TestHost.Run("set UIDeletePoint.id 1", "call UIDeletePoint.RemoveWallPoint", "wait");
+        TestHost.Press(UIRoomEditor.instance.followPoints[1]);   // the corner's marker shows its delete button
+        TestHost.Run("press DeletePoint", "wait");
         Assert.Equal(corners - 1, RoomManager.Instance.currentRoomDefinition.wallProperties.Count);
 
-        TestHost.Run("call MainScreenController.OnUndoButtonPressed", "wait");
+        TestHost.Run("press OnUndoButtonPressed", "wait");
         Assert.Equal(corners, RoomManager.Instance.currentRoomDefinition.wallProperties.Count);
         Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
-        TestHost.Run("call MainScreenController.OnRedoButtonPressed", "wait");
+        TestHost.Run("press OnRedoButtonPressed", "wait");
         Assert.Equal(corners - 1, RoomManager.Instance.currentRoomDefinition.wallProperties.Count);
     }
 
@@ -90,9 +91,9 @@ public class ToolbarJobTests
         config["modifiedDate"] = DateTime.Now.AddMinutes(1).ToString();
         TestHost.Api(HttpMethod.Patch, "/spec/" + spec.Id + "/dorratecConfig", new JsonObject { ["config"] = config });
 
-        TestHost.Run("call UIManager.CheckForSyncUpdates", "wait");
+        TestHost.Run("press CheckForSyncUpdates", "wait");
         Assert.True(UIManager.Instance.syncPanel.activeSelf);
-        TestHost.Run("call MainScreenController.OnSyncSpecDORRATECConfigButtonPressed", "wait");
+        TestHost.Run("press OnSyncSpecDORRATECConfigButtonPressed", "wait");
 
         Assert.Equal(new Vector3(1, 0, 1.4f), Assert.Single(SpecSceneManager.Instance.drawingsInScene).transform.position);
         Assert.Equal((false, false), (UIManager.Instance.syncPanel.activeSelf, UIManager.Instance.syncLoadingPanel.activeSelf));
@@ -102,7 +103,7 @@ public class ToolbarJobTests
     public void DashboardGoesBackToTheSpecListAndEmptiesTheRoom()
     {
         var spec = OpenSpec();
-        TestHost.Run("call MainScreenController.OnDashboardButtonPressed", "wait");
+        TestHost.Run("press OnDashboardButtonPressed", "wait");
 
         Assert.True(TestHost.WaitFor("SpecSelection"));
         Assert.Empty(SpecSceneManager.Instance.drawingsInScene);
@@ -137,16 +138,17 @@ public class ToolbarJobTests
         OpenSpec();
         var toolbar = TestHost.Find<MainScreenController>();
         var arrow = toolbar.buttonShowHideMenu;
-        TestHost.Run("call UISpecProductController.SpecProductSelected", "wait");
+        TestHost.Press(TestHost.Find<UISpecProductController>());
+        TestHost.Run("wait");
 
-        TestHost.Run("call MainScreenController.OnShowHideLeftMenuButtonPressed");
+        TestHost.Run("press OnShowHideLeftMenuButtonPressed");
         Assert.False(arrow.GetComponent<UnityEngine.UI.Button>().interactable);
         TestHost.Run("wait");
         Assert.Equal((-200f, true), (toolbar.leftMenu.anchoredPosition.x, arrow.GetComponent<UnityEngine.UI.Button>().interactable));
         Assert.Same(arrow.rightArrow, arrow.arrowIcon.sprite);
         Assert.Equal(0, UIManager.Instance.uiSpecProductDetailManager.canvasGroup.alpha);
 
-        TestHost.Run("call MainScreenController.OnShowHideLeftMenuButtonPressed", "wait");
+        TestHost.Run("press OnShowHideLeftMenuButtonPressed", "wait");
         Assert.Equal(200f, toolbar.leftMenu.anchoredPosition.x);
         Assert.Same(arrow.leftArrow, arrow.arrowIcon.sprite);
     }

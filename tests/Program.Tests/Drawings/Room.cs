@@ -59,9 +59,7 @@ static class Room
         var output = new StringBuilder(TestHost.StartMain());
         beforeLogin?.Invoke();
         output.Append(TestHost.LogIn());
-        UnityEngine.Object.FindObjectsOfType<UISpecSelection>().First(row => row.specId == spec.Id).OnSelected();
-        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
-        output.Append(TestHost.Run("wait"));
+        output.Append(TestHost.OpenSpec(spec.Id));
         return output.ToString();
     }
 

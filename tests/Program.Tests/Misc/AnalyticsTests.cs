@@ -30,7 +30,7 @@ public class AnalyticsTests
     {
         int from = TestHost.Server.AnalyticsEvents.Count, lookups = TestHost.Server.GeoLookups.Count;
         TestHost.StartMain();
-        TestHost.Run("call UIQuickStartWindowController.ShowSignUp", "wait");
+        TestHost.Run("press ShowSignUp", "wait");
 
         var signUp = Assert.Single(Misc.Events(from, "Sign Up - Step 1"));
         Assert.Equal("Untracked User", (string)signUp["user_id"]);

@@ -65,7 +65,7 @@ public class LanguageTests
     {
         TestHost.LogIn();
         TestHost.Run($"set UISpecSelectionManager.searchField \"{name}\"", "wait");
-        TestHost.Find<UISpecSelectionManager>().specListTransform.GetComponentsInChildren<UISpecSelection>().Single(r => r.specName.text == name).OnEditOptionsButton();
+        TestHost.Press(TestHost.Find<UISpecSelectionManager>().specListTransform.GetComponentsInChildren<UISpecSelection>().Single(r => r.specName.text == name), "OnEditOptionsButton");
         TestHost.Run("press OnDeleteButton");
         return TestHost.Get("UISpecSelectionManager.deleteSpecConfirmText");
     }

@@ -15,7 +15,7 @@ static class Misc
     public static string OpenRoom()
     {
         string id = SeedSpec();
-        TestHost.Open(id, "Room");
+        TestHost.Open(id);
         return id;
     }
 

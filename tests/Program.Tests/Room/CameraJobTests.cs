@@ -26,7 +26,7 @@ namespace RoomJobs
         [Fact]
         public void MouseDragsAndScrollOrbitPanAndZoomTheRoomCamera()
         {
-            TestHost.Open(TestHost.NewSpec("Orbit"), "Room");
+            TestHost.Open(TestHost.NewSpec("Orbit"));
             Assert.Equal(new Vector3(0, 0.9f, 0), Anchor.position);
 
             TestHost.Run("scroll -2");
@@ -44,7 +44,7 @@ namespace RoomJobs
         [Fact]
         public void ZoomAndPanStopAtTheirLimits()
         {
-            TestHost.Open(TestHost.NewSpec("Limits"), "Room");
+            TestHost.Open(TestHost.NewSpec("Limits"));
 
             for (int i = 0; i < 12; i++) TestHost.Run("scroll -1");
             Assert.Equal(-10f, Camera.main.transform.localPosition.z, 3);
@@ -62,7 +62,7 @@ namespace RoomJobs
         [Fact]
         public void RightDoubleClickRecentresOnTheFloorAndRecenterGoesBackToTheDefaultView()
         {
-            TestHost.Open(TestHost.NewSpec("Recentre"), "Room");
+            TestHost.Open(TestHost.NewSpec("Recentre"));
             var ray = Camera.main.ScreenPointToRay(new Vector3(500, 200, 0));
             Assert.True(new Plane(Vector3.up, Vector3.zero).Raycast(ray, out float enter));
             var floorPoint = ray.GetPoint(enter);
@@ -80,7 +80,7 @@ namespace RoomJobs
         [Fact]
         public void TheRemoteControlZoomsTurnsAndPansTheRoomAndTheWheelThereLeavesThe2DCamera()
         {
-            TestHost.Open(TestHost.NewSpec("Remote"), "Room");
+            TestHost.Open(TestHost.NewSpec("Remote"));
             TestHost.Run("press ZoomOut", "press RotateRight", "press MoveRight");
             Assert.Equal(-6.5f, Camera.main.transform.localPosition.z, 3);
             Rooms.Near(new Vector3(30, 45, 0), Anchor.eulerAngles);
@@ -97,7 +97,7 @@ namespace RoomJobs
         [Fact]
         public void FirstPersonViewWalksWithTheKeysAndEscapeReturnsToTheOrbitView()
         {
-            TestHost.Open(TestHost.NewSpec("Walk"), "Room");
+            TestHost.Open(TestHost.NewSpec("Walk"));
             var orbit = (Camera.main.transform.position, Anchor.position);
 
             TestHost.Run("press OnVRModeButtonPressed", "wait");

@@ -27,7 +27,7 @@ namespace RoomJobs
         [Fact]
         public void OpeningASpecBuildsTheRoomFromItsWallPoints()
         {
-            TestHost.Open(TestHost.NewSpec("Build"), "Room");
+            TestHost.Open(TestHost.NewSpec("Build"));
 
             var corners = Mesh.wallProperties.Select(w => w.wallPoints).ToArray();
             Assert.Equal(new[] { new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f) }, corners);
@@ -65,7 +65,7 @@ namespace RoomJobs
         [Fact]
         public void SurfacesFacingAwayFromTheCameraAreHidden()
         {
-            TestHost.Open(TestHost.NewSpec("Visibility"), "Room");
+            TestHost.Open(TestHost.NewSpec("Visibility"));
             // The camera looks from the -z side: the near wall (the fourth) is hidden, the far one shown.
             var walls = Mesh.backWalls.Select(b => b.GetComponentInChildren<RoomSurface>()).ToArray();
             Assert.Equal(new[] { true, true, true, false }, walls.Select(w => w.IsVisible()));
@@ -80,7 +80,7 @@ namespace RoomJobs
         [Fact]
         public void WallPointsDivisionsAndTrimsEditedInTheRoomEditorRebuildTheRoom()
         {
-            TestHost.Open(TestHost.NewSpec("Edit"), "Room");
+            TestHost.Open(TestHost.NewSpec("Edit"));
             TestHost.Run("press SetOrthoView", "wait");
             Assert.True(Mesh.backWalls.All(b => b.GetComponent<BoxCollider>().enabled));
             Assert.DoesNotContain(Mesh.meshSurfaces, s => s.name == "Ceiling");
@@ -115,7 +115,7 @@ namespace RoomJobs
         public void ADoorAWindowAndALightPlacedFromTheEditorsButtonsAreMovedAndStoredWithTheSpec()
         {
             string specId = TestHost.NewSpec("Decor");
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             TestHost.Run("press SetOrthoView", "wait");
 
             // A door held over the far wall near its corner stays its half width and padding (0.6 m) in.
@@ -176,7 +176,7 @@ namespace RoomJobs
         [Fact]
         public void AClickedWallIsPaintedThenTiledAndCtrlZUndoesBoth()
         {
-            TestHost.Open(TestHost.NewSpec("Paint"), "Room");
+            TestHost.Open(TestHost.NewSpec("Paint"));
             TestHost.Run("scroll 10");   // zoomed in: the camera inside the room
             TestHost.Run(Click(new Vector3(0.5f, 1.5f, 1.5f)), "wait 0.1");
             var wall = Mesh.backWalls[1].GetComponentInChildren<RoomSurface>();
@@ -209,7 +209,7 @@ namespace RoomJobs
         [Fact]
         public void LeavingForTheSpecListClearsTheRoomsFinishes()
         {
-            TestHost.Open(TestHost.NewSpec("Reset"), "Room");
+            TestHost.Open(TestHost.NewSpec("Reset"));
             TestHost.Run("scroll 10", Click(new Vector3(0.5f, 1.5f, 1.5f)), "wait 0.1", "press MATERIAL_IMG_Tile_1");
             var wall = Mesh.backWalls[1].GetComponentInChildren<RoomSurface>();
             Assert.NotNull(wall.assignedMaterial);
@@ -225,7 +225,7 @@ namespace RoomJobs
         [Fact]
         public void RoomEditorEditsOfWallPointsAreUndoneAndRedoneWithCtrlZAndCtrlY()
         {
-            TestHost.Open(TestHost.NewSpec("Undo"), "Room");
+            TestHost.Open(TestHost.NewSpec("Undo"));
             TestHost.Run("press SetOrthoView", "wait");
 
             // A point added where the near wall is clicked.
@@ -259,7 +259,7 @@ namespace RoomJobs
         [Fact]
         public void AClickedCornerMarkerTakesTheThemesPrimaryColour()
         {
-            TestHost.Open(TestHost.NewSpec("Theme"), "Room");
+            TestHost.Open(TestHost.NewSpec("Theme"));
             TestHost.Run("press SetOrthoView", "wait");
             var marker = UIRoomEditor.instance.followPoints[0];
             marker.OnPointerClick(new PointerEventData(EventSystem.current));

@@ -33,7 +33,7 @@ namespace RoomJobs
         public void ARoomSavedAsNewJoinsTheSpecsTemplatesAndTemplatesAreSwitchedAndDeleted()
         {
             string specId = TestHost.NewSpec("Templates");
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             SaveNewRoom("Staff Room");
 
             // Saved with the spec's next room id, as a copy the room on show doesn't share.
@@ -66,7 +66,7 @@ namespace RoomJobs
             long projectId = Rooms.NewProject(TestHost.Unique("Tower"));
             string specId = TestHost.NewSpec("Tower lobby", projectId);
             Rooms.SaveScene(specId, "Lobby", new Vector3(-2, 0, -1.5f), new Vector3(-2, 0, 1.5f), new Vector3(2, 0, 1.5f), new Vector3(2, 0, -1.5f));
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             SaveNewRoom("Tower Room", toProject: true);
 
             var saved = Rooms_.projectRoomDefinitions.Last();
@@ -88,7 +88,7 @@ namespace RoomJobs
         {
             string specId = TestHost.NewSpec("Thumbnails");
             Rooms.SaveScene(specId, "Wide Room", new Vector3(0, 0, 0), new Vector3(0, 0, 4), new Vector3(6, 0, 4), new Vector3(6, 0, 0));
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
 
             var icons = Rooms_.projectRoomDefinitions.Concat(Rooms_.specRoomDefinitions).Select(r => r.icon).ToArray();
             Assert.Equal(2, icons.Length);

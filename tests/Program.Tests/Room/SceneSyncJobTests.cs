@@ -23,7 +23,7 @@ namespace RoomJobs
         public void ANewSpecStartsFromTheDefaultRoomWhichIsCachedAndUploadedAndTheToolbarSavesTheRoomOnShow()
         {
             string specId = TestHost.NewSpec("Cache");
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             Assert.Equal("Rectangular Room", (string)SpecScene(specId)["roomTemplate"]["roomDefinition"][0]["roomName"]);
             Assert.Contains("Rectangular Room", File.ReadAllText(Path.Combine(Application.persistentDataPath, "CachedSpecs", specId + "_scene.json")));
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "CachedSpecs", specId + "_vsbconfig.json")));
@@ -42,7 +42,7 @@ namespace RoomJobs
         {
             string specId = TestHost.NewSpec("Sync");
             Rooms.SaveScene(specId, "Lobby", Rectangle);
-            TestHost.Open(specId, "Room");   // the first scene the server gives is taken at once
+            TestHost.Open(specId);   // the first scene the server gives is taken at once
             Assert.Equal("Lobby", RoomManager.Instance.specRoomDefinitions.Single().roomName);
             Assert.False(UIManager.Instance.syncPanel.activeSelf);
 
@@ -64,7 +64,7 @@ namespace RoomJobs
             long projectId = Rooms.NewProject(TestHost.Unique("Tower"));
             string specId = TestHost.NewSpec("Tower lobby", projectId);
             Rooms.SaveScene(specId, "Lobby", Rectangle);
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
 
             var stored = TestHost.Server.Projects[projectId].Config["config"][0];
             Assert.Equal((projectId + "0001", 1), ((string)stored["roomDefinition"][0]["roomId"], (int)stored["lastRoomId"]));
@@ -78,7 +78,7 @@ namespace RoomJobs
             var renamed = stored.DeepClone();
             renamed["roomDefinition"][0]["roomName"] = "Tower Standard";
             TestHost.Api(HttpMethod.Patch, "/project/" + projectId + "/dorratecConfig", new JsonObject { ["config"] = new JsonArray(renamed) });
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             Assert.Equal("Tower Standard", RoomManager.Instance.projectRoomDefinitions.Single().roomName);
         }
 
@@ -88,7 +88,7 @@ namespace RoomJobs
             long projectId = Rooms.NewProject(TestHost.Unique("Annex"));
             string specId = TestHost.NewSpec("Annex lobby", projectId);
             Rooms.SaveScene(specId, "Lobby", Rectangle);
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             RoomTemplateJobTests.SaveNewRoom("Annex Room");
             RoomTemplateJobTests.SaveNewRoom("Annex Standard", toProject: true);
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
@@ -105,7 +105,7 @@ namespace RoomJobs
             var projectRooms = TestHost.Server.Projects[projectId].Config["config"][0]["roomDefinition"].AsArray();
             Assert.Equal(new[] { "Rectangular Room", "Annex Standard" }, projectRooms.Select(r => (string)r["roomName"]));
 
-            TestHost.Open(specId, "Room");
+            TestHost.Open(specId);
             Assert.Equal(new[] { "Rectangular Room", "Annex Standard" }, RoomManager.Instance.projectRoomDefinitions.Select(r => r.roomName));
         }
     }

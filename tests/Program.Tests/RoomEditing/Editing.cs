@@ -59,7 +59,7 @@ namespace RoomEditing
         }
 
         /// <summary>Starts the application, logs in and opens the spec from the spec list into the 3D room.</summary>
-        public static void Open(Spec spec) => TestHost.Open(spec.Id, "Editing");
+        public static void Open(Spec spec) => TestHost.Open(spec.Id);
 
         /// <summary>The spec opened, then the 2D room editor entered with the view button.</summary>
         public static void Open2D(Spec spec)

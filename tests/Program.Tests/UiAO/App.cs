@@ -14,7 +14,7 @@ static class App
     public static long OpenSpec(string name)
     {
         long id = Seed.Spec(name);
-        TestHost.Open(id.ToString(), name);
+        TestHost.Open(id.ToString());
         return id;
     }
 }

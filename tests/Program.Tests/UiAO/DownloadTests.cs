@@ -130,7 +130,7 @@ public class DownloadTests
     public void GuestGetsTheSignInPopupInsteadOfTheDownloads()
     {
         TestHost.StartMain();
-        TestHost.Run("call UILoginManager.OnGuestLoginButton", "wait");
+        TestHost.Run("press OnGuestLoginButton", "wait");
         var popup = TestHost.Find<UIGuestLogin>().canvas;
         Assert.Equal(0f, popup.alpha);
 
@@ -138,7 +138,7 @@ public class DownloadTests
         Assert.Equal(1f, popup.alpha);
         Assert.True(popup.blocksRaycasts);
         Assert.Equal("False\n", TestHost.Run("call StateManager.isCurrentState DownloadPanel"));
-        TestHost.Run("call UIGuestLogin.ClosePopUp");
+        TestHost.Run("press ClosePopUp");
         Assert.Equal(0f, popup.alpha);
         Assert.False(popup.interactable);
     }

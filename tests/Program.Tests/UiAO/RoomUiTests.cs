@@ -89,18 +89,17 @@ public class RoomUiTests
     {
         App.OpenSpec(TestHost.Unique("Loose spec"));
         var ada = TestHost.Find<UIADAToggleController>();
-        TestHost.Run("call UIADAToggleController.ShowToggle");
+        TestHost.Run("press NewDrawing", "wait");
+        Assert.True(TestHost.WaitFor("DrawingEditor"));
         Assert.False(ada.toggle.interactable);
         Assert.Equal("Spec must be associated to a project to enable Building Code Rules", ada.tooltip.tooltipText);
 
         var project = Seed.Project(TestHost.Unique("Code Project"), buildingClass: "Commercial");
         long spec = (long)project["specs"][0]["id"];
         Seed.Room(spec);
-        TestHost.StartMain();
-        TestHost.LogIn();
-        TestHost.Run($"call UISpecSelectionManager.SelectSpec {spec} \"{project["name"]}\"");
-        Assert.True(TestHost.WaitFor("RoomEdit3D"));
-        TestHost.Run("wait", "call UIADAToggleController.ShowToggle");
+        TestHost.Open(spec.ToString());
+        TestHost.Run("press NewDrawing", "wait");
+        Assert.True(TestHost.WaitFor("DrawingEditor"));
         Assert.True(TestHost.Find<UIADAToggleController>().toggle.interactable);
     }
 

@@ -186,16 +186,16 @@ public class SpecListTests
     {
         TestHost.StartMain();
         var language = TestHost.Find<UILoginLanguageSwitch>();
-        TestHost.Run("call UILoginLanguageSwitch.OnToggleDropdown");
+        TestHost.Run("press OnToggleDropdown");
         Assert.True(language.languageDropdown.activeSelf);
         Assert.True(language.dropdownArrowUp.activeSelf);
 
-        TestHost.Run("call UILoginLanguageSwitch.OnLanguageSelect French");
+        TestHost.Run("press French");
         Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
         Assert.Contains("\"LANGUAGE\": \"French\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
         Assert.False(language.languageDropdown.activeSelf);
         Assert.True(language.dropdownArrowDown.activeSelf);
-        TestHost.Run("call UILoginLanguageSwitch.OnLanguageSelect English");
+        TestHost.Run("press OnToggleDropdown", "press English");
     }
 
     [Fact]

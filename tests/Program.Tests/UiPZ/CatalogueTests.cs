@@ -41,7 +41,7 @@ public class UiPZCatalogueTests
         {
             long id = Pz.NewSpec("Project " + productNumber);
             Pz.NewProject(TestHost.Unique("Accessible"), false, id);
-            TestHost.Open(id.ToString(), "Project " + productNumber);
+            TestHost.Open(id.ToString());
         }
         else Pz.OpenNewSpec("Catalogue " + productNumber);
         TestHost.Run("set UIProductSearch.inpfSearchBarContents " + productNumber, "wait");

@@ -20,7 +20,7 @@ static class Pz
         TestHost.StartMain();
         TestHost.LogIn();
         var spec = TestHost.Await(UIManager.Instance.remoteDataService.CreateNewSpecAsync(name));
-        TestHost.OpenSpec(spec.id.ToString(), name);
+        TestHost.OpenSpec(spec.id.ToString());
         return spec;
     }
 

@@ -204,7 +204,7 @@ public class UiPZRoomPanelTests
         Assert.Single(plan.roomTemplate.roomDefinition[0].lights);
         Assert.Null(TestHost.Find<RoomManager>().thumbnailCamera.targetTexture);
 
-        plan.OnClick();
+        TestHost.Press(plan);
         Assert.True(plan.Selection.activeSelf);
     }
 
@@ -215,9 +215,8 @@ public class UiPZRoomPanelTests
         TestHost.NewDrawing(id.ToString(), "Vanity wall", 41001, 41051);
         TestHost.StartMain();
         TestHost.LogIn();
-        TestHost.Run($"call UISpecSelectionManager.SelectSpec {id} \"Pz Cart\"");
-        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
-        TestHost.Run("wait", "press AddToCart", "wait");
+        TestHost.OpenSpec(id.ToString());
+        TestHost.Run("press AddToCart", "wait");
 
         var rows = Object.FindObjectsOfType<UIProductDetailCartItem>();
         Assert.Equal(new[] { ("41001", "Aria Wall-Hung Lavatory, Northshore", "AR-100-W\nNorthshore\nPrice with options:"), ("41051", "Steady Grab Bar 36 in, Aerolite", "SG-600-36\nAerolite\nPrice with options:") },
@@ -244,7 +243,7 @@ public class UiPZRoomPanelTests
         Pz.OpenNewSpec("Add drawing");
         var add = TestHost.Find<UISpecDrawingAdd>();
 
-        TestHost.Run("call UISpecDrawingAdd.NewDrawing");
+        TestHost.Run("press NewDrawing");
         Assert.False(add.AddDrawingButton.interactable);
         Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
         Assert.Equal("0", DrawingEditorManager.Instance.CurrentDrawing.drawing.id);

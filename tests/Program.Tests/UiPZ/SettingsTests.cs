@@ -77,7 +77,7 @@ public class UiPZSettingsTests
             "set UIUserSettingsManager.newPasswordField New-Tide-88", "set UIUserSettingsManager.confirmPasswordField New-Tide-88");
         Assert.Equal(("", "", ""), (user.currentPasswordErrorText.text, user.newPasswordErrorText.text, user.confirmPasswordErrorText.text));
 
-        TestHost.Run("call UIUserSettingsManager.OnSaveNewPasswordButton", "wait 1.5");
+        TestHost.Run("press OnSaveNewPasswordButton", "wait 1.5");
         Assert.Equal("New-Tide-88", TestHost.Server.Accounts[email].Password);
         Assert.False(user.closeChangePasswordPanel.activeSelf);
         Assert.Equal("", user.currentPasswordField.text);
@@ -100,7 +100,7 @@ public class UiPZSettingsTests
         })
         {
             TestHost.Run("set UIUserSettingsManager.currentPasswordField " + current, "wait", "set UIUserSettingsManager.newPasswordField " + next,
-                "set UIUserSettingsManager.confirmPasswordField " + confirm, "call UIUserSettingsManager.OnSaveNewPasswordButton", "wait");
+                "set UIUserSettingsManager.confirmPasswordField " + confirm, "press OnSaveNewPasswordButton", "wait");
             Assert.Equal(errors, (user.currentPasswordErrorText.text, user.newPasswordErrorText.text, user.confirmPasswordErrorText.text));
             Assert.True(user.closeChangePasswordPanel.activeSelf);
             Assert.Equal(Pz.Password, TestHost.Server.Accounts[email].Password);
@@ -155,7 +155,7 @@ public class UiPZSettingsTests
         popup.gameObject.SetActive(true);
         popup.Init("Caution", "The product has no model.", "CONTINUE", true);
         Assert.Equal(("", "Caution", "The product has no model.", "CONTINUE"), (popup.CenterTitle.text, popup.LeftAlignedTitle.text, popup.CenteredMessage.text, popup.ContinueButtonText.text));
-        TestHost.Run("call UIWarningWindow.OnContinueButtonClicked");
+        TestHost.Run("press OnContinueButtonClicked");
         Assert.Equal(new[] { "continue", "closed" }, calls);
         Assert.False(popup.gameObject.activeSelf);
 
@@ -165,7 +165,7 @@ public class UiPZSettingsTests
         Assert.Equal(("Coming Soon!", ""), (popup.CenterTitle.text, popup.LeftAlignedTitle.text));
         Assert.Equal(0f, popup.CancelButton.transform.localPosition.x);
         Assert.Equal(0f, popup.WarningIcon.color.a);
-        TestHost.Run("call UIWarningWindow.OnCancelButtonClicked");
+        TestHost.Run("press OnCancelButtonClicked");
         Assert.Equal(new[] { "continue", "closed", "closed" }, calls);
     }
 
