@@ -20,15 +20,23 @@ public class SpecPanelJobTests
     public void OpeningASpecShowsACardPerDrawingWithItsProductsPlacedCountAndWhatItStillNeeds()
     {
         var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Card Room"), withPlacedDrawing: true);
+        string complete = TestHost.NewDrawing(spec.Id, "Vanity wall", 41001, 41013, 41021);
         Shell.Open(spec);
 
-        var card = Assert.Single(Cards());
+        var (card, second) = (Cards().Single(c => c.Drawing.DrawingID == spec.DrawingId), Cards().Single(c => c.Drawing.DrawingID == complete));
         Assert.Equal(("Sink wall", "x 1"), (card.drawingTitle.text, card.drawingInstanceQuantity.text));
         var row = Assert.Single(card.panelContainerProduct.GetComponentsInChildren<UISpecProductController>(true));
         Assert.Equal(("Aria Wall-Hung L...", "AR-100-W", "Lavatories", "41001"), (row.productName.text, row.productNumber.text, row.productCategory.text, row.productId));
         Assert.Equal("Drawing is incomplete:\nA wall-hung lavatory needs a wall-mounted faucet\nA lavatory needs a drain", card.incompleteDrawingTooltip.tooltipText);
         Assert.Equal((true, false, false), (card.incompleteDrawingImage.activeSelf, card.missingMainProductImage.activeSelf, card.noProductsImage.activeSelf));
+        // Each card tells its own drawing's needs.
+        Assert.Equal(("", false), (second.incompleteDrawingTooltip.tooltipText, second.incompleteDrawingImage.activeSelf));
         Assert.Equal(spec.Name, TestHost.Find<UIMySpecManager>().specTitle.text);
+
+        // The second card's edit button opens its drawing in the editor.
+        TestHost.Run("press EditDrawingButton 1");
+        Assert.True(TestHost.WaitFor("DrawingEditor"));
+        Assert.Equal(complete, DrawingEditorManager.Instance.CurrentDrawing.drawing.id);
     }
 
     [Fact]

@@ -35,8 +35,7 @@ public class CaptureTests
     {
         string spec = Misc.OpenRoom();
 
-        SROptions.Current.TakeHDImage();
-        TestHost.Run("wait");
+        TestHost.Run("call SROptions.Current.TakeHDImage", "wait");
 
         var shot = Assert.Single(Screenshots(spec));
         Assert.Equal((int)DORRATECImageType.UHD, (int)shot["imageType"]);

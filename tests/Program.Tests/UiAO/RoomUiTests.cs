@@ -163,9 +163,10 @@ public class RoomUiTests
         Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
         Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
 
-        TestHost.Run("set UIEcommerceShoppingCartItem.quantityField 3");
-        row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "Select").isOn = true;
-        Assert.Equal(3, cart.cartItems.Single().quantity);
+        // A whole number is taken; a letter typed is not.
+        TestHost.Run("set UIEcommerceShoppingCartItem.quantityField 3", "set UIEcommerceShoppingCartItem.quantityField x");
+        TestHost.Press(row, "Select");
+        Assert.Equal((3, "3"), (cart.cartItems.Single().quantity, row.quantityField.text));
         Assert.Same(row, cart.selectedItems.Single());
 
         TestHost.Click(product, "DeleteProduct");
