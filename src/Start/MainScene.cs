@@ -533,6 +533,8 @@ public static class MainScene
         Button(login.forgotPasswordPanel, login.OnSendForgotPasswordButton);
         Button(login.inactiveAccountPanel, login.OnResendActivationButton);
         Button(login.signUpPanel, login.OnSignUpContinueButton);
+        // The sign-up form's way back to the Log in tab (the tabs are hidden while it shows).
+        EntersState(Button(login.signUpPanel, window.ShowLogin), DORRATECState.LoginTab);
         Button(login.registrationPanel, login.OnSignUpButton);
         // The company page: three required fields of one type.
         var registration = login.registrationManager = Panel<UIRegistrationManager>(login.registrationPanel.transform, "Registration");
@@ -559,6 +561,15 @@ public static class MainScene
         pages.rolePanel = Panel<RectTransform>(pages.transform, "Role").gameObject;
         Button(pages.companyInfoPanel, registration.ConfirmInformation);
         registration.roleToggleGroup = Panel<ToggleGroup>(pages.rolePanel.transform, "Roles");
+        // A toggle per role, the one turned on giving the job title; the back button to the
+        // company's page.
+        foreach (var role in new[] { "Architect", "Interior Designer", "Contractor", "Facility Manager" })
+        {
+            var toggle = Panel<Toggle>(registration.roleToggleGroup.transform, role);
+            toggle.group = registration.roleToggleGroup;
+            toggle.onValueChanged.AddListener(on => { if (on) registration.SetJobTitle(role); });
+        }
+        Button(pages.rolePanel, pages.PreviousPage);
         pages.rolePanel.SetActive(false);
         // The language list under its button, closed; a row per language picks it.
         var language = Panel<UILoginLanguageSwitch>(login.transform, "LanguageSwitch");
@@ -738,6 +749,8 @@ public static class MainScene
         views.orthoViewIcon = Panel<Image>(views.orthoViewBG.transform, "Icon");
         views.perspViewBG = Button(views.gameObject, views.SetPerspView).gameObject.AddComponent<Image>();
         views.perspViewIcon = Panel<Image>(views.perspViewBG.transform, "Icon");
+        // The button that switches from either to the other.
+        Button(views.gameObject, views.ToggleViews);
         // The pop-up that asks before a job goes on: continue and cancel.
         var warning = uiManager.warningPopUp = Panel<UIWarningWindow>(uiManager.transform, "WarningPopUp");
         Button(warning.gameObject, warning.OnContinueButtonClicked);
@@ -772,7 +785,11 @@ public static class MainScene
             drawingCard.FourSlotRightArrow = Button(drawingCard.gameObject, drawingCard.NextPage, "FourSlotRightArrow");
             drawingCard.FiveSlotRightArrow = Button(drawingCard.gameObject, drawingCard.NextPage, "FiveSlotRightArrow");
         }
-        mySpec.prefabUISpecProduct.AddComponent<Button>().onClick.AddListener(mySpec.prefabUISpecProduct.GetComponent<UISpecProductController>().SpecProductSelected);
+        // Its name underlines while the pointer is over it.
+        var specProduct = mySpec.prefabUISpecProduct.GetComponent<UISpecProductController>();
+        mySpec.prefabUISpecProduct.AddComponent<Button>().onClick.AddListener(specProduct.SpecProductSelected);
+        using (EngineHost.BeginPrefab())
+            Hover(specProduct.gameObject, specProduct.SpecProductNameUnderlineAsHovered);
 
         // Two cards of one type: the catalogue product's and the generic product's.
         uiManager.uiSpecProductDetailManager = ProductDetail(canvas, "SpecProductDetail");
@@ -952,14 +969,17 @@ public static class MainScene
             UnityEditor.Events.UnityEventTools.AddObjectPersistentListener<Toggle>(filter.firstFilter.onValueChanged, filter.SetFilter, filter.firstFilter);
         }
         filters.attributeFilter.gameObject.SetActive(false);
+        // Its reset button: the search again with the default filter alone.
+        Button(filters.gameObject, filters.ResetFiltersToDefault);
         // The generic products: a card per placeholder model (a click places it, its info button
         // opens its card), a tab per type.
         var offline = Panel<UIOfflineProductManager>(canvas, "OfflineProducts");
         offline.prefabProductCard = Prefab<UIProductDataController>("OfflineProductCard", typeof(UIOfflineProductsContainer));
         var offlineCard = offline.prefabProductCard.GetComponent<UIProductDataController>();
         offline.prefabProductCard.AddComponent<Button>().onClick.AddListener(offlineCard.GetComponent<UIOfflineProductsContainer>().SelectedDrawingProductsContainer);
+        // The card's name underlines while the pointer is over its info button.
         using (EngineHost.BeginPrefab())
-            Button(offlineCard.gameObject, offlineCard.OfflineProductSelected);
+            Hover(Button(offlineCard.gameObject, offlineCard.OfflineProductSelected).gameObject, offlineCard.OfflineProductNameUnderlineAsHovered);
         offline.offlineProducts = new List<GameObject>();
         foreach (var (name, type) in new[] { ("Generic Counter", GenericType.COUNTERS), ("Generic Corner Counter", GenericType.COUNTERS),
             ("Generic Mirror", GenericType.DECOR), ("Generic Bench", GenericType.MISC), ("Generic Fume Hood", GenericType.LAB), ("Generic Fridge", GenericType.KITCHEN) })
@@ -1142,6 +1162,8 @@ public static class MainScene
         brochure.extensionField = Panel<TMP_InputField>(contactEdit.transform, "Extension");
         brochure.mobileField = Panel<TMP_InputField>(contactEdit.transform, "Mobile");
         Button(contactEdit, brochure.ContactInfoEditSave);
+        // The form's button to pick the logo.
+        Button(contactEdit, brochure.OnSelectImageButton);
         contactEdit.SetActive(false);
         var showLogo = Panel<Toggle>(brochure.transform, "ShowLogo");
         showLogo.isOn = true;
@@ -1442,12 +1464,14 @@ public static class MainScene
         Button(createMySpace.gameObject, createMySpace.OnBackButtonClicked);
         createMySpace.SpaceName = Panel<TMP_InputField>(createMySpace.transform, "SpaceName");
         createMySpace.SpaceName.onValueChanged.AddListener(createMySpace.OnSpaceNameEdit);
-        // The guest's sign-in popup starts hidden; its close button hides it again.
+        // The guest's sign-in popup starts hidden; its close button hides it again. Its sign-up
+        // button.
         var guestLogin = Panel<UIGuestLogin>(canvas, "GuestLogin");
         guestLogin.canvas = guestLogin.gameObject.AddComponent<CanvasGroup>();
         guestLogin.canvas.alpha = 0;
         guestLogin.canvas.interactable = guestLogin.canvas.blocksRaycasts = false;
         Button(guestLogin.gameObject, guestLogin.ClosePopUp);
+        Button(guestLogin.gameObject, guestLogin.SignUp);
         // The update dialogue fades in while the start waits in its state.
         var update = Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
         update.canvas = update.gameObject.AddComponent<CanvasGroup>();
@@ -1818,6 +1842,19 @@ public static class MainScene
     // A private serialised field, as the inspector sets it.
     static void Set(object component, string field, object value) =>
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+
+    // The pointer over the object calls onHover with true, leaving it with false (its
+    // EventTrigger's pointer enter and exit, wired as the inspector does).
+    static void Hover(GameObject target, UnityAction<bool> onHover)
+    {
+        var trigger = target.AddComponent<EventTrigger>();
+        foreach (var (id, over) in new[] { (EventTriggerType.PointerEnter, true), (EventTriggerType.PointerExit, false) })
+        {
+            var entry = new EventTrigger.Entry { eventID = id };
+            UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(entry.callback, onHover, over);
+            trigger.triggers.Add(entry);
+        }
+    }
 
     // A button's StateChanger, which its click asks to enter the state by name.
     static void EntersState(Button button, DORRATECState state)

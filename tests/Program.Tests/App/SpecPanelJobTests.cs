@@ -32,6 +32,24 @@ public class SpecPanelJobTests
     }
 
     [Fact]
+    public void ProductNamesUnderlineWhileThePointerIsOverThem()
+    {
+        var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Hover Room"), withPlacedDrawing: true);
+        Shell.Open(spec);
+        // A product row of the drawing's card, and the info button of a generic product's card.
+        var row = Assert.Single(Cards()).panelContainerProduct.GetComponentsInChildren<UISpecProductController>(true).First();
+        var generic = UIOfflineProductManager.Instance.contentProductListing.GetComponentsInChildren<UIProductDataController>(true).First();
+        foreach (var (pointer, name) in new[] { (row.GetComponent<UnityEngine.EventSystems.EventTrigger>(), row.productName),
+            (generic.GetComponentInChildren<UnityEngine.EventSystems.EventTrigger>(), generic.headerText) })
+        {
+            pointer.OnPointerEnter(null);
+            Assert.Equal(TMPro.FontStyles.Underline, name.fontStyle);
+            pointer.OnPointerExit(null);
+            Assert.Equal(TMPro.FontStyles.Normal, name.fontStyle);
+        }
+    }
+
+    [Fact]
     public void ADrawingNameLosesItsZeroWidthSpacesOnTheServerTooAndLongListsArePaged()
     {
         string name = "Vanity\u200B wall\u200B";

@@ -121,4 +121,23 @@ public class CatalogueTests
         TestHost.Press(mounting.Answers[0].toggle);
         Assert.Equal(new[] { true, true }, mounting.Answers.Select(a => a.isOn));
     }
+
+    [Fact]
+    public void ResetSearchesAgainWithTheDefaultFilterAlone()
+    {
+        // A mounting filter picked, then the filters' reset button.
+        SearchLavatories();
+        var results = TestHost.Find<UISearchResultsController>();
+        var mounting = Filters.attributeFilter.transform.parent.GetComponentsInChildren<UIFilterOption>().Single(g => g.FilterTypeDisplay.text == "Mounting");
+        TestHost.Press(mounting.GetComponentsInChildren<Toggle>()[1]);
+        TestHost.Run("wait");
+        var searched = results.LastSeriesSearchResult;
+
+        // Its filter chip goes with it.
+        TestHost.Run("press ResetFiltersToDefault", "wait");
+        Assert.Equal("dorratecData", Assert.Single(ActiveFilters).filterTypeValue);
+        Assert.NotSame(searched, results.LastSeriesSearchResult);
+        Assert.Equal(new[] { "Aria Lavatory" }, results.LastSeriesSearchResult.Select(s => s.name));
+        Assert.DoesNotContain(Object.FindObjectsOfType<UISearchFilter>(), f => f.filterData.filterTypeValue == "mounting");
+    }
 }

@@ -68,6 +68,31 @@ public class UiPZLoginScreenTests
     }
 
     [Fact]
+    public void SignUpGoesBackToTheLogInTabAndTheRolePageToTheCompanyPage()
+    {
+        TestHost.StartMain();
+        var login = TestHost.Find<UILoginManager>();
+        TestHost.Run("press ShowSignUp", "wait", "press ShowLogin", "wait");
+        Assert.Equal((true, true, false), (login.loginPanel.activeSelf, login.uiQuickStartWindowController.buttonsPanel.activeSelf, login.signUpPanel.activeSelf));
+        Assert.Equal(920f, login.uiQuickStartWindowController.GetComponent<RectTransform>().sizeDelta.y);
+        Assert.True(TestHost.WaitFor("LoginTab"), "no LoginTab state");
+
+        string email = "pz-" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + "@harbour.example";
+        TestHost.Run("press ShowSignUp", "wait", "set UILoginManager.emailField " + email, "set UILoginManager.firstNameField Ari",
+            "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
+            "set UILoginManager.confirmPasswordField " + Pz.Password, "press OnSignUpContinueButton", "wait",
+            "set UIRegistrationManager.companyNameField \"Harbour Works\"", "set UIRegistrationManager.companyAddressField \"12 Quay Street\"",
+            "set UIRegistrationManager.companyPostcodeField 94105", "set UIRegistrationManager.companyTypesDropdown \"Interior Designer\"",
+            "press CountryList", "wait", "press \"CountryItem(Clone)\" 1", "wait", "press \"StateItem(Clone)\" 1", "wait", "press \"CityItem(Clone)\" 1",
+            "press ConfirmInformation", "wait");
+        var pages = TestHost.Find<UIRegistrationIndexController>();
+        Assert.True(pages.rolePanel.activeSelf);
+        TestHost.Run("press PreviousPage", "wait");
+        Assert.Equal((true, false), (pages.companyInfoPanel.activeSelf, pages.rolePanel.activeSelf));
+        Assert.Equal(-60f, pages.GetComponent<RectTransform>().offsetMin.y);
+    }
+
+    [Fact]
     public void SignUpFieldsShowWhenTheyAreSelectedAndThatTheyAreRequired()
     {
         TestHost.StartMain();
