@@ -124,6 +124,7 @@ public class ConnectivityChecker : MonoBehaviour
         }
 
         UIManager.Instance.UpdateConnectionStatusText(connectionStatusText);
+        UIManager.Instance.ToggleConnectionImages(isConnected);
 
         yield return new WaitForSeconds(checkInterval);
 

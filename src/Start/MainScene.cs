@@ -710,6 +710,12 @@ public static class MainScene
         // Each tints its own button's image, which is not pressable while it plays.
         foreach (var effects in new[] { toolbar.specSaveEffects, uiManager.noConnectionWarning })
             effects.saveImage = Panel<Button>(effects.transform, "SaveButton").gameObject.AddComponent<Image>();
+        // The toolbar's connection indicator: its icon while connected and its icon while not,
+        // each with the connection's quality as its tooltip.
+        uiManager.connectionOnImages = new List<GameObject> { Panel<Image>(toolbar.transform, "ConnectionOn").gameObject };
+        uiManager.connectionOffImages = new List<GameObject> { Panel<Image>(toolbar.transform, "ConnectionOff").gameObject };
+        uiManager.connectionTooltips = new List<UITooltipController> { uiManager.connectionOnImages[0].AddComponent<UITooltipController>(),
+            uiManager.connectionOffImages[0].AddComponent<UITooltipController>() };
         foreach (UnityAction onClick in new UnityAction[] { toolbar.OnDashboardButtonPressed, toolbar.OnSaveSpecRemotelyButtonPressed,
             toolbar.OnSaveAndExitButtonPressed, toolbar.OnSyncSpecDORRATECConfigButtonPressed, toolbar.OnUndoButtonPressed,
             toolbar.OnRedoButtonPressed, toolbar.OnEraseButtonPressed, toolbar.OnTakeScreenshotButtonPressed,

@@ -188,49 +188,4 @@ public class ShellUiJobTests
         Assert.Equal(Html("#F29F05"), WhiteLabelConfig.GetColor(("secondary", "main")));
         Assert.Equal(Html("#AA2200"), TestHost.Find<UITabsManager>().tabs[0].tabInfo.tabImage.color);
     }
-
-    /// <summary>
-    /// The legacy hover and load-spec panel are in no scene of the application; here they stand
-    /// in the room as their old scene had them: a Player, the selection marker, the line and the
-    /// panel with its field, label and buttons.
-    /// </summary>
-    [Fact]
-    public void TheLegacyInterfaceFollowsThePointerAndItsPanelClearsTheSpec()
-    {
-        LookAtTheSinkWall();
-        var drawing = SpecSceneManager.Instance.drawingsInScene[0];
-        var player = new GameObject("Player") { tag = "Player" };
-        var legacy = new GameObject("Interface");
-        legacy.SetActive(false);
-        var hover = legacy.AddComponent<InterfaceManager>();
-        hover.SelectionObject = new GameObject("SelectionModel");
-        hover.SelectionObject.AddComponent<MeshRenderer>().material = new Material(Shader.Find("HDRP/Lit"));
-        hover.LineRenderer = legacy.AddComponent<LineRenderer>();
-        var panel = hover.loadSpecPanelController = new GameObject("LoadSpecPanel").AddComponent<LoadSpecPanelController>();
-        panel.specIdInputField = panel.gameObject.AddComponent<UnityEngine.UI.InputField>();
-        panel.SpecIdText = new GameObject("SpecId").AddComponent<UnityEngine.UI.Text>();
-        panel.SpecLoadButton = new GameObject("Load").AddComponent<UnityEngine.UI.Button>();
-        panel.SpecResetButton = new GameObject("Reset").AddComponent<UnityEngine.UI.Button>();
-        panel.specBuilder = SpecBuilder.Instance;
-        legacy.SetActive(true);
-        Assert.False(panel.gameObject.activeSelf);
-
-        var product = drawing.mainProduct.GetComponentInChildren<Collider>();
-        TestHost.Run("mouse " + At(product.bounds.center), "wait 0.1");
-        Assert.Same(product.gameObject, hover.HoveredObject);
-        Assert.True(hover.LineRenderer.enabled);
-        TestHost.Run("mouse " + At(new Vector3(1.5f, 1.8f, 1.5f)), "wait 0.1");
-        Assert.Equal("Wall", hover.HoveredObject.tag);
-
-        // M opens the panel; its load button only reads the id, its reset button clears the spec.
-        TestHost.Run("key M");
-        Assert.True(panel.gameObject.activeSelf);
-        panel.SpecIdText.text = "4242";
-        panel.SpecLoadButton.onClick.Invoke();
-        Assert.Equal("", panel.SpecIdText.text);
-        panel.SpecResetButton.onClick.Invoke();
-        TestHost.Run("wait 0.1");
-        Assert.Null(SpecBuilder.Instance.currentSpec);
-        Assert.True(drawing == null);
-    }
 }

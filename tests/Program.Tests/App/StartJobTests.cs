@@ -178,8 +178,6 @@ public class StartJobTests
     public void StatesAreEnteredByNameAndBoolAndTheirListenersHearEnterAndExit()
     {
         TestHost.StartMain();
-        // A button's StateChanger, as the scene's state buttons carry it.
-        new GameObject("StateButton").AddComponent<StateChanger>();
         var events = TestHost.Find<EventManager>();
         string Current() => Enum.GetNames(typeof(DORRATECState)).Single(s => StateManager.Instance.isCurrentState(Enum.Parse<DORRATECState>(s)));
 

@@ -1,10 +1,11 @@
 using System;
+using DORRATEC;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The connection monitor: a ping every few seconds, its quality on the connection label, and
-/// isConnected, which saves and loads read.
+/// The connection monitor: a ping every few seconds, its quality on the connection label, the
+/// toolbar's connection icons, and isConnected, which saves and loads read.
 /// </summary>
 public class ConnectivityTests
 {
@@ -18,7 +19,11 @@ public class ConnectivityTests
 
         Assert.Contains(TestHost.Run("get UIManager.connectionLoadingText"), Connected);
         Assert.Equal("True\n", TestHost.Run("get ConnectivityChecker.isConnected"));
+        Assert.Equal((true, false), Icons());
     }
+
+    // The toolbar's connection icons shown: the connected one's, the one without connection's.
+    static (bool, bool) Icons() => (UIManager.Instance.connectionOnImages[0].activeSelf, UIManager.Instance.connectionOffImages[0].activeSelf);
 
     [Fact]
     public void TheLoopNoticesTheNetworkGoingAndComingBack()
@@ -32,6 +37,7 @@ public class ConnectivityTests
             TestHost.Run("wait 6", "wait");
             Assert.Equal("No connection\n", TestHost.Run("get UIManager.connectionLoadingText"));
             Assert.Equal("False\n", TestHost.Run("get ConnectivityChecker.isConnected"));
+            Assert.Equal((false, true), Icons());
         }
         finally
         {
@@ -40,5 +46,6 @@ public class ConnectivityTests
         TestHost.Run("wait 6", "wait");
         Assert.Contains(TestHost.Run("get UIManager.connectionLoadingText"), Connected);
         Assert.Equal("True\n", TestHost.Run("get ConnectivityChecker.isConnected"));
+        Assert.Equal((true, false), Icons());
     }
 }

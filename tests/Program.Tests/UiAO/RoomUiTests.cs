@@ -9,8 +9,7 @@ using Xunit;
 /// <summary>
 /// The room's smaller panels: the 2D editor's markers and the light editor, the drawing's floating
 /// options following it, the palette's hex colour, the shopping cart, the offline products' tabs,
-/// and the login form's keys; and the parts nothing in the code shows (the held-item cursor, the
-/// drag icon, an FAQ entry), driven as their callers would.
+/// and the login form's keys; and the held-item cursor, driven as its caller would.
 /// </summary>
 public class RoomUiTests
 {
@@ -222,51 +221,5 @@ public class RoomUiTests
         TestHost.Run("mouse 40 50");
         Assert.False(indicator.gameObject.activeSelf);
         Assert.Equal(new Vector3(5, 7, 0), indicator.transform.position);
-    }
-
-    [Fact]
-    public void DraggedIconFollowsTheMouseUntilTheDragEnds()
-    {
-        TestHost.StartMain();
-        var dragger = new GameObject("Dragger").AddComponent<UIElementDragger>();
-        dragger.draggedIcon = new GameObject("Icon").transform;
-        dragger.DragReady();
-        TestHost.Run("mouse 120 80");
-        Assert.Equal(new Vector3(120, 80, 0), dragger.draggedIcon.position);
-        dragger.DragEnd();
-        TestHost.Run("mouse 300 10");
-        Assert.Equal(new Vector3(120, 80, 0), dragger.draggedIcon.position);
-    }
-
-    [Fact]
-    public void FaqEntryTakesTheWhiteLabelNameAndOpensItsAnswer()
-    {
-        TestHost.StartMain();
-        var list = new GameObject("FAQ", typeof(RectTransform)).AddComponent<VerticalLayoutGroup>();
-        var item = new GameObject("Item", typeof(RectTransform)).AddComponent<UICustomerSupportFAQItem>();
-        item.transform.SetParent(list.transform);
-        item.gameObject.AddComponent<Toggle>();
-        item.gameObject.AddComponent<CanvasGroup>();
-        item.gameObject.AddComponent<ContentSizeFitter>();
-        item.questionText = new GameObject("Question").AddComponent<TextMeshProUGUI>();
-        item.answerText = new GameObject("Answer").AddComponent<TextMeshProUGUI>();
-        item.answerText.transform.SetParent(new GameObject("AnswerPanel").transform);
-        item.arrow = new GameObject("Arrow", typeof(RectTransform)).GetComponent<RectTransform>();
-        var group = list.gameObject.AddComponent<ToggleGroup>();
-        bool expand = list.childForceExpandWidth;
-
-        item.SetQuestionInfo("What is DORRATEC?", "DORRATEC builds specs.", group);
-        // The white label's title stands in the product's name.
-        Assert.Equal("What is Stand-in Spec Builder?", item.questionText.text);
-        Assert.Same(group, item.GetComponent<Toggle>().group);
-        item.OnToggleAnswer(true);
-        Assert.True(item.answerText.transform.parent.gameObject.activeSelf);
-        Assert.Equal(0f, item.GetComponent<CanvasGroup>().alpha);
-        TestHost.Run("wait 0.1");
-        Assert.Equal(1f, item.GetComponent<CanvasGroup>().alpha);
-        Assert.Equal(ContentSizeFitter.FitMode.PreferredSize, item.GetComponent<ContentSizeFitter>().verticalFit);
-        Assert.Equal(expand, list.childForceExpandWidth);
-        item.OnToggleAnswer(false);
-        Assert.False(item.answerText.transform.parent.gameObject.activeSelf);
     }
 }

@@ -174,14 +174,14 @@ public class UiPZRoomPanelTests
         TestHost.Run("press SetPerspView", "wait");
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
 
-        TestHost.Run("call UIViews.ToggleViews");
+        TestHost.Run("press ToggleViews");
         Assert.True(TestHost.WaitFor("RoomEdit2D"), "no RoomEdit2D state");
         Assert.Equal(Color.clear, views.perspViewBG.color);
         Assert.NotEqual(Color.clear, views.orthoViewBG.color);
         TestHost.Run("press SetOrthoView", "wait");
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit2D"));
 
-        TestHost.Run("call UIViews.ToggleViews");
+        TestHost.Run("press ToggleViews");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal(Color.clear, views.orthoViewBG.color);
         Assert.NotEqual(Color.clear, views.perspViewBG.color);
