@@ -1450,8 +1450,10 @@ public static class MainScene
     {
         var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
         explore.LayoutPrefab = Prefab<UILayoutType>("Layout", typeof(UITooltipController));
-        // The demo facilities: a fixed slot per building class.
+        // The demo facilities: a fixed slot per building class, in the facility step that hides
+        // when the demo account has no projects.
         explore.FacilityContentContainer = Panel<RectTransform>(explore.transform, "Facilities");
+        explore.FacilityGO = explore.FacilityContentContainer.gameObject;
         foreach (var type in new[] { "Commercial", "Institutional", "Residential" })
         {
             var slot = Panel<UIFacilityType>(explore.FacilityContentContainer, type);

@@ -126,6 +126,8 @@ public class SpecListTests
         Seed.Spec(spec, user);
         TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
         Assert.False(explore.FacilityGO.activeSelf);
+        // Its facility slots are hidden with the step.
+        Assert.DoesNotContain(explore.facilities, f => f.gameObject.activeInHierarchy);
         Assert.False(explore.NoDemoSpecsScreen.activeSelf);
         Assert.Equal("Please choose a layout type", explore.ChooseLayoutText.text);
         Assert.Equal(spec, explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single().label.text);
