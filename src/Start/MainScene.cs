@@ -1450,8 +1450,8 @@ public static class MainScene
     {
         var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
         explore.LayoutPrefab = Prefab<UILayoutType>("Layout", typeof(UITooltipController));
-        // The demo facilities: a fixed slot per building class, in the facility step that hides
-        // when the demo account has no projects.
+        // The demo facilities: a fixed slot per building class, pressable once a demo project
+        // fills it, in the facility step that hides when the demo account has no projects.
         explore.FacilityContentContainer = Panel<RectTransform>(explore.transform, "Facilities");
         explore.FacilityGO = explore.FacilityContentContainer.gameObject;
         foreach (var type in new[] { "Commercial", "Institutional", "Residential" })
@@ -1459,6 +1459,7 @@ public static class MainScene
             var slot = Panel<UIFacilityType>(explore.FacilityContentContainer, type);
             slot.projectType = type;
             slot.FacilityButton = Button(slot.gameObject, slot.OnFacilityTypeClicked);
+            slot.FacilityButton.interactable = false;
         }
         // The layout and floor-plan tiles pick themselves; the dialogues' continue and back
         // buttons, and the space's name checked as it is typed.

@@ -118,6 +118,7 @@ public class SpecListTests
         TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
         var explore = TestHost.Find<UIExploreDorratec>();
         Assert.True(explore.NoDemoSpecsScreen.activeSelf);
+        Assert.DoesNotContain(explore.facilities, f => f.FacilityButton.interactable);
         Assert.False(explore.ContinueBtn.interactable);
 
         TestHost.Click(explore, "OnBackButtonClicked");
