@@ -157,16 +157,7 @@ public static class Host
     // order: its Button, else its Toggle, else its pointer-click handlers; not if it isn't interactable.
     static void Press(string name, int n)
     {
-        var active = Object.FindObjectsOfType<GameObject>();
-        var live = new HashSet<GameObject>(active);
-        var named = new List<GameObject>();
-        void Visit(Transform t)
-        {
-            if (!live.Contains(t.gameObject)) return;
-            if (t.gameObject.name == name) named.Add(t.gameObject);
-            for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i));
-        }
-        foreach (var root in active.Where(o => o.transform.parent == null)) Visit(root.transform);
+        var named = Shown(name);
         if (n >= named.Count) throw new ArgumentException($"no active object {name} [{n}] ({named.Count} found)");
         var target = named[n];
         var selectable = target.GetComponent<Selectable>();
@@ -180,6 +171,22 @@ public static class Host
             foreach (var handler in handlers)
                 handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         }
+    }
+
+    /// <summary>The active objects of that name, in scene order (as press counts them).</summary>
+    public static List<GameObject> Shown(string name)
+    {
+        var active = Object.FindObjectsOfType<GameObject>();
+        var live = new HashSet<GameObject>(active);
+        var named = new List<GameObject>();
+        void Visit(Transform t)
+        {
+            if (!live.Contains(t.gameObject)) return;
+            if (t.gameObject.name == name) named.Add(t.gameObject);
+            for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i));
+        }
+        foreach (var root in active.Where(o => o.transform.parent == null)) Visit(root.transform);
+        return named;
     }
 
     // call <Type>.<Method> [args]: a public method of the scene's object of that type (or a static one,

@@ -1716,14 +1716,12 @@ public static class MainScene
         location.countryListItemPrefab = Prefab<UIRegistrationListItem>("CountryItem", typeof(Button));
         location.stateListItemPrefab = Prefab<UIRegistrationListItem>("StateItem", typeof(Button));
         location.cityListItemPrefab = Prefab<UIRegistrationListItem>("CityItem", typeof(Button));
-        foreach (var (prefab, pick, pickInProject) in new (GameObject, Func<UIRegistrationListItem, UnityAction>, Func<UIRegistrationListItem, UnityAction>)[] {
-            (location.countryListItemPrefab, row => row.SetSelectedCountry, row => row.SetSelectedProjectCountry),
-            (location.stateListItemPrefab, row => row.SetSelectedState, row => row.SetSelectedProjectState),
-            (location.cityListItemPrefab, row => row.SetSelectedCity, row => row.SetSelectedProjectCity) })
-        {
-            var row = prefab.GetComponent<UIRegistrationListItem>();
-            prefab.GetComponent<Button>().onClick.AddListener((project ? pickInProject : pick)(row));
-        }
+        var country = location.countryListItemPrefab.GetComponent<UIRegistrationListItem>();
+        var state = location.stateListItemPrefab.GetComponent<UIRegistrationListItem>();
+        var city = location.cityListItemPrefab.GetComponent<UIRegistrationListItem>();
+        country.GetComponent<Button>().onClick.AddListener(project ? country.SetSelectedProjectCountry : (UnityAction)country.SetSelectedCountry);
+        state.GetComponent<Button>().onClick.AddListener(project ? state.SetSelectedProjectState : (UnityAction)state.SetSelectedState);
+        city.GetComponent<Button>().onClick.AddListener(project ? city.SetSelectedProjectCity : (UnityAction)city.SetSelectedCity);
         location.cityCap = 200;
         location.countriesField = Required(location, "Country");
         location.countriesField.onValueChanged.AddListener(location.SearchCountries);

@@ -198,22 +198,12 @@ static class TestHost
     public static T Find<T>() where T : Object =>
         Object.FindObjectOfType<T>() ?? (T)Array.Find(Resources.FindObjectsOfTypeAll<Object>(), o => o is T);
 
-    /// <summary>Presses the scene's button of that name (its handler's, as the scene names it) on or under the object.</summary>
-    public static void Click(Component on, string button) =>
-        on.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == button).onClick.Invoke();
-
     /// <summary>Presses the object as `press` names it: by its name and its place among the active objects of that name, in scene order.</summary>
     public static string Press(Component target)
     {
-        var named = new List<GameObject>();
-        void Visit(Transform t)
-        {
-            if (!t.gameObject.activeInHierarchy) return;
-            if (t.name == target.name) named.Add(t.gameObject);
-            for (int i = 0; i < t.childCount; i++) Visit(t.GetChild(i));
-        }
-        foreach (var root in Object.FindObjectsOfType<GameObject>().Where(o => o.transform.parent == null)) Visit(root.transform);
-        return Run($"press \"{target.name}\" {named.IndexOf(target.gameObject)}");
+        int index = Host.Shown(target.name).IndexOf(target.gameObject);
+        Assert.True(index >= 0, target.name + " is not shown");
+        return Run($"press \"{target.name}\" {index}");
     }
 
     /// <summary>Presses the button of that name (its handler's, as the scene names it) on or under the object, as `press` does.</summary>

@@ -72,13 +72,13 @@ public class ScreenshotJobTests
         Assert.Equal(new[] { "Lobby_360", "Lobby_4K", "Lobby_SD" }, Shown());
         // The download panel's filter buttons.
         var filters = TestHost.Find<UIDownloadTabsManager>();
-        TestHost.Click(filters, "ShowHDImages");
+        TestHost.Press(filters, "ShowHDImages");
         Assert.Equal(new[] { "Lobby_4K" }, Shown());
-        TestHost.Click(filters, "ShowStandardImages");
+        TestHost.Press(filters, "ShowStandardImages");
         Assert.Equal(new[] { "Lobby_SD" }, Shown());
-        TestHost.Click(filters, "Show360Images");
+        TestHost.Press(filters, "Show360Images");
         Assert.Equal(new[] { "Lobby_360" }, Shown());
-        TestHost.Click(filters, "ShowAllImages");
+        TestHost.Press(filters, "ShowAllImages");
         Assert.Equal(3, Shown().Length);
 
         // A tile's click shows its picture large.
@@ -93,10 +93,10 @@ public class ScreenshotJobTests
         var spec = RoomWithShots();
         Shell.Open(spec);
         var gallery = TestHost.Find<ImageGallery>();
-        TestHost.Click(gallery, "OnSelectAll");
-        TestHost.Click(gallery, "OnDeselectAll");
+        TestHost.Press(gallery, "OnSelectAll");
+        TestHost.Press(gallery, "OnDeselectAll");
         Assert.Equal((false, false), (gallery.selectionPanel.activeSelf, gallery.downloadButton.interactable));
-        TestHost.Click(gallery, "OnSelectAll");
+        TestHost.Press(gallery, "OnSelectAll");
         Assert.Equal((true, "3 images selected"), (gallery.selectionPanel.activeSelf, gallery.selectionText.GetComponent<TMPro.TMP_Text>().text));
 
         gallery.downloadButton.onClick.Invoke();
@@ -105,8 +105,8 @@ public class ScreenshotJobTests
         Assert.Equal(new[] { "Lobby_360.png", "Lobby_4K.png", "Lobby_SD.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
 
         Tiles().Single(t => t.ssName == "Lobby_SD").toggle.isOn = false;
-        TestHost.Click(gallery, "OnDelete");
-        TestHost.Click(gallery, "OnDeleteConfirm");
+        TestHost.Press(gallery, "OnDelete");
+        TestHost.Press(gallery, "OnDeleteConfirm");
         TestHost.Run("wait");
         Assert.Equal(new[] { "Lobby_SD" }, Tiles().Select(t => t.ssName));
         Assert.Equal(new[] { "Lobby_SD" }, StoredShots(spec).Select(s => (string)s["screenShotName"]));

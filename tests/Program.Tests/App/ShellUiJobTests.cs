@@ -148,12 +148,13 @@ public class ShellUiJobTests
 
         var rooms = TestHost.Find<UIRoomTabsManager>();
         Assert.Equal(new[] { false, true, false }, rooms.tabs.Select(t => t.tabInfo.barImage.enabled));
-        TestHost.Click(rooms.tabs[0], "TabClicked");
+        TestHost.Press(rooms.tabs[0], "TabClicked");
         Assert.Equal(new[] { primary, disabled, disabled }, rooms.tabs.Select(t => t.tabInfo.title.color));
         Assert.True(Raised(rooms.tabs[0].tabInfo.tabPanel));
 
         var settings = TestHost.Find<UISettingsTabManager>();
-        TestHost.Click(settings.tabs[1], "TabClicked");
+        TestHost.Run("press SettingsButton");
+        TestHost.Press(settings.tabs[1], "TabClicked");
         Assert.Equal(new[] { false, true }, settings.tabs.Select(t => t.tabInfo.barImage.gameObject.activeSelf));
         Assert.True(Raised(settings.tabs[1].tabInfo.tabPanel));
 

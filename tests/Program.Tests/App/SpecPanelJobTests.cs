@@ -84,7 +84,7 @@ public class SpecPanelJobTests
 
         Assert.Single(Cards()).deleteDrawingButton.onClick.Invoke();
         Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
-        TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
+        TestHost.Press(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
         TestHost.Run("wait");
 
         Assert.Empty(Cards());
@@ -170,7 +170,7 @@ public class SpecPanelJobTests
         TestHost.Run("press \"SpecProduct(Clone)\" 0", "wait");
 
         foreach (var button in new[] { "OnCopyButtonPressed", "OnDownloadRevitFileButtonPressed", "OnDownloadSpecSheetButtonPressed" })
-            TestHost.Click(UIManager.Instance.uiSpecProductDetailManager, button);
+            TestHost.Press(UIManager.Instance.uiSpecProductDetailManager, button);
         TestHost.Run("wait");
 
         Assert.Equal("Aria Wall-Hung Lavatory, Northshore\nAR-100-W\nNorthshore\nList Price:525.15 CAD\n\nFeatures\n\nMounting\nWall-hung\n\nMaterial\nVitreous china\n\n",
@@ -220,7 +220,7 @@ public class SpecPanelJobTests
             Assert.True(card.draftTag.activeSelf && card.publishDraftButton.activeSelf);
 
             card.publishDraftButton.GetComponent<Button>().onClick.Invoke();
-            TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
+            TestHost.Press(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
             TestHost.Run("wait");
 
             Assert.False((bool)series["draft"]);

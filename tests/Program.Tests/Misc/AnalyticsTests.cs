@@ -51,7 +51,7 @@ public class AnalyticsTests
         Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"));
         var explore = TestHost.Find<UIExploreDorratec>();
         explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).GetComponent<Button>().onClick.Invoke();
-        TestHost.Click(explore, "OnContinueButtonClicked");
+        TestHost.Press(explore, "OnContinueButtonClicked");
         Assert.True(TestHost.WaitFor("RoomEdit3D", printed => output += printed));
 
         // The tutorial opens with the room; its steps open the drawing editor, fill the drawing and leave it.

@@ -15,7 +15,7 @@ public class ClipboardTests
         TestHost.Run("press SpecProduct(Clone)", "wait");
         GUIUtility.systemCopyBuffer = "";
 
-        TestHost.Click(UIManager.Instance.uiSpecProductDetailManager, "ProductNumberText");
+        TestHost.Press(UIManager.Instance.uiSpecProductDetailManager, "ProductNumberText");
         Assert.Equal("AR-100-W", GUIUtility.systemCopyBuffer);
     }
 }

@@ -30,7 +30,7 @@ public class LanguageTests
         Assert.Equal("6 Products Available", TestHost.Get("UIProductSearch.tmpSearchCount"));
         Assert.Equal("1 - 4 of 6", TestHost.Get("UISearchResultsController.pageDisplay"));
 
-        TestHost.Click(TestHost.Find<UISearchResultsController>(), "NextPage");
+        TestHost.Press(TestHost.Find<UISearchResultsController>(), "NextPage");
         Assert.Equal("5 - 6 of 6", TestHost.Get("UISearchResultsController.pageDisplay"));
     }
 

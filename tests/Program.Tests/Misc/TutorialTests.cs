@@ -23,7 +23,7 @@ public class TutorialTests
         int events = TestHost.Server.AnalyticsEvents.Count;
         Assert.Equal((1f, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf));
 
-        TestHost.Click(tutorial.StartWindow.transform, "NextStep");
+        TestHost.Press(tutorial.StartWindow.transform, "NextStep");
         TestHost.Run("wait");
         Assert.False(tutorial.StartWindow.activeSelf);
         Assert.Equal((toolbar, toolbar), (tutorial.pointer.parent, tutorial.card.parent));
@@ -70,7 +70,7 @@ public class TutorialTests
 
         TestHost.Run("press NextStep", "wait");
         Assert.True(tutorial.EndWindow.activeSelf);
-        TestHost.Click(tutorial.EndWindow.transform, "StopTutorial");
+        TestHost.Press(tutorial.EndWindow.transform, "StopTutorial");
         TestHost.Run("wait");
         Assert.Equal(0f, tutorial.TutorialCanvas.alpha);
     }
@@ -87,7 +87,7 @@ public class TutorialTests
             Assert.Equal((1f, true, true), (tutorial.TutorialCanvas.alpha, tutorial.StartWindow.activeSelf, tutorial.SettingsPrompt.activeSelf));
 
             // Closed from its start window, it stays closed as the room is entered again.
-            TestHost.Click(tutorial.StartWindow.transform, "StopTutorial");
+            TestHost.Press(tutorial.StartWindow.transform, "StopTutorial");
             TestHost.Run("wait", "press SetOrthoView", "wait", "press SetPerspView", "wait");
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
             Assert.Equal(0f, tutorial.TutorialCanvas.alpha);

@@ -18,7 +18,7 @@ namespace RoomJobs
         // saved as new: in a project's spec, into the spec or the project as chosen.
         internal static void SaveNewRoom(string name, bool toProject = false)
         {
-            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager, "OnCreateNewRoomButton");
+            TestHost.Press(UIManager.Instance.uIRoomTemplatesManager, "OnCreateNewRoomButton");
             TestHost.Run("wait");
             Assert.True(TestHost.WaitFor("RoomEdit2D"));
             UIRoomEditor.instance.CreateWallPoint(new Vector3(0, 0, 2.5f), MeshCreator.instance.backWalls[1].transform);
@@ -56,7 +56,7 @@ namespace RoomJobs
             TestHost.Run("key Z", "wait");
             Assert.Equal((specId + "0002", 5), (Rooms_.currentRoomDefinition.roomId, MeshCreator.instance.backWalls.Count));
 
-            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1], "OnDeleteButton");
+            TestHost.Press(UIManager.Instance.uIRoomTemplatesManager.specRoomTemplateUIObjects[1], "OnDeleteButton");
             Assert.Equal(new[] { specId + "0001" }, Rooms_.specRoomDefinitions.Select(r => r.roomId));
         }
 
@@ -76,10 +76,10 @@ namespace RoomJobs
 
             // Someone else's project: its templates stay.
             ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1;
-            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1], "OnDeleteButton");
+            TestHost.Press(UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1], "OnDeleteButton");
             Assert.Equal(2, Rooms_.projectRoomDefinitions.Count);
             ProjectConfigManager.Instance.currentProject.createdBy.user.id = 1001;
-            TestHost.Click(UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1], "OnDeleteButton");
+            TestHost.Press(UIManager.Instance.uIRoomTemplatesManager.projectRoomTemplateUIObjects[1], "OnDeleteButton");
             Assert.Equal(new[] { projectId + "0001" }, Rooms_.projectRoomDefinitions.Select(r => r.roomId));
         }
 

@@ -78,10 +78,10 @@ namespace RoomEditing
 
             // The room is already one of the spec's, so saving asks: override or save as new.
             TestHost.Run("set UIRoomEditor.roomNameField \"Wide Room\"");
-            TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
+            TestHost.Press(UIRoomEditor.instance, "OnConfirmButton");
             Assert.Equal("True\nFalse\nSaving Wide Room\n", TestHost.Run("get UIRoomEditor.saveWarningPanel.activeSelf",
                 "get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningTitleText"));
-            TestHost.Click(UIRoomEditor.instance, "OnSaveAsNewButton");
+            TestHost.Press(UIRoomEditor.instance, "OnSaveAsNewButton");
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
             TestHost.Run("wait");
 
@@ -100,8 +100,8 @@ namespace RoomEditing
             Editing.Open2D(spec);
             Editing.DragCorner(2, new Vector3(3.04f, 0, 1.54f));
 
-            TestHost.Click(UIRoomEditor.instance, "OnConfirmButton");
-            TestHost.Click(UIRoomEditor.instance, "OnOverrideButton");
+            TestHost.Press(UIRoomEditor.instance, "OnConfirmButton");
+            TestHost.Press(UIRoomEditor.instance, "OnOverrideButton");
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
             TestHost.Run("press SaveRoomTemplatesRemotely", "wait");
 
@@ -127,7 +127,7 @@ namespace RoomEditing
                 Assert.Equal(rights + "\n" + !rights + "\n", TestHost.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
                 if (!mine) continue;
                 // Into the spec, which has the room already: override or save as new.
-                TestHost.Click(UIRoomEditor.instance, "OnSaveToSpecButton");
+                TestHost.Press(UIRoomEditor.instance, "OnSaveToSpecButton");
                 Assert.Equal("False\nTrue\n", TestHost.Run("get UIRoomEditor.saveLocationPanel.activeSelf", "get UIRoomEditor.saveWarningPanel.activeSelf"));
             }
         }

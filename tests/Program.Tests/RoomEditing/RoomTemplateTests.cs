@@ -27,20 +27,20 @@ namespace RoomEditing
             // Cancelled, the warning leaves the room as it is and forgets the card.
             Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
             Assert.Equal("True\nLoading Square Room\n", TestHost.Run("get UIWarningWindow.gameObject.activeSelf", "get UIWarningWindow.LeftAlignedTitle"));
-            TestHost.Click(UIManager.Instance.warningPopUp, "OnCancelButtonClicked");
+            TestHost.Press(UIManager.Instance.warningPopUp, "OnCancelButtonClicked");
             TestHost.Run("wait");
             Assert.Equal("1", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Null(UIManager.Instance.warningPopUp.OnWarningWindowContinue);
 
             Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
-            TestHost.Click(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
+            TestHost.Press(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
             TestHost.Run("wait");
             Assert.Equal("2", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Equal(3f, RoomWidth());
             Assert.Equal(new[] { false, true }, Picker.specRoomTemplateUIObjects.Select(c => c.selectionOverlay.activeSelf));
 
             // A card's edit button puts the room editor's name panel and corner markers up.
-            TestHost.Click(Picker.specRoomTemplateUIObjects[1], "EditRoom");
+            TestHost.Press(Picker.specRoomTemplateUIObjects[1], "EditRoom");
             Assert.Equal((true, MeshCreator.instance.wallProperties.Count), (UIRoomEditor.instance.roomNamePanel.activeSelf, UIRoomEditor.instance.followPoints.Count));
         }
     }

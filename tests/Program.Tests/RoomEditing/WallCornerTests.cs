@@ -30,7 +30,7 @@ namespace RoomEditing
             Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
             var wall = MeshCreator.instance.backWalls[1].GetComponent<MeshRenderer>();
             Assert.Equal("Selected Wall", wall.material.name);
-            TestHost.Click(UIRoomEditor.instance.wallOptions, "CreatePoint");
+            TestHost.Press(UIRoomEditor.instance.wallOptions, "CreatePoint");
             TestHost.Run("wait");
             Assert.Equal(new Vector3(0.5f, 0, 1.55f), Corners()[2], Editing.Near);
             Assert.Equal(5, UIRoomEditor.instance.followPoints.Count);

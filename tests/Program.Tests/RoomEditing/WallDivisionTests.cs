@@ -19,7 +19,7 @@ namespace RoomEditing
         static void OpenOnWall1()
         {
             Editing.Click2D(new Vector3(0.5f, 0, 1.55f));
-            TestHost.Click(UIRoomEditor.instance.wallOptions, "OpenWallDivisionEditor");
+            TestHost.Press(UIRoomEditor.instance.wallOptions, "OpenWallDivisionEditor");
             TestHost.Run("wait");
         }
 

@@ -151,7 +151,7 @@ public class RoomUiTests
     {
         App.OpenSpec(TestHost.Unique("Cart"));
         var card = TestHost.Find<UISpecDrawingController>();
-        TestHost.Click(card, "AddToCart");
+        TestHost.Press(card, "AddToCart");
         TestHost.Run("wait");
         var cart = TestHost.Find<UIEcommerceManager>();
         var row = cart.cartItemRows.Single();
@@ -168,7 +168,7 @@ public class RoomUiTests
         Assert.Equal((3, "3"), (cart.cartItems.Single().quantity, row.quantityField.text));
         Assert.Same(row, cart.selectedItems.Single());
 
-        TestHost.Click(product, "DeleteProduct");
+        TestHost.Press(product, "DeleteProduct");
         TestHost.Run("wait");
         Assert.Empty(cart.cartItems);
         Assert.Empty(cart.selectedItems);
@@ -183,7 +183,7 @@ public class RoomUiTests
         TestHost.LogIn();
         var tabs = TestHost.Find<UIOfflineProductManager>().typeTabs;
         Assert.Equal(new[] { GenericType.COUNTERS }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
-        TestHost.Click(tabs.Single(t => t.type == GenericType.KITCHEN), "OnTabSelected");
+        TestHost.Press(tabs.Single(t => t.type == GenericType.KITCHEN), "OnTabSelected");
         Assert.Equal(new[] { GenericType.KITCHEN }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
         Assert.Equal(UIOfflineProductManager.Instance.tabActive, tabs.Single(t => t.type == GenericType.KITCHEN).title.color);
     }

@@ -103,7 +103,7 @@ public class SpecListTests
 
         layout.GetComponent<Button>().onClick.Invoke();
         Assert.True(explore.ContinueBtn.interactable);
-        TestHost.Click(explore, "OnContinueButtonClicked");
+        TestHost.Press(explore, "OnContinueButtonClicked");
         Assert.True(TestHost.WaitFor("RoomEdit3D"));
         Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
         Assert.False(layout.Selection.activeSelf);
@@ -121,7 +121,7 @@ public class SpecListTests
         Assert.DoesNotContain(explore.facilities, f => f.FacilityButton.interactable);
         Assert.False(explore.ContinueBtn.interactable);
 
-        TestHost.Click(explore, "OnBackButtonClicked");
+        TestHost.Press(explore, "OnBackButtonClicked");
         Assert.True(TestHost.WaitFor("Login"));
         string spec = TestHost.Unique("Demo Lobby");
         Seed.Spec(spec, user);
@@ -141,10 +141,10 @@ public class SpecListTests
         TestHost.StartMain();
         TestHost.LogIn();
         // The spec list's My Space button.
-        TestHost.Click(List, "MySpace");
+        TestHost.Press(List, "MySpace");
         Assert.True(TestHost.WaitFor("CreateMySpace"));
         TestHost.Run("wait", "set UICreateMySpace.SpaceName Draft");
-        TestHost.Click(TestHost.Find<UICreateMySpace>(), "OnBackButtonClicked");
+        TestHost.Press(TestHost.Find<UICreateMySpace>(), "OnBackButtonClicked");
         Assert.True(TestHost.WaitFor("Login"));
         var space = TestHost.Find<UICreateMySpace>();
         Assert.Equal("", space.SpaceName.text);
@@ -162,7 +162,7 @@ public class SpecListTests
         TestHost.Run($"set UICreateMySpace.SpaceName \"{name}\"");
         Assert.True(space.ContinueBtn.interactable);
 
-        TestHost.Click(space, "OnContinueButtonClicked");
+        TestHost.Press(space, "OnContinueButtonClicked");
         TestHost.Run("wait");
         Assert.True(TestHost.WaitFor("RoomEdit3D"));
         var spec = TestHost.Server.Specs.Values.Single(s => (string)s.Data["name"] == name);

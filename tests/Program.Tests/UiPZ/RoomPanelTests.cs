@@ -106,7 +106,7 @@ public class UiPZRoomPanelTests
         Assert.Equal(new[] { "Floor Tiles", "Wall Tiles" }, Tabs.materialTileObjects.Select(t => t.GetComponent<UITileSelector>().materialTileObject.productTitle));
 
         // The chosen tab's title in the theme's primary colour, the other's not.
-        TestHost.Click(Tabs.matTabs[0], "TabClicked");
+        TestHost.Press(Tabs.matTabs[0], "TabClicked");
         Assert.Equal(new[] { true, false }, Tabs.matTabs.Select(t => t.tabMatInfo.tabPanel.activeSelf));
         Assert.True(ColorUtility.TryParseHtmlString("#1F6FB2", out var primaryMain));   // the account's app config
         Assert.Equal(primaryMain, Tabs.matTabs[0].tabMatInfo.tabTitle.color);
@@ -223,7 +223,7 @@ public class UiPZRoomPanelTests
             rows.Select(r => (r.productId, r.productNameText.text, r.productDetailsText.text)));
         Assert.All(rows, r => Assert.Equal(DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, r.productImage.sprite.texture.width));
 
-        TestHost.Click(rows[0], "DeleteProduct");
+        TestHost.Press(rows[0], "DeleteProduct");
         TestHost.Run("wait");
         Assert.Equal(new[] { "41051" }, Object.FindObjectsOfType<UIProductDetailCartItem>().Select(r => r.productId));
         var row = Object.FindObjectOfType<UIEcommerceShoppingCartItem>();
@@ -232,7 +232,7 @@ public class UiPZRoomPanelTests
         // The row's toggle hides its products; its delete button takes the drawing out of the cart.
         row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "ShowProducts").isOn = false;
         Assert.Equal((false, true), (row.productDetailsList.parent.gameObject.activeSelf, row.productDetailsUnderline.activeSelf));
-        TestHost.Click(row, "OnDeleteButton");
+        TestHost.Press(row, "OnDeleteButton");
         TestHost.Run("wait");
         Assert.Empty(TestHost.Find<UIEcommerceManager>().cartItems);
     }
