@@ -154,14 +154,20 @@ public static class Host
         text.Length >= 2 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text;
 
     // press <object name> [n]: the user's click on the n-th active object of that name, in scene
-    // order: its Button, else its Toggle, else its pointer-click handlers; not if it isn't interactable.
+    // order: its Button, else its Toggle, else its pointer-click handlers; not if the user can't
+    // click it: not interactable (its own flag or a canvas group above it), its Button or Toggle
+    // disabled, or under a canvas group that blocks no raycasts.
     static void Press(string name, int n)
     {
         var named = Shown(name);
         if (n >= named.Count) throw new ArgumentException($"no active object {name} [{n}] ({named.Count} found)");
         var target = named[n];
         var selectable = target.GetComponent<Selectable>();
-        if (selectable != null && !selectable.IsInteractable()) { Console.WriteLine(name + " is not interactable"); return; }
+        if (selectable != null && (!selectable.enabled || !selectable.IsInteractable()) || !CanvasGroup.Allows(target.transform, g => g.blocksRaycasts))
+        {
+            Console.WriteLine(name + " is not interactable");
+            return;
+        }
         if (target.GetComponent<Button>() is Button button && button) button.onClick.Invoke();
         else if (target.GetComponent<Toggle>() is Toggle toggle && toggle) toggle.isOn = !toggle.isOn;
         else

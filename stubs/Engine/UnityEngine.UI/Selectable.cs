@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI: Selectable, the base of the interactive widgets: interactable, colours and selection through the EventSystem.
+// Stand-in for UnityEngine.UI: Selectable, the base of the interactive widgets: interactable (its own flag and the canvas groups above it), colours and selection through the EventSystem.
 using System;
 using UnityEngine.EventSystems;
 
@@ -39,7 +39,8 @@ namespace UnityEngine.UI
             set => m_Colors = value;
         }
 
-        public virtual bool IsInteractable() => m_Interactable;
+        // Its own flag, and every enabled canvas group on its object and above it lets it be used.
+        public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(transform, g => g.interactable);
 
         // Becomes the EventSystem's selected object (the one before is deselected).
         public virtual void Select()

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DORRATEC.NetworkService;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -50,7 +49,7 @@ public class AnalyticsTests
         string output = TestHost.Run("press OnGuestLoginButton", "wait");
         Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"));
         var explore = TestHost.Find<UIExploreDorratec>();
-        explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo).GetComponent<Button>().onClick.Invoke();
+        TestHost.Press(explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single(l => l.label.text == demo));
         TestHost.Press(explore, "OnContinueButtonClicked");
         Assert.True(TestHost.WaitFor("RoomEdit3D", printed => output += printed));
 

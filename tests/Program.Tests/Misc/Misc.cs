@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -24,13 +23,6 @@ static class Misc
     {
         PlayerPrefs.DeleteKey("TUTORIAL_ON");
         UISettingsManager.isTutorialStartupOn = true;
-    }
-
-    /// <summary>Clicks the scene's button of that name (the scene names a button after its handler), then a frame.</summary>
-    public static void Click(string button)
-    {
-        Array.Find(Resources.FindObjectsOfTypeAll<UnityEngine.UI.Button>(), b => b.name == button).onClick.Invoke();
-        EngineHost.Frame();
     }
 
     /// <summary>The analytics events the server recorded after the first `from`, of that type (a copy: the server may be adding more).</summary>

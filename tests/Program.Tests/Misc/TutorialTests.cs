@@ -46,6 +46,8 @@ public class TutorialTests
         Assert.Equal(0f, tutorial.TutorialCanvas.alpha);
         Assert.Equal((tutorial.transform, tutorial.transform), (tutorial.pointer.parent, tutorial.card.parent));
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
+        // Closed, its card takes no press.
+        Assert.Contains("NextStep is not interactable", TestHost.Run("press NextStep", "wait"));
         Assert.Equal(new long[] { 1, 2, 1, -1 }, Misc.Events(events, "Tutorial_Step").Select(e => (long)e["event_properties"]["Step"]));
     }
 

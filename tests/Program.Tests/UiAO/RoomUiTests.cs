@@ -162,7 +162,8 @@ public class RoomUiTests
         Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
         Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
 
-        // A whole number is taken; a letter typed is not.
+        // In the cart opened from its button a whole number is taken; a letter typed is not.
+        TestHost.Run("press Cart", "wait");
         TestHost.Run("set UIEcommerceShoppingCartItem.quantityField 3", "set UIEcommerceShoppingCartItem.quantityField x");
         TestHost.Press(row, "Select");
         Assert.Equal((3, "3"), (cart.cartItems.Single().quantity, row.quantityField.text));

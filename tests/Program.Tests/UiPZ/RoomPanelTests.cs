@@ -216,7 +216,7 @@ public class UiPZRoomPanelTests
         TestHost.StartMain();
         TestHost.LogIn();
         TestHost.OpenSpec(id.ToString());
-        TestHost.Run("press AddToCart", "wait");
+        TestHost.Run("press AddToCart", "wait", "press Cart", "wait");
 
         var rows = Object.FindObjectsOfType<UIProductDetailCartItem>();
         Assert.Equal(new[] { ("41001", "Aria Wall-Hung Lavatory, Northshore", "AR-100-W\nNorthshore\nPrice with options:"), ("41051", "Steady Grab Bar 36 in, Aerolite", "SG-600-36\nAerolite\nPrice with options:") },
@@ -230,7 +230,7 @@ public class UiPZRoomPanelTests
         Assert.Equal(1, row.productCount);
 
         // The row's toggle hides its products; its delete button takes the drawing out of the cart.
-        row.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(t => t.name == "ShowProducts").isOn = false;
+        TestHost.Press(row, "ShowProducts");
         Assert.Equal((false, true), (row.productDetailsList.parent.gameObject.activeSelf, row.productDetailsUnderline.activeSelf));
         TestHost.Press(row, "OnDeleteButton");
         TestHost.Run("wait");
