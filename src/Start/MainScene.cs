@@ -487,9 +487,13 @@ public static class MainScene
         resetPassword.resetPasswordFailurePanel = Panel<RectTransform>(resetPassword.transform, "Failure").gameObject;
         resetPassword.resetPasswordSuccessfulPanel.SetActive(false);
         resetPassword.resetPasswordFailurePanel.SetActive(false);
-        // The form's save button and a button showing or hiding each password typed (the new one,
-        // its confirmation); the outcomes' log-in and try-again buttons. Only the link opens it.
+        // The form's two passwords, masked at first, its save button and a button showing or hiding
+        // each password typed (the new one, its confirmation); the outcomes' log-in and try-again
+        // buttons. Only the link opens it.
         resetPassword.resetPasswordPanel = Panel<RectTransform>(resetPassword.transform, "Form").gameObject;
+        resetPassword.newPasswordField = Panel<TMP_InputField>(resetPassword.resetPasswordPanel.transform, "NewPassword");
+        resetPassword.confirmPasswordField = Panel<TMP_InputField>(resetPassword.resetPasswordPanel.transform, "ConfirmPassword");
+        resetPassword.newPasswordField.contentType = resetPassword.confirmPasswordField.contentType = TMP_InputField.ContentType.Password;
         Button(resetPassword.resetPasswordPanel, resetPassword.OnSaveButton);
         foreach (int field in new[] { 0, 1 })
             Button(resetPassword.resetPasswordPanel, () => resetPassword.OnShowPasswordToggle(field), "OnShowPasswordToggle");
@@ -503,6 +507,9 @@ public static class MainScene
         window.loginPanel = login.loginPanel = Panel<RectTransform>(window.transform, "LoginPanel").gameObject;
         window.signupPanel = login.signUpPanel = Panel<RectTransform>(window.transform, "SignUpPanel").gameObject;
         window.buttonsPanel = Panel<RectTransform>(window.transform, "ButtonsPanel").gameObject;
+        // The reset link's form hides the window's tabs and its expand button while it shows.
+        resetPassword.loginButtons = window.buttonsPanel;
+        resetPassword.expandLoginButton = window.loginExpandButton = Panel<RectTransform>(window.transform, "LoginExpandButton").gameObject;
         login.forgotPasswordPanel = Panel<RectTransform>(window.transform, "ForgotPasswordPanel").gameObject;
         login.inactiveAccountPanel = Panel<RectTransform>(window.transform, "InactiveAccountPanel").gameObject;
         login.registrationPanel = Panel<RectTransform>(window.transform, "RegistrationPanel").gameObject;
@@ -825,7 +832,7 @@ public static class MainScene
         settings.startTutorialButtonTooltip = settings.startTutorialButton.gameObject.AddComponent<UITooltipController>();
         Button(settings.gameObject, settings.OnDORRATECLinkButton);
         // The profile: the photo on the menu's button and in the panel; the change of password,
-        // whose fields are checked as their editing ends.
+        // whose fields start masked and are checked as their editing ends.
         var user = uiManager.userSettingsManager = Panel<UIUserSettingsManager>(canvas, "UserSettings");
         user.userImages = new[] { Panel<RawImage>(toolbar.transform, "UserButtonPhoto"), Panel<RawImage>(user.transform, "UserPhoto") };
         var changePassword = user.closeChangePasswordPanel = Panel<RectTransform>(user.transform, "ChangePassword").gameObject;
@@ -835,6 +842,7 @@ public static class MainScene
         user.newPasswordField.onEndEdit.AddListener(user.OnNewPasswordEdit);
         user.confirmPasswordField = Panel<TMP_InputField>(changePassword.transform, "ConfirmPassword");
         user.confirmPasswordField.onEndEdit.AddListener(user.OnConfirmPasswordEdit);
+        user.currentPasswordField.contentType = user.newPasswordField.contentType = user.confirmPasswordField.contentType = TMP_InputField.ContentType.Password;
         Button(changePassword, user.OnSaveNewPasswordButton);
         // The profile's button opens the form; its close button, and by each field (current, new,
         // confirmation) a button showing or hiding the password typed.

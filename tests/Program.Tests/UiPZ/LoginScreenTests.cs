@@ -139,6 +139,10 @@ public class UiPZLoginScreenTests
         var reset = TestHost.Find<UIResetPassword>();
         // The start opens the form for a reset link with this key.
         TestHost.Run("call UIManager.OnResetPassword no-such-key");
+        // It hides the login tabs; a password typed starts masked and its button shows it.
+        Assert.False(TestHost.Find<UILoginManager>().uiQuickStartWindowController.buttonsPanel.activeSelf);
+        TestHost.Run("set UIResetPassword.newPasswordField harbour1", "press OnShowPasswordToggle");
+        Assert.Equal(TMP_InputField.ContentType.Standard, reset.newPasswordField.contentType);
         foreach (var (password, confirm, newError, confirmError) in new[]
         {
             ("harbour1", "harbour1", true, false),

@@ -71,8 +71,10 @@ public class UiPZSettingsTests
         Assert.All(user.userImages, photo => Assert.True(photo.texture != null && photo.texture != user.defaultUserImage));
         Assert.All(user.userImages, photo => Assert.Equal((Color.white, Vector3.zero), (photo.color, photo.rectTransform.localPosition)));
 
-        TestHost.Run("set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait");
+        // The form opened from the menu: its show-password button shows the password typed.
+        TestHost.Run("press SettingsButton", "press ChangePasswordButton", "set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait", "press OnShowPasswordToggle");
         Assert.Equal("Password entered is incorrect", user.currentPasswordErrorText.text);
+        Assert.Equal(TMPro.TMP_InputField.ContentType.Standard, user.currentPasswordField.contentType);
         TestHost.Run("set UIUserSettingsManager.currentPasswordField " + Pz.Password, "wait",
             "set UIUserSettingsManager.newPasswordField New-Tide-88", "set UIUserSettingsManager.confirmPasswordField New-Tide-88");
         Assert.Equal(("", "", ""), (user.currentPasswordErrorText.text, user.newPasswordErrorText.text, user.confirmPasswordErrorText.text));
