@@ -125,8 +125,14 @@ public static class MainScene
             model.AddComponent<MeshFilter>();
             model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("HDRP/Lit")) { name = type.ToString() };
             model.tag = "WallDecor";
+            // The light's values, which a placed light and a new room's default light start with:
+            // a plain light in temperature mode, 1000 cd at 4000 K (the light editor's Cool White).
             if (type == WALL_DECOR_TYPE.Light)
-                decor.AddComponent<CustomLightData>().lightObject = PrefabChild<HDAdditionalLightData>(decor, "Light");
+            {
+                var light = decor.AddComponent<CustomLightData>();
+                light.lightObject = PrefabChild<HDAdditionalLightData>(decor, "Light");
+                light.customLight = new RoomDefinition.CustomLight { lightIntensity = 1000, lightTemperature = 4000, lightTemperatureSetting = true };
+            }
             roomManager.wallDecorPrefabs.Add(decor);
         }
 

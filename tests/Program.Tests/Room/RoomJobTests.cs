@@ -164,6 +164,8 @@ namespace RoomJobs
             var stored = TestHost.Server.Specs[long.Parse(specId)].Config["config"]["currentRoomDefinition"];
             Assert.Equal(new[] { "", "Door", "", "Window" }, stored["wallProperties"].AsArray().Select(w => string.Join(",", w["wallDecorTypes"].AsArray().Select(t => (string)t))));
             Assert.Equal(2, stored["lights"].AsArray().Count);
+            // Both give light: the new spec's default one and the one placed.
+            Assert.All(stored["lights"].AsArray(), l => Assert.True((float)l["lightIntensity"] > 0));
         }
 
         // A left click on a point of the room as the 3D room's camera shows it.
