@@ -907,6 +907,9 @@ public static class MainScene
         hex.paintSelector = Panel<UIPaintSelector>(hex.transform, "Swatch");
         hex.outputDisplay = hex.paintSelector.gameObject.AddComponent<Image>();
         hex.paintSelector.gameObject.AddComponent<Button>().onClick.AddListener(hex.paintSelector.SelectedTile);
+        // The swatch starts as an empty field shows it: grey, not pressable.
+        hex.outputDisplay.color = new Color(.5f, .5f, .5f);
+        hex.paintSelector.GetComponent<Button>().interactable = false;
         foreach (var colour in new[] { "White", "Gray", "Red", "Yellow", "Green", "Blue" })
         {
             int index = palette.tabs.Count;

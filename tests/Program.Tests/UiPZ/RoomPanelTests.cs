@@ -96,6 +96,12 @@ public class UiPZRoomPanelTests
         Assert.True(palette.tileHighlight.activeSelf);
         Assert.Equal(1f / 8, palette.horizontalScrollbar.value, 4);
         Assert.Equal(1 - 2f / 7, palette.verticalScrollbar.value, 4);
+
+        // The hex swatch takes no press until a colour is typed; then it paints the wall.
+        TestHost.Run("press Swatch", "wait");
+        Assert.Equal(red[10].Colour, wall.assignedColor);
+        TestHost.Run("set UIHexValueColor.iField 3366CC", "press Swatch", "wait");
+        Assert.Equal(new Color(0x33 / 255f, 0x66 / 255f, 0xCC / 255f), wall.assignedColor);
     }
 
     [Fact]
