@@ -1084,6 +1084,8 @@ public static class MainScene
         search.gameObject.AddComponent<LayoutElement>();
         search.inpfSearchBarContents = Panel<TMP_InputField>(search.transform, "SearchBar");
         search.inpfSearchBarContents.onValueChanged.AddListener(search.SearchBarInputChanged);
+        // Its close button brings the category browser and the type list back.
+        Button(search.inpfSearchBarContents.gameObject, search.DisplayCategoryBrowser);
         var searchType = Panel<UISearchTypeDropdown>(search.transform, "SearchType");
         search.tmpSearchTypeDropdown = searchType.gameObject;
         searchType.productSearch = search;

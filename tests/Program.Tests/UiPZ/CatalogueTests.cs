@@ -108,10 +108,10 @@ public class UiPZCatalogueTests
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
         Assert.Equal("Series Name \uF054 Flow", TestHost.Get("UIProductSearch.primarySearchFilter.filter"));
 
-        // With the search closed (the list is hidden while results show), a category's name finds
-        // its series (what the room's drawing would still need of it); an unknown name says so
-        // without asking the server.
-        TestHost.Run("call UIProductSearch.DisplayCategoryBrowser", "press ToggleDropdown", "press \"Product Category\"");
+        // With the search closed by its button (the list, hidden while results show, is back), a
+        // category's name finds its series (what the room's drawing would still need of it); an
+        // unknown name says so without asking the server.
+        TestHost.Run("press DisplayCategoryBrowser", "press ToggleDropdown", "press \"Product Category\"");
         Assert.Equal("", TestHost.Get("UIProductSearch.inpfSearchBarContents"));
         TestHost.Run("set UIProductSearch.inpfSearchBarContents faucets", "wait");
         Assert.Equal(new[] { "Flow Faucet by Northshore" }, Cards());
