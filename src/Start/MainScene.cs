@@ -25,6 +25,14 @@ public static class MainScene
 {
     static readonly string[] MaterialNames = { "Vitreous China White", "Polished Chrome", "Brushed Stainless", "Matte Black" };
 
+    // The states of the login screen, and of the room (its toolbar and panels stay through the 2D
+    // editor, the first-person view, the drawing editor, the downloads and the cart).
+    static readonly DORRATECState[] LoginStates = { DORRATECState.Login, DORRATECState.LoginTab, DORRATECState.SignUpTab, DORRATECState.ForgotPassword };
+    static readonly DORRATECState[] RoomStates = { DORRATECState.RoomEdit3D, DORRATECState.RoomEdit2D, DORRATECState.FirstPersonView,
+        DORRATECState.InitializeDrawingEditor, DORRATECState.DrawingEditor, DORRATECState.DownloadPanel, DORRATECState.EcommerceSummary };
+
+    static GameObject transitions;
+
     public static void Build()
     {
         // Cameras: the orbit rig (CameraManager walks its anchor in first-person view), the headset
@@ -54,6 +62,8 @@ public static class MainScene
         var stateManager = new GameObject("StateManager").AddComponent<StateManager>();
         stateManager.stateMachine = stateManager.gameObject.AddComponent<Animator>();
         stateManager.stateMachine.runtimeAnimatorController = StateController();
+        // The screens' transitions (ShowsIn), on one object that stays active.
+        transitions = new GameObject("ScreenTransitions");
 
         // DorratecApplication's Awake and EnableUserInteraction take these from its own object.
         var app = new GameObject("DorratecApplication");
@@ -173,6 +183,8 @@ public static class MainScene
         var uiManager = Panel<UIManager>(canvas, "UIManager");
         uiManager.remoteDataService = remoteDataService;
         uiManager.exitButton = Button(uiManager.gameObject, uiManager.QuitApplication).gameObject;
+        // The sync's loading panel, shown while a sync runs.
+        uiManager.syncLoadingPanel = Closed(uiManager.transform, "SyncLoading");
         // The start fades this overlay out.
         uiManager.InitFade = Panel<UIFade>(canvas, "InitFade");
         uiManager.InitFade.fadeImg.Add(Panel<Image>(uiManager.InitFade.transform, "Overlay"));
@@ -181,6 +193,7 @@ public static class MainScene
         // decor placer goes before the camera too: a click that starts a door's drag is not taken
         // for the camera's pan on the same frame.
         var roomEditor = Panel<UIRoomEditor>(canvas, "RoomEditor");
+        ShowsIn(new[] { DORRATECState.RoomEdit2D }, roomEditor);
         roomEditor.mainCanvas = canvasObject.GetComponent<Canvas>();
         var wallDecorPlacer = roomManager.wallDecorPlacer = new GameObject("WallDecorPlacer").AddComponent<WallDecorPlacer>();
         var roomEditorCamera = Child(new GameObject("RoomEditorCameraAnchor"), "RoomEditorCamera");
@@ -331,6 +344,7 @@ public static class MainScene
         drawingCamera.uiHeight = 250;
         // Its floating panel follows the drawing on the screen.
         var drawingEditorUI = drawingEditor.drawingEditorUI = Panel<UIDrawingEditor>(canvas, "DrawingEditorUI");
+        ShowsIn(new[] { DORRATECState.DrawingEditor }, drawingEditorUI);
         Button(drawingEditorUI.gameObject, drawingEditorUI.SaveDrawingChanges);
         Button(drawingEditorUI.gameObject, drawingEditorUI.ExitDrawingEditorWithoutSaving);
         // Its accessibility toggle.
@@ -470,7 +484,7 @@ public static class MainScene
     {
         var login = Panel<UILoginManager>(canvas, "Login");
         // UIManager.ToggleLoginPanel hides the screen through its CanvasGroup.
-        login.gameObject.AddComponent<CanvasGroup>();
+        ShowsIn(LoginStates, login);
         login.remoteDataService = remoteDataService;
         login.signUpErrorText = Label(login, "SignUpError");
         uiManager.loginManager = login;
@@ -530,6 +544,13 @@ public static class MainScene
         var signedUp = login.signUpSuccessfulPanel.AddComponent<AnalyticsController>();
         (signedUp.eventName, signedUp.onEnable) = ("Sign Up - Complete", true);
         login.signUpSuccessfulPanel.SetActive(false);
+        // The messages and the loading indicator, hidden until a login, sign-up or send shows them.
+        login.loginLoadingIndicator = Closed(window.transform, "LoginLoading");
+        login.loginErrorPanel = Closed(window.transform, "LoginError");
+        login.activationSentPanel = Closed(window.transform, "ActivationSent");
+        login.forgotPasswordSentPanel = Closed(login.forgotPasswordPanel.transform, "ForgotPasswordSent");
+        login.forgotPasswordFailurePanel = Closed(login.forgotPasswordPanel.transform, "ForgotPasswordFailure");
+        login.signUpFailurePanel = Closed(window.transform, "SignUpFailure");
 
         login.loginButton = Button(login.loginPanel, login.OnLoginButton);
         // Tab moves between the login fields, Return presses the login button.
@@ -593,11 +614,15 @@ public static class MainScene
         language.dropdownArrowUp = Panel<RectTransform>(language.transform, "ArrowUp").gameObject;
         language.languageDropdown.SetActive(false);
         language.dropdownArrowUp.SetActive(false);
+        // The window starts with the login form alone.
+        foreach (var form in new[] { login.signUpPanel, login.forgotPasswordPanel, login.inactiveAccountPanel, login.registrationPanel })
+            form.SetActive(false);
     }
 
     static UISpecSelectionManager SpecSelection(Transform canvas, DorratecApplication application)
     {
         var selection = Panel<UISpecSelectionManager>(canvas, "SpecSelection");
+        ShowsIn(new[] { DORRATECState.SpecSelection }, selection);
         selection.dorratecApplication = application;
         selection.maxItemsPerPage = 10;
         selection.specListItemPrefab = Prefab<UISpecSelection>("SpecListItem");
@@ -770,10 +795,11 @@ public static class MainScene
         views.perspViewIcon = Panel<Image>(views.perspViewBG.transform, "Icon");
         // The button that switches from either to the other.
         Button(views.gameObject, views.ToggleViews);
-        // The pop-up that asks before a job goes on: continue and cancel.
+        // The pop-up that asks before a job goes on: continue and cancel; closed until code opens it.
         var warning = uiManager.warningPopUp = Panel<UIWarningWindow>(uiManager.transform, "WarningPopUp");
         Button(warning.gameObject, warning.OnContinueButtonClicked);
         warning.CancelButton = Button(warning.gameObject, warning.OnCancelButtonClicked);
+        warning.gameObject.SetActive(false);
 
         var mySpec = uiManager.uiMySpecManager = Panel<UIMySpecManager>(canvas, "MySpec");
         // A drawing card's tooltip tells what the drawing still needs.
@@ -830,10 +856,11 @@ public static class MainScene
         settings.tutorialShowToggle.onValueChanged.AddListener(settings.OnToggleTutorialOnStartup);
         settings.resolutionDropdown = Panel<TMP_Dropdown>(settings.transform, "Resolution");
         settings.resolutionDropdown.onValueChanged.AddListener(settings.OnSelectScreenResolution);
-        // The toolbar's settings button opens and closes it. Its start-tutorial button (with the
-        // tooltip saying why it is locked) and the maker's link.
+        // The settings button opens and closes it, beside the quit button in every state (its
+        // start-tutorial button is locked on the login screen and the spec list). Its start-tutorial
+        // button (with the tooltip saying why it is locked) and the maker's link.
         var settingsMenu = settings.transform.parent.gameObject;
-        Button(toolbar.gameObject, () => settingsMenu.SetActive(!settingsMenu.activeSelf), "SettingsButton");
+        Button(uiManager.gameObject, () => settingsMenu.SetActive(!settingsMenu.activeSelf), "SettingsButton");
         settings.startTutorialButton = Button(settings.gameObject, settings.OnStartTutorialButton);
         settings.startTutorialButtonTooltip = settings.startTutorialButton.gameObject.AddComponent<UITooltipController>();
         Button(settings.gameObject, settings.OnDORRATECLinkButton);
@@ -856,6 +883,7 @@ public static class MainScene
         Button(changePassword, user.OnCloseChangePassword);
         foreach (int field in new[] { 0, 1, 2 })
             Button(changePassword, () => user.OnShowPasswordToggle(field), "OnShowPasswordToggle");
+        changePassword.SetActive(false);
         uiManager.loadingScreenController = Panel<LoadingScreenController>(canvas, "LoadingScreen");
         // Its hints: the first as it shows, then one after another every 2 s.
         Set(uiManager.loadingScreenController, "loadingText", new List<string> { "Loading...", "Tip: Open the 2D view to change the room's walls, doors and windows",
@@ -930,6 +958,10 @@ public static class MainScene
             tab.gameObject.AddComponent<Button>().onClick.AddListener(tab.ClickTab);
         }
         wallOptions.FinishTabButton = wallOptions.FinishTab.GetComponent<Button>();
+        // The divisions tab's panel is the wall division editor, which the 2D editor's wall options
+        // open too.
+        wallOptions.DivisionsTab.tabContentPanel = canvas.gameObject.GetComponentInChildren<UIWallDivisionEditor>(true).gameObject;
+        wallOptions.DivisionsTab.tabContentPanel.transform.SetParent(wallOptions.transform, false);
         // The catalogue: its result card's two tabs and nothing to replace yet, the filters' two.
         var catalogue = uiManager.uiProductCatalogManager = Panel<UIProductCatalogManager>(canvas, "ProductCatalog");
         // The results: a fixed pool of cards (each its own tooltip, clicked to show its series)
@@ -1065,6 +1097,11 @@ public static class MainScene
         Button(gallery.selectionPanel, gallery.OnDelete);
         gallery.deleteConfirmPanel = Panel<RectTransform>(gallery.transform, "DeleteConfirm").gameObject;
         Button(gallery.deleteConfirmPanel, gallery.OnDeleteConfirm);
+        // Closed, as the download, until pictures are selected; the preview until a tile is clicked.
+        gallery.selectionPanel.SetActive(false);
+        gallery.deleteConfirmPanel.SetActive(false);
+        gallery.downloadButton.interactable = false;
+        gallery.PreviewImagePanel = Closed(gallery.transform, "PreviewImagePanel").GetComponent<RectTransform>();
         var mounting = Panel<UIMountingController>(canvas, "Mounting");
         mounting.mountPointUI = MountPoint("MountPoint");
         mounting.mountPointUiADA = MountPoint("MountPointADA");
@@ -1078,6 +1115,8 @@ public static class MainScene
             Button(search.searchFilterPrefab, search.searchFilterPrefab.GetComponent<UISearchFilter>().RemoveFilter);
         catalogue.FiltersButton = Button(catalogue.gameObject, search.ToggleSearchFilterPannel);
         search.searchBarPlaceholderLocalize = Label(search, "SearchPlaceholder");
+        // The chips' row, its own (the rule would hand it the wall division editor's).
+        search.searchFiltersLayoutGroup = Panel<ContentSizeFitter>(search.transform, "Filters");
         // Its Awake takes the header's layout element from its own object. The bar searches as its
         // text changes; the type list (product number, series name, category) sets the search's
         // type. The icons of the screens that say why nothing was found.
@@ -1208,13 +1247,7 @@ public static class MainScene
         uiManager.ecommerceButton = cartButton.gameObject;
         uiManager.shoppingCartCountText = Panel<TextMeshProUGUI>(cartButton.transform, "Count");
         EntersState(cartButton, DORRATECState.EcommerceSummary);
-        var cartCanvas = cart.gameObject.AddComponent<CanvasGroup>();
-        cartCanvas.alpha = 0;
-        cartCanvas.interactable = cartCanvas.blocksRaycasts = false;
-        var cartFade = cart.gameObject.AddComponent<UiTransition>();
-        Set(cartFade, "State", new List<DORRATECState> { DORRATECState.EcommerceSummary });
-        Set(cartFade, "IncludeFade", cartCanvas);
-        Set(cartFade, "ExcludeFade", None<CanvasGroup>());
+        ShowsIn(new[] { DORRATECState.EcommerceSummary }, cart);
         EntersState(Panel<Button>(cart.transform, "CloseCart"), DORRATECState.RoomEdit3D);
         cart.cartItemPrefab = Prefab<UIEcommerceShoppingCartItem>("CartItem");
         cart.cartItemPrefab.GetComponent<UIEcommerceShoppingCartItem>().productDetailsPrefab = Prefab<UIProductDetailCartItem>("CartProduct");
@@ -1327,6 +1360,7 @@ public static class MainScene
         closeSettings.OnStep = new UnityEvent<int>();
         closeSettings.OnStep.AddListener(_ => settings.transform.parent.gameObject.SetActive(false));
         var downloads = Panel<UIDownloadTabsManager>(canvas, "DownloadTabs");
+        ShowsIn(new[] { DORRATECState.DownloadPanel }, downloads);
         (downloads.TabActive, downloads.TabInactive) = (active, inactive);
         downloads.galleryFilterButtons = Panel<RectTransform>(downloads.transform, "GalleryFilters").gameObject;
         // The gallery's filters: all, 4K, standard and 360 pictures.
@@ -1342,6 +1376,7 @@ public static class MainScene
         {
             Component panel = id == UIDownloadTabController.TabInfo.TabId.Gallery ? gallery
                 : id == UIDownloadTabController.TabInfo.TabId.Brochure ? brochure : Panel<RectTransform>(canvas, id + "Panel");
+            ShowsIn(new[] { DORRATECState.DownloadPanel }, panel);
             var tab = Panel<UIDownloadTabController>(downloads.transform, id + "Tab");
             tab.uiDownloadTabsManager = downloads;
             tab.tabInfo = new UIDownloadTabController.TabInfo { tabId = id, barImage = Panel<Image>(tab.transform, "Bar"), title = Panel<TextMeshProUGUI>(tab.transform, "Title"), tabPanel = panel.transform };
@@ -1384,6 +1419,11 @@ public static class MainScene
             Button(tab.gameObject, tab.TabClicked);
             settingsTabs.tabs.Add(tab);
         }
+        // The room's screens: the toolbar, its view and cart buttons, the left menu and its tabs'
+        // panels, the surfaces' and the catalogue's; the drawing editor's product list.
+        ShowsIn(RoomStates, toolbar, uiManager.editViews, cartButton, toolbar.leftMenu, mySpec, catalogue, offline, roomTemplates, categories,
+            search, options, tabs, wallOptions, mounting);
+        ShowsIn(new[] { DORRATECState.DrawingEditor }, productEditors);
         return (toolbar, gallery, brochure);
     }
 
@@ -1401,10 +1441,13 @@ public static class MainScene
         Button(toolbar.gameObject, tour.EnterPresentationView);
         // Its button is counted in analytics.
         Named<Button>(toolbar, "EnterPresentationView").gameObject.AddComponent<AnalyticsController>().eventName = "Presentation_View";
+        // Its panel shows while the tour runs, as the toolbar hides; leaving the tour shows the
+        // toolbar again.
         var presentation = Panel<RectTransform>(canvas, "Presentation").gameObject;
+        Named<Button>(toolbar, "EnterPresentationView").onClick.AddListener(() => presentation.SetActive(true));
         Button(presentation, tour.NextProductShot);
-        // Leaving the tour shows the toolbar again.
-        Button(presentation, tour.ExitPresentationView).onClick.AddListener(() => toolbar.gameObject.SetActive(true));
+        Button(presentation, tour.ExitPresentationView).onClick.AddListener(() => { toolbar.gameObject.SetActive(true); presentation.SetActive(false); });
+        presentation.SetActive(false);
 
         var quality = Panel<QualityManager>(uiManager.settingsMenu.transform, "Quality");
         quality.qualityText = Label(quality, "Level");
@@ -1468,6 +1511,7 @@ public static class MainScene
     static (UIExploreDorratec explore, UICreateMySpace createMySpace) Dialogs(Transform canvas, UISpecSelectionManager selection)
     {
         var explore = Panel<UIExploreDorratec>(canvas, "ExploreDorratec");
+        ShowsIn(new[] { DORRATECState.ExploreDorratecNavigation }, explore);
         explore.LayoutPrefab = Prefab<UILayoutType>("Layout", typeof(UITooltipController));
         // The demo facilities: a fixed slot per building class, pressable once a demo project
         // fills it, in the facility step that hides when the demo account has no projects.
@@ -1486,6 +1530,7 @@ public static class MainScene
         explore.ContinueBtn = Button(explore.gameObject, explore.OnContinueButtonClicked);
         Button(explore.gameObject, explore.OnBackButtonClicked);
         var createMySpace = Panel<UICreateMySpace>(canvas, "CreateMySpace");
+        ShowsIn(new[] { DORRATECState.CreateMySpace }, createMySpace);
         createMySpace.FloorPlanPrefab = Prefab<UISpaceFloorPlan>("FloorPlan", typeof(UITooltipController)).GetComponent<UISpaceFloorPlan>();
         createMySpace.FloorPlanPrefab.gameObject.AddComponent<Button>().onClick.AddListener(createMySpace.FloorPlanPrefab.OnClick);
         createMySpace.ContinueBtn = Button(createMySpace.gameObject, createMySpace.OnContinueButtonClicked);
@@ -1502,13 +1547,8 @@ public static class MainScene
         Button(guestLogin.gameObject, guestLogin.SignUp);
         // The update dialogue fades in while the start waits in its state.
         var update = Panel<UIUpdateDialogue>(canvas, "UpdateDialogue");
-        update.canvas = update.gameObject.AddComponent<CanvasGroup>();
-        update.canvas.alpha = 0;
-        update.canvas.interactable = update.canvas.blocksRaycasts = false;
-        var updateFade = update.gameObject.AddComponent<UiTransition>();
-        Set(updateFade, "State", new List<DORRATECState> { DORRATECState.UpdateDialogue });
-        Set(updateFade, "IncludeFade", update.canvas);
-        Set(updateFade, "ExcludeFade", None<CanvasGroup>());
+        ShowsIn(new[] { DORRATECState.UpdateDialogue }, update);
+        update.canvas = update.GetComponent<CanvasGroup>();
         // Its link: the installer's address, underlined while the pointer is over it, opened when
         // clicked.
         var link = Button(update.gameObject, update.LinkClicked);
@@ -1598,21 +1638,24 @@ public static class MainScene
         return (explore, createMySpace);
     }
 
-    // A wizard's buttons: its steps' continue and finish, the collaborator's add (the address
-    // typed in), and its close. A step done shows its summary, whose back button opens the step
-    // again and closes the next.
+    // A wizard's steps and its close: each step's form with its continue (the first open, the
+    // second closed until the first is done); a step done shows its summary, whose back button
+    // opens the step again and closes the next. The second's summary goes on with the
+    // collaborator's add (the address typed in) and the finish.
     static void Steps(Component wizard, UINewProjectIndexController one, UINewProjectIndexController two, TMP_InputField collaborator,
-        UnityAction<string> addCollaborator, params UnityAction[] steps)
+        UnityAction<string> addCollaborator, UnityAction continueOne, UnityAction continueTwo, UnityAction finish)
     {
-        foreach (var step in steps) Button(wizard.gameObject, step);
-        Button(wizard.gameObject, () => addCollaborator(collaborator.text), "AddCollaborator");
+        Button(one.expandPanel = Panel<RectTransform>(one.transform, "Form").gameObject, continueOne);
+        Button(two.expandPanel = Panel<RectTransform>(two.transform, "Form").gameObject, continueTwo);
         Button(wizard.gameObject, () => wizard.transform.parent.gameObject.SetActive(false), "Close" + wizard.name);
         one.collapsePanel = Panel<RectTransform>(one.transform, "Done").gameObject;
         Button(one.collapsePanel, () => { one.Collapse(true); two.ResetToCollapse(false); }, "BackToStepOne");
         two.collapsePanel = Panel<RectTransform>(two.transform, "Done").gameObject;
         Button(two.collapsePanel, () => two.Collapse(true), "BackToStepTwo");
-        one.collapsePanel.SetActive(false);
-        two.collapsePanel.SetActive(false);
+        Button(two.collapsePanel, () => addCollaborator(collaborator.text), "AddCollaborator");
+        Button(two.collapsePanel, finish);
+        foreach (var panel in new[] { two.expandPanel, one.collapsePanel, two.collapsePanel })
+            panel.SetActive(false);
     }
 
     // A collaborator's permission list on its tab: owner, or removed.
@@ -1626,6 +1669,8 @@ public static class MainScene
     static UIProductDetailManager ProductDetail(Transform canvas, string name)
     {
         var card = Panel<UIProductDetailManager>(canvas, name);
+        // The card shows and hides through its own group.
+        card.canvasGroup = card.gameObject.AddComponent<CanvasGroup>();
         card.ui_prefab_ProductData = Prefab<UIProductDataController>("ProductData");
         // The picture that fades out as the card opens.
         card.fadeImg.Add(Panel<Image>(card.transform, "Fade"));
@@ -1879,6 +1924,30 @@ public static class MainScene
             var entry = new EventTrigger.Entry { eventID = id };
             UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(entry.callback, onHover, over);
             trigger.triggers.Add(entry);
+        }
+    }
+
+    // A panel under parent, closed until code opens it.
+    static GameObject Closed(Transform parent, string name)
+    {
+        var panel = Panel<RectTransform>(parent, name).gameObject;
+        panel.SetActive(false);
+        return panel;
+    }
+
+    // The screens show only in the states listed, as the scene's UiTransitions did: each one's
+    // canvas group starts hidden, fades in as one of them is entered and out as they are left.
+    static void ShowsIn(DORRATECState[] states, params Component[] screens)
+    {
+        foreach (var screen in screens)
+        {
+            var group = screen.GetComponent<CanvasGroup>() ?? screen.gameObject.AddComponent<CanvasGroup>();
+            group.alpha = 0;
+            group.interactable = group.blocksRaycasts = false;
+            var fade = transitions.AddComponent<UiTransition>();
+            Set(fade, "State", new List<DORRATECState>(states));
+            Set(fade, "IncludeFade", group);
+            Set(fade, "ExcludeFade", None<CanvasGroup>());
         }
     }
 

@@ -5,7 +5,6 @@ using System.Text.Json.Nodes;
 using DORRATEC;
 using StandinServer;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The room screen's screenshots (standard and 4K) and the spec's screenshot gallery.</summary>
@@ -43,8 +42,8 @@ public class ScreenshotJobTests
         Assert.Equal(new[] { (name, "SD", (string)shots[0]["screenShotId"]), (name4K, "4K", (string)shots[1]["screenShotId"]) },
             Tiles().Select(t => (t.ssName, t.imgeTypeText.text, t.ssFileID)));
 
-        // The 4K tile picked by its toggle, then the gallery's download.
-        TestHost.Run("press Select 1", "press OnDownload", "wait");
+        // In the downloads, the 4K tile picked by its toggle, then the gallery's download.
+        TestHost.Run("press ShowPannel", "wait", "press Select 1", "press OnDownload", "wait");
         Assert.Equal(new[] { name4K + ".png" }, Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Screenshots", spec.Id)).Select(Path.GetFileName));
     }
 
@@ -67,6 +66,7 @@ public class ScreenshotJobTests
     public void TheGalleryLoadsTheSpecsScreenshotsAndShowsOneTypeAtATime()
     {
         Shell.Open(RoomWithShots());
+        TestHost.Run("press ShowPannel", "wait");
         string[] Shown() => Tiles().Where(t => t.gameObject.activeSelf).Select(t => t.ssName).OrderBy(n => n).ToArray();
 
         Assert.Equal(new[] { "Lobby_360", "Lobby_4K", "Lobby_SD" }, Shown());
@@ -83,7 +83,7 @@ public class ScreenshotJobTests
 
         // A tile's click shows its picture large.
         var gallery = TestHost.Find<ImageGallery>();
-        Tiles()[1].GetComponent<Button>().onClick.Invoke();
+        TestHost.Press(Tiles()[1]);
         Assert.Equal((Tiles()[1].img, true), (gallery.PreviewImage.sprite, gallery.PreviewImagePanel.gameObject.activeSelf));
     }
 
@@ -93,18 +93,21 @@ public class ScreenshotJobTests
         var spec = RoomWithShots();
         Shell.Open(spec);
         var gallery = TestHost.Find<ImageGallery>();
+        // In the downloads: nothing selected, nothing to download.
+        TestHost.Run("press ShowPannel", "wait");
+        Assert.Contains("not interactable", TestHost.Press(gallery, "OnDownload"));
         TestHost.Press(gallery, "OnSelectAll");
         TestHost.Press(gallery, "OnDeselectAll");
         Assert.Equal((false, false), (gallery.selectionPanel.activeSelf, gallery.downloadButton.interactable));
         TestHost.Press(gallery, "OnSelectAll");
         Assert.Equal((true, "3 images selected"), (gallery.selectionPanel.activeSelf, gallery.selectionText.GetComponent<TMPro.TMP_Text>().text));
 
-        gallery.downloadButton.onClick.Invoke();
+        TestHost.Press(gallery.downloadButton);
         TestHost.Run("wait");
         string folder = Path.Combine(Application.persistentDataPath, "Screenshots", spec.Id);
         Assert.Equal(new[] { "Lobby_360.png", "Lobby_4K.png", "Lobby_SD.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
 
-        Tiles().Single(t => t.ssName == "Lobby_SD").toggle.isOn = false;
+        TestHost.Press(Tiles().Single(t => t.ssName == "Lobby_SD").toggle);
         TestHost.Press(gallery, "OnDelete");
         TestHost.Press(gallery, "OnDeleteConfirm");
         TestHost.Run("wait");

@@ -89,17 +89,20 @@ public class StartJobTests
         Assert.Equal(0, TestHost.Find<DorratecApplication>().userLocation.country.id);
 
         var tiles = TestHost.Find<UIExploreDorratec>().LayoutContentContainer.GetComponentsInChildren<UILayoutType>();
-        // The dialogue's continue button, the second of that name after the warning popup's.
-        TestHost.Run($"press \"Layout(Clone)\" {Array.FindIndex(tiles, l => l.label.text == demo)}", "press OnContinueButtonClicked 1");
+        // The dialogue's continue button (the closed warning popup's is not shown).
+        TestHost.Run($"press \"Layout(Clone)\" {Array.FindIndex(tiles, l => l.label.text == demo)}", "press OnContinueButtonClicked");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         Assert.Equal(demo, SpecBuilder.Instance.currentSpec.name);
 
-        // What only an account may do asks the guest to sign in; the popup's button closes it.
+        // What only an account may do asks the guest to sign in; the popup's button closes it. The
+        // downloads don't open.
         var popup = TestHost.Find<UIGuestLogin>().canvas;
-        TestHost.Run("press OnSaveNewPasswordButton");
+        TestHost.Run("press ChangePasswordButton", "press OnSaveNewPasswordButton");
         Assert.Equal((1f, true), (popup.alpha, popup.blocksRaycasts));
         TestHost.Run("press ClosePopUp");
         Assert.Equal((0f, false), (popup.alpha, popup.blocksRaycasts));
+        TestHost.Run("press ShowPannel", "wait");
+        Assert.Equal((1f, "False\n"), (popup.alpha, TestHost.Run("call StateManager.isCurrentState DownloadPanel")));
     }
 
     [Fact]

@@ -24,7 +24,6 @@ public class ThemeTests
     [Fact]
     public void TheOverridesPaintTheLoginScreenTheToolbarAndTheRoomAndNameTheApp()
     {
-        Misc.OpenRoom();
         Color main = Html("#1F6FB2"), light = Html("#5C9DE0"), dark = Html("#004582"), disabled = Html("#9E9E9E");
         (Color, Color, Color, Color, Color) Colours(Selectable widget) =>
             (widget.colors.normalColor, widget.colors.highlightedColor, widget.colors.pressedColor, widget.colors.selectedColor, widget.colors.disabledColor);
@@ -35,10 +34,17 @@ public class ThemeTests
             return found;
         }
 
-        // The login button and the toggles take a shade a state; the other buttons keep their states' own alpha.
+        // The toggles, shown on the sign-up's company page, take a shade a state.
+        TestHost.StartMain();
+        TestHost.Run("press ShowSignUp", "wait", "set UILoginManager.emailField " + TestHost.Unique("theme").Replace(' ', '-') + "@harbour.example",
+            "set UILoginManager.firstNameField Ari", "set UILoginManager.lastNameField Stone", "set UILoginManager.signUpPasswordField " + Pz.Password,
+            "set UILoginManager.confirmPasswordField " + Pz.Password, "press OnSignUpContinueButton", "wait");
+        Assert.All(Painted<ToggleColorOverride>(), o => Assert.Equal((main, light, dark, main, disabled), Colours(o.GetComponent<Toggle>())));
+
+        // The login button takes a shade a state; the other buttons keep their states' own alpha.
+        Misc.OpenRoom();
         var login = TestHost.Find<UILoginManager>();
         Assert.Equal((main, light, dark, main, disabled), Colours(login.loginButton));
-        Assert.All(Painted<ToggleColorOverride>(), o => Assert.Equal((main, light, dark, main, disabled), Colours(o.GetComponent<Toggle>())));
         Assert.All(Painted<ButtonColorsOverrideAlpha>(), o => Assert.Equal((main, light, dark, main, Html("#9E9E9E", 128 / 255f)), Colours(o.GetComponent<Button>())));
         Assert.Contains(Painted<ButtonColorsOverrideAlpha>(), o => o.name == "OnDashboardButtonPressed");
         Assert.All(Painted<TextColorOverride>(), o => Assert.Equal(Html("#212121"), o.GetComponent<TextMeshProUGUI>().color));

@@ -9,7 +9,7 @@ using Xunit;
 /// <summary>
 /// The room's download panel (toolbar's download button, then the brochure, spec-booklet and
 /// submittal tabs): covers, a screenshot per drawing, the booklet's contact card, the prepare and
-/// download steps, and the guest's sign-in popup.
+/// download steps.
 /// </summary>
 public class DownloadTests
 {
@@ -124,22 +124,5 @@ public class DownloadTests
         Assert.Equal("Interior Designer", (string)TestHost.Server.Users[1001]["jobTitle"]);
         TestHost.Run("set UIBrochureDownloadManager.lastNameField Reyes");
         Assert.Equal("", marker.errorText.text);
-    }
-
-    [Fact]
-    public void GuestGetsTheSignInPopupInsteadOfTheDownloads()
-    {
-        TestHost.StartMain();
-        TestHost.Run("press OnGuestLoginButton", "wait");
-        var popup = TestHost.Find<UIGuestLogin>().canvas;
-        Assert.Equal(0f, popup.alpha);
-
-        TestHost.Run("press ShowPannel", "press ContinueSubmittal", "wait");
-        Assert.Equal(1f, popup.alpha);
-        Assert.True(popup.blocksRaycasts);
-        Assert.Equal("False\n", TestHost.Run("call StateManager.isCurrentState DownloadPanel"));
-        TestHost.Run("press ClosePopUp");
-        Assert.Equal(0f, popup.alpha);
-        Assert.False(popup.interactable);
     }
 }

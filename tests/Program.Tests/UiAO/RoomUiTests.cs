@@ -180,8 +180,7 @@ public class RoomUiTests
     [Fact]
     public void OfflineProductTabsColourTheOneSelected()
     {
-        TestHost.StartMain();
-        TestHost.LogIn();
+        App.OpenSpec(TestHost.Unique("Generic tabs"));
         var tabs = TestHost.Find<UIOfflineProductManager>().typeTabs;
         Assert.Equal(new[] { GenericType.COUNTERS }, tabs.Where(t => t.divider.color != Color.clear).Select(t => t.type));
         TestHost.Press(tabs.Single(t => t.type == GenericType.KITCHEN), "OnTabSelected");

@@ -95,7 +95,7 @@ public class WizardTests
         Assert.Equal("Edit Project", Project.panelTitle.text);
         Assert.Equal((name, "2030-01-09", "Chicago"), (Project.newProjectNameField.text, Project.newProjectBidDateField.text, Project.locationSelector.citiesField.text));
         TestHost.Run($"set UINewProjectValidator.newProjectNameField \"{name} II\"", "press OnContinueButtonStepOne", "wait",
-            "press OnContinueButtonStepTwo", "press OnFinishButton", "wait");
+            "press OnContinueButtonStepTwo", "wait", "press OnFinishButton", "wait");
 
         var project = Stored(name + " II");
         Assert.Equal(id, project["id"].ToString());
@@ -175,7 +175,7 @@ public class WizardTests
         TestHost.Run("press NewMastersButton", "wait", "press CloseNewMasters", "press NewMastersButton", "wait",
             $"set UINewMastersValidator.newProjectNameField \"{name}\"");
         PickPlace(0);
-        TestHost.Run("press OnContinueButtonStepOne", "wait", "press OnContinueButtonStepTwo", "press OnFinishButton", "wait");
+        TestHost.Run("press OnContinueButtonStepOne", "wait", "press OnContinueButtonStepTwo", "wait", "press OnFinishButton", "wait");
         var stored = Stored(name);
         Assert.True((bool)stored["isMaster"]);
         Assert.Equal(("Canada", null, null), ((string)stored["location"]["country"]["value"], stored["location"]["province"], stored["location"]["city"]));
@@ -185,7 +185,7 @@ public class WizardTests
         Assert.DoesNotContain("Exception", output);
         Assert.Equal(("Canada", ""), (Masters.locationSelector.countriesField.text, Masters.locationSelector.statesField.text));
         TestHost.Run($"set UINewMastersValidator.newProjectNameField \"{name} B\"", "press OnContinueButtonStepOne", "wait",
-            "press OnContinueButtonStepTwo", "press OnFinishButton", "wait");
+            "press OnContinueButtonStepTwo", "wait", "press OnFinishButton", "wait");
         Assert.Equal(", , Canada", Place(Stored(name + " B")));
     }
 

@@ -71,8 +71,8 @@ public class UiPZSettingsTests
         Assert.All(user.userImages, photo => Assert.True(photo.texture != null && photo.texture != user.defaultUserImage));
         Assert.All(user.userImages, photo => Assert.Equal((Color.white, Vector3.zero), (photo.color, photo.rectTransform.localPosition)));
 
-        // The form opened from the menu: its show-password button shows the password typed.
-        TestHost.Run("press SettingsButton", "press ChangePasswordButton", "set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait", "press OnShowPasswordToggle");
+        // The form opened by its button: its show-password button shows the password typed.
+        TestHost.Run("press ChangePasswordButton", "set UIUserSettingsManager.currentPasswordField Wrong-Pass-1", "wait", "press OnShowPasswordToggle");
         Assert.Equal("Password entered is incorrect", user.currentPasswordErrorText.text);
         Assert.Equal(TMPro.TMP_InputField.ContentType.Standard, user.currentPasswordField.contentType);
         TestHost.Run("set UIUserSettingsManager.currentPasswordField " + Pz.Password, "wait",
@@ -93,6 +93,7 @@ public class UiPZSettingsTests
         TestHost.StartMain();
         TestHost.LogIn(email, Pz.Password);
         var user = TestHost.Find<UIUserSettingsManager>();
+        TestHost.Run("press ChangePasswordButton");
         foreach (var (current, next, confirm, errors) in new[]
         {
             (Pz.Password, "short-1", "short-1", ("", "Please input a minimum of 9 characters with at least 1 letter and number.", "The new password and confirmation password do not match.")),
