@@ -1166,6 +1166,8 @@ public static class MainScene
         options.ResetOptionsBtn = Button(options.gameObject, options.ResetSelection);
         var productEditors = Panel<UIProductEditorControllerManager>(canvas, "ProductEditors");
         productEditors.productEditorPrefab = Prefab<UIProductEditorController>("ProductEditor");
+        // Its entries' row, its own (the rule would hand it the series options' columns).
+        productEditors.productEditorsContainer = Panel<HorizontalLayoutGroup>(productEditors.transform, "Entries");
         // A product's options under its entry open when it is clicked: edit (its series shown to
         // replace it) and remove. A missing category's icon searches for what the drawing needs
         // of it.
