@@ -483,7 +483,7 @@ public static class MainScene
     static void Login(Transform canvas, UIManager uiManager, RemoteDataService remoteDataService)
     {
         var login = Panel<UILoginManager>(canvas, "Login");
-        // UIManager.ToggleLoginPanel hides the screen through its CanvasGroup.
+        // It shows in the login states; UIManager.ToggleLoginPanel hides it through its CanvasGroup too.
         ShowsIn(LoginStates, login);
         login.remoteDataService = remoteDataService;
         login.signUpErrorText = Label(login, "SignUpError");
