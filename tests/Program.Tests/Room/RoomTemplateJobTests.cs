@@ -49,7 +49,7 @@ namespace RoomJobs
             Assert.True(UIManager.Instance.roomTemplateSyncPanel.activeSelf);
 
             // The first card chosen (and confirmed) puts its room up; Ctrl+Z brings the saved one back.
-            cards[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestHost.Press(cards[0]);
             TestHost.Run("press OnContinueButtonClicked", "wait");
             Assert.Equal(4, MeshCreator.instance.backWalls.Count);
             InputSimulation.SetKey(KeyCode.LeftControl, true);

@@ -65,7 +65,7 @@ namespace RoomEditing
         public static void Open2D(Spec spec)
         {
             Open(spec);
-            UIManager.Instance.editViews.orthoViewBG.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestHost.Press(UIManager.Instance.editViews.orthoViewBG);
             Assert.True(TestHost.WaitFor("RoomEdit2D"), "no RoomEdit2D state");
             TestHost.Run("wait");
         }

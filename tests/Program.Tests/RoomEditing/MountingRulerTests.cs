@@ -2,7 +2,6 @@ using System.Linq;
 using DORRATEC;
 using DORRATEC.UndoRedo;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace RoomEditing
@@ -27,11 +26,11 @@ namespace RoomEditing
             OffsetHeightButton Button(OffsetHeight.HeightName name) => ruler.offsetHeightButtons.Single(b => b.offsetHeight.heightName == name);
 
             // The current height's button does nothing.
-            Button(OffsetHeight.HeightName.Standard).GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(Button(OffsetHeight.HeightName.Standard));
             Assert.Empty(UndoRedoSystem.Instance.commandsHistory);
 
             // Another height's button moves the drawing there, its button lit instead.
-            Button(OffsetHeight.HeightName.Child).GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(Button(OffsetHeight.HeightName.Child));
             TestHost.Run("wait");
             Assert.Equal(Utils.InchToMetre(24f), drawing.transform.position.y, 5);
             Assert.Same(Button(OffsetHeight.HeightName.Child), ruler.currentHeightButton);

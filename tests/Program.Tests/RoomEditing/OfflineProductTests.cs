@@ -1,7 +1,6 @@
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace RoomEditing
@@ -24,21 +23,24 @@ namespace RoomEditing
             Assert.Equal(new[] { "Generic Counter", "Generic Corner Counter" }, cards.Where(c => c.gameObject.activeSelf).Select(c => c.headerText.text));
             Assert.StartsWith("2", TestHost.Run("get UIOfflineProductManager.productQuantityText"));
 
-            manager.typeTabs.Single(t => t.type == GenericType.DECOR).GetComponentInChildren<Button>().onClick.Invoke();
+            TestHost.Run("press OfflineProductsTab");
+            TestHost.Press(manager.typeTabs.Single(t => t.type == GenericType.DECOR), "OnTabSelected");
             var mirror = Assert.Single(cards, c => c.gameObject.activeSelf);
             Assert.Equal("Generic Mirror", mirror.headerText.text);
             Assert.StartsWith("1", TestHost.Run("get UIOfflineProductManager.productQuantityText"));
 
             // With nothing being placed, the card does nothing.
-            mirror.GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(mirror);
             Assert.False(DrawingPlacer.movingObject);
 
             // While the spec's drawing is being placed, the card puts the mirror in its place.
-            TestHost.Find<UISpecDrawingController>().GetComponent<Button>().onClick.Invoke();
+            TestHost.Run("press MySpecTab");
+            TestHost.Press(TestHost.Find<UISpecDrawingController>());
             TestHost.Run("wait");
             var held = DrawingPlacer.Instance.GetSelectedDrawing();
             Assert.Equal(spec.DrawingId, held.drawing.id);
-            mirror.GetComponent<Button>().onClick.Invoke();
+            TestHost.Run("press OfflineProductsTab");
+            TestHost.Press(mirror);
             TestHost.Run("wait");
             Assert.True(held == null);
             Assert.True(DrawingPlacer.Instance.GetSelectedDrawing().IsOfflineDrawing);

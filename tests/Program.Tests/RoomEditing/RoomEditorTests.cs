@@ -37,7 +37,7 @@ namespace RoomEditing
                 TestHost.Run("set UISettingsManager.metricToggle true", "wait");
             }
 
-            UIManager.Instance.editViews.perspViewBG.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestHost.Press(UIManager.Instance.editViews.perspViewBG);
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
             TestHost.Run("wait");
             Assert.Empty(editor.followPoints);

@@ -1,7 +1,6 @@
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace RoomEditing
@@ -25,14 +24,14 @@ namespace RoomEditing
             Assert.Equal("False\n", TestHost.Run("get UIRoomTemplatesManager.projectRoomTemplatesHolder.activeSelf"));
 
             // Cancelled, the warning leaves the room as it is and forgets the card.
-            Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(Picker.specRoomTemplateUIObjects[1]);
             Assert.Equal("True\nLoading Square Room\n", TestHost.Run("get UIWarningWindow.gameObject.activeSelf", "get UIWarningWindow.LeftAlignedTitle"));
             TestHost.Press(UIManager.Instance.warningPopUp, "OnCancelButtonClicked");
             TestHost.Run("wait");
             Assert.Equal("1", RoomManager.Instance.currentRoomDefinition.roomId);
             Assert.Null(UIManager.Instance.warningPopUp.OnWarningWindowContinue);
 
-            Picker.specRoomTemplateUIObjects[1].GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(Picker.specRoomTemplateUIObjects[1]);
             TestHost.Press(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
             TestHost.Run("wait");
             Assert.Equal("2", RoomManager.Instance.currentRoomDefinition.roomId);

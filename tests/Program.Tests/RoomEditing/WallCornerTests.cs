@@ -40,7 +40,7 @@ namespace RoomEditing
             // The new corner's marker clicked, then its delete option.
             UIRoomEditor.instance.followPoints[2].OnPointerClick(null);
             Assert.Equal("2\n", TestHost.Run("get UIDeletePoint.id"));
-            UIRoomEditor.instance.deleteWallPointOption.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestHost.Press(UIRoomEditor.instance.deleteWallPointOption);
             TestHost.Run("wait");
             Assert.Equal(4, UIRoomEditor.instance.followPoints.Count);
             Assert.Equal(new[] { "3.00", "4.00", "3.00", "4.00" }, Editing.WallLabels());

@@ -1,7 +1,6 @@
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace RoomEditing
@@ -33,7 +32,7 @@ namespace RoomEditing
             Assert.Equal(material, model.material.name);
 
             Editing.Click2D(door.transform.position + new Vector3(0.2f, 0, 0));
-            UIRoomEditor.instance.deleteWallDecorOption.GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(UIRoomEditor.instance.deleteWallDecorOption);
             TestHost.Run("wait");
             Assert.True(door == null);
             Assert.Empty(MeshCreator.instance.wallProperties[0].wallDecorTypes);
@@ -50,10 +49,10 @@ namespace RoomEditing
 
             Editing.Click2D(light.transform.position);
             Assert.Equal("Light(Clone)\nLight(Clone)\n", TestHost.Run("get UILightOptionsFloating.lightEdit.wallDecor", "get UILightOptionsFloating.lightDelete.wallDecor"));
-            UIRoomEditor.instance.lightOptions.lightEdit.GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(UIRoomEditor.instance.lightOptions.lightEdit);
             Assert.Equal("True\nLight(Clone)\n", TestHost.Run("get UILightEditor.gameObject.activeSelf", "get UILightEditor.lightToEdit"));
 
-            UIRoomEditor.instance.lightOptions.lightDelete.GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(UIRoomEditor.instance.lightOptions.lightDelete);
             TestHost.Run("wait");
             Assert.True(light == null);
             Assert.Empty(MeshCreator.instance.lights);

@@ -67,7 +67,7 @@ namespace RoomEditing
             Assert.Equal("False\n", TestHost.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
 
             var band = Rows().First(r => !r.isTopTrim && r != UIRoomEditor.instance.finishTabWallDivisions.trimBottomSlider);
-            band.removeSliderbutton.onClick.Invoke();
+            TestHost.Press(band.removeSliderbutton);
             TestHost.Run("wait");
             Assert.Equal("True\n", TestHost.Run("get UIWallDivisionEditor.AddSliderIcon.gameObject.activeSelf"));
             TestHost.Run("press SaveAndCloseWindow", "wait");
