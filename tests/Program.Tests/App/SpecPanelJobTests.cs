@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using DORRATEC;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -69,10 +68,10 @@ public class SpecPanelJobTests
         Assert.Equal("Vanity wall", (string)TestHost.Server.Specs[long.Parse(spec)].Data["drawings"][0]["name"]);
         Assert.Equal(new[] { "AR-100-W", "FL-200-DC", "GD-300-C", "BZ-400-S" }, Rows(card, true));
         Assert.Equal(("1 - 4 of 6 Products", true, false), (card.productQuantity.text, card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
-        card.FourSlotRightArrow.onClick.Invoke();
+        TestHost.Press(card.FourSlotRightArrow);
         Assert.Equal(new[] { "PS-500-C", "SG-600-36" }, Rows(card, true));
         Assert.Equal((false, true), (card.FourSlotRightArrow.interactable, card.LeftArrow.interactable));
-        card.LeftArrow.onClick.Invoke();
+        TestHost.Press(card.LeftArrow);
         Assert.Equal(("1 - 4 of 6 Products", "AR-100-W"), (card.productQuantity.text, Rows(card, true)[0]));
     }
 
@@ -82,7 +81,7 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Delete Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Assert.Single(Cards()).deleteDrawingButton.onClick.Invoke();
+        TestHost.Press(Assert.Single(Cards()).deleteDrawingButton);
         Assert.True(UIManager.Instance.warningPopUp.gameObject.activeSelf);
         TestHost.Press(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
         TestHost.Run("wait");
@@ -99,7 +98,7 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Place Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Assert.Single(Cards()).GetComponent<Button>().onClick.Invoke();
+        TestHost.Press(Assert.Single(Cards()));
         TestHost.Run("wait");
 
         Assert.NotEqual(DrawingPlacer.PlacementMode.None, DrawingPlacer.Instance.placementMode);
@@ -117,7 +116,7 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Edit Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Assert.Single(Cards()).editDrawingButton.onClick.Invoke();
+        TestHost.Press(Assert.Single(Cards()).editDrawingButton);
         TestHost.Run("wait");
 
         Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
@@ -131,13 +130,13 @@ public class SpecPanelJobTests
         Shell.Open(spec);
         var card = Assert.Single(Cards());
 
-        card.addToCartButton.onClick.Invoke();
+        TestHost.Press(card.addToCartButton);
         TestHost.Run("wait");
         Assert.True(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.Equal((true, false, true), (card.isOnCart, card.addToCartButton.gameObject.activeSelf, card.removeFromCartButton.gameObject.activeSelf));
         Assert.Equal("1", UIManager.Instance.shoppingCartCountText.text);
 
-        card.removeFromCartButton.onClick.Invoke();
+        TestHost.Press(card.removeFromCartButton);
         TestHost.Run("wait");
         Assert.False(UIEcommerceManager.Instance.CheckIfDrawingIsInCart(card));
         Assert.False(card.isOnCart);
@@ -150,7 +149,7 @@ public class SpecPanelJobTests
         var spec = MainSceneTests.Seed.Spec(TestHost.Unique("Detail Room"), withPlacedDrawing: true);
         Shell.Open(spec);
 
-        Assert.Single(Cards()).panelContainerProduct.GetComponentInChildren<UISpecProductController>().GetComponent<Button>().onClick.Invoke();
+        TestHost.Press(Assert.Single(Cards()).panelContainerProduct.GetComponentInChildren<UISpecProductController>());
         TestHost.Run("wait");
 
         var card = UIManager.Instance.uiSpecProductDetailManager;
@@ -219,7 +218,7 @@ public class SpecPanelJobTests
             var card = UIManager.Instance.uiSpecProductDetailManager;
             Assert.True(card.draftTag.activeSelf && card.publishDraftButton.activeSelf);
 
-            card.publishDraftButton.GetComponent<Button>().onClick.Invoke();
+            TestHost.Press(card, "OnPublishDraftButtonPressed");
             TestHost.Press(UIManager.Instance.warningPopUp, "OnContinueButtonClicked");
             TestHost.Run("wait");
 
