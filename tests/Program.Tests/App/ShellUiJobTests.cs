@@ -142,7 +142,7 @@ public class ShellUiJobTests
         // At the palette's arrival each bar showed its first tab.
         var left = TestHost.Find<UITabsManager>();
         Assert.Equal(new[] { primary, disabled, disabled, disabled }, left.tabs.Select(t => t.tabInfo.tabImage.color));
-        left.tabs[2].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        TestHost.Press(left.tabs[2]);
         Assert.Equal(new[] { disabled, disabled, primary, disabled }, left.tabs.Select(t => t.tabInfo.iconImage.color));
         Assert.True(Raised(left.tabs[2].tabInfo.tabPanel));
 
@@ -160,8 +160,9 @@ public class ShellUiJobTests
 
         // The download panel's gallery filters show with the gallery only; its label names the spec in the room.
         var downloads = TestHost.Find<UIDownloadTabsManager>();
+        TestHost.Run("press ShowPannel", "wait");
         Assert.True(downloads.galleryFilterButtons.activeSelf);
-        downloads.tabs[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        TestHost.Press(downloads.tabs[1]);
         Assert.Equal((false, primary, disabled), (downloads.galleryFilterButtons.activeSelf, downloads.tabs[1].tabInfo.title.color, downloads.tabs[0].tabInfo.title.color));
         Assert.Equal(spec.Name, downloads.specNameText.text);
     }
