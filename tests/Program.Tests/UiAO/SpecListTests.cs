@@ -3,7 +3,6 @@ using System.Linq;
 using DORRATEC;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -22,6 +21,15 @@ public class SpecListTests
     }
 
     static UIMastersSelection Card(string name) => List.mastersList.Single(card => card.gameObject.activeSelf && card.mastersTitle.text == name);
+
+    // The explore screen as a guest enters it: the login screen's guest button.
+    static UIExploreDorratec Explore()
+    {
+        TestHost.Run("press OnGuestLoginButton", "wait");
+        Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
+        TestHost.Run("wait");
+        return TestHost.Find<UIExploreDorratec>();
+    }
 
     [Fact]
     public void MastersCardShowsItsRoomsPlaceBuildingAndPeopleAndOpensItsTab()
@@ -84,54 +92,71 @@ public class SpecListTests
     [Fact]
     public void ExploringOpensTheLayoutPickedFromAFacility()
     {
-        // The demo rooms of an account of their own: a clinic's and an office's.
+        // The demo rooms of an account of their own (the app's guest account while the test runs): a clinic's and an office's.
         string user = Seed.Account(), clinic = TestHost.Unique("Demo Clinic");
         Seed.Room((long)Seed.Project(clinic, buildingClass: "Institutional", user: user)["specs"][0]["id"], user);
         Seed.Project(TestHost.Unique("Demo Office"), buildingClass: "Commercial", user: user);
-        TestHost.StartMain();
-        TestHost.LogIn(user);
-        TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
+        var app = TestHost.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
+        var guest = app["guestUserId"].DeepClone();
+        app["guestUserId"] = TestHost.Server.Accounts[user].UserId;
+        try
+        {
+            TestHost.StartMain();
+            var explore = Explore();
+            Assert.Equal(new[] { true, true, false }, explore.facilities.Select(f => f.FacilityButton.interactable));
+            TestHost.Press(explore.facilities[1].FacilityButton);
+            TestHost.Run("wait");
+            Assert.Equal("Please choose the layout type of your Institutional building", explore.ChooseLayoutText.text);
+            var layout = explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single();
+            Assert.Equal(clinic, layout.label.text);
+            Assert.False(explore.ContinueBtn.interactable);
 
-        var explore = TestHost.Find<UIExploreDorratec>();
-        Assert.Equal(new[] { true, true, false }, explore.facilities.Select(f => f.FacilityButton.interactable));
-        explore.facilities[1].FacilityButton.onClick.Invoke();
-        TestHost.Run("wait");
-        Assert.Equal("Please choose the layout type of your Institutional building", explore.ChooseLayoutText.text);
-        var layout = explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single();
-        Assert.Equal(clinic, layout.label.text);
-        Assert.False(explore.ContinueBtn.interactable);
-
-        layout.GetComponent<Button>().onClick.Invoke();
-        Assert.True(explore.ContinueBtn.interactable);
-        TestHost.Press(explore, "OnContinueButtonClicked");
-        Assert.True(TestHost.WaitFor("RoomEdit3D"));
-        Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
-        Assert.False(layout.Selection.activeSelf);
+            TestHost.Press(layout);
+            Assert.True(explore.ContinueBtn.interactable);
+            TestHost.Press(explore, "OnContinueButtonClicked");
+            Assert.True(TestHost.WaitFor("RoomEdit3D"));
+            Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
+            Assert.False(layout.Selection.activeSelf);
+        }
+        finally
+        {
+            app["guestUserId"] = guest;
+        }
     }
 
     [Fact]
     public void WithoutProjectsTheSpecsAreTheLayoutsAndWithoutEitherTheEmptyNoticeShows()
     {
+        // An account of its own as the app's guest account, with neither.
         string user = Seed.Account();
-        TestHost.StartMain();
-        TestHost.LogIn(user);
-        TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
-        var explore = TestHost.Find<UIExploreDorratec>();
-        Assert.True(explore.NoDemoSpecsScreen.activeSelf);
-        Assert.DoesNotContain(explore.facilities, f => f.FacilityButton.interactable);
-        Assert.False(explore.ContinueBtn.interactable);
+        var app = TestHost.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
+        var guest = app["guestUserId"].DeepClone();
+        app["guestUserId"] = TestHost.Server.Accounts[user].UserId;
+        try
+        {
+            TestHost.StartMain();
+            var explore = Explore();
+            Assert.True(explore.NoDemoSpecsScreen.activeSelf);
+            Assert.DoesNotContain(explore.facilities, f => f.FacilityButton.interactable);
+            Assert.False(explore.ContinueBtn.interactable);
 
-        TestHost.Press(explore, "OnBackButtonClicked");
-        Assert.True(TestHost.WaitFor("Login"));
-        string spec = TestHost.Unique("Demo Lobby");
-        Seed.Spec(spec, user);
-        TestHost.Run("call StateManager.EnterStateTrigger ExploreDorratecNavigation", "wait");
-        Assert.False(explore.FacilityGO.activeSelf);
-        // Its facility slots are hidden with the step.
-        Assert.DoesNotContain(explore.facilities, f => f.gameObject.activeInHierarchy);
-        Assert.False(explore.NoDemoSpecsScreen.activeSelf);
-        Assert.Equal("Please choose a layout type", explore.ChooseLayoutText.text);
-        Assert.Equal(spec, explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single().label.text);
+            TestHost.Press(explore, "OnBackButtonClicked");
+            Assert.True(TestHost.WaitFor("Login"));
+            TestHost.Run("wait");
+            string spec = TestHost.Unique("Demo Lobby");
+            Seed.Spec(spec, user);
+            Explore();
+            Assert.False(explore.FacilityGO.activeSelf);
+            // Its facility slots are hidden with the step.
+            Assert.DoesNotContain(explore.facilities, f => f.gameObject.activeInHierarchy);
+            Assert.False(explore.NoDemoSpecsScreen.activeSelf);
+            Assert.Equal("Please choose a layout type", explore.ChooseLayoutText.text);
+            Assert.Equal(spec, explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single().label.text);
+        }
+        finally
+        {
+            app["guestUserId"] = guest;
+        }
     }
 
     [Fact]
@@ -146,15 +171,19 @@ public class SpecListTests
         TestHost.Run("wait", "set UICreateMySpace.SpaceName Draft");
         TestHost.Press(TestHost.Find<UICreateMySpace>(), "OnBackButtonClicked");
         Assert.True(TestHost.WaitFor("Login"));
+        TestHost.Run("wait");
         var space = TestHost.Find<UICreateMySpace>();
         Assert.Equal("", space.SpaceName.text);
-        TestHost.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
+        TestHost.LogIn();
+        TestHost.Press(List, "MySpace");
+        Assert.True(TestHost.WaitFor("CreateMySpace"));
+        TestHost.Run("wait");
         var plan = space.FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
         Assert.Equal("Rectangular Room", plan.label.text);
         Assert.Equal(4, plan.roomTemplate.roomDefinition[0].wallProperties.Length);
         Assert.False(space.LoadingPanel.activeSelf);
 
-        plan.GetComponent<Button>().onClick.Invoke();
+        TestHost.Press(plan);
         Assert.True(plan.Selection.activeSelf);
         Assert.False(space.ContinueBtn.interactable);
         TestHost.Run("set UICreateMySpace.SpaceName \"  \"");

@@ -197,9 +197,10 @@ public class UiPZRoomPanelTests
     public void FloorPlanTileShowsItsRoomsThumbnailAndHoldsTheRoomAsBuilt()
     {
         TestHost.StartMain();
-        TestHost.Run("press OnGuestLoginButton");
-        Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"), "no ExploreDorratecNavigation state");
-        TestHost.Run("call StateManager.EnterStateTrigger CreateMySpace", "wait");
+        TestHost.LogIn();
+        TestHost.Run("press MySpace");
+        Assert.True(TestHost.WaitFor("CreateMySpace"), "no CreateMySpace state");
+        TestHost.Run("wait");
 
         var plan = TestHost.Find<UICreateMySpace>().FloorPlanContentContainer.GetComponentsInChildren<UISpaceFloorPlan>().Single();
         Assert.Equal(("Rectangular Room", "Rectangular Room"), (plan.label.text, plan.labelToolTip.tooltipText));
