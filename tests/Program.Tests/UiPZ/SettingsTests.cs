@@ -1,3 +1,4 @@
+using System.Linq;
 using DORRATEC;
 using I2.Loc;
 using UnityEngine;
@@ -149,26 +150,36 @@ public class UiPZSettingsTests
     [Fact]
     public void WarningPopupContinuesThenClosesAndHides()
     {
-        TestHost.StartMain();
+        // A drawing with a product that has no model; a masters.
+        string spec = TestHost.NewSpec(TestHost.Unique("Popup Room")), masters = TestHost.Unique("Popup Masters");
+        var faucet = TestHost.Product(41011);
+        faucet["file"].AsObject().Remove("unity");
+        TestHost.NewDrawing(spec, "Sink wall", new[] { TestHost.Product(41001), faucet });
+        Seed.Project(masters, masters: true);
+        TestHost.Open(spec);
         var popup = UIManager.Instance.warningPopUp;
         var calls = new System.Collections.Generic.List<string>();
         popup.OnWarningWindowContinue += () => calls.Add("continue");
         popup.OnWarningWindowClosed += () => calls.Add("closed");
 
-        popup.gameObject.SetActive(true);
-        popup.Init("Caution", "The product has no model.", "CONTINUE", true);
-        Assert.Equal(("", "Caution", "The product has no model.", "CONTINUE"), (popup.CenterTitle.text, popup.LeftAlignedTitle.text, popup.CenteredMessage.text, popup.ContinueButtonText.text));
-        TestHost.Run("press OnContinueButtonClicked");
+        // The drawing's card asks before it is picked up.
+        TestHost.Press(TestHost.Find<UISpecDrawingController>());
+        Assert.Equal(("", "Caution", "CONTINUE"), (popup.CenterTitle.text, popup.LeftAlignedTitle.text, popup.ContinueButtonText.text));
+        Assert.StartsWith("The current drawing contains product(s) that might not have proper assets", popup.CenteredMessage.text);
+        TestHost.Press(popup, "OnContinueButtonClicked");
         Assert.Equal(new[] { "continue", "closed" }, calls);
         Assert.False(popup.gameObject.activeSelf);
 
-        // No button text: the cancel button alone, centred; no icon: the title centred.
-        popup.gameObject.SetActive(true);
-        popup.Init("Coming Soon!", "Rooms in masters", "", false);
+        // A masters' spec, picked in its tab of the spec list, only tells it can't be edited yet. No
+        // button text: the cancel button alone, centred; no icon: the title centred.
+        TestHost.Run("press OnDashboardButtonPressed");
+        Assert.True(TestHost.WaitFor("SpecSelection"));
+        TestHost.Run("wait", "press MastersToggle", "wait", $"set UISpecSelectionManager.searchField \"{masters}\"", "wait", "press OnSelected 0", "wait");
+        TestHost.Press(Object.FindObjectsOfType<UISpecSelection>().Single(c => c.specName.text == masters), "OnSelected");
         Assert.Equal(("Coming Soon!", ""), (popup.CenterTitle.text, popup.LeftAlignedTitle.text));
         Assert.Equal(0f, popup.CancelButton.transform.localPosition.x);
         Assert.Equal(0f, popup.WarningIcon.color.a);
-        TestHost.Run("press OnCancelButtonClicked");
+        TestHost.Press(popup, "OnCancelButtonClicked");
         Assert.Equal(new[] { "continue", "closed", "closed" }, calls);
     }
 
