@@ -31,6 +31,24 @@ public class SpecListTests
         return TestHost.Find<UIExploreDorratec>();
     }
 
+    // The account given stands as the app's guest account (its specs and projects the demo rooms)
+    // while the application starts and the body runs.
+    static void AsGuest(string user, System.Action body)
+    {
+        var app = TestHost.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
+        var guest = app["guestUserId"].DeepClone();
+        app["guestUserId"] = TestHost.Server.Accounts[user].UserId;
+        try
+        {
+            TestHost.StartMain();
+            body();
+        }
+        finally
+        {
+            app["guestUserId"] = guest;
+        }
+    }
+
     [Fact]
     public void MastersCardShowsItsRoomsPlaceBuildingAndPeopleAndOpensItsTab()
     {
@@ -96,12 +114,8 @@ public class SpecListTests
         string user = Seed.Account(), clinic = TestHost.Unique("Demo Clinic");
         Seed.Room((long)Seed.Project(clinic, buildingClass: "Institutional", user: user)["specs"][0]["id"], user);
         Seed.Project(TestHost.Unique("Demo Office"), buildingClass: "Commercial", user: user);
-        var app = TestHost.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
-        var guest = app["guestUserId"].DeepClone();
-        app["guestUserId"] = TestHost.Server.Accounts[user].UserId;
-        try
+        AsGuest(user, () =>
         {
-            TestHost.StartMain();
             var explore = Explore();
             Assert.Equal(new[] { true, true, false }, explore.facilities.Select(f => f.FacilityButton.interactable));
             TestHost.Press(explore.facilities[1].FacilityButton);
@@ -117,11 +131,7 @@ public class SpecListTests
             Assert.True(TestHost.WaitFor("RoomEdit3D"));
             Assert.Equal(clinic, SpecBuilder.Instance.currentSpec.name);
             Assert.False(layout.Selection.activeSelf);
-        }
-        finally
-        {
-            app["guestUserId"] = guest;
-        }
+        });
     }
 
     [Fact]
@@ -129,12 +139,8 @@ public class SpecListTests
     {
         // An account of its own as the app's guest account, with neither.
         string user = Seed.Account();
-        var app = TestHost.Server.Apps.Single(a => (string)a["appId"] == "standin-desktop-app");
-        var guest = app["guestUserId"].DeepClone();
-        app["guestUserId"] = TestHost.Server.Accounts[user].UserId;
-        try
+        AsGuest(user, () =>
         {
-            TestHost.StartMain();
             var explore = Explore();
             Assert.True(explore.NoDemoSpecsScreen.activeSelf);
             Assert.DoesNotContain(explore.facilities, f => f.FacilityButton.interactable);
@@ -152,11 +158,7 @@ public class SpecListTests
             Assert.False(explore.NoDemoSpecsScreen.activeSelf);
             Assert.Equal("Please choose a layout type", explore.ChooseLayoutText.text);
             Assert.Equal(spec, explore.LayoutContentContainer.GetComponentsInChildren<UILayoutType>().Single().label.text);
-        }
-        finally
-        {
-            app["guestUserId"] = guest;
-        }
+        });
     }
 
     [Fact]
