@@ -99,7 +99,7 @@ namespace RoomJobs
             Assert.Equal(new[] { (0f, 1.1f), (1.1f, 2.75f) }, bands.Select(y => ((float)Math.Round(y.Min(), 3), (float)Math.Round(y.Max(), 3))));
 
             // Deleting the added point joins the far wall again; the first wall keeps its division.
-            UIRoomEditor.instance.followPoints[2].OnPointerClick(new PointerEventData(EventSystem.current));
+            TestHost.Press(UIRoomEditor.instance.followPoints[2]);
             TestHost.Run("press DeletePoint", "wait");
             Assert.Equal(4, Mesh.backWalls.Count);
             Assert.Equal(new List<float> { 0.4f }, Mesh.GetWallDivisions(Mesh.backWalls[0].transform));
@@ -264,7 +264,7 @@ namespace RoomJobs
             TestHost.Open(TestHost.NewSpec("Theme"));
             TestHost.Run("press SetOrthoView", "wait");
             var marker = UIRoomEditor.instance.followPoints[0];
-            marker.OnPointerClick(new PointerEventData(EventSystem.current));
+            TestHost.Press(marker);
             Assert.True(ColorUtility.TryParseHtmlString("#1F6FB2", out var primaryMain));   // the account's app config
             Assert.Equal(primaryMain, marker.img.color);
         }

@@ -30,7 +30,7 @@ namespace RoomJobs
 
             // A corner taken out in the room editor, then the spec saved (and the warning confirmed).
             TestHost.Run("press SetOrthoView", "wait");
-            UIRoomEditor.instance.followPoints[1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            TestHost.Press(UIRoomEditor.instance.followPoints[1]);
             TestHost.Run("press DeletePoint", "press SetPerspView", "wait");
             TestHost.Run("press OnSaveSpecRemotelyButtonPressed", "press OnContinueButtonClicked", "wait");
             Assert.Equal(3, SpecScene(specId)["currentRoomDefinition"]["wallProperties"].AsArray().Count);

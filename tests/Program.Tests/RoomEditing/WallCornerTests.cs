@@ -38,7 +38,7 @@ namespace RoomEditing
             Assert.Equal("null\n", TestHost.Run("get UIWallEditorFloating.wall"));
 
             // The new corner's marker clicked, then its delete option.
-            UIRoomEditor.instance.followPoints[2].OnPointerClick(null);
+            TestHost.Press(UIRoomEditor.instance.followPoints[2]);
             Assert.Equal("2\n", TestHost.Run("get UIDeletePoint.id"));
             TestHost.Press(UIRoomEditor.instance.deleteWallPointOption);
             TestHost.Run("wait");

@@ -27,7 +27,7 @@ public class RoomUiTests
         var marker = UIRoomEditor.instance.followLights.Single();
         Assert.Equal(Screen(UIRoomEditor.instance.roomEditorCamera, light.transform), marker.pos);
 
-        marker.GetComponent<UIFollowPointLight>().OnPointerClick(null);
+        TestHost.Press(marker);
         TestHost.Run("press EditLight");
         var editor = TestHost.Find<UILightEditor>();
         Assert.True(editor.gameObject.activeSelf);
@@ -46,7 +46,7 @@ public class RoomUiTests
         Assert.Equal((2500f, 3000f), (MeshCreator.instance.lights.Single().lightIntensity, MeshCreator.instance.lights.Single().lightTemperature));
 
         // Opened again, an edit cancelled goes back to what was saved.
-        UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnPointerClick(null);
+        TestHost.Press(UIRoomEditor.instance.followLights.Single());
         TestHost.Run("press EditLight", "set UILightEditor.lightIntensitySlider 400", "press OnCancelButton", "wait");
         Assert.False(editor.gameObject.activeSelf);
         Assert.Equal(2500f, light.customLight.lightIntensity);
@@ -58,7 +58,7 @@ public class RoomUiTests
     {
         Editing.Open2D(Editing.Seed(decor: true));
         var light = Decor(WALL_DECOR_TYPE.Light).GetComponent<CustomLightData>();
-        UIRoomEditor.instance.followLights.Single().GetComponent<UIFollowPointLight>().OnPointerClick(null);
+        TestHost.Press(UIRoomEditor.instance.followLights.Single());
         TestHost.Run("press EditLight", "set UILightEditor.lightColorField ff8000");
         Assert.Equal(new Color(1, 128 / 255f, 0), light.customLight.lightColor);
         Assert.Equal(new Color(1, 128 / 255f, 0), TestHost.Find<UILightEditor>().lightColorImage.color);
