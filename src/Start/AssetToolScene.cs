@@ -40,27 +40,14 @@ public static class AssetToolScene
 
         // The login panel's button; the retriever's download button and its toggles of what the
         // audit logs (Windows, WebGL, up-to-date series), on at first as the log starts.
-        Button(login.gameObject, login.OnLoginButtonClicked);
-        Button(retriever.gameObject, retriever.OnDownloadClicked);
+        MainScene.Button(login.gameObject, login.OnLoginButtonClicked);
+        MainScene.Button(retriever.gameObject, retriever.OnDownloadClicked);
         foreach (UnityAction onToggle in new UnityAction[] { retriever.OnWindowsToggle, retriever.OnWebGLToggle, retriever.OnUpdatedToggle })
         {
-            var toggle = Child<Toggle>(retriever.gameObject, onToggle.Method.Name);
+            var toggle = MainScene.Panel<Toggle>(retriever.transform, onToggle.Method.Name);
             toggle.isOn = true;
             toggle.onValueChanged.AddListener(_ => onToggle());
         }
-    }
-
-    // A button under parent, named after its handler, that calls it.
-    static void Button(GameObject parent, UnityAction onClick)
-    {
-        Child<Button>(parent, onClick.Method.Name).onClick.AddListener(onClick);
-    }
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child.AddComponent<T>();
     }
 
     static T Module<T>(GameObject root, string name) where T : ATModule

@@ -1851,7 +1851,7 @@ public static class MainScene
     }
 
     // A UI object under parent with the component.
-    static T Panel<T>(Transform parent, string name) where T : Component
+    internal static T Panel<T>(Transform parent, string name) where T : Component
     {
         var panel = new GameObject(name, typeof(RectTransform));
         panel.transform.SetParent(parent, false);
@@ -1859,7 +1859,7 @@ public static class MainScene
     }
 
     // A button under parent, named after its handler, that calls it.
-    static Button Button(GameObject parent, UnityAction onClick, string name = null)
+    internal static Button Button(GameObject parent, UnityAction onClick, string name = null)
     {
         var button = Panel<Button>(parent.transform, name ?? onClick.Method.Name);
         button.onClick.AddListener(onClick);
