@@ -137,7 +137,7 @@ public class UICreateMySpace : MonoBehaviour
     public void OnBackButtonClicked()
     {
         SpaceName.text = "";
-        StateManager.Instance.EnterStateTrigger(DORRATECState.ExploreDorratecNavigation);
+        StateManager.Instance.EnterStateTrigger(DORRATECState.Login);
     }
 
     /// <summary>

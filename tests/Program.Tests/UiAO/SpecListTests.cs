@@ -172,13 +172,10 @@ public class SpecListTests
         Assert.True(TestHost.WaitFor("CreateMySpace"));
         TestHost.Run("wait", "set UICreateMySpace.SpaceName Draft");
         TestHost.Press(TestHost.Find<UICreateMySpace>(), "OnBackButtonClicked");
-        Assert.True(TestHost.WaitFor("ExploreDorratecNavigation"));
+        Assert.True(TestHost.WaitFor("Login"));
         TestHost.Run("wait");
         var space = TestHost.Find<UICreateMySpace>();
         Assert.Equal("", space.SpaceName.text);
-        TestHost.Press(TestHost.Find<UIExploreDorratec>(), "OnBackButtonClicked");
-        Assert.True(TestHost.WaitFor("Login"));
-        TestHost.Run("wait");
         TestHost.LogIn();
         TestHost.Press(List, "MySpace");
         Assert.True(TestHost.WaitFor("CreateMySpace"));
