@@ -396,7 +396,8 @@ public static class MainScene
         ListenExit(DORRATECState.FirstPersonView, panels.toolbar.SetUpSceneViewUI);
         // The accessibility toggle is offered only for a spec of a project.
         Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor, ada.ShowToggle);
-        ListenExit(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(false));
+        // Leaving the editor, by saving or without, undoes it and prepares the next blank drawing.
+        ListenExit(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(false), drawingEditor.ExitDrawingEditor);
     }
 
     // A wall division row on its slider: the slider, and the metres, feet and inches fields (feet
@@ -477,6 +478,9 @@ public static class MainScene
             relay.stateID = state;
             controller.AddState(state.ToString(), relay);
         }
+        // The editor is entered from InitializeDrawingEditor alone: the blank drawing made on
+        // leaving it keeps its trigger until the editor is opened again.
+        controller.AddTransition("DrawingEditorTrigger", DORRATECState.DrawingEditor.ToString(), DORRATECState.InitializeDrawingEditor.ToString());
         return controller;
     }
 

@@ -61,6 +61,23 @@ public class DrawingEditorTests
         Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
         Assert.Single(Room.StoredDrawing(spec.Id, spec.DrawingIds[0])["products"].AsArray());
         Assert.Single(placed.products);
+
+        // Left, the editor is undone: the room stays, the left tabs take presses again and the
+        // catalogue has the room's navigation back.
+        Assert.DoesNotContain("is not interactable", TestHost.Run("wait 1", "press MySpecTab"));
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
+        var results = TestHost.Find<UIRightProductResultDisplay>();
+        Assert.Equal(results.RoomEditorNavigationOptions, results.RoomEditorNavigationOptions.parent.GetChild(results.RoomEditorNavigationOptions.parent.childCount - 1));
+        // A new drawing discarded by the leave button is not kept in the spec.
+        TestHost.Run("press NewDrawing");
+        Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
+        var discarded = Editor.CurrentDrawing;
+        TestHost.Run("wait", "press ExitDrawingEditorWithoutSaving");
+        Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
+        Assert.DoesNotContain("is not interactable", TestHost.Run("wait 1", "press RoomTemplatesTab"));
+        Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
+        Assert.DoesNotContain(SpecBuilder.Instance.drawingObjectsInSpec, d => ReferenceEquals(d, discarded));
+        Assert.Equal(spec.DrawingIds, Object.FindObjectsOfType<UISpecDrawingController>().Select(c => c.Drawing.DrawingID));
     }
 
     [Fact]
@@ -155,7 +172,8 @@ public class DrawingEditorTests
         var stored = Assert.Single(TestHost.Server.Specs[long.Parse(spec.Id)].Data["drawings"].AsArray());
         Assert.Equal("Staff Sink", (string)stored["name"]);
         Assert.Equal(new[] { 41001L }, stored["products"].AsArray().Select(p => (long)p["id"]));
-        Assert.Equal(new[] { (string)stored["id"] }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
+        // The saved drawing under its server id, and the blank one that leaving the editor prepares.
+        Assert.Equal(new[] { (string)stored["id"], "0" }, SpecBuilder.Instance.currentSpec.drawings.Select(d => d.id));
     }
 
     [Fact]

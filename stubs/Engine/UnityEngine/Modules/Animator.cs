@@ -12,7 +12,8 @@ namespace UnityEngine
     /// The scene builder's controller: named states, each with its StateMachineBehaviours.
     /// A trigger named "&lt;State&gt;Trigger" moves to that state, a bool "is&lt;State&gt;" set true moves
     /// to it and set false again returns to the state it came from. AddTransition adds other
-    /// parameters (a trigger, or a bool set true) that move to a state.
+    /// parameters (a trigger, or a bool set true) that move to a state, or gives a state's own
+    /// trigger the only transitions it takes.
     /// </summary>
     public class AnimatorController : RuntimeAnimatorController
     {
@@ -54,11 +55,18 @@ namespace UnityEngine
         internal string DefaultState => defaultState ?? (states.Count > 0 ? states[0] : null);
 
         // The state a parameter leads to from a state, or null.
+        // A parameter with transitions of its own moves only by them.
         internal string Target(string parameter, string from)
         {
+            bool own = false;
             foreach (var t in transitions)
-                if (t.parameter == parameter && (t.from == null || t.from == from) && t.to != from)
+            {
+                if (t.parameter != parameter) continue;
+                own = true;
+                if ((t.from == null || t.from == from) && t.to != from)
                     return t.to;
+            }
+            if (own) return null;
             if (parameter.EndsWith("Trigger", StringComparison.Ordinal))
             {
                 string name = parameter.Substring(0, parameter.Length - "Trigger".Length);
