@@ -12,6 +12,9 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.HighDefinition;
 using UnityEngine.UI;
+using UnityEngine.XR;
+using UnityEngine.XR.Interaction.Toolkit;
+using UnityEngine.XR.Interaction.Toolkit.UI;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -45,6 +48,8 @@ public static class MainScene
         mainCamera.gameObject.AddComponent<AudioListener>();
         var xrRig = new GameObject("XRRig");
         var vrCamera = Child(xrRig, "VRCamera").AddComponent<Camera>();
+        // The main camera while the headset's view is on.
+        vrCamera.gameObject.tag = "MainCamera";
         vrCamera.gameObject.AddComponent<AudioListener>().enabled = false;
         xrRig.SetActive(false);
         var thumbnailCamera = new GameObject("ThumbnailCamera").AddComponent<Camera>();
@@ -55,7 +60,10 @@ public static class MainScene
 
         var eventSystem = new GameObject("EventSystem");
         eventSystem.AddComponent<EventSystem>();
-        eventSystem.AddComponent<StandaloneInputModule>();
+        var standaloneInputModule = eventSystem.AddComponent<StandaloneInputModule>();
+        // The headset's UI input, on in VR only.
+        var xrInputModule = eventSystem.AddComponent<XRUIInputModule>();
+        xrInputModule.enabled = false;
 
         var remoteDataService = new GameObject("RemoteDataService").AddComponent<RemoteDataService>();
 
@@ -80,6 +88,9 @@ public static class MainScene
         eventManager.mainCamera = mainCamera;
         cameraManager.xrRig = xrRig;
         cameraManager.vrCameraTransform = vrCamera.transform;
+        cameraManager.standaloneInputModule = standaloneInputModule;
+        cameraManager.xrInputModule = xrInputModule;
+        cameraManager.vrInputManager = Headset(xrRig, vrCamera, cameraManager);
         // The orbit rig's inspector values: the camera 6 m behind its anchor looking down 30°,
         // zoom between 1 m and 10 m, the anchor panned within 4 m of the room's centre.
         mainCamera.transform.localPosition = new Vector3(0, 0, -6);
@@ -116,6 +127,10 @@ public static class MainScene
         roomManager.thumbnailCamera = thumbnailCamera;
         // New and cleared walls and ceilings are painted white.
         roomManager.defaultWallColour = Color.white;
+        // The floor's teleport area and the two interaction managers it is re-registered through.
+        roomManager.teleportArea = new GameObject("TeleportArea").AddComponent<TeleportationArea_NoRotation>();
+        roomManager.interactionManager = new GameObject("XRInteractionManager").AddComponent<XRInteractionManager>();
+        roomManager.interactionManager_Temp = new GameObject("XRInteractionManager_Temp").AddComponent<XRInteractionManager>();
         var room = new GameObject("Room").AddComponent<RoomTemplate>();
         roomManager.initialRoomTemplate = roomManager.currentRoomTemplate = room;
         new GameObject("MeshCreator").AddComponent<MeshCreator>().roomCreationLocation = room.transform;
@@ -188,6 +203,9 @@ public static class MainScene
         // The start fades this overlay out.
         uiManager.InitFade = Panel<UIFade>(canvas, "InitFade");
         uiManager.InitFade.fadeImg.Add(Panel<Image>(uiManager.InitFade.transform, "Overlay"));
+        // Which of the two shows tells whether the headset's view is on; the camera manager opens them.
+        cameraManager.vrEnabledPanel = Closed(canvas, "VREnabled");
+        cameraManager.vrDisabledPanel = Closed(canvas, "VRDisabled");
 
         // The room editor's instance must be set (its Awake) before its camera's Awake. The wall
         // decor placer goes before the camera too: a click that starts a door's drag is not taken
@@ -414,6 +432,49 @@ public static class MainScene
         foreach (var field in new[] { row.metersInput, row.feetInput, row.inchesInput })
             UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(field.onEndEdit, row.InputValueChanged);
         return row;
+    }
+
+    // The headset's rig: the provider that teleports it, its camera's teleport fade, the leave-VR
+    // dialog in the menu that follows the head, and the two controllers, each with its ray and its
+    // model (the second child) whose second material glows; VRInputManager with the controllers.
+    static VRInputManager Headset(GameObject xrRig, Camera vrCamera, CameraManager cameraManager)
+    {
+        var fade = Child(vrCamera.gameObject, "TeleportFade").AddComponent<TeleportingFade>();
+        fade.locomotionProvider = xrRig.AddComponent<TeleportationProvider>();
+        var fading = new AnimatorController { defaultState = "Clear" };
+        foreach (var state in new[] { "Clear", "FadedOut", "FadeIn" }) fading.AddState(state);
+        fading.AddTransition("FadeOutInstant", "FadedOut");
+        fading.AddTransition("FadeIn", "FadeIn", "FadedOut");
+        (fade.fadeAnimator = fade.gameObject.AddComponent<Animator>()).runtimeAnimatorController = fading;
+
+        var menu = Child(xrRig, "VRMenu").AddComponent<VRMenuController>();
+        menu.vrCamera = vrCamera.transform;
+        menu.distance = 1.5f;
+        var dialog = cameraManager.vrDisableMenuCanvas = Panel<Canvas>(menu.transform, "VRDisableMenu").gameObject;
+        var vrInput = new GameObject("VRInputManager").AddComponent<VRInputManager>();
+        vrInput.cameraManager = cameraManager;
+        Button(dialog, vrInput.OnDisableVRButtonPressed);
+        dialog.SetActive(false);
+
+        var uiRay = new Material(Shader.Find("HDRP/Lit")) { name = "UI Ray" };
+        GameObject Controller(XRNode node)
+        {
+            var controller = Child(xrRig, node + "Controller").AddComponent<XRController>();
+            controller.controllerNode = node;
+            controller.gameObject.AddComponent<XRRayInteractor>().lineType = XRRayInteractor.LineType.ProjectileCurve;
+            controller.gameObject.AddComponent<XRInteractorLineVisual>();
+            controller.gameObject.AddComponent<LineRenderer>().sharedMaterial = new Material(Shader.Find("HDRP/Lit")) { name = "Teleport Ray" };
+            var activator = controller.gameObject.AddComponent<ControllerLineActivator>();
+            activator.vrDisableDialog = dialog;
+            activator.frMaterial = uiRay;
+            Child(controller.gameObject, "Attach");
+            Child(controller.gameObject, "Model").AddComponent<MeshRenderer>().sharedMaterials = new[] {
+                new Material(Shader.Find("HDRP/Lit")) { name = "Controller" }, new Material(Shader.Find("HDRP/Lit")) { name = "Controller Glow" } };
+            return controller.gameObject;
+        }
+        vrInput.leftControllerObj = Controller(XRNode.LeftHand);
+        vrInput.rightControllerObj = Controller(XRNode.RightHand);
+        return vrInput;
     }
 
     // The on-screen remote control of the room's camera: back to the default view, a wheel step in

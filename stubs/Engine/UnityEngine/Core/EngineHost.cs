@@ -18,8 +18,9 @@ namespace UnityEngine
         internal static bool s_InFrame;
         internal static bool s_AtEndOfFrame;
 
-        // The name of the scene last loaded.
+        // The name of the scene last loaded, and how many scenes have loaded.
         internal static string ActiveSceneName { get; private set; } = "";
+        internal static int s_SceneLoads;
 
         // Objects made inside this scope are prefab-like: not in the scene, no lifecycle, not found by Find*; Instantiate copies them into the scene.
         public static IDisposable BeginPrefab() => Lifecycle.PrefabScope();
@@ -33,6 +34,7 @@ namespace UnityEngine
                 if ((object)go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad && go.IsAlive)
                     Lifecycle.DestroyNow(go);
             ActiveSceneName = sceneName ?? "";
+            s_SceneLoads++;
             var before = new HashSet<Object>(ObjectRegistry.Snapshot(), ReferenceEqualityComparer.Instance);
             Lifecycle.BeginDefer();
             List<Object> built;
