@@ -414,8 +414,9 @@ public static class MainScene
         ListenExit(DORRATECState.FirstPersonView, panels.toolbar.SetUpSceneViewUI);
         // The accessibility toggle is offered only for a spec of a project.
         Listen(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(true), drawingEditor.EnterDrawingEditor, ada.ShowToggle);
-        // Leaving the editor, by saving or without, undoes it and prepares the next blank drawing.
-        ListenExit(DORRATECState.DrawingEditor, () => drawingEditorCamera.SetActive(false), drawingEditor.ExitDrawingEditor);
+        // Leaving the editor, by saving or without, undoes it (its camera off, the room's back) and
+        // prepares the next blank drawing.
+        ListenExit(DORRATECState.DrawingEditor, drawingEditor.ExitDrawingEditor);
     }
 
     // A wall division row on its slider: the slider, and the metres, feet and inches fields (feet
