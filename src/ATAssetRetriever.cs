@@ -173,7 +173,7 @@ public class ATAssetRetriever : ATModule
                 {
                     var url = series.file.unity.windows.assetBundle;
                     var version = series.file.unity.windows.assetBundleVersion;
-                    // Each platform's bundle is instantiated into the scene and stays there after
+                    // Each platform's bundle is instantiated into the scene and destroyed after
                     // the check.
                     var model = UnityEngine.Object.Instantiate(await remoteDataService.DownloadProductAssetAsync($"{series.id}_windows", series.id.ToString(), url, version));
                     model.transform.position = Vector3.zero;
@@ -185,6 +185,7 @@ public class ATAssetRetriever : ATModule
                     {
                         log += $"\n{smartAssetData} (Windows)";
                     }
+                    UnityEngine.Object.Destroy(model);
                 }
                 else
                 {
@@ -207,6 +208,7 @@ public class ATAssetRetriever : ATModule
                     {
                         log += $"\n{smartAssetData} (WebGL)";
                     }
+                    UnityEngine.Object.Destroy(model);
                 }
                 else
                 {
