@@ -66,12 +66,13 @@ public class AnalyticsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// loadTimer is never reset here, so a second timing adds to the first.
+    /// loadTimer is reset here, so each timing starts from zero.
     /// </summary>
     public void RecordTimeEvent()
     {
         startTimer = false;
         float endTime = loadTimer;
+        loadTimer = 0f;
 
         print("It took " + endTime.ToString() + " To load the drawing " );
         recordEvent("Spec Loaded","Load Time", endTime.ToString());
