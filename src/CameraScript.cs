@@ -42,7 +42,7 @@ public class TextureCreator : MonoBehaviour
 
     public static void SaveTextureAsPNG()
     {
-        string path = Application.persistentDataPath;
+        string path = Path.Combine(Application.persistentDataPath, "cutout.png");
         var bytes = cutoutTex.EncodeToPNG();
         File.WriteAllBytes(path, bytes);
         Debug.Log(bytes.Length / 1024 + "Kb was saved as: " + path);
