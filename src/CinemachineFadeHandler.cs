@@ -28,7 +28,7 @@ public class CinemachineFadeHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// With next set to false, moveToNext stays false for good, because nothing here sets it back
+    /// With next set to false, moveToNext stays false until a later call sets next back
     /// to true.
     /// </summary>
     public void FadeOutCamera(bool next = true)
@@ -37,6 +37,7 @@ public class CinemachineFadeHandler : MonoBehaviour
         {
             print("going to next");
             fading = true;
+            moveToNext = true;
             StartCoroutine(FadeOutWithDelay());
         }
         else
