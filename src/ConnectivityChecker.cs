@@ -80,13 +80,14 @@ public class ConnectivityChecker : MonoBehaviour
         // Wait until the ping is complete or a specified timeout is reached
         Debug.Log("Pinging 8.8.8.8");
         UIManager.Instance.UpdateConnectionStatusText(connectionStatusText);
-        // No timeout is applied here; the wait lasts until the ping reports done.
-        yield return new WaitUntil(() => ping.isDone);
+        // The check interval doubles as the timeout; the wait ends when the ping reports done or it elapses.
+        float pingStartTime = Time.time;
+        yield return new WaitUntil(() => ping.isDone || Time.time - pingStartTime >= checkInterval);
 
         Debug.Log(string.Format("Time: {0} ms", ping.time));
 
         // Check if the ping was successful
-        if (ping.time < 0)
+        if (!ping.isDone || ping.time < 0)
         {
             connectionStatusText = "No connection";
             isConnected = false;
