@@ -197,6 +197,11 @@ namespace DORRATEC {
                 remoteDataService.GetBrochureCoverImages("specBooklet"); //load SpecBookletCoverpage if it exists
                 await remoteDataService.DownloadProductsAssetsAsync(spec); //load downloadable assets if they exist
             }
+            else {
+                InitiateApplication(true);
+                StateManager.Instance.EnterStateTrigger(DORRATECState.SpecSelection);
+                return;
+            }
 
             //Get project if there is one
             if (spec.projectId != 0) {

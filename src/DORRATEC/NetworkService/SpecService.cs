@@ -198,7 +198,7 @@ namespace DORRATEC.NetworkService
             string response = await GET(api);
             // This uses Newtonsoft with the shared serializer settings, while the other responses
             // are parsed with JsonUtility. The two can differ on fields they accept.
-            SpecGetResponse SpecResponse = JsonConvert.DeserializeObject<SpecGetResponse>(response, RequestQueries.jsonSerializerSettings);
+            SpecGetResponse SpecResponse = JsonConvert.DeserializeObject<SpecGetResponse>(response ?? "", RequestQueries.jsonSerializerSettings);
             SpecResult specResult = ValidateSpecResponse(SpecResponse);
 
             // The product memo is replaced only when validation produced a spec. A failed fetch

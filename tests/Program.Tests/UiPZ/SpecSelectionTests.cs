@@ -64,6 +64,20 @@ public class UiPZSpecSelectionTests
     }
 
     [Fact]
+    public void ACardOfASpecDeletedMeanwhileLeadsBackToTheSpecList()
+    {
+        string name = TestHost.Unique("Pz Gone");
+        long gone = Pz.NewSpec(name);
+        TestHost.StartMain();
+        TestHost.LogIn();
+        TestHost.Run($"set UISpecSelectionManager.searchField \"{name}\"", "wait");
+        TestHost.Server.Specs.Remove(gone);   // deleted on another computer while its card shows
+        TestHost.Run("press OnSelected 0", "wait");
+        Assert.Equal("True", TestHost.Run("call StateManager.isCurrentState SpecSelection").Trim());
+        Assert.False(UIManager.Instance.loadingScreenController.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void TheSecondOfTwoSpecCardsOpensItsSpec()
     {
         string name = TestHost.Unique("Pz Pair");
