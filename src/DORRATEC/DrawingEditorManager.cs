@@ -81,12 +81,12 @@ namespace DORRATEC
             StateManager.Instance.EnterStateTrigger(DORRATECState.DrawingEditor);
 
             productEditorsUI.Init();
+            // Cleared on every drawing switch, before the first await. CreateTempDrawing sets it
+            // again after this call returns for unsaved placeholders.
+            needToRemoveDrawingFromSpec = false;
             await productEditorsUI.UpdateAddIcons(currentDrawing.drawing);
             drawingEditorUI.Init(currentDrawing.drawing);
             Debug.Log("<color=#4289C3>Set Drawing with ID of</color> " + currentDrawing.drawing.id);
-            // Cleared on every drawing switch. CreateTempDrawing sets it again after this call for
-            // unsaved placeholders.
-            needToRemoveDrawingFromSpec = false;
         }
 
         public async void EnterDrawingEditor()
@@ -173,7 +173,7 @@ namespace DORRATEC
             await UpdateRemoteDrawing();
 
             // update local spec
-            UpdateLocalSpecWithCurrentDrawing(idWasZero);
+            await UpdateLocalSpecWithCurrentDrawing(idWasZero);
 
             // Update my spec
             UIManager.Instance.PopulateWithSpec(SpecBuilder.Instance.currentSpec);
@@ -397,10 +397,10 @@ namespace DORRATEC
         }
 
         /// <summary>
-        /// An async void method: callers continue before draft products are resolved, so the spec
-        /// replacement below can run after the caller's next steps.
+        /// Returns a Task: callers that do not await it continue before draft products are
+        /// resolved, so the spec replacement below can run after the caller's next steps.
         /// </summary>
-        private async void UpdateLocalSpecWithCurrentDrawing(bool idWasZero = false)
+        private async Task UpdateLocalSpecWithCurrentDrawing(bool idWasZero = false)
         {
             var spec = SpecBuilder.Instance.currentSpec;
 
