@@ -138,7 +138,7 @@ namespace DORRATEC
         public void PopulateGallery(SpecSceneModel.ScreenShot[] screenShotsSource, string specID)
         {
 
-            Task.Run(() => PopulateGalleryAsync(screenShotsSource, specID, cts.Token));
+            _ = PopulateGalleryAsync(screenShotsSource, specID, cts.Token);
         }
 
         public async Task PopulateGalleryAsync(SpecSceneModel.ScreenShot[] screenShotsSource, string specID)
@@ -171,6 +171,9 @@ namespace DORRATEC
                 }
 
                 imagesInGallery.Clear();
+                selectedImages.Clear();
+                selectionPanel.SetActive(false);
+                downloadButton.interactable = false;
 
                 // A non-zero progress value means an earlier load is still running. That load's
                 // token is cancelled and the gallery is populated again with a fresh token.
