@@ -254,12 +254,15 @@ namespace DORRATEC.NetworkService
             await getConfigs.SendWebRequest();
             string jsonConfigText = getConfigs.downloadHandler.text;
             Debug.Log($"<color=#4477E2>External Config Response String: </color>{jsonConfigText}");
-            ExternalConfigResponse configs = JsonConvert.DeserializeObject<ExternalConfigResponse>(jsonConfigText);
+            ExternalConfigResponse configs = null;
+            if (!NetworkUtils.IsNetworkError(getConfigs))
+                configs = JsonConvert.DeserializeObject<ExternalConfigResponse>(jsonConfigText);
 
             // May suspend here until the user leaves the update dialogue. A null result means the
             // version matched no environment, and auth.ENVIRONMENT_URI and DORRATEC_DOMAIN from
             // config.json are then used unchanged.
-            selectedConfigEnv = await SelectConfig(auth.VERSION, webAppDomain, configs);
+            if (configs != null)
+                selectedConfigEnv = await SelectConfig(auth.VERSION, webAppDomain, configs);
 
             if (selectedConfigEnv != null)
             {
@@ -532,7 +535,7 @@ namespace DORRATEC.NetworkService
         {
             string[] words = domain.Split('.');
             string updateLink = "";
-            for(int i = 0; i < configs.prod.links.Length; i++)
+            for(int i = 0; configs != null && i < configs.prod.links.Length; i++)
             {   
                 // The last matching link wins, as in SelectConfig.
                 if(configs.prod.links[i].DORRATECWebDomain.Split('.')[0] == words[0])
