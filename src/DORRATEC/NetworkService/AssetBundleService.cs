@@ -93,6 +93,7 @@ namespace DORRATEC.NetworkService
         {
             fileIdsToDownload.Clear();
             var downloadProductTasks = new List<Task>();
+            List<ProductResult> productsWithDuplicateAssets = new List<ProductResult>();
 
             for (int i = 0; i < ProductRequestList.Length; i++)
             {
@@ -115,9 +116,21 @@ namespace DORRATEC.NetworkService
                             GetAssetBundleVersion(product.file.unity));
                         downloadProductTasks.Add(downloadTask);
                     }
+                    else
+                    {
+                        productsWithDuplicateAssets.Add(product);
+                    }
                 }
             }
             await Task.WhenAll(downloadProductTasks.ToArray());
+
+            for (int i = 0; i < productsWithDuplicateAssets.Count; i++)
+            {
+                string productId = productsWithDuplicateAssets[i].id.ToString();
+                string fileId = GetAssetBundleFileId(productsWithDuplicateAssets[i].file.unity);
+                if (assetCache.AddProductPrefabLinkToExistingAsset(productId, fileId) == false)
+                    Debug.LogWarning("<color=orange>Failed to find <color=#c10000>" + fileId + "</color></color>");
+            }
         }
 
         /// <summary>
