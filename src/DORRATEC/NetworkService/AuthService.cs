@@ -113,7 +113,7 @@ namespace DORRATEC.NetworkService
             UnityWebRequest request = UnityWebRequest.Post(url, json);
             request.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(json));
             request.SetRequestHeader(RequestQueries.HEADER_CONTENT_TYPE, RequestQueries.CONTENT_TYPE_JSON);
-            request.SetRequestHeader(RequestQueries.HEADER_APP_ID, "YOUR_APP_ID");
+            request.SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
             await request.SendWebRequest();
 
             if (NetworkUtils.IsNetworkError(request))
