@@ -658,6 +658,7 @@ public class UIProductSearch : MonoBehaviour
 		for (int i = 0; i < categoryIDs.Length; i++)
 		{
 			var filterResults = await DORRATEC.UIManager.Instance.remoteDataService.GetCategoryFiltersAsync(categoryIDs[i].ToString());
+			if (filterResults == null) continue;
             foreach (var filter in filterResults)
 			{
 				if (!categoryFilterResults.Contains(filter))

@@ -64,19 +64,18 @@ namespace DORRATEC.NetworkService
             // parsing runs on the main thread after rendering.
             await new WaitForEndOfFrame();
 
-            // This tests only for null, unlike the other calls, which also treat an empty string
-            // as no response.
-            if (response != null)
+            // Like the other calls, this treats a null or empty string as no response.
+            if (!string.IsNullOrEmpty(response))
             {
                 var deserializedObject =
                     JsonConvert.DeserializeObject<ProductSearchResponse>(response, RequestQueries.jsonSerializerSettings);
                 ProductSearchResponse productSearchResponse = new ProductSearchResponse();
                 productSearchResponse.payload = deserializedObject.payload;
-                // The payload is checked only to choose which log line to write. Parsing still
-                // goes on to read payload.product.product.
-                if (productSearchResponse.payload == null)
+                // A missing payload or product container is logged and gives null.
+                if (productSearchResponse.payload == null || productSearchResponse.payload.product == null)
                 {
                     Debug.LogWarning("<color=orange>Something went wrong with deserializing</color>");
+                    return null;
                 }
                 else
                 {
@@ -114,7 +113,7 @@ namespace DORRATEC.NetworkService
             {
                 var deserializedObject =
                     JsonConvert.DeserializeObject<ProductSearchResponse>(response, RequestQueries.jsonSerializerSettings);
-                return deserializedObject.payload.product.series;
+                return deserializedObject.payload?.product?.series;
             }
 
             return null;
@@ -133,7 +132,7 @@ namespace DORRATEC.NetworkService
             {
                 var deserializedObject =
                     JsonConvert.DeserializeObject<ProductSearchResponse>(response, RequestQueries.jsonSerializerSettings);
-                return deserializedObject.payload.product;
+                return deserializedObject.payload?.product;
             }
 
             return null;
@@ -207,9 +206,13 @@ namespace DORRATEC.NetworkService
             {
                 string query = RequestQueries.SeriesSearchUnfilteredByCategoryIDs(categoryId, offset);
 
-                // SearchAsync returns null when the response is empty. The payload fields read
-                // below are then used without a null check.
+                // SearchAsync returns null when the response is empty. That ends the loop with the
+                // series gathered so far.
                 var payload = await SearchAsync(token,uri, query);
+                if (payload == null)
+                {
+                    break;
+                }
 
                 // An empty or missing series array ends the loop after this page. The offset check
                 // below can also end it when series did come back.
@@ -387,9 +390,12 @@ namespace DORRATEC.NetworkService
             SetRequestHeader(RequestQueries.HEADER_CONTENT_TYPE, RequestQueries.CONTENT_TYPE_JSON);
             SetRequestHeader(RequestQueries.HEADER_APP_ID, ApiConfig.APP_ID);
             SetRequestHeader(RequestQueries.HEADER_TOKEN, token);
-            // There is no empty-response check here. A null response is passed straight to the
-            // deserializer.
+            // A null or empty response gives null.
             var response = await GET(string.Format(ApiConfig.API_PRODUCT_SPEC_PRODUCT_FILTERS, categoryID));
+            if (string.IsNullOrEmpty(response))
+            {
+                return null;
+            }
             var deserializedObject =
                 JsonConvert.DeserializeObject<ProductGetResponse>(response, RequestQueries.jsonSerializerSettings);
             return deserializedObject.payload.product.attributes;
