@@ -255,14 +255,20 @@ namespace DORRATEC.NetworkService
 			// saved", not as a failure.
 			if (DorratecApplication.IsGuest) return null;
 
-			// The flag is raised before the request and lowered after it. If the awaited call
-			// throws, it stays true, so anything polling isSpecRequestInProgress keeps waiting.
+			// The flag is raised before the request and lowered after it, also when the awaited
+			// call throws, so anything polling isSpecRequestInProgress stops waiting.
 			isSpecRequestInProgress = true;
+			try
+			{
 			// This uses the stored token directly rather than GetAccessTokenAsync, so it takes
 			// whatever token was last set, without the guest or app-token choice.
 			var result = await specService.SaveSpecConfigRemotelyAsync(authService.GetAccessToken(), specSceneModel);
-			isSpecRequestInProgress = false;
 			return result;
+			}
+			finally
+			{
+				isSpecRequestInProgress = false;
+			}
 		}
 
 		public async Task<SpecDORRATECConfigResponse> GetSpecDORRATECConfigAsync(string specId)
@@ -275,7 +281,14 @@ namespace DORRATEC.NetworkService
 			// An empty or null id skips the request and returns null after logging a warning.
 			if (!string.IsNullOrEmpty(specId))
 			{
-				specDORRATECConfigResponse = await specService.GetSpecDORRATECConfigAsync(authService.GetAccessToken(), specId); 
+				try
+				{
+					specDORRATECConfigResponse = await specService.GetSpecDORRATECConfigAsync(authService.GetAccessToken(), specId); 
+				}
+				finally
+				{
+					isSpecRequestInProgress = false;
+				}
 			}
 			else
 			{
