@@ -111,8 +111,8 @@ namespace DORRATEC
             UpdateProductSpecificMountHeights(categoriesDB);
 
             // With two or more heights the category default is not added. With one height the
-            // default can replace the Standard value, because AddOrUpdateOffsetHeight overwrites
-            // by name.
+            // default is added as Standard only when no Standard entry exists, and the list is
+            // sorted again.
             if (availableOffsetHeights.Count > 1)
             {
                 //sort by height
@@ -128,9 +128,10 @@ namespace DORRATEC
                 if (catForProduct != null)
                 {
                     assetMetadata.productCategory = catForProduct;
-                    if (!string.IsNullOrEmpty(catForProduct.defaultOffset))
+                    if (!string.IsNullOrEmpty(catForProduct.defaultOffset) && !availableOffsetHeights.Exists(x => x.heightName == OffsetHeight.HeightName.Standard))
                     {
                         TryAddOffsetHeight(catForProduct.defaultOffset, OffsetHeight.HeightName.Standard);
+                        availableOffsetHeights.Sort((a, b) => a.heightValue.CompareTo(b.heightValue));
                     }
                 }
             }
@@ -277,9 +278,8 @@ namespace DORRATEC
                 if (availableOffsetHeights.Count > 0)
                 {
                     currentOffsetHeight = availableOffsetHeights[0];
-                    // Heights are in inches and are converted to metres for the local Y. The
-                    // parent's world X is subtracted from that value as the code stands.
-                    transform.localPosition = new Vector3(0, Utils.InchToMetre(availableOffsetHeights[0].heightValue) - parentProduct.transform.position.x, 0);
+                    // Heights are in inches and are converted to metres for the local Y.
+                    transform.localPosition = new Vector3(0, Utils.InchToMetre(availableOffsetHeights[0].heightValue), 0);
                 }
                 else
                 {
