@@ -287,13 +287,13 @@ namespace DORRATEC
 
             if (retrievedRemoteProjectDORRATECConfig != null)
             {
-                // The comparison only runs when the cached config holds two or more entries; with
-                // one or none the retrieved config is applied without comparing. Only entry 0's
-                // room definitions are compared.
-                if (remoteProjectDORRATECConfig != null && remoteProjectDORRATECConfig?.config != null && remoteProjectDORRATECConfig?.config?.Length>1)
+                // The comparison only runs when the cached config holds one or more entries; with
+                // none the retrieved config is applied without comparing. Only entry 0 is
+                // compared (JsonUtility writes an object, not a bare array).
+                if (remoteProjectDORRATECConfig != null && remoteProjectDORRATECConfig?.config != null && remoteProjectDORRATECConfig?.config?.Length>0)
                 {
-                        var currentJson = JsonUtility.ToJson(remoteProjectDORRATECConfig.config[0].roomDefinition);
-                        var remoteJson = JsonUtility.ToJson(retrievedRemoteProjectDORRATECConfig.config[0].roomDefinition);
+                        var currentJson = JsonUtility.ToJson(remoteProjectDORRATECConfig.config[0]);
+                        var remoteJson = JsonUtility.ToJson(retrievedRemoteProjectDORRATECConfig.config[0]);
 
                         // Equal serialized JSON means the remote layout has not changed, so the
                         // scene is left alone and false is returned.
