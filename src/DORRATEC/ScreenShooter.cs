@@ -265,6 +265,10 @@ namespace DORRATEC
         async void UploadScreenshot(string imageName, Texture2D imgTex, Sprite imgSpr)
         {
             string id;
+            DORRATECImageType imageType = lastImageType;
+            // Resets to Standard before any await, so a capture started during the upload keeps
+            // its own type.
+            lastImageType = DORRATECImageType.Standard;
             if (DorratecApplication.IsGuest)
             {
                 id = imageName;
@@ -275,13 +279,9 @@ namespace DORRATEC
                  // Signed-in users get the server id, which is also what links the screenshot to
                  // the current spec.
                  id = await UIManager.Instance.remoteDataService.PostScreenshotAsync(imageName, imgTex);
-                SpecSceneManager.Instance.AddScreenShotToSpec(id, imageName, lastImageType);
+                SpecSceneManager.Instance.AddScreenShotToSpec(id, imageName, imageType);
             }
-            imageGallery.AddImageToGallery(imageName, id, imgSpr, lastImageType);
-
-            // Resets to Standard after the gallery entry is added. For non-guests this runs after
-            // the upload await, so a capture started meanwhile can have its type overwritten here.
-            lastImageType = DORRATECImageType.Standard;
+            imageGallery.AddImageToGallery(imageName, id, imgSpr, imageType);
         }
     }
 }
