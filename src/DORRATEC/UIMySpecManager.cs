@@ -136,7 +136,7 @@ namespace DORRATEC
                         if (!alreadyExists)
                         {
                             //Object is new, added to spec
-                            PopulateProductObject(specProduct.ImageIcon, specProduct.ProductID, specProduct.ProductName, specProduct.ProductNumber, specProduct.ProductCategory, findUI.panelContainerProduct, specUIDrawingData[i].DrawingID);
+                            PopulateProductObject(specProduct.ImageIcon, specProduct.ProductID, specProduct.ProductName, specProduct.ProductNumber, specProduct.ProductCategory, findUI.panelContainerProduct.GetComponentInChildren<UISpecProductsContainer>().transform, specUIDrawingData[i].DrawingID);
                         }
                     }
 
