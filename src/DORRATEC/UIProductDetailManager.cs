@@ -218,6 +218,7 @@ namespace DORRATEC
             publishDraftButton.SetActive(productDetails.draft);
 
 
+            currentProductData = null;
             if ( productDetails.productData != null )
             {
                 // A copy is kept so the clipboard text does not change if the caller mutates its
