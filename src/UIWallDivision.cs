@@ -36,7 +36,7 @@ public class UIWallDivision : MonoBehaviour
     }
 
     /// <summary>
-    /// float.Parse throws on empty or non-numeric text and uses the current culture's decimal
+    /// Empty or non-numeric text counts as 0, and parsing uses the current culture's decimal
     /// separator.
     /// </summary>
     public void InputValueChanged()
@@ -44,15 +44,15 @@ public class UIWallDivision : MonoBehaviour
         float sliderValue = 0.0f;
         if (UISettingsManager.isMetric)
         {
-            var meters = float.Parse(metersInput.text);
+            float.TryParse(metersInput.text, out var meters);
             // For example 1.2 m with a 2.4 m ceiling gives a slider value of 0.5.
             sliderValue = meters / MeshCreator.instance.ceilingHeight;
 
         }
         else
         {
-            var feet = float.Parse(feetInput.text);
-            var inch = float.Parse(inchesInput.text);
+            float.TryParse(feetInput.text, out var feet);
+            float.TryParse(inchesInput.text, out var inch);
 
             var meters = Utils.FootAndInchToMetre(feet, inch);
             sliderValue = meters / MeshCreator.instance.ceilingHeight;

@@ -379,23 +379,23 @@ namespace DORRATEC
                 }
             }
 
-            // Only one surplus marker per type is removed per call. This covers a single deletion
-            // since the last sync.
-            if (followDoors.Count > doorIndex)
+            // Every surplus marker per type is removed, however many decors were deleted since
+            // the last sync.
+            while (followDoors.Count > doorIndex)
             {
                 GameObject m = followDoors[followDoors.Count-1].gameObject;
                 followDoors.RemoveAt(followDoors.Count - 1);
                 Destroy(m);
             }
 
-            if (followWindows.Count > windowIndex)
+            while (followWindows.Count > windowIndex)
             {
                 GameObject m = followWindows[followWindows.Count - 1].gameObject;
                 followWindows.RemoveAt(followWindows.Count - 1);
                 Destroy(m);
             }
 
-            if (followLights.Count > lightIndex)
+            while (followLights.Count > lightIndex)
             {
                 GameObject m = followLights[followLights.Count - 1].gameObject;
                 followLights.RemoveAt(followLights.Count - 1);
@@ -796,9 +796,9 @@ namespace DORRATEC
 
         public void SetWallThickness_Meters(string value)
         {
-            // float.Parse throws on empty or non-numeric text and follows the current culture's
-            // decimal separator, unlike the imperial setters, which turn empty into 0.
-            float newValue = float.Parse(value);
+            // Empty or non-numeric text counts as 0 before clamping, and parsing follows the
+            // current culture's decimal separator.
+            float.TryParse(value, out float newValue);
             // After clamping, the field is rewritten so it shows the value that was actually
             // applied.
             newValue = Mathf.Clamp(newValue, wallThicknessRange.x, wallThicknessRange.y);
@@ -878,7 +878,7 @@ namespace DORRATEC
 
         public void SetCeilingHeight_Meters(string value)
         {
-            float newValue = float.Parse(value);
+            float.TryParse(value, out float newValue);
             newValue = Mathf.Clamp(newValue, ceilingHeightRange.x, ceilingHeightRange.y);
             meshCreator.ceilingHeight = newValue;
             ceilingHeightField_Meters.text = newValue.ToString("F2");
@@ -948,7 +948,7 @@ namespace DORRATEC
         #region Setting Snapping
         public void SetSnappingValue_Meters(string value)
         {
-            float newValue = float.Parse(value);
+            float.TryParse(value, out float newValue);
             newValue = Mathf.Clamp(newValue, snappingValueRange.x, snappingValueRange.y);
             // The metric snapping setter only stores the value. The imperial ones also rebuild the
             // room.

@@ -55,6 +55,9 @@ namespace RoomEditing
             Assert.Equal(0.5f, MeshCreator.instance.backWallDistance);
             // The back wall behind the first wall (x = -2) now reaches 0.5 m out.
             Assert.Equal(-2.5f, MeshCreator.instance.backWalls[0].GetComponent<Renderer>().bounds.min.x, 3);
+            // A cleared field counts as 0: the ceiling takes its lowest height.
+            TestHost.Run("set UIRoomEditor.ceilingHeightField_Meters \"\"");
+            Assert.Equal(("2.00", 2f), (TestHost.Get("UIRoomEditor.ceilingHeightField_Meters"), MeshCreator.instance.ceilingHeight));
 
             try
             {
