@@ -175,6 +175,7 @@ namespace DORRATEC
         /// </summary>
         public void AddDivision(float startingValue, bool isTopTrim, bool isBottomTrim)
         {
+            bool insertBeforeTopTrim = !isTopTrim && !isBottomTrim && wallDivisionSliders.Count > 0 && wallDivisionSliders[wallDivisionSliders.Count - 1] == trimTopSlider;
             UIWallDivision newDivision;
             if (isTopTrim)
             {
@@ -200,7 +201,7 @@ namespace DORRATEC
 
                 // Moves the top trim slider below the new clone in the hierarchy, so it stays the
                 // last visible slider above the add icon.
-                if(trimTop && !isTopTrim)
+                if(insertBeforeTopTrim)
                 {
                     wallDivisionSliders[wallDivisionSliders.Count-1].gameObject.transform.SetAsLastSibling();
                 }
@@ -212,10 +213,10 @@ namespace DORRATEC
                 RefreshLayout();
                 newDivision = sliderobject.GetComponent<UIWallDivision>();
                 newDivision.slider.value = startingValue;
-                // Uses wallDivisionLines.Count because the new line has not been added yet. With a
-                // top trim and more than one line, this gives the index just before the trim in
+                // Uses wallDivisionLines.Count because the new line has not been added yet. When the
+                // top trim is already the last entry, this gives the index just before the trim in
                 // both lists.
-                if(trimTop && !isTopTrim && wallDivisionLines.Count > 1)
+                if(insertBeforeTopTrim)
                 {
                     wallDivisionSliders.Insert(wallDivisionSliders.Count - 1, newDivision);
                 }
@@ -244,7 +245,7 @@ namespace DORRATEC
             {
                 wallDivisionLines.Insert(0, diagramLine);
             }
-            else if(trimTop && !isTopTrim && wallDivisionLines.Count > 1)
+            else if(insertBeforeTopTrim)
             {
                 wallDivisionLines.Insert(wallDivisionLines.Count - 1, diagramLine);
             }

@@ -54,6 +54,17 @@ namespace RoomEditing
             Assert.Equal((false, 4), (Editor.gameObject.activeSelf, MeshCreator.instance.wallProperties[1].division.Count));
         }
 
+        [Fact]
+        public void ABandAddedUnderTheTopTrimAloneStaysWhenTheTrimGoes()
+        {
+            Editing.Open2D(Editing.Seed());
+            OpenOnWall1();
+            TestHost.Run("press OnTopTrimToggled", "press AddDivision", "press OnTopTrimToggled", "press SaveAndCloseWindow", "wait");
+            var wall = MeshCreator.instance.wallProperties[1];
+            Assert.Equal(new[] { 0.5f }, wall.division);
+            Assert.False(wall.trimTop);
+        }
+
         /// <summary>Up to ten bands besides the trims: the add button hides at the limit and comes back when one goes.</summary>
         [Fact]
         public void TheAddButtonHidesAtTenBandsBesidesTheTrims()
