@@ -38,7 +38,7 @@ namespace DORRATEC.UndoRedo
                 position,
                 rotation,
                 offsetHeight,
-                drawingObject.mainProduct.currentOffsetHeight.heightName,
+                offsetHeight.heightName,
                 IsOfflineDrawing,
                 offlineProductName);
         }
