@@ -51,6 +51,12 @@ namespace DORRATEC
         // Update is called once per frame
         void Update()
         {
+            if (holdingWallObj && !StateManager.Instance.isCurrentState(DORRATECState.RoomEdit2D))
+            {
+                CancelPlacingHeldObj();
+                return;
+            }
+
             if (StateManager.Instance.isCurrentState(DORRATECState.RoomEdit2D))
             {
                 // Checked before the click handling below, so a drag release is resolved before
