@@ -157,17 +157,17 @@ namespace DORRATEC {
                 var content = s.Substring(i, s.Length - (i + 1));
                 var contentSplit = content.Split(',');
                 Color color = new Color();
-                // Values go straight into Color, which uses the 0 to 1 range, so "rgb(255,0,0)"
-                // gives components far above 1 rather than pure red.
+                // RGB values in the 0 to 255 range are scaled to the 0 to 1 range Color uses;
+                // alpha is taken as already being in the 0 to 1 range.
                 if (contentSplit.Length == 4)
-                    color = new Color(float.Parse(contentSplit[0]),
-                        float.Parse(contentSplit[1]),
-                        float.Parse(contentSplit[2]),
+                    color = new Color(float.Parse(contentSplit[0]) / 255f,
+                        float.Parse(contentSplit[1]) / 255f,
+                        float.Parse(contentSplit[2]) / 255f,
                         float.Parse(contentSplit[3]));
                 else if (contentSplit.Length == 3)
-                    color = new Color(float.Parse(contentSplit[0]),
-                        float.Parse(contentSplit[1]),
-                        float.Parse(contentSplit[2]));
+                    color = new Color(float.Parse(contentSplit[0]) / 255f,
+                        float.Parse(contentSplit[1]) / 255f,
+                        float.Parse(contentSplit[2]) / 255f);
 
                 return color;
             }
