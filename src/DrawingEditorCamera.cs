@@ -71,7 +71,10 @@ public class DrawingEditorCamera : MonoBehaviour
         UpdateUIPos();
 
         // Records the open-panel padding, which the left-panel animation eases back to.
-        productPannelPadding = drawingEditorProducts.padding.left;
+        if(!OffsetLeft)
+        {
+            productPannelPadding = drawingEditorProducts.padding.left;
+        }
     }
 
     private void OnDisable()
@@ -196,7 +199,7 @@ public class DrawingEditorCamera : MonoBehaviour
     void UpdateIntendedXOffset()
     {
         //position
-        intendedPosition = new Vector3(GetXPos(transform.localPosition.z), transform.localPosition.y, transform.localPosition.z);
+        intendedPosition = new Vector3(GetXPos(intendedPosition.z), transform.localPosition.y, intendedPosition.z);
 
         //UI
         if(OffsetRight)
