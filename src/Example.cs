@@ -10,7 +10,7 @@ public class Example : MonoBehaviour
         // edge pixels from wrapping when sampled.
         Texture2D texture = new Texture2D(512, 512, TextureFormat.RGB24, false);
         texture.wrapMode = TextureWrapMode.Clamp;
-        material.SetTexture(0, texture);
+        material.mainTexture = texture;
 
         // Draw some shapes
         texture.DrawFilledRectangle(new Rect(0, 0, 120, 120), Color.green);
