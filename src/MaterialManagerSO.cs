@@ -26,7 +26,9 @@ public class MaterialManagerSO : ScriptableObject
     public void UpdateLostMaterialReferences()
     {
         // Relative path with Windows separators, so it resolves from the project root; if the
-        // folder is missing, GetFiles throws.
+        // folder is missing (as in a built player), nothing is reported.
+        if (!Directory.Exists("Assets\\DORRATECAssetPipeline\\Resources\\Materials"))
+            return;
         List<string> materialPaths = new List<string>(Directory.GetFiles("Assets\\DORRATECAssetPipeline\\Resources\\Materials", "*.mat"));
 
         for (int i = 0; i < materialLists.Count; ++i)
