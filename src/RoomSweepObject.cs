@@ -37,9 +37,9 @@ public class RoomSweepObject : MonoBehaviour
        // This first snaps the object onto a circle of the given radius around the center.
        transform.position = (transform.position - center).normalized * radius + center;
 
-     // Abs folds the position into the +X/+Z quadrant, for example (-0.75, y, 0) becomes (0.75,
-     // 0.6, 0).
-     transform.position = new Vector3(Math.Abs(transform.position.x) ,0.6f, Math.Abs(transform.position.z));
+     // This keeps X and Z on the circle and sets the height to 0.6, for example (-0.75, y, 0)
+     // becomes (-0.75, 0.6, 0).
+     transform.position = new Vector3(transform.position.x ,0.6f, transform.position.z);
         AddRequiredObjects();
    }
 
