@@ -43,6 +43,7 @@ public class TMPProGrabAllElements : MonoBehaviour
             if (currentString.Any(x => char.IsLetter(x)) == false || currentString.Length < 2)
                 continue;
 
+            string originalString = currentString;
             _charFilter.FilterOutChars(ref currentString);
 
             var t = currentString.Substring(0, Mathf.Clamp(20, 0, currentString.Length)).Replace("/", "_");
@@ -58,7 +59,7 @@ public class TMPProGrabAllElements : MonoBehaviour
 
                     Debug.Log(currentString);
                     // The original text becomes the translation for language index 0.
-                    languageAsset.mSource.AddTerm(t).SetTranslation(0, currentString);
+                    languageAsset.mSource.AddTerm(t).SetTranslation(0, originalString);
                 }
         }
 
