@@ -90,7 +90,7 @@ namespace TaltaTia.Remote {
             };
 
             var validateResult = JsonConvert.DeserializeObject<DrawingValidateResponse>(responseString, settings);
-            return JsonConvert.SerializeObject(validateResult.payload.spec.failed);
+            return JsonConvert.SerializeObject(validateResult?.payload?.spec?.failed);
         }
 
         public async Task<string> GetConnectableProductsFiltersAsync(string uri) {
@@ -118,7 +118,7 @@ namespace TaltaTia.Remote {
 
             DrawingValidateResponse result = JsonConvert.DeserializeObject<DrawingValidateResponse>(responseString, settings);
 
-            if (result == null || result.payload.spec.missing == null) {
+            if (result == null || result.payload == null || result.payload.spec == null || result.payload.spec.missing == null) {
                 Debug.Log("<color=#a10000> Something went wrong with deserialization </color>");
                 return null;
             }
