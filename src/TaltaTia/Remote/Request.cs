@@ -143,15 +143,25 @@ namespace TaltaTia.Remote
             {
                 try
                 {
-                    var stream = request.GetRequestStream();
-                    inputProvider(request, stream);
+                    // The body is built in memory first, so the provider can still set headers
+                    // such as ContentType before the request stream is opened.
+                    using (var buffer = new MemoryStream())
+                    {
+                        inputProvider(request, buffer);
+
+                        using (var stream = request.GetRequestStream())
+                        {
+                            buffer.WriteTo(stream);
+                        }
+                    }
                 }
                 catch (Exception exception)
                 {
-                    // A failure while writing the body is only logged, and the request still goes
-                    // on to GetResponse below.
+                    // A failure while writing the body is logged, and the request is not sent.
                     Debug.LogWarning("Exception found in request.GetRequestStream()");
                     Debug.LogException(exception);
+                    request.Abort();
+                    return null;
                 }
             }
 
@@ -165,6 +175,12 @@ namespace TaltaTia.Remote
             }
             catch (Exception exception)
             {
+                var webException = exception as WebException;
+                if (webException != null && webException.Response != null)
+                {
+                    webException.Response.Close();
+                }
+
                 Debug.LogWarning("Exception found in HttpWebResponse to "+url);
                 Debug.LogException(exception);
             }
@@ -222,9 +238,8 @@ namespace TaltaTia.Remote
         private void writeUploadRequest(HttpWebRequest request, Stream stream, UploadFile[] files,
             NameValueCollection values)
         {
-            // Line breaks come from Environment.NewLine, so they follow the platform the code runs
-            // on.
-            var newline = Environment.NewLine;
+            // Line breaks are CRLF on every platform, as multipart framing expects.
+            var newline = "\r\n";
 
             // The boundary is 28 dashes followed by the current tick count in hex, so it differs
             // from one call to the next.
