@@ -219,14 +219,11 @@ namespace TaltaTia.Remote
             var results = CheckForExistingDorratecMediaInSeries(env, seriesId);
             string newBaseId;
 
-            //so we also check to see if this asset bundle with the same version has ever been made before
+            //so we also check to see if this asset bundle with the same version has ever been made before on this platform
             //if it has then we don't need to create a new dorratec media base row, if not we will create one
             var listOfBase = CheckForExistingDorratecMediaBasesByBundleInfo(env, assetBundle, assetBundleVersion);
-            if (listOfBase.Count > 0 && listOfBase != null)
-            {
-                newBaseId = listOfBase[0];
-            }
-            else
+            newBaseId = listOfBase.Find(baseId => CheckForExistingDorratecMediaBasesByIdAndPlatform(env, baseId, platform));
+            if (string.IsNullOrEmpty(newBaseId))
             {
                 newBaseId = InsertIntoDorratecMediaBase(env, platform, assetBundle, assetBundleVersion);
             }
