@@ -59,8 +59,10 @@ namespace TaltaTia.Remote.Types {
           SeriesAttributeData data = JsonConvert.DeserializeObject<SeriesAttributeData>(JsonConvert.SerializeObject(attributeItem), settings);
           // Relies on the keys and the child tokens lining up by index. Both come from the same
           // object in the same order.
-          data.key = propertyNames[counter];
-          attributesVar.Add(data);
+          if (data != null) {
+            data.key = propertyNames[counter];
+            attributesVar.Add(data);
+          }
           counter++;
         }
       }
