@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using DORRATEC;
+using I2.Loc;
 using UnityEngine;
 using Xunit;
 
@@ -159,6 +160,20 @@ public class SpecPanelJobTests
         string Column(Transform column) => string.Join(",", column.GetComponentsInChildren<UIProductDataController>(true).Select(d => d.headerText.text + ":" + d.dataText.text));
         Assert.Equal(("Mounting:Wall-hung", "Material:Vitreous china"), (Column(card.containerColumn1), Column(card.containerColumn2)));
         Assert.Equal((true, true, false), (card.downloadRevitFileButton.activeSelf, card.downloadSpecSheetButton.activeSelf, card.draftTag.activeSelf));
+
+        // In French, with no French files, the series' files of no language are offered.
+        try
+        {
+            LocalizationManager.CurrentLanguage = "French";
+            TestHost.Run("wait");
+            TestHost.Press(Cards().First().panelContainerProduct.GetComponentInChildren<UISpecProductController>());
+            TestHost.Run("wait");
+            Assert.Equal((1f, true, true), (card.canvasGroup.alpha, card.downloadRevitFileButton.activeSelf, card.downloadSpecSheetButton.activeSelf));
+        }
+        finally
+        {
+            LocalizationManager.CurrentLanguage = "English";
+        }
     }
 
     [Fact]

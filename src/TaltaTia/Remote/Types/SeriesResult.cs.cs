@@ -127,7 +127,8 @@ namespace TaltaTia.Remote.Types {
           } else if (this.fr != null && this.fr.revit != null) {
             returnFile = this.fr.revit;
           }
-        } else if (returnFile == null && this.revit != null) {
+        }
+        if (returnFile == null && this.revit != null) {
           returnFile = this.revit;
         }
 
@@ -155,7 +156,8 @@ namespace TaltaTia.Remote.Types {
           } else if (this.fr != null && this.fr.manufacturer_cutsheet != null) {
             returnFile = this.fr.manufacturer_cutsheet;
           }
-        } else if (returnFile == null && this.manufacturer_cutsheet != null) {
+        }
+        if (returnFile == null && this.manufacturer_cutsheet != null) {
           returnFile = this.manufacturer_cutsheet;
         }
 
