@@ -65,7 +65,7 @@ public class TutorialAutoCompleteDrawing : TutorialEventHook
         DrawingEditorManager.Instance.CreateTempDrawing();
 
         //Get the products that weren't included / failed in the drawing validation
-        var validateResponse = await DORRATEC.UIManager.Instance.remoteDataService.ValidateDrawing(DrawingEditorManager.Instance.CurrentDrawing.drawing, productToComplete.category.ToString(), DrawingEditorManager.Instance.useAda, true, true);
+        var validateResponse = await DORRATEC.UIManager.Instance.remoteDataService.ValidateDrawing(DrawingEditorManager.Instance.CurrentDrawing.drawing, productToStart.category.ToString(), DrawingEditorManager.Instance.useAda, true, true);
         // The self-check has passed only when it serialises to an empty array.
         if (validateResponse.selfFailed.ToString() != "[]")
         {
