@@ -340,7 +340,7 @@ public class UIBrochureDownloadManager : MonoBehaviour {
 
     private ContactInfo SetOfficeContactInfo(OfficeResult office) {
         var officeContactInfo = new ContactInfo {
-                                                    fileId = logoHolder.activeInHierarchy ? office.imageId : string.Empty,
+                                                    fileId = office.imageId,
                                                     name   = office.officeName,
                                                     id     = office.id,
                                                     phone  = office.phone,
@@ -476,6 +476,7 @@ public class UIBrochureDownloadManager : MonoBehaviour {
         downloadFilePanel.SetActive(true);
         loadingFilePanel.SetActive(true);
         loadingSlider.value = 0;
+        downloadButton.interactable = false;
         
         // The slow fill runs until the request returns, then is stopped and replaced by the fast
         // fill.
@@ -490,11 +491,19 @@ public class UIBrochureDownloadManager : MonoBehaviour {
         }else if (String.Equals(fileType, "spec-booklet")) {
             
             // A hidden logo row means the booklet goes out without a logo.
-            if (logoHolder.activeInHierarchy == false) specBookletContactInfo.fileId = string.Empty;
+            var bookletContactInfo = new ContactInfo {
+                                                         id     = specBookletContactInfo.id,
+                                                         type   = specBookletContactInfo.type,
+                                                         name   = specBookletContactInfo.name,
+                                                         phone  = specBookletContactInfo.phone,
+                                                         email  = specBookletContactInfo.email,
+                                                         fileId = specBookletContactInfo.fileId
+                                                     };
+            if (logoHolder.activeInHierarchy == false) bookletContactInfo.fileId = string.Empty;
                 
             SendDownloadEvent("spec-booklet", "Processing Download");
             // Generate for spec-booklet
-            success = await UIManager.Instance.remoteDataService.PrepareSpecBookletAsync(specBookletCoverImageId.ToString(), SpecBuilder.Instance.currentSpec.id.ToString(), specBookletContactInfo, cts.Token);
+            success = await UIManager.Instance.remoteDataService.PrepareSpecBookletAsync(specBookletCoverImageId.ToString(), SpecBuilder.Instance.currentSpec.id.ToString(), bookletContactInfo, cts.Token);
             
         }else if (String.Equals(fileType, "submittal")) {
             SendDownloadEvent(fileType, "Processing Download");
