@@ -61,9 +61,8 @@ public class UICategoryBrowseManager : MonoBehaviour
             categories = new Dictionary<string, long>();
             categoryControllers = new List<UICategoryController>();
 
-            // Sorting is decided by the first item only, so the array must be non-empty; an empty
-            // array throws here.
-            if(this.categoryResults[0].isCategoryDivisionParsed){
+            // Sorting is decided by the first item only; an empty array skips sorting.
+            if(this.categoryResults.Count > 0 && this.categoryResults[0].isCategoryDivisionParsed){
                 this.categoryResults = this.categoryResults.OrderBy(x => x.categoryDivision).ToList();
             }
 
@@ -94,7 +93,8 @@ public class UICategoryBrowseManager : MonoBehaviour
             await new WaitForEndOfFrame();
             // The first tab is opened only after the frame ends so the layout of the freshly
             // instantiated panels is settled.
-            categoryControllers[0].OnTabClicked();
+            if (categoryControllers.Count > 0)
+                categoryControllers[0].OnTabClicked();
             // Moves this object to the end of its parent so it draws above its siblings.
             transform.SetAsLastSibling();
 
