@@ -220,9 +220,13 @@ public class UIFilterOptionManager : MonoBehaviour
 			}
 			else
 			{
-				// Find returns null when no group has this type value, and that case is not
-				// guarded here.
-				filterGroups.Find(x => x.filterData.value == filters[i].filterTypeValue).SetFilter(filter, true);
+				// Find returns null when no group has this type value, and that filter is
+				// skipped here.
+				UIFilterOption group = filterGroups.Find(x => x.filterData.value == filters[i].filterTypeValue);
+				if (group != null)
+				{
+					group.SetFilter(filter, true);
+				}
 			}
 		}
 	}
