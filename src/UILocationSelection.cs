@@ -463,15 +463,22 @@ public class UILocationSelection : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike OnEndEditCountry, this does not clear the state or city fields.
+    /// Like OnEndEditCountry, this clears the state and city fields.
     /// </summary>
     public void OnCountryDropdownSelect(ListItem listItem)
     {
         selectedCountry = listItem;
+        statesField.text = "";
+        citiesField.text = "";
+        selectedState = null;
+        selectedCity = null;
         countriesField.text = selectedCountry.value;
         countriesDropdownListToggle.isOn = false;
         statesField.interactable = true;
         statesDropdownListToggle.interactable = true;
+        citiesField.interactable = false;
+        citiesDropdownListToggle.isOn = false;
+        citiesDropdownListToggle.interactable = false;
         GetAllStates();
     }
 
