@@ -52,6 +52,7 @@ public class UINewMastersValidator : MonoBehaviour {
     private List<ListItem> allBuildingTypes = new List<ListItem>();
     private ListItem selectedBuildingClass = new ListItem();
     private ListItem selectedBuildingType = new ListItem();
+    private int buildingTypeRequest = 0;
     private List<UINewMastersCollaboratorTab> collaboratorEmailButtons = new List<UINewMastersCollaboratorTab>(), collaboratorTabs = new List<UINewMastersCollaboratorTab>();
     private List<CollaboratorInfo> collaborators = new List<CollaboratorInfo>();
 
@@ -195,7 +196,11 @@ public class UINewMastersValidator : MonoBehaviour {
         newProject.buildingTypeId = 0;
         newProject.buildingTypeValue = null;
 
+        int request = ++buildingTypeRequest;
         var buildingTypeResponse = await DORRATEC.UIManager.Instance.remoteDataService.GetBuildingTypeListAsync(buildingClassId);
+        // Only the most recent request fills the type list.
+        if (request != buildingTypeRequest)
+            return;
 
         allBuildingTypes = buildingTypeResponse.ToList();
 

@@ -173,6 +173,7 @@ public class UINewProjectValidator : MonoBehaviour
     /// Reference to selected building type.
     /// </summary>
     private TaltaTia.Remote.Types.ListItem selectedBuildingType = new TaltaTia.Remote.Types.ListItem();
+    private int buildingTypeRequest = 0;
     /// <summary>
     /// Holds email input buttons for collaborators.
     /// </summary>
@@ -478,7 +479,11 @@ public class UINewProjectValidator : MonoBehaviour
         // gone while the new list loads.
         ClearBuildingTypes();
 
+        int request = ++buildingTypeRequest;
         var response = await DORRATEC.UIManager.Instance.remoteDataService.GetBuildingTypeListAsync(buildingClassId);
+        // Only the most recent request fills the type list.
+        if (request != buildingTypeRequest)
+            return;
 
         allBuildingTypes = new List<TaltaTia.Remote.Types.ListItem>(response.ToList());
 
