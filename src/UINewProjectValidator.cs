@@ -274,6 +274,7 @@ public class UINewProjectValidator : MonoBehaviour
         newProjectBidDateField.text = "";
         newProjectAreaField.text = "";
         locationSelector.ClearAllLocations();
+        newProject = new ProjectInfo();
 
 
         // clears step two fields
@@ -285,6 +286,8 @@ public class UINewProjectValidator : MonoBehaviour
         }
         buildingClassErrorText.text = "";
         buildingTypeErrorText.text = "";
+        selectedBuildingClass = new TaltaTia.Remote.Types.ListItem();
+        selectedBuildingType = new TaltaTia.Remote.Types.ListItem();
         // Destroys the spawned type buttons and clears allBuildingTypes, so an earlier class's
         // types cannot be picked.
         ClearBuildingTypes();
@@ -344,10 +347,10 @@ public class UINewProjectValidator : MonoBehaviour
     {
         locationSelector.CloseAllDropdowns();
 
-        if (!string.IsNullOrEmpty(newProjectBidDateField.text))
+        if (!string.IsNullOrEmpty(newProjectBidDateField.text) && newProjectBidDateField.text.Length >= 7)
         {
             // Assumes the yyyy-MM-dd layout: year at characters 0 to 3 and month at 5 to 6;
-            // shorter or non-numeric text makes Substring or int.Parse throw.
+            // shorter text is skipped, and non-numeric text makes int.Parse throw.
             var bdYear = newProjectBidDateField.text.Substring(0, 4);
             datePickerManager.OnYearEdit(bdYear);
 
@@ -395,10 +398,10 @@ public class UINewProjectValidator : MonoBehaviour
     /// </summary>
     public void OnContinueButtonStepOne()
     {
-        // Name must hold more than whitespace, bid date and area must be non-empty, and country,
-        // state and city must all validate before step two opens.
+        // Name must hold more than whitespace, bid date must be a full 10-character date, area must
+        // be non-empty, and country, state and city must all validate before step two opens.
         if (string.IsNullOrEmpty(newProjectNameField.text) || string.IsNullOrWhiteSpace(newProjectNameField.text)
-            || string.IsNullOrEmpty(newProjectBidDateField.text) || string.IsNullOrEmpty(newProjectAreaField.text) ||
+            || string.IsNullOrEmpty(newProjectBidDateField.text) || newProjectBidDateField.text.Length != 10 || string.IsNullOrEmpty(newProjectAreaField.text) ||
             !locationSelector.ValidateCountrySelection() || !locationSelector.ValidateStateSelection() ||
             !locationSelector.ValidateCitySelection())
         {
@@ -411,7 +414,7 @@ public class UINewProjectValidator : MonoBehaviour
                 newProjectNameField.GetComponent<UINewProjectRequiredField>().ShowError();
             }
 
-            if (string.IsNullOrEmpty(newProjectBidDateField.text))
+            if (string.IsNullOrEmpty(newProjectBidDateField.text) || newProjectBidDateField.text.Length != 10)
             {
                 newProjectBidDateField.GetComponent<UINewProjectRequiredField>().ShowError();
             }
@@ -427,8 +430,7 @@ public class UINewProjectValidator : MonoBehaviour
 
         SetNewProjectName(newProjectNameField.text);
         SetNewProjectAddress(newProjectAddressField.text);
-        // Runs SetNewProjectBidDate's length check again; an incomplete date shows its error here
-        // while step two still opens.
+        // The bid date length was checked above, so the full date is stored here.
         SetNewProjectBidDate(newProjectBidDateField.text);
         SetNewProjectArea(newProjectAreaField.text);
         newProject.countryId = locationSelector.selectedCountry.id;

@@ -121,6 +121,10 @@ public class WizardTests
         Assert.Equal("Required", countryMarker.errorText.text);
         Assert.Equal(0, Project.buildingClassList.Count(b => b.text.text == "Commercial"));
         PickPlace(0, 1, 0);
+        // A bid date typed only in part keeps step one open.
+        TestHost.Run("set UINewProjectValidator.newProjectBidDateField 2030-02", "press OnContinueButtonStepOne", "wait");
+        Assert.Equal((true, false), (Project.indexControllerStepOne.expandPanel.activeSelf, Project.indexControllerStepTwo.expandPanel.activeSelf));
+        TestHost.Run("set UINewProjectValidator.newProjectBidDateField 2030-02-02");
         // Step one done, its back button opens it again.
         TestHost.Run("press OnContinueButtonStepOne", "wait", "press BackToStepOne", "wait");
         Assert.Equal((true, false), (Project.indexControllerStepOne.expandPanel.activeSelf, Project.indexControllerStepTwo.expandPanel.activeSelf));
