@@ -28,9 +28,11 @@ public class UIProductEditorController : MonoBehaviour
 
     private void OnDisable()
     {
-        // Cancels pending image and series requests when the entry is hidden; the source is not
-        // recreated, so requests after re-enabling arrive already cancelled.
+        // Cancels pending image and series requests when the entry is hidden; a fresh source is
+        // created so requests after re-enabling can run.
         cts.Cancel();
+        cts.Dispose();
+        cts = new CancellationTokenSource();
     }
 
     public async void SetProduct(ProductResult product, UIProductEditorControllerManager controllerManager)
@@ -73,33 +75,46 @@ public class UIProductEditorController : MonoBehaviour
     public async void EditProduct()
     {
         UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.productSeriesOptions.loadingPanel.SetActive(true);
-        UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.ShowSelectProductPrompt(true);
-        UIManager.Instance.uiProductCatalogManager.SearchResultsController.UpdateSelectedCard(Product.series.ToString());
-        SeriesResult series;
-        ProductResult[] products;
+        try
+        {
+            UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.ShowSelectProductPrompt(true);
+            UIManager.Instance.uiProductCatalogManager.SearchResultsController.UpdateSelectedCard(Product.series.ToString());
+            SeriesResult series;
+            ProductResult[] products;
 
-        // Draft products load the draft series; a product with a draft in the spec loads that
-        // draft's series; others load the published series.
-        if (Product.draft)
-        {
-            series = await UIManager.Instance.remoteDataService.GetSeriesDraftAsync(Product.series.ToString(), cts.Token);
-            products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(Product.series.ToString()), cts.Token);
-        }
-        else if (DORRATEC.SpecBuilder.Instance.GetDraftInSpec(Product.id.ToString()) != null)
-        {
-            var draftSeries = DORRATEC.SpecBuilder.Instance.GetDraftInSpec(Product.id.ToString());
-            string draftSeriesId = draftSeries.series.ToString();
-            series = await UIManager.Instance.remoteDataService.GetSeriesDraftAsync(draftSeriesId, cts.Token);
-            products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(draftSeriesId), cts.Token);
-        }
-        else
-        {
-            series = await UIManager.Instance.remoteDataService.GetSeriesAsync(Product.series.ToString());
-            products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(Product.series.ToString()), cts.Token);
-        }
+            // Draft products load the draft series; a product with a draft in the spec loads that
+            // draft's series; others load the published series.
+            if (Product.draft)
+            {
+                series = await UIManager.Instance.remoteDataService.GetSeriesDraftAsync(Product.series.ToString(), cts.Token);
+                products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(Product.series.ToString()), cts.Token);
+            }
+            else if (DORRATEC.SpecBuilder.Instance.GetDraftInSpec(Product.id.ToString()) != null)
+            {
+                var draftSeries = DORRATEC.SpecBuilder.Instance.GetDraftInSpec(Product.id.ToString());
+                string draftSeriesId = draftSeries.series.ToString();
+                series = await UIManager.Instance.remoteDataService.GetSeriesDraftAsync(draftSeriesId, cts.Token);
+                products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(draftSeriesId), cts.Token);
+            }
+            else
+            {
+                series = await UIManager.Instance.remoteDataService.GetSeriesAsync(Product.series.ToString());
+                products = await UIManager.Instance.remoteDataService.SearchProductsAsync(DORRATEC.NetworkService.RequestQueries.ProductSearchBySeriesID(Product.series.ToString()), cts.Token);
+            }
 
-        // The loading panel is only hidden here, so if any request throws it stays visible.
-        UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.DisplayProduct(series, products, productImage.sprite, this);
-        UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.productSeriesOptions.loadingPanel.SetActive(false);
+            UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.DisplayProduct(series, products, productImage.sprite, this);
+        }
+        catch (System.OperationCanceledException)
+        {
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogException(e);
+        }
+        finally
+        {
+            // The loading panel is hidden whether the requests succeed or throw.
+            UIManager.Instance.uiProductCatalogManager.productSearchResultDisplay.productSeriesOptions.loadingPanel.SetActive(false);
+        }
     }
 }
