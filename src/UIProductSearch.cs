@@ -213,6 +213,13 @@ public class UIProductSearch : MonoBehaviour
 				// Validation sends the live drawing with its products, unlike SearchCategory,
 				// which can send a copy with no products.
 				var response = await UIManager.Instance.remoteDataService.ValidateDrawing(drawing, categoryIDs[0].ToString(), drawing.useAccessibilityStandard, false, false);
+				if (lastSearchQuery != searchBarContents || lastSearchType != SearchType.Category)
+				{
+					// A cleared query starts no newer search, so nothing else closes the loading screen.
+					if (string.IsNullOrEmpty(lastSearchQuery))
+						UIManager.Instance.uiProductCatalogManager.EnableProductSearchLoadingScreen(false);
+					return;
+				}
 
 				if (response?.missing != null && response.missing.Length > 0 && response.missing[0]?.filters != null)
 				{
