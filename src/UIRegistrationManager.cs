@@ -145,9 +145,9 @@ public class UIRegistrationManager : MonoBehaviour
 
     public void ClearFields()
     {
-        companyNameField.text = "";
-        companyAddressField.text = "";
-        companyPostcodeField.text = "";
+        companyNameField.text = companyName = "";
+        companyAddressField.text = companyAddress = "";
+        companyPostcodeField.text = companyPostcode = "";
         locationInfo.ClearAllLocations();
         // Resetting to 0 picks the blank entry; whether this calls SetCompanyType depends on the
         // dropdown's change event.
