@@ -241,6 +241,10 @@ public class UITabsMaterialManager : MonoBehaviour
             return;
         }
         
+        // wait until the highlight pass has set the selected index
+        await new WaitForEndOfFrame();
+        await new WaitForEndOfFrame();
+
         // need to go from x scrollbar position from end instead 
         materialsContainerScrollbar.value = 1f - selectedMaterialTileIndex / 3 / ((materialTileObjects.Count - 1) / 3 * 1f);
     }
