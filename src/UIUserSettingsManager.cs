@@ -207,7 +207,7 @@ public class UIUserSettingsManager : MonoBehaviour
                 shouldIprint = false;
             }
 
-            if (!isConfirmPasswordMatch)
+            if (!isConfirmPasswordMatch || !string.Equals(confirmPasswordField.text, newPassword))
             {
                 OnConfirmPasswordEdit(confirmPasswordField.text);
                 shouldIprint = false;

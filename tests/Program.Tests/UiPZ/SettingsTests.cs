@@ -109,6 +109,12 @@ public class UiPZSettingsTests
             Assert.True(user.closeChangePasswordPanel.activeSelf);
             Assert.Equal(Pz.Password, TestHost.Server.Accounts[email].Password);
         }
+
+        // Confirmed, then the new password typed again: the confirmation no longer matches it.
+        TestHost.Run("set UIUserSettingsManager.currentPasswordField " + Pz.Password, "wait",
+            "set UIUserSettingsManager.newPasswordField Tide-Harbour-7", "press OnSaveNewPasswordButton", "wait");
+        Assert.Equal("The new password and confirmation password do not match.", user.confirmPasswordErrorText.text);
+        Assert.Equal(Pz.Password, TestHost.Server.Accounts[email].Password);
     }
 
     [Fact]
