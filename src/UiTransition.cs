@@ -44,7 +44,7 @@ public class UiTransition : MonoBehaviour
         // nothing.
         if (State.Contains(currentState) && !State.Contains(previousState))
         {
-            if (isCoroutineRunning)
+            if (co != null)
             {
                 StopCoroutine(co);
             }
@@ -57,7 +57,7 @@ public class UiTransition : MonoBehaviour
 
         if (State.Contains(previousState) && !State.Contains(currentState))
         {
-            if (isCoroutineRunning)
+            if (co != null)
             {
                 StopCoroutine(co);
             }
