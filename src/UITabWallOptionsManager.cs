@@ -61,27 +61,27 @@ public class UITabWallOptionsManager : UIUnderlineTabManager
 
             // Divisions and trims are read from the parent, the wall object whose children are the
             // division surfaces.
-            List<float> toto_wallDivisionSizes = MeshCreator.instance.GetWallDivisions(selectedSurface.transform.parent);
-            (bool top, bool bottom) toto_trimInfo = MeshCreator.instance.GetTrims(selectedSurface.transform.parent);
+            List<float> wallDivisionSizes = MeshCreator.instance.GetWallDivisions(selectedSurface.transform.parent);
+            (bool top, bool bottom) trimInfo = MeshCreator.instance.GetTrims(selectedSurface.transform.parent);
 
             WalldivisionManager.SetWall(selectedSurface.transform.parent);
 
             // The sibling index is the division's position on the wall, with 0 at the bottom.
-            int toto_surfIndex = selectedSurface.gameObject.transform.GetSiblingIndex();
+            int surfaceIndex = selectedSurface.gameObject.transform.GetSiblingIndex();
 
             selectedWallTopTrim = null;
             selectedWallBottomTrim = null;
             // A top trim belongs only to the last division and a bottom trim only to the first;
             // otherwise both stay null.
-            if (toto_trimInfo.top && toto_surfIndex == toto_wallDivisionSizes.Count - 1)
+            if (trimInfo.top && surfaceIndex == wallDivisionSizes.Count - 1)
             {
-                selectedWallTopTrim = selectedSurface.transform.parent.GetChild(toto_wallDivisionSizes.Count - 1).gameObject; 
+                selectedWallTopTrim = selectedSurface.transform.parent.GetChild(wallDivisionSizes.Count - 1).gameObject; 
             }
-            if (toto_trimInfo.bottom && toto_surfIndex == 0)
+            if (trimInfo.bottom && surfaceIndex == 0)
             {
                 selectedWallBottomTrim = selectedSurface.transform.parent.GetChild(0).gameObject;
             }
-            Debug.Log($"Surface selected index:{toto_surfIndex}/{toto_wallDivisionSizes.Count} on a wall with {selectedWallTopTrim}/{selectedWallBottomTrim}");
+            Debug.Log($"Surface selected index:{surfaceIndex}/{wallDivisionSizes.Count} on a wall with {selectedWallTopTrim}/{selectedWallBottomTrim}");
             WalldivisionManager.SetWall(selectedSurface.transform.parent);
 
         }

@@ -33,21 +33,21 @@ namespace DORRATEC
             {
                 // Reads indices 0 and 1, so any non-empty list must hold at least two points or
                 // this throws.
-                var wal = linkedWallPoints[1].target - linkedWallPoints[0].target;
+                var wallVector = linkedWallPoints[1].target - linkedWallPoints[0].target;
 
                 // Midpoint of the two corners, nudged 0.1 units along the wall's horizontal normal
                 // so the handle sits slightly off the wall line.
-                var wall = wal * 0.5f + linkedWallPoints[0].target + Vector3.Cross(wal, Vector3.up).normalized * -.1f;
+                var handlePosition = wallVector * 0.5f + linkedWallPoints[0].target + Vector3.Cross(wallVector, Vector3.up).normalized * -.1f;
 
                 // Vector3.Angle is unsigned (0 to 180), so the sign comes from which corner has
                 // the larger z; without it walls mirrored across the x axis would rotate the same
                 // way.
                 var wallRot = linkedWallPoints[0].target.z < linkedWallPoints[1].target.z
-                    ? Vector3.Angle(Vector3.right, wal)
-                    : -Vector3.Angle(Vector3.right, wal);
+                    ? Vector3.Angle(Vector3.right, wallVector)
+                    : -Vector3.Angle(Vector3.right, wallVector);
 
 
-                transform.position = roomEditorCamera.WorldToScreenPoint(wall);
+                transform.position = roomEditorCamera.WorldToScreenPoint(handlePosition);
                 transform.rotation = Quaternion.Euler(0, 0, wallRot);
                 rt = GetComponent<RectTransform>();
                 img = GetComponent<Image>();
