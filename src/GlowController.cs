@@ -80,7 +80,7 @@ public class GlowController : MonoBehaviour
     }
 
     /// <summary>
-    /// A null object gives true, because a null layer never equals 19.
+    /// A null object gives true, because a null layer never equals Mask.
     /// </summary>
-    private bool CanEnableOutline(GameObject go) => go?.layer != 19;
+    private bool CanEnableOutline(GameObject go) => go?.layer != (int)DORRATEC.Layer.Mask;
 }

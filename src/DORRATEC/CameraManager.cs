@@ -91,7 +91,7 @@ namespace DORRATEC
 
 		private void Awake()
 		{
-			Physics.IgnoreLayerCollision(this.gameObject.layer, 14, true);
+			Physics.IgnoreLayerCollision(this.gameObject.layer, (int)Layer.CEILING, true);
 
 			cameraMainTransform = Camera.main.transform;
 			cameraAnchorTransform = cameraMainTransform.parent.transform;

@@ -185,8 +185,8 @@ namespace DORRATEC
 
         public void UpdateRayHitMetadata()
         {
-            // Layer 18 is inverted into the mask, so both raycasts cover every layer except 18.
-            LayerMask mask = 1 << 18;
+            // SEE_THROUGH is inverted into the mask, so both raycasts cover every layer except it.
+            LayerMask mask = 1 << (int)Layer.SEE_THROUGH;
 
             ray = mainCamera.ScreenPointToRay(Input.mousePosition);
 
@@ -244,7 +244,7 @@ namespace DORRATEC
 
         public void UpdateRayHitMetadataDragging()
         {
-            LayerMask mask = 1 << 18;
+            LayerMask mask = 1 << (int)Layer.SEE_THROUGH;
 
             ray = mainCamera.ScreenPointToRay(Input.mousePosition);
 

@@ -817,8 +817,8 @@ namespace DORRATEC
             CreateQuadWalls.Refresh();
             CreateQuadWalls.gameObject.name = meshName;
             CreateQuadWalls.gameObject.tag = tag;
-            // Every mesh built here goes on layer 20, including back walls and wall bands.
-            CreateQuadWalls.gameObject.layer = 20;
+            // Every mesh built here goes on the RoomWithCutout layer, including back walls and wall bands.
+            CreateQuadWalls.gameObject.layer = (int)Layer.RoomWithCutout;
             CreateQuadWalls.gameObject.GetComponent<Renderer>().material = mat;
 
             // Caps pass false so they are not put into meshSurfaces; they are destroyed once
