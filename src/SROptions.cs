@@ -43,12 +43,12 @@ public class SROptions : INotifyPropertyChanged
         {
             // Both the typed event and the interface event are raised, so either kind of
             // subscriber is notified.
-            this.PropertyChanged((SROptions)this, propertyName);
+            this.PropertyChanged(this, propertyName);
         }
 
         if (this.InterfacePropertyChangedEventHandler != null)
         {
-            this.InterfacePropertyChangedEventHandler((object)this, new PropertyChangedEventArgs(propertyName));
+            this.InterfacePropertyChangedEventHandler(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 

@@ -196,7 +196,7 @@ namespace DORRATEC
                     // The bar marks the middle of each item's step. For example, with 4
                     // screenshots, item 0 shows 0.125 and item 3 shows 0.875, so the bar never
                     // reads 0 or 1 while loading.
-                    progressTracker.value = (float)(i + 0.5f) / screenShotsSource.Length;
+                    progressTracker.value = (i + 0.5f) / screenShotsSource.Length;
 
                     // Names already in the gallery are skipped. This lets a repeat call for the
                     // same spec fetch only the new screenshots.

@@ -451,8 +451,7 @@ namespace DORRATEC
             // convert to sprite
             var rect = new Rect(0, 0, tex.width, tex.height);
             // The sprite is pivoted at its centre with 100 pixels per unit.
-            var thumbnail = Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f), 100.0f);
-            return thumbnail;
+            return Sprite.Create(tex, rect, new Vector2(0.5f, 0.5f), 100.0f);
         }
         
         public async Task<RoomDefinition> GetRoomDefinitionWithThumbnail(RoomDefinition room)

@@ -67,8 +67,7 @@ namespace DORRATEC.NetworkService
             SetRequestHeader(RequestQueries.HEADER_TOKEN, authToken);
 
             var json = await GET(url);
-            var response = Newtonsoft.Json.JsonConvert.DeserializeObject<ProjectResponse>(json, RequestQueries.jsonSerializerSettings);
-            return response;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ProjectResponse>(json, RequestQueries.jsonSerializerSettings);
         }
 
         public async Task<bool> LinkSpecToProject(string token, string specId, string projectId)
@@ -125,9 +124,7 @@ namespace DORRATEC.NetworkService
 
             string url = string.Format(ApiConfig.API_PROJECT, id);
             // Returns the raw response text. Any success check is left to the caller.
-            string response = await DELETE(url);
-
-            return response;
+            return await DELETE(url);
 
         }
 
@@ -146,8 +143,7 @@ namespace DORRATEC.NetworkService
             Debug.Log(query);
 
             string url = string.Format(ApiConfig.API_PROJECT, id);
-            string response = await PATCH(url, query);
-            return response;
+            return await PATCH(url, query);
         }
 
         public async Task<ProjectDORRATECConfigResponse> GetProjectDORRATECConfigAsync(string authToken, string projectId)
@@ -229,8 +225,7 @@ namespace DORRATEC.NetworkService
             SetRequestHeader(RequestQueries.HEADER_TOKEN, authToken);
 
             var json = await GET(url);
-            var response = Newtonsoft.Json.JsonConvert.DeserializeObject<ProjectResponse>(json, RequestQueries.jsonSerializerSettings);
-            return response;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<ProjectResponse>(json, RequestQueries.jsonSerializerSettings);
         }
 
 
@@ -250,8 +245,7 @@ namespace DORRATEC.NetworkService
             Debug.Log(query);
 
             string url = string.Format(ApiConfig.API_MASTERS_PROJECT, id);
-            string response = await PATCH(url, query);
-            return response;
+            return await PATCH(url, query);
         }
 
         public async Task<ProjectResult> CreateNewMaster(string token, ProjectInfo projectInfo)
@@ -293,8 +287,7 @@ namespace DORRATEC.NetworkService
 
             
             string url = string.Format(ApiConfig.API_MASTERS_PROJECT, id);
-            string response = await DELETE(url);
-            return response;
+            return await DELETE(url);
         }
 
         public async Task<ProjectResult> CopyMastersToProject(string token, string mastersId, string projectId)

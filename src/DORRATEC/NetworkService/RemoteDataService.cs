@@ -262,8 +262,7 @@ namespace DORRATEC.NetworkService
 			{
 			// This uses the stored token directly rather than GetAccessTokenAsync, so it takes
 			// whatever token was last set, without the guest or app-token choice.
-			var result = await specService.SaveSpecConfigRemotelyAsync(authService.GetAccessToken(), specSceneModel);
-			return result;
+			return await specService.SaveSpecConfigRemotelyAsync(authService.GetAccessToken(), specSceneModel);
 			}
 			finally
 			{
