@@ -260,9 +260,9 @@ namespace DORRATEC.NetworkService
 			isSpecRequestInProgress = true;
 			try
 			{
-			// This uses the stored token directly rather than GetAccessTokenAsync, so it takes
-			// whatever token was last set, without the guest or app-token choice.
-			return await specService.SaveSpecConfigRemotelyAsync(authService.GetAccessToken(), specSceneModel);
+				// This uses the stored token directly rather than GetAccessTokenAsync, so it takes
+				// whatever token was last set, without the guest or app-token choice.
+				return await specService.SaveSpecConfigRemotelyAsync(authService.GetAccessToken(), specSceneModel);
 			}
 			finally
 			{

@@ -118,7 +118,7 @@ namespace TaltaTia.Remote {
 
             DrawingValidateResponse result = JsonConvert.DeserializeObject<DrawingValidateResponse>(responseString, settings);
 
-            if (result == null || result.payload == null || result.payload.spec == null || result.payload.spec.missing == null) {
+            if (result?.payload?.spec?.missing == null) {
                 Debug.Log("<color=#a10000> Something went wrong with deserialization </color>");
                 return null;
             }
