@@ -367,9 +367,9 @@ namespace DORRATEC {
                     Debug.Log("Config: " + specSceneJson);
                 }
 
-                // A file that does not parse leaves specSceneData null or empty, and the repair
-                // below fills in missing room data.
-                specSceneData = JsonUtility.FromJson<SpecSceneModel>(specSceneJson);
+                // An empty file gives no model, so a blank one for this spec is used, and the
+                // repair below fills in missing room data.
+                specSceneData = JsonUtility.FromJson<SpecSceneModel>(specSceneJson) ?? new SpecSceneModel(specId);
 
                 if (string.IsNullOrEmpty(specSceneData.specId)) {
                     specSceneData.specId = specId;

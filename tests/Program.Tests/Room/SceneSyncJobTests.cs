@@ -38,6 +38,19 @@ namespace RoomJobs
         }
 
         [Fact]
+        public void AnEmptyCachedSceneIsRebuiltFromTheDefaultRoomOnTheNextOpen()
+        {
+            string specId = TestHost.NewSpec("Empty cache");
+            TestHost.Open(specId);
+            string cached = Path.Combine(Application.persistentDataPath, "CachedSpecs", specId + "_scene.json");
+            File.WriteAllText(cached, "");
+
+            TestHost.Open(specId);
+            Assert.Equal(new[] { specId + "0001" }, RoomManager.Instance.specRoomDefinitions.Select(r => r.roomId));
+            Assert.Contains("Rectangular Room", File.ReadAllText(cached));
+        }
+
+        [Fact]
         public void ALaterSceneOnTheServerIsOfferedInTheSyncPanelAndTakenOnRequest()
         {
             string specId = TestHost.NewSpec("Sync");
