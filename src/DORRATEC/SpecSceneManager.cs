@@ -1072,11 +1072,11 @@ namespace DORRATEC {
             //This should fix issues with remote spec being out of sync with current room definition, in case it still has remnants of old
             int lastElement = specSceneData.roomTemplate.roomDefinition.Length - 1;
             // This step runs only when there are at least two rooms, because lastElement > 0 skips
-            // index 0. roomId is built as specId followed by a four-digit counter, so int.Parse
-            // reads specId and counter together. For example, spec "12" with counter 3 gives
-            // "120003", which parses to 120003. A non-numeric specId makes int.Parse throw.
+            // index 0. roomId is built as specId followed by a four-digit counter, so the counter
+            // is its last four digits. For example, spec "12" with counter 3 gives "120003", which
+            // gives 3.
             if (lastElement > 0) {
-                specSceneData.roomTemplate.lastRoomId = int.Parse(specSceneData.roomTemplate.roomDefinition[lastElement].roomId);
+                specSceneData.roomTemplate.lastRoomId = (int)(long.Parse(specSceneData.roomTemplate.roomDefinition[lastElement].roomId) % 10000);
             }
 
             RoomManager.Instance.specRoomDefinitions = new List<RoomDefinition>(newSpecRoomDefinitions);
