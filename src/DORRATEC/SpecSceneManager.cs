@@ -1153,7 +1153,7 @@ namespace DORRATEC {
             SpecDORRATECConfigResponse newRemoteSpecDORRATECConfig =
                 await RemoteDataService.Instance.GetSpecDORRATECConfigAsync(specSceneData.specId);
             
-            SyncSpecScreenshots(newRemoteSpecDORRATECConfig.config);
+            SyncSpecScreenshots(newRemoteSpecDORRATECConfig?.config);
         }
 		
 		public async void RemoveScreenShotsFromSpec(List<string> fileIds) {
