@@ -1178,11 +1178,15 @@ namespace DORRATEC {
             // Screenshots are removed from the local list, the cached remote copy and the fresh
             // server copy. SyncSpecScreenshots only adds missing ids, so a removed id still
             // present in any of these lists would come back.
-            remoteSpecSceneDORRATECConfig.config.screenShots = screenShots.ToArray();
-            SaveRemoteDORRATECConfig();
+            if (remoteSpecSceneDORRATECConfig != null) {
+                remoteSpecSceneDORRATECConfig.config.screenShots = screenShots.ToArray();
+                SaveRemoteDORRATECConfig();
+            }
 
-            remoteSpecDORRATECConfig.config.screenShots = screenShots.ToArray();
-            SyncSpecScreenshots(remoteSpecDORRATECConfig.config);
+            if (remoteSpecDORRATECConfig != null) {
+                remoteSpecDORRATECConfig.config.screenShots = screenShots.ToArray();
+            }
+            SyncSpecScreenshots(remoteSpecDORRATECConfig?.config);
             
             await imageGallery.PopulateGalleryAsync(screenShots.ToArray(), specSceneData.specId);
         }
