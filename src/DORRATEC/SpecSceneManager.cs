@@ -1235,8 +1235,10 @@ namespace DORRATEC {
                 specSceneData.screenShots = screenShots.ToArray();
                 SaveLocalSpecScene();
                 
-                remoteSpecSceneDORRATECConfig.config.screenShots = screenShots.ToArray();
-                SaveRemoteDORRATECConfig();
+                if (remoteSpecSceneDORRATECConfig != null) {
+                    remoteSpecSceneDORRATECConfig.config.screenShots = screenShots.ToArray();
+                    SaveRemoteDORRATECConfig();
+                }
             }
 
             remoteModel.screenShots = screenShots.ToArray();
