@@ -169,7 +169,7 @@ namespace DORRATEC.NetworkService
             string baseUri = string.Format(ApiConfig.API_FILE, fileId);
             // The token and app id travel in the query string because a browser opened by OpenURL
             // cannot send the request headers.
-            Application.OpenURL(baseUri + "?download=true" + "&download=true" + "&X-ATS-TOKEN=" + token + "&X-ATS-APP-ID=" + ApiConfig.APP_ID);
+            Application.OpenURL(baseUri + "?download=true" + "&download=true" + "&X-ATS-TOKEN=" + Uri.EscapeDataString(token) + "&X-ATS-APP-ID=" + ApiConfig.APP_ID);
         }
 
         async Task<Texture2D> GetProductImageFromCache(string productId, string fileId)
