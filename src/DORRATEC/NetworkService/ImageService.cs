@@ -16,8 +16,8 @@ namespace DORRATEC.NetworkService
     public class ImageService : WebService
     {
         /// <summary>
-        /// Keyed by file id; it is the only map that holds textures, and an entry is added once and
-        /// never replaced.
+        /// Keyed by file id (a native-size image by its file id and "_native"); it is the only map
+        /// that holds textures, and an entry is added once and never replaced.
         /// </summary>
         private Dictionary<string, Texture2D> downloadedImages =
             new Dictionary<string, Texture2D>();
@@ -142,13 +142,15 @@ namespace DORRATEC.NetworkService
         /// </summary>
         public async Task<Texture2D> GetAnyImage(string accessToken, string fileID, bool nativeSize)
         {
-            Texture2D image = GetImage(fileID);
+            // A native-size image is cached under its own key, apart from the file's icon.
+            string cacheId = nativeSize ? fileID + "_native" : fileID;
+            Texture2D image = GetImage(cacheId);
 
             if (image != null)
             {
                 return image;
             }
-            image = await GetImageFromLocalCache(fileID);
+            image = await GetImageFromLocalCache(cacheId);
 
             if (image != null)
                 return image;
@@ -157,8 +159,8 @@ namespace DORRATEC.NetworkService
 
             if (image != null)
             {
-                AddImagetoMemoryCache(fileID, image);
-                SaveImageToLocalCache(image, fileID);
+                AddImagetoMemoryCache(cacheId, image);
+                SaveImageToLocalCache(image, cacheId);
             }
 
             return image;
@@ -566,8 +568,8 @@ namespace DORRATEC.NetworkService
 
         void SaveImageToLocalCache(Texture2D texture, string fileId)
         {
-            // The name always carries the icon size, even for textures fetched at native size, so
-            // a native-size texture overwrites the icon file on disk.
+            // The name always carries the icon size; GetAnyImage passes a native-size texture
+            // under its own id, so it never overwrites the icon file.
             string path = Path.Combine(AssetPathCommon.GetImagesCachePath(), $"{fileId}_{RequestQueries.IMAGE_ICON_SIZE}.png");
 
             AssetPathCommon.EnsureDirectoryExists(AssetPathCommon.GetImagesCachePath());

@@ -147,6 +147,9 @@ public class CatalogueJobTests
         var expected = new Texture2D(2, 2);
         expected.LoadImage(seeded.Bytes);
         Assert.Equal((expected.width, expected.height), (logo.width, logo.height));
+        // The same file's icon is its own image, not the native one just cached.
+        var logoIcon = TestHost.Await(rds.GetAnyImageAsync("img-office-logo"));
+        Assert.Equal((RequestQueries.IMAGE_ICON_SIZE, RequestQueries.IMAGE_ICON_SIZE), (logoIcon.width, logoIcon.height));
 
         var plumbing = TestHost.Await(rds.GetCategoriesAsync()).First(c => c.productTypes.Any(t => t.id == 2201));
         TestHost.Await(rds.DownloadCategoryImagesAsync(plumbing));
