@@ -43,7 +43,8 @@ namespace DORRATEC.NetworkService
             new Dictionary<string, string>();
 
         /// <summary>
-        /// Cleared on each category download and used to start only one request per file id.
+        /// Cleared on each category download; it only collects file ids and does not decide which
+        /// downloads start.
         /// </summary>
         private List<string> categoryImageIdsToDownload = new List<string>();
 
@@ -393,13 +394,14 @@ namespace DORRATEC.NetworkService
                 {
                     if (productType.png != null)
                     {
-                        // The first product type using a given png starts the fetch; later types
-                        // sharing it get no category entry in this pass.
+                        // Every product type starts its own fill, so types sharing a png each get
+                        // their category entry; the png is listed once.
                         if (!categoryImageIdsToDownload.Contains(productType.png))
                         {
                             categoryImageIdsToDownload.Add(productType.png);
-                            getImageTasks.Add(GetCategoryImageAsync(authToken, productType.id.ToString(), productType.png));
                         }
+
+                        getImageTasks.Add(GetCategoryImageAsync(authToken, productType.id.ToString(), productType.png));
 
                     }
                     else

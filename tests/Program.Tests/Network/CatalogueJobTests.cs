@@ -152,8 +152,11 @@ public class CatalogueJobTests
         Assert.Equal((RequestQueries.IMAGE_ICON_SIZE, RequestQueries.IMAGE_ICON_SIZE), (logoIcon.width, logoIcon.height));
 
         var plumbing = TestHost.Await(rds.GetCategoriesAsync()).First(c => c.productTypes.Any(t => t.id == 2201));
+        // Two types that share a png both get it.
+        plumbing.productTypes.First(t => t.id == 2202).png = plumbing.productTypes.First(t => t.id == 2201).png;
         TestHost.Await(rds.DownloadCategoryImagesAsync(plumbing));
         Assert.NotNull(rds.GetCategoryImage("2201"));
+        Assert.Same(rds.GetCategoryImage("2201"), rds.GetCategoryImage("2202"));
 
         // A later session reads the category image from the disk cache, where the first one put it.
         string png = plumbing.productTypes.First(t => t.id == 2201).png;
