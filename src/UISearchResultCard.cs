@@ -60,12 +60,12 @@ public class UISearchResultCard : MonoBehaviour
 
     /// <summary>
     /// The old token is cancelled so a late image load from earlier data cannot overwrite this
-    /// card. The new source is made after SetProductImage has already read the old, cancelled
-    /// token.
+    /// card. The new source is made before SetProductImage reads the token.
     /// </summary>
     public void PopulateCard(string seriesKey, ProductResult[]products)
     {
         cts.Cancel();
+        cts = new CancellationTokenSource();
         series = null;
         seriesID = seriesKey;
 
@@ -78,17 +78,16 @@ public class UISearchResultCard : MonoBehaviour
         discontinuedTag.SetActive(defaultProduct.status == "discontinued");
         draftTag.SetActive(defaultProduct.draft);
         SetProductImage();
-
-        cts = new CancellationTokenSource();
     }
 
     /// <summary>
     /// Same cancel-then-replace order as the product overload; the image request here also uses the
-    /// cancelled token.
+    /// new token.
     /// </summary>
     public void PopulateCard(SeriesResult series)
     {
         cts.Cancel();
+        cts = new CancellationTokenSource();
         products = null;
         seriesID = series.id.ToString();
         this.series = series;
@@ -99,8 +98,6 @@ public class UISearchResultCard : MonoBehaviour
         draftTag.SetActive(series.draft);
 
         SetSeriesImage();
-
-        cts = new CancellationTokenSource();
     }
 
     /// <summary>
@@ -113,9 +110,13 @@ public class UISearchResultCard : MonoBehaviour
 
     private async void SetProductImage()
     {
+        CancellationToken token = cts.Token;
         ProductResult product = ProductUtils.GetBestDefaultProductInArray(this.products);
         Texture2D texture = await DORRATEC.UIManager.Instance.remoteDataService.GetProductImageOutsideOfSpecAsync(product,
-            cts.Token);
+            token);
+        // The card was filled again meanwhile: the newer load sets its image.
+        if (token.IsCancellationRequested)
+            return;
        
         if (texture != null)
         {
@@ -134,8 +135,11 @@ public class UISearchResultCard : MonoBehaviour
 
     private async void SetSeriesImage()
     {
+        CancellationToken token = cts.Token;
         Texture2D texture =
-            await DORRATEC.UIManager.Instance.remoteDataService.GetSeriesImageOutsideOfSpecAsync(series, cts.Token);
+            await DORRATEC.UIManager.Instance.remoteDataService.GetSeriesImageOutsideOfSpecAsync(series, token);
+        if (token.IsCancellationRequested)
+            return;
 
         if (texture != null)
         {

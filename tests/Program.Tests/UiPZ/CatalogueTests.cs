@@ -18,6 +18,10 @@ public class UiPZCatalogueTests
     static IEnumerable<string> Cards() =>
         TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Select(c => c.txtName.text);
 
+    // The shown cards' images.
+    static Texture2D[] Images() =>
+        TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Select(c => c.ProductImage.sprite.texture).ToArray();
+
     static UISearchResultCard Card(string name) =>
         TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>().Single(c => c.txtName.text.StartsWith(name));
 
@@ -77,6 +81,7 @@ public class UiPZCatalogueTests
         Assert.Equal(new[] { "Aria Wall-Hung Lavatory, Northshore", "Flow Deck Faucet Chrome, Northshore", "Grid Drain Chrome, Northshore", "Breeze Hand Dryer Stainless, Aerolite" }, Cards());
         Assert.All(TestHost.Find<UIProductCatalogManager>().SearchResultsCardContainer.GetComponentsInChildren<UISearchResultCard>(),
             c => Assert.Equal((DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE, DORRATEC.NetworkService.RequestQueries.IMAGE_ICON_SIZE), (c.ProductImage.sprite.texture.width, c.ProductImage.sprite.texture.height)));
+        var images = Images();
         Assert.Equal((false, true), (Results.BtnPreviousPage.interactable, Results.BtnNextPage.interactable));
 
         TestHost.Press(Results, "NextPage");
@@ -87,6 +92,9 @@ public class UiPZCatalogueTests
         Assert.Equal(2, Cards().Count());
         TestHost.Press(Results, "PreviousPage");
         Assert.Equal(4, Cards().Count());
+        // The other page's images, arriving after the cards were filled again, don't replace theirs.
+        TestHost.Run("wait");
+        Assert.Equal(images, Images());
     }
 
     [Fact]
