@@ -71,6 +71,17 @@ public class ProductSearch : MonoBehaviour
         OnNewSearchQued?.Invoke(searchValue, searchType, filters);
     }
 
+    /// <summary>
+    /// Cancels the running search, so its results are never reported; the next search starts a
+    /// loop of its own.
+    /// </summary>
+    public void CancelSearch()
+    {
+        cts.Cancel();
+        cts = new CancellationTokenSource();
+        searchInProgress = false;
+    }
+
     public Action<string, UIProductSearch.SearchType, List<FilterData>> OnSearchStart;
     public Action<string, UIProductSearch.SearchType, List<FilterData>> OnNewSearchQued;
     public Action<string, UIProductSearch.SearchType> OnSearchResultsFail;
@@ -164,6 +175,11 @@ public class ProductSearch : MonoBehaviour
                         seriesResults = await UIManager.Instance.remoteDataService.SearchSeriesAsync(SearchData.query);
                     }
 
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
+
                     // If a newer search was queued while awaiting, these results are stale;
                     // continue re-enters the loop to serve the newest entry.
                     if (SearchData.SearchType != SearchQue[SearchQue.Count - 1].SearchType || SearchData.query != SearchQue[SearchQue.Count - 1].query)
@@ -211,6 +227,11 @@ public class ProductSearch : MonoBehaviour
                     ProductResult[] results = null;
 
                     results = await UIManager.Instance.remoteDataService.SearchProductsAsync(SearchData.query, cancellationToken,progress);
+
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
 
                     // Same staleness check as the series branch, compared by type and query text
                     // only.

@@ -682,11 +682,13 @@ public class UIProductSearch : MonoBehaviour
 
 	#region Search Exceptions
 	/// <summary>
-	/// Cancels the current token, then swaps in a new source so later searches do not start out
-	/// cancelled. Dispose must come after Cancel and EndSearch.
+	/// Cancels the running search, whose results are then never shown, and the current token, then
+	/// swaps in a new source so later searches do not start out cancelled. Dispose must come after
+	/// Cancel and EndSearch.
 	/// </summary>
 	public void ForceEndSearch()
 	{
+		search.CancelSearch();
 		cts.Cancel();
 		UIManager.Instance.uiProductCatalogManager.ProductSearch.DisplayCategoryBrowser();
 		UISearchFilter.FilterData primaryFilterData = new UISearchFilter.FilterData();

@@ -55,7 +55,8 @@ public class DrawingEditorTests
         Assert.Equal("Drawing 1\n", TestHost.Run("get UIDrawingEditor.drawingNameField"));
 
         Add(41011);
-        TestHost.Run("press ExitDrawingEditorWithoutSaving");
+        // Left while a search typed in the catalogue is still running.
+        TestHost.Run("set UIProductSearch.inpfSearchBarContents FL-200", "press ExitDrawingEditorWithoutSaving");
         Assert.True(TestHost.WaitFor("RoomEdit3D"), "no RoomEdit3D state");
         // The spec, the server and the room keep the drawing as it was.
         Assert.Equal(new[] { 41002L }, Products(SpecBuilder.Instance.GetDrawingInSpec(spec.DrawingIds[0])));
@@ -68,6 +69,8 @@ public class DrawingEditorTests
         Assert.Equal("True\n", TestHost.Run("call StateManager.isCurrentState RoomEdit3D"));
         var results = TestHost.Find<UIRightProductResultDisplay>();
         Assert.Equal(results.RoomEditorNavigationOptions, results.RoomEditorNavigationOptions.parent.GetChild(results.RoomEditorNavigationOptions.parent.childCount - 1));
+        // The search ended with the editor: its results never reach the catalogue.
+        Assert.Empty(TestHost.Find<UISearchResultsController>().LastProductSearchResult);
         // A new drawing discarded by the leave button is not kept in the spec.
         TestHost.Run("press NewDrawing");
         Assert.True(TestHost.WaitFor("DrawingEditor"), "no DrawingEditor state");
