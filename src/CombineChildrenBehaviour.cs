@@ -52,15 +52,26 @@ public class CombineChildrenBehaviour : MonoBehaviour {
 						transform = worldToLocalMatrix * meshFilter.transform.localToWorldMatrix
 				};
 
-				//Add the mesh to the material list
-				combines[renderer1.sharedMaterial.name].Add(combineInstance);
+				//Add each submesh to its material's list
+				Material[] rendererMaterials = renderer1.sharedMaterials;
+				for (int s = 0; s < meshFilter.sharedMesh.subMeshCount && s < rendererMaterials.Length; s++) {
+					if (rendererMaterials[s] != null) {
+						combineInstance.subMeshIndex = s;
+						combines[rendererMaterials[s].name].Add(combineInstance);
+					}
+				}
 
 				// The child renderer is removed so the original does not draw on top of the merged
-				// copy.
-				GameObject.Destroy(renderer1);
+				// copy; this object's own renderer stays to draw it.
+				if (renderer1.gameObject != gameObject) {
+					GameObject.Destroy(renderer1);
+				}
 		}
 		
 		//For every material create Combine objects
+		// Each material's meshes make one submesh, and the mesh holds the submeshes made so far.
+		List<CombineInstance> materialCombines = new List<CombineInstance>();
+		List<Material> combinedMaterials = new List<Material>();
 		foreach (Material material in meshMaterials.Values) {
 			
 			//Get the meshFilter and if null create one
@@ -72,12 +83,17 @@ public class CombineChildrenBehaviour : MonoBehaviour {
 			// This is always true after the AddComponent above.
 			if (meshFilter != null) {
 				//Combines all the meshes for the material
-				meshFilter.mesh.CombineMeshes(combines[material.name].ToArray(), true, true);
+				Mesh materialMesh = new Mesh();
+				materialMesh.CombineMeshes(combines[material.name].ToArray(), true, true);
+				materialCombines.Add(new CombineInstance { mesh = materialMesh, transform = Matrix4x4.identity });
+				combinedMaterials.Add(material);
+				meshFilter.mesh.CombineMeshes(materialCombines.ToArray(), false, false);
 				
-				//Creates the mesh render if not already made
+				//Creates the mesh render if not already made, with a material for each submesh
 				if (gameObject.GetComponent<MeshRenderer>() == null) {
 					gameObject.AddComponent<MeshRenderer>();	
 				}
+				gameObject.GetComponent<MeshRenderer>().sharedMaterials = combinedMaterials.ToArray();
 				
 				// A new collider is added for each material, so several convex triggers can stack
 				// up on this object.

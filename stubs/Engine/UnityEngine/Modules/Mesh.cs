@@ -7,7 +7,7 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh { get; set; }
-        internal int subMeshIndex;
+        public int subMeshIndex { get; set; }
         public Matrix4x4 transform { get; set; }
     }
 
@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        internal int subMeshCount => m_SubMeshes.Count;
+        public int subMeshCount => m_SubMeshes.Count;
 
         internal int[] GetTriangles(int submesh)
         {
