@@ -80,9 +80,9 @@ public class UIEcommerceShoppingCartItem : MonoBehaviour
 
     public void OnEditQuantity(string qty)
     {
-        // int.Parse throws on empty or non-numeric text, so the input field has to restrict entry
-        // to digits.
-        quantity = int.Parse(qty);
+        // Text that is no whole number (the field cleared) keeps the quantity and shows it again.
+        quantity = int.TryParse(qty, out int newQuantity) ? newQuantity : quantity;
+        quantityField.text = quantity.ToString();
         UIEcommerceManager.Instance.UpdateItemQuantity(id, quantity);
     }
 

@@ -162,9 +162,11 @@ public class RoomUiTests
         Assert.StartsWith("Aria Wall-Hung Lavatory", product.productNameText.text);
         Assert.StartsWith("AR-100-W\nNorthshore\n", product.productDetailsText.text);
 
-        // In the cart opened from its button a whole number is taken; a letter typed is not.
+        // In the cart opened from its button a whole number is taken; a letter typed is not, and
+        // the field cleared shows the quantity kept.
         TestHost.Run("press Cart", "wait");
-        TestHost.Run("set UIEcommerceShoppingCartItem.quantityField 3", "set UIEcommerceShoppingCartItem.quantityField x");
+        TestHost.Run("set UIEcommerceShoppingCartItem.quantityField 3", "set UIEcommerceShoppingCartItem.quantityField x",
+            "set UIEcommerceShoppingCartItem.quantityField \"\"");
         TestHost.Press(row, "Select");
         Assert.Equal((3, "3"), (cart.cartItems.Single().quantity, row.quantityField.text));
         Assert.Same(row, cart.selectedItems.Single());
