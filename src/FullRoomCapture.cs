@@ -45,10 +45,10 @@ public class FullRoomCapture : MonoBehaviour
 
            
       
-            // The temporary render texture is never released here.
             RenderTexture tempTexture = RenderTexture.GetTemporary(4096, 2048, 0, RenderTextureFormat.ARGBHalf);
 
             panoTexture = Utils.ToTexture2D(tempTexture);
+            RenderTexture.ReleaseTemporary(tempTexture);
            
             Rect rec = new Rect(0, 0, panoTexture.width, panoTexture.height);
         
